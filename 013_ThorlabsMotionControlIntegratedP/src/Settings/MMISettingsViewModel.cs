@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
+using Thorlabs.MotionControl.DeviceManagerUI;
+using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
+using Thorlabs.MotionControl.GenericPiezoCLI.Settings.KCubeMMISettings;
+using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.Settings;
+using Thorlabs.MotionControl.Tools.Common;
+using Thorlabs.MotionControl.DeviceManagerCLI;
+using System.Windows;
+using Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings;
+
+namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
+{
+    /// <summary>
+    /// Settings page for the front-panel knob and display settings of the K-Cube.
+    /// </summary>
+    public class MMISettingsViewModel : PiezoSettingsBaseViewModel<IPiezoDeviceSettings>
+    {
+        int _voltageStep = 0;
+        int _presetVoltage1 = 0;
+        int _presetVoltage2 = 0;
+        int _displayIntensity = 0;
+        IntegerUpDownViewModel _displayTimeout;
+        int _displayDimIntensity = 0;
+        VoltageChangeRates _voltageChangeRate;
+        Dictionary<VoltageChangeRates, String> _voltageChangeRates;
+        DirectionTypes _directionSense;
+        KCubeWheelMode _wheelMode;
+        Dictionary<KCubeWheelMode, String> _wheelModes;
+
+        string _voltageRateText;
+
+
+        /// <summary>
+        /// The feedback control mode and maxVoltage arguments are not used here. WheelModes is
+        /// never filled in this class.
+        /// </summary>
+        public MMISettingsViewModel(IEditableSource owner, FeedbackLoopControlViewModel.FeedbackControlMode feedbackControlModeSource, int maxVoltage)
+            : base(owner, false)
+        {
+            VoltageChangeRates = EnumAttribute.EnumDescriptions<VoltageChangeRates>();
+
+            VoltageRateText = "Knob Sensitivity";
+
+        }
+
+        /// <summary>
+        /// Loads the panel settings. If the settings are not panel settings, it shows an error box
+        /// and IsValid stays false.
+        /// </summary>
+        public override void GetSettings(IPiezoDeviceSettings deviceSettings, DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
+        {
+            IsValid = false;
+
+            IKCubeMMISettings _piezoDeviceSettings = deviceSettings as IKCubeMMISettings;
+            if (_piezoDeviceSettings == null)
+            {
+                MessageBox.Show("Settings not available", "Error");
+                return;
+            }
+
+            KCubeMMISettings _mmiSettings = _piezoDeviceSettings.MMISettings;
+            // The owner update is turned off while properties are set from the device, so only
+            // user edits mark the page as modified.
+            _updateOwner = false;
+
+            VoltageStep = _mmiSettings.VoltageStep;
+            PresetVoltage1 = _mmiSettings.PresetVoltage1;
+            PresetVoltage2 = _mmiSettings.PresetVoltage2;
+            DisplayIntensity = _mmiSettings.DisplayIntensity;
+            // The display timeout can be set from 1 to 480 seconds in steps of 1.
+            DisplayTimeout = new IntegerUpDownViewModel(_owner, _mmiSettings.DisplayTimeout, 1, 480, 1, "seconds");
+            DisplayDimIntensity = _mmiSettings.DisplayDimIntensity;
+
+            // Unknown stored enum values fall back to Normal direction and Medium rate.
+            DirectionSense = EnumAttribute.ValidateValue<DirectionTypes>(_mmiSettings.DirectionSense, DirectionTypes.Normal);
+            VoltageChangeRate = EnumAttribute.ValidateValue<VoltageChangeRates>(_mmiSettings.WheelAdjustRate, VoltageChangeRates.Medium);
+
+
+
+            _updateOwner = true;
+
+            ActiveSettings = _mmiSettings.IsActiveSettings(settingsLoadOption);
+            IsValid = true;
+        }
+
+        /// <summary>
+        /// Copies every field back to the device settings, including WheelMode, which GetSettings
+        /// never loads. If the settings are not panel settings, it does nothing and shows no
+        /// message.
+        /// </summary>
+        public override void PutSettings(IPiezoDeviceSettings deviceSettings)
+        {
+            IKCubeMMISettings _piezoDeviceSettings = deviceSettings as IKCubeMMISettings;
+            if (_piezoDeviceSettings != null)
+            {
+                KCubeMMISettings _mmiSettings = _piezoDeviceSettings.MMISettings;
+            
+                _mmiSettings.WheelAdjustRate = VoltageChangeRate;
+                // DisplayTimeout is created only in GetSettings, so this method needs a successful
+                // load first.
+                _mmiSettings.DisplayTimeout = DisplayTimeout.Value;
+
+                _mmiSettings.VoltageStep = VoltageStep;
+                _mmiSettings.PresetVoltage1 = PresetVoltage1;
+                _mmiSettings.PresetVoltage2 = PresetVoltage2;
+                _mmiSettings.DisplayDimIntensity = DisplayDimIntensity;
+                _mmiSettings.DisplayIntensity = DisplayIntensity;
+                _mmiSettings.DirectionSense = DirectionSense;
+                _mmiSettings.WheelMode = WheelMode;
+            }
+
+        }
+
+        /// <summary>
+        /// This plain property and the others like it raise no change notification and do not mark
+        /// the page as modified. Only VoltageChangeRate and the DisplayTimeout view model do.
+        /// </summary>
+        public int DisplayIntensity
+        {
+            set
+            {
+                _displayIntensity = value;
+            }
+            get
+            {
+                return _displayIntensity;
+            }
+        }
+        public IntegerUpDownViewModel DisplayTimeout
+        {
+            set
+            {
+                _displayTimeout = value;
+                RaisePropertyChanged(() => DisplayTimeout);
+            }
+            get
+            {
+                return _displayTimeout;
+            }
+        }
+        public int DisplayDimIntensity
+        {
+            set
+            {
+                _displayDimIntensity = value;
+            }
+            get
+            {
+                return _displayDimIntensity;
+            }
+        }
+        public int VoltageStep
+        {
+            set { _voltageStep = value; }
+            get { return _voltageStep; }
+        }
+
+        public int PresetVoltage1
+        {
+            set { _presetVoltage1 = value; }
+            get { return _presetVoltage1; }
+        }
+
+        public int PresetVoltage2
+        {
+            set { _presetVoltage2 = value; }
+            get { return _presetVoltage2; }
+        }
+
+        public DirectionTypes DirectionSense
+        {
+            set { _directionSense = value; }
+            get { return _directionSense; }
+        }
+
+        public Dictionary<VoltageChangeRates, String> VoltageChangeRates
+        {
+            set
+            {
+                _voltageChangeRates = value;
+                RaisePropertyChanged(() => VoltageChangeRates);
+            }
+            get
+            {
+                return _voltageChangeRates;
+            }
+
+        }
+        /// <summary>
+        /// This is the only scalar setter that marks the page as modified when the user edits it.
+        /// </summary>
+        public VoltageChangeRates VoltageChangeRate
+        {
+            set
+            {
+                _voltageChangeRate = value;
+                RaisePropertyChanged(() => VoltageChangeRate);
+                MarkAsModified();
+            }
+            get
+            {
+                return _voltageChangeRate;
+            }
+        }
+
+
+        public Dictionary<KCubeWheelMode, String> WheelModes
+        {
+            set
+            {
+                _wheelModes = value;
+                RaisePropertyChanged(() => WheelModes);
+            }
+            get
+            {
+                return _wheelModes;
+            }
+
+        }
+
+        public string VoltageRateText
+        {
+            set
+            {
+                _voltageRateText = value;
+                RaisePropertyChanged(() => VoltageRateText);
+            }
+            get
+            {
+                return _voltageRateText;
+            }
+        }
+
+
+        public KCubeWheelMode WheelMode
+        {
+            set { _wheelMode = value; }
+            get { return _wheelMode; }
+        }
+
+
+    }
+}

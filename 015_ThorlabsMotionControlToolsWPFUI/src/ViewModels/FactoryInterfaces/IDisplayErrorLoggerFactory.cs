@@ -1,0 +1,10 @@
+namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels.FactoryInterfaces
+{
+    public interface IDisplayErrorLoggerFactory
+    {
+        /// <summary>
+        /// title is optional and defaults to null.
+        /// </summary>
+        void DisplayErrorLogger(CommonEventLogDisplayViewModel view, string title = null);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
+{
+    public interface IEditableActuatorSource : IEditableSource
+    {
+        string ActuatorName { get; }
+        string SerialNumber { get; }
+    }
+}

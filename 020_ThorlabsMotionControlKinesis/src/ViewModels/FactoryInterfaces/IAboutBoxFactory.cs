@@ -1,0 +1,10 @@
+namespace Thorlabs.MotionControl.Kinesis.ViewModels.FactoryInterfaces
+{
+    /// <summary>
+    /// Opens the about box.
+    /// </summary>
+    public interface IAboutBoxFactory
+    {
+        void ShowAboutBox();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.FactoryInterfaces
+{
+    /// <summary>
+    /// Shows the start-run dialog; returns true to start.
+    /// </summary>
+    public interface IStartRunFactory
+    {
+        bool ShowStartRunBox(SequenceRunOptionsViewModel viewModel);
+    }
+}

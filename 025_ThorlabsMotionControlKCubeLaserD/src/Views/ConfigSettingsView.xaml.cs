@@ -1,0 +1,19 @@
+namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.Views
+{
+    using System.Windows.Controls;
+
+    /// <summary>
+    /// Interaction logic for ConfigSettingsView.xaml
+    /// </summary>
+    public partial class ConfigSettingsView : UserControl
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ConfigSettingsView"/> class.
+        /// </summary>
+        public ConfigSettingsView()
+        {
+            // The paired XAML declares only the named root, so this control shows no content.
+            this.InitializeComponent();
+        }
+    }
+}

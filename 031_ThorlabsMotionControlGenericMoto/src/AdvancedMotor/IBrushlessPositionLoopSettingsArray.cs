@@ -1,0 +1,12 @@
+using Thorlabs.MotionControl.GenericMotorCLI.Settings;
+
+namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
+{
+    public interface IBrushlessPositionLoopSettingsArray
+    {
+        BrushlessPositionLoopSettingsArray BrushlessPositionLoopArray
+        {
+            get;
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+
+namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
+{
+    /// <summary>
+    /// Encoder resolution split into a whole part and a 16-bit binary fraction. The full value is
+    /// WholeSteps + FractionalSteps / 65536.
+    /// </summary>
+    public class EncoderResolutionParameters
+    {
+        private Int32 _encoderResolutionWholeNumber;
+        private UInt16 _encoderResolutionFraction;
+        
+        public EncoderResolutionParameters(decimal preciseEncoderResolution)
+        {
+            // The cast truncates toward zero. For example, 2.75 gives a whole part of 2 with a
+            // fraction of 0.75. A negative value also truncates toward zero, giving a negative
+            // fraction.
+            _encoderResolutionWholeNumber = (Int32)preciseEncoderResolution;
+            double fraction = (double)((double)preciseEncoderResolution - (double)_encoderResolutionWholeNumber);
+            // The fraction is scaled by 65536 and rounded by adding 0.5. For example, 0.75 gives
+            // 49152. A fraction that rounds up to 65536 is masked to 0 without carrying into the
+            // whole part.
+            _encoderResolutionFraction = (ushort) ((uint)(Math.Pow(2, 16) * fraction + 0.5) & UInt16.MaxValue);
+        }
+
+        public EncoderResolutionParameters()
+        {
+        }
+
+        public int WholeSteps
+        {
+            get
+            {
+                return this._encoderResolutionWholeNumber;
+            }
+            set
+            {
+                this._encoderResolutionWholeNumber = value;
+            }
+        }
+
+        public UInt16 FractionalSteps
+        {
+            get
+            {
+                return this._encoderResolutionFraction;
+            }
+            set
+            {
+                this._encoderResolutionFraction = value;
+            }
+        }
+    }
+}

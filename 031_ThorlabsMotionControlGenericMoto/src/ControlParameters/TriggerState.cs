@@ -1,0 +1,22 @@
+namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
+{
+    using Thorlabs.MotionControl.Tools.Common;
+
+    /// <summary>
+    /// No member has value 0, so default(TriggerState) is neither state.
+    /// </summary>
+    public enum TriggerState : int
+    {
+        /// <summary>
+        /// Code 1.
+        /// </summary>
+        [StringValue("Enabled")]
+        TrigState_Enabled = 0x0001,
+
+        /// <summary>
+        /// Code 2.
+        /// </summary>
+        [StringValue("Disabled")]
+        TrigState_Disabled = 0x0002
+    }
+}

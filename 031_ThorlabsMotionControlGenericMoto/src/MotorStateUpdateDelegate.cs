@@ -1,0 +1,4 @@
+namespace Thorlabs.MotionControl.GenericMotorCLI
+{
+    public delegate void MotorStateUpdateDelegate(object sender, StateChangedEventArgs e);
+}

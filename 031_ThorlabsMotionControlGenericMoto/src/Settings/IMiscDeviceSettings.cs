@@ -1,0 +1,13 @@
+namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
+{
+    /// <summary>
+    /// Miscellaneous settings.
+    /// </summary>
+    public interface IMiscDeviceSettings
+    {
+        /// <summary>
+        /// Read-only reference to the settings object.
+        /// </summary>
+        MiscSettings Misc { get; }
+    }
+}

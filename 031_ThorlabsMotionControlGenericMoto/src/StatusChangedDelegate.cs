@@ -1,0 +1,4 @@
+namespace Thorlabs.MotionControl.GenericMotorCLI
+{
+    public delegate void StatusChangedDelegate(object sender, StatusEventArgs e);
+}

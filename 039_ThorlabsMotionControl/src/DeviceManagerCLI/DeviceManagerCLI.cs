@@ -1,0 +1,15 @@
+namespace Thorlabs.MotionControl.DeviceManagerCLI
+{
+    using Thorlabs.MotionControl.Tools.Logging;
+
+    public class DeviceManagerCLI
+    {
+        /// <summary>
+        /// Holds no managed state. The whole call is handed to Module1.
+        /// </summary>
+        public static void Initialize()
+        {
+            Module1.dow();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Thorlabs.MotionControl.KinesisSimulator.Model;
+
+namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
+{
+    public class KCubeBrushlessMotorViewModel : GenericDeviceViewModel1
+    {
+        public KCubeBrushlessMotorViewModel(KCubeBrushlessMotor device) : base(device)
+        {
+            // K-Cube brushless uses bay address 0x50 for its single channel.
+            SingleChannels = new GenericMotorViewModel(device, 0x50, "", device.ConstructionDefinition.Channels[0]);
+        }
+    }
+}

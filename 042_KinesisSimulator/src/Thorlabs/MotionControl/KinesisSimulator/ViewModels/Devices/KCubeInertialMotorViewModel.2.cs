@@ -1,0 +1,14 @@
+using Thorlabs.MotionControl.KinesisSimulator.Model;
+
+namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
+{
+    public class KCubeInertialMotorViewModel : GenericDeviceViewModel1
+    {
+        public KCubeInertialMotorViewModel(KCubeInertialMotor device)
+            : base(device)
+        {
+            // Single inertial motor at 0x21; its four positions are picked through Channel.
+            SingleChannels = new InertialMotorViewModel(device, 0x21, "");
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Thorlabs.MotionControl.KinesisSimulator.Model;
+
+namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
+{
+    public class KCubeNanoTrakViewModel : GenericDeviceViewModel1
+    {
+        public KCubeNanoTrakViewModel(KCubeNanoTrak device) : base(device)
+        {
+            // Single NanoTrak channel at 0x50.
+            SingleChannels = new GenericNanoTrakViewModel(device, 0x50);
+        }
+    }
+}

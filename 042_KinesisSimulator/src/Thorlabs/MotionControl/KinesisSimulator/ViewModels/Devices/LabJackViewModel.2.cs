@@ -1,0 +1,13 @@
+using Thorlabs.MotionControl.KinesisSimulator.Model;
+
+namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
+{
+    public class LabJackViewModel : GenericDeviceViewModel1
+    {
+        public LabJackViewModel(LabJack device) : base(device)
+        {
+            // Single motor channel at 0x21 from the first definition.
+            SingleChannels = new GenericMotorViewModel(device, 0x21, "", device.ConstructionDefinition.Channels[0]);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Thorlabs.MotionControl.KinesisSimulator.Model;
+
+namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
+{
+    public class TCubeDCServoViewModel : GenericDeviceViewModel1
+    {
+        public TCubeDCServoViewModel(TCubeDCServo device) : base(device)
+        {
+            // T-Cube DC servo uses 0x21, whereas the K-Cube variant uses 0x50.
+            SingleChannels = new GenericMotorViewModel(device, 0x21, "", device.ConstructionDefinition.Channels[0]);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Thorlabs.MotionControl.KinesisSimulator.Model;
+
+namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
+{
+    public class TCubeInertialMotorViewModel : GenericDeviceViewModel1
+    {
+        public TCubeInertialMotorViewModel(TCubeInertialMotor device) : base(device)
+        {
+            // Single inertial motor at 0x21, unnamed.
+            SingleChannels = new InertialMotorViewModel(device, 0x21,"");
+        }
+    }
+}

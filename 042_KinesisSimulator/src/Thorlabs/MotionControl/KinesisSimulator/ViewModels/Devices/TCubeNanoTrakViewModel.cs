@@ -1,0 +1,13 @@
+using Thorlabs.MotionControl.KinesisSimulator.Model;
+
+namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
+{
+    public class TCubeNanoTrakViewModel : GenericDeviceViewModel1
+    {
+        public TCubeNanoTrakViewModel(TCubeNanoTrak device) : base(device)
+        {
+            // Single NanoTrak channel at 0x50.
+            SingleChannels = new GenericNanoTrakViewModel(device, 0x50);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Thorlabs.MotionControl.KinesisSimulator.Model;
+using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
+
+namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
+{
+    public class TCubeSolenoidViewModel : GenericDeviceViewModel1
+    {
+        public TCubeSolenoidViewModel(TCubeSolenoid device) : base(device)
+        {
+            // Single solenoid channel at 0x21 with empty names.
+            SingleChannels = new GenericSolenoidViewModel(device, 0x21, "", "");
+        }
+    }
+}

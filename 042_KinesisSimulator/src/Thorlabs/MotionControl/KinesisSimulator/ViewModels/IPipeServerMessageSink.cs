@@ -1,0 +1,20 @@
+namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels
+{
+    using System;
+
+    using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
+
+    /// <summary>
+    /// Receives pipe text and status events from both the server and client ends of a pipe.
+    /// </summary>
+    public interface IPipeServerMessageSink
+    {
+        void PipeServerOnPipeMessageReceived(object sender, String str);
+        void PipeClientOnPipeMessageReceived(object sender, String str);
+        /// <summary>
+        /// Status is nullable, so an update may carry a message without any status change.
+        /// </summary>
+        void PipeClientOnPipeUpdate(Object sender, PipeBase.PipeStatus? status, PipeBase.PipeMessage message);
+        void PipeServerOnPipeUpdate(Object sender, PipeBase.PipeStatus? status, PipeBase.PipeMessage message);
+    }
+}
