@@ -166,10 +166,10 @@ namespace Thorlabs.MotionControl.PrivateInternal.Display
             XmlElement child = xmlElement.GetChildElement(Name, true);
             if (child != null)
             {
-                WriteValue(child, "JSSensitivity", data.JSSensitivity, defaults.JSSensitivity,xmlValueFormat);
-                WriteValue(child, "DisplayIntensity", data.DisplayIntensity, defaults.DisplayIntensity, xmlValueFormat);
-                WriteValue(child, "DisplayTimeout", data.DisplayTimeout, defaults.DisplayTimeout, xmlValueFormat);
-                WriteValue(child, "DisplayDimIntensity", data.DisplayDimIntensity, defaults.DisplayDimIntensity, xmlValueFormat);
+                WriteValue(child, "JSSensitivity", data.JSSensitivity, defaults.JSSensitivity);
+                WriteValue(child, "DisplayIntensity", data.DisplayIntensity, defaults.DisplayIntensity);
+                WriteValue(child, "DisplayTimeout", data.DisplayTimeout, defaults.DisplayTimeout);
+                WriteValue(child, "DisplayDimIntensity", data.DisplayDimIntensity, defaults.DisplayDimIntensity);
             }
         }
 

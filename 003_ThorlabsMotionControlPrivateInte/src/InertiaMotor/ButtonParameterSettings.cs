@@ -4,6 +4,7 @@ using System.Xml;
 using System.Collections.Generic;
 using Thorlabs.MotionControl.PrivateInternal.Internal;
 using Thorlabs.MotionControl.Tools.Common;
+using Channels = Thorlabs.MotionControl.PrivateInternal.InertiaMotor.InertiaMotor.Channels;
 
 namespace Thorlabs.MotionControl.PrivateInternal.InertiaMotor
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Thorlabs.MotionControl.PrivateInternal.Internal;
 using Thorlabs.MotionControl.Tools.Common;
+using Channels = Thorlabs.MotionControl.PrivateInternal.InertiaMotor.InertiaMotor.Channels;
 using System.Xml;
 
 namespace Thorlabs.MotionControl.PrivateInternal.InertiaMotor

@@ -67,7 +67,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.InertiaMotor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId.TCube_Bsc_Read, "ReadSettings failed: ", e);    // do nothing, just keep what's set already
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ", e);    // do nothing, just keep what's set already
             }
         }
 
@@ -83,7 +83,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.InertiaMotor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId.TCube_Bsc_Write, "WriteSettings failed: ", e);    // do nothing, just keep what's set already
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ", e);    // do nothing, just keep what's set already
             }
         }
 
@@ -99,7 +99,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.InertiaMotor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId.TCube_Bsc_ReadOverride, "ReadSettings failed: ", e);    // do nothing, just keep what's set already
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1075), "ReadSettings failed: ", e);    // do nothing, just keep what's set already
             }
         }
 
@@ -125,7 +125,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.InertiaMotor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId.TCube_Bsc_Write, "WriteSettings failed: ", e);    // do nothing, just keep what's set already
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ", e);    // do nothing, just keep what's set already
             }
         }
 

@@ -67,7 +67,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Internal
                 // from an earlier read.
                 if (!ReadSettings(xmlElement, ref _data, _defaults, false))
                 {
-                    Reset();
+                    ResetSettings();
                 }
             }
             catch (Exception ex)

@@ -113,8 +113,8 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserDiode
             XmlElement settingsRoot = XmlUtilities.GetChildElement(xmlElement, Name, true);
             if (settingsRoot != null)
             {
-                this.WriteValue(settingsRoot, "mAmpStepSize", data.AmpStepSize, defaults.AmpStepSize, WriteOptions.Default);
-                this.WriteValue(settingsRoot, "mWattStepSize", data.WattStepSize, defaults.WattStepSize, WriteOptions.Default);
+                this.WriteValue(settingsRoot, "mAmpStepSize", data.AmpStepSize, defaults.AmpStepSize);
+                this.WriteValue(settingsRoot, "mWattStepSize", data.WattStepSize, defaults.WattStepSize);
             }
         }
 

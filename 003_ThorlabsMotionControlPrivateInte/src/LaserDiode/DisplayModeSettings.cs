@@ -101,7 +101,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserDiode
             XmlElement settingsRoot = XmlUtilities.GetChildElement(xmlElement, Name, true);
             if (settingsRoot != null)
             {
-                this.WriteValue(settingsRoot, "DisplayMode", data, defaults, WriteOptions.Default);
+                this.WriteValue(settingsRoot, "DisplayMode", data, defaults);
             }
         }
 

@@ -95,7 +95,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserDiode
             XmlElement settingsRoot = XmlUtilities.GetChildElement(xmlElement, Name, true);
             if (settingsRoot != null)
             {
-                this.WriteValue(settingsRoot, "DisplayIntensity", data, defaults, WriteOptions.Default);
+                this.WriteValue(settingsRoot, "DisplayIntensity", data, defaults);
             }
         }
 

@@ -104,7 +104,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserDiode
             XmlElement settingsRoot = XmlUtilities.GetChildElement(xmlElement, Name, true);
             if (settingsRoot != null)
             {
-                this.WriteValue(settingsRoot, "InputSource", data, defaults, WriteOptions.Default);
+                this.WriteValue(settingsRoot, "InputSource", data, defaults);
             }
         }
 

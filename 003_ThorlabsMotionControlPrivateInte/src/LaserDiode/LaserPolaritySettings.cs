@@ -99,7 +99,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserDiode
             XmlElement settingsRoot = XmlUtilities.GetChildElement(xmlElement, Name, true);
             if (settingsRoot != null)
             {
-                this.WriteValue(settingsRoot, "Polarity", data, defaults, WriteOptions.Default);
+                this.WriteValue(settingsRoot, "Polarity", data, defaults);
             }
         }
 

@@ -94,7 +94,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserDiode
             XmlElement settingsRoot = XmlUtilities.GetChildElement(xmlElement, Name, true);
             if (settingsRoot != null)
             {
-                this.WriteValue(settingsRoot, "CalibFactor", data, defaults, WriteOptions.Default);
+                this.WriteValue(settingsRoot, "CalibFactor", data, defaults);
             }
         }
 

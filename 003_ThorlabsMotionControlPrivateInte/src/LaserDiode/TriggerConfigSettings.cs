@@ -162,10 +162,10 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserDiode
             XmlElement settingsRoot = XmlUtilities.GetChildElement(xmlElement, Name, true);
             if (settingsRoot != null)
             {
-                this.WriteValue(settingsRoot, "Trigger1Mode", data.Trigger1Mode, defaults.Trigger1Mode, WriteOptions.Default);
-                this.WriteValue(settingsRoot, "Trigger1Polarity", data.Trigger1Polarity, defaults.Trigger1Polarity, WriteOptions.Default);
-                this.WriteValue(settingsRoot, "Trigger2Mode", data.Trigger2Mode, defaults.Trigger2Mode, WriteOptions.Default);
-                this.WriteValue(settingsRoot, "Trigger2Polarity", data.Trigger2Polarity, defaults.Trigger2Polarity, WriteOptions.Default);
+                this.WriteValue(settingsRoot, "Trigger1Mode", data.Trigger1Mode, defaults.Trigger1Mode);
+                this.WriteValue(settingsRoot, "Trigger1Polarity", data.Trigger1Polarity, defaults.Trigger1Polarity);
+                this.WriteValue(settingsRoot, "Trigger2Mode", data.Trigger2Mode, defaults.Trigger2Mode);
+                this.WriteValue(settingsRoot, "Trigger2Polarity", data.Trigger2Polarity, defaults.Trigger2Polarity);
             }
         }
 

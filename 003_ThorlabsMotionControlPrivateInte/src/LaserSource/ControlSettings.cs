@@ -131,7 +131,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 
             if (laserControlSettings != null)
             {
-                WriteValue(laserControlSettings, "JogStepSize", data, defaults, MergeWithLastCommentIfEqualToDefault);
+                WriteValue(laserControlSettings, "JogStepSize", data, defaults);
             }
         }
 

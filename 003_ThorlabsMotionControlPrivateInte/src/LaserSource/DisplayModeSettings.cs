@@ -132,7 +132,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 
             if (clawControlSettings != null)
             {
-                WriteValue(clawControlSettings, "DisplayMode", data, defaults, MergeWithLastCommentIfEqualToDefault);
+                WriteValue(clawControlSettings, "DisplayMode", data, defaults);
             }
         }
 

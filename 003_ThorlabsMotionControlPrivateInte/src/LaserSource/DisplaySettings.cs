@@ -131,7 +131,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 
             if (laserControlSettings != null)
             {
-                WriteValue(laserControlSettings, "DisplayIntensity", data, defaults, MergeWithLastCommentIfEqualToDefault);
+                WriteValue(laserControlSettings, "DisplayIntensity", data, defaults);
             }
         }
 

@@ -131,7 +131,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 
             if (clawControlSettings != null)
             {
-                WriteValue(clawControlSettings, "InputSource", data, defaults, MergeWithLastCommentIfEqualToDefault);
+                WriteValue(clawControlSettings, "InputSource", data, defaults);
             }
         }
 

@@ -88,7 +88,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 			}
 			catch (Exception exception)
 			{
-				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(ReadWriteErrorEvents.ReadSettings), "ReadSettings failed: ",
+				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ",
 					exception);
 			}
 		}
@@ -109,7 +109,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 			}
 			catch (Exception exception)
 			{
-				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(ReadWriteErrorEvents.WriteSettings), "WriteSettings failed: ",
+				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ",
 					exception);
 			}
 		}
@@ -130,7 +130,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 			}
 			catch (Exception exception)
 			{
-				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(ReadWriteErrorEvents.ReadOverrideSettings), "ReadSettings failed: ",
+				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1075), "ReadSettings failed: ",
 					exception);
 			}
 		}
@@ -157,7 +157,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 			}
 			catch (Exception exception)
 			{
-				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(ReadWriteErrorEvents.WriteSettings), "WriteSettings failed: ",
+				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ",
 					exception);
 			}
 		}

@@ -136,7 +136,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
             {
                 // MergeWithLastCommentIfEqualToDefault is passed for values that are equal to the
                 // default.
-                WriteValue(controlSettings, "OperatingMode", data, defaults, MergeWithLastCommentIfEqualToDefault);
+                WriteValue(controlSettings, "OperatingMode", data, defaults);
             }
         }
 

@@ -133,7 +133,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 
             if (mmiSettings != null)
             {
-                WriteValue(mmiSettings, "DisplayIntensity", data._displayIntensity, defaults._displayIntensity, MergeWithLastCommentIfEqualToDefault);
+                WriteValue(mmiSettings, "DisplayIntensity", data._displayIntensity, defaults._displayIntensity);
             }
         }
 

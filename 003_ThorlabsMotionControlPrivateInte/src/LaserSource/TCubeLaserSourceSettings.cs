@@ -109,7 +109,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 			}
 			catch (Exception exception)
 			{
-				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(ReadWriteErrorEvents.ReadSettings), "ReadSettings failed: ",
+				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ",
 					exception);
 			}
 		}
@@ -131,7 +131,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 			}
 			catch (Exception exception)
 			{
-				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(ReadWriteErrorEvents.WriteSettings), "WriteSettings failed: ",
+				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ",
 					exception);
 			}
 		}
@@ -154,7 +154,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 			}
 			catch (Exception exception)
 			{
-				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(ReadWriteErrorEvents.ReadOverrideSettings), "ReadSettings failed: ",
+				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1075), "ReadSettings failed: ",
 					exception);
 			}
 		}
@@ -185,7 +185,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 			}
 			catch (Exception exception)
 			{
-				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(ReadWriteErrorEvents.WriteSettings), "WriteSettings failed: ",
+				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ",
 					exception);
 			}
 		}

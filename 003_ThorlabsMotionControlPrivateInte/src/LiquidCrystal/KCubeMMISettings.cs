@@ -136,8 +136,8 @@ namespace Thorlabs.MotionControl.PrivateInternal.LiquidCrystal
             //check if correct node
             if (childElement != null)
             {
-                WriteValue(childElement, "DisplayIntensity", data.DisplayIntensity, defaults.DisplayIntensity, Resolutions.E6);
-                WriteValue(childElement, "DisplayTimeout", data.DisplayTimeout, defaults.DisplayTimeout, Resolutions.E6);
+                WriteValue(childElement, "DisplayIntensity", data.DisplayIntensity, defaults.DisplayIntensity);
+                WriteValue(childElement, "DisplayTimeout", data.DisplayTimeout, defaults.DisplayTimeout);
             }
         }
 

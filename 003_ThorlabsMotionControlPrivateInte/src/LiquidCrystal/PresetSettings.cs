@@ -215,10 +215,10 @@ namespace Thorlabs.MotionControl.PrivateInternal.LiquidCrystal
             //check if correct node
             if (childElement != null)
             {
-                WriteValue(childElement, "Preset1Voltage", data[LiquidCrystal.Presets.Preset1].Voltage, defaults[LiquidCrystal.Presets.Preset1].Voltage, Resolutions.E6);
-                WriteValue(childElement, "Preset1Frequency", data[LiquidCrystal.Presets.Preset1].Frequency, defaults[LiquidCrystal.Presets.Preset1].Frequency, Resolutions.E6);
-                WriteValue(childElement, "Preset2Voltage", data[LiquidCrystal.Presets.Preset2].Voltage, defaults[LiquidCrystal.Presets.Preset2].Voltage, Resolutions.E6);
-                WriteValue(childElement, "Preset2Frequency", data[LiquidCrystal.Presets.Preset2].Frequency, defaults[LiquidCrystal.Presets.Preset2].Frequency, Resolutions.E6);
+                WriteValue(childElement, "Preset1Voltage", data[LiquidCrystal.Presets.Preset1].Voltage, defaults[LiquidCrystal.Presets.Preset1].Voltage);
+                WriteValue(childElement, "Preset1Frequency", data[LiquidCrystal.Presets.Preset1].Frequency, defaults[LiquidCrystal.Presets.Preset1].Frequency);
+                WriteValue(childElement, "Preset2Voltage", data[LiquidCrystal.Presets.Preset2].Voltage, defaults[LiquidCrystal.Presets.Preset2].Voltage);
+                WriteValue(childElement, "Preset2Frequency", data[LiquidCrystal.Presets.Preset2].Frequency, defaults[LiquidCrystal.Presets.Preset2].Frequency);
             }
         }
 

@@ -137,7 +137,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LiquidCrystal
             //check if correct node
             if (childElement != null)
             {
-                WriteValue(childElement, "Frequency", data.Frequency, defaults.Frequency, Resolutions.E6);
+                WriteValue(childElement, "Frequency", data.Frequency, defaults.Frequency);
             }
         }
 

@@ -144,7 +144,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LiquidCrystal
             //check if correct node
             if (childElement != null)
             {
-                WriteValue(childElement, "Mode", data.Mode, defaults.Mode, Resolutions.E6);
+                WriteValue(childElement, "Mode", data.Mode, defaults.Mode);
             }
         }
 

@@ -73,7 +73,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.MiscDevice
             }
             catch (Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(ManagerEventProcessor.EventLogId.ReadXMLSettings),
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073),
                     "ReadSettings failed: ", ex);
             }
         }
@@ -92,7 +92,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.MiscDevice
             catch (Exception ex)
             {
                 EventLogManager.DefaultLogger.RecordError(
-                    Logging.EventGroupId(ManagerEventProcessor.EventLogId.WriteXMLSettings),
+                    Logging.EventGroupId(1074),
                     "WriteSettings failed: ", ex); ;
             }
         }
@@ -111,7 +111,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.MiscDevice
             catch (Exception ex)
             {
                 EventLogManager.DefaultLogger.RecordError(
-                    Logging.EventGroupId(ManagerEventProcessor.EventLogId.ReadXMLOverrideSettings), 
+                    Logging.EventGroupId(1075), 
                     "ReadSettings failed: ", ex);
             }
         }
@@ -136,7 +136,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.MiscDevice
             catch (Exception ex)
             {
                 EventLogManager.DefaultLogger.RecordError(
-                    Logging.EventGroupId(ManagerEventProcessor.EventLogId.WriteXMLSettings),
+                    Logging.EventGroupId(1074),
                     "WriteSettings failed: ", ex);
             }
         }

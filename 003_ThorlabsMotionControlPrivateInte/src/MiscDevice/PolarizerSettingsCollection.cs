@@ -78,7 +78,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.MiscDevice
             {
                 // Failures are logged and not rethrown; callers cannot tell from this method
                 // whether the read succeeded.
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(ManagerEventProcessor.EventLogId.ReadXMLSettings),
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073),
                     "ReadSettings failed: ", ex);
             }
         }
@@ -98,7 +98,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.MiscDevice
             catch (Exception ex)
             {
                 EventLogManager.DefaultLogger.RecordError(
-                    Logging.EventGroupId(ManagerEventProcessor.EventLogId.WriteXMLSettings),
+                    Logging.EventGroupId(1074),
                     "WriteSettings failed: ", ex); ;
             }
         }
@@ -118,7 +118,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.MiscDevice
             catch (Exception ex)
             {
                 EventLogManager.DefaultLogger.RecordError(
-                    Logging.EventGroupId(ManagerEventProcessor.EventLogId.ReadXMLOverrideSettings), 
+                    Logging.EventGroupId(1075), 
                     "ReadSettings failed: ", ex);
             }
         }
@@ -145,7 +145,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.MiscDevice
             catch (Exception ex)
             {
                 EventLogManager.DefaultLogger.RecordError(
-                    Logging.EventGroupId(ManagerEventProcessor.EventLogId.WriteXMLSettings),
+                    Logging.EventGroupId(1074),
                     "WriteSettings failed: ", ex);
             }
         }

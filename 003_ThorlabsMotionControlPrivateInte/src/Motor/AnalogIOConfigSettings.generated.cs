@@ -159,18 +159,18 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
         {
             // Each value is handed over together with its default, so the writer can compare the
             // two.
-            WriteValue(parent, nameof(AnalogIOConfigParamsData.InputMode), data.InputMode, defaults.InputMode, StdDeviceSettings<AnalogIOConfigParamsData>.Modes.Serialize);
-            WriteValue(parent, nameof(AnalogIOConfigParamsData.ExternalInputMinPositionVoltage), data.ExternalInputMinPositionVoltage, defaults.ExternalInputMinPositionVoltage, StdDeviceSettings<AnalogIOConfigParamsData>.Modes.Serialize);
-            WriteValue(parent, nameof(AnalogIOConfigParamsData.ExternalInputMaxPositionVoltage), data.ExternalInputMaxPositionVoltage, defaults.ExternalInputMaxPositionVoltage, StdDeviceSettings<AnalogIOConfigParamsData>.Modes.Serialize);
-            WriteValue(parent, nameof(AnalogIOConfigParamsData.ExternalInputMinPosition), data.ExternalInputMinPosition, defaults.ExternalInputMinPosition, StdDeviceSettings<AnalogIOConfigParamsData>.Modes.Serialize);
-            WriteValue(parent, nameof(AnalogIOConfigParamsData.ExternalInputMaxPosition), data.ExternalInputMaxPosition, defaults.ExternalInputMaxPosition, StdDeviceSettings<AnalogIOConfigParamsData>.Modes.Serialize);
-            WriteValue(parent, nameof(AnalogIOConfigParamsData.ExternalInputFilterFrequency), data.ExternalInputFilterFrequency, defaults.ExternalInputFilterFrequency, StdDeviceSettings<AnalogIOConfigParamsData>.Modes.Serialize);
-            WriteValue(parent, nameof(AnalogIOConfigParamsData.OutputMode), data.OutputMode, defaults.OutputMode, StdDeviceSettings<AnalogIOConfigParamsData>.Modes.Serialize);
-            WriteValue(parent, nameof(AnalogIOConfigParamsData.MonitorOutputSoftwareValue), data.MonitorOutputSoftwareValue, defaults.MonitorOutputSoftwareValue, StdDeviceSettings<AnalogIOConfigParamsData>.Modes.Serialize);
-            WriteValue(parent, nameof(AnalogIOConfigParamsData.MonitorOutputMinPositionVoltage), data.MonitorOutputMinPositionVoltage, defaults.MonitorOutputMinPositionVoltage, StdDeviceSettings<AnalogIOConfigParamsData>.Modes.Serialize);
-            WriteValue(parent, nameof(AnalogIOConfigParamsData.MonitorOutputMaxPositionVoltage), data.MonitorOutputMaxPositionVoltage, defaults.MonitorOutputMaxPositionVoltage, StdDeviceSettings<AnalogIOConfigParamsData>.Modes.Serialize);
-            WriteValue(parent, nameof(AnalogIOConfigParamsData.MonitorOutputMinPosition), data.MonitorOutputMinPosition, defaults.MonitorOutputMinPosition, StdDeviceSettings<AnalogIOConfigParamsData>.Modes.Serialize);
-            WriteValue(parent, nameof(AnalogIOConfigParamsData.MonitorOutputMaxPosition), data.MonitorOutputMaxPosition, defaults.MonitorOutputMaxPosition, StdDeviceSettings<AnalogIOConfigParamsData>.Modes.Serialize);
+            WriteValue(parent, nameof(AnalogIOConfigParamsData.InputMode), data.InputMode, defaults.InputMode);
+            WriteValue(parent, nameof(AnalogIOConfigParamsData.ExternalInputMinPositionVoltage), data.ExternalInputMinPositionVoltage, defaults.ExternalInputMinPositionVoltage);
+            WriteValue(parent, nameof(AnalogIOConfigParamsData.ExternalInputMaxPositionVoltage), data.ExternalInputMaxPositionVoltage, defaults.ExternalInputMaxPositionVoltage);
+            WriteValue(parent, nameof(AnalogIOConfigParamsData.ExternalInputMinPosition), data.ExternalInputMinPosition, defaults.ExternalInputMinPosition);
+            WriteValue(parent, nameof(AnalogIOConfigParamsData.ExternalInputMaxPosition), data.ExternalInputMaxPosition, defaults.ExternalInputMaxPosition);
+            WriteValue(parent, nameof(AnalogIOConfigParamsData.ExternalInputFilterFrequency), data.ExternalInputFilterFrequency, defaults.ExternalInputFilterFrequency);
+            WriteValue(parent, nameof(AnalogIOConfigParamsData.OutputMode), data.OutputMode, defaults.OutputMode);
+            WriteValue(parent, nameof(AnalogIOConfigParamsData.MonitorOutputSoftwareValue), data.MonitorOutputSoftwareValue, defaults.MonitorOutputSoftwareValue);
+            WriteValue(parent, nameof(AnalogIOConfigParamsData.MonitorOutputMinPositionVoltage), data.MonitorOutputMinPositionVoltage, defaults.MonitorOutputMinPositionVoltage);
+            WriteValue(parent, nameof(AnalogIOConfigParamsData.MonitorOutputMaxPositionVoltage), data.MonitorOutputMaxPositionVoltage, defaults.MonitorOutputMaxPositionVoltage);
+            WriteValue(parent, nameof(AnalogIOConfigParamsData.MonitorOutputMinPosition), data.MonitorOutputMinPosition, defaults.MonitorOutputMinPosition);
+            WriteValue(parent, nameof(AnalogIOConfigParamsData.MonitorOutputMaxPosition), data.MonitorOutputMaxPosition, defaults.MonitorOutputMaxPosition);
         }
         protected internal override void ResetSettings()
         {

@@ -5,7 +5,6 @@ using System.Xml;
 
 using Thorlabs.MotionControl.PrivateInternal.Internal;
 using Thorlabs.MotionControl.PrivateInternal.Settings;
-using Thorlabs.MotionControl.PrivateInternal.Device;
 using Thorlabs.MotionControl.Tools.Logging;
 
 namespace Thorlabs.MotionControl.PrivateInternal.Motor
@@ -100,7 +99,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             {
                 // Any failure is logged and not rethrown, so the sections read before the error
                 // keep their loaded values.
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(EventIds.Deviceplugin), "ReadSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ", ex);
             }
         }
         /// <summary> Write the settings for the BenchtopStepperMotor collection.</summary>       
@@ -123,7 +122,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(EventIds.Deviceplugin), "WriteSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteSettings failed: ", ex);
             }
         }
         /// <summary> Read the override settings for the BenchTop Stepper Motor</summary>       
@@ -145,7 +144,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(EventIds.Deviceplugin), "ReadOverrideSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadOverrideSettings failed: ", ex);
             }
         }
         /// <summary> Write the override settings for the BenchTop Stepper Motor</summary>       
@@ -175,7 +174,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(EventIds.Deviceplugin), "WriteOverrideSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteOverrideSettings failed: ", ex);
             }
         }
         /// <summary> Merges the XAML file settings with XML file settings ready to push onto the controller.</summary>

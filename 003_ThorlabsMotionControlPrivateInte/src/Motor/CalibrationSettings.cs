@@ -181,7 +181,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             {
                 // Defaults are passed beside the value so the writer can compare the two when
                 // deciding what to emit.
-                WriteValue<bool>(element, "Enabled", data.Enabled, defaults.Enabled, XmlNodeType.Element);
+                WriteValue<bool>(element, "Enabled", data.Enabled, defaults.Enabled);
                 WriteValue(element, "Path", data.Path, defaults.Path);
             }
         }

@@ -209,9 +209,9 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             XmlElement element = xmlElement.GetChildElement(Name, true);
             if (element != null)
             {
-                WriteValue(element, "DefMinVel", data.DefMinVel, defaults.DefMinVel, XmlNodeType.Element);
-                WriteValue(element, "DefAccn", data.DefAccn, defaults.DefAccn, XmlNodeType.Element);
-                WriteValue(element, "DefMaxVel", data.DefMaxVel, defaults.DefMaxVel, XmlNodeType.Element);
+                WriteValue(element, "DefMinVel", data.DefMinVel, defaults.DefMinVel);
+                WriteValue(element, "DefAccn", data.DefAccn, defaults.DefAccn);
+                WriteValue(element, "DefMaxVel", data.DefMaxVel, defaults.DefMaxVel);
             }
         }
 

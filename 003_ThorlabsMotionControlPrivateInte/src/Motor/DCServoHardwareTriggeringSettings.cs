@@ -234,10 +234,10 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             {
                 // Enums are written through the generic writer, typed to match the ReadValue calls
                 // above so a round trip restores the same value.
-                WriteValue<TriggerEnableMode>(element, "TriggerEnable", data.TriggerEnable, defaults.TriggerEnable, XmlNodeType.Element);
-                WriteValue<TriggerActionMode>(element, "ActionMode", data.ActionMode, defaults.ActionMode, XmlNodeType.Element);
-                WriteValue(element, "MoveToTarget", data.MoveToTarget, defaults.MoveToTarget, XmlNodeType.Element);
-                WriteValue(element, "MoveRelativeTarget", data.MoveRelativeTarget, defaults.MoveRelativeTarget, XmlNodeType.Element);
+                WriteValue<TriggerEnableMode>(element, "TriggerEnable", data.TriggerEnable, defaults.TriggerEnable);
+                WriteValue<TriggerActionMode>(element, "ActionMode", data.ActionMode, defaults.ActionMode);
+                WriteValue(element, "MoveToTarget", data.MoveToTarget, defaults.MoveToTarget);
+                WriteValue(element, "MoveRelativeTarget", data.MoveRelativeTarget, defaults.MoveRelativeTarget);
             }
         }
 

@@ -228,11 +228,11 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             XmlElement element = xmlElement.GetChildElement(Name, true);
             if (element != null)
             {
-                WriteValue<int>(element, "DCServo", data.DCServo, defaults.DCServo, XmlNodeType.Element);
-                WriteValue<int>(element, "DCProp", data.DCProp, defaults.DCProp, XmlNodeType.Element);
-                WriteValue<int>(element, "DCInt", data.DCInt, defaults.DCInt, XmlNodeType.Element);
-                WriteValue<int>(element, "DCDiff", data.DCDiff, defaults.DCDiff, XmlNodeType.Element);
-                WriteValue<int>(element, "DCIntLim", data.DCIntLim, defaults.DCIntLim, XmlNodeType.Element);
+                WriteValue<int>(element, "DCServo", data.DCServo, defaults.DCServo);
+                WriteValue<int>(element, "DCProp", data.DCProp, defaults.DCProp);
+                WriteValue<int>(element, "DCInt", data.DCInt, defaults.DCInt);
+                WriteValue<int>(element, "DCDiff", data.DCDiff, defaults.DCDiff);
+                WriteValue<int>(element, "DCIntLim", data.DCIntLim, defaults.DCIntLim);
             }
         }
 

@@ -229,10 +229,10 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             XmlElement element = xmlElement.GetChildElement(Name, true);
             if (element != null)
             {
-                WriteValue(element, "Velocity1", data.Velocity1, defaults.Velocity1, XmlNodeType.Element);
-                WriteValue(element, "Velocity2", data.Velocity2, defaults.Velocity2, XmlNodeType.Element);
-                WriteValue(element, "Velocity3", data.Velocity3, defaults.Velocity3, XmlNodeType.Element);
-                WriteValue(element, "Velocity4", data.Velocity4, defaults.Velocity4, XmlNodeType.Element);
+                WriteValue(element, "Velocity1", data.Velocity1, defaults.Velocity1);
+                WriteValue(element, "Velocity2", data.Velocity2, defaults.Velocity2);
+                WriteValue(element, "Velocity3", data.Velocity3, defaults.Velocity3);
+                WriteValue(element, "Velocity4", data.Velocity4, defaults.Velocity4);
             }
         }
 

@@ -5,7 +5,6 @@ using System.Linq;
 
 using Thorlabs.MotionControl.PrivateInternal.Internal;
 using Thorlabs.MotionControl.PrivateInternal.Settings;
-using Thorlabs.MotionControl.PrivateInternal.Device;
 using Thorlabs.MotionControl.Tools.Logging;
 
 namespace Thorlabs.MotionControl.PrivateInternal.Motor
@@ -96,7 +95,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             {     
                 // Any failure is logged and not rethrown, so the sections read before the error
                 // keep their loaded values and the rest keep what they held.
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(EventIds.Deviceplugin), "ReadSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ", ex);
             }
         }
 
@@ -119,7 +118,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             {
                 // A write failure is only logged, so the XML element may hold part of the settings
                 // when this returns.
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(EventIds.Deviceplugin), "WriteSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteSettings failed: ", ex);
             }
         }
 
@@ -137,7 +136,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(EventIds.Deviceplugin), "ReadOverrideSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadOverrideSettings failed: ", ex);
             }
         }
 
@@ -164,7 +163,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(EventIds.Deviceplugin), "WriteOverrideSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteOverrideSettings failed: ", ex);
             }
         }
         /// <summary> Merges the XAML file settings with XML file settings ready to push onto the controller.</summary>

@@ -64,7 +64,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
 
                 ValidateDriveArrayVelocities();
             }
-            catch (Exception ex) { EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId((uint)EventGroup.DeviceCoreKinesisSettings), "ReadSettings failed: ", ex); }
+            catch (Exception ex) { EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ", ex); }
         }
 
         internal override void WriteSettings(XmlElement xmlElement)
@@ -74,7 +74,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
                 base.WriteSettings(xmlElement);
                 DCServo().WriteSettings(xmlElement);
             }
-            catch (Exception ex) { EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId((uint)EventGroup.DeviceCoreKinesisSettings), "WriteSettings failed: ", ex); }
+            catch (Exception ex) { EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteSettings failed: ", ex); }
         }
 
         internal override void ReadOverrideSettings(XmlElement xmlElement)
@@ -83,7 +83,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             {
                 base.ReadOverrideSettings(xmlElement);
             }
-            catch (Exception ex) { EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId((uint)EventGroup.DeviceCoreKinesisSettings), "ReadOverrideSettings failed: ", ex); }
+            catch (Exception ex) { EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadOverrideSettings failed: ", ex); }
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
 
                 base.WriteOverrideSettings(xmlElement, defaultSettings);
             }
-            catch (Exception ex) { EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId((uint)EventGroup.DeviceCoreKinesisSettings), "WriteOverrideSettings failed: ", ex); }
+            catch (Exception ex) { EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteOverrideSettings failed: ", ex); }
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                Logging.EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Logging.EventLogGroupId.DeviceSettings),
+                Tools.Logging.EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073),
                     "ReadSettings failed: ", e);
             }
         }
@@ -80,7 +80,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                Logging.EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Logging.EventLogGroupId.DeviceSettings),
+                Tools.Logging.EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073),
                     "WriteSettings failed: ", e);
             }
         }
@@ -95,7 +95,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                Logging.EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Logging.EventLogGroupId.DeviceSettings),
+                Tools.Logging.EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073),
                     "ReadOverrideSettings failed: ", e);
             }
         }
@@ -118,7 +118,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                Logging.EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Logging.EventLogGroupId.DeviceSettings),
+                Tools.Logging.EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073),
                     "WriteOverrideSettings failed: ", e);
 
             }

@@ -1,8 +1,6 @@
 using System;
 using System.Xml;
-using Thorlabs.MotionControl.PrivateInternal.Advanced;
 using Thorlabs.MotionControl.PrivateInternal.Internal;
-using Thorlabs.MotionControl.PrivateInternal.Async;
 using Thorlabs.MotionControl.PrivateInternal.Settings;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.Tools.Logging;
@@ -18,7 +16,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
         ///
         /// <param name="settingsState">    State of the settings. </param>
         public KVSMotorSettingsCollection(DeviceSettingsDetails settingsState) :
-            base(settingsState, new ThorlabsMotorPhysicalSettings())
+            base(settingsState, new ThorlabsMotorPhysicalSettings(), false)
         {
             //  Override the Rotation Settings Movement Mode to the linear range
             RotationalSettings rotatorSettings = GetSettings(DeviceSettingsSectionIDs.RotationSettings) as RotationalSettings;
@@ -115,7 +113,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             {
                 // Exceptions are logged and swallowed, so the caller cannot tell a failed read
                 // from a successful one.
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Logging.EventId.LogErrorPrivateInternalMotor), "ReadSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ", ex);
             }
         }
 
@@ -136,7 +134,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Logging.EventId.LogErrorPrivateInternalMotor), "WriteSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteSettings failed: ", ex);
             }
         }
 
@@ -155,7 +153,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Logging.EventId.LogErrorPrivateInternalMotor), "ReadOverrideSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadOverrideSettings failed: ", ex);
             }
         }
 
@@ -186,7 +184,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             catch (Exception ex)
             {
                 // Failures are logged and not rethrown.
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Logging.EventId.LogErrorPrivateInternalMotor), "WriteOverrideSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteOverrideSettings failed: ", ex);
             }
         }
 

@@ -66,7 +66,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(PrivateEventId.DeviceSettings, "ReadSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ", e);
             }
         }
 
@@ -82,7 +82,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(PrivateEventId.DeviceSettingsWrite, "WriteSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ", e);
             }
         }
 
@@ -100,7 +100,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(PrivateEventId.DeviceSettingsOverride, "ReadSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1075), "ReadSettings failed: ", e);
             }
         }
 
@@ -130,7 +130,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(PrivateEventId.DeviceSettingsWrite, "WriteSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ", e);
             }
         }
 

@@ -155,7 +155,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(PrivateEventId.DeviceSettings, "ReadSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ", e);
             }
         }
 
@@ -188,7 +188,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(PrivateEventId.DeviceSettingsWrite, "WriteSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ", e);
             }
             }
 
@@ -209,7 +209,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(PrivateEventId.DeviceSettingsOverride, "ReadSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1075), "ReadSettings failed: ", e);
             }
         }
 
@@ -242,7 +242,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(PrivateEventId.DeviceSettingsWrite, "WriteSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ", e);
             }
         }
 

@@ -62,7 +62,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(PrivateEventId.DeviceSettings, "ReadSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ", e);
             }
         }
 
@@ -75,7 +75,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(PrivateEventId.DeviceSettings, "WriteSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteSettings failed: ", e);
             }
         }
 
@@ -87,7 +87,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(PrivateEventId.DeviceSettings, "ReadOverrideSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadOverrideSettings failed: ", e);
             }
         }
 
@@ -112,7 +112,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(PrivateEventId.DeviceSettings, "WriteOverrideSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteOverrideSettings failed: ", e);
             }
         }
 

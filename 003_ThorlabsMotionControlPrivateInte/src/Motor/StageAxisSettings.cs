@@ -21,7 +21,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
     {
         protected StageAxisSettingsData _data, _defaults;
 
-        internal StageAxisSettings() : base("StageAxis", DeviceSettingsUseType.UseFileAndDeviceSettings)
+        internal StageAxisSettings() : base("StageAxis", DeviceSettingsUseType.UseEitherSettings)
         {
             // Defaults are all zero with an empty part number; ReadSettings falls back to these
             // for any value absent from the XML.

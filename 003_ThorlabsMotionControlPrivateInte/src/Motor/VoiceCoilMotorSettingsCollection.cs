@@ -1,8 +1,6 @@
 using System;
 using System.Xml;
-using Thorlabs.MotionControl.PrivateInternal.Advanced;
 using Thorlabs.MotionControl.PrivateInternal.Internal;
-using Thorlabs.MotionControl.PrivateInternal.Async;
 using Thorlabs.MotionControl.PrivateInternal.Settings;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.Tools.Logging;
@@ -18,7 +16,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
         ///
         /// <param name="settingsState">    State of the settings. </param>
         public VoiceCoilMotorSettingsCollection(DeviceSettingsDetails settingsState) :
-            base(settingsState, new ThorlabsMotorPhysicalSettings())
+            base(settingsState, new ThorlabsMotorPhysicalSettings(), false)
         {
             // Add the new Settings
             AddSettings(DeviceSettingsSectionIDs.DCServoSettings, new DCServoSettings());
@@ -106,7 +104,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             {
                 // Any exception is logged and swallowed, so sections read before the failure keep
                 // their new values and later ones keep their old values.
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Logging.EventId.LogErrorPrivateInternalMotor), "ReadSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ", ex);
             }
         }
 
@@ -131,7 +129,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             {
                 // Failures are logged, not rethrown, so a failed write can leave a partly written
                 // element.
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Logging.EventId.LogErrorPrivateInternalMotor), "WriteSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteSettings failed: ", ex);
             }
         }
 
@@ -148,7 +146,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Logging.EventId.LogErrorPrivateInternalMotor), "ReadOverrideSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadOverrideSettings failed: ", ex);
             }
         }
 
@@ -172,7 +170,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             }
             catch (Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Logging.EventId.LogErrorPrivateInternalMotor), "WriteOverrideSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteOverrideSettings failed: ", ex);
             }
         }
 

@@ -17,7 +17,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
         // Protected internal constructor - a DeviceSettingsCollection shoud only be constructed by DeviceSettingsManager when acquiring or creating Settings.
         // This DeviceSettingsCollection a Kinesis NanoTrak Settings. We will add NanoTrak 
         public BenchtopNanoTrakSettingsCollection(DeviceSettingsDetails settingsState)
-            : base(settingsState, TrackingSettings.NT_TIARange.KNTTIA_HIGH_GAIN_40dB10k)
+            : base(settingsState, TrackingSettings.NT_TIARange.NT_TIARange1_3nA)
         {
             // Add the collection of NanoTrak settings 
             AddSettings(DeviceSettingsSectionIDs.NanoTrakIOSettings, new IOSettings());
@@ -68,7 +68,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LoggingEvent.ReadSettings), "ReadSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ", ex);
             }
         }
 
@@ -85,7 +85,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
             {
                 // All four handlers log under the ReadSettings event group, even for write and
                 // override paths.
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LoggingEvent.ReadSettings), "WriteSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteSettings failed: ", ex);
             }
         }
 
@@ -100,7 +100,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LoggingEvent.ReadSettings), "ReadOverrideSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadOverrideSettings failed: ", ex);
             }
         }
 
@@ -125,7 +125,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LoggingEvent.ReadSettings), "WriteOverrideSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteOverrideSettings failed: ", ex);
             }
         }
 

@@ -242,7 +242,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
         /// </summary>
         /// <param name="settingsState">The settings state.</param>
         public TCubeNanoTrakSettingsCollection(DeviceSettingsDetails settingsState)
-            : base(settingsState, TrackingSettings.NT_TIARange.NT_TIARange)
+            : base(settingsState, TrackingSettings.NT_TIARange.NT_TIARange1_3nA)
         {
             // The T-cube adds only the IO section on top of the shared base sections. IO() expects
             // it as IOSettings under NanoTrakIOSettings.

@@ -203,7 +203,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(SettingsEvent.Settings), "ReadSettings failed: " + Name, ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: " + Name, ex);
             }
         }
 
@@ -235,7 +235,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(SettingsEvent.Settings), "WriteSettings failed: " + Name, ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "WriteSettings failed: " + Name, ex);
             }
         }
 
@@ -252,7 +252,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(SettingsEvent.OverrideSettings), "ReadOverrideSettings failed: " + Name, ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1075), "ReadOverrideSettings failed: " + Name, ex);
             }
         }
 
@@ -277,7 +277,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(SettingsEvent.WriteOverrideSettings), "WriteOverrideSettings failed: " + Name, ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1076), "WriteOverrideSettings failed: " + Name, ex);
             }
         }
 

@@ -31,7 +31,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
             // Unlike the base NanoTrak collection, the tracking section here is a
             // KCubeTrackingSettings seeded with the K-cube range enum. Tracking() casts to that
             // type, so storing a plain TrackingSettings here would make Tracking() return null.
-            AddSettings(DeviceSettingsSectionIDs.NanoTrakTrackingSettings, new KCubeTrackingSettings(KCubeTrackingSettings.KNA_TIARange.KTIARange));
+            AddSettings(DeviceSettingsSectionIDs.NanoTrakTrackingSettings, new KCubeTrackingSettings(KCubeTrackingSettings.KNA_TIARange.KNA_TIARange1_5nA));
 
             AddSettings(DeviceSettingsSectionIDs.KCubeMMI, new KCubeMMISettings());
             AddSettings(DeviceSettingsSectionIDs.KCubeTriggerConfig, new KCubeTriggerSettings());

@@ -102,9 +102,9 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
             {
                 // Each step size is written on its own, and only when it differs from its default
                 // in override mode.
-                WriteValue(childElement, "VoltageJogStepSize", data.VoltageStepSize, defaults.VoltageStepSize, WriteOverrideValueMode.IfDifferenceFromBase);
-                WriteValue(childElement, "PercentageJogStepSize", data.PercentageStepSize, defaults.PercentageStepSize, WriteOverrideValueMode.IfDifferenceFromBase);
-                WriteValue(childElement, "PositionJogStepSize", data.PositionStepSize, defaults.PositionStepSize, WriteOverrideValueMode.IfDifferenceFromBase);                
+                WriteValue(childElement, "VoltageJogStepSize", data.VoltageStepSize, defaults.VoltageStepSize);
+                WriteValue(childElement, "PercentageJogStepSize", data.PercentageStepSize, defaults.PercentageStepSize);
+                WriteValue(childElement, "PositionJogStepSize", data.PositionStepSize, defaults.PositionStepSize);                
             }
         }
 

@@ -98,7 +98,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
             {
                 // In override mode the value is written only when it differs from the default,
                 // which keeps override files minimal.
-                WriteValue<TSG_Display_Modes>(childElement, "DisplayMode", data.DisplayMode, defaults.DisplayMode,WriteOverrideValueMode.IfDifferenceFromBase);
+                WriteValue<TSG_Display_Modes>(childElement, "DisplayMode", data.DisplayMode, defaults.DisplayMode);
             }
         }
 

@@ -265,16 +265,16 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
             XmlElement childElement = XmlUtilities.GetChildElement(xmlElement, Name, true);
             if (childElement != null)
             {
-                WriteValue(childElement, "Trigger1Mode", data.Trigger1Mode, defaults.Trigger1Mode, WriteValueOptions.OverrideValues);
-                WriteValue(childElement, "Trigger1Polarity", data.Trigger1Polarity, defaults.Trigger1Polarity, WriteValueOptions.OverrideValues);
-                WriteValue(childElement, "Trigger2Mode", data.Trigger2Mode, defaults.Trigger2Mode, WriteValueOptions.OverrideValues);
-                WriteValue(childElement, "Trigger2Polarity", data.Trigger2Polarity, defaults.Trigger2Polarity, WriteValueOptions.OverrideValues);
-                WriteValue(childElement, "LowerLimit", data.LowerLimit, defaults.LowerLimit, WriteValueOptions.OverrideValues);
-                WriteValue(childElement, "UpperLimit", data.UpperLimit, defaults.UpperLimit, WriteValueOptions.OverrideValues);
-                WriteValue(childElement, "SmoothingSamples", data.SmoothingSamples, defaults.SmoothingSamples, WriteValueOptions.OverrideValues);
-                WriteValue(childElement, "MonitorOutput", data.MonitorOutput, defaults.MonitorOutput, WriteValueOptions.OverrideValues);
-                WriteValue(childElement, "MonitorFilterFrequency", data.MonitorFilterFrequency, defaults.MonitorFilterFrequency, WriteValueOptions.OverrideValues);
-                WriteValue(childElement, "MonitorOutputSoftwareValue", data.MonitorOutputSoftwareValue, defaults.MonitorOutputSoftwareValue, WriteValueOptions.OverrideValues);
+                WriteValue(childElement, "Trigger1Mode", data.Trigger1Mode, defaults.Trigger1Mode);
+                WriteValue(childElement, "Trigger1Polarity", data.Trigger1Polarity, defaults.Trigger1Polarity);
+                WriteValue(childElement, "Trigger2Mode", data.Trigger2Mode, defaults.Trigger2Mode);
+                WriteValue(childElement, "Trigger2Polarity", data.Trigger2Polarity, defaults.Trigger2Polarity);
+                WriteValue(childElement, "LowerLimit", data.LowerLimit, defaults.LowerLimit);
+                WriteValue(childElement, "UpperLimit", data.UpperLimit, defaults.UpperLimit);
+                WriteValue(childElement, "SmoothingSamples", data.SmoothingSamples, defaults.SmoothingSamples);
+                WriteValue(childElement, "MonitorOutput", data.MonitorOutput, defaults.MonitorOutput);
+                WriteValue(childElement, "MonitorFilterFrequency", data.MonitorFilterFrequency, defaults.MonitorFilterFrequency);
+                WriteValue(childElement, "MonitorOutputSoftwareValue", data.MonitorOutputSoftwareValue, defaults.MonitorOutputSoftwareValue);
             }
         }
 

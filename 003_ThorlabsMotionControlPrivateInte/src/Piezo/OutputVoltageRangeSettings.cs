@@ -96,7 +96,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
             {
                 // In override mode the value is written only when it differs from the device
                 // default.
-                WriteValue(childElement, "MaxOutputVoltage", data.MaxOutputVoltage, defaults.MaxOutputVoltage,  WriteOverrideValueMode.IfDifferenceFromBase);
+                WriteValue(childElement, "MaxOutputVoltage", data.MaxOutputVoltage, defaults.MaxOutputVoltage);
             }
         }
 

@@ -546,6 +546,34 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
             WriteValue(parent, "Priority", data.Priority, defaults.Priority);
             WriteValue(parent, "TargetErrorWindow", data.TargetErrorWindow, defaults.Priority);
         }
+
+        protected internal override void WriteSettings(XmlElement xmlElement, PIDCriteria data, PIDCriteria defaults, bool overrideSettings)
+        {
+            WriteSettingsToParentElement(XmlUtilities.GetChildElement(xmlElement, Name, true), ref data, defaults);
+        }
+
+        protected internal override void ResetSettings()
+        {
+            _data = _defaults;
+        }
+
+        protected internal override bool Compare(PIDCriteria data, PIDCriteria defaults)
+        {
+            return data.Equals(defaults);
+        }
+
+        internal override void Copy(DeviceSettingsSectionBase source)
+        {
+            if (source is PIDCriteriaSettingsItem src)
+            {
+                _data = src._data;
+            }
+        }
+
+        internal override DeviceSettingsSectionBase Clone()
+        {
+            return new PIDCriteriaSettingsItem { _data = _data };
+        }
     }
 
     /// <summary>

@@ -94,7 +94,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
 			}
 			catch (Exception ex)
 			{
-				EventLogManager.DefaultLogger.RecordError(Piezo.Logging.EventGroupId(1073), "ReadSettings failed: ", ex);
+				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ", ex);
 			}
 		}
 
@@ -136,7 +136,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
 			}
 			catch (Exception ex)
 			{
-				EventLogManager.DefaultLogger.RecordError(Piezo.Logging.EventGroupId(1074), "WriteSettings failed: ", ex);
+				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ", ex);
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
 			}
 			catch (Exception ex)
 			{
-				EventLogManager.DefaultLogger.RecordError(Piezo.Logging.EventGroupId(1075), "ReadSettings failed: ", ex);
+				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1075), "ReadSettings failed: ", ex);
 			}
 		}
 
@@ -228,7 +228,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
 			{
 				// Uses the same event group and message as WriteSettings, so the two failures
 				// cannot be told apart in the log.
-				EventLogManager.DefaultLogger.RecordError(Piezo.Logging.EventGroupId(1074), "WriteSettings failed: ", ex);
+				EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ", ex);
 			}
 		}
 

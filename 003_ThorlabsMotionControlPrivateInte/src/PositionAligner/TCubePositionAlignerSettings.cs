@@ -75,7 +75,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.PositionAligner
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LoggingEvent.ReadSettings), "ReadSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ", ex);
             }
         }
 
@@ -94,7 +94,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.PositionAligner
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LoggingEvent.WriteSettings), "WriteSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ", ex);
             }
         }
 
@@ -111,7 +111,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.PositionAligner
             {
                 // The message text reads "ReadSettings" even though this path reads override
                 // settings.
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LoggingEvent.ReadOverrideSettings), "ReadSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1075), "ReadSettings failed: ", ex);
             }
         }
 
@@ -138,7 +138,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.PositionAligner
             }
             catch (System.Exception ex)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LoggingEvent.WriteSettings), "WriteSettings failed: ", ex);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ", ex);
             }
         }
 

@@ -102,10 +102,10 @@ namespace Thorlabs.MotionControl.PrivateInternal.PositionReadoutEncoder
                 // Each value is written alongside its default, so the writer can compare them; the
                 // element name comes from the struct field name, so renaming a field changes the
                 // XML it reads and writes.
-                WriteValue(childElement, nameof(DisplaySettingsData.DisplayBacklight), data.DisplayBacklight, defaults.DisplayBacklight, StdDeviceSettings<DisplaySettingsData>.Modes.Serialize);
-                WriteValue(childElement, nameof(DisplaySettingsData.DirectionalSense), data.DirectionalSense, defaults.DirectionalSense, StdDeviceSettings<DisplaySettingsData>.Modes.Serialize);
-                WriteValue(childElement, nameof(DisplaySettingsData.DisplayOrientation), data.DisplayOrientation, defaults.DisplayOrientation, StdDeviceSettings<DisplaySettingsData>.Modes.Serialize);
-                WriteValue(childElement, nameof(DisplaySettingsData.DisplayUnit), data.DisplayUnit, defaults.DisplayUnit, StdDeviceSettings<DisplaySettingsData>.Modes.Serialize);
+                WriteValue(childElement, nameof(DisplaySettingsData.DisplayBacklight), data.DisplayBacklight, defaults.DisplayBacklight);
+                WriteValue(childElement, nameof(DisplaySettingsData.DirectionalSense), data.DirectionalSense, defaults.DirectionalSense);
+                WriteValue(childElement, nameof(DisplaySettingsData.DisplayOrientation), data.DisplayOrientation, defaults.DisplayOrientation);
+                WriteValue(childElement, nameof(DisplaySettingsData.DisplayUnit), data.DisplayUnit, defaults.DisplayUnit);
             }
         }
         protected internal override void ResetSettings()

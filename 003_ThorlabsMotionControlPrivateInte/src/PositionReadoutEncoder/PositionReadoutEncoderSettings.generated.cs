@@ -59,7 +59,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.PositionReadoutEncoder
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId((uint)Logging.LogEventId.DeviceLogPositionReadoutEncoderSettingsReadError), "ReadSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1073), "ReadSettings failed: ", e);
             }
         }
         internal override void WriteSettings(XmlElement xmlElement)
@@ -70,7 +70,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.PositionReadoutEncoder
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId((uint)Logging.LogEventId.DeviceLogPositionReadoutEncoderSettingsWriteError), "WriteSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ", e);
             }
         }
         internal override void ReadOverrideSettings(XmlElement xmlElement)
@@ -81,7 +81,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.PositionReadoutEncoder
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId((uint)Logging.LogEventId.DeviceLogPositionReadoutEncoderOverrideSettingsReadError), "ReadSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1075), "ReadSettings failed: ", e);
             }
         }
         internal override void WriteOverrideSettings(XmlElement xmlElement, DeviceSettings defaultSettings)
@@ -103,7 +103,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.PositionReadoutEncoder
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId((uint)Logging.LogEventId.DeviceLogPositionReadoutEncoderSettingsWriteError), "WriteSettings failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1074), "WriteSettings failed: ", e);
             }
         }
         /// <summary>

@@ -45,7 +45,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
             // null if the lookup itself failed.
             var deviceConfigurationNode = DeviceConfigurationManager.Instance.GetDeviceConfigurationNode(serialNo, true, true);
             ReadConfiguration(deviceConfigurationNode, generalSettings);
-            EventLogManager.DefaultLogger.RecordInfo((int)Logging.EventGroupId(LogCategories.Startup), "Loaded Device Settings", LogConfiguration());
+            EventLogManager.DefaultLogger.RecordInfo(Logging.EventGroupId(LogCategories.Startup), "Loaded Device Settings", LogConfiguration());
             return true;
         }
 
@@ -73,7 +73,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
             // Saving writes the whole shared file, not just this unit's node.
             DeviceConfigurationManager.Instance.SaveDeviceConfiguration(SerialNo, persist, true);
             
-                EventLogManager.DefaultLogger.RecordInfo((int)Logging.EventGroupId(LogCategories.Shutdown), "Saved Device Settings", LogConfiguration());
+                EventLogManager.DefaultLogger.RecordInfo(Logging.EventGroupId(LogCategories.Shutdown), "Saved Device Settings", LogConfiguration());
             return true;
         }
         /// <summary>

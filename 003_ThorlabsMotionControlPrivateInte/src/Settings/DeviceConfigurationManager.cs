@@ -65,7 +65,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
            }
             catch (Exception)
             {
-                EventLogManager.DefaultLogger.RecordDiagnostic((int)Logging.EventGroupId(LogCategories.Error), "Creating new ThorlabsDeviceConfiguration.xml", null);
+                EventLogManager.DefaultLogger.RecordDiagnostic(Logging.EventGroupId(LogCategories.Error), "Creating new ThorlabsDeviceConfiguration.xml", null);
                 _xmlSettingsDocument.LoadXml(DefaultSettingsXml);
             }
         }
@@ -74,7 +74,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
         {
             if(_xmlSettingsDocument != null)
             {
-                EventLogManager.DefaultLogger.RecordDiagnostic((int)Logging.EventGroupId(LogCategories.Error), "DeviceConfigurationMaager disposed", null);
+                EventLogManager.DefaultLogger.RecordDiagnostic(Logging.EventGroupId(LogCategories.Error), "DeviceConfigurationMaager disposed", null);
                 _xmlSettingsDocument = null;
             }
         }
@@ -130,7 +130,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
                 }
                 catch(Exception e)
                 {
-                    EventLogManager.DefaultLogger.RecordError((int)Logging.EventGroupId(LogCategories.Error), "IsDeviceConfigurationValid failed: " + name, e);
+                    EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LogCategories.Error), "IsDeviceConfigurationValid failed: " + name, e);
                 }
                 return false;
             }
@@ -163,7 +163,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
                 }
                 catch (Exception e)
                 {
-                    EventLogManager.DefaultLogger.RecordError((int)Logging.EventGroupId(LogCategories.Error), "GetDeviceConfigurationNode failed: " + name, e);
+                    EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LogCategories.Error), "GetDeviceConfigurationNode failed: " + name, e);
                 }
                 return null;
             }
@@ -186,7 +186,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
                 }
                 catch (Exception e)
                 {
-                    EventLogManager.DefaultLogger.RecordError((int)Logging.EventGroupId(LogCategories.Error), "GetDeviceConfiguration failed: " + name, e);
+                    EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LogCategories.Error), "GetDeviceConfiguration failed: " + name, e);
                 }
                 return null;
             }
@@ -202,7 +202,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
         {
             if (log)
             {
-                EventLogManager.DefaultLogger.RecordInfo((int)Logging.EventGroupId(LogCategories.Saving), "Saving Device Configurations", new EventLogDataItem("Device", name));
+                EventLogManager.DefaultLogger.RecordInfo(Logging.EventGroupId(LogCategories.Saving), "Saving Device Configurations", new EventLogDataItem("Device", name));
             }
             lock (_lockObject)
             {
@@ -226,7 +226,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
                 }
                 catch (Exception e)
                 {
-                    EventLogManager.DefaultLogger.RecordError((int)Logging.EventGroupId(LogCategories.Error), "SaveDeviceConfiguration failed: " + name, e);
+                    EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LogCategories.Error), "SaveDeviceConfiguration failed: " + name, e);
                 }
             }
         }
@@ -252,13 +252,13 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
             {
                 try
                 {
-                    EventLogManager.DefaultLogger.RecordInfo((int)Logging.EventGroupId(LogCategories.Storing), "Storing Device Configurations", new EventLogDataItem("Device", name));
+                    EventLogManager.DefaultLogger.RecordInfo(Logging.EventGroupId(LogCategories.Storing), "Storing Device Configurations", new EventLogDataItem("Device", name));
                     // Replaces any earlier configuration stored under the same name.
                     _configurationMap[name] = pSettings;
                 }
                 catch (Exception e)
                 {
-                    EventLogManager.DefaultLogger.RecordError((int)Logging.EventGroupId(LogCategories.Error), "StoreDeviceConfiguration failed: " + name, e);
+                    EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LogCategories.Error), "StoreDeviceConfiguration failed: " + name, e);
                 }
             }
         }
@@ -312,7 +312,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError((int)Logging.EventGroupId(LogCategories.Error), "StoreDeviceConfiguration failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LogCategories.Error), "StoreDeviceConfiguration failed: ", e);
             }
             return null;
         }
@@ -348,7 +348,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError((int)Logging.EventGroupId(LogCategories.Error), "GetAllDeviceNames failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LogCategories.Error), "GetAllDeviceNames failed: ", e);
             }
             return null;
         }
@@ -369,7 +369,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
 
                 if (log)
                 {
-                    EventLogManager.DefaultLogger.RecordInfo((int)Logging.EventGroupId(LogCategories.Loading), "Reading Device Configurations", new EventLogDataItem("Device", name));
+                    EventLogManager.DefaultLogger.RecordInfo(Logging.EventGroupId(LogCategories.Loading), "Reading Device Configurations", new EventLogDataItem("Device", name));
                 }
 
                 string nodeName = string.Format("Devices//Device[@Name='{0}']", name);
@@ -389,7 +389,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError((int)Logging.EventGroupId(LogCategories.Error), "ReadDeviceConfiguration failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LogCategories.Error), "ReadDeviceConfiguration failed: ", e);
             }
             return false;
         }
@@ -407,7 +407,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
             {
                 if (log)
                 {
-                    EventLogManager.DefaultLogger.RecordInfo((int)Logging.EventGroupId(LogCategories.Storing), "Loading Device Configurations", new EventLogDataItem("Device", name));
+                    EventLogManager.DefaultLogger.RecordInfo(Logging.EventGroupId(LogCategories.Storing), "Loading Device Configurations", new EventLogDataItem("Device", name));
                 }
 
                 // Already-loaded names report their earlier read result instead of rereading the
@@ -425,7 +425,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
             }
             catch (Exception e)
             {
-                EventLogManager.DefaultLogger.RecordError((int)Logging.EventGroupId(LogCategories.Error), "LoadDeviceConfiguration failed: ", e);
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LogCategories.Error), "LoadDeviceConfiguration failed: ", e);
             }
             return false;
         }
@@ -445,7 +445,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
                 }
                 catch (Exception e)
                 {
-                    EventLogManager.DefaultLogger.RecordError((int)Logging.EventGroupId(LogCategories.Deleting),
+                    EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(LogCategories.Deleting),
                         "Delete Configuration File", $"Error deleting {settingsFileName}. {e}");
                     return false;
                 }

@@ -138,7 +138,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.TEC
 
             if (xmlChildElement != null)
             {
-                this.WriteValue(xmlChildElement, "DisplayMode", data, defaults, ReadWriteOptions.All);
+                this.WriteValue(xmlChildElement, "DisplayMode", data, defaults);
             }
         }
 

@@ -196,9 +196,9 @@ namespace Thorlabs.MotionControl.PrivateInternal.TEC
             {
                 // Writes use "DerivativeIndex" only, so a file read via "DifferentialIndex" is
                 // saved back under the newer name.
-                this.WriteValue(xmlChildElement, "DerivativeIndex", data.DerivativeGain, defaults.DerivativeGain, ReadWriteOptions.All);
-                this.WriteValue(xmlChildElement, "IntegralIndex", data.IntegralGain, defaults.IntegralGain, ReadWriteOptions.All);
-                this.WriteValue(xmlChildElement, "ProportionalIndex", data.ProportionalGain, defaults.ProportionalGain, ReadWriteOptions.All);
+                this.WriteValue(xmlChildElement, "DerivativeIndex", data.DerivativeGain, defaults.DerivativeGain);
+                this.WriteValue(xmlChildElement, "IntegralIndex", data.IntegralGain, defaults.IntegralGain);
+                this.WriteValue(xmlChildElement, "ProportionalIndex", data.ProportionalGain, defaults.ProportionalGain);
             }
         }
 

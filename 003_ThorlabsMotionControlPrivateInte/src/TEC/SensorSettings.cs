@@ -155,7 +155,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.TEC
 
             if (xmlChildElement != null)
             {
-                this.WriteValue(xmlChildElement, "Sensor", data, defaults, ReadWriteOptions.All);
+                this.WriteValue(xmlChildElement, "Sensor", data, defaults);
             }
         }
 

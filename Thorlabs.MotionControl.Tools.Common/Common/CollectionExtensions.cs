@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace Thorlabs.MotionControl.Tools.Common
+{
+    public static class CollectionExtensions
+    {
+        public static void AddOrReplace<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue value)
+        {
+            dictionary[key] = value;
+        }
+
+        /// <summary>
+        /// Copies the other entries into the dictionary, replacing those with the same key, and
+        /// returns it.
+        /// </summary>
+        public static T MergeLeft<T, TKey, TValue>(this T dictionary, IDictionary<TKey, TValue> other) where T : IDictionary<TKey, TValue>
+        {
+            if (other != null)
+            {
+                foreach (KeyValuePair<TKey, TValue> pair in other)
+                {
+                    dictionary[pair.Key] = pair.Value;
+                }
+            }
+            return dictionary;
+        }
+    }
+}

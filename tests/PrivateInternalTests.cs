@@ -1,0 +1,93 @@
+using System.Xml;
+using Thorlabs.MotionControl.PrivateInternal.Internal;
+using Thorlabs.MotionControl.PrivateInternal.Motor;
+using Xunit;
+
+namespace MotionControl.Tests
+{
+    public class PrivateInternalTests
+    {
+        private static XmlElement NewRoot()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<DeviceSettings />");
+            return doc.DocumentElement;
+        }
+
+        [Fact]
+        public void JogSettings_WrittenToXml_ReadBackIntoNewSection()
+        {
+            var root = NewRoot();
+            var jog = new JogSettings { JogStepSize = 1.25m, JogMaxVel = 3m, JogMode = JogSettings.MOT_ExtJogModes.MOT_ContinuousHeld };
+            jog.WriteSettings(root);
+
+            Assert.Equal("1.25", root.SelectSingleNode("Jog/JogStepSize").InnerText);
+            Assert.Null(root.SelectSingleNode("Jog/JogAccn"));
+
+            var read = new JogSettings();
+            read.ReadSettings(root);
+            Assert.Equal(1.25m, read.JogStepSize);
+            Assert.Equal(3m, read.JogMaxVel);
+            Assert.Equal(2m, read.JogAccn);
+            Assert.Equal(JogSettings.MOT_ExtJogModes.MOT_ContinuousHeld, read.JogMode);
+        }
+
+        [Fact]
+        public void WriteSettings_SectionBackAtDefaults_RemovesElement()
+        {
+            var root = NewRoot();
+            var jog = new JogSettings { JogStepSize = 1m };
+            jog.WriteSettings(root);
+            Assert.NotNull(root.SelectSingleNode("Jog"));
+
+            jog.JogStepSize = 0.5m;
+            jog.WriteSettings(root);
+            Assert.Null(root.SelectSingleNode("Jog"));
+        }
+
+        [Fact]
+        public void ReadSettings_MissingSection_ResetsToDefaults()
+        {
+            var jog = new JogSettings { JogStepSize = 7m };
+            jog.ReadSettings(NewRoot());
+            Assert.Equal(0.5m, jog.JogStepSize);
+        }
+
+        [Fact]
+        public void ReadSettings_UnparsableValue_FallsBackToDefault()
+        {
+            var root = NewRoot();
+            root.InnerXml = "<Jog><JogStepSize>abc</JogStepSize><JogMaxVel>4.5</JogMaxVel></Jog>";
+            var jog = new JogSettings();
+            jog.ReadSettings(root);
+            Assert.Equal(0.5m, jog.JogStepSize);
+            Assert.Equal(4.5m, jog.JogMaxVel);
+        }
+
+        [Fact]
+        public void Clone_IsIndependent_AndCopyTakesSourceValues()
+        {
+            var jog = new JogSettings { JogMaxVel = 9m };
+            var clone = (JogSettings)jog.Clone();
+            clone.JogMaxVel = 1.5m;
+            Assert.Equal(9m, jog.JogMaxVel);
+
+            jog.Copy(clone);
+            Assert.Equal(1.5m, jog.JogMaxVel);
+        }
+
+        [Fact]
+        public void MergeLoadedSettings_EitherSection_FollowsOption()
+        {
+            var section = new JogSettings { JogAccn = 5m };
+            var source = new JogSettings { JogAccn = 6m };
+
+            section.MergeSettings(source, DeviceSettingsSectionBase.DeviceSettingsUseOptionType.UseFileSettings, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings);
+            Assert.Equal(6m, section.JogAccn);
+
+            section.JogAccn = 5m;
+            section.MergeSettings(source, DeviceSettingsSectionBase.DeviceSettingsUseOptionType.UseDeviceSettings, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings);
+            Assert.Equal(5m, source.JogAccn);
+        }
+    }
+}
