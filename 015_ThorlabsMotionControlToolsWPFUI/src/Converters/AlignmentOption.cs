@@ -16,6 +16,9 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Converters
         CenterRight = 35,
         BottomLeft = 49,
         BottomCenter = 50,
-        BottomRight = 51
+        BottomRight = 51,
+        Center = 2,
+        Middle = 32,
+        RightCenter = CenterRight
     }
 }

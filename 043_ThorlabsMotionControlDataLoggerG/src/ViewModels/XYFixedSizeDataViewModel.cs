@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Thorlabs.MotionControl.DataLogger.Graphing.Model;
 
 namespace Thorlabs.MotionControl.DataLogger.Graphing.ViewModels
 {

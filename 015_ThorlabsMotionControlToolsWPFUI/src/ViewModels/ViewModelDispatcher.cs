@@ -1,0 +1,11 @@
+namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels
+{
+    /// <summary>
+    /// The name most callers use for <see cref="ViewModelDispatcher_DEPRECATED"/>; construct it on the UI thread.
+    /// </summary>
+#pragma warning disable CS0618
+    public class ViewModelDispatcher : ViewModelDispatcher_DEPRECATED
+#pragma warning restore CS0618
+    {
+    }
+}

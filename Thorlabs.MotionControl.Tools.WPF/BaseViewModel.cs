@@ -1,0 +1,9 @@
+namespace Thorlabs.MotionControl.Tools.WPF
+{
+    /// <summary>
+    /// Base of the window and panel view models.
+    /// </summary>
+    public abstract class BaseViewModel : ObservableObject
+    {
+    }
+}
