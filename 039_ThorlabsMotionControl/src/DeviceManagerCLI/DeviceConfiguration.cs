@@ -25,14 +25,14 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
 
         public LoggingCatagoryCLI OutputDebugMask
         {
-            get { return _internal.OutputDebugMask; }
-            set { _internal.OutputDebugMask = value; }
+            get { return (LoggingCatagoryCLI)_internal.OutputDebugMask; }
+            set { _internal.OutputDebugMask = (PrivateInternal.Settings.LoggingCatagoryCLI)value; }
         }
 
         public LoggingCatagoryCLI OutputLoggingMask
         {
-            get { return _internal.OutputLoggingMask; }
-            set { _internal.OutputLoggingMask = value; }
+            get { return (LoggingCatagoryCLI)_internal.OutputLoggingMask; }
+            set { _internal.OutputLoggingMask = (PrivateInternal.Settings.LoggingCatagoryCLI)value; }
         }
 
         /// <summary>
@@ -237,11 +237,11 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         {
             get
             {
-                return _internal.OutputDebugMask;
+                return (LoggingCatagoryCLI)_internal.OutputDebugMask;
             }
             set
             {
-                _internal.OutputDebugMask = value;
+                _internal.OutputDebugMask = (PrivateInternal.Settings.LoggingCatagoryCLI)value;
             }
         }
 
@@ -252,11 +252,11 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         {
             get
             {
-                return _internal.OutputLoggingMask;
+                return (LoggingCatagoryCLI)_internal.OutputLoggingMask;
             }
             set
             {
-                _internal.OutputLoggingMask = value;
+                _internal.OutputLoggingMask = (PrivateInternal.Settings.LoggingCatagoryCLI)value;
             }
         }
 
@@ -267,11 +267,11 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         {
             get
             {
-                return _internal.LoadSettingsOption;
+                return (DeviceSettingsSectionBase.SettingsUseOptionType)_internal.LoadSettingsOption;
             }
             set
             {
-                _internal.LoadSettingsOption = value;
+                _internal.LoadSettingsOption = (PrivateInternal.Settings.SettingsUseOptionType)value;
             }
         }
 
@@ -302,11 +302,11 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         {
             get
             {
-                return PrivateInternal.Settings.DeviceConfiguration.ApplicationSettingsLoadOption;
+                return (DeviceSettingsUseOptionType)PrivateInternal.Settings.DeviceConfiguration.ApplicationSettingsLoadOption;
             }
             set
             {
-                PrivateInternal.Settings.DeviceConfiguration.ApplicationSettingsLoadOption = value;
+                PrivateInternal.Settings.DeviceConfiguration.ApplicationSettingsLoadOption = (PrivateInternal.Settings.DeviceConfiguration.DeviceSettingsUseOptionType)value;
             }
         }
 

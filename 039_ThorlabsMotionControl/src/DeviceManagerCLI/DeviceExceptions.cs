@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
     /// It provides information about the device ID, the serial no, the function nme and error number.
     /// </summary>
     [Serializable()]
-    public class DeviceException : System.Exception
+    public partial class DeviceException : System.Exception
     {
         #region Constructors
 

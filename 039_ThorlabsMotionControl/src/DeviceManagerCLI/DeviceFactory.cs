@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Thorlabs.MotionControl.DeviceManagerCLI
 {
-	public class DeviceFactory
+	public partial class DeviceFactory
 	{
 		public delegate IGenericCoreDeviceCLI CreateDeviceDelegate(int deviceTypeID, string serialNo);
 

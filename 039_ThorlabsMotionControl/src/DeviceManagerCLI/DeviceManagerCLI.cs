@@ -2,7 +2,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
 {
     using Thorlabs.MotionControl.Tools.Logging;
 
-    public class DeviceManagerCLI
+    public partial class DeviceManagerCLI
     {
         /// <summary>
         /// Holds no managed state. The whole call is handed to Module1.

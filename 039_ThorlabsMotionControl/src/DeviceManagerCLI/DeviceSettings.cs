@@ -43,7 +43,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         /// </summary>
         static public bool ReloadSettings(DeviceSettings settings, string deviceName)
         {
-           return DeviceSettingsManager.Instance.ReloadDeviceSettings((DeviceManagerCLI.DeviceSettings)settings, deviceName);
+           return DeviceSettingsManager.Instance.ReloadDeviceSettings((DeviceSettings)settings, deviceName);
         }
 
         public string DeviceSettingsBaseOn
@@ -98,7 +98,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         /// </summary>
         public void Merge(DeviceSettings deviceSettings, DeviceConfiguration.DeviceSettingsUseOptionType mergeOption, DeviceConfiguration.MergeMode mergeMode)
         {
-            _internal.Merge(deviceSettings._internal, (PrivateInternal.Internal.DeviceSettingsSectionBase.DeviceSettingsUseOptionType)mergeOption, mergeMode);
+            _internal.Merge(deviceSettings._internal, (PrivateInternal.Internal.DeviceSettingsSectionBase.DeviceSettingsUseOptionType)mergeOption, (PrivateInternal.Internal.DeviceSettingsSectionBase.MergeMode)mergeMode);
         }
 
         public virtual Dictionary<string, object> PropertyList()

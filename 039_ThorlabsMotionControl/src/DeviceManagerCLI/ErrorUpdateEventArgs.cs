@@ -39,7 +39,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
 	/// <summary>
 	/// Carries a device exception instead of a numeric code. It is exposed read-only.
 	/// </summary>
-	public class ExceptionUpdateEventArgs : ErrorUpdateBaseEventArgs
+	public partial class ExceptionUpdateEventArgs : ErrorUpdateBaseEventArgs
 	{
 		private DeviceException _exception;
 

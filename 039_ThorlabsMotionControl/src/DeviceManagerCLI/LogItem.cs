@@ -13,7 +13,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI {
     /// Wraps one native log entry together with its output options. Both wrappers belong to this
     /// object and are released by Dispose.
     /// </summary>
-    public class LogItem : IDisposable
+    public partial class LogItem : IDisposable
     {
         // Internal types
         protected class LogItemPtr : NativeStructWrapper

@@ -1,6 +1,6 @@
 namespace Thorlabs.MotionControl.DeviceManagerCLI
 {
-    public class SimulationManager
+    public partial class SimulationManager
     {
         private static SimulationManager _instance;
 

@@ -8,7 +8,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
     /// Read-only queries on a native info block. Each getter reads the block's first 8 bytes as a
     /// long and passes that value to a native routine.
     /// </summary>
-    public class StaticDeviceInfo : IStaticDeviceInfo, IDisposable
+    public partial class StaticDeviceInfo : IStaticDeviceInfo, IDisposable
     {
         NativePtr _pInfo;
 

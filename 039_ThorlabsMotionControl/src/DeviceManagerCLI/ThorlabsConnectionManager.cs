@@ -9,7 +9,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
     /// <summary>
     /// This is the abstract base class for managing device connections.
     /// </summary>
-    public abstract class ThorlabsConnectionManager
+    public abstract partial class ThorlabsConnectionManager
     {
         /// <summary>
         /// This describes the current communications status of the device.

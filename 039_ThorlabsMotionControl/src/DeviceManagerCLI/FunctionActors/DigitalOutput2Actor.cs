@@ -25,7 +25,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
     }
 
     /// <summary>Function parameters used when invoking the digital output actor.</summary>
-    public class DigitalOutput2ActorParameters : TimedFunctionParameters, ISetOutputPortParam, ISetOutputPortStateParamFunction
+    public partial class DigitalOutput2ActorParameters : TimedFunctionParameters, ISetOutputPortParam, ISetOutputPortStateParamFunction
     {
         private int _minValue;
         private int _maxValue;

@@ -50,7 +50,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
     }
 
     /// <summary>Function parameters used when invoking the digital output actor.</summary>
-    public class DigitalOutputActorParameters : FunctionParameters, ISetOutputPortParam, ISetOutputPortStateParamFunction
+    public partial class DigitalOutputActorParameters : FunctionParameters, ISetOutputPortParam, ISetOutputPortStateParamFunction
     {
         private int _minValue;
         private int _maxValue;

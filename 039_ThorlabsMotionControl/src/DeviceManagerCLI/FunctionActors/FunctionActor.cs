@@ -238,7 +238,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
     }
 
     /// <summary>Base class for a timed waitable actor class whose command has a given duration.</summary>
-    public abstract class TimedFunctionActor : WaitableFunctionActor
+    public abstract partial class TimedFunctionActor : WaitableFunctionActor
     {
         private System.Threading.Timer _timer;
         private Action<ulong> _callback;
@@ -278,7 +278,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
     }
 
     /// <summary>Base class for a stoppable and waitable actor class</summary>
-    public abstract class StoppableFunctionActor : WaitableFunctionActor
+    public abstract partial class StoppableFunctionActor : WaitableFunctionActor
     {
         /// <summary>The Id returned by the stop method of the actor</summary>
         protected ulong _stopID;

@@ -85,7 +85,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         public abstract void SetValue(FunctionParameters functionParameter, bool value);
     }
 
-    public abstract class FunctionParameterBoolDefinition<U> : FunctionParameterBoolDefinitionBase where U: IFunctionParameters
+    public abstract partial class FunctionParameterBoolDefinition<U> : FunctionParameterBoolDefinitionBase where U: IFunctionParameters
     {
         public FunctionParameterBoolDefinition(string name, string description) : base(name, description)
         {
@@ -133,7 +133,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
     /// Only keys of _values count as valid, so a member of T missing from the dictionary is
     /// rejected.
     /// </summary>
-    public abstract class FunctionParameterEnumDefinition<U, T>: FunctionParameterEnumDefinitionBase where U:IFunctionParameters where T : System.Enum
+    public abstract partial class FunctionParameterEnumDefinition<U, T>: FunctionParameterEnumDefinitionBase where U:IFunctionParameters where T : System.Enum
     {
         /// <summary>
         /// The dictionary of values and descriptions
@@ -295,7 +295,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         public abstract void SetValue(FunctionParameters functionParameter, int value);
     }
 
-    public abstract class FunctionParameterIntDefinition<U> : FunctionParameterIntDefinitionBase where U : IFunctionParameters
+    public abstract partial class FunctionParameterIntDefinition<U> : FunctionParameterIntDefinitionBase where U : IFunctionParameters
     {
         public FunctionParameterIntDefinition(string name, string description, string units, int minValue, int maxValue, int step): base(name, description, units, minValue, maxValue, step)
         {

@@ -94,7 +94,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         }
     }
 
-    public abstract class FunctionParameterValueDefinition<U> : FunctionParameterValueDefinitionBase where U : IFunctionParameters
+    public abstract partial class FunctionParameterValueDefinition<U> : FunctionParameterValueDefinitionBase where U : IFunctionParameters
     {
         public FunctionParameterValueDefinition(string name, string description, DeviceUnitsBase deviceUnitsBase, decimal minValue, decimal maxValue, decimal step): base(name, description, deviceUnitsBase, minValue, maxValue,step)
         {

@@ -22,7 +22,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
     }
 
     /// <summary>Parameters used to control the tag, goto and repeat function actors.</summary>
-    public class NameTagFunctionParameters : FunctionParameters, ISetNameTag
+    public partial class NameTagFunctionParameters : FunctionParameters, ISetNameTag
     {
         private string _nameTag;
 

@@ -41,7 +41,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         public override string Description => string.Format("{0}{1}Range {2} to {3}", base.Description, Environment.NewLine, _minValue, _maxValue);
     }
 
-    public abstract class FunctionParameterTimeSpanDefinition<U> : FunctionParameterTimeSpanDefinitionBase where U : IFunctionParameters
+    public abstract partial class FunctionParameterTimeSpanDefinition<U> : FunctionParameterTimeSpanDefinitionBase where U : IFunctionParameters
     {
         public abstract TimeSpan GetValue(U functionParameter);
 
@@ -118,7 +118,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
     /// The constructor shown passes no name, units or limits, so this type needs a matching base
     /// constructor for it to be built.
     /// </summary>
-    internal class WaitFunction : FunctionParameterTimeSpanDefinition<ISetWaitFunction>
+    internal partial class WaitFunction : FunctionParameterTimeSpanDefinition<ISetWaitFunction>
     {
         public override TimeSpan GetValue(ISetWaitFunction functionParameter)
         {
@@ -134,7 +134,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
     }
 
     /// <summary>Parameters used to control this function actor.</summary>
-    public class WaitFunctionParameters : FunctionParameters, ISetWaitFunction
+    public partial class WaitFunctionParameters : FunctionParameters, ISetWaitFunction
     {
         private int _timeMS;
 

@@ -162,7 +162,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.Settings
             AnalogMonitorConfigSettingsData settingsFor = _internal.GetData(index);
             // Scale and Offset are cast from their stored type to int, so a value above
             // int.MaxValue comes back negative.
-            return new AnalogMonitorConfigurationSet(settingsFor.MonitorNo, settingsFor.MotorChannelNo, settingsFor.MonitorVariable, (int) settingsFor.Scale, (int) settingsFor.Offset);
+            return new AnalogMonitorConfigurationSet(settingsFor.MonitorNo, settingsFor.MotorChannelNo, (AnalogMonitorVariableTypes)settingsFor.MonitorVariable, (int) settingsFor.Scale, (int) settingsFor.Offset);
 		}
 
 		/// <summary>
@@ -174,7 +174,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.Settings
             AnalogMonitorConfigSettingsData monitorConfigSettings = _internal.GetData(index);
             monitorConfigSettings.Index               = (byte)analogMonitorSet._monitorNo;
             monitorConfigSettings.MonitorNo           = (byte)analogMonitorSet._monitorNo;			
-			monitorConfigSettings.MonitorVariable     =       analogMonitorSet._monitorVariable;						
+			monitorConfigSettings.MonitorVariable     =       (MOD_AnalogMonitorVariableTypes)analogMonitorSet._monitorVariable;						
 			monitorConfigSettings.MotorChannelNo      =       analogMonitorSet._motorChannelNo;
 			// Casting to uint turns a negative value into a large one; for example, an offset of
 			// -1 is stored as 4294967295.

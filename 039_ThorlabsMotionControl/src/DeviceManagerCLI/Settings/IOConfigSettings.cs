@@ -121,7 +121,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.Settings
 		private AuxIOPortConfigurationSet GetDataItem(int index)
 		{
             AuxIOPortConfigSettingsData settingsFor = _internal.GetData(index);
-            return new AuxIOPortConfigurationSet(settingsFor.PortNo, settingsFor.Mode, settingsFor.SWState);
+            return new AuxIOPortConfigurationSet(settingsFor.PortNo, (AuxPortModeTypes)settingsFor.Mode, settingsFor.SWState);
 		}
 
 		/// <summary>
@@ -133,7 +133,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.Settings
 			AuxIOPortConfigSettingsData settingsFor =  _internal.GetData(auxIOPortConfigSet._portNumber);
 			// Port numbers are cut to a byte here, so only values 0..255 are stored unchanged.
 			settingsFor.Index   = (byte) auxIOPortConfigSet._portNumber;
-			settingsFor.Mode    =        auxIOPortConfigSet._portMode;
+			settingsFor.Mode    =        (MOD_AuxIOPortMode)auxIOPortConfigSet._portMode;
 			settingsFor.SWState =        auxIOPortConfigSet._swState;
 			settingsFor.PortNo  = (byte) auxIOPortConfigSet._portNumber;
 		}

@@ -133,7 +133,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.Settings
             IOPortConfigSettingsDataInternal internalPortSettings = _internal.GetData(index);
             // PortNo is widened to int here and narrowed back to byte on write, so port numbers
             // above 255 do not round-trip.
-            return new IOPortConfigurationSet((int)internalPortSettings.PortNo, internalPortSettings.Mode, internalPortSettings.Source);
+            return new IOPortConfigurationSet((int)internalPortSettings.PortNo, (PortModeTypes)internalPortSettings.Mode, (OutputSourceTypes)internalPortSettings.Source);
         }
 
         /// <summary>
@@ -146,8 +146,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.Settings
             // here.
             var portSettings = _internal.GetData(ioPortConfigSet._portNumber);
             portSettings.Index = (byte)ioPortConfigSet._portNumber;
-            portSettings.Mode = ioPortConfigSet._portMode;
-            portSettings.Source = ioPortConfigSet._source;
+            portSettings.Mode = (MOD_IOPortMode)ioPortConfigSet._portMode;
+            portSettings.Source = (MOD_IOPortSource)ioPortConfigSet._source;
             portSettings.PortNo = (byte)ioPortConfigSet._portNumber;
         }
 

@@ -14,7 +14,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.Settings
         /// The use type comes from the wrapped settings, so settings must be non-null before the
         /// base constructor runs.
         /// </summary>
-        public LCDSettings(LCDSettingsPrivate settings) : base(settings.UseType)
+        public LCDSettings(LCDSettingsPrivate settings) : base((SettingsUseType)settings.UseType)
         {
             _internal = settings;
         }

@@ -1,0 +1,343 @@
+// Stands in for the generic NanoTrak native library: the tracking channel behind each NanoTrak
+// controller (operating mode, circle parameters and position, TIA range and reading, gain, filter,
+// feedback source) and the settings block that the NanoTrak settings classes point into. A NanoTrak
+// keeps what is set and reports it back: homing the circle moves it to its home position, tracking
+// modes set the tracking status bits, latch clears them; the signal reads back as last set.
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using Thorlabs.MotionControl.GenericNanoTrak;
+
+namespace std
+{
+    /// <summary>NanoTrak settings handle.</summary>
+    [StructLayout(LayoutKind.Sequential, Size = 8)]
+    public struct NativeDeviceSettings
+    {
+    }
+
+    /// <summary>NanoTrak configuration handle.</summary>
+    [StructLayout(LayoutKind.Sequential, Size = 8)]
+    public struct NativeBlock16N
+    {
+    }
+
+    /// <summary>NanoTrak status handle.</summary>
+    [StructLayout(LayoutKind.Sequential, Size = 8)]
+    public struct NativeStatusHandle
+    {
+    }
+
+    /// <summary>Error record handed to the error callback.</summary>
+    [StructLayout(LayoutKind.Sequential, Size = 8)]
+    public struct NativeErrorInfo
+    {
+    }
+
+    /// <summary>Status record handed to the status callback.</summary>
+    [StructLayout(LayoutKind.Sequential, Size = 8)]
+    public struct NativeStatusData
+    {
+    }
+}
+
+/// <summary>The settings data behind a NanoTrak settings item.</summary>
+public static unsafe partial class Module1
+{
+    public static CControlModeSettingsItem.CControlModeSettings* GetControlModeData(CControlModeSettingsItem* pSettings)
+    {
+        return pSettings->pData;
+    }
+
+    public static CTrackingSettingsItem.CTrackingCircleSettings* GetCircleSettingsData(CTrackingSettingsItem* pSettings)
+    {
+        return pSettings->pCircle;
+    }
+
+    public static CTrackingSettingsItem.CTrackingMiscSettings* GetMiscSettingsData(CTrackingSettingsItem* pSettings)
+    {
+        return pSettings->pMisc;
+    }
+}
+
+namespace Thorlabs.MotionControl.GenericNanoTrak
+{
+    public enum NT_TIARange : short
+    {
+        NT_TIARange1_3nA = 3,
+        NT_TIARange2_10nA = 4,
+        NT_TIARange3_30nA = 5,
+        NT_TIARange4_100nA = 6,
+        NT_TIARange5_300nA = 7,
+        NT_TIARange6_1uA = 8,
+        NT_TIARange7_3uA = 9,
+        NT_TIARange8_10uA = 10,
+        NT_TIARange9_30uA = 11,
+        NT_TIARange10_100uA = 12,
+        NT_TIARange11_300uA = 13,
+        NT_TIARange12_1mA = 14,
+        NT_TIARange13_3mA = 15,
+        NT_TIARange14_10mA = 16,
+    }
+
+    public unsafe struct CControlModeSettingsItem
+    {
+        public CControlModeSettings* pData;
+
+        public struct CControlModeSettings
+        {
+            public bool chan1Enable;
+        }
+    }
+
+    public unsafe struct CTrackingSettingsItem
+    {
+        public CTrackingCircleSettings* pCircle;
+        public CTrackingMiscSettings* pMisc;
+
+        public struct CTrackingCircleSettings
+        {
+            public double userDiameter;
+        }
+
+        public struct CTrackingMiscSettings
+        {
+            public int loopGain;
+        }
+    }
+
+    public unsafe struct CDisplaySettingsItem
+    {
+        public CDisplaySettings* pData;
+
+        public CDisplaySettings* Settings()
+        {
+            return pData;
+        }
+
+        public struct CDisplaySettings
+        {
+            public short brightness;
+        }
+    }
+
+    public unsafe struct CGUISettingsItem
+    {
+        public CGUISettings* pData;
+
+        public CGUISettings* Settings()
+        {
+            return pData;
+        }
+
+        public struct CGUISettings
+        {
+            public bool labels;
+        }
+    }
+
+    public unsafe struct CHVAmplifierSettingsItem
+    {
+        public CHVAmplifierSettings* pData1;
+        public CHVAmplifierSettings* pData2;
+
+        public CHVAmplifierSettings* Settings(int channel)
+        {
+            return channel == 0 ? pData1 : pData2;
+        }
+
+        public struct CHVAmplifierSettings
+        {
+            public ushort currentLimit;
+        }
+    }
+
+    public unsafe struct CIOSettingsItem
+    {
+        public CIOSettings* pData;
+        public CUnitSettings* pUnit;
+
+        public CIOSettings* Settings()
+        {
+            return pData;
+        }
+
+        public CUnitSettings* UnitSettings()
+        {
+            return pUnit;
+        }
+
+        public struct CIOSettings
+        {
+            public ushort signalInput;
+        }
+
+        public struct CUnitSettings
+        {
+            public ushort powerInputUnit;
+        }
+    }
+
+    public unsafe struct CInputSignalAmplifierSettingsItem
+    {
+        public CInputSignalAmplifierSettings* pData;
+
+        public CInputSignalAmplifierSettings* Settings()
+        {
+            return pData;
+        }
+
+        public struct CInputSignalAmplifierSettings
+        {
+            public ushort frequency;
+        }
+    }
+
+    /// <summary>The settings block of a NanoTrak: each item points at its data in the same block.</summary>
+    public unsafe struct CNanoTrakSettings
+    {
+        public CGUISettingsItem GUI;
+        public CInputSignalAmplifierSettingsItem InputAmplifier;
+        public CTrackingSettingsItem Tracking;
+        public CGUISettingsItem.CGUISettings GUIData;
+        public CInputSignalAmplifierSettingsItem.CInputSignalAmplifierSettings InputAmplifierData;
+        public CTrackingSettingsItem.CTrackingCircleSettings CircleData;
+        public CTrackingSettingsItem.CTrackingMiscSettings MiscData;
+    }
+
+    /// <summary>
+    /// The NanoTrak table. A handle is an unmanaged block whose first 8 bytes hold an id into the
+    /// native module's table; a NanoTrak stays with its serial number and channel.
+    /// </summary>
+    public static unsafe class NativeNanoTrak
+    {
+        public const uint Tracking = 0x01, TrackingWithSignal = 0x02, AutoRanging = 0x10;
+        public const uint ChannelsConnected = 0x00030000, ChannelsEnabled = 0x000C0000;
+
+        /// <summary>The values a NanoTrak keeps; circle and reading figures are in NanoTrak units and amps.</summary>
+        public class Values
+        {
+            public uint Status = ChannelsConnected | ChannelsEnabled;
+            public short Mode = 2;
+            public double Threshold;
+            public double HomeH = 5.0, HomeV = 5.0;
+            public double PositionH = 5.0, PositionV = 5.0;
+            public object CircleParams;
+            public object CircleDiameterLUT;
+            public object PhaseCompensation;
+            public object TIARangeParams;
+            public object LowPassFilters;
+            public short RangeMode = 1;
+            public short OddOrEven = 1;
+            public short Range = (short)NT_TIARange.NT_TIARange5_300nA;
+            public double Reading;
+            public short Gain;
+            public ushort FeedbackSource = 1;
+            public int LEDs;
+            public double CircleDiameter;
+        }
+
+        private class Block
+        {
+            public readonly CNanoTrakSettings* Ptr = (CNanoTrakSettings*)Marshal.AllocHGlobal(sizeof(CNanoTrakSettings));
+
+            public Block()
+            {
+                *Ptr = default(CNanoTrakSettings);
+                Ptr->GUI.pData = &Ptr->GUIData;
+                Ptr->InputAmplifier.pData = &Ptr->InputAmplifierData;
+                Ptr->Tracking.pCircle = &Ptr->CircleData;
+                Ptr->Tracking.pMisc = &Ptr->MiscData;
+                Ptr->GUIData.labels = true;
+                Ptr->CircleData.userDiameter = 1.0;
+                Ptr->MiscData.loopGain = 1;
+            }
+
+            ~Block()
+            {
+                Marshal.FreeHGlobal((IntPtr)Ptr);
+            }
+        }
+
+        private class NanoTrak
+        {
+            public readonly Values Values = new Values();
+            public readonly Block Settings = new Block();
+        }
+
+        private static readonly Dictionary<string, NanoTrak> _nanoTraks = new Dictionary<string, NanoTrak>();
+
+        public static IntPtr Open(string serialNo, short channel)
+        {
+            NanoTrak nanoTrak;
+            lock (_nanoTraks)
+            {
+                string key = serialNo + "/" + channel;
+                if (!_nanoTraks.TryGetValue(key, out nanoTrak))
+                {
+                    nanoTrak = new NanoTrak();
+                    _nanoTraks.Add(key, nanoTrak);
+                }
+            }
+            return NativeModule.Alloc(nanoTrak);
+        }
+
+        /// <summary>The values of an open NanoTrak; callers lock it while they change them.</summary>
+        public static Values Get(long id)
+        {
+            NanoTrak nanoTrak = NativeModule.Target(id) as NanoTrak;
+            if (nanoTrak == null)
+            {
+                throw new InvalidOperationException("No NanoTrak " + id);
+            }
+            return nanoTrak.Values;
+        }
+
+        /// <summary>Tracking modes set the tracking bit (and the single axis bits); latch clears them.</summary>
+        public static void SetMode(long id, short mode)
+        {
+            Values values = Get(id);
+            lock (values)
+            {
+                values.Mode = mode;
+                values.Status &= ~0x0FU;
+                if (mode >= 3)
+                {
+                    values.Status |= Tracking | (mode == 4 ? 0x04U : mode == 5 ? 0x08U : 0U);
+                }
+            }
+        }
+
+        public static void HomeCircle(long id)
+        {
+            Values values = Get(id);
+            lock (values)
+            {
+                values.PositionH = values.HomeH;
+                values.PositionV = values.HomeV;
+            }
+        }
+
+        /// <summary>A handle to the NanoTrak's own settings, or to a new block of defaults for id 0.</summary>
+        public static IntPtr OpenSettings(long id)
+        {
+            return NativeModule.Alloc(id == 0 ? new Block() : ((NanoTrak)NativeModule.Target(id)).Settings);
+        }
+
+        public static CNanoTrakSettings* Settings(long settingsId)
+        {
+            return ((Block)NativeModule.Target(settingsId)).Ptr;
+        }
+
+        /// <summary>Copies the data of one settings block into another; the item pointers stay.</summary>
+        public static void CopySettings(long fromId, long toId)
+        {
+            CNanoTrakSettings* from = Settings(fromId);
+            CNanoTrakSettings* to = Settings(toId);
+            to->GUIData = from->GUIData;
+            to->InputAmplifierData = from->InputAmplifierData;
+            to->CircleData = from->CircleData;
+            to->MiscData = from->MiscData;
+        }
+    }
+}
