@@ -40,9 +40,9 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.Models
         /// Filters are applied in order (custom/default flag, stage ID, hardware revision) and each
         /// one narrows the result further. A null filter or hwVersion skips that step.
         /// </summary>
-        public static List<DeviceSettingsDetails> DeviceSettingsDetailsCollection(uint deviceID, CustomFilterOptions? filter, int stageID, int? hwVersion, bool sorted)
+        public static List<DeviceSettingsDetails> DeviceSettingsDetailsCollection(uint deviceID, CustomFilterOptions? filter, int stageID, int? hwVersion = null, bool sorted = true)
         {
-            var deviceSettingsDetailsCollection = DeviceSettingsManager.Instance.DeviceSettingsDetailsCollection(deviceID);
+            IEnumerable<DeviceSettingsDetails> deviceSettingsDetailsCollection = DeviceSettingsManager.Instance.DeviceSettingsDetailsCollection(deviceID);
             // Custom keeps only non-default entries, Default keeps only default ones, and All
             // keeps both. Ignore (0) matches nothing, which is different from passing a null
             // filter.
@@ -68,9 +68,9 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.Models
         /// Same as the stage overload, but entries match when basedOn equals their actuator name,
         /// BasedOn, or settings name.
         /// </summary>
-        public static List<DeviceSettingsDetails> DeviceSettingsDetailsCollection(uint deviceID, CustomFilterOptions? filter, string basedOn, int? hwVersion, bool sorted)
+        public static List<DeviceSettingsDetails> DeviceSettingsDetailsCollection(uint deviceID, CustomFilterOptions? filter, string basedOn = null, int? hwVersion = null, bool sorted = true)
         {
-            var deviceSettingsDetailsCollection = DeviceSettingsManager.Instance.DeviceSettingsDetailsCollection(deviceID);
+            IEnumerable<DeviceSettingsDetails> deviceSettingsDetailsCollection = DeviceSettingsManager.Instance.DeviceSettingsDetailsCollection(deviceID);
             if (filter != null)
                 deviceSettingsDetailsCollection = deviceSettingsDetailsCollection.Where(actuatorState => ((CustomFilterOptions)filter).HasFlag(CustomFilterOptions.Custom) && !actuatorState.Default || ((CustomFilterOptions)filter).HasFlag(CustomFilterOptions.Default) && actuatorState.Default);
             if (!string.IsNullOrEmpty(basedOn))
@@ -89,9 +89,9 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.Models
         /// Returns actuator names only. Unlike the details overload, basedOn is not compared with
         /// SettingsName here.
         /// </summary>
-        public static List<string> DeviceSettingsNamesCollection(uint deviceID, CustomFilterOptions? filter, string basedOn, int? hwVersion, bool sorted)
+        public static List<string> DeviceSettingsNamesCollection(uint deviceID, CustomFilterOptions? filter, string basedOn, int? hwVersion = null, bool sorted = true)
         {
-            var deviceSettingsDetailsCollection = DeviceSettingsManager.Instance.DeviceSettingsDetailsCollection(deviceID);
+            IEnumerable<DeviceSettingsDetails> deviceSettingsDetailsCollection = DeviceSettingsManager.Instance.DeviceSettingsDetailsCollection(deviceID);
             if (filter != null)
                 deviceSettingsDetailsCollection = deviceSettingsDetailsCollection.Where(actuatorState => ((CustomFilterOptions)filter).HasFlag(CustomFilterOptions.Custom) && !actuatorState.Default || ((CustomFilterOptions)filter).HasFlag(CustomFilterOptions.Default) && actuatorState.Default);
             if (!string.IsNullOrEmpty(basedOn))

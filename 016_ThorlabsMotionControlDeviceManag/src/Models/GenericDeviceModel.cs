@@ -233,13 +233,13 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.Models
             {
                 VerifyDevice(GetCurrentMethod());
                 BaseDevice.WaitForSettingsInitialized(timeout);
-                Controller.SetUSBConnectionState(ThorlabsConnectionManager.ConnectionStates.Ready, 0);
+                Controller.SetUSBConnectionState(ThorlabsConnectionManager.ConnectionStates.Connected, 0);
                 return true;
             }
             catch (DeviceException ex)
             {
                 ReportDeviceExceptions(ex);
-                Controller.SetUSBConnectionState(ThorlabsConnectionManager.ConnectionStates.Ready, 0);
+                Controller.SetUSBConnectionState(ThorlabsConnectionManager.ConnectionStates.Connected, 0);
                 return false;
             }
         }

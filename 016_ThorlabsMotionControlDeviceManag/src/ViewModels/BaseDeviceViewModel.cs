@@ -67,7 +67,7 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
         /// <summary>
         /// Gets firmware version.
         /// </summary>
-        public DeviceManagerCLI.Version FirmwareVersion => Info == null ? new DeviceManagerCLI.Version(0) : Info.FirmwareVersion;
+        public MotionControl.DeviceManagerCLI.Version FirmwareVersion => Info == null ? new MotionControl.DeviceManagerCLI.Version(0) : Info.FirmwareVersion;
 
         /// <summary>
         /// Gets type of device.

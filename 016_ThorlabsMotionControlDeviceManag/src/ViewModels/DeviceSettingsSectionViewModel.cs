@@ -27,16 +27,16 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
             // is chosen.
             switch (details.UseType)
             {
-                case DeviceSettingsSectionBase.SettingsUseType.Always:
+                case DeviceSettingsSectionBase.SettingsUseType.OnlyUseFileSettings:
                     SettingsActive = true;
                     break;
-                case DeviceSettingsSectionBase.SettingsUseType.Never:
+                case DeviceSettingsSectionBase.SettingsUseType.OnlyUseDeviceSettings:
                     SettingsActive = false;
                     break;
                 default:
                     // Any other use type turns the section on only when the standard settings are
                     // being loaded.
-                    SettingsActive = settingsLoadOption == DeviceSettingsSectionBase.SettingsUseOptionType.Standard;
+                    SettingsActive = settingsLoadOption == DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings;
                     break;
             }
 

@@ -211,7 +211,7 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
                                 // This runs only if the user agrees to apply the saved settings
                                 // now. CurrentSettingsEdited stays true so the device still gets
                                 // the new values when the dialog closes.
-                                _settings.UpdateCurrentConfiguration(DeviceConfiguration.MergeMode.SaveAndUseNewSerialNumber);
+                                _settings.UpdateCurrentConfiguration(DeviceConfiguration.MergeMode.MergeModifiedSettings);
                                 CurrentSettingsEdited = true; //need to update device with new settigns at class exit
                                 SelectedSettingsEdited = false;
 
@@ -528,7 +528,7 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
         {
             get
             {
-                return _settingsLoadOption == DeviceSettingsSectionBase.SettingsUseOptionType.DeviceSettingsOnly;
+                return _settingsLoadOption == DeviceSettingsSectionBase.SettingsUseOptionType.UseDeviceSettings;
             }
         }
 

@@ -42,6 +42,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         /// </summary>
         public enum DeviceTypes
         {
+            UknownTypeDevice = 0,
             MultiDevice = 1,
             SingleDevice = 2,
             MultiDeviceChannel = 3
