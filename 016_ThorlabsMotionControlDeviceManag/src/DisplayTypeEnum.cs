@@ -6,6 +6,7 @@ namespace Thorlabs.MotionControl.DeviceManagerUI
     public enum DisplayTypeEnum
     {
         Full = 0,
-        Preview = 1
+        Preview = 1,
+        Small = Preview
     }
 }

@@ -74,6 +74,11 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
         { get { return _customUnits; } set { _customUnits = value; } }
 
 
+        public override String DisplayUnits()
+        {
+            return DisplayUnits(Mode);
+        }
+
         /// <summary>
         /// Gets the display units.
         /// </summary>

@@ -5,7 +5,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
     /// <summary>
     /// The PositionInfoStruct class is a read-only class that represents the state of the position as leveraged from a PositionUpdate event or GetPositionInfo call.
     /// </summary>
-    public class PositionInfoStruct
+    public partial class PositionInfoStruct
     {
         private Boolean _isExtended;
         private Boolean _isCalibrated;

@@ -57,7 +57,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
     /// <summary>
     /// Wrapper for the CTrackingSettingsItem settings.
     /// </summary>
-    public class TrackingSettings
+    public partial class TrackingSettings
     {
         unsafe readonly Thorlabs.MotionControl.GenericNanoTrak.CTrackingSettingsItem* _pSettings;
         unsafe readonly Thorlabs.MotionControl.GenericNanoTrak.CTrackingSettingsItem.CTrackingCircleSettings* _pCircleData;

@@ -4,7 +4,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 {
     using Thorlabs.MotionControl.GenericNanoTrak;
 
-    public class GUISettings
+    public partial class GUISettings
     {
         #region Enumerations
         /// <summary>

@@ -5,7 +5,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 {
     using Thorlabs.MotionControl.GenericNanoTrak;
 	
-	public class InputSignalAmplifierSettings
+	public partial class InputSignalAmplifierSettings
 	{
 		unsafe CInputSignalAmplifierSettingsItem* _pSettings = null;
 		unsafe CInputSignalAmplifierSettingsItem.CInputSignalAmplifierSettings* _pData = null;

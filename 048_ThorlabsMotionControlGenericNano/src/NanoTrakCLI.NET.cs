@@ -90,7 +90,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
     /// <para>Status information for a NanoTrak Position Update</para>
     ///
     /// </summary>
-    public class NanoTrakStatus
+    public partial class NanoTrakStatus
     {
         #region Inner Classes/Structs/Enums
 
@@ -152,6 +152,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             /// </summary>
             [StringValue("Vertical tracking")]
             VerticalTracking = 5,
+            [StringValue("Circle move")]
+            CircleMove = 6,
 
         }
 

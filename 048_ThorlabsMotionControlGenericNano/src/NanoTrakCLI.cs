@@ -133,9 +133,9 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             return _nativePtr.Ptr();
         }
 
-        public override Dictionary<string, Dictionary<string, string>> FullPropertyList()
+        public new Dictionary<string, Dictionary<string, string>> FullPropertyList()
         {
-            var dictionary = base.FullPropertyList();
+            var dictionary = new Dictionary<string, Dictionary<string, string>>();
             // Sub-sections are added only when the settings are valid, so an invalid device still
             // returns just the base entries.
             if (base.IsSettingsValid)

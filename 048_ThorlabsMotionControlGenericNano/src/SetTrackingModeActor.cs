@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
 using Thorlabs.MotionControl.Tools.Common;
+using Thorlabs.MotionControl.Tools.Logging;
 
 namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 {
@@ -28,7 +29,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
         /// Returns false when the device is not a ThorlabsGenericNanoTrakCLI, when the parameters
         /// are of another type, or when SetMode throws a DeviceException.
         /// </summary>
-        public override bool Invoke(FunctionParameters @params)
+        public override bool Invoke(FunctionParameters @params, ISequenceLogger sequenceLogger)
         {
             var device = _device as ThorlabsGenericNanoTrakCLI;
             var actorParams = @params as SetTrackingModeFunctionParameters;
@@ -37,7 +38,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             if (device != null && actorParams != null)
             {
                 //Write a log diagnostic message to show that we are invoking the action 
-                ErrorLogger.RecordDiagnostic(int.Parse(device.SerialNo), "Invoke Action: ", Description, actorParams.CreateCollection());
+                EventLogManager.DefaultLogger.RecordDiagnostic(int.Parse(device.SerialNo), "Invoke Action: ", Description, actorParams.CreateCollection());
                 // Only DeviceException is caught; other exceptions from SetMode reach the caller.
                 try
                 {
@@ -56,7 +57,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 
             // Reached for either a wrong device type or wrong parameter type; both are logged
             // under the same code.
-            ErrorLogger.RecordDiagnostic(1040, "Invalid Device");    /* 1040 = Invalid Device*/
+            EventLogManager.DefaultLogger.RecordDiagnostic(1040, "Invalid Device");    /* 1040 = Invalid Device*/
             return false;
         }
 

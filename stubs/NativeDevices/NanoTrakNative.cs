@@ -203,6 +203,9 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public CInputSignalAmplifierSettingsItem.CInputSignalAmplifierSettings InputAmplifierData;
         public CTrackingSettingsItem.CTrackingCircleSettings CircleData;
         public CTrackingSettingsItem.CTrackingMiscSettings MiscData;
+        public CIOSettingsItem IO;
+        public CIOSettingsItem.CIOSettings IOData;
+        public CIOSettingsItem.CUnitSettings UnitData;
     }
 
     /// <summary>
@@ -248,6 +251,9 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
                 Ptr->InputAmplifier.pData = &Ptr->InputAmplifierData;
                 Ptr->Tracking.pCircle = &Ptr->CircleData;
                 Ptr->Tracking.pMisc = &Ptr->MiscData;
+                Ptr->IO.pData = &Ptr->IOData;
+                Ptr->IO.pUnit = &Ptr->UnitData;
+                Ptr->IOData.signalInput = 1;
                 Ptr->GUIData.labels = true;
                 Ptr->CircleData.userDiameter = 1.0;
                 Ptr->MiscData.loopGain = 1;
@@ -338,6 +344,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
             to->InputAmplifierData = from->InputAmplifierData;
             to->CircleData = from->CircleData;
             to->MiscData = from->MiscData;
+            to->IOData = from->IOData;
+            to->UnitData = from->UnitData;
         }
     }
 }

@@ -423,5 +423,18 @@ namespace Thorlabs.MotionControl.GenericPiezo
                 to->OutputVoltageRangeData = from->OutputVoltageRangeData;
             }
         }
+
+        /// <summary>Copies the data of one strain gauge settings block into another.</summary>
+        public static void CopyStrainGaugeSettings(long fromId, long toId)
+        {
+            CStrainGaugeSettings* from = StrainGaugeSettings(fromId);
+            CStrainGaugeSettings* to = StrainGaugeSettings(toId);
+            if (from != to)
+            {
+                to->DisplayData = from->DisplayData;
+                to->DisplayModeData = from->DisplayModeData;
+                to->AnalogOutputData = from->AnalogOutputData;
+            }
+        }
     }
 }

@@ -7,5 +7,9 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels
     public class ViewModelDispatcher : ViewModelDispatcher_DEPRECATED
 #pragma warning restore CS0618
     {
+        public bool BeginInvokeOnce(string id, System.Action action)
+        {
+            return BeginInvokeOnce(id, action, null);
+        }
     }
 }

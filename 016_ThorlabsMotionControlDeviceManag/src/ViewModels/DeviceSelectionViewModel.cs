@@ -4,6 +4,7 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
     using System.Collections.Generic;
     using System.Linq;
     using DeviceManagerCLI;
+    using Tools.WPF.UI.ViewModels.FactoryInterfaces;
 
     /// <summary>
     /// A enhanced 'DeviceListViewModel' which addresses thorlabs devices and device channels separately.
@@ -19,6 +20,8 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
         {
             // base constructor does (almost) everything we need
 		}
+
+        public IDialogCloseFactory DialogCloseFactory { get; set; }
 
         /// <summary>
         /// Adds a device item to the view model items - build up a group of all device channels.

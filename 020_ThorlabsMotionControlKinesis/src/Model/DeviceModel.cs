@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
-using Thorlabs.MotionControl.Kinesis.Tools;
+using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.Tools.Logging;
 
 namespace Thorlabs.MotionControl.Kinesis.Model {

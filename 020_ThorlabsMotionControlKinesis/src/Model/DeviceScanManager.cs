@@ -27,7 +27,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model {
 
         public DeviceScanManager() { }
 
-        void IDisposable.Dispose() {
+        public void Dispose() {
             _eventLogger = null;
         }
         #endregion

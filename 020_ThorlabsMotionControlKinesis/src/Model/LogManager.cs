@@ -40,7 +40,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model
                 var time = item.Time;
                 if (item.ExtendedLogType.HasValue)
                 {
-                    EventLogManager.DefaultLogger.EventBuilderAppend(new ExtendedEventLogEntry(id, item.ExtendedLogType.Value, item.Message, props, time));
+                    EventLogManager.DefaultLogger.EventBuilderAppend(new ExtendedEventLogEntry(id, (Tools.Logging.ExtendedLoggingCatagory)item.ExtendedLogType.Value, item.Message, props, time));
                 }
                 else
                 {

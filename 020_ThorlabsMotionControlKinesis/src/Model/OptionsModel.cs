@@ -74,7 +74,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model {
                 LoggingModes = LoggingCatagoryCLI.ExtendedCommunication | LoggingCatagoryCLI.ExtendedExceptionTracing | LoggingCatagoryCLI.ExtendedLogging | LoggingCatagoryCLI.Information | LoggingCatagoryCLI.Error | LoggingCatagoryCLI.Normal;
                 Loaded = loaded;
                 GroupChannels = false;
-                SettingsUseOption = DeviceSettingsSectionBase.SettingsUseOptionType.UseDeviceConfiguredDefault;
+                SettingsUseOption = DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings;
                 FirstLoad = true;
             }
 

@@ -8,7 +8,7 @@ using Thorlabs.MotionControl.Tools.WPF;
 using Thorlabs.MotionControl.Kinesis.Model;
 using DeviceManagerCLI = Thorlabs.MotionControl.DeviceManagerCLI;
 
-using Thorlabs.MotionControl.Kinesis.Model.OptionsModel;
+using static Thorlabs.MotionControl.Kinesis.Model.OptionsModel;
 
 
 namespace Thorlabs.MotionControl.Kinesis.ViewModels

@@ -42,7 +42,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
             // This sets the shared default for loading device settings, taken from the app option
             // at construction. GetSettingsStartupMode also considers the override.
             DeviceConfiguration.ApplicationSettingsLoadOption = _appConfig.UseDeviceOptionsAtStart ? DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings : 
-                                                                                                 DeviceConfiguration.DeviceSettingsUseOptionType.UseDefaultSettings;
+                                                                                                 DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings;
         }
 
         public abstract SequenceCollectionViewModel SequenceCollection { get; }
@@ -87,7 +87,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
         {
             if (!OverrideStartupSettings && !_appConfig.UseDeviceOptionsAtStart)
             {
-                return DeviceConfiguration.DeviceSettingsUseOptionType.UseDefaultSettings;
+                return DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings;
             }
             return DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings;
         }

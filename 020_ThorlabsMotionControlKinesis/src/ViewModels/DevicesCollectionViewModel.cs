@@ -12,6 +12,9 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
     using Tools.Common;
     using Tools.Logging;
     using Tools.WPF.UI.ViewModels;
+    using MultipleSelectableItemViewModel = DeviceManagerUI.ViewModels.MultipleSelectableItemViewModel;
+    using SelectableCollectionViewModel = DeviceManagerUI.ViewModels.SelectableCollectionViewModel;
+    using SingleSelectableItemViewModel = DeviceManagerUI.ViewModels.SingleSelectableItemViewModel;
     using DeviceManagerUI.Views;
     using Joystick.Model;
     using System;
@@ -888,7 +891,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
         {
             _deviceConnectViewModel?.UpdateManualDeviceEntries();
 
-            var changes = DeviceManagerCLI.DeviceManagerCLI.CheckForConnectionChanges();
+            var changes = DeviceManagerCLI.CheckForConnectionChanges();
 
             if (changes.Count > 0)
             {
@@ -1041,7 +1044,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                         var existing = _deviceDisconnectViewModel.SelectableItems.FirstOrDefault(item => item.Device.SerialNo == device) as MultipleSelectableItemViewModel;
                         if (existing != null)
                         {
-                            var existingChannels = existing.Children.Select(item => item.Device.Channel).ToList();
+                            var existingChannels = existing.SelectableItems.Select(item => item.Device.Channel).ToList();
 
                             // This offers the channel numbers from 1 up to the device maximum that
                             // are not already loaded.
@@ -1130,7 +1133,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                     var multiItem = item as MultipleSelectableItemViewModel;
                     if (multiItem != null)
                     {
-                        foreach (var child in multiItem.Children)
+                        foreach (var child in multiItem.SelectableItems)
                         {
                             child.DeviceViewModel.ExtendedDescription = statusDetailsDict.ContainsKey(child.Device) ? statusDetailsDict[child.Device].StageName : "";
                         }
@@ -1991,14 +1994,14 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
 
         #region Update track
 
-        private void OnDeviceConnectViewModelSerialNumbersUpdated(SelectableCollectionViewModel.SerialNumbersUpdatedEventArgs eventArgs)
+        private void OnDeviceConnectViewModelSerialNumbersUpdated(object sender, SelectableCollectionViewModel.SerialNumbersUpdatedEventArgs eventArgs)
         {
             // This passes the serial numbers that can currently be loaded on to the devices
             // collection.
             _devicesCollection?.UpdateLoadableSerialNos(eventArgs.SerialNos);
         }
 
-        private void OnDeviceDisconnectViewModelSerialNumbersUpdated(SelectableCollectionViewModel.SerialNumbersUpdatedEventArgs eventArgs)
+        private void OnDeviceDisconnectViewModelSerialNumbersUpdated(object sender, SelectableCollectionViewModel.SerialNumbersUpdatedEventArgs eventArgs)
         {
             // This passes the serial numbers that can currently be unloaded on to the devices
             // collection.

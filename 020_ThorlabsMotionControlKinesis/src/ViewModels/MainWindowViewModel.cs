@@ -846,7 +846,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                                                  ? xmlDevice.DisplayFull
                                                        ? OptionsModel.DeviceOptionsItem.OpeningModes.OpenMaximized
                                                        : OptionsModel.DeviceOptionsItem.OpeningModes.OpenMinimized
-                                                 : OptionsModel.DeviceOptionsItem.OpeningModes.DontOpen;
+                                                 : OptionsModel.DeviceOptionsItem.OpeningModes.DoNotOpen;
 
                     deviceItem.GroupChannels = xmlDevice.GroupChannels;
                 }
@@ -891,7 +891,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                     
                     if (xmlDevice != null)
                     {
-                        xmlDevice.Load = settingsOption.Value.OpeningMode != OptionsModel.DeviceOptionsItem.OpeningModes.DontOpen;
+                        xmlDevice.Load = settingsOption.Value.OpeningMode != OptionsModel.DeviceOptionsItem.OpeningModes.DoNotOpen;
                         xmlDevice.DisplayFull = settingsOption.Value.OpeningMode == OptionsModel.DeviceOptionsItem.OpeningModes.OpenMaximized;
                         xmlDevice.GroupChannels = settingsOption.Value.GroupChannels;
                     }
@@ -1000,7 +1000,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                 // use default settings.
                 DeviceConfiguration.ApplicationSettingsLoadOption = _appConfig.UseDeviceOptionsAtStart
                     ? DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings
-                    : DeviceConfiguration.DeviceSettingsUseOptionType.UseDefaultSettings;
+                    : DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings;
             }
         }
 

@@ -217,7 +217,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
                         // One jog step happens straight away on press, then continuous jogging
                         // starts in the same direction; release stops it.
                         JogBack();
-                        _laserDiodeModel.StartJogging(LaserDiodeJogBySettings.LaserDiodeJogDirection.Backwards);
+                        _laserDiodeModel.StartJogging(LaserDiodeJogBySettings.LaserDiodeJogDirection.Reverse);
                     }
                     else
                     {
@@ -249,7 +249,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
                         // Same press and release rule as the reverse button, in the forward
                         // direction.
                         JogForward();
-                        _laserDiodeModel.StartJogging(LaserDiodeJogBySettings.LaserDiodeJogDirection.Forwards);
+                        _laserDiodeModel.StartJogging(LaserDiodeJogBySettings.LaserDiodeJogDirection.Forward);
                     }
                     else
                     {

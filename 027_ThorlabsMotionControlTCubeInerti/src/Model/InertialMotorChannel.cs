@@ -166,7 +166,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.Model
 
         public void JogBack()
         {
-			_inertialMotor.Jog(_channel, InertialMotorJogDirection.Backward, null);
+			_inertialMotor.Jog(_channel, InertialMotorJogDirection.Reverse, null);
 		}
 
         public void JogForward()

@@ -290,7 +290,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
         {
             if ((CanMove || ReverseButtonPressed) && (CheckJogParamUpdates()))
             {
-                if (_jogParamsViewModel.JogMode == InertialMotorJogMode.StepMode)
+                if (_jogParamsViewModel.JogMode == InertialMotorJogMode.Stepped)
                 {
                     _channel.JogBack();
                 }
@@ -300,7 +300,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
         {
             if ((CanMove || ForwardButtonPressed) && (CheckJogParamUpdates()))
             {
-                if (_jogParamsViewModel.JogMode == InertialMotorJogMode.StepMode)
+                if (_jogParamsViewModel.JogMode == InertialMotorJogMode.Stepped)
                 {
                     _channel.JogForward();
                 }

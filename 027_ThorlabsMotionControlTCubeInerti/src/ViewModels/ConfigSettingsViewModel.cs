@@ -39,7 +39,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
         {
             var newPages = new List<InertialMotorSettingsPages>();
 
-            for (var c = InertialMotorStatus.MotorChannels.MotorChannel1; c <= InertialMotorStatus.MotorChannels.MotorChannel4; c++)
+            for (var c = InertialMotorStatus.MotorChannels.Channel1; c <= InertialMotorStatus.MotorChannels.Channel4; c++)
             {
                 var pages = new InertialMotorSettingsPages(c.GetStringValue(),
                     new List<SettingsBaseViewModel<IInertialMotorDeviceSettings>>

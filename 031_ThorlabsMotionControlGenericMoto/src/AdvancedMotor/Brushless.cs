@@ -7,6 +7,7 @@ using Thorlabs.MotionControl.Tools.Common;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
 {
+    using Thorlabs.MotionControl.GenericMotorCLI.Settings;
     /// <summary>
     /// Settings for a brushless motor device; each section property wraps the brushless-specific
     /// internal collection held by the base class.

@@ -7,6 +7,7 @@ using Thorlabs.MotionControl.PrivateInternal.Motor;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
 {
+    using Thorlabs.MotionControl.GenericMotorCLI.Settings;
     /// <summary>
     /// Settings for brushless tuned motors. Each section property builds a new wrapper on every
     /// read, so two reads of the same property give different objects over the same internal data.
@@ -30,7 +31,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             {
                 if (_internal == null)
                 {
-                    _internal = ((DeviceSettings)this)._internal as BrushlessTunedMotorSettingsCollection;
+                    _internal = base._internal as BrushlessTunedMotorSettingsCollection;
                 }
                 return _internal;
             }

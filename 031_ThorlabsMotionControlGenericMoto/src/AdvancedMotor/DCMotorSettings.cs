@@ -7,6 +7,7 @@ using Thorlabs.MotionControl.PrivateInternal.Motor;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
 {
+    using Thorlabs.MotionControl.GenericMotorCLI.Settings;
     /// <summary>
     /// Settings for DC motors. Section properties build a new wrapper over the internal collection
     /// on every read.
@@ -29,7 +30,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             {
                 if (_internal == null)
                 {
-                    _internal = ((DeviceSettings)this)._internal as DCMotorSettingsCollection;
+                    _internal = base._internal as DCMotorSettingsCollection;
                 }
                 return _internal;
             }

@@ -31,8 +31,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         public JogExtActor(IGenericDeviceCLI device)
             : base(device, "Jog the Motor using the supplied parameters.")
         {
-            AddDeviceSettingsID(DeviceSettingsSectionIDs.CommonID);
-            AddDeviceSettingsID(DeviceSettingsSectionIDs.AdvancedMotorID);
+            AddDeviceSettingsID(DeviceSettingsSectionIDs.PhysicalSettings);
+            AddDeviceSettingsID(DeviceSettingsSectionIDs.RotationSettings);
 
 
             _setStepSizeFunction = new SetStepSizeFunction(device, "Step Size", "The size of the jog step to be performed");

@@ -32,11 +32,11 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
     
 
         public MoveContinuousActor(IGenericDeviceCLI device) :
-            base(device, "Move the Motor in a continuous motion.", FunctionActorTypes.Interruptable)
+            base(device, "Move the Motor in a continuous motion.", FunctionActorTypes.DeviceCmd)
         {
 
-            AddDeviceSettingsID(DeviceSettingsSectionIDs.Calibration);
-            AddDeviceSettingsID(DeviceSettingsSectionIDs.Movement);
+            AddDeviceSettingsID(DeviceSettingsSectionIDs.PhysicalSettings);
+            AddDeviceSettingsID(DeviceSettingsSectionIDs.RotationSettings);
 
             // Starts disabled; it is enabled only once the rotation settings show a non-linear
             // rotation mode.

@@ -128,8 +128,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         {
             Description = "Move the Motor in a continuous motion.";
 
-            AddDeviceSettingsID(DeviceSettingsSectionIDs.CommonID);
-            AddDeviceSettingsID(DeviceSettingsSectionIDs.AdvancedMotorID);
+            AddDeviceSettingsID(DeviceSettingsSectionIDs.PhysicalSettings);
+            AddDeviceSettingsID(DeviceSettingsSectionIDs.RotationSettings);
 
 
             // Starts disabled; only UpdateSettings can turn it on when the rotation settings allow

@@ -33,8 +33,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
 
            // The Calibration and Movement sections are the only ones whose changes reach
            // UpdateSettings for the step-size editor.
-           AddDeviceSettingsID(DeviceSettingsSectionIDs.Calibration);
-           AddDeviceSettingsID(DeviceSettingsSectionIDs.Movement);
+           AddDeviceSettingsID(DeviceSettingsSectionIDs.PhysicalSettings);
+           AddDeviceSettingsID(DeviceSettingsSectionIDs.RotationSettings);
 
             // Kept in a field so that UpdateSettings can push new stage limits to this editor.
             _setStepSizeFunction = new SetStepSizeFunction(device,

@@ -34,8 +34,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         public MoveToExtActor(IGenericDeviceCLI device)
             : base(device, "Move the Motor to the specified position.")
         {
-            AddDeviceSettingsID(DeviceSettingsSectionIDs.MOTORSettings);
-            AddDeviceSettingsID(DeviceSettingsSectionIDs.GenericAdvInertiaMotorSettings);
+            AddDeviceSettingsID(DeviceSettingsSectionIDs.PhysicalSettings);
+            AddDeviceSettingsID(DeviceSettingsSectionIDs.RotationSettings);
 
             // The four definitions are added in this order: position, acceleration, maximum
             // velocity, restore flag. Position is the only one built with the device, and only
@@ -149,7 +149,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                 // PostStepInvoke restores them.
                 return 0;
             }
-            EventLogManager.DefaultLogger.RecordDiagnostic(ErrorCode.ServiceMessage_Device_Invalid, "Invalid Device");
+            EventLogManager.DefaultLogger.RecordDiagnostic(EventLogger.LogFilterID.Warning, "Invalid Device");
             return 0;
         }
 
@@ -183,7 +183,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                     return false;
                 }
             }
-            EventLogManager.DefaultLogger.RecordDiagnostic(ErrorCode.ServiceMessage_Device_Invalid, "Invalid Device");
+            EventLogManager.DefaultLogger.RecordDiagnostic(EventLogger.LogFilterID.Warning, "Invalid Device");
             return false;
         }
 

@@ -306,7 +306,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         { get { return "This function will set the PID parameters."; } }
 
         public SetDCServoParamsActor(IGenericDeviceCLI device)
-            : base(device, "Set PID Parameters.", FunctionActorTypes.Set)
+            : base(device, "Set PID Parameters.", FunctionActorTypes.DeviceCmd)
         {
             _setDerivativeFunction = new SetDerivativeFunction("Derivative", "The derivative component of the PID settings");
             _setIntegralFunction = new SetIntegralFunction("Integral", "The integral component of the PID settings");

@@ -177,9 +177,9 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         /// Listens to common and jog settings so the limits and defaults follow the device.
         /// </summary>
         public SetJogParamsActor(IGenericDeviceCLI device)
-            : base(device, "Set the Jog Parameters for subsequent Jog commands.", FunctionActorTypes.FunctionParameter)
+            : base(device, "Set the Jog Parameters for subsequent Jog commands.", FunctionActorTypes.DeviceCmd)
         {
-            this.AddDeviceSettingsID(DeviceSettingsSectionIDs.CommonDeviceSettings);
+            this.AddDeviceSettingsID(DeviceSettingsSectionIDs.PhysicalSettings);
             this.AddDeviceSettingsID(DeviceSettingsSectionIDs.JogSettings);
             _setStepSizeFunction = new SetStepSizeFunction(device, "Step Size", "The size of step to be performed");
             _setMaxVelocityFunction = new SetMaxVelocityFunction("Maximum Velocity", "The Maximum Velocity for the jog");
@@ -240,7 +240,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             {
                 // Reached when the device is not an advanced motor or the parameters are of the
                 // wrong type.
-                EventLogManager.DefaultLogger.RecordDiagnostic(Diagnostics.LegacyEvents.SequenceError, "Invalid Device");
+                EventLogManager.DefaultLogger.RecordDiagnostic(EventLogger.LogFilterID.Warning, "Invalid Device");
             }
             return false;
         }

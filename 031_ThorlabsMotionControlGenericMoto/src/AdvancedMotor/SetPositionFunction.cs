@@ -56,7 +56,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                     }
                 // In wrapping mode the limits span the whole int range of device units; without a
                 // GenericAdvancedMotorCLI the previous limits are kept.
-                case Thorlabs.MotionControl.GenericMotorCLI.Settings.RotationSettings.RotationModes.Wrapping:
+                case Thorlabs.MotionControl.GenericMotorCLI.Settings.RotationSettings.RotationModes.RotationalRange:
                     {
                         GenericAdvancedMotorCLI genericAdvancedMotorCLI = this._device as GenericAdvancedMotorCLI;
                         if (genericAdvancedMotorCLI == null)
@@ -70,7 +70,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                         base.MaxValue = base.FromMM(num3);
                         break;
                     }
-                case Thorlabs.MotionControl.GenericMotorCLI.Settings.RotationSettings.RotationModes.Unlimited:
+                case Thorlabs.MotionControl.GenericMotorCLI.Settings.RotationSettings.RotationModes.RotationalUnlimited:
                     {
                         PhysicalSettings physicalSettings = motorSettings.Physical;
                         base.MinValue = base.FromMM(physicalSettings.MinPosUnit);

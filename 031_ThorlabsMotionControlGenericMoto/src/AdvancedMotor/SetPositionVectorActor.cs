@@ -8,7 +8,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
     /// <summary>
     /// Tick box that picks whether channel 1, 2 or 3 takes part in a position vector move.
     /// </summary>
-    public class UseChannelVectorFunction : FunctionParameterBoolDefinition<ISetPositionVectorFunction>
+    public partial class UseChannelVectorFunction : FunctionParameterBoolDefinition<ISetPositionVectorFunction>
     {
         private short _channel;
 
@@ -132,7 +132,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                 // The limits come from converting the int extremes to real units, so the range
                 // follows the device unit scale; when the device is not a GenericAdvancedMotorCLI
                 // the previous limits stay.
-                case (RotationSettings.RotationModes.Unlimited):
+                case (RotationSettings.RotationModes.RotationalUnlimited):
                     GenericAdvancedMotorCLI advanceMotor = _device as GenericAdvancedMotorCLI;
 
                     if (advanceMotor != null)

@@ -55,7 +55,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                     MaxValue = FromMM(physicalSettings.MaxPosUnit);
                     break;
 
-                case RotationSettings.RotationModes.ContinuousRotation:
+                case RotationSettings.RotationModes.RotationalUnlimited:
                     // If the device is not an advanced motor, the limits keep their previous
                     // values.
                     GenericAdvancedMotorCLI advMotor = _device as GenericAdvancedMotorCLI;
@@ -69,7 +69,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
 
                 // A mapped rotation step is capped at 360, so a single step never exceeds one
                 // turn.
-                case RotationSettings.RotationModes.MappedRotation:
+                case RotationSettings.RotationModes.RotationalRange:
                     MinValue = FromMM(physicalSettings.MinPosUnit);
                     MaxValue = FromMM(Math.Min(physicalSettings.MaxPosUnit, apt_motor_mapped_rev_per_step));
                     break;

@@ -46,8 +46,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
 
         public StopMoveActor(IGenericDeviceCLI device) : base(device, "Stop a Move Continuous command.")
         {
-            this.AddDeviceSettingsID(DeviceSettingsSectionIDs.DeviceSettings);
-            this.AddDeviceSettingsID(DeviceSettingsSectionIDs.GenericAdvMotorSettings);
+            this.AddDeviceSettingsID(DeviceSettingsSectionIDs.PhysicalSettings);
+            this.AddDeviceSettingsID(DeviceSettingsSectionIDs.RotationSettings);
             // Disabled until settings show a rotation mode other than LinearRange.
             Enabled = false;
         }

@@ -33,8 +33,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             : base((IGenericCoreDeviceCLI)device, "Move the Motors to the specified positions synchronously.")
         {
             _activeChannels = 0;
-            this.AddDeviceSettingsID(DeviceSettingsSectionIDs.Advanced_MotorDefaultsSettingsID);
-            this.AddDeviceSettingsID(DeviceSettingsSectionIDs.MotorJoystickSettingsID);
+            this.AddDeviceSettingsID(DeviceSettingsSectionIDs.PhysicalSettings);
+            this.AddDeviceSettingsID(DeviceSettingsSectionIDs.RotationSettings);
 
             // Each position function is bound to its own channel. The number passed in is the same
             // channel number used by the indexer.
@@ -83,7 +83,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                 // Stops only the channels in the mask from the last Invoke. Before any Invoke the
                 // mask is 0.
                 adMoveDevice.Stop((uint)_activeChannels);
-                UInt64 stopID = NewUniqueID();
+                UInt64 stopID = (UInt64)NewUniqueID();
                 _stopID = stopID;
                 callback(stopID);
                 // Returns a new ID rather than the move's command ID, so the caller can tell the

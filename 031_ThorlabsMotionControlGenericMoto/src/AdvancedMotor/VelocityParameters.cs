@@ -139,10 +139,10 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         }
 
         public SetVelocityParamsActor(IGenericDeviceCLI device)
-            : base(device, "Set the Velocity for subsequent Move commands.", FunctionActorTypes.Composite)
+            : base(device, "Set the Velocity for subsequent Move commands.", FunctionActorTypes.DeviceCmd)
         {
-            AddDeviceSettingsID(DeviceSettingsSectionIDs.CommonID);
-            AddDeviceSettingsID(DeviceSettingsSectionIDs.AdvancedMotorID);
+            AddDeviceSettingsID(DeviceSettingsSectionIDs.PhysicalSettings);
+            AddDeviceSettingsID(DeviceSettingsSectionIDs.RotationSettings);
 
             _setMaxVelocityFunction = new SetMaxVelocityFunction("Maximum Velocity", "The Maximum Velocity for the move");
             _setAccelerationFunction = new SetAccelerationFunction("Acceleration", "The Acceleration for the move");

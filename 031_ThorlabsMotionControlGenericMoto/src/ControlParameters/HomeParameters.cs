@@ -2,6 +2,7 @@ using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
 {
+    using GenericMotorCLI = Thorlabs.MotionControl.GenericMotorCLI;
     /// <summary>
     /// Base home parameters.
     /// </summary>
@@ -47,7 +48,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
     /// <summary>
     /// Home parameters that use device units.
     /// </summary>
-    public class HomeParameters_DeviceUnit : HomeParametersBase
+    public partial class HomeParameters_DeviceUnit : HomeParametersBase
     {
         private int _velocity; // Device Units (microsteps/s)
         private int _offsetDistance; // Device Units (microsteps)

@@ -4,7 +4,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
     /// Jog parameters for devices measured in real world units.
     /// Jog parameters consist of jog velocity parameters, the step size and the jog mode.
     /// </summary>
-    public class JogParameters : JogParametersBase
+    public partial class JogParameters : JogParametersBase
     {
         private VelocityParameters _velocityParams;
         private decimal _stepSize; // Real world units (mm)

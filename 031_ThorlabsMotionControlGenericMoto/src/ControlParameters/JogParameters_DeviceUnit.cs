@@ -3,7 +3,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
     /// <summary>
     /// Jog step and velocities in device units, for sending to the device.
     /// </summary>
-    public class JogParameters_DeviceUnit : JogParametersBase
+    public partial class JogParameters_DeviceUnit : JogParametersBase
     {
         private int _stepSize;
         private VelocityParameters_DeviceUnit _velocityParameters;

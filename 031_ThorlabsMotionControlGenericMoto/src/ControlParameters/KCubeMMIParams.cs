@@ -86,7 +86,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
     /// The KCubeMMIParams_DeviceUnit object is used when reading or setting the parameter settings associated with the MMI 
     /// settings of a dedicated KCube stepper motor controller.
     /// </summary>
-    public class KCubeMMIParams_DeviceUnit : KCubeMMIParamsBase
+    public partial class KCubeMMIParams_DeviceUnit : KCubeMMIParamsBase
     {
         #region Fields
 

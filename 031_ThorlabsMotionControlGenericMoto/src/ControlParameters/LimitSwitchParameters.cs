@@ -2,6 +2,7 @@ using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
 {
+    using GenericMotorCLI = Thorlabs.MotionControl.GenericMotorCLI;
     /// <summary>
     /// Limit switch parameters base class.
     /// </summary>
@@ -58,7 +59,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
     /// <summary>
     /// Limit switch parameters for devices measured in device units.
     /// </summary>
-    public class LimitSwitchParameters_DeviceUnit : LimitSwitchParametersBase
+    public partial class LimitSwitchParameters_DeviceUnit : LimitSwitchParametersBase
     {
         private int _anticlockwisePosition;
         private int _clockwisePosition;

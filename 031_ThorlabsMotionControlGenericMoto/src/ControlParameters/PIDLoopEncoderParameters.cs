@@ -1,6 +1,7 @@
 using System;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.GenericMotor;
+using MOT_PID_LoopMode = Thorlabs.MotionControl.PrivateInternal.Motor.PIDLoopEncoderSettings.MOT_PID_LoopMode;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
 {

@@ -1,5 +1,6 @@
 namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
 {
+    using GenericMotorCLI = Thorlabs.MotionControl.GenericMotorCLI;
     /// <summary>
     /// Class contains the parameters associate with an attached stage or motor. In the case where
     /// stage unique parameters are not know this class should use the Device units.

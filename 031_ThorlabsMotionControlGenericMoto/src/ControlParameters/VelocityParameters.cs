@@ -2,6 +2,7 @@ using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
 {
+    using GenericMotorCLI = Thorlabs.MotionControl.GenericMotorCLI;
     /// <summary>
     /// Velocity parameters for devices measured in real world units.
     /// Velocity parameters consist of the minimum velocity, maximum velocity and the acceleration.

@@ -3,7 +3,7 @@ using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor
 {   
-    public abstract class GenericKCubeMotorCLI : GenericAdvancedMotorCLI, IKCubeMotor, ILockableDeviceCLI
+    public abstract partial class GenericKCubeMotorCLI : GenericAdvancedMotorCLI, IKCubeMotor, ILockableDeviceCLI
     {
         protected GenericKCubeMotorCLI() { }
 

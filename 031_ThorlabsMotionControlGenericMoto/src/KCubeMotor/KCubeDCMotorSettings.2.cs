@@ -7,6 +7,7 @@ using Thorlabs.MotionControl.Tools.Logging;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor
 {
+    using Thorlabs.MotionControl.GenericMotorCLI.Settings;
     /// <summary>
     /// Exposes the settings sections of the brushless controller; every section property wraps the
     /// internal collection when it is read.
@@ -31,7 +32,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor
             {
                 if(_internal is null)
                 {
-                    _internal = ((DeviceSettings)this)._internal as KCubeBrushlessMotorSettingsCollection;
+                    _internal = base._internal as KCubeBrushlessMotorSettingsCollection;
                 }
                 return _internal;
             }

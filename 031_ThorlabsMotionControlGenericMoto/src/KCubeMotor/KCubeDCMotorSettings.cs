@@ -5,6 +5,7 @@ using Thorlabs.MotionControl.PrivateInternal.Motor;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor
 {
+    using Thorlabs.MotionControl.GenericMotorCLI.Settings;
     /// <summary>
     /// Settings wrapper for a KCube DC servo controller, adding the motor physical and DC servo
     /// sections on top of the shared KCube motor settings.

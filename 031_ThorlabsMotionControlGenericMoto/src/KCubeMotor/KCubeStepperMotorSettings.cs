@@ -5,6 +5,7 @@ using Thorlabs.MotionControl.PrivateInternal.Motor;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor
 {
+    using Thorlabs.MotionControl.GenericMotorCLI.Settings;
     /// <summary>
     /// A collection of Mid-Range KCube Motor Cli Settings
     /// </summary>

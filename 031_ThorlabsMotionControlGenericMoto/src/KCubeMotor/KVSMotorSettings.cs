@@ -6,6 +6,7 @@ using Thorlabs.MotionControl.PrivateInternal.Motor;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor
 {
+    using Thorlabs.MotionControl.GenericMotorCLI.Settings;
     /// <summary>
     /// A collection of KVS Motor Cli Settings
     /// </summary>

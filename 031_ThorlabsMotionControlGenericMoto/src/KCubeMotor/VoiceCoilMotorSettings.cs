@@ -5,6 +5,7 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor
 {
+    using Thorlabs.MotionControl.GenericMotorCLI.Settings;
     /// <summary>
     /// A collection of Voice Coil Motor Cli Settings
     /// </summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using DeviceSettingsSectionBase = Thorlabs.MotionControl.DeviceManagerCLI.DeviceSettingsSectionBase;
 using Thorlabs.MotionControl.GenericMotorCLI.ControlParameters;
 using Thorlabs.MotionControl.PrivateInternal;
 using Thorlabs.MotionControl.PrivateInternal.Internal;
@@ -41,7 +42,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         /// </summary>
         public AnalogInputMode InputMode
         {
-            get { return _internal.InputMode; }
+            get { return (AnalogInputMode)_internal.InputMode; }
             // The cast relies on the public and internal input mode enums sharing underlying
             // values.
             set { _internal.InputMode = (PrivateInternal.Motor.AnalogIOConfigSettings.MOT_AnalogInputMode)value; }
@@ -102,7 +103,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         /// </summary>
         public MonitorOutputMode OutputMode
         {
-            get { return _internal.OutputMode; }
+            get { return (MonitorOutputMode)_internal.OutputMode; }
             // The cast relies on the public and internal output mode enums sharing underlying
             // values.
             set { _internal.OutputMode = (PrivateInternal.Motor.AnalogIOConfigSettings.MOT_MonitorOutputMode)value; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using DeviceSettingsSectionBase = Thorlabs.MotionControl.DeviceManagerCLI.DeviceSettingsSectionBase;
 using Thorlabs.MotionControl.PrivateInternal.Internal;
 using Thorlabs.MotionControl.PrivateInternal.Motor;
 using Thorlabs.MotionControl.PrivateInternal.Motor.Brushless;
@@ -162,7 +163,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         private Thorlabs.MotionControl.PrivateInternal.Motor.BrushlessPositionLoopSettingsArray _internal;
 
         public BrushlessPositionLoopSettingsArray(Thorlabs.MotionControl.PrivateInternal.Motor.BrushlessPositionLoopSettingsArray settings)
-            : base(SettingsUseType.RunTimeOnly)
+            : base(SettingsUseType.OnlyUseDeviceSettings)
         {
             _internal = settings;
 
@@ -390,7 +391,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         private Thorlabs.MotionControl.PrivateInternal.Motor.BrushlessCurrentLoopSettingsArray _internal;
 
         public BrushlessCurrentLoopSettingsArray(Thorlabs.MotionControl.PrivateInternal.Motor.BrushlessCurrentLoopSettingsArray settings)
-            : base(SettingsUseType.RunTimeOnly)
+            : base(SettingsUseType.OnlyUseDeviceSettings)
         {
             _internal = settings;
 

@@ -29,14 +29,14 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         #region Properties
         public TriggerInputEnable InputTrigger
         {
-            get { return this._internal.InputTrigger; }
-            set { this._internal.InputTrigger = value; }  
+            get { return (HardwareTriggeringSettings.TriggerInputEnable)this._internal.InputTrigger; }
+            set { this._internal.InputTrigger = (PrivateInternal.Motor.HardwareTriggeringSettings.TriggerInputEnable)value; }  
         }
 
         public TriggerOutputEnable OutputTrigger
         {
-            get { return this._internal.OutputTrigger; }
-            set { this._internal.OutputTrigger = value; }  
+            get { return (HardwareTriggeringSettings.TriggerOutputEnable)this._internal.OutputTrigger; }
+            set { this._internal.OutputTrigger = (PrivateInternal.Motor.HardwareTriggeringSettings.TriggerOutputEnable)value; }  
         }
 
         public Decimal MoveAbsolutePosition

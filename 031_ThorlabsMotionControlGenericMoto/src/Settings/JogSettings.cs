@@ -77,11 +77,11 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         {
             get
             {
-                return _internal.JogMode;
+                return (JogParametersBase.JogModes)_internal.JogMode;
             }
             set
             {
-                _internal.JogMode = value;
+                _internal.JogMode = (PrivateInternal.Motor.JogSettings.MOT_ExtJogModes)value;
             }
         }
 
@@ -157,11 +157,11 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
 		{
             get
             {
-                return _internal.JogStopMode;
+                return (JogParametersBase.StopModes)_internal.JogStopMode;
             }
 			set
 			{
-				_internal.JogStopMode = value;
+				_internal.JogStopMode = (PrivateInternal.Motor.JogSettings.MOT_StopModes)value;
 			}
 		}
 		

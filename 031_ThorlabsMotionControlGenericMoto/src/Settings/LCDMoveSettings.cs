@@ -38,8 +38,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
 
         public JogParametersBase.JogModes ControlMode
         {
-            get { return _internal.ControlMode; }
-            set { _internal.ControlMode = value; }
+            get { return (JogParametersBase.JogModes)_internal.ControlMode; }
+            set { _internal.ControlMode = (MotorSettings.MOT_ControlModes)value; }
         }
 
         /// <summary>
@@ -71,8 +71,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
 
         public JogParametersBase.StopModes JogStopMode
         {
-            get { return _internal.JogStopMode; }
-            set { _internal.JogStopMode = value; }
+            get { return (JogParametersBase.StopModes)_internal.JogStopMode; }
+            set { _internal.JogStopMode = (MotorSettings.MOT_StopModes)value; }
         }
 
         /// <summary>

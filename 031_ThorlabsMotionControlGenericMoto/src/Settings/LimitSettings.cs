@@ -93,7 +93,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         /// <value> The Clockwise Hard Limit.</value>
         public LimitSwitchAction CWHardLimit
         {
-            get { return _internal.CWHardLimit; }
+            get { return (LimitSettings.LimitSwitchAction)_internal.CWHardLimit; }
             // The setter converts through int into the internal switch-mode enum; this matches
             // only as long as the two enums keep the same numbers.
             set { _internal.CWHardLimit = (InternalMotor.LimitSettings.MOT_LimitSwitchModes)(int)value; }
@@ -111,7 +111,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         /// <value> The Counter-Clockwise Hard Limit.</value>
         public LimitSwitchAction CCWHardLimit
         {
-            get { return _internal.CCWHardLimit; }
+            get { return (LimitSettings.LimitSwitchAction)_internal.CCWHardLimit; }
             set { _internal.CCWHardLimit = (InternalMotor.LimitSettings.MOT_LimitSwitchModes)(int)value; }
         }
 
@@ -142,7 +142,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         /// <value> The software limits action.</value>
         public LimitSwitchAction SoftLimitMode
         {
-            get { return _internal.SoftLimitMode; }
+            get { return (LimitSettings.LimitSwitchAction)_internal.SoftLimitMode; }
             // SoftLimitMode uses the hard-limit action enum, but the setter converts through int
             // into the internal software-mode enum, so only values that mean something there are
             // useful.
@@ -155,8 +155,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         /// </summary>
         public LimitsSoftwareApproachPolicies LimitsSoftwareApproachPolicy
         {
-            get { return _internal.LimitsSoftwareApproachPolicy; }
-            set { _internal.LimitsSoftwareApproachPolicy = value; }
+            get { return (LimitSettings.LimitsSoftwareApproachPolicies)_internal.LimitsSoftwareApproachPolicy; }
+            set { _internal.LimitsSoftwareApproachPolicy = (InternalMotor.LimitSettings.MOT_LimitsSoftwareApproachPolicy)value; }
         }
 
         /// <summary> Gets the software limits mode string.</summary>

@@ -5,6 +5,8 @@ using Thorlabs.MotionControl.PrivateInternal.Settings;
 using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using DeviceConfiguration = Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+using DeviceSettingsManager = Thorlabs.MotionControl.DeviceManagerCLI.DeviceSettingsManager;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
 {

@@ -7,34 +7,6 @@ using Thorlabs.MotionControl.Tools.Common;
 namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
 {
     /// <summary>
-    /// The IMotorDeviceSettings interface describes the settings provided to a motor device
-    /// though the Settings system.
-    /// </summary>
-    public interface IMotorDeviceSettings
-    {
-        /// <summary>
-        /// Each section may be null when the current device settings do not contain it.
-        /// </summary>
-        EncoderSettings Encoder { get; }
-
-        HomeSettings Home { get; }
-
-        JogSettings Jog { get; }
-
-        ControlSettings Control { get; }
-
-        LimitSettings Limit { get; }
-
-        PhysicalSettings Physical { get; }
-
-        MiscSettings Misc { get; }
-
-        NonDeviceSettings NonDevice { get; }
-
-        DriveArraySettings MotorDriveSettingsArray { get; }
-    }
-
-    /// <summary>
     /// This class provides settings as exposed by the TLI c-api.
     /// </summary>
     public class MotorDeviceSettings : DeviceSettings, IMotorDeviceSettings
@@ -171,7 +143,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
             // General() is called with no null check, and the enum casts are unchecked, so
             // StageIDs values must match MOT_StageID.
             get { return (StageIDs) InternalBaseRef.General().StageID; }
-            set { InternalBaseRef.General().StageID = (PrivateInternal.Motor.MotorDeviceSettings.MOT_StageID) value; }
+            set { InternalBaseRef.General().StageID = (PrivateInternal.Motor.GeneralSettings.StageIDTypes) value; }
         }
 
         /// <summary>
@@ -191,7 +163,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         {
             // The same unchecked cast applies, so AxisIDs values must match MOT_AxisID.
             get { return (AxisIDs) InternalBaseRef.General().AxisID; }
-            set { InternalBaseRef.General().AxisID = (PrivateInternal.Motor.MotorDeviceSettings.MOT_AxisID) value; }
+            set { InternalBaseRef.General().AxisID = (PrivateInternal.Motor.GeneralSettings.AxisIDTypes) value; }
         }
 
         /// <summary>
@@ -279,7 +251,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
             {
                 // The General entry is always marked ReadOnly, whatever the sections' own use
                 // types are.
-                fullList.Add(new DeviceSettingsSectionItems("General", PropertyList(), DeviceSettingsSectionBase.SettingsUseType.ReadOnly));
+                fullList.Add(new DeviceSettingsSectionItems("General", PropertyList(), DeviceSettingsSectionBase.SettingsUseType.OnlyUseFileSettings));
                 // Home, Jog and the other sections are used without null checks, so valid settings
                 // that lack any of them make this throw; Encoder and NonDevice are left out.
                 fullList.Add(new DeviceSettingsSectionItems("Home Settings", Home.PropertyList(), Home.UseType));

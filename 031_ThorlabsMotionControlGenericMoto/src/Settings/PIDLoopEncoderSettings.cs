@@ -30,8 +30,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         {
             // The loop mode is given and taken as the public LoopModes type with no cast here, so
             // the underlying settings work in that type directly.
-            get { return _internal.LoopMode; }
-            set { _internal.LoopMode = value; }
+            get { return (PIDLoopEncoderParameters.LoopModes)_internal.LoopMode; }
+            set { _internal.LoopMode = (_Internal.MOT_PID_LoopMode)value; }
         }
 
         /// <summary>

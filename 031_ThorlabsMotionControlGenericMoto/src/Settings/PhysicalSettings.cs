@@ -55,11 +55,11 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         {
             get
             {
-                return _internal.TravelMode;
+                return (PhysicalSettings.TravelModes)_internal.TravelMode;
             }
             set
             {
-                _internal.TravelMode = value;
+                _internal.TravelMode = (PrivateInternal.Motor.PhysicalSettings.MOT_TravelModes)value;
             }
         }
 

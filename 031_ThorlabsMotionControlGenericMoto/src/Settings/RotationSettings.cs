@@ -79,7 +79,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
             // The getter casts the internal value to RotationDirections, while the setter hands
             // the enum to the internal object.
             get { return (RotationDirections)_internal.MovementDirection; }
-            set { _internal.MovementDirection = value; }
+            set { _internal.MovementDirection = (InternalMotor.RotationalSettings.MOT_MovementDirections)value; }
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
             // The mode decides how LimitsData checks positions: RotationalUnlimited accepts every
             // position, and RotationalRange accepts every encoder position.
             get { return (RotationModes)_internal.MovementMode; }
-            set { _internal.MovementMode = value; }
+            set { _internal.MovementMode = (InternalMotor.RotationalSettings.MOT_MovementModes)value; }
         }
 
         /// <summary>

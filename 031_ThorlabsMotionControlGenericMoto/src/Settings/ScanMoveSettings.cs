@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using DeviceSettingsSectionBase = Thorlabs.MotionControl.DeviceManagerCLI.DeviceSettingsSectionBase;
 using Thorlabs.MotionControl.GenericMotorCLI.ControlParameters;
 using Thorlabs.MotionControl.PrivateInternal;
 using Thorlabs.MotionControl.PrivateInternal.Internal;
@@ -88,7 +89,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         /// </summary>
         public ScanMovePattern ScanPattern
         {
-            get { return _internal.ScanPattern; }
+            get { return (ScanMovePattern)_internal.ScanPattern; }
             // The public enum is cast to the wrapped item's own enum type, so the two enums must
             // keep matching underlying values or the wrong pattern is stored.
             set { _internal.ScanPattern = (PrivateInternal.Motor.ScanMoveParamsSettingsItem.MOT_ScanMovePattern)value; }
@@ -99,7 +100,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         /// </summary>
         public ScanMoveTrigger TriggerMode
         {
-            get { return _internal.TriggerMode; }
+            get { return (ScanMoveTrigger)_internal.TriggerMode; }
             // Same cast rule as ScanPattern: both trigger enums must keep matching underlying
             // values.
             set { _internal.TriggerMode = (PrivateInternal.Motor.ScanMoveParamsSettingsItem.MOT_ScanMoveTrigger)value; }

@@ -27,8 +27,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         /// </summary>
         public TriggerInModeType TriggerInMode
         {
-            get { return _internal.TriggerInMode; }
-            set { _internal.TriggerInMode = value; }
+            get { return (TriggerInModeType)_internal.TriggerInMode; }
+            set { _internal.TriggerInMode = (MotorSettings.MOT_TriggerInputModes)value; }
         }
 
         public string TriggerInModeStr
@@ -38,8 +38,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
 
         public PolarityType TriggerInPolarity
         {
-            get { return _internal.TriggerInPolarity; }
-            set { _internal.TriggerInPolarity = value; }
+            get { return (PolarityType)_internal.TriggerInPolarity; }
+            set { _internal.TriggerInPolarity = (MotorSettings.MOT_TriggerPolarity)value; }
         }
 
         public string TriggerInPolarityStr
@@ -49,8 +49,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         
         public TriggerOutModeType TriggerOutMode
         {
-            get { return _internal.TriggerOutMode; }
-            set { _internal.TriggerOutMode = value; }
+            get { return (TriggerOutModeType)_internal.TriggerOutMode; }
+            set { _internal.TriggerOutMode = (MotorSettings.MOT_TriggerOutputModes)value; }
         }
 
         public string TriggerOutModeStr
@@ -60,8 +60,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
 
         public PolarityType TriggerOutPolarity
         {
-            get { return _internal.TriggerOutPolarity; }
-            set { _internal.TriggerOutPolarity = value; }
+            get { return (PolarityType)_internal.TriggerOutPolarity; }
+            set { _internal.TriggerOutPolarity = (MotorSettings.MOT_TriggerPolarity)value; }
         }
 
         public string TriggerOutPolarityStr
@@ -71,8 +71,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
 
         public InputSourceType InputSource
         {
-            get { return _internal.InputSource; }
-            set { _internal.InputSource = value; }
+            get { return (InputSourceType)_internal.InputSource; }
+            set { _internal.InputSource = (MotorSettings.MOT_TriggerInputSource)value; }
         }
 
         public decimal AbsoluteMovePosition

@@ -454,6 +454,10 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
                 return new DeviceReference((UInt16)DeviceTypeID, serialNoParts[0], short.Parse(serialNoParts[1]));
         }
 
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+
         internal static bool TestInternal()
         {
             return true;

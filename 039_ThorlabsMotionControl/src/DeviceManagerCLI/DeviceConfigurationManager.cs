@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Thorlabs.MotionControl.DeviceManagerCLI
 {
     /// <summary>
@@ -10,6 +13,43 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public string GetDeviceAlias(string deviceName, bool reload)
         {
             return PrivateInternal.Settings.DeviceConfigurationManager.Instance.GetDeviceConfiguration(deviceName)?.DeviceAlias;
+        }
+
+        public static void SetSettingsFolder(string settingsFolder)
+        {
+            PrivateInternal.Settings.DeviceConfigurationManager.SetSettingsFolder(settingsFolder);
+        }
+
+        /// <summary>
+        /// The configurations by name, of every device in the configuration file, or with allDevices
+        /// false of the devices configured in this run.
+        /// </summary>
+        public Dictionary<string, IDeviceConfiguration> GetEditableDeviceConfigurations(bool allDevices = true)
+        {
+            var manager = PrivateInternal.Settings.DeviceConfigurationManager.Instance;
+            return (allDevices ? manager.GetAllDeviceNames() : manager.GetKnownDeviceNames()).Distinct().ToDictionary(name => name, name => (IDeviceConfiguration)new EditableDeviceConfiguration(name));
+        }
+
+        public void SaveDeviceConfiguration()
+        {
+            PrivateInternal.Settings.DeviceConfigurationManager.Instance.SaveDeviceConfiguration();
+        }
+    }
+
+    /// <summary>
+    /// A device's configuration by name: the one in use when the device has been configured in this
+    /// run, otherwise the one stored in the configuration file.
+    /// </summary>
+    public class EditableDeviceConfiguration : DeviceConfiguration
+    {
+        public EditableDeviceConfiguration(string name)
+        {
+            Internal = PrivateInternal.Settings.DeviceConfigurationManager.Instance.GetDeviceConfiguration(name);
+            if (Internal == null)
+            {
+                Internal = new PrivateInternal.Settings.DeviceConfiguration(0);
+                Internal.LoadConfiguration(name, PrivateInternal.Settings.GeneralSettings.Instance);
+            }
         }
     }
 

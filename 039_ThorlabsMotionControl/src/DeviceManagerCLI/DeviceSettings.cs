@@ -19,6 +19,20 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         }
 
         /// <summary>
+        /// Settings held in a native block rather than an internal object: only the name is kept here.
+        /// </summary>
+        protected unsafe DeviceSettings(System.IntPtr ptr, sbyte* name)
+        {
+            _nativeSettings = ptr;
+            _nativeName = new string(name);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            _nativeSettings = System.IntPtr.Zero;
+        }
+
+        /// <summary>
         /// Until this is called _internal is null, and only IsSettingsValid and FullPropertyList
         /// cope with that.
         /// </summary>
@@ -79,7 +93,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
 
         public string Name
         {
-            get { return _internal.DeviceName; }
+            get { return (_internal == null) ? _nativeName : _internal.DeviceName; }
             set { _internal.DeviceName = value; }
         }
 
@@ -89,7 +103,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         /// </summary>
         public bool IsSettingsValid
         {
-            get { return (_internal == null) ? false : true; }
+            get { return (_internal == null) ? _nativeSettings != System.IntPtr.Zero : true; }
         }
 
         /// <summary>
@@ -126,6 +140,9 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         #region Private Members
 
         protected Thorlabs.MotionControl.PrivateInternal.Settings.DeviceSettings _internal;
+
+        private System.IntPtr _nativeSettings;
+        private string _nativeName;
 
         internal Thorlabs.MotionControl.PrivateInternal.Settings.DeviceSettings Internal
         {

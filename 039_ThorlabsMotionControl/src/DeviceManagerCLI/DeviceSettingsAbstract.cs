@@ -83,6 +83,12 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         {
             _settingsUseType = settingsUseType;
         }
+
+        /// <summary>Set the setting type from the wrapped section's own use type</summary>
+        protected DeviceSettingsSectionBase(Thorlabs.MotionControl.PrivateInternal.Internal.DeviceSettingsSectionBase.DeviceSettingsUseType settingsUseType)
+            : this((SettingsUseType)settingsUseType)
+        {
+        }
         #endregion
         #region Private Members
 

@@ -86,5 +86,10 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         {
             return GetBestStep(minimum, maximum, minSteps, false);
         }
+
+        public static decimal GetBestStep(decimal minimum, decimal maximum)
+        {
+            return GetBestStep(minimum, maximum, 100, false);
+        }
     }
 }

@@ -39,7 +39,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
             ((IDisposable)_nativePtr)?.Dispose();
         }
 
-        public override Dictionary<string, string> PropertyList()
+        public new Dictionary<string, string> PropertyList()
         {
             Dictionary<string, string> d = new Dictionary<string, string>();
 
@@ -51,7 +51,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
             return d;
         }
 
-        public override Dictionary<string, Dictionary<string, string>> FullPropertyList()
+        public new Dictionary<string, Dictionary<string, string>> FullPropertyList()
         {
             Dictionary<string, Dictionary<string, string>> d = new Dictionary<string, Dictionary<string, string>>();
 

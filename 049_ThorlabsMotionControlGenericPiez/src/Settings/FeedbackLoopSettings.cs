@@ -5,7 +5,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     /// <summary>
     /// Device snapshot for Feedback Loop Settings
     /// </summary>
-    public class FeedbackLoopSettings
+    public partial class FeedbackLoopSettings
     {
         /// <summary>
         /// Pointer reference to the feedback loop settings

@@ -13,7 +13,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
     /// Immutable snapshot of a status word, reading mode and reading; the copy constructor copies
     /// all three fields.
     /// </summary>
-    public class KCubeStrainGaugeStatus : IStrainGaugeStatus
+    public partial class KCubeStrainGaugeStatus : IStrainGaugeStatus
     {
         private uint _status;
 

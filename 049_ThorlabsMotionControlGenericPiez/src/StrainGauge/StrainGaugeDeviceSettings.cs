@@ -59,7 +59,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
             return this._nativePtr.Ptr();
         }
 
-        public override Dictionary<string, string> PropertyList()
+        public new Dictionary<string, string> PropertyList()
         {
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
             // Invalid settings yield an empty dictionary rather than an exception, so display code
@@ -71,7 +71,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
             return dictionary;
         }
 
-        public override Dictionary<string, Dictionary<string, string>> FullPropertyList()
+        public new Dictionary<string, Dictionary<string, string>> FullPropertyList()
         {
             Dictionary<string, Dictionary<string, string>> dictionary = new Dictionary<string, Dictionary<string, string>>();
             if (base.IsSettingsValid)

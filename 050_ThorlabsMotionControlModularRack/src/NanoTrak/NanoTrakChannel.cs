@@ -9,7 +9,7 @@ namespace Thorlabs.MotionControl.ModularRackCLI.NanoTrak
     /// A rack bay channel driving optical tracking; it reports its module kind as
     /// ModularRackNanoTrak.
     /// </summary>
-    public class NanoTrakChannel : ThorlabsGenericNanoTrakCLI, IGenericNanoTrak, IRackableDeviceCLI, IModularRackDevice
+    public partial class NanoTrakChannel : ThorlabsGenericNanoTrakCLI, IGenericNanoTrak, IRackableDeviceCLI, IModularRackDevice
     {
         #region Variables
 

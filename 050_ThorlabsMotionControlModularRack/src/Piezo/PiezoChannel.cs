@@ -8,7 +8,7 @@ namespace Thorlabs.MotionControl.ModularRackCLI.Piezo
     /// <summary>
     /// A rack bay channel driving a piezo module; it reports its module kind as ModularRackPiezo.
     /// </summary>
-    public class PiezoChannel : ThorlabsGenericPiezoCLI, IGenericPiezo, IRackableDeviceCLI, IModularRackDevice
+    public partial class PiezoChannel : ThorlabsGenericPiezoCLI, IGenericPiezo, IRackableDeviceCLI, IModularRackDevice
     {
         #region Variables
 

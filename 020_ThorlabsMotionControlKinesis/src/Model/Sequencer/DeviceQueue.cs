@@ -116,7 +116,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
                 {
                     // Throws if FunctionName has no actor in the collection.
                     var type = FunctionActors.GetFunctionActor(deviceAction.FunctionName).ActorType();
-                    if (type.HasFlag(FunctionActor.FunctionActorTypes.Action) ||
+                    if (type.HasFlag(FunctionActor.FunctionActorTypes.DeviceCmd) ||
                         type.HasFlag(FunctionActor.FunctionActorTypes.Wait))
                     {
                         return deviceAction;

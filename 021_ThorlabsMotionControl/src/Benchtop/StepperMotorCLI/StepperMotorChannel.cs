@@ -62,36 +62,36 @@ namespace Thorlabs.MotionControl.Benchtop.StepperMotorCLI
             this._functionActorCollection = new FunctionActorCollection();
 
             // Motor actor
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Motor, "Home", new HomeActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ActionGroup, "Home", new HomeActor(this));
 
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Motor, "MoveTo", "Move To", new MoveToActor(this));
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Motor, "MoveToAt", "Move To (At Velocity)", new MoveToExtActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ActionGroup, "MoveTo", "Move To", new MoveToActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ActionGroup, "MoveToAt", "Move To (At Velocity)", new MoveToExtActor(this));
 
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Motor, "MoveContinuous", "Move Continuous", new MoveContinuousActor(this));
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Motor, "MoveContinuousAt", "Move Continuous (At Velocity)", new MoveContinuousExtActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ActionGroup, "MoveContinuous", "Move Continuous", new MoveContinuousActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ActionGroup, "MoveContinuousAt", "Move Continuous (At Velocity)", new MoveContinuousExtActor(this));
 
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Motor, "MoveRelative", "Move Relative", new MoveRelativeActor(this));
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Motor, "MoveRelativeAt", "Move Relative (At Velocity)", new MoveRelativeExtActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ActionGroup, "MoveRelative", "Move Relative", new MoveRelativeActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ActionGroup, "MoveRelativeAt", "Move Relative (At Velocity)", new MoveRelativeExtActor(this));
 
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Motor, "Jog", new JogActor(this));
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Motor, "JogAt", "Jog (At Velocity)", new JogExtActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ActionGroup, "Jog", new JogActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ActionGroup, "JogAt", "Jog (At Velocity)", new JogExtActor(this));
             
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Settings, "SetVelocityParams", "Set Velocity Parameters", new SetVelocityParamsActor(this));
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Settings, "SetJogParams", "Set Jog Parameters", new SetJogParamsActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.SetParameterGroup, "SetVelocityParams", "Set Velocity Parameters", new SetVelocityParamsActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.SetParameterGroup, "SetJogParams", "Set Jog Parameters", new SetJogParamsActor(this));
 
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Motor, "Stop", new StopMoveActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ActionGroup, "Stop", new StopMoveActor(this));
 
             // Core functions actor
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Core, "Wait", new WaitActor(this));
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Core, "NameTag", "Define Name Tag", new NameTagActor(this));
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Core, "Repeat", new RepeatActor(this));
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.Core, "LogMessage", "Log Message", new LogOutputActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ControlGroup, "Wait", new WaitActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ControlGroup, "NameTag", "Define Name Tag", new NameTagActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ControlGroup, "Repeat", new RepeatActor(this));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.ControlGroup, "LogMessage", "Log Message", new LogOutputActor(this));
 
             // Hardware IO actor
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.HardwareIO, "DigitalOutput", "Set Digital Output", new DigitalOutputActor(this, this.MinDigitalOutputId, this.MaxDigitalOutputId));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.IOGroup, "DigitalOutput", "Set Digital Output", new DigitalOutputActor(this, this.MinDigitalOutputId, this.MaxDigitalOutputId));
             // The pulse actor uses the same id range as the plain output actor, so both accept
             // only output 1.
-            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.HardwareIO, "DigitalOutputPulse", "Digital Output Pulse", new DigitalOutput2Actor(this, this.MinDigitalOutputId, this.MaxDigitalOutputId));
+            this._functionActorCollection.SetFunctionActor(FunctionActorCollection.FunctionGroups.IOGroup, "DigitalOutputPulse", "Digital Output Pulse", new DigitalOutput2Actor(this, this.MinDigitalOutputId, this.MaxDigitalOutputId));
         }
         #endregion FunctionActor Methods
 

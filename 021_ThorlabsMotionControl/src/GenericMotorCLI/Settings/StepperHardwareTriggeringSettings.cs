@@ -94,12 +94,12 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         {
             get
             {
-                return _internal.TriggerEnable;
+                return (StepperHardwareTriggeringSettings.TriggerEnableMode)_internal.TriggerEnable;
             }
 
             set
             {
-                _internal.TriggerEnable = value;
+                _internal.TriggerEnable = (PrivateInternal.Motor.StepperMotorHardwareTriggeringSettings.TriggerEnableMode)value;
             }
         }
 
@@ -110,12 +110,12 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         {
             get
             {
-                return _internal.ActionMode;
+                return (StepperHardwareTriggeringSettings.TriggerActionMode)_internal.ActionMode;
             }
 
             set
             {
-                _internal.ActionMode = value;
+                _internal.ActionMode = (PrivateInternal.Motor.StepperMotorHardwareTriggeringSettings.TriggerActionMode)value;
             }
         }
 

@@ -459,7 +459,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Sequencer.ScanMove
         /// </summary>
         /// <param name="device">The device to which the actor applies.</param>
         public SetScanMoveParamsActor(IGenericDeviceCLI device) :
-            base(device, "Set the Jog Parameters for subsequent Jog commands.", FunctionActorTypes.Motor)
+            base(device, "Set the Jog Parameters for subsequent Jog commands.", FunctionActorTypes.DeviceCmd)
         {
             _setAccelerationArg = new SetAccelerationArg();
             _setAmplitudeArg = new SetAmplitudeArg();

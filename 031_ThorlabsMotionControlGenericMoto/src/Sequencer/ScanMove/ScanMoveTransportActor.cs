@@ -19,7 +19,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Sequencer.ScanMove
 
         protected abstract void InvokeTransportCommand(IScanMoveTransport scanMoveMotor);
 
-        public ScanMoveTransportActor(IGenericDeviceCLI device, string description) : base(device, description, FunctionActorTypes.FunctionSupportsScanMoveTransport) { }
+        public ScanMoveTransportActor(IGenericDeviceCLI device, string description) : base(device, description, FunctionActorTypes.DeviceCmd) { }
 
         public override FunctionParameters CreateParameter()
         {

@@ -101,6 +101,10 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
 
         }
 
+        public FunctionParameterValueDefinition() : this(string.Empty, string.Empty, null, 0M, 0M, 0M)
+        {
+        }
+
         /// <summary>
         /// These U overloads sit beside the base FunctionParameters overloads, which concrete
         /// classes must still implement.

@@ -54,7 +54,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             ILockableDeviceCLI ld = gd as ILockableDeviceCLI;
             if (ld == null)
             {
-                EventLogManager.DefaultLogger.RecordDiagnostic(EventLogLevel.Diagnostic_Initialization, "Invalid Device", null);
+                EventLogManager.DefaultLogger.RecordDiagnostic(EventLogger.LogFilterID.Warning, "Invalid Device", null);
                 return false;
             }
             sequenceLogger.LogDeviceEntry(gd.DeviceID, sequenceName);
@@ -138,7 +138,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             ILockableDeviceCLI ld = gd as ILockableDeviceCLI;
             if (ld == null)
             {
-                EventLogManager.DefaultLogger.RecordDiagnostic(EventLogLevel.Diagnostic_Initialization, "Invalid Device", null);
+                EventLogManager.DefaultLogger.RecordDiagnostic(EventLogger.LogFilterID.Warning, "Invalid Device", null);
                 return false;
             }
 

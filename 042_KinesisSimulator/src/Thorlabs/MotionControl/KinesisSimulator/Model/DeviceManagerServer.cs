@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
 using Thorlabs.MotionControl.KinesisSimulator.Model.Transport;
+using Thorlabs.MotionControl.KinesisSimulator.Model.Management;
 using Thorlabs.MotionControl.Tools.Logging;
 
 namespace Thorlabs.MotionControl.KinesisSimulator.Model

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using Thorlabs.MotionControl.GenericMotorUI.Models.Settings;
 
-namespace Thorlabs.MotionControl.KinesisSimulator.Model
+namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
 {
     /// <summary>
     /// Process-wide cache of the default settings file, loaded once on first access.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.GenericDeviceBase;
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.DeviceConstants;
+using static Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.GenericDeviceBase;
+using static Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.DeviceConstants;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericLaser;
 using MGMSG = Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.DeviceConstants;
 

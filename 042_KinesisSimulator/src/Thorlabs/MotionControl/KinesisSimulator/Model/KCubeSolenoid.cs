@@ -1,5 +1,5 @@
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.DeviceConstants;
+using static Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.DeviceConstants;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther;
 
 namespace Thorlabs.MotionControl.KinesisSimulator.Model

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using Thorlabs.MotionControl.GenericMotorUI.Models.Settings;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.DeviceConstants;
+using static Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.DeviceConstants;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors;
 using DeviceSettings = Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors.DeviceSettings;
 

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.GenericDeviceBase;
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.DeviceConstants;
+using static Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.GenericDeviceBase;
+using static Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.DeviceConstants;
 using MGMSG = Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.DeviceConstants;
 using Thorlabs.MotionControl.GenericMotorUI.Models.Settings;
 

@@ -1,6 +1,6 @@
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
 using static Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.DeviceConstants;
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.SimulationServer;
+using static Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.SimulationServer;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther;
 using Thorlabs.MotionControl.KinesisSimulator.Model.Transport;
 

@@ -1,4 +1,5 @@
 using System;
+using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
 using System.Linq;
 using Thorlabs.MotionControl.KinesisSimulator.Model;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;

@@ -4,6 +4,7 @@ namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels
     using System.Collections.ObjectModel;
     using System.Windows;
 
+    using Thorlabs.MotionControl.KinesisSimulator.Model;
     using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
     using Thorlabs.MotionControl.Tools.WPF;
 

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using Thorlabs.MotionControl.KinesisSimulator.Model;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
 using Thorlabs.MotionControl.KinesisSimulator.Model.Transport;
 using Thorlabs.MotionControl.KinesisSimulator.ViewModels.FactoryInterfaces;
@@ -124,7 +125,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.ViewModels
         }
     }
 
-    public interface IGenericDeviceViewModelOwner
+    public partial interface IGenericDeviceViewModelOwner
     {
         void ClearAllOutput();
         void EnableConnection(long deviceID);

@@ -11,6 +11,7 @@ namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels
 
     using Thorlabs.MotionControl.KinesisSimulator;
     using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
+    using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
     using ThorLabs.MotionControl.KinesisSimulator.ViewModels.FactoryInterfaces;
 
     using Thorlabs.MotionControl.Tools.WPF;

@@ -5,11 +5,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.ViewModels
     /// <summary>
     /// Connections are enabled and disabled per device by a long id.
     /// </summary>
-    public interface IGenericDeviceViewModelOwner
+    public partial interface IGenericDeviceViewModelOwner
     {
-        void EnableConnection(long deviceID);
-        void DisableConnection(long deviceID);
-        void ClearAllOutput();    
     }
 
     /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors;
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.ConstructionDefinition;
+using static Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.ConstructionDefinition;
 using Thorlabs.MotionControl.Tools.WPF;
 using Thorlabs.MotionControl.KinesisSimulator.Model.Transport;
 

@@ -4,7 +4,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Devices
     using System.Linq;
 
     using Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopBrushless;
-    using Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopPrecisionPiezo;
+    using static Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopPrecisionPiezo;
     using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
     using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors;
     using Thorlabs.MotionControl.GenericMotorUI.Models.Settings;

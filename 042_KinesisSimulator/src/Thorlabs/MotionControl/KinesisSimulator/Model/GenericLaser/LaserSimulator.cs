@@ -90,9 +90,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericLaser
             return true;
         }
 
-        protected abstract DeviceConstants.Getters UpdateStatus(bool initialUpdate);
+        protected abstract override DeviceConstants.Getters UpdateStatus(bool initialUpdate);
         protected abstract DeviceConstants.Getters GetUpdateStatusGetter();
-        protected abstract void OnUpdateTimer();
+        protected abstract override void OnUpdateTimer();
 
         public void UpdateStatus()
         {

@@ -4,17 +4,9 @@ using System.Linq;
 
 namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
 {
-    public interface ISimulatorCollection
+    public partial interface ISimulatorCollection
     {
         List<GenericDeviceBase> GetSimulations();
-        List<Int64> GetSimulationIDCollection();
-
-        bool StartSimulation(Int64 id);
-        bool StopSimulation(Int64 id);
-
-        event EventHandler<DeviceManager.DeviceCollectionChangedArgs>  DeviceCollectionChanged;
-
-        string GetDefinition(Int64 id);
     }
 
     /// <summary>

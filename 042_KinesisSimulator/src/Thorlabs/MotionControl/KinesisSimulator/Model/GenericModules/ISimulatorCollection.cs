@@ -7,7 +7,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
     /// <summary>
     /// Interface defining the base requirements of a device collection to be shown in the UI
     /// </summary>
-    public interface ISimulatorCollection
+    public partial interface ISimulatorCollection
     {
         /// <summary>
         /// Raised when the number/type/status, of the objects changes. e.g. on software connec/disconnect

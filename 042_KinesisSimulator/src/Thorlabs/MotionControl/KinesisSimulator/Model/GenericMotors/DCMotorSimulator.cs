@@ -2,7 +2,7 @@ using System;
 using Thorlabs.MotionControl.GenericMotorUI.Models;
 using Thorlabs.MotionControl.GenericMotorUI.Models.Settings;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.DeviceConstants;
+using static Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.DeviceConstants;
 using Thorlabs.MotionControl.Tools.Logging;
 
 namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors

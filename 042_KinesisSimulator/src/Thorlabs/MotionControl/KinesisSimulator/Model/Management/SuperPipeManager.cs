@@ -10,7 +10,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Management
     /// </summary>
     public abstract class SuperPipeManager : ITransportOwner, IDisposable
     {
-        private readonly MessageQueue _receivedQueue = new MessageQueue();
+        private readonly GenericModules.MessageQueue _receivedQueue = new GenericModules.MessageQueue();
         /// <summary>
         /// Static, so StartClient and both SendToClient overloads are serialised across every
         /// manager instance.

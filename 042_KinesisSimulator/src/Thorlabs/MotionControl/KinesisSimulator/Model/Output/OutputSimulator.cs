@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Threading;
 using Thorlabs.MotionControl.Tools.Logging;
 
-namespace Thorlabs.MotionControl.KinesisSimulator.Model.Output
+namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
 {
     /// <summary>
     /// Builds an int output as the sum of the target, a periodic drift and random noise, each

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using Thorlabs.MotionControl.Tools.Logging;
 
-namespace Thorlabs.MotionControl.KinesisSimulator.Model.Output
+namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
 {
     /// <summary>
     /// Produces one short output that steps toward a target at a rate chosen by how far away it is,

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Thorlabs.MotionControl.KinesisSimulator.Model.Transport;
 
-namespace Thorlabs.MotionControl.KinesisSimulator.Model.SimulatorManagement
+namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
 {
     /// <summary>
     /// Describes one simulated device that can be built; ordering compares device names ordinally.

@@ -1,5 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
-using Thorlabs.MotionControl.KinesisSimulator.Model.Output;
+using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
 using Thorlabs.MotionControl.Tools.Logging;
 
 namespace Thorlabs.MotionControl.KinesisSimulator.Model.Simulators

@@ -1,4 +1,4 @@
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.SimulationServer;
+using static Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.SimulationServer;
 
 
 namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport

@@ -1,6 +1,7 @@
-using ThorLabs.MotionControl.KinesisSimulator.ViewModels;
+using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
 using Thorlabs.MotionControl.KinesisSimulator.Model;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
+using Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopDCServo;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther;
 using Thorlabs.MotionControl.KinesisSimulator.Server;
@@ -9,7 +10,7 @@ namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
 {
     public class BenchtopDCServoViewModel : GenericDeviceViewModelN
     {
-        public BenchtopDCServoViewModel(BenchtopDCServo device)
+        public BenchtopDCServoViewModel(BenchtopDCServoBase device)
             : base(device)
         {
             MultiChannels.Add(new GenericMotorViewModel(device, 0x21, "Channel 1", device.ConstructionDefinition.Channels[0]));

@@ -1,4 +1,5 @@
 using Thorlabs.MotionControl.KinesisSimulator.Model;
+using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther;

@@ -1,10 +1,11 @@
 using Thorlabs.MotionControl.KinesisSimulator.Model;
+using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
 
 namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
 {
     public class KCubeInertialMotorViewModel : GenericDeviceViewModel1
     {
-        public KCubeInertialMotorViewModel(KCubeInertialMotor device)
+        public KCubeInertialMotorViewModel(KCubeInertialMotor_1Ch device)
             : base(device)
         {
             // Single inertial motor at 0x21; its four positions are picked through Channel.

@@ -1,4 +1,5 @@
 using Thorlabs.MotionControl.KinesisSimulator.Model;
+using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
 
 namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
 {

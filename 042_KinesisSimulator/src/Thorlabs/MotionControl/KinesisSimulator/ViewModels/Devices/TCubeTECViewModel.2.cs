@@ -1,4 +1,5 @@
 using Thorlabs.MotionControl.KinesisSimulator.Model;
+using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther;
 
 namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
 namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.FactoryInterfaces
 {

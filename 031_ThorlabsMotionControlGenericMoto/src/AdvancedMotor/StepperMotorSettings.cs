@@ -1,0 +1,14 @@
+using Thorlabs.MotionControl.GenericMotorCLI.Settings;
+
+namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
+{
+    /// <summary>
+    /// Settings for stepper motors; device specific settings derive from it.
+    /// </summary>
+    public class StepperMotorSettings : MotorDeviceSettings
+    {
+        protected StepperMotorSettings()
+            : base()
+        { }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor
+{
+    public interface IKCubeDCMotorDeviceSettings
+    {
+    }
+
+    public interface IKCubeBrushlessMotorDeviceSettings
+    {
+    }
+
+    public interface IKCubeStepperMotorDeviceSettings
+    {
+    }
+}

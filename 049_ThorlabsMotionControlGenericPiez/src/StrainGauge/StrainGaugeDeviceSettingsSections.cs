@@ -1,0 +1,63 @@
+using System;
+using System.Runtime.InteropServices;
+using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.GenericPiezo;
+using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
+
+namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
+{
+    /// <summary>
+    /// The settings every strain gauge reader has.
+    /// </summary>
+    public interface ICommonStrainGaugeDeviceSettings : ICommonPiezoDeviceSettings, IDisplayModeSettings, IAnalogOutputSettings
+    {
+    }
+
+    public interface IStrainGaugeDeviceSettings : ICommonStrainGaugeDeviceSettings
+    {
+    }
+
+    public unsafe partial class StrainGaugeDeviceSettings
+    {
+        /// <summary>
+        /// Settings named as the configuration names them; a new block holds the defaults.
+        /// </summary>
+        public static StrainGaugeDeviceSettings GetSettings(DeviceConfiguration deviceConfiguration)
+        {
+            return GetSettings(deviceConfiguration.DeviceSettingsName, deviceConfiguration.SerialNo, deviceConfiguration.DeviceTypeID);
+        }
+
+        public static StrainGaugeDeviceSettings GetSettings(string deviceName, string serialNo, uint deviceTypeID)
+        {
+            IntPtr name = Marshal.StringToHGlobalAnsi(deviceName);
+            try
+            {
+                return new StrainGaugeDeviceSettings(NativePiezo.OpenStrainGaugeSettings(0), (sbyte*)name);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(name);
+            }
+        }
+
+        private CStrainGaugeSettings* Block()
+        {
+            return NativePiezo.StrainGaugeSettings(*(long*)this.NativePtr());
+        }
+
+        public virtual DisplaySettings Display
+        {
+            get { return new DisplaySettings(&Block()->Display); }
+        }
+
+        public virtual DisplayModeSettings DisplayMode
+        {
+            get { return new DisplayModeSettings(&Block()->DisplayMode); }
+        }
+
+        public virtual AnalogOutputSettings AnalogOutput
+        {
+            get { return new AnalogOutputSettings(&Block()->AnalogOutput); }
+        }
+    }
+}

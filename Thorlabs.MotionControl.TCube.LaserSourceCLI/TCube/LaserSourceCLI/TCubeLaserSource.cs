@@ -1,0 +1,499 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
+
+namespace Thorlabs.MotionControl.TCube.LaserSourceCLI
+{
+    /// <summary>
+    /// The T-Cube laser source. Its power is set in mW; the laser reads the power set while it is
+    /// on.
+    /// </summary>
+    public unsafe class TCubeLaserSource : ThorlabsGenericCoreDeviceCLI, IGenericDeviceCLI
+    {
+        public const int DevicePrefix = 86;
+
+        /// <summary>The highest power in mW.</summary>
+        private const decimal MaxPower = 2.5M;
+
+        /// <summary>The wavelength in nm.</summary>
+        private const decimal Wavelength = 635M;
+
+        private const short Channel = 1;
+
+        private IntPtr _pController;
+        private readonly FunctionActorCollection _functionActorCollection = new FunctionActorCollection();
+        private Timer _pollingTimer;
+        private int _pollingDuration;
+        private bool _listenToStatus = true;
+        private LoggingCatagoryCLI _loggingMask;
+        private LoggingCatagoryCLI _outputDebugStringMask;
+        private DevParameters _devParams = new DevParameters();
+        private LaserSourceConfiguration _configuration;
+        private ThorlabsLaserSourceSettings _laserSourceDeviceSettings;
+
+        public event EventHandler<LaserSourceStatusEventArgs> StatusUpdate;
+
+        protected TCubeLaserSource(string serialNo)
+        {
+            SerialNo = serialNo;
+        }
+
+        public static List<int> SupportedDevices()
+        {
+            return new List<int> { DevicePrefix };
+        }
+
+        public static List<int> RegisterDevice()
+        {
+            List<int> list = SupportedDevices();
+            foreach (int devicePrefix in list)
+            {
+                DeviceFactory.RegisterDevice(devicePrefix, CreateDevice);
+            }
+            return list;
+        }
+
+        public static List<int> UnregisterDevice()
+        {
+            List<int> list = SupportedDevices();
+            foreach (int devicePrefix in list)
+            {
+                DeviceFactory.UnregisterDevice(devicePrefix);
+            }
+            return list;
+        }
+
+        public static IGenericCoreDeviceCLI CreateDevice(int devicePrefix, string serialNo)
+        {
+            return CreateTCubeLaserSource(serialNo);
+        }
+
+        public static TCubeLaserSource CreateTCubeLaserSource(string serialNo)
+        {
+            return new TCubeLaserSource(serialNo);
+        }
+
+        #region Configuration and settings
+
+        /// <summary>
+        /// Loads the configuration: device settings are read from the device, otherwise the
+        /// stored settings are sent to it.
+        /// </summary>
+        public LaserSourceConfiguration GetLaserSourceConfiguration(string serialNo, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            _configuration = new LaserSourceConfiguration(serialNo);
+            ThorlabsLaserSourceSettings settings = ThorlabsLaserSourceSettings.GetSettings(_configuration);
+            if (settings != null && settings.IsSettingsValid)
+            {
+                if (startupSettingsMode == DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings)
+                {
+                    _laserSourceDeviceSettings = settings;
+                    GetSettings(settings);
+                }
+                else
+                {
+                    SetSettings(settings, true, false);
+                }
+            }
+            return _configuration;
+        }
+
+        public ThorlabsLaserSourceSettings LaserSourceDeviceSettings
+        {
+            get { return _laserSourceDeviceSettings; }
+        }
+
+        public override bool IsSettingsKnown
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get { return _configuration != null && DeviceSettingsManager.Instance.IsDeviceSettingsKnown(_configuration.DeviceSettingsName); }
+        }
+
+        /// <summary>
+        /// Takes laser source settings; the input source and display go to the device when it is to be updated.
+        /// </summary>
+        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
+        {
+            ThorlabsLaserSourceSettings settings = deviceSettings as ThorlabsLaserSourceSettings;
+            if (settings == null || !settings.IsSettingsValid)
+            {
+                return;
+            }
+            _laserSourceDeviceSettings = settings;
+            if (updateDevice)
+            {
+                VerifyDevice(1);
+                NativeController.Set(Handle, "InputSource", Channel, (int)settings.InputSource.InputSource);
+                NativeController.Set(Handle, "DisplayIntensity", Channel, settings.DisplayIntensity.DisplayIntensity);
+                NativeController.Set(Handle, "DisplayMode", Channel, (int)settings.DisplayMode.DisplayMode);
+            }
+            if (persist)
+            {
+                PersistSettings();
+            }
+        }
+
+        /// <summary>
+        /// Reads what the device holds into the laser source settings.
+        /// </summary>
+        public void GetSettings(DeviceSettings deviceSettings)
+        {
+            ThorlabsLaserSourceSettings settings = deviceSettings as ThorlabsLaserSourceSettings;
+            if (settings == null || !settings.IsSettingsValid || !IsSettingsInitialized())
+            {
+                return;
+            }
+            settings.InputSource.InputSource = (InputSourceSettings.LaserSourceInputSourceFlags)NativeController.Get(Handle, "InputSource", Channel, (int)settings.InputSource.InputSource);
+            settings.DisplayIntensity.DisplayIntensity = NativeController.Get(Handle, "DisplayIntensity", Channel, settings.DisplayIntensity.DisplayIntensity);
+            settings.DisplayMode.DisplayMode = GetDisplayUnits();
+        }
+
+        #endregion
+
+        #region Laser
+
+        public void SetOn()
+        {
+            VerifyDevice(1);
+            NativeController.Enable(Handle, Channel, true);
+            RequestStatus();
+        }
+
+        public void SetOff()
+        {
+            VerifyDevice(1);
+            NativeController.Enable(Handle, Channel, false);
+            RequestStatus();
+        }
+
+        public void EnableDevice()
+        {
+            SetOn();
+        }
+
+        public void DisableDevice()
+        {
+            SetOff();
+        }
+
+        /// <summary>
+        /// A power outside 0 to the highest power is refused.
+        /// </summary>
+        public void SetPower(decimal power)
+        {
+            VerifyDevice(1);
+            if (power < 0M || power > GetLimits().MaxPower)
+            {
+                throw new DeviceParameterRangeException(SerialNo, "SetPower", "power", (double)power);
+            }
+            NativeController.Set(Handle, "Power", Channel, power);
+            RequestStatus();
+        }
+
+        public decimal GetSetPower()
+        {
+            VerifyDevice(1);
+            return NativeController.Get(Handle, "Power", Channel, 0M);
+        }
+
+        public LaserSourceLimits GetLimits()
+        {
+            VerifyDevice(1);
+            return new LaserSourceLimits(MaxPower);
+        }
+
+        public decimal GetWavelength()
+        {
+            VerifyDevice(1);
+            return Wavelength;
+        }
+
+        public decimal GetJogStepSize()
+        {
+            VerifyDevice(1);
+            return NativeController.Get(Handle, "JogStep", Channel, 0.1M);
+        }
+
+        public void SetJogStepSize(decimal stepSize)
+        {
+            VerifyDevice(1);
+            if (stepSize <= 0M || stepSize > MaxPower)
+            {
+                throw new DeviceParameterRangeException(SerialNo, "SetJogStepSize", "stepSize", (double)stepSize);
+            }
+            NativeController.Set(Handle, "JogStep", Channel, stepSize);
+        }
+
+        /// <summary>
+        /// Moves the power by the jog step, within 0 and the highest power.
+        /// </summary>
+        public void Jog(LaserSourceJogBySettings.LaserSourceJogDirection direction)
+        {
+            decimal step = direction == LaserSourceJogBySettings.LaserSourceJogDirection.Forward ? GetJogStepSize() : -GetJogStepSize();
+            SetPower(Math.Max(0M, Math.Min(MaxPower, GetSetPower() + step)));
+        }
+
+        public DisplayModeSettings.ControlDisplayModes GetDisplayUnits()
+        {
+            VerifyDevice(1);
+            return (DisplayModeSettings.ControlDisplayModes)NativeController.Get(Handle, "DisplayMode", Channel, (int)DisplayModeSettings.ControlDisplayModes.mW);
+        }
+
+        public void SetDisplayUnits(DisplayModeSettings.ControlDisplayModes mode)
+        {
+            VerifyDevice(1);
+            NativeController.Set(Handle, "DisplayMode", Channel, (int)mode);
+            RequestStatus();
+        }
+
+        #endregion
+
+        #region Status
+
+        /// <summary>
+        /// The status read from the device; while the laser is on it reads the power set.
+        /// </summary>
+        public LaserSourceStatus Status
+        {
+            get
+            {
+                VerifyDevice(1);
+                decimal power = GetSetPower();
+                return new LaserSourceStatus(GetStatusBits(), GetDisplayUnits(), 0M, NativeController.IsEnabled(Handle, Channel) ? power : 0M, power);
+            }
+        }
+
+        public uint GetStatusBits()
+        {
+            VerifyDevice(1);
+            uint bits = LaserSourceStatus.KeyEnabledBit | LaserSourceStatus.SafetyInterlockBit;
+            bits |= NativeController.IsEnabled(Handle, Channel) ? LaserSourceStatus.LaserEnabledBit : 0u;
+            return bits | LaserSourceStatus.ClosedLoopBit;
+        }
+
+        public void RequestStatus()
+        {
+            VerifyDevice(1);
+            if (_listenToStatus)
+            {
+                StatusUpdate?.Invoke(this, new LaserSourceStatusEventArgs(Status));
+            }
+        }
+
+        #endregion
+
+        #region Device
+
+        public override ThorlabsConnectionManager.CommsStatusType CommsStatus
+        {
+            get { return ThorlabsConnectionManager.CommsStatusType.OK; }
+        }
+
+        public override ThorlabsConnectionManager.DeviceTypes DeviceType
+        {
+            get { return ThorlabsConnectionManager.DeviceTypes.SingleDevice; }
+        }
+
+        /// <summary>
+        /// Connects the device and opens its controller.
+        /// </summary>
+        public override void Connect(string serialNo)
+        {
+            ConnectDevice(serialNo);
+            NativeModule.Release((void*)_pController);
+            _pController = NativeController.Open(serialNo);
+        }
+
+        private long Handle
+        {
+            get { return *(long*)_pController; }
+        }
+
+        protected override void VerifyDevice(int functionDepth)
+        {
+            base.VerifyDevice(functionDepth + 1);
+            if (_pController == IntPtr.Zero || !IsConnected)
+            {
+                throw new DeviceNotReadyException(SerialNo, new StackFrame(functionDepth, true).GetMethod().Name);
+            }
+        }
+
+        public override void DisconnectTidyUp()
+        {
+            StopPolling();
+            NativeModule.Release((void*)_pController);
+            _pController = IntPtr.Zero;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsSettingsInitialized()
+        {
+            return _pController != IntPtr.Zero && IsConnected;
+        }
+
+        public void WaitForSettingsInitialized(int timeout)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!IsSettingsInitialized() && watch.ElapsedMilliseconds < timeout)
+            {
+                Thread.Sleep(10);
+            }
+        }
+
+        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool persist)
+        {
+            SetSettings(deviceSettings, true, persist);
+        }
+
+        public void GetSettingsByID(DeviceSettings deviceSettings, DeviceSettingsSectionIDs settingsID)
+        {
+            GetSettings(deviceSettings);
+        }
+
+        public void PersistSettings()
+        {
+            VerifyDevice(1);
+        }
+
+        public void UpdateActors(DeviceSettings deviceSettings, DeviceSettingsSectionIDs? settingsID)
+        {
+        }
+
+        public void RequestStatusBits()
+        {
+            RequestStatus();
+        }
+
+        public void StartPolling(int ms)
+        {
+            StopPolling();
+            _pollingDuration = ms;
+            _pollingTimer = new Timer(delegate
+            {
+                try
+                {
+                    RequestStatus();
+                }
+                catch (DeviceException)
+                {
+                }
+            }, null, 0, ms);
+        }
+
+        public void StopPolling()
+        {
+            _pollingTimer?.Dispose();
+            _pollingTimer = null;
+            _pollingDuration = 0;
+        }
+
+        public int PollingDuration()
+        {
+            return _pollingDuration;
+        }
+
+        public void SetListenToStatus([MarshalAs(UnmanagedType.U1)] bool enable)
+        {
+            _listenToStatus = enable;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetListenToStatus()
+        {
+            return _listenToStatus;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsDeviceAvailable()
+        {
+            return IsConnected;
+        }
+
+        public void IdentifyDevice()
+        {
+            VerifyDevice(1);
+        }
+
+        public DevParameters GetDevParams()
+        {
+            return new DevParameters(_devParams);
+        }
+
+        public void SetDevParams(DevParameters devParams)
+        {
+            _devParams = new DevParameters(devParams);
+        }
+
+        public void SetMasks(LoggingCatagoryCLI loggingMask, LoggingCatagoryCLI outputDebugStringMask)
+        {
+            _loggingMask = loggingMask;
+            _outputDebugStringMask = outputDebugStringMask;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetMasks(ref LoggingCatagoryCLI loggingMask, ref LoggingCatagoryCLI outputDebugStringMask)
+        {
+            loggingMask = _loggingMask;
+            outputDebugStringMask = _outputDebugStringMask;
+            return true;
+        }
+
+        public void EnableCommsListener([MarshalAs(UnmanagedType.U1)] bool enable)
+        {
+        }
+
+        public void TestClientWrite(byte[] buffer)
+        {
+            VerifyDevice(1);
+        }
+
+        public PostSequenceRestoreTypes CanRestorePreSequenceState()
+        {
+            return PostSequenceRestoreTypes.None;
+        }
+
+        public PostSequenceRestoreTypes DefaultRestorePreSequenceState()
+        {
+            return PostSequenceRestoreTypes.None;
+        }
+
+        public void StorePreSequenceState()
+        {
+        }
+
+        public void RestorePreSequenceState([MarshalAs(UnmanagedType.U1)] bool full)
+        {
+        }
+
+        public FunctionActorCollection GetFunctionCollection()
+        {
+            return _functionActorCollection;
+        }
+
+        public List<string> GetFunctionNames()
+        {
+            return _functionActorCollection.GetFunctionNames();
+        }
+
+        public FunctionActor GetFunctionActor(string functionName)
+        {
+            return _functionActorCollection.GetFunctionActor(functionName);
+        }
+
+        public FunctionParameters GetFunctionParameters(string functionName)
+        {
+            return _functionActorCollection.GetFunctionParameters(functionName);
+        }
+
+        public List<FunctionParameterDefinition> GetFunctionParametersDefinitions(string functionName)
+        {
+            return _functionActorCollection.GetFunctionParametersDefinitions(functionName);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.GenericNanoTrakCLI;
+
+namespace Thorlabs.MotionControl.TCube.NanoTrakCLI
+{
+    /// <summary>
+    /// The T-Cube NanoTrak: one tracking channel.
+    /// </summary>
+    public unsafe class TCubeNanoTrak : ThorlabsGenericNanoTrakCLI
+    {
+        private const int DevicePrefix = 82;
+
+        protected TCubeNanoTrak(string serialNo)
+        {
+            SerialNo = serialNo;
+        }
+
+        public static TCubeNanoTrak CreateTCubeNanoTrak(string serialNo)
+        {
+            return new TCubeNanoTrak(serialNo);
+        }
+
+        private static IGenericCoreDeviceCLI CreateDevice(int deviceTypeID, string serialNo)
+        {
+            return CreateTCubeNanoTrak(serialNo);
+        }
+
+        /// <summary>
+        /// Registers the T-Cube NanoTrak type with the device factory.
+        /// </summary>
+        public static List<int> RegisterDevice()
+        {
+            DeviceFactory.RegisterDevice(DevicePrefix, CreateDevice);
+            return new List<int> { DevicePrefix };
+        }
+
+        protected override NanoTrakDeviceSettings CreateNanoTrakDeviceSettings(IntPtr ptr, sbyte* name)
+        {
+            return new ThorlabsNanoTrakSettings(ptr, name);
+        }
+    }
+}

@@ -1,0 +1,435 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
+
+namespace Thorlabs.MotionControl.TCube.SolenoidCLI
+{
+    /// <summary>
+    /// The T-Cube solenoid controller. In manual mode an active state opens the solenoid; in the
+    /// cycling modes it runs the cycle.
+    /// </summary>
+    public unsafe class TCubeSolenoid : ThorlabsGenericCoreDeviceCLI, IGenericDeviceCLI
+    {
+        public const int DevicePrefix = 85;
+
+        private const short Channel = 1;
+
+        private IntPtr _pController;
+        private readonly FunctionActorCollection _functionActorCollection = new FunctionActorCollection();
+        private Timer _pollingTimer;
+        private int _pollingDuration;
+        private bool _listenToStatus = true;
+        private LoggingCatagoryCLI _loggingMask;
+        private LoggingCatagoryCLI _outputDebugStringMask;
+        private DevParameters _devParams = new DevParameters();
+        private SolenoidConfiguration _configuration;
+        private ThorlabsTCubeSolenoidSettings _solenoidDeviceSettings;
+
+        public event EventHandler<SolenoidStatusEventArgs> StatusUpdate;
+
+        protected TCubeSolenoid(string serialNo)
+        {
+            SerialNo = serialNo;
+        }
+
+        public static List<int> SupportedDevices()
+        {
+            return new List<int> { DevicePrefix };
+        }
+
+        public static List<int> RegisterDevice()
+        {
+            List<int> list = SupportedDevices();
+            foreach (int devicePrefix in list)
+            {
+                DeviceFactory.RegisterDevice(devicePrefix, CreateDevice);
+            }
+            return list;
+        }
+
+        public static List<int> UnregisterDevice()
+        {
+            List<int> list = SupportedDevices();
+            foreach (int devicePrefix in list)
+            {
+                DeviceFactory.UnregisterDevice(devicePrefix);
+            }
+            return list;
+        }
+
+        public static IGenericCoreDeviceCLI CreateDevice(int devicePrefix, string serialNo)
+        {
+            return CreateTCubeSolenoid(serialNo);
+        }
+
+        public static TCubeSolenoid CreateTCubeSolenoid(string serialNo)
+        {
+            return new TCubeSolenoid(serialNo);
+        }
+
+        #region Configuration and settings
+
+        /// <summary>
+        /// Loads the configuration: device settings are read from the device, otherwise the
+        /// stored settings are sent to it.
+        /// </summary>
+        public SolenoidConfiguration GetSolenoidConfiguration(string serialNo, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            _configuration = new SolenoidConfiguration(serialNo);
+            ThorlabsTCubeSolenoidSettings settings = ThorlabsTCubeSolenoidSettings.GetSettings(_configuration);
+            if (settings != null && settings.IsSettingsValid)
+            {
+                if (startupSettingsMode == DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings)
+                {
+                    _solenoidDeviceSettings = settings;
+                    GetSettings(settings);
+                }
+                else
+                {
+                    SetSettings(settings, true, false);
+                }
+            }
+            return _configuration;
+        }
+
+        public ThorlabsTCubeSolenoidSettings SolenoidDeviceSettings
+        {
+            get { return _solenoidDeviceSettings; }
+        }
+
+        public override bool IsSettingsKnown
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get { return _configuration != null && DeviceSettingsManager.Instance.IsDeviceSettingsKnown(_configuration.DeviceSettingsName); }
+        }
+
+        /// <summary>
+        /// Takes solenoid settings; the cycle goes to the device when it is to be updated.
+        /// </summary>
+        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
+        {
+            ThorlabsTCubeSolenoidSettings settings = deviceSettings as ThorlabsTCubeSolenoidSettings;
+            if (settings == null || !settings.IsSettingsValid)
+            {
+                return;
+            }
+            _solenoidDeviceSettings = settings;
+            if (updateDevice)
+            {
+                VerifyDevice(1);
+                CycleSettings cycle = settings.Cycle;
+                NativeController.Set(Handle, "Cycle", Channel, new[] { cycle.OpenTime, cycle.ClosedTime, cycle.NumberOfCycles });
+            }
+            if (persist)
+            {
+                PersistSettings();
+            }
+        }
+
+        /// <summary>
+        /// Reads the cycle the device holds into the solenoid settings.
+        /// </summary>
+        public void GetSettings(DeviceSettings deviceSettings)
+        {
+            ThorlabsTCubeSolenoidSettings settings = deviceSettings as ThorlabsTCubeSolenoidSettings;
+            if (settings == null || !settings.IsSettingsValid || !IsSettingsInitialized())
+            {
+                return;
+            }
+            int[] cycle = NativeController.Get<int[]>(Handle, "Cycle", Channel, null);
+            if (cycle != null)
+            {
+                settings.Cycle.OpenTime = cycle[0];
+                settings.Cycle.ClosedTime = cycle[1];
+                settings.Cycle.NumberOfCycles = cycle[2];
+            }
+        }
+
+        #endregion
+
+        #region Operation
+
+        public SolenoidStatus.OperatingModes GetOperatingMode()
+        {
+            VerifyDevice(1);
+            return (SolenoidStatus.OperatingModes)NativeController.Get(Handle, "OperatingMode", Channel, (int)SolenoidStatus.OperatingModes.Manual);
+        }
+
+        /// <summary>
+        /// Changing the mode stops what the solenoid was doing.
+        /// </summary>
+        public void SetOperatingMode(SolenoidStatus.OperatingModes mode)
+        {
+            VerifyDevice(1);
+            NativeController.Set(Handle, "OperatingMode", Channel, (int)mode);
+            NativeController.Set(Handle, "OperatingState", Channel, (int)SolenoidStatus.OperatingStates.Inactive);
+            RequestStatus();
+        }
+
+        /// <summary>
+        /// Active opens the solenoid in manual mode and runs the cycle in the other modes;
+        /// inactive closes or stops it.
+        /// </summary>
+        public void SetOperatingState(SolenoidStatus.OperatingStates state)
+        {
+            VerifyDevice(1);
+            NativeController.Set(Handle, "OperatingState", Channel, (int)state);
+            RequestStatus();
+        }
+
+        public SolenoidStatus Status
+        {
+            get
+            {
+                VerifyDevice(1);
+                return new SolenoidStatus(GetOperatingMode(), (SolenoidStatus.OperatingStates)NativeController.Get(Handle, "OperatingState", Channel, (int)SolenoidStatus.OperatingStates.Inactive),
+                                          NativeController.IsEnabled(Handle, Channel), NativeController.Get(Handle, "ToggleCount", Channel, 0u));
+            }
+        }
+
+        public uint GetStatusBits()
+        {
+            VerifyDevice(1);
+            return NativeController.IsEnabled(Handle, Channel) ? 1u : 0u;
+        }
+
+        public void RequestStatus()
+        {
+            VerifyDevice(1);
+            if (_listenToStatus)
+            {
+                StatusUpdate?.Invoke(this, new SolenoidStatusEventArgs(Status));
+            }
+        }
+
+        public void EnableDevice()
+        {
+            VerifyDevice(1);
+            NativeController.Enable(Handle, Channel, true);
+            RequestStatus();
+        }
+
+        public void DisableDevice()
+        {
+            VerifyDevice(1);
+            NativeController.Enable(Handle, Channel, false);
+            RequestStatus();
+        }
+
+        #endregion
+
+        #region Device
+
+        public override ThorlabsConnectionManager.CommsStatusType CommsStatus
+        {
+            get { return ThorlabsConnectionManager.CommsStatusType.OK; }
+        }
+
+        public override ThorlabsConnectionManager.DeviceTypes DeviceType
+        {
+            get { return ThorlabsConnectionManager.DeviceTypes.SingleDevice; }
+        }
+
+        /// <summary>
+        /// Connects the device and opens its controller.
+        /// </summary>
+        public override void Connect(string serialNo)
+        {
+            ConnectDevice(serialNo);
+            NativeModule.Release((void*)_pController);
+            _pController = NativeController.Open(serialNo);
+        }
+
+        private long Handle
+        {
+            get { return *(long*)_pController; }
+        }
+
+        protected override void VerifyDevice(int functionDepth)
+        {
+            base.VerifyDevice(functionDepth + 1);
+            if (_pController == IntPtr.Zero || !IsConnected)
+            {
+                throw new DeviceNotReadyException(SerialNo, new StackFrame(functionDepth, true).GetMethod().Name);
+            }
+        }
+
+        public override void DisconnectTidyUp()
+        {
+            StopPolling();
+            NativeModule.Release((void*)_pController);
+            _pController = IntPtr.Zero;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsSettingsInitialized()
+        {
+            return _pController != IntPtr.Zero && IsConnected;
+        }
+
+        public void WaitForSettingsInitialized(int timeout)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!IsSettingsInitialized() && watch.ElapsedMilliseconds < timeout)
+            {
+                Thread.Sleep(10);
+            }
+        }
+
+        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool persist)
+        {
+            SetSettings(deviceSettings, true, persist);
+        }
+
+        public void GetSettingsByID(DeviceSettings deviceSettings, DeviceSettingsSectionIDs settingsID)
+        {
+            GetSettings(deviceSettings);
+        }
+
+        public void PersistSettings()
+        {
+            VerifyDevice(1);
+        }
+
+        public void UpdateActors(DeviceSettings deviceSettings, DeviceSettingsSectionIDs? settingsID)
+        {
+        }
+
+        public void RequestStatusBits()
+        {
+            RequestStatus();
+        }
+
+        public void StartPolling(int ms)
+        {
+            StopPolling();
+            _pollingDuration = ms;
+            _pollingTimer = new Timer(delegate
+            {
+                try
+                {
+                    RequestStatus();
+                }
+                catch (DeviceException)
+                {
+                }
+            }, null, 0, ms);
+        }
+
+        public void StopPolling()
+        {
+            _pollingTimer?.Dispose();
+            _pollingTimer = null;
+            _pollingDuration = 0;
+        }
+
+        public int PollingDuration()
+        {
+            return _pollingDuration;
+        }
+
+        public void SetListenToStatus([MarshalAs(UnmanagedType.U1)] bool enable)
+        {
+            _listenToStatus = enable;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetListenToStatus()
+        {
+            return _listenToStatus;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsDeviceAvailable()
+        {
+            return IsConnected;
+        }
+
+        public void IdentifyDevice()
+        {
+            VerifyDevice(1);
+        }
+
+        public DevParameters GetDevParams()
+        {
+            return new DevParameters(_devParams);
+        }
+
+        public void SetDevParams(DevParameters devParams)
+        {
+            _devParams = new DevParameters(devParams);
+        }
+
+        public void SetMasks(LoggingCatagoryCLI loggingMask, LoggingCatagoryCLI outputDebugStringMask)
+        {
+            _loggingMask = loggingMask;
+            _outputDebugStringMask = outputDebugStringMask;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetMasks(ref LoggingCatagoryCLI loggingMask, ref LoggingCatagoryCLI outputDebugStringMask)
+        {
+            loggingMask = _loggingMask;
+            outputDebugStringMask = _outputDebugStringMask;
+            return true;
+        }
+
+        public void EnableCommsListener([MarshalAs(UnmanagedType.U1)] bool enable)
+        {
+        }
+
+        public void TestClientWrite(byte[] buffer)
+        {
+            VerifyDevice(1);
+        }
+
+        public PostSequenceRestoreTypes CanRestorePreSequenceState()
+        {
+            return PostSequenceRestoreTypes.None;
+        }
+
+        public PostSequenceRestoreTypes DefaultRestorePreSequenceState()
+        {
+            return PostSequenceRestoreTypes.None;
+        }
+
+        public void StorePreSequenceState()
+        {
+        }
+
+        public void RestorePreSequenceState([MarshalAs(UnmanagedType.U1)] bool full)
+        {
+        }
+
+        public FunctionActorCollection GetFunctionCollection()
+        {
+            return _functionActorCollection;
+        }
+
+        public List<string> GetFunctionNames()
+        {
+            return _functionActorCollection.GetFunctionNames();
+        }
+
+        public FunctionActor GetFunctionActor(string functionName)
+        {
+            return _functionActorCollection.GetFunctionActor(functionName);
+        }
+
+        public FunctionParameters GetFunctionParameters(string functionName)
+        {
+            return _functionActorCollection.GetFunctionParameters(functionName);
+        }
+
+        public List<FunctionParameterDefinition> GetFunctionParametersDefinitions(string functionName)
+        {
+            return _functionActorCollection.GetFunctionParametersDefinitions(functionName);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,93 @@
+// Stands in for the native libraries of the T-Cube and K-Cube laser diode, laser source, TEC,
+// solenoid and inertial motor controllers, the K-Cube liquid crystal controller and the position
+// readout encoder (not in this repo). A controller keeps what is set, by name and channel, and
+// reports it back: an output (current, power, temperature, state, position) reads the value set,
+// enable and disable flip a channel's state, a move reaches its target, a jog moves the position
+// by the channel's jog step and a zero sets it to 0.
+using System;
+using System.Collections.Generic;
+
+public static class NativeController
+{
+    public const string Position = "Position";
+    public const string JogStepForward = "JogStepForward";
+    public const string JogStepReverse = "JogStepReverse";
+
+    private sealed class Controller
+    {
+        public NativeDevice Device;
+        public readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+    }
+
+    private static readonly Dictionary<string, Controller> _controllers = new Dictionary<string, Controller>();
+
+    /// <summary>Opens the controller of a serial number; it keeps its values between opens.</summary>
+    public static IntPtr Open(string serialNo)
+    {
+        Controller controller;
+        lock (_controllers)
+        {
+            if (!_controllers.TryGetValue(serialNo, out controller))
+            {
+                controller = new Controller { Device = NativeModule.Device(serialNo) };
+                _controllers.Add(serialNo, controller);
+            }
+        }
+        return NativeModule.Alloc(controller);
+    }
+
+    private static Controller Of(long handle)
+    {
+        Controller controller = NativeModule.Target(handle) as Controller;
+        if (controller == null || !controller.Device.Connected)
+        {
+            throw new InvalidOperationException("Controller not open");
+        }
+        return controller;
+    }
+
+    public static void Set<T>(long handle, string name, short channel, T value)
+    {
+        Controller controller = Of(handle);
+        lock (controller)
+        {
+            controller.Values[name + channel] = value;
+        }
+    }
+
+    public static T Get<T>(long handle, string name, short channel, T defaultValue)
+    {
+        Controller controller = Of(handle);
+        lock (controller)
+        {
+            object value;
+            return controller.Values.TryGetValue(name + channel, out value) ? (T)value : defaultValue;
+        }
+    }
+
+    public static void Enable(long handle, short channel, bool enable)
+    {
+        Set(handle, "Enabled", channel, enable);
+    }
+
+    public static bool IsEnabled(long handle, short channel)
+    {
+        return Get(handle, "Enabled", channel, false);
+    }
+
+    public static void MoveTo(long handle, short channel, int position)
+    {
+        Set(handle, Position, channel, position);
+    }
+
+    public static void Jog(long handle, short channel, bool forward)
+    {
+        int position = Get(handle, Position, channel, 0);
+        MoveTo(handle, channel, forward ? position + Get(handle, JogStepForward, channel, 0) : position - Get(handle, JogStepReverse, channel, 0));
+    }
+
+    public static void Zero(long handle, short channel)
+    {
+        MoveTo(handle, channel, 0);
+    }
+}

@@ -1,0 +1,272 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using Thorlabs.MotionControl.Benchtop.BrushlessMotorCLI;
+using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
+using Thorlabs.MotionControl.GenericMotorCLI;
+using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
+using Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor;
+using Thorlabs.MotionControl.KCube.StepperMotorCLI;
+using Thorlabs.MotionControl.ModularRackCLI.Rack;
+using Thorlabs.MotionControl.PrivateInternal.Motor;
+using Thorlabs.MotionControl.TCube.DCServoCLI;
+using Xunit;
+
+namespace MotionControl.Tests
+{
+    /// <summary>
+    /// A T-Cube DC servo through the device stand-in, created and driven as its UI part does.
+    /// </summary>
+    [Collection("NativeDevices")]
+    public class MotorCLITests
+    {
+        private const string Serial = "83000101";
+
+        static MotorCLITests()
+        {
+            // The device list tests set up the settings folder that listing a motor reads.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DeviceManagerCLITests).TypeHandle);
+        }
+
+        /// <summary>DC motor settings over a fresh T-Cube DC servo settings collection.</summary>
+        private class ServoSettings : DCMotorSettings
+        {
+            public ServoSettings(decimal minPosition, decimal maxPosition)
+            {
+                _internal = new TCubeDCServoMotorSettingsCollection(new Thorlabs.MotionControl.PrivateInternal.Settings.DeviceSettingsDetails("Z8"));
+                Physical.MinPosUnit = minPosition;
+                Physical.MaxPosUnit = maxPosition;
+            }
+        }
+
+        private class SequenceLog : ISequenceLogger
+        {
+            public readonly List<string> Entries = new List<string>();
+
+            public void LogDeviceEntry(string eventID, string text, Dictionary<string, object> parameters = null) => Entries.Add(text);
+
+            public void LogDeviceHeader(string eventID, string text) { }
+
+            public void LogDeviceComments(string eventID, string text) { }
+
+            public void LogError(string eventID, string error, Exception ex) => Entries.Add(error);
+
+            public void LogWarning(string eventID, string warning, string text = null, Dictionary<string, object> parameters = null) { }
+        }
+
+        private static void Run(WaitableFunctionActor actor, FunctionParameters parameters, ISequenceLogger log)
+        {
+            using (var done = new ManualResetEventSlim())
+            {
+                actor.Invoke(parameters, log, id => done.Set());
+                Assert.True(done.Wait(1000));
+            }
+        }
+
+        private static void ListDevices(params string[] lines)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "MotorCLITests.devices");
+            File.WriteAllLines(file, lines);
+            Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
+            DeviceManagerCLI.BuildDeviceList();
+        }
+
+        private static TCubeDCServo ConnectServo()
+        {
+            ListDevices(Serial + " 1 motor");
+            TCubeDCServo.RegisterDevice();
+            var servo = (TCubeDCServo)DeviceFactory.CreateDevice(Serial);
+            servo.Connect(Serial);
+            return servo;
+        }
+
+        [Fact]
+        public void TCubeDCServo_Listed_Created_Homed_Moved_Jogged_Stopped()
+        {
+            using (TCubeDCServo servo = ConnectServo())
+            {
+                Assert.Contains(Serial, DeviceManagerCLI.GetDeviceList());
+                Assert.True(servo.IsConnected);
+                Assert.True(servo.IsSettingsInitialized());
+
+                servo.MoveTo_DeviceUnit(1500, 1000);
+                servo.Home(1000);
+                Assert.True(servo.Status.IsHomed);
+                Assert.Equal(0, servo.Position_DeviceUnit);
+
+                servo.MoveTo(2.5m, 1000);
+                Assert.Equal(2.5m, servo.DevicePosition);
+                servo.MoveRelative(MotorDirection.Forward, 1m, 1000);
+                Assert.Equal(3.5m, servo.DevicePosition);
+
+                servo.SetJogStepSize(0.5m);
+                servo.MoveJog(MotorDirection.Backward, 1000);
+                Assert.Equal(3m, servo.DevicePosition);
+                Assert.Equal(3m, servo.TargetPosition);
+
+                servo.MoveContinuous(MotorDirection.Forward);
+                Assert.True(servo.Status.IsMoving);
+                Assert.True(servo.IsDeviceBusy);
+                servo.Stop(1000);
+                Assert.False(servo.Status.IsInMotion);
+                Assert.IsType<DCStatus>(servo.Status);
+            }
+        }
+
+        [Fact]
+        public void MoveTo_OutsideTravelLimits_IsRefused()
+        {
+            using (TCubeDCServo servo = ConnectServo())
+            {
+                servo.SetSettings(new ServoSettings(0m, 25m), true, false);
+                servo.MoveTo(25m, 1000);
+
+                var exception = Assert.Throws<MoveToInvalidPositionException>(() => servo.MoveTo(25.5m, 1000));
+                Assert.Equal(Serial, exception.DeviceID);
+                Assert.Equal(25m, servo.DevicePosition);
+                Assert.Throws<MoveToInvalidPositionException>(() => servo.MoveRelative(MotorDirection.Backward, 26m, 1000));
+            }
+        }
+
+        [Fact]
+        public void PartialMovePolicy_ClipsTargetToLimit()
+        {
+            using (TCubeDCServo servo = ConnectServo())
+            {
+                servo.SetSettings(new ServoSettings(0m, 10m), true, false);
+                servo.SetLimitsSoftwareApproachPolicy(Thorlabs.MotionControl.GenericMotorCLI.Settings.LimitSettings.LimitsSoftwareApproachPolicies.AllowPartialMoves);
+
+                servo.MoveTo(12m, 1000);
+
+                Assert.Equal(10m, servo.DevicePosition);
+            }
+        }
+
+        [Fact]
+        public void SequencerActors_HomeAndMoveTo_RunOnConnectedServo()
+        {
+            using (TCubeDCServo servo = ConnectServo())
+            {
+                var log = new SequenceLog();
+                servo.MoveTo_DeviceUnit(700, 1000);
+
+                Run((WaitableFunctionActor)servo.GetFunctionActor("Home"), new HomeFunctionParameters(), log);
+                Assert.Equal(0, servo.Position_DeviceUnit);
+
+                var moveTo = (MoveToFunctionParameters)servo.GetFunctionParameters("MoveTo");
+                moveTo.Position = 1.5m;
+                Run((WaitableFunctionActor)servo.GetFunctionActor("MoveTo"), moveTo, log);
+
+                Assert.Equal(1.5m, servo.DevicePosition);
+                Assert.Equal(new[] { "Homing", "Move Absolute" }, log.Entries);
+            }
+        }
+
+        [Fact]
+        public void BenchtopBrushless_EachBayChannelMovesOnItsOwn()
+        {
+            ListDevices("73000101 2 motor");
+            BenchtopBrushlessMotor.RegisterDevice();
+            using (var controller = (BenchtopBrushlessMotor)DeviceFactory.CreateDevice("73000101"))
+            {
+                controller.Connect("73000101");
+                Assert.Null(controller.GetChannel(3));
+
+                BrushlessMotorChannel channel = controller.GetChannel(2);
+                channel.MoveRelative(MotorDirection.Forward, 2m, 1000);
+
+                Assert.Equal(2m, channel.DevicePosition);
+                Assert.Equal(0m, controller.GetChannel(1).DevicePosition);
+                Assert.False(controller.IsDeviceBusy);
+                controller.Disconnect(true);
+                Assert.False(channel.IsConnected);
+            }
+        }
+
+        [Fact]
+        public void MotorCommands_BeforeConnect_RaiseDeviceNotReady()
+        {
+            TCubeDCServo servo = TCubeDCServo.CreateTCubeDCServo(Serial);
+
+            Assert.Throws<DeviceNotReadyException>(() => servo.Home(1000));
+            Assert.Throws<DeviceNotReadyException>(() => servo.GetVelocityParams_DeviceUnit());
+        }
+
+        [Fact]
+        public void SequencerActors_JogAndStop_RunOnConnectedServo()
+        {
+            using (TCubeDCServo servo = ConnectServo())
+            {
+                var log = new SequenceLog();
+                servo.Home(1000);
+                servo.SetJogStepSize(0.25m);
+
+                Run((WaitableFunctionActor)servo.GetFunctionActor("Jog"), new JogFunctionParameters { Direction = MotorDirection.Forward }, log);
+                Assert.Equal(0.25m, servo.DevicePosition);
+
+                servo.MoveContinuous(MotorDirection.Forward);
+                Run((WaitableFunctionActor)servo.GetFunctionActor("Stop"), new StopMoveFunctionParameters(), log);
+                Assert.False(servo.Status.IsInMotion);
+                Assert.Equal(new[] { "Jog", "Stop Move" }, log.Entries);
+            }
+        }
+
+        [Fact]
+        public void Settings_SavedToDevice_LoadedBack()
+        {
+            using (TCubeDCServo servo = ConnectServo())
+            {
+                var saved = new ServoSettings(0m, 25m);
+                saved.Jog.JogStepSize = 0.75m;
+                saved.Home.HomeVel = 1.5m;
+                servo.SetSettings(saved, true, false);
+
+                var loaded = new ServoSettings(0m, 25m);
+                servo.GetSettings(loaded);
+
+                Assert.Equal(0.75m, loaded.Jog.JogStepSize);
+                Assert.Equal(1.5m, loaded.Home.HomeVel);
+                Assert.Equal(0.75m, servo.GetJogStepSize());
+            }
+        }
+
+        [Fact]
+        public void KCubeStepper_CreatedByPrefix_ReportsEncoderStatusAndLocksPanel()
+        {
+            ListDevices("26000101 1 motor");
+            KCubeStepper.RegisterDevice();
+            using (var stepper = (KCubeStepper)DeviceFactory.CreateDevice("26000101"))
+            {
+                stepper.Connect("26000101");
+                stepper.Home(1000);
+                stepper.MoveTo(1.25m, 1000);
+
+                Assert.Equal(1.25m, stepper.DevicePosition);
+                Assert.IsType<KCubeStepperStatus>(stepper.Status);
+                Assert.True(((SetLockingOnActor)stepper.GetFunctionActor("SetLockingOn")).Invoke(new SetLockingOnOffFunctionParameters(), new SequenceLog()));
+                Assert.True(stepper.GetFrontPanelLocked());
+                stepper.LoadMotorConfiguration("26000101", DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
+                Assert.IsType<ThorlabsKCubeStepperMotorSettings>(stepper.MotorDeviceSettings);
+            }
+        }
+
+        [Fact]
+        public void ModularRackStepper_EachBayMovesOnItsOwn()
+        {
+            ListDevices("50000101 2 motor");
+            ModularRack.RegisterDevice();
+            using (var rack = (ModularRack)DeviceFactory.CreateDevice("50000101"))
+            {
+                rack.Connect("50000101");
+                var bay2 = (GenericAdvancedMotorCLI)rack[2];
+                bay2.MoveTo(3m, 1000);
+
+                Assert.Equal(3m, bay2.DevicePosition);
+                Assert.Equal(0m, ((GenericAdvancedMotorCLI)rack[1]).DevicePosition);
+                Assert.Null(rack[3]);
+            }
+        }
+    }
+}

@@ -1,0 +1,246 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.GenericNanoTrakCLI;
+using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
+using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
+using Thorlabs.MotionControl.TCube.PiezoCLI;
+using Xunit;
+
+namespace MotionControl.Tests
+{
+    /// <summary>
+    /// Runs against the device stand-in, listing its devices before each device is connected.
+    /// </summary>
+    [Collection("NativeDevices")]
+    public class PiezoNanoTrakCLITests
+    {
+        private const decimal VoltageResolution = 75M / 32767M;
+
+        private static void ListDevices()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "PiezoNanoTrakCLITests.devices");
+            File.WriteAllLines(path, new[] { "81000001", "81000002", "81000003", "81000004", "22000001" });
+            Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", path);
+            NativeModule.BuildDeviceList();
+        }
+
+        private static ThorlabsGenericPiezoCLI Piezo(string serialNo)
+        {
+            ListDevices();
+            var piezo = new ThorlabsGenericPiezoCLI();
+            piezo.Connect(serialNo);
+            return piezo;
+        }
+
+        private static ThorlabsGenericNanoTrakCLI NanoTrak()
+        {
+            ListDevices();
+            var nanoTrak = new ThorlabsGenericNanoTrakCLI();
+            nanoTrak.Connect("22000001");
+            return nanoTrak;
+        }
+
+        [Fact]
+        public void OutputVoltage_Set_ReadBackWithinOneCount()
+        {
+            using (var piezo = Piezo("81000001"))
+            {
+                piezo.SetOutputVoltage(12.34M);
+
+                Assert.InRange(piezo.GetOutputVoltage(), 12.34M - VoltageResolution, 12.34M + VoltageResolution);
+                Assert.InRange(piezo.Status.Voltage, 12.34M - VoltageResolution, 12.34M + VoltageResolution);
+                Assert.Equal(75M, piezo.GetMaxOutputVoltage());
+            }
+        }
+
+        [Fact]
+        public void OutputVoltage_AboveMaximum_RefusedAndOutputKept()
+        {
+            using (var piezo = Piezo("81000001"))
+            {
+                piezo.SetOutputVoltage(30M);
+
+                var e = Assert.Throws<DeviceParameterRangeException>(() => piezo.SetOutputVoltage(75.5M));
+                Assert.Equal("81000001", e.DeviceID);
+                Assert.InRange(piezo.GetOutputVoltage(), 30M - VoltageResolution, 30M + VoltageResolution);
+            }
+        }
+
+        [Fact]
+        public void MaxOutputVoltage_Lowered_ScalesTheSameCounts()
+        {
+            using (var piezo = Piezo("81000003"))
+            {
+                piezo.SetOutputVoltage(60M);
+                piezo.SetMaxOutputVoltage(37.5M);
+
+                Assert.InRange(piezo.GetOutputVoltage(), 30M - VoltageResolution, 30M + VoltageResolution);
+                Assert.InRange(piezo.GetPercentageTravel(), 79.99M, 80.01M);
+                Assert.Throws<DeviceParameterRangeException>(() => piezo.SetMaxOutputVoltage(151M));
+            }
+        }
+
+        [Fact]
+        public void SetZero_ZeroesOutputAndMarksZeroed()
+        {
+            using (var piezo = Piezo("81000001"))
+            {
+                piezo.SetOutputVoltage(20M);
+                piezo.SetZero();
+
+                Assert.Equal(0M, piezo.GetOutputVoltage());
+                Assert.True(piezo.Status.IsZeroed);
+                Assert.False(piezo.Status.IsZeroing);
+            }
+        }
+
+        [Fact]
+        public void Position_WithoutPositionSensor_Refused()
+        {
+            using (var piezo = Piezo("81000001"))
+            {
+                Assert.Equal(0M, piezo.GetMaxTravel());
+                Assert.Throws<DeviceParameterRangeException>(() => piezo.SetPosition(1M));
+                Assert.Equal(DeviceUnitsModes(false), piezo.GetAvailableModes());
+            }
+        }
+
+        private static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits.ControlDisplayModes DeviceUnitsModes(bool position)
+        {
+            var modes = Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits.ControlDisplayModes.Voltage | Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits.ControlDisplayModes.Percentage;
+            return position ? modes | Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits.ControlDisplayModes.Position : modes;
+        }
+
+        [Fact]
+        public void Jog_OpenLoop_StepsVoltageBySettingsStepAndStopsAtMaximum()
+        {
+            using (var piezo = Piezo("81000002"))
+            {
+                piezo.SetPositionControlMode(PiezoControlModeTypes.OpenLoop);
+                piezo.SetJogSteps(new ControlSettings.JogStepStruct { VoltageStepSize = 2.5M, PercentageStepSize = 1M, PositionStepSize = 1M });
+                piezo.SetOutputVoltage(10M);
+
+                piezo.Jog(ControlSettings.PiezoJogDirection.Forward);
+                Assert.InRange(piezo.GetOutputVoltage(), 12.5M - VoltageResolution, 12.5M + VoltageResolution);
+
+                piezo.Jog(100M, ControlSettings.PiezoJogDirection.Forward);
+                Assert.Equal(75M, piezo.GetOutputVoltage());
+            }
+        }
+
+        [Fact]
+        public void PiezoDeviceSettings_ControlSection_ReachesDeviceJogSteps()
+        {
+            using (var piezo = Piezo("81000001"))
+            {
+                PiezoDeviceSettings settings = piezo.PiezoDeviceSettings;
+                settings.Control.VoltageStepSize = 0.7M;
+                settings.Display.DisplayIntensity = 70000;
+
+                Assert.Equal(0.7M, piezo.GetJogSteps().VoltageStepSize);
+                Assert.Equal(4464, settings.Display.DisplayIntensity);
+                Assert.Equal("0.7", settings.Control.PropertyList()["Voltage Step Size"]);
+            }
+        }
+
+        [Fact]
+        public void TCubePiezo_CreatedByFactory_OutputSetReadBackAndZeroed()
+        {
+            ListDevices();
+            TCubePiezo.RegisterDevice();
+            using (var piezo = (TCubePiezo)DeviceFactory.CreateDevice("81000004", 81))
+            {
+                piezo.Connect("81000004");
+                piezo.SetOutputVoltage(45M);
+                Assert.InRange(piezo.Status.Voltage, 45M - VoltageResolution, 45M + VoltageResolution);
+
+                piezo.SetZero();
+                Assert.Equal(0M, piezo.Status.Voltage);
+                Assert.True(piezo.Status.IsZeroed);
+            }
+        }
+
+        [Fact]
+        public void NanoTrak_TrackingModes_ReportedThroughStatusBits()
+        {
+            using (var nanoTrak = NanoTrak())
+            {
+                nanoTrak.SetMode(NanoTrakStatus.OperatingModes.HorizontalTracking);
+                Assert.Equal(NanoTrakStatus.OperatingModes.HorizontalTracking, nanoTrak.Status.OperatingMode);
+                Assert.True(nanoTrak.Status.TrackingAOnly);
+
+                nanoTrak.SetMode(NanoTrakStatus.OperatingModes.Tracking);
+                Assert.Equal(NanoTrakStatus.OperatingModes.Tracking, nanoTrak.Status.OperatingMode);
+
+                nanoTrak.SetMode(NanoTrakStatus.OperatingModes.Latch);
+                Assert.Equal(NanoTrakStatus.OperatingModes.Latch, nanoTrak.Status.OperatingMode);
+                Assert.True(nanoTrak.Status.Valid);
+            }
+        }
+
+        [Fact]
+        public void NanoTrak_CircleHomedToHomePosition_OffSquareRefused()
+        {
+            using (var nanoTrak = NanoTrak())
+            {
+                nanoTrak.SetCircleHomePosition(new HVPosition(3.0, 4.0));
+                nanoTrak.HomeCircle();
+                HVPosition position = nanoTrak.GetCirclePosition();
+                Assert.Equal(3.0, position.HPosition);
+                Assert.Equal(4.0, position.VPosition);
+
+                Assert.Throws<DeviceParameterRangeException>(() => nanoTrak.SetCircleHomePosition(new HVPosition(10.5, 4.0)));
+                Assert.Equal(3.0, nanoTrak.GetCircleHomePosition().HPosition);
+            }
+        }
+
+        [Fact]
+        public void NanoTrak_CircleParameters_UserDiameterSetAndRangeModeShowsAutoRanging()
+        {
+            using (var nanoTrak = NanoTrak())
+            {
+                nanoTrak.SetCircleParams(new CircleParameters { Mode = CircleParameters.CircleDiameterModes.UserDefined, Diameter = 2.5 });
+                Assert.Equal(2.5, nanoTrak.GetCircleParams().Diameter);
+                Assert.Equal(2.5, nanoTrak.Status.CircleDiameter);
+
+                nanoTrak.SetTIARangeMode(TIARangeParameters.TIARangeModes.Auto, TIARangeParameters.OddOrEven.Odd);
+                Assert.True(nanoTrak.Status.AutoRanging);
+                Assert.Equal(TIARangeParameters.OddOrEven.Odd, nanoTrak.GetTIArangeParams().ChangeToOddOrEven);
+
+                nanoTrak.SetTIARangeMode(TIARangeParameters.TIARangeModes.Manual, null);
+                Assert.False(nanoTrak.Status.AutoRanging);
+                Assert.Equal(TIARangeParameters.OddOrEven.Odd, nanoTrak.GetTIArangeParams().ChangeToOddOrEven);
+            }
+        }
+
+        [Fact]
+        public void SetTrackingModeParameters_Verify_AcceptsTrackingThroughCircleMoveOnly()
+        {
+            var parameters = new SetTrackingModeFunctionParameters();
+            Assert.True(SetTrackingModeFunctionParameters.Verify(parameters, null));
+
+            parameters.Mode = NanoTrakStatus.OperatingModes.CircleMove;
+            Assert.True(SetTrackingModeFunctionParameters.Verify(parameters, null));
+
+            parameters.Mode = NanoTrakStatus.OperatingModes.Latch;
+            Assert.False(SetTrackingModeFunctionParameters.Verify(parameters, null));
+        }
+
+        [Fact]
+        public void SetTrackingModeParameters_Collection_RoundTripsAndDefaultsToTracking()
+        {
+            var parameters = new SetTrackingModeFunctionParameters { Mode = NanoTrakStatus.OperatingModes.VerticalTracking };
+            Dictionary<string, object> collection = parameters.CreateCollection();
+            Assert.Equal(5, collection["Mode"]);
+
+            var read = new SetTrackingModeFunctionParameters { Mode = NanoTrakStatus.OperatingModes.Latch };
+            read.PopulateFromCollection(collection);
+            Assert.Equal(NanoTrakStatus.OperatingModes.VerticalTracking, read.Mode);
+
+            read.PopulateFromCollection(new Dictionary<string, object>());
+            Assert.Equal(NanoTrakStatus.OperatingModes.Tracking, read.Mode);
+        }
+    }
+}
