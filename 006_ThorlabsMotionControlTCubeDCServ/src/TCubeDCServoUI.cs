@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
-using Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
+using static Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
 using Thorlabs.MotionControl.TCube.DCServoUI.Model;
 using Thorlabs.MotionControl.TCube.DCServoCLI;
 using Thorlabs.MotionControl.TCube.DCServoUI.Properties;
@@ -47,7 +47,7 @@ namespace Thorlabs.MotionControl.TCube.DCServoUI
             var idCodeList = TCubeDCServo.RegisterDevice();
             foreach (var idCode in idCodeList)
             {
-                DeviceManager.RegisterUI(idCode, new UIFactory(), DeviceManager.DeviceCatagory.Motion);
+                DeviceManager.RegisterUI(idCode, new UIFactory(), DeviceManager.DeviceCatagory.DCServo);
                 DeviceManager.RegisterImage(idCode, DisplayViewModel.GetImage(false));
             }
 

@@ -1,4 +1,3 @@
-using Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.TCube.DCServoCLI;
@@ -8,6 +7,7 @@ using Thorlabs.MotionControl.TCube.DCServoUI.Views;
 
 namespace Thorlabs.MotionControl.TCube.DCServoUI
 {
+    using static Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
     /// <summary>
     /// Factory the device manager uses to build models, view models and views. Overloads that take
     /// a GenericDevice always build a new model.

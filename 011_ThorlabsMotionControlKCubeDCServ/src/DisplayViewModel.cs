@@ -365,7 +365,7 @@ namespace Thorlabs.MotionControl.KCube.DCServoUI.ViewModels
 
             // Only the absolute encoder section affects locking, so the other sections skip the
             // refresh.
-            if (settingsID == DeviceSettingsSectionIDs.KCubeAbsoluteMechanicalEncoderSensor)
+            if (settingsID == DeviceSettingsSectionIDs.KCubeLockState)
             {
                 _deviceLocking.Refresh();
             }

@@ -14,6 +14,7 @@ using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 using Thorlabs.MotionControl.GenericMotorUI.ViewModels;
 using Thorlabs.MotionControl.GenericMotorUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
+using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.GenericMotorCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.ControlParameters;
 using Thorlabs.MotionControl.Tools.Logging;

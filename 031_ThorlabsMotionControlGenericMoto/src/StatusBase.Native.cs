@@ -35,3 +35,14 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         }
     }
 }
+
+namespace Thorlabs.MotionControl.GenericMotorCLI.SimpleMotor
+{
+    public partial class SimpleStatus
+    {
+        public unsafe SimpleStatus(MotorStatusStruct* status)
+            : base(status)
+        {
+        }
+    }
+}

@@ -26,7 +26,7 @@ namespace Thorlabs.MotionControl.GenericMotorUI.Models
         void SetPosLoopParams(PositionLoopParameters positionLoopParameters);
     }
 
-    public interface IIndexedPIDTunerContent
+    public interface IIndexedPIDTunerContent : IPIDTunerContentBase
     {
         PositionLoopParameters GetPosLoopParams(byte index);
         void SetPosLoopParams(PositionLoopParameters positionLoopParameters);

@@ -6,6 +6,7 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
+using Thorlabs.MotionControl.GenericMotorUI.Models;
 
 namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels
 {
@@ -70,23 +71,12 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels
     public class DeviceSettingsActuatorViewModel : DeviceSettingsDetailsViewModel
     {
         private readonly DeviceSettingsDetails _details;
-        private BitmapImage _image;
 
         public DeviceSettingsActuatorViewModel(DeviceSettingsDetails details) : base(details)
         {
             _details = details;
         }
 
-        public BitmapImage Image
-        {
-            get
-            {
-                if (_image == null && _details != null)
-                {
-                    _image = new BitmapImage(new Uri("pack://application:,,,/Thorlabs.MotionControl.GenericMotorUI;component/Images/Actuator.png"));
-                }
-                return _image;
-            }
-        }
+        public BitmapImage Image => _details == null ? null : ActuatorImageStore.GetActuatorImage(_details.PartNumber);
     }
 }

@@ -148,6 +148,15 @@ namespace Thorlabs.MotionControl.PositionReadoutEncoderCLI
             _pController = IntPtr.Zero;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                DisconnectTidyUp();
+            }
+            base.Dispose(disposing);
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsSettingsInitialized()
         {

@@ -24,5 +24,19 @@ namespace Thorlabs.MotionControl.Tools.Common
             }
             return dictionary;
         }
+
+        /// <summary>
+        /// The text stored under key converted to T (invariant culture), or defaultValue when the key
+        /// is absent.
+        /// </summary>
+        public static T GetValue<T>(this IDictionary<string, string> dictionary, string key, T defaultValue)
+        {
+            string text;
+            if (dictionary == null || !dictionary.TryGetValue(key, out text))
+            {
+                return defaultValue;
+            }
+            return (T)System.Convert.ChangeType(text, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+        }
     }
 }

@@ -94,10 +94,11 @@ namespace Thorlabs.MotionControl.Tools.Common
                 Type type = settingsMap != null && settingsMap.TryGetValue(propertyName, out object known) && known?.GetType().IsInstanceOfType(value) == true ? known.GetType() : value?.GetType() ?? typeof(T);
                 XmlElement element = _document.DocumentElement.GetChildElement(propertyName, true);
                 element.RemoveAll();
-                using (XmlWriter writer = element.CreateNavigator().AppendChild())
-                {
-                    new XmlSerializer(type).Serialize(writer, value);
-                }
+                var text = new StringWriter();
+                new XmlSerializer(type).Serialize(text, value);
+                var serialized = new XmlDocument();
+                serialized.LoadXml(text.ToString());
+                element.AppendChild(_document.ImportNode(serialized.DocumentElement, true));
                 Save();
             }
         }

@@ -33,6 +33,9 @@ namespace Thorlabs.MotionControl.Tools.Logging
         PipeServer = 0x10009,
         InboundCommand = 0x1000A,
         Abort = 0x1000B,
+        [StringValue("Information")] Connection = Information,
+        [StringValue("Information")] PipeComms = Information,
+        [StringValue("Communications")] PipeCommsDetail = Communications,
     }
 
     /// <summary>

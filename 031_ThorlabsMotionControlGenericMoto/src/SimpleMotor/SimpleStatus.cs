@@ -10,7 +10,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.SimpleMotor
     /// <summary>
     /// Contains the useful status bits.
     /// </summary>
-    public class SimpleStatus : StatusBase
+    public partial class SimpleStatus : StatusBase
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="SimpleStatus"/> class.

@@ -57,6 +57,7 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings
             foreach (var page in _pageSettings)
             {
                 page.SetEditable(canEdit);
+                (page as MotorSettingsPagesWrapper)?.DeviceContent.ForEach(item => item.SetEditable(canEdit));
             }
         }
 
@@ -78,7 +79,14 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings
                     item.CurrentSettings = currentSettings;
                     item.GetSettings(deviceSettings, settingsLoadOption);
                 }
-                page.IsValid = page.AllPageContent.All(item => item.IsValid) && page.AllPageContent.Any(item => item.DisplaySetting);
+                var deviceContent = (page as MotorSettingsPagesWrapper)?.DeviceContent ?? new List<SettingsBaseViewModel<IDeviceSettingsBase>>();
+                foreach (var item in deviceContent)
+                {
+                    item.CurrentSettings = currentSettings;
+                    item.GetSettings(deviceSettings, settingsLoadOption);
+                }
+                page.IsValid = page.AllPageContent.All(item => item.IsValid) && page.AllPageContent.Any(item => item.DisplaySetting)
+                    || deviceContent.Any(item => item.IsValid && item.DisplaySetting);
                 page.PageContent = new ObservableCollection<SettingsBaseViewModel<IMotorDeviceSettings>>(page.AllPageContent.Where(item => item.DisplaySetting));
             }
             if (SelectedPage == null || !SelectedPage.IsValid)
@@ -99,6 +107,7 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings
                 {
                     item.PutSettings(deviceSettings);
                 }
+                (page as MotorSettingsPagesWrapper)?.DeviceContent.Where(item => item.IsValid).ToList().ForEach(item => item.PutSettings(deviceSettings));
             }
         }
     }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericMotorCLI.Settings;
@@ -222,26 +224,23 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings
         public string RealUnits
         {
             get { return _realUnits; }
-            set { _realUnits = value; RaisePropertyChanged(() => RealUnits); MarkAsModified(); }
+            set { Set(ref _realUnits, value); }
         }
 
         public DecimalUpDownViewModel MMToRealFactor { get; private set; }
 
+        /// <summary>
+        /// The units chosen before, for the units box to offer.
+        /// </summary>
+        public IEnumerable<string> KnownUnits => Models.Settings.UnitsManager.Instance().Units.Select(item => item.Name);
+
         public override void GetSettings(IMotorDeviceSettings deviceSettings, DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadType)
         {
-            var physical = deviceSettings.Physical;
-            IsValid = physical != null;
-            if (physical == null)
+            Load(deviceSettings, deviceSettings.Physical, settingsLoadType, physical =>
             {
-                return;
-            }
-            base.GetSettings(deviceSettings, settingsLoadType);
-            _updateOwner = false;
-            RealUnits = physical.RealUnits;
-            _updateOwner = true;
-            MMToRealFactor = new DecimalUpDownViewModel(_owner, physical.MMToRealFactor, 0, decimal.MaxValue, 1, "");
-            RaisePropertyChanged(() => MMToRealFactor);
-            ActiveSettings = physical.IsActiveSettings(settingsLoadType);
+                RealUnits = physical.RealUnits;
+                MMToRealFactor = new DecimalUpDownViewModel(_owner, physical.MMToRealFactor, 0, decimal.MaxValue, 1, "");
+            });
         }
 
         /// <summary>
@@ -254,6 +253,7 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings
             {
                 physical.RealUnits = RealUnits;
                 physical.MMToRealFactor = MMToRealFactor.Value;
+                Models.Settings.UnitsManager.Instance().AddUnits(RealUnits, MMToRealFactor.Value);
                 UnitsManager.Update(physical);
             }
         }

@@ -533,6 +533,15 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeCLI
             _pController = IntPtr.Zero;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                DisconnectTidyUp();
+            }
+            base.Dispose(disposing);
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsSettingsInitialized()
         {

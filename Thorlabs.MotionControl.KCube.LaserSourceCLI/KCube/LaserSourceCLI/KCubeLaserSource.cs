@@ -8,14 +8,17 @@ using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
 
 namespace Thorlabs.MotionControl.KCube.LaserSourceCLI
 {
+    public static class KCubeLaserSourceCLI
+    {
+        public const int Cube_DevicePrefix = 56;
+    }
+
     /// <summary>
     /// The K-Cube laser source. Its power is set in mW; the laser reads the power set while it is
     /// on.
     /// </summary>
     public unsafe class KCubeLaserSource : ThorlabsGenericCoreDeviceCLI, IGenericDeviceCLI, ILockableDeviceCLI
     {
-        public const int DevicePrefix = 56;
-
         /// <summary>The highest power in mW.</summary>
         private const decimal MaxPower = 7M;
 
@@ -44,7 +47,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceCLI
 
         public static List<int> SupportedDevices()
         {
-            return new List<int> { DevicePrefix };
+            return new List<int> { KCubeLaserSourceCLI.Cube_DevicePrefix };
         }
 
         public static List<int> RegisterDevice()
@@ -354,6 +357,15 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceCLI
             StopPolling();
             NativeModule.Release((void*)_pController);
             _pController = IntPtr.Zero;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                DisconnectTidyUp();
+            }
+            base.Dispose(disposing);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

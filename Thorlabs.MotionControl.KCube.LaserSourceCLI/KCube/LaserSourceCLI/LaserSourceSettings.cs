@@ -235,7 +235,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceCLI
         public LaserSourceConfiguration(string serialNo)
             : base(serialNo)
         {
-            LS.KCubeLaserSourceSettings.RegisterDeviceSettingsFactory(KCubeLaserSource.DevicePrefix);
+            LS.KCubeLaserSourceSettings.RegisterDeviceSettingsFactory(KCubeLaserSourceCLI.Cube_DevicePrefix);
         }
     }
 }

@@ -312,6 +312,15 @@ namespace Thorlabs.MotionControl.KCube.SolenoidCLI
             _pController = IntPtr.Zero;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                DisconnectTidyUp();
+            }
+            base.Dispose(disposing);
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsSettingsInitialized()
         {

@@ -446,6 +446,15 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorCLI
             _pController = IntPtr.Zero;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                DisconnectTidyUp();
+            }
+            base.Dispose(disposing);
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsSettingsInitialized()
         {

@@ -419,6 +419,15 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeCLI
             _pController = IntPtr.Zero;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                DisconnectTidyUp();
+            }
+            base.Dispose(disposing);
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsSettingsInitialized()
         {

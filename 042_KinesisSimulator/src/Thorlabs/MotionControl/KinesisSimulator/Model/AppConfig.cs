@@ -80,7 +80,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
                 }
                 catch (Exception e)
                 {
-                    ErrorLogger.RecordError(Logging.EventGroupId(1), "SaveConfig", e);
+                    Tools.Logging.EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1), "SaveConfig", e);
                     return false;
                 }
             }
@@ -117,7 +117,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
                 }
                 catch (Exception e)
                 {
-                    ErrorLogger.RecordError(Logging.EventGroupId(2), "LoadConfig", e);
+                    Tools.Logging.EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(2), "LoadConfig", e);
                     return false;
                 }
             }

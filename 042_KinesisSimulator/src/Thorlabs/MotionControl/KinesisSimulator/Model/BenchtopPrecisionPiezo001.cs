@@ -130,10 +130,10 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
             // The stage identifier goes into the header as a ushort, and the actuator name is
             // passed through unchanged.
             simulator.PopulateHeader(0x50, (uint)DeviceID, "PPC001", 0x0012, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName,
-                HardwareVersion, 0, (ushort)stageId, 1, actuatorName);
+                (ushort)HardwareVersion, 0, (ushort)stageId, 1, actuatorName);
 
             // If initialization fails, nothing is registered and the method returns false.
-            if (simulator.InitializeSimulation(DeviceID, maxTravelMicrons: 1500, maximumOutputVoltage: maxOutputVoltage, maximumVoltage: 25))
+            if (simulator.InitializeSimulation(DeviceID, maxTravel: 1500, defaultMaxVoltage: maxOutputVoltage, integrationFactor: 25))
             {
                 AddSimulation(0x50, simulator);
             }

@@ -107,16 +107,16 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
             // registered.
             var motor = new BVCSimulator(DeviceID, DeviceType, 0x50, this);
             motor.PopulateHeader(
-                dest: 0x50,
-                source: (uint)DeviceID,
-                hardwareType: "BVC101",
-                numChannels: 16,
-                version: new DeviceVersion((byte)HardwareVersion,0,0),
-                modelName: DeviceTypeName,
-                hardwareVersion: (ushort)HardwareVersion,
-                fwMinor: 0x00,
-                fwInterim: stageID,
-                limitSwitches: 1);
+                0x50,
+                (uint)DeviceID,
+                "BVC101",
+                16,
+                new DeviceVersion((byte)HardwareVersion,0,0),
+                DeviceTypeName,
+                (ushort)HardwareVersion,
+                0x00,
+                stageID,
+                1);
 
             // The simulation is initialised with the raw actuator name, not the mapped settings
             // name used for the stage ID.
@@ -139,16 +139,16 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
             var stageID = GetStageID(actuator);
 
             simulator.PopulateHeader(
-                dest: 0x50,
-                source: (uint)DeviceID,
-                hardwareType: "BVC101",
-                numChannels: 16,
-                version: new DeviceVersion((byte)HardwareVersion,0,0),
-                modelName: DeviceTypeName,
-                hardwareVersion: (ushort)HardwareVersion,
-                fwMinor: 0x00,
-                fwInterim: stageID,
-                limitSwitches: 1);
+                0x50,
+                (uint)DeviceID,
+                "BVC101",
+                16,
+                new DeviceVersion((byte)HardwareVersion,0,0),
+                DeviceTypeName,
+                (ushort)HardwareVersion,
+                0x00,
+                stageID,
+                1);
 
             // The name is stored before reinitialising, so the definition already holds the new
             // actuator when the simulation restarts.

@@ -98,7 +98,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
             // nothing.
             FilterFlipperSimulator simulator = new FilterFlipperSimulator(DeviceID, DeviceType, 0x50, this);
 
-            simulator.PopulateHeader(0x50, (uint)DeviceID, "MFF101", 0, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, HardwareVersion, 0, 0, 1);
+            simulator.PopulateHeader(0x50, (uint)DeviceID, "MFF101", 0, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, (ushort)HardwareVersion, 0, 0, 1);
 
             // Initialization is given the type name; on failure nothing is registered and the
             // method returns false.

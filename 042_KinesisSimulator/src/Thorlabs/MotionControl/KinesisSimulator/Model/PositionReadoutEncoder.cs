@@ -56,16 +56,16 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
         {
             var encoder = new PositionReadoutEncoderSimulator(DeviceID, DeviceType, 0x50, this);
             encoder.PopulateHeader(
-                dest: 0x50,
-                source: (uint)DeviceID,
-                hardwareType: _deviceBadgeName,
-                numChannels: 21,
-                version: new DeviceVersion((byte)HardwareVersion, 0,1),
-                modelName: DeviceTypeName,
-                hardwareVersion: (ushort)HardwareVersion,
-                fwMinor: 0x00,
-                fwInterim: 0,
-                limitSwitches: 1);
+                0x50,
+                (uint)DeviceID,
+                _deviceBadgeName,
+                21,
+                new DeviceVersion((byte)HardwareVersion, 0,1),
+                DeviceTypeName,
+                (ushort)HardwareVersion,
+                0x00,
+                0,
+                1);
 
             // The simulator is registered only if its initialisation succeeds. Otherwise the count
             // stays at 0 and the method returns false.

@@ -65,7 +65,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
             // One laser diode simulator at 0x50, with the header firmware version set to 0x0015.
             TCubeLaserDiodeSimulator simulator = new TCubeLaserDiodeSimulator(DeviceID, DeviceType, 0x50, this);
 
-            simulator.PopulateHeader(0x50, (uint)DeviceID, "TLD001", 0x0015, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, HardwareVersion, 0, 0, 1);
+            simulator.PopulateHeader(0x50, (uint)DeviceID, "TLD001", 0x0015, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, (ushort)HardwareVersion, 0, 0, 1);
 
             // A failed initialization leaves the count at zero, so the method returns false.
             if (simulator.InitializeSimulation(DeviceID))

@@ -88,7 +88,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
             TCubeNanoTrakSimulator simulator = new TCubeNanoTrakSimulator(DeviceID, DeviceType, 0x50, this);
 
             // Unlike the other single-simulator devices here, the last header argument is 2.
-            simulator.PopulateHeader(0x50, (uint)DeviceID, "TNA001", 0x0014, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, HardwareVersion, 0, 0, 2);
+            simulator.PopulateHeader(0x50, (uint)DeviceID, "TNA001", 0x0014, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, (ushort)HardwareVersion, 0, 0, 2);
 
             if (simulator.InitializeSimulation(DeviceID))
             {

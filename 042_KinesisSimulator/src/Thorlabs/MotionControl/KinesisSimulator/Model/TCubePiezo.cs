@@ -93,7 +93,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
             // identifier.
             CoreDeviceSimulator simulator = new CoreDeviceSimulator(DeviceID, DeviceType, 0x50, this);
 
-            simulator.PopulateHeader(0x50, (uint)DeviceID, "TPZ001", 0x0012, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, HardwareVersion, 0, 0, 1);
+            simulator.PopulateHeader(0x50, (uint)DeviceID, "TPZ001", 0x0012, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, (ushort)HardwareVersion, 0, 0, 1);
 
             if (simulator.InitializeSimulation(DeviceID))
             {
@@ -103,9 +103,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
             // The piezo part is set up with 750 microns of travel and a 75 output voltage limit.
             PiezoSimulator pSimulator = new TCubePiezoSimulator(DeviceID, DeviceType, 0x21, this);
 
-            pSimulator.PopulateHeader(0x21, (uint)DeviceID, "TPZ001", 0x0012, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, HardwareVersion, 0, 0, 1);
+            pSimulator.PopulateHeader(0x21, (uint)DeviceID, "TPZ001", 0x0012, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, (ushort)HardwareVersion, 0, 0, 1);
 
-            if (pSimulator.InitializeSimulation(DeviceID, maxTravelMicrons: 750, maximumOutputVoltage: 75))
+            if (pSimulator.InitializeSimulation(DeviceID, maxTravel: 750, defaultMaxVoltage: 75))
             {
                 AddSimulation(0x21, pSimulator);
             }

@@ -66,7 +66,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
         {
             TCubeQuadSimulator simulator = new TCubeQuadSimulator(DeviceID, DeviceType, 0x50, this);
 
-            simulator.PopulateHeader(0x50, (uint)DeviceID, "TPA101", 0x0015, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, HardwareVersion, 0, 0, 1);
+            simulator.PopulateHeader(0x50, (uint)DeviceID, "TPA101", 0x0015, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, (ushort)HardwareVersion, 0, 0, 1);
 
             if (simulator.InitializeSimulation(DeviceID))
             {

@@ -117,7 +117,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
             // The final argument 4 is passed to the simulator constructor unchanged.
             SolenoidSimulator simulator = new SolenoidSimulator(DeviceID, DeviceType, 0x50, this, 4);
 
-            simulator.PopulateHeader(0x50, (uint)DeviceID, "TSC001", 0, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, HardwareVersion, 0, 0, 1);
+            simulator.PopulateHeader(0x50, (uint)DeviceID, "TSC001", 0, new DeviceVersion((byte)HardwareVersion, 0, 1), DeviceTypeName, (ushort)HardwareVersion, 0, 0, 1);
 
             // On failure nothing is registered, so GetSimulator returns null and DoOnSet returns
             // false.

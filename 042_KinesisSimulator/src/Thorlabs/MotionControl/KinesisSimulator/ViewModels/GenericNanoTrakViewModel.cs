@@ -46,7 +46,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.ViewModels
             {NT_Mode.NT_Tracking, "Tracking" },
             {NT_Mode.NT_HorizontalTracking, "Horizontal Tracking" },
             {NT_Mode.NT_VerticalTracking, "Vertical Tracking"},
-            {NT_Mode.NT_Latched, "Latched"},
+            {NT_Mode.NT_Latch, "Latched"},
             {NT_Mode.NT_Piezo, "Piezo"}
         };
 
@@ -90,7 +90,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.ViewModels
                 RaisePropertyChanged(()=>PositionStr);
 
 
-                Absolute = status._absoluteReading;
+                Absolute = (decimal)status._absoluteReading;
                 // Raw relative values are scaled by 100 / 0x7FFF, so 0x7FFF gives 100.0 % and
                 // 16384 gives about 50.0 %.
                 Relative = ToDecimal(status._relativeReading, 0x7FFF, 100);

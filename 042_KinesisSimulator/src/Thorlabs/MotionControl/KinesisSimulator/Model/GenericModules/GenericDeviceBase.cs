@@ -13,7 +13,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
    /// Base for a simulated device: decodes incoming messages, dispatches them by command ID to
    /// registered setter, request or action handlers, and replies from a parameter store.
    /// </summary>
-   public abstract class GenericDeviceBase : SimulationServer
+   public abstract partial class GenericDeviceBase : SimulationServer
    {
       #region Constants
 

@@ -47,7 +47,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                 var sendTime = item.Time;
                 if (item.ExtendedLogType != null)
                 {
-                    EventLogManager.DefaultLogger.EventBuilderAppend(new ExtendedEventLogEntry(id, item.ExtendedLogType.Value,
+                    EventLogManager.DefaultLogger.EventBuilderAppend(new ExtendedEventLogEntry(id, (Tools.Logging.ExtendedLoggingCatagory)item.ExtendedLogType.Value,
                             item.Message, data, sendTime));
                 }
                 else

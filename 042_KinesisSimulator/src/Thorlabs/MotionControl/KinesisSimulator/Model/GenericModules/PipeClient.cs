@@ -73,7 +73,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                 {
                     _pipeName = name;
 
-                    LogStatusUpdate(LoggingCatagory.PipeComms, "Connecting to pipe", null, true);
+                    LogStatusUpdate(Tools.Logging.EventCatagory.PipeComms, "Connecting to pipe", null, true);
                     BroadcastStatusUpdate(PipeStatus.Disconnected, PipeMessage.Status);
                     // "." is the local machine; the pipe is opened for output only.
                     _pipeClient = new NamedPipeClientStream(".", name, PipeDirection.Out);
@@ -81,23 +81,23 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                     _pipeClient.Connect(1000);
                     if (_pipeClient.IsConnected)
                     {
-                        LogStatusUpdate(LoggingCatagory.PipeComms, "Pipe connected");
+                        LogStatusUpdate(Tools.Logging.EventCatagory.PipeComms, "Pipe connected");
                         BroadcastStatusUpdate(PipeStatus.ConnectedForWrite, PipeMessage.Status);
                     }
                     else
                     {
-                        LogStatusUpdate(LoggingCatagory.Errors, "Pipe connection failed");
+                        LogStatusUpdate(Tools.Logging.EventCatagory.Errors, "Pipe connection failed");
                         BroadcastStatusUpdate(PipeStatus.Disconnected, PipeMessage.Status);
                     }
                 }
                 catch (System.TimeoutException tte)
                 {
-                    LogError(LoggingCatagory.Errors, "Pipe connection failed", tte);
+                    LogError(Tools.Logging.EventCatagory.Errors, "Pipe connection failed", tte);
                     BroadcastStatusUpdate(PipeStatus.Disconnected, PipeMessage.Status);
                 }
                 catch (Exception e)
                 {
-                    LogError(LoggingCatagory.Errors, "Pipe connection failed", e);
+                    LogError(Tools.Logging.EventCatagory.Errors, "Pipe connection failed", e);
                     BroadcastStatusUpdate(PipeStatus.Disconnected, PipeMessage.Error);
                     return false;
                 }
@@ -121,7 +121,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                 {
                     if (_pipeClient.IsConnected)
                         _pipeClient.Close();
-                    LogStatusUpdate(LoggingCatagory.PipeComms, "Pipe connection closed");
+                    LogStatusUpdate(Tools.Logging.EventCatagory.PipeComms, "Pipe connection closed");
                     BroadcastStatusUpdate(PipeStatus.Disconnected, PipeMessage.Status);
                     // The stream is disposed and cleared even when it was not connected, so
                     // OpenPipe can be called again.
@@ -130,7 +130,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                 }
                 catch (Exception e)
                 {
-                    LogError(LoggingCatagory.Errors, "Pipe connection closed", e);
+                    LogError(Tools.Logging.EventCatagory.Errors, "Pipe connection closed", e);
                     BroadcastStatusUpdate(PipeStatus.Disconnected, PipeMessage.Error);
                     _pipeClient = null;
                     return false;
@@ -167,7 +167,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                 {
                     if (!_pipeClient.IsConnected)
                     {
-                        LogStatusUpdate(LoggingCatagory.PipeComms, "Pipe not available", null, true);
+                        LogStatusUpdate(Tools.Logging.EventCatagory.PipeComms, "Pipe not available", null, true);
                         BroadcastStatusUpdate(PipeStatus.Disconnected, PipeMessage.Error);
                         return false;
                     }
@@ -179,11 +179,11 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
 
                     BroadcastMessageUpdate(text);
 
-                    LogStatusUpdate(LoggingCatagory.PipeCommsDetail, text);
+                    LogStatusUpdate(Tools.Logging.EventCatagory.PipeCommsDetail, text);
                 }
                 catch (Exception e)
                 {
-                    LogError(LoggingCatagory.Errors, "Error Writing Message", e);
+                    LogError(Tools.Logging.EventCatagory.Errors, "Error Writing Message", e);
                     BroadcastStatusUpdate(PipeStatus.ConnectedForWrite, PipeMessage.Error);
                 }
                 // A write that throws is logged but still returns true; only a missing or

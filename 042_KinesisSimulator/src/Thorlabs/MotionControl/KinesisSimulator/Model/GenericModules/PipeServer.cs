@@ -70,7 +70,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                 try
                 {
                     // Create new pipe
-                    LogStatusUpdate(Tools.Common.LoggingCatagory.Connection, "Starting Pipe Server", null, true);
+                    LogStatusUpdate(Tools.Logging.EventCatagory.Connection, "Starting Pipe Server", null, true);
                     BroadcastStatusUpdate(PipeStatus.Disconnected, PipeMessage.Status);
                     // Clears a cancel that may be left over from a previous connection, so the new
                     // wait is not aborted immediately.
@@ -98,7 +98,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                     if (_pipeServer.IsConnected)
                     {
                         _pipeServer.Close();
-                        LogStatusUpdate(Tools.Common.LoggingCatagory.Connection, "Connecting Pipe Server", "Disconnected by client", true);
+                        LogStatusUpdate(Tools.Logging.EventCatagory.Connection, "Connecting Pipe Server", "Disconnected by client", true);
                         BroadcastStatusUpdate(PipeStatus.Disconnected, PipeBase.PipeMessage.Status);
                     }
 
@@ -107,7 +107,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                 }
                 catch (Exception ex)
                 {
-                    LogError(Tools.Common.LoggingCatagory.Connection, "Connecting to pipe", ex);
+                    LogError(Tools.Logging.EventCatagory.Connection, "Connecting to pipe", ex);
                     BroadcastStatusUpdate(PipeStatus.Disconnected, PipeMessage.Error);
 
                     // Recover
@@ -121,7 +121,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
             if (_pipeServer == null) { return false; }
 
             // Wait for a client to connect
-            LogStatusUpdate(Tools.Common.LoggingCatagory.Connection, "Connecting pipe server", null, true);
+            LogStatusUpdate(Tools.Logging.EventCatagory.Connection, "Connecting pipe server", null, true);
             BroadcastStatusUpdate(PipeStatus.WaitingForConnection, PipeMessage.Status);
             _completeAction.Reset();
 
@@ -146,13 +146,13 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                 catch (ObjectDisposedException)
                 {
                     // Terminated.  Don't log
-                    LogStatusUpdate(Tools.Common.LoggingCatagory.Connection, "Connecting pipe server", "Cancelled", false);
+                    LogStatusUpdate(Tools.Logging.EventCatagory.Connection, "Connecting pipe server", "Cancelled", false);
                     BroadcastStatusUpdate(PipeStatus.Disconnected, PipeMessage.Status);
                     _cancelAction.Set();
                 }
                 catch (Exception ex)
                 {
-                    LogError(Tools.Common.LoggingCatagory.Connection, "Connecting pipe server", ex);
+                    LogError(Tools.Logging.EventCatagory.Connection, "Connecting pipe server", ex);
                     BroadcastStatusUpdate(PipeStatus.Disconnected, PipeMessage.Error);
                     _cancelAction.Set();
                 }
@@ -161,13 +161,13 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
             // Wait for any events
             if (WaitHandle.WaitAny(new WaitHandle[] { _completeAction, _cancelAction }) == 1)
             {
-                LogStatusUpdate(Tools.Common.LoggingCatagory.Connection, "Connecting pipe server", "Cancelled", false);
+                LogStatusUpdate(Tools.Logging.EventCatagory.Connection, "Connecting pipe server", "Cancelled", false);
                 BroadcastStatusUpdate(PipeStatus.Disconnected, PipeMessage.Status);
                 return false;
             }
             else
             {
-                LogStatusUpdate(Tools.Common.LoggingCatagory.Connection, "Connected pipe server", "Success", true);
+                LogStatusUpdate(Tools.Logging.EventCatagory.Connection, "Connected pipe server", "Success", true);
                 BroadcastStatusUpdate(PipeStatus.ConnectedForRead, PipeMessage.Status);
                 return true;
             }
@@ -205,14 +205,14 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                     else
                     {
                         // Connection terminated
-                        LogStatusUpdate(Tools.Common.LoggingCatagory.Connection, "Reading pipe server", "Terminating", false);
+                        LogStatusUpdate(Tools.Logging.EventCatagory.Connection, "Reading pipe server", "Terminating", false);
                         BroadcastStatusUpdate(PipeStatus.ConnectedForRead, PipeMessage.Status);
                         _completeAction.Set();
                     }
                 }
                 catch (Exception ex)
                 {
-                    LogError(Tools.Common.LoggingCatagory.Connection, "Reading pipe server", ex);
+                    LogError(Tools.Logging.EventCatagory.Connection, "Reading pipe server", ex);
                     BroadcastStatusUpdate(PipeStatus.ConnectedForRead, PipeMessage.Error);
                     _completeAction.Set();
                 }
@@ -221,7 +221,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
             // Wait for any events
             if (WaitHandle.WaitAny(new WaitHandle[] { _completeAction, _cancelAction }) == 1)
             {
-                LogStatusUpdate(Tools.Common.LoggingCatagory.Connection, "Connected pipe server", "Cancelled", false);
+                LogStatusUpdate(Tools.Logging.EventCatagory.Connection, "Connected pipe server", "Cancelled", false);
                 BroadcastStatusUpdate(PipeStatus.ConnectedForRead, PipeMessage.Status);
 
                 return false;

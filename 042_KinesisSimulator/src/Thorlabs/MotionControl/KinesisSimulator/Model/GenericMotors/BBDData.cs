@@ -90,7 +90,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
 				}
 				catch (Exception e)
 				{
-					EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Logging.EventGroup.LogConfiguration), "LoadConfig", e);
+					EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(2), "LoadConfig", e);
 					return false;
 				}
 			}

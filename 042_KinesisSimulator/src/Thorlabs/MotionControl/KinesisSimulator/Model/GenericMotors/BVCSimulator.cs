@@ -29,7 +29,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
             if (bvcStatus != null)
                 bvcStatus.ScanMode = ScanMode;
 
-            UpdateStatus();
+            UpdateStatus(false);
 
             return true;
         }

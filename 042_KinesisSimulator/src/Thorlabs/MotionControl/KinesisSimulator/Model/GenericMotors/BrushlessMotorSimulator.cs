@@ -122,7 +122,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
             if (Converter != null && Converter.IsValid)
             {
                 GenericMotor.UpdateData<short>(DeviceConstants.Getters.MOT_GET_AVMODES, DeviceAddress, (short)17, true);
-                UpdateStatus();
+                UpdateStatus(true);
             }
             return true;
         }
@@ -254,7 +254,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
             }
 
             // The local status is published before the base handling runs.
-            UpdateStatus();
+            UpdateStatus(false);
             base.UpdateStatus(updateParams);
         }
 

@@ -356,7 +356,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
         /// proportional gain, which defaults to 0 when settled and 35 when not. Phase is fixed at 2
         /// in both.
         /// </summary>
-        public static BrushlessCurrentLoopParameters CurrentLoopParameters(this Dictionary<string, string> stageParams, bool settled)
+        public static BrushlessCurrentLoopParameters CurrentLoopParameters(this Dictionary<string, string> stageParams, bool settled = false)
         {
             
             // Callers choose the loop state; nothing here checks which state the device is in.
@@ -572,7 +572,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
         /// <summary>
         /// A null fractional part becomes 0, so callers may leave it out.
         /// </summary>
-        public static LinearEncoderResolution LinearEncoderResolution(int resolution, short? fractionalPart)
+        public static LinearEncoderResolution LinearEncoderResolution(int resolution, short? fractionalPart = null)
         {
             LinearEncoderResolution parameters = new LinearEncoderResolution();
             parameters.@EncoderResolution = resolution;

@@ -17,7 +17,12 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
             Brushless = 0,
             DCMotor,
             Stepper_V1,
-            Stepper_Trinamics
+            Stepper_Trinamics,
+            // Other names: the older steppers (hardware below 3) take the V1 converter, the newer the V2
+            Stepper_BSC001 = Stepper_V1,
+            HDR150 = Stepper_V1,
+            Stepper_V2 = Stepper_Trinamics,
+            HDR50 = Stepper_Trinamics
         }
 
         #endregion

@@ -152,7 +152,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
         #region Constructors
 
         public MoveSimulator(short channelNo, decimal minPosition, decimal maxPosition, bool reverseDirSense,
-            bool rotaryDevice, DeviceUnitConverter converter)
+            bool rotaryDevice = false, DeviceUnitConverter converter = null)
         {
             if (converter != null)
             {

@@ -78,6 +78,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericNanoTrak
     [System.Flags]
     public enum KNA_HighVoltageRange : short
     {
+        NT_HighVoltageRangeNone = 0x0000,
         CH1_HV_150 = 0x0001,
         CH2_HV_150 = 0x0010
     }
@@ -88,6 +89,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericNanoTrak
     [System.Flags]
     public enum KNA_HighVoltageRoute : short
     {
+        NT_IO2NoConnection = 0x0000,
         ExtIn_IO1 = 0x0001,
         ExtOut_IO1 = 0x0010,
         EnableInputACBoost = 0x0100,

@@ -8,7 +8,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
     /// <summary>
     /// Describes one simulated device that can be built; ordering compares device names ordinally.
     /// </summary>
-    public class ConstructionDefinition : IComparable
+    public partial class ConstructionDefinition : IComparable
     {
         [Flags]
         public enum DeviceGroups

@@ -2,7 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
 using Thorlabs.MotionControl.Tools.Logging;
 
-namespace Thorlabs.MotionControl.KinesisSimulator.Model.Simulators
+namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
 {
     /// <summary>
     /// Base device simulator with no status updates and no timer work, for boards that only answer

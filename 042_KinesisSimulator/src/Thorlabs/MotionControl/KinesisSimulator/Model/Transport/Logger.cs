@@ -21,7 +21,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
 
         #region Constructors
 
-        public Logger(int channel, bool writeToDebugConsole)
+        public Logger(int channel, bool writeToDebugConsole = false)
         {
             _channelID = channel;
             // IDs below 10000000 get a "$" prefix, so channel 42 is logged as "$42" while 12345678
@@ -115,7 +115,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
         /// and _channelName is non-empty, and the suffix only when message2 is non-null. Example:
         /// "Open", "ok", true with name "X" gives "Open: X - ok".
         /// </summary>
-        public void LogStatusUpdate(EventCatagory logCatagory, string message, string message2, bool name)
+        public void LogStatusUpdate(EventCatagory logCatagory, string message, string message2, bool name = false)
         {
             var sb = new StringBuilder(message);
             if (name)

@@ -1,0 +1,507 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
+
+namespace Thorlabs.MotionControl.KCube.PositionAlignerCLI
+{
+    /// <summary>
+    /// The K-Cube position aligner: it reads the beam's position on the detector and, in closed loop,
+    /// steers the beam to the demanded position.
+    /// </summary>
+    public unsafe class KCubePositionAligner : ThorlabsGenericCoreDeviceCLI, IPositionAligner
+    {
+        public const int DevicePrefixKPA101 = 69;
+
+        private IntPtr _pDetector;
+        private readonly FunctionActorCollection _functionActorCollection = new FunctionActorCollection();
+        private Timer _pollingTimer;
+        private int _pollingDuration;
+        private bool _listenToStatus = true;
+        private LoggingCatagoryCLI _loggingMask;
+        private LoggingCatagoryCLI _outputDebugStringMask;
+        private DevParameters _devParams = new DevParameters();
+        private PositionAlignerConfiguration _configuration;
+        private ThorlabsPositionAlignerSettings _positionAlignerDeviceSettings;
+
+        public event EventHandler<PositionAlignerStatusEventArgs> StatusUpdate;
+
+        public event EventHandler<PollingRateChangedEventArgs> PollingRateEvent;
+
+        protected KCubePositionAligner(string serialNo)
+        {
+            SerialNo = serialNo;
+        }
+
+        public static List<int> SupportedDevices()
+        {
+            return new List<int> { DevicePrefixKPA101 };
+        }
+
+        public static List<int> RegisterDevice()
+        {
+            List<int> list = SupportedDevices();
+            foreach (int devicePrefix in list)
+            {
+                DeviceFactory.RegisterDevice(devicePrefix, CreateDevice);
+            }
+            return list;
+        }
+
+        public static List<int> UnregisterDevice()
+        {
+            List<int> list = SupportedDevices();
+            foreach (int devicePrefix in list)
+            {
+                DeviceFactory.UnregisterDevice(devicePrefix);
+            }
+            return list;
+        }
+
+        public static IGenericCoreDeviceCLI CreateDevice(int devicePrefix, string serialNo)
+        {
+            return CreateKCubePositionAligner(serialNo);
+        }
+
+        public static KCubePositionAligner CreateKCubePositionAligner(string serialNo)
+        {
+            return new KCubePositionAligner(serialNo);
+        }
+
+        #region Configuration and settings
+
+        /// <summary>
+        /// Loads the configuration: device settings are read from the device, otherwise the
+        /// stored settings are sent to it.
+        /// </summary>
+        public PositionAlignerConfiguration GetPositionAlignerConfiguration(string serialNo, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            _configuration = new PositionAlignerConfiguration(serialNo);
+            ThorlabsPositionAlignerSettings settings = ThorlabsPositionAlignerSettings.GetSettings(_configuration);
+            if (settings != null && settings.IsSettingsValid)
+            {
+                if (startupSettingsMode == DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings)
+                {
+                    _positionAlignerDeviceSettings = settings;
+                    GetSettings(settings);
+                }
+                else
+                {
+                    SetSettings(settings, true, false);
+                }
+            }
+            return _configuration;
+        }
+
+        public ThorlabsPositionAlignerSettings PositionAlignerDeviceSettings
+        {
+            get { return _positionAlignerDeviceSettings; }
+        }
+
+        public override bool IsSettingsKnown
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get { return _configuration != null && DeviceSettingsManager.Instance.IsDeviceSettingsKnown(_configuration.DeviceSettingsName); }
+        }
+
+        /// <summary>
+        /// Takes position aligner settings; the loop gains, the notch filter and the demand range go to the
+        /// device when it is to be updated.
+        /// </summary>
+        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
+        {
+            ThorlabsPositionAlignerSettings settings = deviceSettings as ThorlabsPositionAlignerSettings;
+            if (settings == null || !settings.IsSettingsValid)
+            {
+                return;
+            }
+            _positionAlignerDeviceSettings = settings;
+            if (updateDevice)
+            {
+                FeedbackLoopSettings loop = settings.FeedbackLoop;
+                SetLoopPIDparams(new PositionAlignerLoopParameters { ProportionalGain = loop.ProportionalGain, IntegralGain = loop.IntegralGain, DerivativeGain = loop.DerivativeGain });
+                SetNotchFilterparams(new PositionAlignerNotchFilterParameters { NotchFilterCenterFrequency = loop.NotchFilterCenterFrequency, NotchFilterQ = loop.NotchFilterQ, NotchFilterEnabled = loop.NotchFilterEnable });
+                PositionDemandingSettings demand = settings.PositionDemanding;
+                SetPosDemandParams(new PositionAlignerPosDemandParameters { MinDemand = new XYPosition(demand.MinXDemand, demand.MinYDemand), MaxDemand = new XYPosition(demand.MaxXDemand, demand.MaxYDemand) });
+            }
+            if (persist)
+            {
+                PersistSettings();
+            }
+        }
+
+        /// <summary>
+        /// Reads what the device holds into the position aligner settings.
+        /// </summary>
+        public void GetSettings(DeviceSettings deviceSettings)
+        {
+            ThorlabsPositionAlignerSettings settings = deviceSettings as ThorlabsPositionAlignerSettings;
+            if (settings == null || !settings.IsSettingsValid || !IsSettingsInitialized())
+            {
+                return;
+            }
+            PositionAlignerLoopParameters loop = GetLoopPIDparams();
+            settings.FeedbackLoop.ProportionalGain = loop.ProportionalGain;
+            settings.FeedbackLoop.IntegralGain = loop.IntegralGain;
+            settings.FeedbackLoop.DerivativeGain = loop.DerivativeGain;
+            PositionAlignerNotchFilterParameters notch = GetNotchFilterparams();
+            settings.FeedbackLoop.NotchFilterCenterFrequency = notch.NotchFilterCenterFrequency;
+            settings.FeedbackLoop.NotchFilterQ = notch.NotchFilterQ;
+            settings.FeedbackLoop.NotchFilterEnable = notch.NotchFilterEnabled;
+            PositionAlignerPosDemandParameters demand = GetPosDemandParams();
+            settings.PositionDemanding.MinXDemand = demand.MinDemand.X;
+            settings.PositionDemanding.MinYDemand = demand.MinDemand.Y;
+            settings.PositionDemanding.MaxXDemand = demand.MaxDemand.X;
+            settings.PositionDemanding.MaxYDemand = demand.MaxDemand.Y;
+        }
+
+        #endregion
+
+        #region Detector
+
+        /// <summary>
+        /// Sets the mode; autoOnOff lets the loop open and close by itself with the signal.
+        /// </summary>
+        public void SetOperatingMode(PositionAlignerStatus.OperatingModes mode, bool autoOnOff)
+        {
+            VerifyDevice(1);
+            NativePositionAligner.SetParameter(Handle, "AutoOpenCloseLoop", autoOnOff);
+            NativePositionAligner.SetMode(Handle, (short)mode);
+            RequestStatus();
+        }
+
+        /// <summary>
+        /// Drives the position; a position outside the demand range is refused.
+        /// </summary>
+        public void SetPosition(XYPosition position)
+        {
+            PositionAlignerPosDemandParameters range = GetPosDemandParams();
+            if (position.X < range.MinDemand.X || position.X > range.MaxDemand.X || position.Y < range.MinDemand.Y || position.Y > range.MaxDemand.Y)
+            {
+                throw new DeviceParameterRangeException(SerialNo, "SetPosition", "position", position.X);
+            }
+            NativePositionAligner.SetDemand(Handle, position.X, position.Y);
+            RequestStatus();
+        }
+
+        /// <summary>
+        /// Demands a position for the closed loop; one outside the demand range is refused.
+        /// </summary>
+        public void SetClosedLoopPosition(XYPosition position)
+        {
+            SetPosition(position);
+        }
+
+        public XYPosition GetDemandedPosition()
+        {
+            VerifyDevice(1);
+            NativePositionAligner.Detector detector = NativePositionAligner.Get(Handle);
+            return new XYPosition(detector.DemandX, detector.DemandY);
+        }
+
+        public PositionAlignerLoopParameters GetLoopPIDparams()
+        {
+            VerifyDevice(1);
+            return NativePositionAligner.Parameter(Handle, "LoopPID", new PositionAlignerLoopParameters());
+        }
+
+        public void SetLoopPIDparams(PositionAlignerLoopParameters parameters)
+        {
+            VerifyDevice(1);
+            NativePositionAligner.SetParameter(Handle, "LoopPID", parameters);
+        }
+
+        /// <summary>
+        /// The demand range; until one is set it is the +/-10 V of the detector outputs.
+        /// </summary>
+        public PositionAlignerPosDemandParameters GetPosDemandParams()
+        {
+            VerifyDevice(1);
+            return NativePositionAligner.Parameter(Handle, "PosDemand", new PositionAlignerPosDemandParameters { MinDemand = new XYPosition(-10, -10), MaxDemand = new XYPosition(10, 10) });
+        }
+
+        public void SetPosDemandParams(PositionAlignerPosDemandParameters parameters)
+        {
+            VerifyDevice(1);
+            NativePositionAligner.SetParameter(Handle, "PosDemand", parameters);
+        }
+
+        public PositionAlignerNotchFilterParameters GetNotchFilterparams()
+        {
+            VerifyDevice(1);
+            return NativePositionAligner.Parameter(Handle, "NotchFilter", new PositionAlignerNotchFilterParameters());
+        }
+
+        public void SetNotchFilterparams(PositionAlignerNotchFilterParameters parameters)
+        {
+            VerifyDevice(1);
+            NativePositionAligner.SetParameter(Handle, "NotchFilter", parameters);
+        }
+
+        #endregion
+
+        #region Status
+
+        public PositionAlignerStatus Status
+        {
+            get
+            {
+                VerifyDevice(1);
+                NativePositionAligner.Detector detector = NativePositionAligner.Get(Handle);
+                return new PositionAlignerStatus(GetStatusBits(), new XYPosition(detector.DiffX, detector.DiffY), new XYPosition(detector.DemandX, detector.DemandY), NativePositionAligner.SumVolts);
+            }
+        }
+
+        public uint GetStatusBits()
+        {
+            VerifyDevice(1);
+            return NativePositionAligner.StatusBits(Handle);
+        }
+
+        public void RequestStatus()
+        {
+            VerifyDevice(1);
+            if (_listenToStatus)
+            {
+                StatusUpdate?.Invoke(this, new PositionAlignerStatusEventArgs(Status));
+            }
+        }
+
+        public void RequestStatusBits()
+        {
+            RequestStatus();
+        }
+
+        public void StartPolling(int ms)
+        {
+            StopPolling();
+            _pollingDuration = ms;
+            _pollingTimer = new Timer(delegate
+            {
+                try
+                {
+                    RequestStatus();
+                }
+                catch (DeviceException)
+                {
+                }
+            }, null, 0, ms);
+            PollingRateEvent?.Invoke(this, new PollingRateChangedEventArgs(ms));
+        }
+
+        public void StopPolling()
+        {
+            _pollingTimer?.Dispose();
+            _pollingTimer = null;
+            _pollingDuration = 0;
+        }
+
+        public int PollingDuration()
+        {
+            return _pollingDuration;
+        }
+
+        public void EnableDevice()
+        {
+            VerifyDevice(1);
+        }
+
+        public void DisableDevice()
+        {
+            VerifyDevice(1);
+        }
+
+        #endregion
+
+        #region Device
+
+        public override ThorlabsConnectionManager.CommsStatusType CommsStatus
+        {
+            get { return ThorlabsConnectionManager.CommsStatusType.OK; }
+        }
+
+        public override ThorlabsConnectionManager.DeviceTypes DeviceType
+        {
+            get { return ThorlabsConnectionManager.DeviceTypes.SingleDevice; }
+        }
+
+        public override void Connect(string serialNo)
+        {
+            ConnectDevice(serialNo);
+            NativeModule.Release((void*)_pDetector);
+            _pDetector = NativePositionAligner.Open(serialNo);
+        }
+
+        private long Handle
+        {
+            get { return *(long*)_pDetector; }
+        }
+
+        protected override void VerifyDevice(int functionDepth)
+        {
+            base.VerifyDevice(functionDepth + 1);
+            if (_pDetector == IntPtr.Zero || !IsConnected)
+            {
+                throw new DeviceNotReadyException(SerialNo, new StackFrame(functionDepth, true).GetMethod().Name);
+            }
+        }
+
+        public override void DisconnectTidyUp()
+        {
+            StopPolling();
+            NativeModule.Release((void*)_pDetector);
+            _pDetector = IntPtr.Zero;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                DisconnectTidyUp();
+            }
+            base.Dispose(disposing);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsSettingsInitialized()
+        {
+            return _pDetector != IntPtr.Zero && IsConnected;
+        }
+
+        public void WaitForSettingsInitialized(int timeout)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!IsSettingsInitialized() && watch.ElapsedMilliseconds < timeout)
+            {
+                Thread.Sleep(10);
+            }
+        }
+
+        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool persist)
+        {
+            SetSettings(deviceSettings, true, persist);
+        }
+
+        public void GetSettingsByID(DeviceSettings deviceSettings, DeviceSettingsSectionIDs settingsID)
+        {
+            GetSettings(deviceSettings);
+        }
+
+        public void PersistSettings()
+        {
+            VerifyDevice(1);
+        }
+
+        public void UpdateActors(DeviceSettings deviceSettings, DeviceSettingsSectionIDs? settingsID)
+        {
+        }
+
+        public void UpdateActors(DeviceSettings deviceSettings)
+        {
+            UpdateActors(deviceSettings, null);
+        }
+
+        public void SetListenToStatus([MarshalAs(UnmanagedType.U1)] bool enable)
+        {
+            _listenToStatus = enable;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetListenToStatus()
+        {
+            return _listenToStatus;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsDeviceAvailable()
+        {
+            return IsConnected;
+        }
+
+        public void IdentifyDevice()
+        {
+            VerifyDevice(1);
+        }
+
+        public DevParameters GetDevParams()
+        {
+            return new DevParameters(_devParams);
+        }
+
+        public void SetDevParams(DevParameters devParams)
+        {
+            _devParams = new DevParameters(devParams);
+        }
+
+        public void SetMasks(LoggingCatagoryCLI loggingMask, LoggingCatagoryCLI outputDebugStringMask)
+        {
+            _loggingMask = loggingMask;
+            _outputDebugStringMask = outputDebugStringMask;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetMasks(ref LoggingCatagoryCLI loggingMask, ref LoggingCatagoryCLI outputDebugStringMask)
+        {
+            loggingMask = _loggingMask;
+            outputDebugStringMask = _outputDebugStringMask;
+            return true;
+        }
+
+        public void EnableCommsListener([MarshalAs(UnmanagedType.U1)] bool enable)
+        {
+        }
+
+        public void TestClientWrite(byte[] buffer)
+        {
+            VerifyDevice(1);
+        }
+
+        public PostSequenceRestoreTypes CanRestorePreSequenceState()
+        {
+            return PostSequenceRestoreTypes.None;
+        }
+
+        public PostSequenceRestoreTypes DefaultRestorePreSequenceState()
+        {
+            return PostSequenceRestoreTypes.None;
+        }
+
+        public void StorePreSequenceState()
+        {
+        }
+
+        public void RestorePreSequenceState([MarshalAs(UnmanagedType.U1)] bool full)
+        {
+        }
+
+        public FunctionActorCollection GetFunctionCollection()
+        {
+            return _functionActorCollection;
+        }
+
+        public List<string> GetFunctionNames()
+        {
+            return _functionActorCollection.GetFunctionNames();
+        }
+
+        public FunctionActor GetFunctionActor(string functionName)
+        {
+            return _functionActorCollection.GetFunctionActor(functionName);
+        }
+
+        public FunctionParameters GetFunctionParameters(string functionName)
+        {
+            return _functionActorCollection.GetFunctionParameters(functionName);
+        }
+
+        public List<FunctionParameterDefinition> GetFunctionParametersDefinitions(string functionName)
+        {
+            return _functionActorCollection.GetFunctionParametersDefinitions(functionName);
+        }
+
+        #endregion
+    }
+}

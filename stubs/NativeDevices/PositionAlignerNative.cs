@@ -1,0 +1,93 @@
+// Stands in for the native libraries of the T-Cube quad detector and the K-Cube position aligner (not
+// in this repo): the operating mode, the demanded position and the parameters set, which are kept and
+// reported back, and the beam the detector sees. The stand-in beam has a sum of SumVolts; outside
+// monitoring it sits where the position is driven to, in monitoring it stays put.
+using System;
+using System.Collections.Generic;
+
+public static class NativePositionAligner
+{
+    public const uint Monitoring = 0x1, OpenLoop = 0x2, ClosedLoop = 0x4, Enabled = 0x80000000;
+    public const double SumVolts = 5.0;
+
+    /// <summary>What a detector keeps; modes are 1 monitoring, 2 open loop, 3 closed loop.</summary>
+    public sealed class Detector
+    {
+        public short Mode = 2;
+        public double DemandX, DemandY;
+        public double DiffX, DiffY;
+        public readonly Dictionary<string, object> Parameters = new Dictionary<string, object>();
+    }
+
+    private static readonly Dictionary<string, Detector> _detectors = new Dictionary<string, Detector>();
+
+    public static IntPtr Open(string serialNo)
+    {
+        Detector detector;
+        lock (_detectors)
+        {
+            if (!_detectors.TryGetValue(serialNo, out detector))
+            {
+                detector = new Detector();
+                _detectors.Add(serialNo, detector);
+            }
+        }
+        return NativeModule.Alloc(detector);
+    }
+
+    public static Detector Get(long id)
+    {
+        Detector detector = NativeModule.Target(id) as Detector;
+        if (detector == null)
+        {
+            throw new InvalidOperationException("No detector " + id);
+        }
+        return detector;
+    }
+
+    public static uint StatusBits(long id)
+    {
+        short mode = Get(id).Mode;
+        return Enabled | (mode == 1 ? Monitoring : mode == 3 ? ClosedLoop : OpenLoop);
+    }
+
+    public static void SetMode(long id, short mode)
+    {
+        Get(id).Mode = mode;
+    }
+
+    /// <summary>Drives the position; outside monitoring the beam follows it.</summary>
+    public static void SetDemand(long id, double x, double y)
+    {
+        Detector detector = Get(id);
+        lock (detector)
+        {
+            detector.DemandX = x;
+            detector.DemandY = y;
+            if (detector.Mode != 1)
+            {
+                detector.DiffX = x;
+                detector.DiffY = y;
+            }
+        }
+    }
+
+    public static T Parameter<T>(long id, string name, T defaultValue)
+    {
+        Detector detector = Get(id);
+        lock (detector)
+        {
+            object value;
+            return detector.Parameters.TryGetValue(name, out value) ? (T)value : defaultValue;
+        }
+    }
+
+    public static void SetParameter(long id, string name, object value)
+    {
+        Detector detector = Get(id);
+        lock (detector)
+        {
+            detector.Parameters[name] = value;
+        }
+    }
+}
