@@ -24,6 +24,7 @@ namespace MotionControl.Tests
             Directory.CreateDirectory(Folder);
             File.WriteAllText(Path.Combine(Folder, "ThorlabsDefaultSettings.xml"),
                 "<DeviceList><Devices><DeviceType Name='Test Device' ID='30'><DeviceSettings>" +
+                "<DeviceSettingsType Name='TST001' /></DeviceSettings></DeviceType><DeviceType Name='Test Device' ID='45'><DeviceSettings>" +
                 "<DeviceSettingsType Name='TST001' /></DeviceSettings></DeviceType></Devices></DeviceList>");
             DeviceSettingsManager.SetSettingsFolder(Folder);
             Thorlabs.MotionControl.PrivateInternal.Settings.DeviceConfigurationManager.SetSettingsFolder(Folder);

@@ -7,7 +7,11 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
 using Thorlabs.MotionControl.GenericMotorCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
+using Thorlabs.MotionControl.FilterFlipperCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor;
+using Thorlabs.MotionControl.GenericMotorCLI.SimpleMotor;
+using Thorlabs.MotionControl.IntegratedStepperMotorsCLI;
+using Thorlabs.MotionControl.PolarizerCLI;
 using Thorlabs.MotionControl.KCube.StepperMotorCLI;
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
 using Thorlabs.MotionControl.PrivateInternal.Motor;
@@ -266,6 +270,61 @@ namespace MotionControl.Tests
                 Assert.Equal(3m, bay2.DevicePosition);
                 Assert.Equal(0m, ((GenericAdvancedMotorCLI)rack[1]).DevicePosition);
                 Assert.Null(rack[3]);
+            }
+        }
+
+        [Fact]
+        public void FilterFlipper_FlipsBetweenItsTwoPositions()
+        {
+            ListDevices("37000101 1 motor");
+            FilterFlipper.RegisterDevice();
+            using (var flipper = (FilterFlipper)DeviceFactory.CreateDevice("37000101"))
+            {
+                flipper.Connect("37000101");
+                StatusBase reported = null;
+                flipper.StatusChanged += (sender, e) => reported = e.Status;
+                flipper.SetPosition(2, 1000);
+
+                Assert.Equal(2u, flipper.Position);
+                flipper.RequestStatus();
+                Assert.Equal(2, ((SimpleStatus)reported).PositionInfo.DevicePosition);
+                flipper.Home(1000);
+                Assert.Equal(1u, flipper.Position);
+            }
+        }
+
+        [Fact]
+        public void Polarizer_PaddlesMoveAndJogWithinTravel()
+        {
+            ListDevices("38000101 1 motor");
+            Polarizer.RegisterDevice();
+            using (var polarizer = (Polarizer)DeviceFactory.CreateDevice("38000101"))
+            {
+                polarizer.Connect("38000101");
+                polarizer.SetPolParams(new PolarizerParams { Velocity = 50, JogSize3 = 10m });
+                polarizer.MoveTo(175m, PolarizerPaddles.Paddle3, 1000);
+                polarizer.MoveJog(MotorDirection.Forward, PolarizerPaddles.Paddle3);
+
+                Assert.Equal(polarizer.GetMaxTravel(), polarizer.Position(PolarizerPaddles.Paddle3));
+                Assert.Equal(0m, polarizer.Position(PolarizerPaddles.Paddle1));
+                Assert.Equal(PolarizerPaddles.Paddle3, ((PolarizerStatus)polarizer.Status(PolarizerPaddles.Paddle3)).paddle);
+                Assert.Throws<MoveToInvalidPositionException>(() => polarizer.MoveTo(-1m, PolarizerPaddles.Paddle2));
+            }
+        }
+
+        [Fact]
+        public void IntegratedStepper_PrefixPicksTheStage()
+        {
+            ListDevices("55000101 1 motor");
+            IntegratedStepperMotor.RegisterDevice();
+            using (var rotator = (CageRotator)DeviceFactory.CreateDevice("55000101"))
+            {
+                rotator.Connect("55000101");
+                rotator.MoveTo(90m, 1000);
+
+                Assert.Equal(90m, rotator.DevicePosition);
+                rotator.LoadMotorConfiguration("55000101", DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
+                Assert.IsType<CageRotatorMotorSettings>(rotator.MotorDeviceSettings);
             }
         }
     }

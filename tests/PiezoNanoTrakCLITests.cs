@@ -4,8 +4,15 @@ using System.IO;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
 using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
+using Thorlabs.MotionControl.Benchtop.PiezoCLI;
+using Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters;
+using Thorlabs.MotionControl.GenericNanoTrakCLI.KCube;
 using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
+using Thorlabs.MotionControl.KCube.NanoTrakCLI;
+using Thorlabs.MotionControl.KCube.PositionAlignerCLI;
+using Thorlabs.MotionControl.KCube.StrainGaugeCLI;
 using Thorlabs.MotionControl.TCube.PiezoCLI;
+using Thorlabs.MotionControl.TCube.QuadCLI;
 using Xunit;
 
 namespace MotionControl.Tests
@@ -21,7 +28,7 @@ namespace MotionControl.Tests
         private static void ListDevices()
         {
             string path = Path.Combine(Path.GetTempPath(), "PiezoNanoTrakCLITests.devices");
-            File.WriteAllLines(path, new[] { "81000001", "81000002", "81000003", "81000004", "22000001" });
+            File.WriteAllLines(path, new[] { "81000001", "81000002", "81000003", "81000004", "22000001", "71000001 3", "59000001", "57000001", "69000001", "89000001" });
             Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", path);
             NativeModule.BuildDeviceList();
         }
@@ -241,6 +248,115 @@ namespace MotionControl.Tests
 
             read.PopulateFromCollection(new Dictionary<string, object>());
             Assert.Equal(NanoTrakStatus.OperatingModes.Tracking, read.Mode);
+        }
+
+        [Fact]
+        public void BenchtopPiezoChannel_ClosedLoopPositionSet_ReadBackAndOutOfTravelRefused()
+        {
+            ListDevices();
+            using (var piezo = BenchtopPiezo.CreateBenchtopPiezo("71000001"))
+            {
+                piezo.Connect("71000001");
+                var channel = (PiezoChannel)piezo[2];
+                channel.SetPositionControlMode(PiezoControlModeTypes.CloseLoop);
+                channel.SetPosition(12.5M);
+
+                Assert.InRange(channel.GetPosition(), 12.5M - 20M / 32767M, 12.5M + 20M / 32767M);
+                Assert.True(channel.Status.IsClosedLoop);
+                Assert.Throws<DeviceParameterRangeException>(() => channel.SetPosition(20.5M));
+                Assert.Null(piezo[4]);
+            }
+        }
+
+        [Fact]
+        public void TCubePiezoSettings_SavedToDeviceAndLoadedBack()
+        {
+            using (var piezo = Piezo("81000002"))
+            {
+                var settings = ThorlabsTCubePiezoSettings.GetSettings("TPZ001", "81000002", 81);
+                settings.Control.VoltageStepSize = 1.5M;
+                piezo.SetSettings(settings, false);
+                Assert.Equal(1.5M, piezo.GetJogSteps().VoltageStepSize);
+
+                var loaded = ThorlabsTCubePiezoSettings.GetSettings("TPZ001", "81000002", 81);
+                piezo.GetSettings(loaded);
+                Assert.Equal(1.5M, loaded.Control.VoltageStepSize);
+            }
+        }
+
+        [Fact]
+        public void KCubeStrainGauge_ReadingFollowsDisplayModeAndZeroing()
+        {
+            ListDevices();
+            using (var gauge = KCubeStrainGauge.CreateKCubeStrainGauge("59000001"))
+            {
+                gauge.Connect("59000001");
+                gauge.SetDisplayMode(DisplayModeSettings.TSGDisplayModes.Voltage);
+                gauge.SetZero();
+
+                Assert.Equal(DisplayModeSettings.TSGDisplayModes.Voltage, gauge.Status.ReadingMode);
+                Assert.Equal(0M, gauge.Status.Reading);
+                Assert.True(gauge.Status.IsZeroed);
+                Assert.Equal(20M, gauge.GetMaxTravel());
+            }
+        }
+
+        [Fact]
+        public void KCubeNanoTrak_RangeSetAndSignalRead_OutOfRangeRefused()
+        {
+            ListDevices();
+            using (var nanoTrak = KCubeNanoTrak.CreateKCubeNanoTrak("57000001"))
+            {
+                nanoTrak.Connect("57000001");
+                IGenericKCubeNanoTrak kCube = nanoTrak;
+                kCube.SetMode(NanoTrakStatusBase.OperatingModes.TrackA);
+                kCube.SetTIARange(KTIARangeParameters.KTIARange.Range3);
+
+                Assert.Equal(NanoTrakStatusBase.OperatingModes.HorizontalTracking, kCube.Status.OperatingMode);
+                Assert.Equal(KTIARangeParameters.KTIARange.Range3, (KTIARangeParameters.KTIARange)kCube.Status.Reading.SelectedRange);
+                Assert.Equal(0.0, kCube.Status.Reading.AbsoluteReading);
+                Assert.Throws<DeviceParameterRangeException>(() => kCube.SetTIARange((KTIARangeParameters.KTIARange)16));
+            }
+        }
+
+        [Fact]
+        public void KCubePositionAligner_DemandSetInClosedLoop_BeamReadThere()
+        {
+            ListDevices();
+            using (var aligner = KCubePositionAligner.CreateKCubePositionAligner("69000001"))
+            {
+                aligner.Connect("69000001");
+                aligner.SetOperatingMode(PositionAlignerStatus.OperatingModes.ClosedLoop, false);
+                aligner.SetClosedLoopPosition(new XYPosition(2.5, -1.0));
+
+                PositionAlignerStatus status = aligner.Status;
+                Assert.Equal(PositionAlignerStatus.OperatingModes.ClosedLoop, status.Mode);
+                Assert.Equal(new XYPosition(2.5, -1.0), status.PositionDifference);
+                Assert.Equal(new XYPosition(2.5, -1.0), aligner.GetDemandedPosition());
+                Assert.Throws<DeviceParameterRangeException>(() => aligner.SetClosedLoopPosition(new XYPosition(10.5, 0)));
+            }
+        }
+
+        [Fact]
+        public void TCubeQuad_LoopParametersKept_MonitoringLeavesBeamWhereItIs()
+        {
+            ListDevices();
+            using (var quad = TCubeQuad.CreateTCubeQuad("89000001"))
+            {
+                quad.Connect("89000001");
+                quad.SetLoopPIDparams(new QuadLoopParameters { ProportionalGain = 0.5, IntegralGain = 0.25, DerivativeGain = 0.1 });
+                quad.SetOperatingMode(QuadStatus.OperatingModes.ClosedLoop);
+                quad.SetPosition(new QuadPosition(1.0, 2.0));
+                quad.SetOperatingMode(QuadStatus.OperatingModes.PositionMonitoring);
+                quad.SetPosition(new QuadPosition(-3.0, 4.0));
+
+                QuadStatus status = quad.Status;
+                Assert.Equal(0.25, quad.GetLoopPIDparams().IntegralGain);
+                Assert.True(status.PositionMonitoring);
+                Assert.Equal(new QuadPosition(1.0, 2.0), status.PositionDifference);
+                Assert.Equal(new QuadPosition(-3.0, 4.0), status.DemandedPosition);
+                Assert.Equal(5.0, status.Sum);
+            }
         }
     }
 }

@@ -194,7 +194,7 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels
 
             if (!DeviceSettingsManager.Instance.IsDeviceSettingsKnown(id, motorConfiguration.DeviceTypeID))
             {
-                DeviceSettingsManager.Instance.CloneSettings(newSettings, id, SerialNumber, motorConfiguration.DeviceTypeID);
+                DeviceSettingsManager.Instance.CloneSettings(newSettings, id, SerialNumber, motorConfiguration.DeviceTypeID, "Default");
             }
 
             return motorConfiguration;
@@ -296,7 +296,7 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels
                 // dialog opens.
                 if (!DeviceSettingsManager.Instance.IsDeviceSettingsKnown(newSettings.StageAxis.PartNumber, motorConfiguration.DeviceTypeID))
                 {
-                    DeviceSettingsManager.Instance.CloneSettings(newSettings, newSettings.StageAxis.PartNumber, SerialNumber, motorConfiguration.DeviceTypeID);
+                    DeviceSettingsManager.Instance.CloneSettings(newSettings, newSettings.StageAxis.PartNumber, SerialNumber, motorConfiguration.DeviceTypeID, "Default");
                 }
 
                 bool persist;
@@ -316,7 +316,7 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels
 
             // Only a startup settings update can change the lock state, so locking is refreshed
             // only in that case.
-            if (settingsID == DeviceSettingsSectionIDs.StartupSettings)
+            if (settingsID == DeviceSettingsSectionIDs.KCubeLockState)
             {
                 _deviceLocking.Refresh();
             }

@@ -37,3 +37,19 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Annotations
     {
     }
 }
+
+namespace Thorlabs.MotionControl.Kinesis.SequenceCollection
+{
+    /// <summary>Holds the namespace that first-commit files import; they call nothing in it.</summary>
+    internal static class NamespaceInfo
+    {
+    }
+}
+
+namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.ViewInterfaces
+{
+    /// <summary>Holds the namespace that first-commit files import; they call nothing in it.</summary>
+    internal static class NamespaceInfo
+    {
+    }
+}

@@ -15,6 +15,7 @@ using Thorlabs.MotionControl.GenericMotorUI.ViewModels;
 using Thorlabs.MotionControl.GenericMotorUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
+using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.GenericMotorCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.ControlParameters;
 using Thorlabs.MotionControl.Tools.Logging;
@@ -197,13 +198,13 @@ namespace Thorlabs.MotionControl.KCube.StepperMotorUI.ViewModels
                     // The displayed scale is the product of calibration and QEP sense, so a sense
                     // of -1 flips the sign; for example 0.5 times -1 gives -0.5.
                     viewModel.SetCalibrationFactor(PositionEncoderViewModel.EncoderModes.Encoder,
-                        (decimal)(currentDeviceSettings.Encoder.EncoderCalib * currentDeviceSettings.Encoder.EncoderQEPSense), PIDLoopEncoderParameters.LoopModes.Open);
+                        (decimal)(currentDeviceSettings.Encoder.EncoderCalib * currentDeviceSettings.Encoder.EncoderQEPSense), PIDLoopEncoderParameters.LoopModes.OpenLoop);
                 }
                 else
                 {
                     // With no PID encoder and no fitted encoder the display falls back to no
                     // encoder with a zero factor, so it must not divide by this value.
-                    viewModel.SetCalibrationFactor(PositionEncoderViewModel.EncoderModes.None, 0, PIDLoopEncoderParameters.LoopModes.Open);
+                    viewModel.SetCalibrationFactor(PositionEncoderViewModel.EncoderModes.None, 0, PIDLoopEncoderParameters.LoopModes.OpenLoop);
                 }               
             }
         }
@@ -403,13 +404,13 @@ namespace Thorlabs.MotionControl.KCube.StepperMotorUI.ViewModels
             base.UpdateUI(currentSettings, settingsID);
             switch (settingsID)
             {               
-                case DeviceSettingsSectionIDs.MotorEncoderConfig:
+                case DeviceSettingsSectionIDs.EncoderSettings:
                     // Only encoder configuration changes rebuild the encoder display; other
                     // sections are handled by the base.
                     ThorlabsKCubeStepperMotorSettings currentDeviceSettings = ThorlabsKCubeStepperMotorSettings.GetSettings(MotorMoveSettings.DeviceConfiguration);
                     ConfigureEncoderViewModel(currentDeviceSettings);
                     break;
-                case DeviceSettingsSectionIDs.DeviceLocking:
+                case DeviceSettingsSectionIDs.KCubeLockState:
                     //refresh device lock.
                     _deviceLocking.Refresh();
                     break;

@@ -153,7 +153,7 @@ namespace Thorlabs.MotionControl.TCube.SolenoidUI.ViewModels
         /// </summary>
         /// <param name="solenoidModel">solenoid Model.</param>
         /// <param name="displayType">Type of the display.</param>
-        public DisplayViewModel(TCubeSolenoidModel solenoidModel, DisplayTypeEnum displayType) : base(new Models.ConnectionState(), new ThorlabsTCubeSolenoidSettingsFactory(), solenoidModel, displayType, solenoidModel.Device.DeviceID)
+        public DisplayViewModel(TCubeSolenoidModel solenoidModel, DisplayTypeEnum displayType) : base(new DeviceManagerUI.Models.ConnectionState(), new ThorlabsTCubeSolenoidSettingsFactory(), solenoidModel, displayType, solenoidModel.Device.DeviceID)
         {
             _solenoidModel = solenoidModel;
             DeviceStatus = new SolenoidStatusViewModel(_solenoidModel, ConnectionState);
@@ -362,11 +362,11 @@ namespace Thorlabs.MotionControl.TCube.SolenoidUI.ViewModels
         {
             switch (ConnectionState.CurrentState)
             {
-                case ThorlabsConnectionManager.ConnectionStates.Closed:
+                case ThorlabsConnectionManager.ConnectionStates.Disconnected:
                     ConnectionStr = "";
                     break;
-                case ThorlabsConnectionManager.ConnectionStates.Simulation:
-                case ThorlabsConnectionManager.ConnectionStates.CommunicationException:
+                case ThorlabsConnectionManager.ConnectionStates.Connecting:
+                case ThorlabsConnectionManager.ConnectionStates.PreConnecting:
                     ConnectionStr = ConnectionState.ConnectionText;
                     break;
                 case ThorlabsConnectionManager.ConnectionStates.Connected:

@@ -24,16 +24,17 @@ namespace Thorlabs.MotionControl.TCube.SolenoidUI.ViewModels
         /// Updates the Status
         /// </summary>
         /// <param name="status">The status.</param>
-        public override void UpdateStatus(StatusBase status)
+        public override bool UpdateStatus(StatusBase status)
         {
             // The base update runs first so that _status already holds the new values when
             // IsInError is re-read; reversing the order would refresh the error indicator from the
             // previous status.
-            base.UpdateStatus(status);
+            var result = base.UpdateStatus(status);
             // IsInError is overridden to read _status.IsError, so the base update does not
             // announce it; raising the change here makes bindings re-read it after every status
             // update.
             RaisePropertyChanged(() => IsInError);
+            return result;
         }
 
         #endregion

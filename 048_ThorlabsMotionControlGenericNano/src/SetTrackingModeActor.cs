@@ -13,7 +13,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
     /// </summary>
     public class SetTrackingModeActor : FunctionActor
     {
-        public SetTrackingModeActor(IGenericDeviceCLI device) : base(device, "Sets the tracking mode", FunctionActorTypes.Control)
+        public SetTrackingModeActor(IGenericDeviceCLI device) : base(device, "Sets the tracking mode", FunctionActorTypes.DeviceCmd)
         {
             //Initialise the function definitions for this device
             var functionDefinitions = new List<FunctionParameterDefinition>();

@@ -1,3 +1,4 @@
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.Tools.Common;
 
@@ -11,6 +12,8 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels
     {
         protected bool _isRestrictionRemoved;
         protected bool _alwaysAllowEnableRestricted;
+        private DeviceSettingsActuatorViewModel _deviceSettingsActuator;
+        private bool _showActuatorView;
 
         protected MotorSettingsViewModel(IMotorMoveSettings motorMoveSettings, string baseSettingsID = null)
             : base(motorMoveSettings.DeviceConfiguration, true, true, baseSettingsID)
@@ -22,6 +25,30 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels
         /// Name of the settings the device itself reports, when it has some.
         /// </summary>
         public string EmbeddedSettingsName { get; }
+
+        /// <summary>
+        /// The actuator whose settings are shown, refreshed whenever the settings change.
+        /// </summary>
+        public DeviceSettingsActuatorViewModel DeviceSettingsActuator
+        {
+            get { return _deviceSettingsActuator; }
+            set { _deviceSettingsActuator = value; RaisePropertyChanged(() => DeviceSettingsActuator); }
+        }
+
+        /// <summary>
+        /// Whether the dialog shows the actuator's name and picture.
+        /// </summary>
+        public bool ShowActuatorView
+        {
+            get { return _showActuatorView; }
+            set { _showActuatorView = value; RaisePropertyChanged(() => ShowActuatorView); }
+        }
+
+        protected override void UpdateSettings()
+        {
+            base.UpdateSettings();
+            DeviceSettingsActuator = new DeviceSettingsActuatorViewModel(DeviceSettingsManager.Instance.SettingsDetails(SettingsNameDisplay));
+        }
 
         /// <summary>
         /// Devices that always allow it may lift the restriction on any settings, not just custom.

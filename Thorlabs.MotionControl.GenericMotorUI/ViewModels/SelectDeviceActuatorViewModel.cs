@@ -70,11 +70,8 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels
     /// </summary>
     public class DeviceSettingsActuatorViewModel : DeviceSettingsDetailsViewModel
     {
-        private readonly DeviceSettingsDetails _details;
-
         public DeviceSettingsActuatorViewModel(DeviceSettingsDetails details) : base(details)
         {
-            _details = details;
         }
 
         public BitmapImage Image => _details == null ? null : ActuatorImageStore.GetActuatorImage(_details.PartNumber);

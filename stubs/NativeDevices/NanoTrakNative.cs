@@ -206,6 +206,11 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public CIOSettingsItem IO;
         public CIOSettingsItem.CIOSettings IOData;
         public CIOSettingsItem.CUnitSettings UnitData;
+        public CHVAmplifierSettingsItem HVAmplifier;
+        public CHVAmplifierSettingsItem.CHVAmplifierSettings HVAmplifier1Data;
+        public CHVAmplifierSettingsItem.CHVAmplifierSettings HVAmplifier2Data;
+        public CControlModeSettingsItem ControlMode;
+        public CControlModeSettingsItem.CControlModeSettings ControlModeData;
     }
 
     /// <summary>
@@ -254,6 +259,9 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
                 Ptr->IO.pData = &Ptr->IOData;
                 Ptr->IO.pUnit = &Ptr->UnitData;
                 Ptr->IOData.signalInput = 1;
+                Ptr->HVAmplifier.pData1 = &Ptr->HVAmplifier1Data;
+                Ptr->HVAmplifier.pData2 = &Ptr->HVAmplifier2Data;
+                Ptr->ControlMode.pData = &Ptr->ControlModeData;
                 Ptr->GUIData.labels = true;
                 Ptr->CircleData.userDiameter = 1.0;
                 Ptr->MiscData.loopGain = 1;
@@ -346,6 +354,9 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
             to->MiscData = from->MiscData;
             to->IOData = from->IOData;
             to->UnitData = from->UnitData;
+            to->HVAmplifier1Data = from->HVAmplifier1Data;
+            to->HVAmplifier2Data = from->HVAmplifier2Data;
+            to->ControlModeData = from->ControlModeData;
         }
     }
 }

@@ -5,7 +5,7 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
-using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.DeviceInfoViewModel;
+using static Thorlabs.MotionControl.DeviceManagerUI.ViewModels.DeviceInfoViewModel;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.TCube.TECCLI;
 using Thorlabs.MotionControl.TCube.TECUI.Model;
@@ -385,7 +385,7 @@ namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
       {
          switch (settingsID)
          {
-            case DeviceSettingsSectionIDs.Sensor:
+            case DeviceSettingsSectionIDs.TECSensorSetting:
             {
                var tSettings = _tecModel.TECDeviceSettings;
                if (tSettings != null)
@@ -397,7 +397,7 @@ namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
                break;
             // A Params change updates only the jog step, so the sensor type is read again from the
             // model.
-            case DeviceSettingsSectionIDs.Params:
+            case DeviceSettingsSectionIDs.TECControlSettings:
             {
                var tSettings = _tecModel.TECDeviceSettings;
                if (tSettings != null)

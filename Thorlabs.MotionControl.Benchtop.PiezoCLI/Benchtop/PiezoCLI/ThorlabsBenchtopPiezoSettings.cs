@@ -48,13 +48,19 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoCLI
     }
 
     /// <summary>
-    /// The configuration of a benchtop piezo channel, named by its identity (serial number and channel).
+    /// The configuration of a benchtop piezo channel, named by its identity (serial number and channel);
+    /// one of the device type given is made when there is none yet.
     /// </summary>
     public class BenchtopPiezoConfiguration : PiezoConfiguration
     {
         public BenchtopPiezoConfiguration(string identity, uint deviceTypeID)
         {
-            Internal = PrivateInternal.Settings.DeviceConfigurationManager.Instance.GetDeviceConfiguration(identity);
+            PrivateInternal.Settings.DeviceConfigurationManager manager = PrivateInternal.Settings.DeviceConfigurationManager.Instance;
+            if (manager.GetDeviceConfiguration(identity) == null)
+            {
+                manager.CreateDeviceConfiguration(deviceTypeID, identity, false);
+            }
+            Internal = manager.GetDeviceConfiguration(identity);
         }
     }
 }

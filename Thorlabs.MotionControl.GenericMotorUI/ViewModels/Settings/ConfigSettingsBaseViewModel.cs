@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Windows;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericMotorCLI;
@@ -68,7 +67,6 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings
         {
             if (deviceSettings == null)
             {
-                MessageBox.Show("Settings not available", "Error");
                 return;
             }
             UnitsManager.Update(deviceSettings.Physical);

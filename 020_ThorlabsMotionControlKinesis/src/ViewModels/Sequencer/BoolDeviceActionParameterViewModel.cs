@@ -41,7 +41,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
 
             // Validation may have changed the stored value, so the view is told to read Value
             // again.
-            if (res == FunctionParameterDefinition.ValidationResult.Corrected)
+            if (res == FunctionParameterDefinition.ValidationResult.ModifiedValid)
             {
                 RaisePropertyChanged(() => Value);
                 MarkAsModified(false);

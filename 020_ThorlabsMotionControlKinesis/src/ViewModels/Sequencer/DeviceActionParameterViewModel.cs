@@ -17,17 +17,17 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
         {
             switch (definition.DataType)
             {
-                case FunctionParameterDefinition.FunctionType.Boolean:
+                case FunctionParameterDefinition.FunctionType.BoolType:
                     return new BoolDeviceActionParameterViewModel(pars, definition as FunctionParameterBoolDefinitionBase, sequenceElementOwner);
-                case FunctionParameterDefinition.FunctionType.Enumeration:
+                case FunctionParameterDefinition.FunctionType.EnumType:
                     return new EnumDeviceActionParameterViewModel(pars, definition as FunctionParameterEnumDefinitionBase, sequenceElementOwner);
-                case FunctionParameterDefinition.FunctionType.IntegerNumeric:
+                case FunctionParameterDefinition.FunctionType.IntType:
                     return new IntDeviceActionParameterViewModel(pars, definition as FunctionParameterIntDefinitionBase, sequenceElementOwner);
-                case FunctionParameterDefinition.FunctionType.DecimalNumeric:
+                case FunctionParameterDefinition.FunctionType.DecimalType:
                     return new DecimalDeviceActionParameterViewModel(pars, definition as FunctionParameterValueDefinitionBase, sequenceElementOwner);
-                case FunctionParameterDefinition.FunctionType.String:
+                case FunctionParameterDefinition.FunctionType.StringType:
                     return new StrDeviceActionParameterViewModel(pars, definition as FunctionParameterStrDefinitionBase, sequenceElementOwner);
-                case FunctionParameterDefinition.FunctionType.Time:
+                case FunctionParameterDefinition.FunctionType.TimeSpanType:
                     return new TimeSpanDeviceActionParameterViewModel(pars, definition as FunctionParameterTimeSpanDefinitionBase, sequenceElementOwner);
             }
             return null;

@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
-using Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
+using static Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.Kinesis.Model.Sequencer;
 using Thorlabs.MotionControl.Tools.Common;
@@ -86,7 +86,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
         private DeviceReferenceViewModel _deviceReferenceViewModel;
         private SequenceDeviceDefinitionViewModel _deviceDefinitionViewModel;
 
-        private readonly GenericDevice _device;
+        private readonly GenericDeviceHolder.GenericDevice _device;
 
 
         #endregion // private fields
@@ -275,7 +275,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
             base.SelectedItemChanged();
             // Insertion also requires the device to offer at least one function.
             CanInsert = CanInsert && FunctionNames.Count > 0;
-            CanPaste = CanInsert && CanPasteClipboard(FunctionParameterDefinition.ValidationMethod.Tidy);
+            CanPaste = CanInsert && CanPasteClipboard(FunctionParameterDefinition.ValidationMethod.Correct);
             // Copy and remove work only on a contiguous selection, because removal deletes one
             // range.
             CanCopy = HasContiguousSelection;
@@ -298,7 +298,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
                 return canPaste.Value;
             }
             // First check each function in the clipboard is a valid function name for this device.
-            if (DeviceActionClipboard.Instance().GetPastableData().Any(deviceAction => !(QuickValidate(deviceAction, mode)) && mode == FunctionParameterDefinition.ValidationMethod.Tidy))
+            if (DeviceActionClipboard.Instance().GetPastableData().Any(deviceAction => !(QuickValidate(deviceAction, mode)) && mode == FunctionParameterDefinition.ValidationMethod.Correct))
             {
                 DeviceActionClipboard.Instance().SetValidatedState(deviceReference, false);
                 return false;
@@ -832,13 +832,13 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
                 RemoveDeviceActionCommand(true);
             }
             // Paste availability is recomputed because the clipboard contents changed.
-            CanPaste = CanInsert && CanPasteClipboard(FunctionParameterDefinition.ValidationMethod.Tidy);
+            CanPaste = CanInsert && CanPasteClipboard(FunctionParameterDefinition.ValidationMethod.Correct);
         }
 
         public override void CopyCmd()
         {
             CopySelection();
-            CanPaste = CanInsert && CanPasteClipboard(FunctionParameterDefinition.ValidationMethod.Tidy);
+            CanPaste = CanInsert && CanPasteClipboard(FunctionParameterDefinition.ValidationMethod.Correct);
         }
 
         public override void PasteCmd()

@@ -5,7 +5,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
     using System.Windows.Input;
     using DeviceManagerCLI;
     using DeviceManagerCLI.GenericDeviceCore;
-    using DeviceManagerCLI.GenericDeviceHolder;
+    using static DeviceManagerCLI.GenericDeviceHolder;
     using Tools.Logging;
 
     /// <summary>

@@ -48,7 +48,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
         {
             FunctionParameterDefinition.ValidationResult result = base.ValidateParameter(autoCorrect, ref feedback);
             // Auto-correction may have changed the stored value, so the view has to read it again.
-            if (result == FunctionParameterDefinition.ValidationResult.Corrected)
+            if (result == FunctionParameterDefinition.ValidationResult.ModifiedValid)
             {
                 RaisePropertyChanged(() => Value);
                 MarkAsModified(false);
@@ -136,7 +136,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
         public override FunctionParameterDefinition.ValidationResult ValidateParameter(bool autoCorrect, ref string feedback)
         {
             FunctionParameterDefinition.ValidationResult result = base.ValidateParameter(autoCorrect, ref feedback);
-            if (result == FunctionParameterDefinition.ValidationResult.Corrected)
+            if (result == FunctionParameterDefinition.ValidationResult.ModifiedValid)
             {
                 RaisePropertyChanged(() => SelectedItem);
                 MarkAsModified(false);
@@ -173,7 +173,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
         public override FunctionParameterDefinition.ValidationResult ValidateParameter(bool autoCorrect, ref string feedback)
         {
             FunctionParameterDefinition.ValidationResult result = base.ValidateParameter(autoCorrect, ref feedback);
-            if (result == FunctionParameterDefinition.ValidationResult.Corrected)
+            if (result == FunctionParameterDefinition.ValidationResult.ModifiedValid)
             {
                 RaisePropertyChanged(() => Value);
                 MarkAsModified(false);

@@ -15,6 +15,7 @@ using Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.FactoryInterfaces;
 
 namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
 {
+    using Sequencer = Model.Sequencer.Sequencer;
     /// <summary>
     /// View model for one sequence file: owns the menu, the lazily created Sequencer and the run,
     /// validation and file commands. SequenceID identifies this instance to the parent when it asks

@@ -32,7 +32,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
             var result = base.ValidateParameter(autoCorrect, ref feedback);
             // An auto-correction changes the value without going through the setter, so the view
             // is told here; MarkAsModified gets false instead of the setter's true.
-            if (result == FunctionParameterDefinition.ValidationResult.Corrected)
+            if (result == FunctionParameterDefinition.ValidationResult.ModifiedValid)
             {
                 RaisePropertyChanged(() => Value);
                 MarkAsModified(false);

@@ -83,7 +83,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
             var result = base.ValidateParameter(autoCorrect, ref feedback);
             // A corrected value changes behind the setter, so the view is refreshed here and the
             // parameter is marked with false, not the setter's true.
-            if (result == FunctionParameterDefinition.ValidationResult.Corrected)
+            if (result == FunctionParameterDefinition.ValidationResult.ModifiedValid)
             {
                 RaisePropertyChanged(() => Value);
                 MarkAsModified(false);

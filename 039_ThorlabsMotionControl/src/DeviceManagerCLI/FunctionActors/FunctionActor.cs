@@ -27,8 +27,6 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             Command = 32,
             /// <summary>A device specific command</summary>
             DeviceCmd = 16,
-            /// <summary>A command that changes a device's control state</summary>
-            Control = 64,
         }
 
         /// <summary>The descriptive name - used by the NodeView control</summary>

@@ -5,7 +5,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer.XML
     using System.Linq;
     using System.Xml.Serialization;
     using Thorlabs.MotionControl.DeviceManagerCLI;
-    using Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
+    using static Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
 
     /// <summary>
     /// Device step of a sequence; holds one DeviceSequenceXML per device, stored by alias.

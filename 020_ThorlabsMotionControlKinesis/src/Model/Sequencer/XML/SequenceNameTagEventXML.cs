@@ -4,7 +4,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer.XML
     using System.Collections.Generic;
     using System.Xml.Serialization;
     using Thorlabs.MotionControl.DeviceManagerCLI;
-    using Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
+    using static Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
 
     /// <summary>
     /// Serialized marker step; NameTag holds the tag text.

@@ -4,7 +4,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer.XML
     using System.Collections.Generic;
     using System.Xml.Serialization;
     using Thorlabs.MotionControl.DeviceManagerCLI;
-    using Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
+    using static Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
 
     /// <summary>
     /// Holds the information to determine whether the sequence should repeat or not. 

@@ -6,7 +6,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer.XML
     using System.Xml;
     using System.Xml.Serialization;
     using Thorlabs.MotionControl.DeviceManagerCLI;
-    using Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
+    using static Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
 
     [Serializable]
     [XmlType("Wait")]

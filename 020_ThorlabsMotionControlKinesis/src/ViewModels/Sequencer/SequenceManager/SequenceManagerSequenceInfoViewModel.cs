@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Linq.Expressions;
-using Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
+using static Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
 using Thorlabs.MotionControl.Kinesis.Model.Sequencer;
 using Thorlabs.MotionControl.Kinesis.SequenceCollection;
 using Thorlabs.MotionControl.Tools.WPF;

@@ -131,7 +131,7 @@ namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels
         /// <param name="sender">The sender op update.</param>
         /// <param name="status">The status.</param>
         /// <param name="message">The message.</param>
-        public void PipeClientOnPipeUpdate(object sender, PipeBase.PipeStatus? status, PipeBase.PipeMessage message)
+        public void PipeClientOnPipeUpdate(object sender, Thorlabs.MotionControl.KinesisSimulator.Model.Transport.StatusType? status, Thorlabs.MotionControl.KinesisSimulator.Model.Transport.MessageType message)
         {
             // A null status still writes a line, ending in an empty status text.
             AppendMessages("Client Status: " + (status.HasValue ? status.Value.ToString() : ""));
@@ -143,7 +143,7 @@ namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels
         /// <param name="sender">The sender op update.</param>
         /// <param name="status">The status.</param>
         /// <param name="message">The message.</param>
-        public void PipeServerOnPipeUpdate(object sender, PipeBase.PipeStatus? status, PipeBase.PipeMessage message)
+        public void PipeServerOnPipeUpdate(object sender, Thorlabs.MotionControl.KinesisSimulator.Model.Transport.StatusType? status, Thorlabs.MotionControl.KinesisSimulator.Model.Transport.MessageType message)
         {
             AppendMessages("Server Status: "+(status.HasValue ? status.Value.ToString() : ""));
         }

@@ -22,7 +22,7 @@ namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels
     /// Keeps the simulation list, the selection and the device manager in step; _deviceCollection,
     /// keyed by device ID, and Simulations hold the same view models.
     /// </summary>
-    public class DeviceManagerViewModel : BaseViewModel, IGenericDeviceViewModelOwner
+    public class DeviceManagerViewModel : BaseViewModel, Thorlabs.MotionControl.KinesisSimulator.ViewModels.IGenericDeviceViewModelOwner
     {
         #region Fields
 

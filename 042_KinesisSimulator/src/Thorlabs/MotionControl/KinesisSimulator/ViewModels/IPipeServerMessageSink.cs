@@ -14,7 +14,7 @@ namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels
         /// <summary>
         /// Status is nullable, so an update may carry a message without any status change.
         /// </summary>
-        void PipeClientOnPipeUpdate(Object sender, PipeBase.PipeStatus? status, PipeBase.PipeMessage message);
-        void PipeServerOnPipeUpdate(Object sender, PipeBase.PipeStatus? status, PipeBase.PipeMessage message);
+        void PipeClientOnPipeUpdate(Object sender, Thorlabs.MotionControl.KinesisSimulator.Model.Transport.StatusType? status, Thorlabs.MotionControl.KinesisSimulator.Model.Transport.MessageType message);
+        void PipeServerOnPipeUpdate(Object sender, Thorlabs.MotionControl.KinesisSimulator.Model.Transport.StatusType? status, Thorlabs.MotionControl.KinesisSimulator.Model.Transport.MessageType message);
     }
 }

@@ -77,13 +77,13 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
                 if (kcmotor != null)
                 {
                     GenericMotor.UpdateData(DeviceConstants.Getters.MOT_REQ_MMIPARAMS, DeviceAddress, settings.MMIParamsParameters(Converter), true);
-                    GenericMotor.UpdateData(DeviceConstants.Getters.MOT_REQ_TRIGGERCONFIG, DeviceAddress, settings.TriggerConfigParameters(), true);
-                    GenericMotor.UpdateData(DeviceConstants.Getters.MOT_REQ_TRIGGERPARAMS, DeviceAddress, settings.TriggerParamsParameters(), true);
+                    GenericMotor.UpdateData(DeviceConstants.Getters.MOT_REQ_TRIGGERCONFIG, DeviceAddress, DeviceSettingsExt.TriggerConfigParameters(), true);
+                    GenericMotor.UpdateData(DeviceConstants.Getters.MOT_REQ_TRIGGERPARAMS, DeviceAddress, DeviceSettingsExt.TriggerParamsParameters(), true);
                     GenericMotor.UpdateData(DeviceConstants.Getters.RACK_GET_STATUS_BITS, DeviceAddress, (ushort)2, true);
 
                     if (kcmotor is KCubeStepperMotor)
                     {//Stepper has PideLoop as well...
-                        GenericMotor.UpdateData(DeviceConstants.Getters.MOT_GET_PID_LOOP_PARAMS, DeviceAddress, settings.PIDLoopParameters(), true);
+                        GenericMotor.UpdateData(DeviceConstants.Getters.MOT_GET_PID_LOOP_PARAMS, DeviceAddress, DeviceSettingsExt.PIDLoopParameters(), true);
                     }
                 }
                 else if (tcmotor != null)
@@ -93,7 +93,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
                 }
                 else if (bmotor != null)
                 {
-                    GenericMotor.UpdateData(DeviceConstants.Getters.MOT_GET_PID_LOOP_PARAMS, DeviceAddress, settings.PIDLoopParameters(), true);
+                    GenericMotor.UpdateData(DeviceConstants.Getters.MOT_GET_PID_LOOP_PARAMS, DeviceAddress, DeviceSettingsExt.PIDLoopParameters(), true);
                     var bm3 = bmotor as BenchtopStepperMotor3;
                     if (bm3 != null)
                     {

@@ -1,8 +1,8 @@
 using Thorlabs.MotionControl.KinesisSimulator.Model;
-using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
 
 namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
 {
+    using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
     public class KCubePiezoViewModel : GenericDeviceViewModel1
     {
         public KCubePiezoViewModel(KCubePiezo device) : base(device)

@@ -1,8 +1,8 @@
 using Thorlabs.MotionControl.KinesisSimulator.Model;
-using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
 
 namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
 {
+    using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
     public class TCubeInertialMotorViewModel : GenericDeviceViewModel1
     {
         public TCubeInertialMotorViewModel(TCubeInertialMotor device) : base(device)

@@ -1,8 +1,8 @@
 using Thorlabs.MotionControl.KinesisSimulator.Model;
-using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
 
 namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
 {
+    using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
     public class TCubePiezoViewModel : GenericDeviceViewModel1
     {
         public TCubePiezoViewModel(TCubePiezo device) : base(device)

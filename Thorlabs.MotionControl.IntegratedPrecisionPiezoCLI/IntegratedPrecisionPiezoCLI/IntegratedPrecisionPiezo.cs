@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
+
+namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
+{
+    /// <summary>
+    /// The channel of an integrated precision piezo: up to 150 V, with a 20 micron position sensor.
+    /// </summary>
+    public class IntegratedPrecisionPiezoChannel : ThorlabsGenericPiezoCLI
+    {
+        public override void Connect(string serialNo)
+        {
+            ConnectDevice(serialNo);
+            OpenPiezo(1, 1500, 200);
+        }
+
+        /// <summary>
+        /// Puts the channel back to its power-up state: open loop, zero output.
+        /// </summary>
+        public virtual void ResetParameters()
+        {
+            SetPositionControlMode(PiezoControlModeTypes.OpenLoop);
+            SetZeroOutput();
+        }
+    }
+
+    /// <summary>
+    /// An integrated precision piezo: the controller and its one channel in one.
+    /// </summary>
+    public class IntegratedPrecisionPiezo : IntegratedPrecisionPiezoChannel
+    {
+        public const int DevicePrefix = 92;
+
+        protected IntegratedPrecisionPiezo(string serialNo)
+        {
+            SerialNo = serialNo;
+        }
+
+        public static IntegratedPrecisionPiezo CreateIntegratedPrecisionPiezo(string serialNo)
+        {
+            return new IntegratedPrecisionPiezo(serialNo);
+        }
+
+        private static IGenericCoreDeviceCLI CreateDevice(int deviceTypeID, string serialNo)
+        {
+            return CreateIntegratedPrecisionPiezo(serialNo);
+        }
+
+        public static List<int> RegisterDevice()
+        {
+            DeviceFactory.RegisterDevice(DevicePrefix, CreateDevice);
+            return new List<int> { DevicePrefix };
+        }
+    }
+}

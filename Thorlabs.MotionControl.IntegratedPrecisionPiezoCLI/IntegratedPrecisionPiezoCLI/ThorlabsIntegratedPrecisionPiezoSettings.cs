@@ -1,0 +1,57 @@
+using System;
+using System.Runtime.InteropServices;
+using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.GenericPiezo;
+using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
+
+namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
+{
+    public unsafe class ThorlabsIntegratedPrecisionPiezoSettings : PiezoDeviceSettings
+    {
+        protected ThorlabsIntegratedPrecisionPiezoSettings(IntPtr ptr, sbyte* name) : base(ptr, name)
+        {
+        }
+
+        public static ThorlabsIntegratedPrecisionPiezoSettings GetSettings(DeviceConfiguration deviceConfiguration)
+        {
+            return GetSettings(deviceConfiguration.DeviceSettingsName, deviceConfiguration.SerialNo, deviceConfiguration.DeviceTypeID);
+        }
+
+        /// <summary>
+        /// Settings under the name given, holding the defaults of an integrated precision piezo.
+        /// </summary>
+        public static ThorlabsIntegratedPrecisionPiezoSettings GetSettings(string deviceName, string serialNo, uint deviceTypeID)
+        {
+            IntPtr name = Marshal.StringToHGlobalAnsi(deviceName);
+            try
+            {
+                return new ThorlabsIntegratedPrecisionPiezoSettings(NativePiezo.OpenSettings(0), (sbyte*)name);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(name);
+            }
+        }
+    }
+
+    public class ThorlabsIntegratedPrecisionPiezoSettingsFactory : DeviceSettingsFactory
+    {
+        public override DeviceSettings GetSettings(DeviceConfiguration deviceConfiguration)
+        {
+            return ThorlabsIntegratedPrecisionPiezoSettings.GetSettings(deviceConfiguration);
+        }
+
+        public override DeviceSettings GetSettings(string deviceName, string serialNo, uint deviceTypeID)
+        {
+            return ThorlabsIntegratedPrecisionPiezoSettings.GetSettings(deviceName, serialNo, deviceTypeID);
+        }
+    }
+
+    public class IntegratedPrecisionPiezoConfiguration : PiezoConfiguration
+    {
+        public IntegratedPrecisionPiezoConfiguration(string serialNo)
+        {
+            Internal = PrivateInternal.Settings.DeviceConfigurationManager.Instance.GetDeviceConfiguration(serialNo);
+        }
+    }
+}
