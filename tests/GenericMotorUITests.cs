@@ -29,6 +29,15 @@ namespace MotionControl.Tests
     {
         private const string Serial = "83000201";
         private const string UnitsSerial = "83000202";
+        private const string StageSettings =
+            "<SettingsCollection><Devices><DeviceType Name='DC Servo' ID='83'><DeviceSettings>" +
+            "<DeviceSettingsType Name='Z806' /><DeviceSettingsType Name='MTS25' /></DeviceSettings></DeviceType></Devices>" +
+            "<DeviceSettingsList>" +
+            "<DeviceSettingsDefinition Name='Z806'><Physical><MinPos>0</MinPos><MaxPos>6</MaxPos></Physical></DeviceSettingsDefinition>" +
+            "<DeviceSettingsDefinition Name='MTS25'><Physical><MinPos>0</MinPos><MaxPos>25</MaxPos></Physical>" +
+            "<Jog><JogStepSize>0.25</JogStepSize></Jog></DeviceSettingsDefinition>" +
+            "</DeviceSettingsList></SettingsCollection>";
+
         private readonly string _previousFolder;
         private readonly string _previousConfigurationFolder;
 
@@ -36,14 +45,7 @@ namespace MotionControl.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), "GenericMotorUITests" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "ThorlabsDefaultSettings.xml"),
-                "<SettingsCollection><Devices><DeviceType Name='DC Servo' ID='83'><DeviceSettings>" +
-                "<DeviceSettingsType Name='Z806' /><DeviceSettingsType Name='MTS25' /></DeviceSettings></DeviceType></Devices>" +
-                "<DeviceSettingsList>" +
-                "<DeviceSettingsDefinition Name='Z806'><Physical><MinPos>0</MinPos><MaxPos>6</MaxPos></Physical></DeviceSettingsDefinition>" +
-                "<DeviceSettingsDefinition Name='MTS25'><Physical><MinPos>0</MinPos><MaxPos>25</MaxPos></Physical>" +
-                "<Jog><JogStepSize>0.25</JogStepSize></Jog></DeviceSettingsDefinition>" +
-                "</DeviceSettingsList></SettingsCollection>");
+            File.WriteAllText(Path.Combine(folder, "ThorlabsDefaultSettings.xml"), StageSettings);
             _previousFolder = (string)typeof(Thorlabs.MotionControl.PrivateInternal.Settings.DeviceSettingsManager)
                 .GetField("_settingsFolder", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             _previousConfigurationFolder = (string)typeof(Thorlabs.MotionControl.PrivateInternal.Settings.DeviceConfigurationManager)
@@ -247,12 +249,17 @@ namespace MotionControl.Tests
             string folder = Path.Combine(Path.GetTempPath(), "GenericMotorUITests" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             string source = Path.Combine(folder, "shipped.xml"), installed = Path.Combine(folder, "settings", "installed.xml");
-            File.WriteAllText(source, "<SettingsCollection />");
+            File.WriteAllText(source, StageSettings);
 
             Assert.True(XmlSettingsFile.CheckAndUpdateFile(source, installed, new System.Version(1, 2)));
             Assert.False(XmlSettingsFile.CheckAndUpdateFile(source, installed, new System.Version(1, 2)));
             Assert.True(XmlSettingsFile.CheckAndUpdateFile(source, installed, new System.Version(1, 3)));
             Assert.Contains("Version=\"1.3\"", File.ReadAllText(installed));
+
+            var browser = new Thorlabs.MotionControl.GenericMotorUI.ViewModels.XmlSettings.XmlSettingsCollectionViewModel();
+            Assert.Equal("Z806", browser.SelectedSettings.Name);
+            browser.SelectedSettings = browser.SelectedDevice.DeviceSettings[1];
+            Assert.Contains("Physical.MaxPos = 25", browser.Properties);
         }
     }
 }

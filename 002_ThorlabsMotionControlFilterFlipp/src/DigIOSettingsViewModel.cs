@@ -43,7 +43,7 @@ namespace Thorlabs.MotionControl.FilterFlipperUI.ViewModels
                 SignalMode = ValidateSignalMode(settings.IO2SignalMode);
                 // A new editor is built on each load; pulse width is limited to 10 to 100000 in
                 // steps of 1.
-                PulseWidth = new IntegerUpDownViewModel(_owner, (int)settings.IO2PulseWidth, (uint?)10, (uint?)100000, 1, "", "");
+                PulseWidth = new IntegerUpDownViewModel(_owner, (int)settings.IO2PulseWidth, 10, 100000, 1, "", "");
                 _updateOwner = true;
                 ActiveSettings = settings.IsActiveSettings(settingsLoadOption);
                 IsValid = true;
@@ -84,7 +84,7 @@ namespace Thorlabs.MotionControl.FilterFlipperUI.ViewModels
                 _updateOwner = false;
                 OperatingMode = settings.IO1OperatingMode.ValidateValue(FilterFlipperSettings.FFOperatingModes.MinToMax);
                 SignalMode = ValidateSignalMode(settings.IO1SignalMode);
-                PulseWidth = new IntegerUpDownViewModel(_owner, (int)settings.IO1PulseWidth, (uint?)10, (uint?)100000, 1, "", "");
+                PulseWidth = new IntegerUpDownViewModel(_owner, (int)settings.IO1PulseWidth, 10, 100000, 1, "", "");
                 _updateOwner = true;
                 ActiveSettings = settings.IsActiveSettings(settingsLoadOption);
                 IsValid = true;

@@ -201,7 +201,7 @@ namespace Thorlabs.MotionControl.FilterFlipperUI.ViewModels
 
         protected override void UpdateUI(DeviceSettings currentSettings, DeviceSettingsSectionIDs settingsID)
         {
-            if (settingsID == DeviceSettingsSectionIDs.Stage)
+            if (settingsID == DeviceSettingsSectionIDs.FilterFlipperSettings)
             {
                 RefreshDisplay();
             }

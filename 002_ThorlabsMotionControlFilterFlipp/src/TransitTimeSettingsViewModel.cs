@@ -39,7 +39,7 @@ namespace Thorlabs.MotionControl.FilterFlipperUI.ViewModels
                 _updateOwner = false;
                 // Transit time is limited to 300 to 2800 in steps of 1; owner updates are off
                 // while it is loaded, as in the pin editors.
-                TransitTime = new IntegerUpDownViewModel(_owner, (int)settings.TransitTime, (uint?)300, (uint?)2800, 1, "", "");
+                TransitTime = new IntegerUpDownViewModel(_owner, (int)settings.TransitTime, 300, 2800, 1, "", "");
                 _updateOwner = true;
                 ActiveSettings = settings.IsActiveSettings(settingsLoadOption);
                 IsValid = true;

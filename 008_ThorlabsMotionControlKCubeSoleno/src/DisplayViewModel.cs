@@ -260,10 +260,10 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
         protected override void UpdateUI(DeviceSettings currentSettings, DeviceSettingsSectionIDs settingsID)
         {
             // Because MoreBarView.Refresh fires its own events, we don't need to respond to MoreBar updates
-            if (settingsID != DeviceSettingsSectionIDs.MoreBar)
+            if (settingsID != DeviceSettingsSectionIDs.KCubeLockState)
             {
                 // Can use the SettingsID to determine which tab is changing
-                if (settingsID == DeviceSettingsSectionIDs.DSI)
+                if (settingsID == DeviceSettingsSectionIDs.SolenoidCycleSettings)
                 {
                     // Only the DSI section affects the displayed durations and count; other
                     // sections are left to their own views.
@@ -301,13 +301,13 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
         {
             switch (ConnectionState.CurrentState)
             {
-                case ThorlabsConnectionManager.ConnectionStates.Initializing:
+                case ThorlabsConnectionManager.ConnectionStates.PreConnecting:
                     // While initialising the connection text is blanked instead of showing a stale
                     // state.
                     ConnectionStr = "";
                     break;
                 case ThorlabsConnectionManager.ConnectionStates.Connected:
-                case ThorlabsConnectionManager.ConnectionStates.Unknown:
+                case ThorlabsConnectionManager.ConnectionStates.Connecting:
                     ConnectionStr = ConnectionState.ConnectionText;
                     break;
                 case ThorlabsConnectionManager.ConnectionStates.Disconnected:
@@ -382,16 +382,16 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
         {
             switch (mode)
             {
-                case (int)SolenoidStatusViewModel.OperationMode.Manual:
+                case (int)SolenoidStatus.OperatingModes.ManualMode:
                     DeviceStatus.IsManualOperation = true;
                     break;
-                case (int)SolenoidStatusViewModel.OperationMode.Single:
+                case (int)SolenoidStatus.OperatingModes.SingleShotMode:
                     DeviceStatus.IsSingleOperation = true;
                     break;
-                case (int)SolenoidStatusViewModel.OperationMode.Auto:
+                case (int)SolenoidStatus.OperatingModes.AutoMode:
                     DeviceStatus.IsAutoOperation = true;
                     break;
-                case (int)SolenoidStatusViewModel.OperationMode.Trigger:
+                case (int)SolenoidStatus.OperatingModes.TriggerMode:
                     DeviceStatus.IsTriggerOperation = true;
                     break;
                 default:

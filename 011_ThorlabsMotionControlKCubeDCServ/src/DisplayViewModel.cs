@@ -147,7 +147,7 @@ namespace Thorlabs.MotionControl.KCube.DCServoUI.ViewModels
             {
                 // Each read requests a refreshed device info, so the result follows the firmware
                 // currently reported; versions below 2.2.7 yield false.
-                return _model.GetDeviceInfo(GenericDeviceModel.DeviceInfoType.Refresh).FirmwareVersion >=
+                return _model.GetDeviceInfo(GenericDeviceModel.DeviceInfoType.ControllerInfo).FirmwareVersion >=
                        new DeviceManagerCLI.Version(2, 2, 7);
             }
         }

@@ -167,7 +167,7 @@ namespace Thorlabs.MotionControl.TCube.StepperMotorUI.ViewModels
 
             MotorConfiguration persistedSettings = _cubeStepperModel.LoadMotorConfiguration(SerialNumber, startupSettingsMode);
 
-            Thorlabs.MotionControl.DeviceManagerCLI.DeviceInfo devInfo = _cubeStepperModel.GetDeviceInfo(Thorlabs.MotionControl.DeviceManagerUI.Models.GenericDeviceModel.DeviceInfoType.Tstepper);
+            Thorlabs.MotionControl.DeviceManagerCLI.DeviceInfo devInfo = _cubeStepperModel.GetDeviceInfo(Thorlabs.MotionControl.DeviceManagerUI.Models.GenericDeviceModel.DeviceInfoType.ControllerInfo);
             // Stored for later actuator selection and settings dialogs, which filter on the
             // hardware version.
             _hardwareVersion = devInfo.HardwareVersion;

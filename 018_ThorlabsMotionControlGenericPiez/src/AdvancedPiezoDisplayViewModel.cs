@@ -12,7 +12,7 @@ using Thorlabs.MotionControl.Tools.WPF;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.Tools.Common;
-using Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
+using static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
 
 namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
 {

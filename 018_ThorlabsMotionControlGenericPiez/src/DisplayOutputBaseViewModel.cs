@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
-using Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
+using static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.Tools.WPF;
 

@@ -1,4 +1,4 @@
-using Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
+using static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
 using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
 using Thorlabs.MotionControl.GenericPiezoUI.Models;
 using Thorlabs.MotionControl.Tools.WPF;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
-using Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
+using static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
 
 namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
 {

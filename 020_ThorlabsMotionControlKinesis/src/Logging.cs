@@ -11,6 +11,26 @@ namespace Thorlabs.MotionControl.Kinesis
         {
             return $"${eventId + EventGroup}";
         }
+
+        public static string EventGroupId(EventCategoryId category, EventCode code)
+        {
+            return EventGroupId((int)category + (int)code);
+        }
+
+        public enum EventCategoryId
+        {
+            CategoryApplicationError = 5000
+        }
+
+        public enum EventCode
+        {
+            EventSequences = 1
+        }
+
+        internal static class ViewModels
+        {
+            public const int Sequencer = 40;
+        }
     }
 
     /// <summary>
@@ -20,5 +40,10 @@ namespace Thorlabs.MotionControl.Kinesis
     {
         public const int DeviceManager = 20;
         public const int DevicesCollection = 21;
+    }
+
+    internal static class EventGroupTypes
+    {
+        public const int SequencerUi = 41;
     }
 }

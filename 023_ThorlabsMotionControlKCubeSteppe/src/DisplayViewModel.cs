@@ -149,7 +149,7 @@ namespace Thorlabs.MotionControl.KCube.StepperMotorUI.ViewModels
             //Load the settings
             MotorConfiguration motorConfig = _cubeStepperModel.LoadMotorConfiguration(SerialNumber, startupSettingsMode);
 
-            var deviceInfo = _cubeStepperModel.GetDeviceInfo();
+            var deviceInfo = _cubeStepperModel.GetDeviceInfo(GenericDeviceModel.DeviceInfoType.ControllerInfo);
             _hardwareVersion = deviceInfo.HardwareVersion;
 
             // Get settings specific to this device type so that we can initialise encoder view model

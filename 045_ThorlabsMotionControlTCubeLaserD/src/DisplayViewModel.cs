@@ -4,11 +4,11 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Thorlabs.MotionControl.DeviceManagerCLI;
-using Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
-using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.DeviceInfoViewModel;
+using static Thorlabs.MotionControl.DeviceManagerUI.ViewModels.DeviceInfoViewModel;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.TCube.LaserDiodeCLI;
 using Thorlabs.MotionControl.TCube.LaserDiodeUI.Model;
@@ -202,28 +202,28 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeUI.ViewModels
         {
             switch (settingsID)
             {
-                case DeviceSettingsSectionIDs.JogSettingsId:
+                case DeviceSettingsSectionIDs.LaserControlSettings:
                     {
                         JogParameters.RefreshDisplay();
                         break;
                     }
-                case DeviceSettingsSectionIDs.LoopSettingsId:
+                case DeviceSettingsSectionIDs.LaserInputSourceSettings:
                     {
                         RefreshDisplay();
                         break;
                     }
-                case DeviceSettingsSectionIDs.PowerSettingsID:
+                case DeviceSettingsSectionIDs.LaserPowerFactorSettings:
                     {
                         _powerControlViewModel.UpdateDisplay();
                         break;
                     }
-                case DeviceSettingsSectionIDs.SpindleGadgetSettingsID:
-                case DeviceSettingsSectionIDs.SpindleSettingsID:
+                case DeviceSettingsSectionIDs.LaserDisplaySettings:
+                case DeviceSettingsSectionIDs.LaserDisplayModeSetting:
                     {
                         RefreshDisplay();
                         break;
                     }
-                case DeviceSettingsSectionIDs.LaserDiodeControlSettingsID:
+                case DeviceSettingsSectionIDs.LaserPolaritySettings:
                     {
                         PowerController.UpdateDisplay();
                         break;

@@ -26,6 +26,10 @@ namespace Thorlabs.MotionControl.FilterFlipperCLI
             public uint IO1PulseWidth, IO2PulseWidth;
         }
 
+        private FilterFlipperConfiguration _configuration;
+
+        private ThorlabsFilterFlipperSettings _settings;
+
         protected FilterFlipper(string serialNo)
         {
             SerialNo = serialNo;
@@ -95,6 +99,38 @@ namespace Thorlabs.MotionControl.FilterFlipperCLI
             MotorStatusStruct status = new MotorStatusStruct();
             NativeMotor.GetStatus(MotorHandle, &status);
             return new SimpleStatus(&status);
+        }
+
+        public StatusBase Status => CurrentStatus();
+
+        /// <summary>
+        /// Loads the configuration and its settings: device settings are read from the device,
+        /// otherwise the stored settings are sent to it.
+        /// </summary>
+        public FilterFlipperConfiguration GetDeviceConfiguration(string deviceID, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            _configuration = new FilterFlipperConfiguration(deviceID);
+            _settings = ThorlabsFilterFlipperSettings.GetSettings(_configuration);
+            if (_settings != null && _settings.IsSettingsValid)
+            {
+                if (startupSettingsMode == DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings)
+                {
+                    GetSettings(_settings);
+                }
+                else
+                {
+                    SetSettings(_settings, true, false);
+                }
+            }
+            return _configuration;
+        }
+
+        public ThorlabsFilterFlipperSettings FilterFlipperDeviceSettings => _settings;
+
+        public override bool IsSettingsKnown
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get { return _configuration != null && DeviceSettingsManager.Instance.IsDeviceSettingsKnown(_configuration.DeviceSettingsName); }
         }
 
         /// <summary>

@@ -25,6 +25,11 @@ namespace Thorlabs.MotionControl.Tools.Common
             return dictionary;
         }
 
+        public static bool IsLast<T>(this IList<T> list, T item)
+        {
+            return list.Count > 0 && EqualityComparer<T>.Default.Equals(list[list.Count - 1], item);
+        }
+
         /// <summary>
         /// The text stored under key converted to T (invariant culture), or defaultValue when the key
         /// is absent.

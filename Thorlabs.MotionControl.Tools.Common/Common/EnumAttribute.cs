@@ -42,7 +42,7 @@ namespace Thorlabs.MotionControl.Tools.Common
         /// <summary>
         /// The value when it is a defined member of T, otherwise the default.
         /// </summary>
-        public static T ValidateValue<T>(T value, T defaultValue)
+        public static T ValidateValue<T>(this T value, T defaultValue)
         {
             return Enum.IsDefined(typeof(T), value) ? value : defaultValue;
         }

@@ -10,7 +10,7 @@ namespace Thorlabs.MotionControl.Tools.Common.StateMachine
     /// Runs its states on a worker thread: messages are handled one at a time, in the order they
     /// were added, by the current state. A state left behind is disposed if it is IDisposable.
     /// </summary>
-    public class StateMachine<TState>
+    public class StateMachine<TState> : IDisposable
     {
         public class StateChangeEventArgs : EventArgs
         {
@@ -75,6 +75,11 @@ namespace Thorlabs.MotionControl.Tools.Common.StateMachine
                 _messages.Clear();
             }
             Timers.StopAll();
+        }
+
+        public void Dispose()
+        {
+            Terminate();
         }
 
         private void ProcessMessages(object state)

@@ -42,7 +42,7 @@ namespace Thorlabs.MotionControl.TCube.DCServoUI.Model
         public override void FetchDeviceInfo()
         {
             // The "as" cast leaves DeviceInfo null if the base returns a different info type.
-            this.DeviceInfo = base.GetDeviceInfo(GenericDeviceModel.DeviceInfoType.Basic) as SingleDeviceInfo;
+            this.DeviceInfo = base.GetDeviceInfo(GenericDeviceModel.DeviceInfoType.ControllerInfo) as SingleDeviceInfo;
         }
 
         public SingleDeviceInfo DeviceInfo { get; private set; }

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.LowPassFilters;
+using static Thorlabs.MotionControl.GenericNanoTrakCLI.LowPassFilters;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.TIARangeParameters;
+using static Thorlabs.MotionControl.GenericNanoTrakCLI.TIARangeParameters;
 using Thorlabs.MotionControl.Tools.Common;
 
 namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels

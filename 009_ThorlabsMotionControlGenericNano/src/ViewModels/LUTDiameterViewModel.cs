@@ -1,10 +1,9 @@
 using System;
-using Thorlabs.MotionControl.DeviceManagerCLI.Comparers;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.KTIARangeParameters;
+using static Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.KTIARangeParameters;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.TIARangeParameters;
+using static Thorlabs.MotionControl.GenericNanoTrakCLI.TIARangeParameters;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.Tools.WPF;
 

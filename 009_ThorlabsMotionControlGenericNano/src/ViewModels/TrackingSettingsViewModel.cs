@@ -3,9 +3,9 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.CircleParameters;
+using static Thorlabs.MotionControl.GenericNanoTrakCLI.CircleParameters;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.TIARangeParameters;
+using static Thorlabs.MotionControl.GenericNanoTrakCLI.TIARangeParameters;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 

@@ -95,7 +95,7 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
         /// their own state exists, because Initialize reaches the abstract members through
         /// ActuatorName and UpdateSettings.
         /// </summary>
-        protected SettingsCollectionViewModel(DeviceConfiguration settings, bool usesActuators, bool showPersistSettings = false, string baseSettingsID = null)
+        protected SettingsCollectionViewModel(DeviceConfiguration settings, bool usesActuators = false, bool showPersistSettings = false, string baseSettingsID = null)
         {
             _baseSettingsID = baseSettingsID;
             _internalText = new InternalText();

@@ -29,6 +29,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
     using Thorlabs.MotionControl.Tools.Logging;
     using Thorlabs.MotionControl.Tools.WPF;
     using Thorlabs.MotionControl.Tools.WPF.UI.ViewModels;
+    using DeviceConfigurationManager = Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfigurationManager;
 
     /// <summary>An Implementation of the MainWindow View Model.</summary>
     public class MainWindowViewModel : BaseViewModel, IDisposable, IHIDSelectionOwner

@@ -113,7 +113,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         /// Gets the configuration entry for the serial number.
         /// </summary>
         /// <param name="serialNo">The serial number for the device.</param>
-        protected DeviceConfiguration(string serialNo)
+        public DeviceConfiguration(string serialNo)
         {
             PrivateInternal.Settings.DeviceConfigurationManager configManager = PrivateInternal.Settings.DeviceConfigurationManager.Instance;
             this._internal = configManager.GetDeviceConfiguration(serialNo);

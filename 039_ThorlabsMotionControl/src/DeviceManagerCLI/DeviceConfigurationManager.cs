@@ -15,6 +15,19 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
             return PrivateInternal.Settings.DeviceConfigurationManager.Instance.GetDeviceConfiguration(deviceName)?.DeviceAlias;
         }
 
+        /// <summary>
+        /// The configuration in use for the device; throws DeviceSettingsException when it has none.
+        /// </summary>
+        public DeviceConfiguration GetDeviceConfiguration(string deviceName)
+        {
+            var configuration = PrivateInternal.Settings.DeviceConfigurationManager.Instance.GetDeviceConfiguration(deviceName);
+            if (configuration == null)
+            {
+                throw new DeviceSettingsException(deviceName, "GetDeviceConfiguration");
+            }
+            return new DeviceConfiguration(configuration);
+        }
+
         public static void SetSettingsFolder(string settingsFolder)
         {
             PrivateInternal.Settings.DeviceConfigurationManager.SetSettingsFolder(settingsFolder);

@@ -34,7 +34,9 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
             /// <summary>The Pre-Connecting state should only be used for Kinesis USB Port. This is a time when host controller has been instructed to connect but the connection has not been checked so could still fail.</summary>
             [StringValue("Connecting")]PreConnecting,
             /// <summary>The connected</summary>
-            [StringValue("Connected")]Connected
+            [StringValue("Connected")]Connected,
+            [StringValue("Uninitialized")]Uninitialized,
+            [StringValue("Unavailable")]Unavailable
         };
 
         /// <summary>

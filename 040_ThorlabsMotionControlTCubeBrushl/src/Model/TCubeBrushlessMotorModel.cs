@@ -49,7 +49,7 @@ namespace Thorlabs.MotionControl.TCube.BrushlessMotorUI.Model
         /// </summary>
         public override void FetchDeviceInfo()
         {
-            DeviceInfo = GetDeviceInfo(DeviceInfoType.DeviceInfo) as SingleDeviceInfo;
+            DeviceInfo = GetDeviceInfo(DeviceInfoType.ControllerInfo) as SingleDeviceInfo;
             VerifyDeviceInfoSerialNo(DeviceInfo);
         }
 

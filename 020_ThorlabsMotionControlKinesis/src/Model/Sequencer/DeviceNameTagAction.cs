@@ -12,6 +12,8 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
     /// </summary>
     public class DeviceNameTagAction : DeviceAction
     {
+        public const string End = "End";
+
         #region Fields
 
         /// <summary>

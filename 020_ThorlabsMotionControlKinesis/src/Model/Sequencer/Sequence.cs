@@ -5,6 +5,7 @@ using System.Linq;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.Kinesis.Model.Sequencer.XML;
 using Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer;
+using DeviceConfigurationManager = Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.DeviceConfigurationManager;
 
 
 namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer

@@ -119,7 +119,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
                                                                     );
                                     break;
                                 case DeviceStateMachineInt.PauseStates.Paused:
-                                case DeviceStateMachineInt.PauseStates.Waiting:
+                                case DeviceStateMachineInt.PauseStates.PauseRequested:
                                     eventLogDetail = string.Format("{0}. - {1} - {2}",
                                                                     details.Item2,
                                                                     action.FunctionName,
@@ -127,8 +127,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
                                                                     );
                                     break;
                                 // Standing and End leave the detail empty but still add an entry.
-                                case DeviceStateMachineInt.PauseStates.Standing:
-                                case DeviceStateMachineInt.PauseStates.End:
+                                default:
                                     break;
                             }
                             log.Add(new LogDeviceEvent(device.Key, eventLogDetail));

@@ -102,7 +102,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
         /// With actualName false it returns a preview template with placeholders; with true it
         /// builds the real path for this run.
         /// </summary>
-        public string SequenceLogFilename(bool actualName, List<string> devices = null)
+        public string SequenceLogFilename(bool actualName = false, List<string> devices = null)
         {
             if (!actualName)
             {

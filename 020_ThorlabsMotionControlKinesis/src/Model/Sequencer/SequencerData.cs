@@ -271,10 +271,10 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
 
                 if (sequence.WorkingRunOptions is CustomRunOptions customOptions)
                 {
-                    _index.StartStep = _sequenceQueue.FindIndex(customOptions.FirstStep);
+                    _index.StartStep = _sequenceQueue.FindIndex(customOptions.FirstStep, true);
                     // The second argument presumably changes how the last step's index is found;
                     // null bounds (the else branch) mean the whole queue.
-                    _index.EndStep = _sequenceQueue.FindIndex(customOptions.LastStep, true);
+                    _index.EndStep = _sequenceQueue.FindIndex(customOptions.LastStep, false);
                 }
                 else
                 {
@@ -575,7 +575,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
             var runOptions = _runOptions.RepeatOptions;
             if (!runOptions.RepeatRun)
             {
-                _index.SetToStart();
+                _index.SetToStart(_index.StartStep ?? 0);
                 return false;
             }
             _index.SetToEnd();
@@ -610,14 +610,14 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
 
             // Running off the end counts one finished cycle, persists it for this path, logs it
             // and restarts the cycle timer before deciding whether to go on.
-            _index.SetToStart();
+            _index.SetToStart(_index.StartStep ?? 0);
 
             // An empty range cannot wrap, so no cycle is counted.
             if (!_index.IsValidIndex)
                 return false;
             
             _loopCounter++;
-            SequenceDataStore.Instance.UpdateCycleCount(SequencePath);
+            SequenceDataStore.Instance.UpdateCycleCount(SequencePath, 1);
             var runOptions = _runOptions.RepeatOptions;
 
             Logger.LogDeviceHeader(Logger.Parameters.SequenceID, CycleCompleteMessage());

@@ -378,7 +378,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
                                             {
                                                 if (rackDevice.IsBayValid(bay))
                                                 {
-                                                    IDaisyChainDevice module = rackDevice[bay];
+                                                    IGenericDeviceCLI module = rackDevice[bay];
                                                     if (module.CanRestorePreSequenceState() != PostSequenceRestoreTypes.None)
                                                     {
                                                         module.RestorePreSequenceState(deviceDef.FullRestore);

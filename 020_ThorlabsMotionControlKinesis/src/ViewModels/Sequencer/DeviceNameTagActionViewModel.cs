@@ -12,6 +12,8 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
     /// </summary>
     public sealed class DeviceNameTagActionViewModel : DeviceActionBaseViewModel
     {
+        public const string END = DeviceNameTagAction.End;
+
         private readonly DeviceNameTagAction _nameTagAction;
         private readonly DeviceSequenceViewModel _parent;
         private int _sequenceIndex;

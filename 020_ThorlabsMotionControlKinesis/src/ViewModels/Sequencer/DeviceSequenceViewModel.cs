@@ -215,7 +215,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
             // Every list ends with an End row, which serves as the append position.
             childList.Add(new EndDeviceActionViewModel(_sequenceOwner, this, TopLevel));
             Children = new ObservableCollection<SequenceElementViewModel>(childList);
-            SetSelectedItem(Children.FirstOrDefault());
+            SetSelectedItem(Children.FirstOrDefault(), false);
             // Name tags are rebuilt once here, because the CollectionChanged handler is attached
             // only after Children has been replaced.
             RebuildNameTagCollection();
@@ -356,7 +356,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
                 // The inserted item takes the old index, which pushes the previously selected row
                 // down by one. Selecting index + 1 keeps the insertion point on that row, so
                 // successive inserts land in order.
-                SetSelectedItem(index + 1 < Children.Count ? Children[index + 1] : Children.Last());
+                SetSelectedItem(index + 1 < Children.Count ? Children[index + 1] : Children.Last(), true);
             }
             catch (Exception ex)
             {
@@ -398,12 +398,12 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
                         if (!itemIndex.HasValue || itemIndex.Value < 0 || itemIndex.Value >= _deviceSequence.DeviceActions.Count)
                         {
                             InsertChild(null, newViewModel);
-                            SetSelectedItem(Children.Last());
+                            SetSelectedItem(Children.Last(), true);
                         }
                         else
                         {
                             InsertChild(itemIndex.Value, newViewModel);
-                            SetSelectedItem(Children[itemIndex.Value + 1]);
+                            SetSelectedItem(Children[itemIndex.Value + 1], true);
                         }
                         newViewModel.MarkAsModified(this, ModifiedType.ElementAdded);
                     }

@@ -14,6 +14,7 @@ using Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.FactoryInterfaces;
 using Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.SequenceManager;
 using Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.ViewInterfaces;
 using Thorlabs.MotionControl.Kinesis.Views.Sequencer.Factories;
+using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.Tools.Logging;
 using Thorlabs.MotionControl.Tools.WPF;
 

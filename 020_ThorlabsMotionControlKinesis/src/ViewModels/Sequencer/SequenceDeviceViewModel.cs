@@ -56,7 +56,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
             InSequence = false;
             try
             {
-                var confUsed = DeviceConfigurationManager.Instance.GetDeviceConfiguration(Definition.DeviceReference.Fullname);
+                var confUsed = DeviceManagerCLI.DeviceConfigurationManager.Instance.GetDeviceConfiguration(Definition.DeviceReference.Fullname);
                 Definition.Actuator = ((device.UsesActuators || device.IsActuator)) ? confUsed.DeviceSettingsGenericName : "";
                 DeviceVerificationError = (Device.Device != Definition.DeviceReference || Device.ExtendedDescription != Definition.Actuator);
             }

@@ -72,7 +72,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
 
             var newIdStrings = items.Select(item => item.IDString).Distinct().ToList();//Create list of unique ID Values
 
-            var deviceFilter = _filters[EventLogFilterTypes.ByDevice] as EventLogDisplayFilterItemDevice;
+            var deviceFilter = _filters[EventLogFilterTypes.Device] as EventLogDisplayFilterItemDevice;
 
             if (deviceFilter != null)
             {

@@ -94,7 +94,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
             {
                 _sequenceEvent.NameTag = value;
                 RaisePropertyChanged(() => NameTag);
-                MarkAsModified(this);
+                MarkAsModified(this, ModifiedType.Modified);
                 DisplayText = string.IsNullOrEmpty(_sequenceEvent.NameTag) ? "End" : _sequenceEvent.NameTag;
             }
         }
@@ -136,7 +136,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
             {
                 _sequenceEvent.Description = value;
                 RaisePropertyChanged(() => Description);
-                MarkAsModified(this);
+                MarkAsModified(this, ModifiedType.Modified);
             }
         }
 
@@ -147,7 +147,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
             {
                 _sequenceEvent.Name = value;
                 RaisePropertyChanged(() => Name);
-                MarkAsModified(this);
+                MarkAsModified(this, ModifiedType.Modified);
                 DisplayName = string.IsNullOrEmpty(_sequenceEvent.Name) ? "Tag" : _sequenceEvent.Name;
             }
         }

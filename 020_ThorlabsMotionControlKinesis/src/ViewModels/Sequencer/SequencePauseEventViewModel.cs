@@ -75,7 +75,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
             {
                 _sequenceEvent.Message = value;
                 RaisePropertyChanged(() => Message);
-                MarkAsModified(this);
+                MarkAsModified(this, ModifiedType.Modified);
                 DisplayText = DisplayMessageUpdate(_sequenceEvent.Message);
             }
         }
@@ -87,7 +87,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
             {
                 _sequenceEvent.Sound = value;
                 RaisePropertyChanged(() => Sound);
-                MarkAsModified(this);
+                MarkAsModified(this, ModifiedType.Modified);
             }
         }
 
@@ -111,7 +111,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
             {
                 _sequenceEvent.Description = value;
                 RaisePropertyChanged(() => Description);
-                MarkAsModified(this);
+                MarkAsModified(this, ModifiedType.Modified);
             }
         }
 
@@ -122,7 +122,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
             {
                 _sequenceEvent.Name = value;
                 RaisePropertyChanged(() => Name);
-                MarkAsModified(this);
+                MarkAsModified(this, ModifiedType.Modified);
                 DisplayName = string.IsNullOrEmpty(_sequenceEvent.Name) ? "Pause" : _sequenceEvent.Name;
             }
         }

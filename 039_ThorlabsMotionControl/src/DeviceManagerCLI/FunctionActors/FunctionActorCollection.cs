@@ -53,7 +53,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             /// <summary>
             /// Functions that are provided to control a sequence, such as "if" statements.
             /// </summary>
-            [Tools.Common.StringValue("Control")] ControlGroup
+            [Tools.Common.StringValue("Control")] ControlGroup,
+            PTP
         }
 
         /// <summary>

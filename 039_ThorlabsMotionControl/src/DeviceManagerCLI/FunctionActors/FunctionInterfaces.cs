@@ -45,6 +45,12 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         OutputPortStates OutputPortState { get; set; }
     }
 
+    /// <summary>A core device that holds the functions a sequence can call on it.</summary>
+    public interface IGetFunctionCollection
+    {
+        FunctionActorCollection GetFunctionCollection();
+    }
+
     /// <summary>A device whose digital outputs a sequence can set.</summary>
     public interface IDigitalOutputActor
     {

@@ -29,7 +29,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.SequenceManager
             try
             {
                 DeviceConfiguration config = new DeviceConfiguration(_deviceDefinition.DeviceReference.Fullname);
-                _deviceDefinition.Actuator = device.UsesActuators ? config.DeviceSettingsNameBasedOnName : "";
+                _deviceDefinition.Actuator = device.UsesActuators ? config.DeviceSettingsBasedOnName : "";
             }
             catch (DeviceSettingsException)
             {

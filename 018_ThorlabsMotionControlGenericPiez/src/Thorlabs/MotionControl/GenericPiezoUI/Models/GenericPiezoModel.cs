@@ -5,9 +5,9 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.GenericPiezoCLI;
 using Thorlabs.MotionControl.GenericPiezoCLI.ControlParameters;
-using Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
+using static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
 using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
-using Thorlabs.MotionControl.GenericPiezoCLI.Settings.ControlSettings;
+using static Thorlabs.MotionControl.GenericPiezoCLI.Settings.ControlSettings;
 using Thorlabs.MotionControl.Joystick.Model.ActionManager;
 
 namespace Thorlabs.MotionControl.GenericPiezoUI.Models

@@ -1,0 +1,20 @@
+using System.Windows;
+using Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.SequenceManager;
+using Thorlabs.MotionControl.Tools.WPF.UI.Views.Factories;
+
+namespace Thorlabs.MotionControl.Kinesis.Views.Sequencer
+{
+    /// <summary>
+    /// Interaction logic for MergeDeviceSequenceView.xaml
+    /// </summary>
+    public partial class MergeDeviceSequenceView
+    {
+        public MergeDeviceSequenceView(Window parent, MergeDeviceSequenceViewModel viewModel)
+        {
+            InitializeComponent();
+            Owner = parent;
+            DataContext = viewModel;
+            viewModel.DialogCloseFactory = new DialogCloseFactory(this);
+        }
+    }
+}
