@@ -5,7 +5,7 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels; 
 using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
-using Thorlabs.MotionControl.GenericPiezoCLI.Settings.InputSourceSettings;
+using static Thorlabs.MotionControl.GenericPiezoCLI.Settings.InputSourceSettings;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings.ParameterSettings;
 using Thorlabs.MotionControl.Tools.Common;

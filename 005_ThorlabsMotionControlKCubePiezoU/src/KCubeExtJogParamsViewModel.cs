@@ -5,7 +5,7 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
-using Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
+using static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
 using Thorlabs.MotionControl.GenericPiezoUI.Models;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels;
 

@@ -1,4 +1,4 @@
-using Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
+using static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels;
 
 namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels

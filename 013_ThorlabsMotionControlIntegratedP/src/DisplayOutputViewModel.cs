@@ -1,5 +1,5 @@
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
-using Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
+using static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels;
 using Thorlabs.MotionControl.Tools.Logging;
 

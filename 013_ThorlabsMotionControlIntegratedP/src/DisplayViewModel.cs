@@ -9,7 +9,7 @@ using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.GenericPiezoCLI;
 using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
-using Thorlabs.MotionControl.GenericPiezoCLI.Settings.ControlSettings;
+using static Thorlabs.MotionControl.GenericPiezoCLI.Settings.ControlSettings;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels;
 using Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI;
 using Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.Model;

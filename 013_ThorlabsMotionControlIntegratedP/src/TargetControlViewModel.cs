@@ -1,5 +1,5 @@
 using System;
-using Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
+using static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels;
 
 namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels

@@ -2,7 +2,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI
 {
     using System.Collections.Generic;
 
-    using Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+    using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
     using Thorlabs.MotionControl.DeviceManagerUI;
     using Thorlabs.MotionControl.KCube.LaserDiodeCLI;
     using Thorlabs.MotionControl.KCube.LaserDiodeUI.Model;
@@ -51,7 +51,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI
             var serialNumbers = KCubeLaserDiode.RegisterDevice();
             foreach (int serialNumber in serialNumbers)
             {
-                DeviceManagerUI.DeviceManager.RegisterUI(serialNumber, new UIFactory(), DeviceManagerUI.DeviceManager.DeviceCatagory.Laser);
+                DeviceManagerUI.DeviceManager.RegisterUI(serialNumber, new UIFactory(), DeviceManagerUI.DeviceManager.DeviceCatagory.LaserDiode);
                 DeviceManagerUI.DeviceManager.RegisterImage(serialNumber, DisplayViewModel.GetImage(false));
             }
 

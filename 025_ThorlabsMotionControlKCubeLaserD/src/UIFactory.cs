@@ -1,6 +1,6 @@
 namespace Thorlabs.MotionControl.KCube.LaserDiodeUI
 {
-    using Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
+    using static Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
     using Thorlabs.MotionControl.DeviceManagerUI;
     using Thorlabs.MotionControl.DeviceManagerUI.Models;
     using Thorlabs.MotionControl.KCube.LaserDiodeCLI;

@@ -12,5 +12,6 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
         Initializing = 32,
         Stopping = 64,
         Terminated = 16384,
+        NotReferenced,
     }
 }

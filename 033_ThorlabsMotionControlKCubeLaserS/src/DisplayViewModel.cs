@@ -299,7 +299,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
 
             // The text is "Unplugged" for any USB state other than NotConnected, otherwise the
             // connection state text.
-            ConnectionText = (_laserSourceModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.NotConnected) ? "Unplugged" : ConnectionState.ConnectedText;
+            ConnectionText = (_laserSourceModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Disconnected) ? "Unplugged" : ConnectionState.ConnectedText;
             StatusText = "IsReady";
 
             ConnectionState.SetState(ConnectionState.CurrentState);
@@ -357,22 +357,22 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
         {
             switch (settingsID)
             {
-                case DeviceSettingsSectionIDs.JOG_PARAMS:
+                case DeviceSettingsSectionIDs.LaserControlSettings:
                     JogParameters.RefreshDisplay();
                     break;
-                case DeviceSettingsSectionIDs.STAGE_PARAMS:
-                case DeviceSettingsSectionIDs.PRESETS_A_B:
-                case DeviceSettingsSectionIDs.TEN_STEPS:
+                case DeviceSettingsSectionIDs.LaserOPModeSettings:
+                case DeviceSettingsSectionIDs.LaserInputSourceSettings:
+                case DeviceSettingsSectionIDs.LaserMMISettings:
                     RefreshDisplay();
                     break;
-                case DeviceSettingsSectionIDs.LASER_POWER_SETTINGS:
+                case DeviceSettingsSectionIDs.LaserSetPointValue:
                     _powerControlViewModel.CurrentSetPoint = _laserSourceModel.GetSetPower();
                     break;
-                case DeviceSettingsSectionIDs.WAVELENGTH_LIMITS_SETTINGS:
+                case DeviceSettingsSectionIDs.LaserMaxLimits:
                     // Wavelength and limits changes rebuild the whole power control range.
                     UpdateControlViewModel();
                     break;
-                case DeviceSettingsSectionIDs.REMOTE_SETTINGS:
+                case DeviceSettingsSectionIDs.KCubeLockState:
                     _deviceLocking.Refresh();
                     break;
             }

@@ -14,7 +14,7 @@ using Thorlabs.MotionControl.Tools.WPF;
 using Thorlabs.MotionControl.Tools.Logging;
 using Thorlabs.MotionControl.TCube.QuadUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.TCube.QuadUI.ViewModels.Graphics;
-using Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;

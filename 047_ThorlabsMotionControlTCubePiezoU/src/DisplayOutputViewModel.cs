@@ -1,7 +1,7 @@
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels;
-using Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
+using static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
 
 namespace Thorlabs.MotionControl.TCube.PiezoUI.ViewModels
 {

@@ -150,7 +150,7 @@ namespace Thorlabs.MotionControl.PolarizerCLI
             return IsCoreStateMachineValid && _paddles.Count > 0 ? Status(PolarizerPaddles.Paddle1) : null;
         }
 
-        public unsafe StatusBase Status(PolarizerPaddles paddle)
+        public unsafe PolarizerStatus Status(PolarizerPaddles paddle)
         {
             MotorStatusStruct status = new MotorStatusStruct();
             NativeMotor.GetStatus(Paddle(paddle), &status);

@@ -130,6 +130,11 @@ namespace Thorlabs.MotionControl.PolarizerCLI
             set { _internal.EnabledPaddles = (MiscDevice.PaddleSettings.PolarizerPaddleFlags)value; }
         }
 
+        public void SetPaddleState(PolarizerPaddleFlags paddle, bool enabled)
+        {
+            EnabledPaddles = enabled ? EnabledPaddles | paddle : EnabledPaddles & ~paddle;
+        }
+
         public override Dictionary<string, object> PropertyList()
         {
             return _internal.PropertyList();

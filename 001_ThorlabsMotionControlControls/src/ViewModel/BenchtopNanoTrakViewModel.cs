@@ -4,7 +4,7 @@ using Thorlabs.MotionControl.Benchtop.NanoTrakCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.Benchtop.NanoTrakUI;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
-using Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
 
 namespace Thorlabs.MotionControl.Controls.ViewModel
 {

@@ -3,7 +3,7 @@ using Thorlabs.MotionControl.Controls.Model;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.KCube.LaserSourceCLI;
 using Thorlabs.MotionControl.KCube.LaserSourceUI;
-using Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
 
 namespace Thorlabs.MotionControl.Controls.ViewModel
 {

@@ -3,7 +3,7 @@ using Thorlabs.MotionControl.Controls.Model;
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
 using Thorlabs.MotionControl.ModularRackUI;
-using Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
 using Thorlabs.MotionControl.ModularRackCLI.StepperMotor;
 
 namespace Thorlabs.MotionControl.Controls.ViewModel

@@ -4,7 +4,7 @@ using Thorlabs.MotionControl.Controls.Model;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.PositionReadoutEncoderCLI;
 using Thorlabs.MotionControl.PositionReadoutEncoderUI;
-using Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
 
 namespace Thorlabs.MotionControl.Controls.ViewModel
 {

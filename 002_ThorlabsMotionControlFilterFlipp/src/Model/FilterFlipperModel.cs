@@ -111,7 +111,7 @@ namespace Thorlabs.MotionControl.FilterFlipperUI.Model
                 catch (DeviceException ex)
                 {
                     ReportDeviceExceptions(ex);
-                    return MotorStates.Idle;
+                    return MotorStates.NotReferenced;
                 }
             }
         }

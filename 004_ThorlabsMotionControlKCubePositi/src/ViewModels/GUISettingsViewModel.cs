@@ -4,7 +4,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels
 
     using DeviceManagerUI.ViewModels;
 
-    using Common;
+    using Tools.Common;
 
     using PositionAlignerCLI;
 

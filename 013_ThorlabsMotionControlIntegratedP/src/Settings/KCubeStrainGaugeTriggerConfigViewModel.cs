@@ -11,7 +11,7 @@ using System.Windows.Controls;
 using Thorlabs.MotionControl.Tools.Common;
 
 using Thorlabs.MotionControl.DeviceManagerUI.Infrastructure;
-using Thorlabs.MotionControl.GenericPiezoCLI.Settings.KCubeTriggerConfigSettingsStrainGauge;
+using static Thorlabs.MotionControl.GenericPiezoCLI.Settings.KCubeTriggerConfigSettingsStrainGauge;
 using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
 
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
-using Thorlabs.MotionControl.GenericPiezoCLI.Settings.KCubeMMISettings;
+using static Thorlabs.MotionControl.GenericPiezoCLI.Settings.KCubeMMISettings;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.Settings;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.DeviceManagerCLI;

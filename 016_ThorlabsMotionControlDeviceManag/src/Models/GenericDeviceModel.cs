@@ -42,7 +42,8 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.Models
         public enum DeviceInfoType
         {
             ChannelInfo,
-            ControllerInfo
+            ControllerInfo,
+            SingleDeviceInfo
         }
 
         public DeviceManagerCLI.ThorlabsConnectionManager.DeviceTypes DeviceType => Controller?.DeviceType ?? DeviceManagerCLI.ThorlabsConnectionManager.DeviceTypes.UknownTypeDevice;

@@ -10,7 +10,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
     using Thorlabs.MotionControl.DeviceManagerUI;
     using Thorlabs.MotionControl.DeviceManagerUI.Models;
     using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
-    using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.DeviceInfoViewModel;
+    using static Thorlabs.MotionControl.DeviceManagerUI.ViewModels.DeviceInfoViewModel;
     using Thorlabs.MotionControl.IntegratedStepperMotorsCLI;
     using Thorlabs.MotionControl.IntegratedStepperMotorsUI.Model;
 

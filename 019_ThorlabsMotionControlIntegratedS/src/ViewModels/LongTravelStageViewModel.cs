@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using Thorlabs.MotionControl.DeviceManagerCLI;
-using Thorlabs.MotionControl.DeviceManagerCLI.OptionalParameters;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;

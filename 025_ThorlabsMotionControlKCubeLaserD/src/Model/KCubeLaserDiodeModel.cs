@@ -4,7 +4,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.Model
     using System.Threading;
 
     using Thorlabs.MotionControl.DeviceManagerCLI;
-    using Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+    using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
     using Thorlabs.MotionControl.DeviceManagerUI.Models;
     using Thorlabs.MotionControl.KCube.LaserDiodeCLI;
     using Thorlabs.MotionControl.Joystick.Model.ActionManager;
@@ -549,7 +549,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.Model
         {
             // A device info object of another type becomes null through the as-cast before the
             // serial number check.
-            this.DeviceInfo = this.GetDeviceInfo(GenericDeviceModel.DeviceInfoType.Single) as SingleDeviceInfo;
+            this.DeviceInfo = this.GetDeviceInfo(GenericDeviceModel.DeviceInfoType.ControllerInfo) as SingleDeviceInfo;
             this.VerifyDeviceInfoSerialNo(this.DeviceInfo);
         }
 

@@ -410,28 +410,28 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
         {
             switch (settingsID)
             {
-                case DeviceSettingsSectionIDs.PiezoControl:
+                case DeviceSettingsSectionIDs.LaserControlSettings:
                     JogParameters.RefreshDisplay();
                     break;
 
-                case DeviceSettingsSectionIDs.Information:
+                case DeviceSettingsSectionIDs.LaserInputSourceSettings:
                     RefreshDisplay();
                     break;
 
-                case DeviceSettingsSectionIDs.Control:
+                case DeviceSettingsSectionIDs.LaserPowerFactorSettings:
                     _powerControlViewModel.UpdateDisplay(true);
                     break;
 
-                case DeviceSettingsSectionIDs.Diode:
-                case DeviceSettingsSectionIDs.Safety:
+                case DeviceSettingsSectionIDs.LaserDisplayModeSetting:
+                case DeviceSettingsSectionIDs.LaserMMISettings:
                     _powerControlViewModel.UpdateDisplay(true);
                     RefreshDisplay();
                     break;
 
-                case DeviceSettingsSectionIDs.Polarization:
+                case DeviceSettingsSectionIDs.LaserPolaritySettings:
                     PowerController.UpdateDisplay(true);
                     break;
-                case DeviceSettingsSectionIDs.InterlockSafety:
+                case DeviceSettingsSectionIDs.KCubeLockState:
                     _deviceLocking.Refresh();
                     break;
             }
@@ -668,7 +668,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
             ResetVisibility = !ConnectionState.Connected;
 
             // Get Status and display
-            ConnectionText = _laserDiodeModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Ok ? "Unplugged" : ConnectionState.ConnectedText;
+            ConnectionText = _laserDiodeModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Connected ? "Unplugged" : ConnectionState.ConnectedText;
             // The status text is fixed and does not follow IsReady.
             StatusText = "IsReady";
             _powerControlViewModel.Connected = ConnectionState.Connected;

@@ -10,7 +10,7 @@ using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.KTIARangeParameters;
+using static Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.KTIARangeParameters;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.KCube;
 using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;
 using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels.Graphics;

@@ -1,4 +1,4 @@
-using Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.KIOSettings;
+using static Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.KIOSettings;
 
 namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
 {

@@ -1,4 +1,4 @@
-using Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.KTIARangeParameters;
+using static Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.KTIARangeParameters;
 
 namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
 {

@@ -8,8 +8,8 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
     using Thorlabs.MotionControl.DeviceManagerCLI;
     using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
     using Thorlabs.MotionControl.GenericNanoTrakCLI;
-    using Thorlabs.MotionControl.GenericNanoTrakCLI.CircleParameters;
-    using Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.KTIARangeParameters;
+    using static Thorlabs.MotionControl.GenericNanoTrakCLI.CircleParameters;
+    using static Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.KTIARangeParameters;
     using Thorlabs.MotionControl.GenericNanoTrakCLI.KCube;
     using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
     using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;

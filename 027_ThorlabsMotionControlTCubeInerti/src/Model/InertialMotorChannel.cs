@@ -294,7 +294,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.Model
         public override void FetchDeviceInfo()
         {
             // The as cast yields null when the info is not a SingleDeviceInfo.
-            DeviceInfo = GetDeviceInfo(DeviceInfoType.DeviceInfo) as SingleDeviceInfo;
+            DeviceInfo = GetDeviceInfo(DeviceInfoType.ChannelInfo) as SingleDeviceInfo;
             VerifyDeviceInfoSerialNo(DeviceInfo);
         }
 

@@ -157,7 +157,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.Model
         {
             // The "as" cast gives null if the returned info is not single-device info, and the
             // serial check then runs on that null.
-            DeviceInfo = GetDeviceInfo(DeviceInfoType.Actuator) as DevInfo;
+            DeviceInfo = GetDeviceInfo(DeviceInfoType.ControllerInfo) as DevInfo;
             VerifyDeviceInfoSerialNo(DeviceInfo);
         }
 

@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
 
     #region ChannelViewModel
 
-    public class ChannelViewModel : CommonDisplayViewModel
+    public class ChannelViewModel : DeviceManagerUI.ViewModels.CommonDisplayViewModel
     {
         #region Private Data
 

@@ -429,7 +429,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
             ResetVisibility = !ConnectionState.Connected;
             // Any USB state other than Null is shown as "Unplugged" in place of the connection
             // text.
-            ConnectionText = _inertialMotorModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Null ? "Unplugged" : ConnectionState.ConnectedText;
+            ConnectionText = _inertialMotorModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Disconnected ? "Unplugged" : ConnectionState.ConnectedText;
 
             StatusText = "IsReady";
         }

@@ -1,7 +1,7 @@
 using System;
 
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
-using Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
+using static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels;
 
 namespace Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels

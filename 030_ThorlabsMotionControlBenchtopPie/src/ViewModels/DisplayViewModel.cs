@@ -10,7 +10,7 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
-using Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
+using static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
 using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels;
 using Thorlabs.MotionControl.Tools.Logging;

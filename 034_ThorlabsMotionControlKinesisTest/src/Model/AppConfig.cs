@@ -78,9 +78,9 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.Model
             }
             catch (Exception e)
             {
-                ErrorLogger.RecordError(Logging.EventGroupId(1),
+                Tools.Logging.EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(1),
                                         "SaveConfig",
-                                        e, null, null, false);
+                                        e, null, null);
                 return false;
             }
             
@@ -111,9 +111,9 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.Model
                 }
                 catch (Exception e)
                 {
-                    ErrorLogger.RecordError(Logging.EventGroupId(2),
+                    Tools.Logging.EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(2),
                                             "LoadConfig",
-                                            e, null,null,false);
+                                            e, null,null);
                     return new AppConfig();
                 }
             }

@@ -43,7 +43,7 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.Model
                 if (logItem.ExtendedLogType.HasValue)
                 {
                     EventLogManager.DefaultLogger.EventBuilderAppend(
-                        new ExtendedEventLogEntry(idString, logItem.ExtendedLogType.Value, logItem.Message, dataDict, time)
+                        new ExtendedEventLogEntry(idString, (Tools.Logging.ExtendedLoggingCatagory)logItem.ExtendedLogType.Value, logItem.Message, dataDict, time)
                     );
                     continue;
                 }

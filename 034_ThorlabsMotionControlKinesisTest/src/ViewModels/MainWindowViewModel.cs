@@ -716,7 +716,7 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels
                 //Reset the core device connection.
                 if (_coreDevice.DeviceID == item)
                 {
-                    _coreDevice.SetUSBConnectionState(ThorlabsConnectionManager.ConnectionStates.Reconnecting);
+                    _coreDevice.SetUSBConnectionState(ThorlabsConnectionManager.ConnectionStates.Connecting, 0);
                     // This blocks the dispatcher thread for one second before the connection is
                     // reset.
                     System.Threading.Thread.Sleep(1000);
@@ -881,10 +881,10 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels
                     throw new ConnectionFailedException($"Failed to create device UI {SelectedDevice}");
                 }
 
-                var deviceViewModel = uiFactory.CreateViewModel(DisplayTypeEnum.Normal, genericDeviceHolder);
+                var deviceViewModel = uiFactory.CreateViewModel(DisplayTypeEnum.Full, genericDeviceHolder);
                 deviceViewModel.DeviceErrorUpdate += OnDeviceErrorUpdate;
-                deviceViewModel.Initialize(ApplyStartupSettings ? DeviceConfiguration.DeviceSettingsUseOptionType.UseFileAndDeviceSettings : DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
-                var type = uiFactory.CreateView(DisplayTypeEnum.Normal, deviceViewModel);
+                deviceViewModel.Initialize(ApplyStartupSettings ? DeviceConfiguration.DeviceSettingsUseOptionType.UseConfiguredSettings : DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
+                var type = uiFactory.CreateView(DisplayTypeEnum.Full, deviceViewModel);
 
                 // WPF control Holder.
                 var deviceViewModelHolder = new DeviceHolderViewModel(this, type);

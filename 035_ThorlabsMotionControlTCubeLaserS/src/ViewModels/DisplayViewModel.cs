@@ -244,7 +244,7 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels
 
             _laserSourceModel.Device.StatusUpdate -= StatusUpdate;
             _laserSourceModel.JogUpdate -= OnJogUpdate;
-            ConnectionState.SetState(ThorlabsConnectionManager.ConnectionStates.Unknown);
+            ConnectionState.SetState(ThorlabsConnectionManager.ConnectionStates.Disconnected);
             Disconnect();
         }
 
@@ -455,34 +455,34 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels
         {
             switch (settingsID)
             {
-                case DeviceSettingsSectionIDs.SID_JogParamsBase:
+                case DeviceSettingsSectionIDs.LaserControlSettings:
                     JogParameters.RefreshDisplay();
                     break;
 
-                case DeviceSettingsSectionIDs.SID_JogRelativeStepSizeBase:
-                case DeviceSettingsSectionIDs.SID_OperatingModeBase:
-                case DeviceSettingsSectionIDs.SID_PowerLimitBase:
+                case DeviceSettingsSectionIDs.LaserDisplaySettings:
+                case DeviceSettingsSectionIDs.LaserDisplayModeSetting:
+                case DeviceSettingsSectionIDs.LaserInputSourceSettings:
                     RefreshDisplay();
                     break;
 
-                case DeviceSettingsSectionIDs.SID_SetPowerBase:
+                case DeviceSettingsSectionIDs.LaserSetPointValue:
                     _powerControlViewModel.CurrentSetPoint = _laserSourceModel.GetSetPower();
                     break;
 
                 // A trigger section change rebuilds the whole power control, including its limits
                 // and set point.
-                case DeviceSettingsSectionIDs.SID_TrigBase:
+                case DeviceSettingsSectionIDs.LaserMaxLimits:
                     UpdateControlViewModel();
                     break;
                     
-                case DeviceSettingsSectionIDs.SID_Invalid:
+                case DeviceSettingsSectionIDs.LaserOnOffState:
                     break;
 
-                case DeviceSettingsSectionIDs.SID_AutoSenseSpeedBundlesBase:
-                case DeviceSettingsSectionIDs.SID_BowIndexBase:
-                case DeviceSettingsSectionIDs.SID_ChannelStateBundle:
-                case DeviceSettingsSectionIDs.SID_HomeParametersBase:
-                case DeviceSettingsSectionIDs.SID_KCubeAppSettingsBase:
+                case DeviceSettingsSectionIDs.LaserMMISettings:
+                case DeviceSettingsSectionIDs.LaserTrigIOSettings:
+                case DeviceSettingsSectionIDs.LaserOPModeSettings:
+                case DeviceSettingsSectionIDs.LaserControlModeValue:
+                case DeviceSettingsSectionIDs.LaserRampUpSettings:
                     break;
 
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
-using Thorlabs.MotionControl.DeviceManagerCLI.Enum;
 using Thorlabs.MotionControl.PolarizerUI.Model;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerCLI;
@@ -19,9 +18,7 @@ using ContextMenu = System.Windows.Controls.ContextMenu;
 using MenuItem = System.Windows.Controls.MenuItem;
 using System.Threading;
 using Thorlabs.MotionControl.GenericMotorCLI;
-using Thorlabs.MotionControl.PolarizerCLI.Enum;
 using Thorlabs.MotionControl.Tools.Logging;
-using Thorlabs.MotionControl.PolarizerCLI.SettingsDefaults;
 
 namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
 {
@@ -314,7 +311,7 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
         /// <param name="settingsID">The setting that was updated.</param>
         protected override void UpdateUI(DeviceSettings currentSettings, DeviceSettingsSectionIDs settingsID)
         {
-            if (settingsID == DeviceSettingsSectionIDs.SettingsSectionPolarizerStatusBits)
+            if (settingsID == DeviceSettingsSectionIDs.PolarizerSettings)
             {
                 RefreshDisplay();
             }
@@ -608,7 +605,7 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
                 {
                     foreach (var paddle in this.Paddles)
                     {
-                        paddle.UpdatePaddle(DeviceSettingsSectionIDs.SettingsSectionPolarizerStatusBits);
+                        paddle.UpdatePaddle(DeviceSettingsSectionIDs.PolarizerSettings);
                     }
                 }
             }

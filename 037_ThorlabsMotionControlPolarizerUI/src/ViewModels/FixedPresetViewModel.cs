@@ -7,7 +7,6 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
     using Thorlabs.MotionControl.Tools.Common;
 
     using Thorlabs.MotionControl.PolarizerUI.Model;
-    using Thorlabs.MotionControl.PolarizerUI.Properties;
 
     /// <summary>
     /// ViewModel for the Fixed Presets of a <see cref="PresetsSetCollection"/>

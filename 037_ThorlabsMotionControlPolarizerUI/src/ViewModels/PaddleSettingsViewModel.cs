@@ -3,7 +3,6 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericMotorCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.Settings;
-using Thorlabs.MotionControl.GenericMotorCLI.ViewModels;
 using Thorlabs.MotionControl.PolarizerCLI;
 
 

@@ -9,7 +9,6 @@ using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericMotorCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.Settings;
-using Thorlabs.MotionControl.GenericMotorCLI.ViewModels;
 using Thorlabs.MotionControl.PolarizerCLI;
 using Thorlabs.MotionControl.PolarizerUI.Model;
 using Thorlabs.MotionControl.Tools.WPF;
@@ -116,7 +115,7 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
         {
             // Jog parameters come from the stage axis section, so only that section's change needs
             // a refresh.
-            if (settingsID == DeviceSettingsSectionIDs.StageAxisParamsSectionID)
+            if (settingsID == DeviceSettingsSectionIDs.PolarizerSettings)
             {
                 JogParameters.RefreshParameters();
             }

@@ -789,6 +789,18 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         [Tools.Common.StringValueAttribute("AnalogIOConfigParamsSettings")]
         AnalogIOConfigSettingsItem = 267,
 
+        [Tools.Common.StringValueAttribute("PositionAlignerGUISettings")]
+        Section_PositionAlignerGUI = 270,
+
+        [Tools.Common.StringValueAttribute("PositionAlignerPosDemandSettings")]
+        Section_PosDemand = 271,
+
+        [Tools.Common.StringValueAttribute("PositionAlignerFeedbackLoopSettings")]
+        Section_FeedbackLoop = 272,
+
+        [Tools.Common.StringValueAttribute("PositionAlignerHomeSettings")]
+        Section_Home = 273,
+
         #endregion
     }
 

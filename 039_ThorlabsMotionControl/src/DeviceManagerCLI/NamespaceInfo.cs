@@ -21,3 +21,11 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceCore
     {
     }
 }
+
+namespace Thorlabs.MotionControl.DeviceManagerCLI.Helpers
+{
+    /// <summary>Holds the namespace that first-commit files import; they call nothing in it.</summary>
+    public static class NamespaceInfo
+    {
+    }
+}

@@ -36,7 +36,11 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
             /// <summary>The connected</summary>
             [StringValue("Connected")]Connected,
             [StringValue("Uninitialized")]Uninitialized,
-            [StringValue("Unavailable")]Unavailable
+            [StringValue("Unavailable")]Unavailable,
+            [StringValue("Partially Connected")]PartiallyConnected,
+            [StringValue("Connection Fault")]ConnectionFault,
+            [StringValue("USB Power Connected")]USBPowerConnected,
+            [StringValue("None")]None
         };
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.DeviceFunctions
     /// </summary>
     public class DeviceViewModel : ObservableObject, ITestClientDeviceViewModel, IGroupOwner, IOutputViewOwner
     {
-        private readonly DeviceFunctions _testClientDevice;
+        private readonly Model.DeviceFunctions.DeviceFunctions _testClientDevice;
         private Dictionary<string, ElementViewModel> _allDeviceElements;
         private Dictionary<string, ElementBaseViewModel> _allGroupedElements;
 
@@ -25,7 +25,7 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.DeviceFunctions
 
             OutputView = outputView;
             
-            _testClientDevice = new DeviceFunctions(genericDevice);
+            _testClientDevice = new Model.DeviceFunctions.DeviceFunctions(genericDevice);
 
             // Empty groups so Groups can be bound before InitializeTests fills them; AddGroup
             // overwrites by key, so adding Request twice leaves one entry.

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Windows.Input;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.Kinesis.TestClient.Model.DeviceFunctions;
-using Thorlabs.MotionControl.Kinesis.TestClient.Model.Persist;
 using Thorlabs.MotionControl.Tools.WPF;
 
 namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.DeviceFunctions

@@ -123,7 +123,7 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.FreeFormMessages
                 }
                 catch (Exception e)
                 {
-                    EventLogManager.DefaultLogger.RecordError(20.EventGroupId(), "Unhandled exception", e);
+                    EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(20), "Unhandled exception", e);
                 }
             }
             return null;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
 using System.Linq;
 using Thorlabs.MotionControl.KinesisSimulator.Model;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerUI;
+using Thorlabs.MotionControl.KCube.PositionAlignerCLI;
+using Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels;
+
+namespace Thorlabs.MotionControl.KCube.PositionAlignerUI
+{
+    /// <summary>
+    /// Module the device manager loads by name: registers the device, then a UI factory and image per type.
+    /// </summary>
+    public class KCubePositionAlignerUI
+    {
+        public static List<int> RegisterDevice()
+        {
+            var idCodeList = KCubePositionAligner.RegisterDevice();
+            foreach (var idCode in idCodeList)
+            {
+                DeviceManager.RegisterUI(idCode, new UIFactory(), DeviceManager.DeviceCatagory.Quad);
+                DeviceManager.RegisterImage(idCode, DisplayViewModel.GetImage(false));
+            }
+            return idCodeList;
+        }
+
+        public static List<int> UnregisterDevice()
+        {
+            var result = KCubePositionAligner.SupportedDevices();
+            foreach (var item in result)
+            {
+                DeviceManager.UnregisterUI(item);
+            }
+            KCubePositionAligner.UnregisterDevice();
+            return result;
+        }
+    }
+}

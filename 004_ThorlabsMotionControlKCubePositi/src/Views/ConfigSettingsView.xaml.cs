@@ -1,0 +1,10 @@
+namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Views
+{
+    public partial class ConfigSettingsView
+    {
+        public ConfigSettingsView()
+        {
+            InitializeComponent();
+        }
+    }
+}

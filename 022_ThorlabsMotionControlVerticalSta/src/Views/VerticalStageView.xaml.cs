@@ -1,0 +1,16 @@
+using Thorlabs.MotionControl.DeviceManagerUI;
+using Thorlabs.MotionControl.DeviceManagerUI.Views.Factories;
+using Thorlabs.MotionControl.VerticalStageUI.ViewModels;
+
+namespace Thorlabs.MotionControl.VerticalStageUI.Views
+{
+    public partial class VerticalStageView : DeviceUserControl
+    {
+        public VerticalStageView(DisplayViewModel viewModel)
+            : base(viewModel)
+        {
+            InitializeComponent();
+            viewModel.ShowDeviceInfoFactory = new DeviceInfoFactory(this);
+        }
+    }
+}

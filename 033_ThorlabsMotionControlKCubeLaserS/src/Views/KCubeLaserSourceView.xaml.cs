@@ -1,0 +1,15 @@
+using Thorlabs.MotionControl.DeviceManagerUI;
+using Thorlabs.MotionControl.DeviceManagerUI.Views.Factories;
+using Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels;
+
+namespace Thorlabs.MotionControl.KCube.LaserSourceUI.Views
+{
+    public partial class KCubeLaserSourceView : DeviceUserControl
+    {
+        public KCubeLaserSourceView(DisplayViewModel viewModel) : base(viewModel)
+        {
+            InitializeComponent();
+            viewModel.ShowDeviceInfoFactory = new DeviceInfoFactory(this);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Thorlabs.MotionControl.Tools.WPF;
+
+namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels
+{
+    public class AboutBoxViewModel : ObservableObject
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.DeviceFunctions
+{
+    public interface ITestClientDeviceViewModel : IOutputViewOwner
+    {
+    }
+}

@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Thorlabs.MotionControl.KinesisSimulator.Model;
+using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
+using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors;
+using Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther;
+using Xunit;
+
+namespace MotionControl.Tests
+{
+    /// <summary>
+    /// Part 042's simulator models: motor moves, the TEC ramp, the parameter store and the list of
+    /// simulations. The motor devices read their settings through App, a WPF Application, and do not
+    /// load here; their move simulator does.
+    /// </summary>
+    public class SimulatorTests
+    {
+        static SimulatorTests()
+        {
+            // A pipe-served device sends through the shared pipe client and server, which the device
+            // manager server builds first in the program.
+            Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeClient.ConstructInstance(1000);
+            Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeServer.ConstructInstance(1000);
+        }
+
+        private static MoveSimulator.MoveParameters Move(decimal target, MoveSimulator.MoveModes mode = MoveSimulator.MoveModes.Move)
+        {
+            return new MoveSimulator.MoveParameters { TargetPosition = target, Velocity = 50, Acceleration = 500, MoveMode = mode };
+        }
+
+        private static MoveSimulator.MoveCompleteTypes RunToEnd(MoveSimulator simulator, MoveSimulator.MoveParameters parameters,
+            List<decimal> positions, Action whileMoving = null)
+        {
+            var done = new ManualResetEventSlim();
+            var result = MoveSimulator.MoveCompleteTypes.Stalled;
+            simulator.MoveUpdate += update => { lock (positions) positions.Add(update.Position); };
+            simulator.MoveComplete += (update, mode, completeType) => { result = completeType; done.Set(); };
+            simulator.Start(parameters);
+            whileMoving?.Invoke();
+            Assert.True(done.Wait(5000));
+            return result;
+        }
+
+        private static TCubeTEC NewTec(long id)
+        {
+            var definition = new ConstructionDefinition(TCubeTEC.DeviceTypeID, TCubeTEC.DeviceTypeName,
+                ConstructionDefinition.DeviceGroups.TCube, ConstructionDefinition.DeviceCatagories.Other, null, 1);
+            definition[0] = new ConstructionDefinition.ConstructionDefinitionItem { ActuatorName = "TTC001" };
+            return new TCubeTEC(definition, TCubeTEC.DeviceTypeID, id, id.ToString());
+        }
+
+        [Fact]
+        public void Move_ReachesItsTargetOverItsTicks()
+        {
+            var simulator = new MoveSimulator(1, 0, 100, false);
+            var positions = new List<decimal>();
+
+            var result = RunToEnd(simulator, Move(10), positions);
+
+            Assert.Equal(MoveSimulator.MoveCompleteTypes.Success, result);
+            Assert.Equal(10m, simulator.Position);
+            Assert.False(simulator.IsMoving);
+            Assert.Contains(positions, p => p > 1 && p < 10);
+        }
+
+        [Fact]
+        public void Home_EndsHomedAtTheHomePosition()
+        {
+            var simulator = new MoveSimulator(1, 0, 100, false);
+            simulator.UpdateCurrentPosition(5);
+            var homed = false;
+            simulator.MoveComplete += (update, mode, completeType) => homed = update.IsHomed;
+            var parameters = Move(0, MoveSimulator.MoveModes.Home);
+            parameters.TargetHomePosition = 0;
+
+            var result = RunToEnd(simulator, parameters, new List<decimal>());
+
+            Assert.Equal(MoveSimulator.MoveCompleteTypes.Success, result);
+            Assert.True(homed);
+            Assert.Equal(0m, simulator.Position);
+        }
+
+        [Fact]
+        public void ProfiledStop_RampsDownShortOfTheTarget()
+        {
+            var simulator = new MoveSimulator(1, 0, 100, false);
+
+            var result = RunToEnd(simulator, Move(90), new List<decimal>(),
+                () => { Thread.Sleep(300); simulator.Stop(MoveSimulator.StopModes.StopProfiled); });
+
+            Assert.Equal(MoveSimulator.MoveCompleteTypes.UserStopped, result);
+            Assert.InRange(simulator.Position, 1m, 89m);
+        }
+
+        [Fact]
+        public void MoveOntoTheForwardSwitch_StopsThere()
+        {
+            var simulator = new MoveSimulator(1, 0, 100, false);
+            simulator.SetLimits(new MoveSimulator.LimitParams(),
+                new MoveSimulator.LimitParams { Position = 3, Mode = LimitSwitchModes.LimitSwitchMakeOnContact });
+
+            var result = RunToEnd(simulator, Move(10), new List<decimal>());
+
+            Assert.Equal(MoveSimulator.MoveCompleteTypes.StoppedAtLimit, result);
+            Assert.InRange(simulator.Position, 3m, 9.99m);
+            Assert.True(simulator.Clone().ForwardLimitSwitch);
+        }
+
+        [Fact]
+        public void Move_WithoutVelocity_IsRefused()
+        {
+            var simulator = new MoveSimulator(1, 0, 100, false);
+            var parameters = Move(10);
+            parameters.Velocity = 0;
+
+            Assert.Throws<MotorSimulatorException>(() => simulator.Start(parameters));
+        }
+
+        [Fact]
+        public void Tec_RampsToItsSetTemperature()
+        {
+            var tec = NewTec(87000001);
+            var simulator = new TCubeTECSimulator(tec.DeviceID, tec.DeviceType, 0x50, tec);
+            Assert.True(simulator.InitializeSimulation(tec.DeviceID, "TTC001", TEC_DeviceTypes.TEC_Transducer));
+            var reached = new ManualResetEventSlim();
+            simulator.StatusUpdated += (status, data) =>
+            {
+                if (status.SetTemperature == 2020 && Math.Abs(status.ActualTemperature - 2020) <= 5) reached.Set();
+            };
+
+            simulator.SetTargetOutput(2020);
+
+            Assert.True(reached.Wait(5000));
+            var reported = tec.RetrieveData<FixedTECStatus>(DeviceConstants.Getters.TEC_GET_STATUSUPDATE, 0x50);
+            simulator.ShutDown();
+            Assert.Equal((short)2020, reported.Value.Readings.SetTemperature);
+            Assert.InRange(reported.Value.Readings.ActualTemperature, (short)2015, (short)2025);
+        }
+
+        [Fact]
+        public void Ramp_StepsByTheBandOfItsDistance()
+        {
+            var ramp = new RampedOutputSimulator.SimulationData(1);
+            ramp.SetTargetOutput(2500);
+            var outputs = new List<short>();
+            while (ramp.CurrentOutput != ramp.TargetOutput && outputs.Count < 100)
+            {
+                ramp.UpdateCurrentOutput();
+                outputs.Add(ramp.CurrentOutput);
+            }
+
+            // 500 away steps by 25; under 25 away the last step lands on the target.
+            Assert.Equal((short)2025, outputs[0]);
+            Assert.Equal((short)2500, outputs[outputs.Count - 1]);
+            Assert.InRange(outputs[outputs.Count - 1] - outputs[outputs.Count - 2], 1, 24);
+            ramp.UpdateCurrentOutput();
+            Assert.Equal((short)0, ramp.CurrentRate);
+        }
+
+        [Fact]
+        public void ParameterStore_KeepsValuesPerBayAndChannel()
+        {
+            var store = new ParameterStoreType1(1);
+            store.CreateStore(0x21, 1);
+            store.CreateStore(0x21, 2);
+
+            Assert.True(store.StoreParameter(DeviceConstants.Getters.MOT_GET_VELPARAMS, 0x21, 2, new byte[] { 1, 2, 3 }));
+            Assert.True(store.StoreParameter(DeviceConstants.Getters.MOT_GET_VELPARAMS, 0x21, new byte[] { 9 }));
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, store.RetrieveParameter(DeviceConstants.Getters.MOT_GET_VELPARAMS, 0x21, 2));
+            Assert.Equal(new byte[] { 9 }, store.RetrieveParameter(DeviceConstants.Getters.MOT_GET_VELPARAMS, 0x21, 1));
+            Assert.Equal(1, store.Size(DeviceConstants.Getters.MOT_GET_VELPARAMS, 0x21));
+            Assert.Null(store.RetrieveParameter(DeviceConstants.Getters.MOT_GET_JOGPARAMS, 0x21));
+        }
+
+        [Fact]
+        public void ParameterStore_RefusesABayNotCreated()
+        {
+            var store = new ParameterStoreType1(1);
+
+            Assert.False(store.StoreParameter(DeviceConstants.Getters.MOT_GET_VELPARAMS, 0x22, new byte[] { 1 }));
+            Assert.False(store.Exists(DeviceConstants.Getters.MOT_GET_VELPARAMS, 0x22));
+        }
+
+        [Fact]
+        public void DeviceManager_HoldsOneSimulationPerId()
+        {
+            var manager = new DeviceManager();
+            var changes = new List<DeviceManager.DeviceChangeType>();
+            manager.DeviceCollectionChanged += (sender, e) => changes.Add(e.ChangeType);
+
+            Assert.True(manager.AddSimulation(NewTec(87000002)));
+            Assert.False(manager.AddSimulation(NewTec(87000002)));
+            Assert.Equal(new List<long> { 87000002 }, manager.GetSimulationIDCollection());
+            Assert.StartsWith("87,", manager.GetDefinition(87000002));
+
+            Assert.True(manager.RemoveSimulation(87000002));
+            Assert.False(manager.RemoveSimulation(87000002));
+            Assert.Empty(manager.GetSimulationIDCollection());
+            Assert.Equal(new[] { DeviceManager.DeviceChangeType.DeviceAdded, DeviceManager.DeviceChangeType.DeviceRemoved }, changes.ToArray());
+        }
+    }
+}
