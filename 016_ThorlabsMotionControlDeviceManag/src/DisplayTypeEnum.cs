@@ -7,6 +7,7 @@ namespace Thorlabs.MotionControl.DeviceManagerUI
     {
         Full = 0,
         Preview = 1,
-        Small = Preview
+        Small = Preview,
+        Large = Full
     }
 }

@@ -96,6 +96,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
         {
             ThreadPool.QueueUserWorkItem(delegate
             {
+                // As from a device, the completion comes a moment later, once the caller has stored the id.
+                Thread.Sleep(20);
                 RequestStatus();
                 callback?.Invoke(commandID);
             });

@@ -14,7 +14,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI
         /// Builds the full panel for one channel, wired to a new model and view model; the view
         /// model is initialised with the chosen settings mode before the view is built.
         /// </summary>
-        public static TDIEngineView CreateLargeView(TDIEngineCLI.TDIEngine brushlessMotor, short channel, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.PersistedSettings)
+        public static TDIEngineView CreateLargeView(TDIEngineCLI.TDIEngine brushlessMotor, short channel, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
         {
             var model = new TDIEngineModel(brushlessMotor, channel);
             var viewModel = new DisplayViewModel(model, DisplayTypeEnum.Full, channel);
@@ -27,7 +27,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI
         /// Same as CreateLargeView but for the compact panel; each call makes its own model, so two
         /// views for one channel share no view model.
         /// </summary>
-        public static TDIEngineSmallView CreateSmallView(TDIEngineCLI.TDIEngine brushlessMotor, short channel, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.PersistedSettings)
+        public static TDIEngineSmallView CreateSmallView(TDIEngineCLI.TDIEngine brushlessMotor, short channel, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
         {
             var model = new TDIEngineModel(brushlessMotor, channel);
             var viewModel = new DisplayViewModel(model, DisplayTypeEnum.Small, channel);

@@ -1,4 +1,3 @@
-using Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.TDIEngineUI.Model;
@@ -7,6 +6,8 @@ using Thorlabs.MotionControl.TDIEngineUI.Views;
 
 namespace Thorlabs.MotionControl.TDIEngineUI
 {
+    using static Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
+
     /// <summary>
     /// Builds models, view models and views for the device manager from a generic device.
     /// </summary>

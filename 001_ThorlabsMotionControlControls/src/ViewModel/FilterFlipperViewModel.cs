@@ -36,11 +36,11 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
             if (largeView == false)
             {
                 // The channel argument is not used because the factory has no channel parameter.
-                view = FilterFlipperUI.CreateSmallView(Device, DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings);
+                view = FilterFlipperUI.FilterFlipperUI.CreateSmallView(Device, DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings);
             }
             else
             {
-                view = FilterFlipperUI.CreateLargeView(Device, DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings);
+                view = FilterFlipperUI.FilterFlipperUI.CreateLargeView(Device, DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings);
             }
 
             // The out value becomes the base class's _deviceViewModel. Title, ToggleSize and

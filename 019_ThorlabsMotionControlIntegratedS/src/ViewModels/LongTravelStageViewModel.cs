@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.DeviceManagerCLI.OptionalParameters;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;

@@ -59,7 +59,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI.ViewModels
 
             //Jog Parameters
             //Backlash
-            var motionsPage = new MotorSettingsPages("Moves / Jogs", new List<SettingsBaseViewModel<Settings.IMotorDeviceSettings>>
+            var motionsPage = new MotorSettingsPages("Moves / Jogs", new List<SettingsBaseViewModel<GenericMotorCLI.Settings.IMotorDeviceSettings>>
             {
                 new DisplayUnitsSettingsViewModel(UnitsManager, owner, 1),
                 new JogSettingsViewModel(UnitsManager, UnitConverter, owner, rotationLink, 2, false),
@@ -70,7 +70,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI.ViewModels
             pages.Add(motionsPage);
 
             //Rotation Mode
-            var rotationsPage = new MotorSettingsPages("Rotation", new List<SettingsBaseViewModel<Settings.IMotorDeviceSettings>>
+            var rotationsPage = new MotorSettingsPages("Rotation", new List<SettingsBaseViewModel<GenericMotorCLI.Settings.IMotorDeviceSettings>>
             {
                 new RotationSettingsViewModel(UnitsManager, owner, rotationLink, 1),
             });
@@ -82,7 +82,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI.ViewModels
             //HomingSettingsViewModel
             //LimitSwitchesSettingsViewModel
             //SoftwareLimitsModesSettingsViewModel
-            var stagePage = new MotorSettingsPages("Stage / Axis", new List<SettingsBaseViewModel<Settings.IMotorDeviceSettings>> {
+            var stagePage = new MotorSettingsPages("Stage / Axis", new List<SettingsBaseViewModel<GenericMotorCLI.Settings.IMotorDeviceSettings>> {
                 new PhysicalSettingsViewModel(UnitsManager, owner, 1),
                 new StageAxisSettingsViewModel(UnitsManager, owner, 2),
                 new HomingSettingsViewModel(UnitsManager, owner, 1, true, false, true),
@@ -99,7 +99,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI.ViewModels
             _positionLoopSettings = new BrushlessPositionLoopSettingsViewModel(UnitsManager, owner, _tunerContent, 1, new DefaultPositionFeedbackLoopType(), BrushlessPositionLoopSettingsViewModel.ShowParameterFlags.DisplayServoUpdateRate | BrushlessPositionLoopSettingsViewModel.ShowParameterFlags.DisplayTrackingSettings);
             // The position loop model is kept in a field as well as placed on this page so that
             // SetParent can give it a tuner factory after the pages exist.
-            var advancedPage = new MotorSettingsPages("Advanced", new List<SettingsBaseViewModel<Settings.IMotorDeviceSettings>>
+            var advancedPage = new MotorSettingsPages("Advanced", new List<SettingsBaseViewModel<GenericMotorCLI.Settings.IMotorDeviceSettings>>
             {
                 _positionLoopSettings,
                 new BrushlessCurrentLoopSettingsViewModel(UnitsManager, owner, 1, new SettledCurrentFeedbackLoopType(), true),
@@ -117,7 +117,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI.ViewModels
             //JoystickSettingsViewModel
             //HardwareTriggeringSettingsViewModel
             //DriveArraySettingsViewModel
-            var moreAdvPage = new MotorSettingsPages("Advanced - Misc", new List<SettingsBaseViewModel<Settings.IMotorDeviceSettings>>
+            var moreAdvPage = new MotorSettingsPages("Advanced - Misc", new List<SettingsBaseViewModel<GenericMotorCLI.Settings.IMotorDeviceSettings>>
             {
                 new VelocityProfileSettingsViewModel(UnitsManager, owner, 1),
                 new JoystickSettingsViewModel(UnitsManager, owner, false, 2),

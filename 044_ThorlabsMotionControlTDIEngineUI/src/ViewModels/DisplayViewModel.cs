@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Thorlabs.MotionControl.DeviceManagerCLI;
-using Thorlabs.MotionControl.DeviceManagerCLI.ThorlabsConnectionManager;
+using static Thorlabs.MotionControl.DeviceManagerCLI.ThorlabsConnectionManager;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
@@ -199,7 +199,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI.ViewModels
             // The settings identity is the serial number, with "-" and the channel appended only
             // on a multichannel device. For example, channel 2 of serial 123 gives "123-2".
             Identity = SerialNumber;
-            if (_tdiEngine.Device.DeviceType == ThorlabsConnectionManager.DeviceTypes.Multichannel)
+            if (_tdiEngine.Device.DeviceType == ThorlabsConnectionManager.DeviceTypes.MultiDevice)
             {
                 Identity += "-" + _channel;
             }

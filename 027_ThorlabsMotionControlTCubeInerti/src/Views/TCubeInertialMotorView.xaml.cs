@@ -1,0 +1,15 @@
+using Thorlabs.MotionControl.DeviceManagerUI;
+using Thorlabs.MotionControl.DeviceManagerUI.Views.Factories;
+using Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels;
+
+namespace Thorlabs.MotionControl.TCube.InertialMotorUI.Views
+{
+    public partial class TCubeInertialMotorView : DeviceUserControl
+    {
+        public TCubeInertialMotorView(DisplayViewModel viewModel) : base(viewModel)
+        {
+            InitializeComponent();
+            viewModel.ShowDeviceInfoFactory = new DeviceInfoFactory(this);
+        }
+    }
+}
