@@ -352,7 +352,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
                     if (value == true)
                     {
                         JogBack();
-                        _piezoModel.StartJogging(ControlSettings.PiezoJogDirection.Reverse, TargetControllerBase.Mode);
+                        _piezoModel.StartJogging(ControlSettings.PiezoJogDirection.Backward, TargetControllerBase.Mode);
                     }
                     else
                     {

@@ -41,12 +41,12 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
             // Rebuilds the text on every connection change, so the connection text shows while
             // disconnected.
             _connectionState.StateChanged += (e, k) => SetDisplay();
-            _status = new StrainGaugeStatus();
+            _status = new KCubeStrainGaugeStatus();
             _strainGauge = strainGauge;
         }
 
 
-        public StrainGaugeStatusViewModel(StrainGaugeStatus status) 
+        public StrainGaugeStatusViewModel(KCubeStrainGaugeStatus status) 
         {
             _status = status;
         }

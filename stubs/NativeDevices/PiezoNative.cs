@@ -105,6 +105,30 @@ namespace Thorlabs.MotionControl.GenericPiezo
         public struct CKCubeMMISettings
         {
             public short joystickMode;
+            public short wheelAdjustRate;
+            public int voltageStep;
+            public short directionSense;
+            public int presetVoltage1;
+            public int presetVoltage2;
+            public short displayIntensity;
+            public short displayTimeout;
+            public short displayDimIntensity;
+        }
+    }
+
+    public unsafe struct CKCubeTriggerConfigSettingsItem
+    {
+        public CKCubeTriggerConfigSettings* pData;
+
+        public struct CKCubeTriggerConfigSettings
+        {
+            public short trigger1Mode;
+            public short trigger1Polarity;
+            public short trigger2Mode;
+            public short trigger2Polarity;
+            public int lowerLimit;
+            public int upperLimit;
+            public short smoothingSamples;
         }
     }
 
@@ -136,6 +160,10 @@ namespace Thorlabs.MotionControl.GenericPiezo
         public CFeedbackLoopSettingsItem FeedbackLoop;
         public CInputSourceSettingsItem InputSource;
         public COutputVoltageRangeSettingsItem OutputVoltageRange;
+        public CKCubeMMISettingsItem KCubeMMI;
+        public CKCubeTriggerConfigSettingsItem KCubeTriggerConfig;
+        public CKCubeMMISettingsItem.CKCubeMMISettings KCubeMMIData;
+        public CKCubeTriggerConfigSettingsItem.CKCubeTriggerConfigSettings KCubeTriggerConfigData;
         public CControlSettingsItem.CControlSettings ControlData;
         public CDisplaySettingsItem.CDisplaySettings DisplayData;
         public CFeedbackLoopSettingsItem.CFeedbackLoopSettings FeedbackLoopData;
@@ -149,6 +177,10 @@ namespace Thorlabs.MotionControl.GenericPiezo
         public CDisplaySettingsItem Display;
         public CDisplayModeSettingItem DisplayMode;
         public CAnalogOutputSettingsItem AnalogOutput;
+        public CKCubeMMISettingsItem KCubeMMI;
+        public CKCubeTriggerConfigSettingsItem KCubeTriggerConfig;
+        public CKCubeMMISettingsItem.CKCubeMMISettings KCubeMMIData;
+        public CKCubeTriggerConfigSettingsItem.CKCubeTriggerConfigSettings KCubeTriggerConfigData;
         public CDisplaySettingsItem.CDisplaySettings DisplayData;
         public CDisplayModeSettingItem.CDisplayModeSetting DisplayModeData;
         public CAnalogOutputSettingsItem.CAnalogOutputSettings AnalogOutputData;
@@ -370,6 +402,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
             s->ControlData.positionStepSize = 0.1M;
             s->DisplayData.displayIntensity = 100;
             s->OutputVoltageRangeData.maxOutputVoltage = maxOutputVoltage;
+            KCubeDefaults(&s->KCubeMMI, &s->KCubeMMIData, &s->KCubeTriggerConfig, &s->KCubeTriggerConfigData);
             return block;
         }
 
@@ -384,7 +417,27 @@ namespace Thorlabs.MotionControl.GenericPiezo
             s->DisplayData.displayIntensity = 100;
             s->DisplayModeData.displayMode = 1;
             s->AnalogOutputData.analougeOutput = 1;
+            KCubeDefaults(&s->KCubeMMI, &s->KCubeMMIData, &s->KCubeTriggerConfig, &s->KCubeTriggerConfigData);
             return block;
+        }
+
+        /// <summary>The KCube front panel and trigger ports as a new cube has them.</summary>
+        private static void KCubeDefaults(CKCubeMMISettingsItem* mmi, CKCubeMMISettingsItem.CKCubeMMISettings* mmiData, CKCubeTriggerConfigSettingsItem* trigger, CKCubeTriggerConfigSettingsItem.CKCubeTriggerConfigSettings* triggerData)
+        {
+            mmi->pData = mmiData;
+            trigger->pData = triggerData;
+            mmiData->joystickMode = 3;
+            mmiData->wheelAdjustRate = 2;
+            mmiData->voltageStep = 100;
+            mmiData->directionSense = 1;
+            mmiData->displayIntensity = 60;
+            mmiData->displayTimeout = 10;
+            mmiData->displayDimIntensity = 2;
+            triggerData->trigger1Polarity = 1;
+            triggerData->trigger2Polarity = 1;
+            triggerData->lowerLimit = -32768;
+            triggerData->upperLimit = 32767;
+            triggerData->smoothingSamples = 100;
         }
 
         /// <summary>A handle to the piezo's own settings, or to a new block of defaults for id 0.</summary>
@@ -421,6 +474,8 @@ namespace Thorlabs.MotionControl.GenericPiezo
                 to->FeedbackLoopData = from->FeedbackLoopData;
                 to->InputSourceData = from->InputSourceData;
                 to->OutputVoltageRangeData = from->OutputVoltageRangeData;
+                to->KCubeMMIData = from->KCubeMMIData;
+                to->KCubeTriggerConfigData = from->KCubeTriggerConfigData;
             }
         }
 

@@ -28,7 +28,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// </summary>
         public override DeviceUserControl CreateUserControl(int channel, bool largeView, out IDeviceViewModel deviceViewModel)
         {
-            var retVal = largeView ? KCubeLaserDiodeUI.CreateLargeView(Device, DeviceSettingsUseOptionType.UseFileSettings) : KCubeLaserDiodeUI.CreateSmallView(Device, DeviceSettingsUseOptionType.UseFileSettings);
+            DeviceUserControl retVal = largeView ? KCubeLaserDiodeUI.CreateLargeView(Device, DeviceSettingsUseOptionType.UseFileSettings) : KCubeLaserDiodeUI.CreateSmallView(Device, DeviceSettingsUseOptionType.UseFileSettings);
             deviceViewModel = retVal.DeviceViewModel;
             return retVal;
         } 

@@ -38,11 +38,11 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
             {
                 // The channel is cast to short without a check, so a value outside the short range
                 // wraps instead of failing. For example, 32768 becomes -32768.
-                view = TDIEngineUI.CreateSmallView(Device, (short)channel, DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings);
+                view = TDIEngineUI.TDIEngineUI.CreateSmallView(Device, (short)channel, DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings);
             }
             else
             {
-                view = TDIEngineUI.CreateLargeView(Device, (short)channel, DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings);
+                view = TDIEngineUI.TDIEngineUI.CreateLargeView(Device, (short)channel, DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings);
             }
 
             // The view's own view model is handed back so the base class can read the title, the

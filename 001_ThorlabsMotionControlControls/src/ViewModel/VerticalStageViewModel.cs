@@ -29,7 +29,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// </summary>
         public override DeviceUserControl CreateUserControl(int channel, bool largeView, out IDeviceViewModel deviceViewModel)
         {
-            var retVal = largeView ? VerticalStageUI.CreateLargeView(Device, DeviceSettingsUseOptionType.UseFileSettings) : VerticalStageUI.CreateSmallView(Device, DeviceSettingsUseOptionType.UseFileSettings);
+            var retVal = largeView ? VerticalStageUI.VerticalStageUI.CreateLargeView(Device, DeviceSettingsUseOptionType.UseFileSettings) : VerticalStageUI.VerticalStageUI.CreateSmallView(Device, DeviceSettingsUseOptionType.UseFileSettings);
             deviceViewModel = retVal.DeviceViewModel;
             return retVal;
         } 

@@ -59,7 +59,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
             ControlModes = new Dictionary<PiezoControlModeTypes, string>()
                 {
                     {PiezoControlModeTypes.OpenLoop, EnumAttribute.GetStringValue(PiezoControlModeTypes.OpenLoop)},
-                    {PiezoControlModeTypes.ClosedLoop, EnumAttribute.GetStringValue(PiezoControlModeTypes.ClosedLoop)}
+                    {PiezoControlModeTypes.CloseLoop, EnumAttribute.GetStringValue(PiezoControlModeTypes.CloseLoop)}
                 };
         }
 
@@ -135,7 +135,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
                 {
                     //Added a warning because this mode can cause the driver to set 
                     //the output voltage to max if no feedback signal is connected.
-                    if (value == PiezoControlModeTypes.ClosedLoop)
+                    if (value == PiezoControlModeTypes.CloseLoop)
                     {
                         if (MessageBox.Show("Placing the unit into 'Closed Loop' mode in the absense of a feedback signal can cause the unit to generate maximum output voltage." + System.Environment.NewLine + "Only place the unit into 'Closed Loop' mode when a feedback signal is used (e.g. from a T-Cube Strain Gauge Reader).", "Warning", MessageBoxButton.OKCancel, MessageBoxImage.Warning) == MessageBoxResult.Cancel)
                         {

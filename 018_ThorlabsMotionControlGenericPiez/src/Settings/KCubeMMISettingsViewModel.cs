@@ -201,8 +201,8 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
             // created, because the setter reads _displayTimeout.Value.
             DisplayDimEnable = mmiSettings.DisplayTimeout > 0;
 
-            DirectionSense = EnumAttribute.ValidateValue(mmiSettings.DirectionSense, KCubeMMISettings.DirectionTypes.SameDirection);
-            VoltageChangeRate = EnumAttribute.ValidateValue(mmiSettings.WheelAdjustRate, KCubeMMISettings.VoltageChangeRates.TenV);
+            DirectionSense = EnumAttribute.ValidateValue(mmiSettings.DirectionSense, KCubeMMISettings.DirectionTypes.Forward);
+            VoltageChangeRate = EnumAttribute.ValidateValue(mmiSettings.WheelAdjustRate, KCubeMMISettings.VoltageChangeRates.Medium);
 
             _updateOwner = true;
             ActiveSettings = mmiSettings.IsActiveSettings(settingsLoadOption);

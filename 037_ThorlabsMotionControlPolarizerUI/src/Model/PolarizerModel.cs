@@ -329,7 +329,7 @@ namespace Thorlabs.MotionControl.PolarizerUI.Model
 
         public override void FetchDeviceInfo()
         {
-            DeviceInfo = GetDeviceInfo(DeviceInfoType.DeviceInfo) as SingleDeviceInfo;
+            DeviceInfo = GetDeviceInfo(DeviceInfoType.ControllerInfo) as SingleDeviceInfo;
             VerifyDeviceInfoSerialNo(DeviceInfo);
         }
 

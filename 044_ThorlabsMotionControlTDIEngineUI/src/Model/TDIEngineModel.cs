@@ -35,8 +35,8 @@ namespace Thorlabs.MotionControl.TDIEngineUI.Model
         {
             // Reads rack and channel info separately; only the rack info has its serial number
             // checked.
-            DeviceInfo = GetDeviceInfo(DeviceInfoType.RackDeviceInfo) as RackDeviceInfo;
-            ChannelInfo = GetDeviceInfo(DeviceInfoType.ChannelDeviceInfo) as ChannelDeviceInfo;
+            DeviceInfo = GetDeviceInfo(DeviceInfoType.ControllerInfo) as RackDeviceInfo;
+            ChannelInfo = GetDeviceInfo(DeviceInfoType.ChannelInfo) as ChannelDeviceInfo;
             VerifyDeviceInfoSerialNo(DeviceInfo);
         }
 

@@ -6,7 +6,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     /// Wraps a native settings item without copying it; every read and write goes straight to the
     /// native data, so the item must outlive this object.
     /// </summary>
-    public unsafe class AnalogOutputSettings
+    public unsafe partial class AnalogOutputSettings
     {
         public AnalogOutputSettings(GenericPiezo.CAnalogOutputSettingsItem* pSettings)
         {

@@ -6,7 +6,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     /// Wraps the native jog step sizes of the voltage, percentage and position control modes; reads
     /// and writes go straight to the native data.
     /// </summary>
-    public unsafe class ControlSettings
+    public unsafe partial class ControlSettings
     {
         public enum PiezoJogDirection
         {

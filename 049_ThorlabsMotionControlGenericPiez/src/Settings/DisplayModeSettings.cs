@@ -6,7 +6,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     /// Wraps a native display mode item without copying; changes made through DisplayMode land
     /// directly in the native data.
     /// </summary>
-    public unsafe class DisplayModeSettings
+    public unsafe partial class DisplayModeSettings
     {
 
         public DisplayModeSettings(GenericPiezo.CDisplayModeSettingItem* pSettings)

@@ -8,7 +8,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     /// <summary>
     /// Hub Input Source Settings
     /// </summary>
-    public class HubInputSourceSettings
+    public partial class HubInputSourceSettings
     {
         /// <summary>
         /// Hub Analogue Modes

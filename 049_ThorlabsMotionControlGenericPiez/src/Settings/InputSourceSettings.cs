@@ -7,7 +7,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     /// <summary>
     /// InputSourceSettings class
     /// </summary>
-    public class InputSourceSettings
+    public partial class InputSourceSettings
     {
         /// <summary>
         /// Piezo Input sources

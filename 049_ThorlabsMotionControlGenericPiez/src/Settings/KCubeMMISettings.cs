@@ -10,18 +10,18 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     {
         private GenericPiezo.CKCubeMMISettingsItem* _pSettings;
 
-        public enum KCubeJoystickMode
+        public enum KCubeWheelMode
         {
             /// <summary>
-            /// The labels differ from the member names: Velocity shows as "Adjust Voltage", Jog as
-            /// "Jog Voltage" and Move as "Set Voltage".
+            /// The labels differ from the member names: Position shows as "Adjust Voltage", Step as
+            /// "Jog Voltage" and Set as "Set Voltage".
             /// </summary>
             [StringValue("Adjust Voltage")]
-            Velocity = 1,
+            Position = 1,
             [StringValue("Jog Voltage")]
-            Jog = 2,
+            Step = 2,
             [StringValue("Set Voltage")]
-            Move = 3,
+            Set = 3,
         }
 
         public enum VoltageChangeRates
@@ -54,11 +54,11 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
             _pSettings = (GenericPiezo.CKCubeMMISettingsItem*)pSettings.ToPointer();
         }
 
-        public KCubeJoystickMode JoystickMode
+        public KCubeWheelMode WheelMode
         {
             get 
             { 
-                return (KCubeJoystickMode)(_pSettings->pData->joystickMode); 
+                return (KCubeWheelMode)(_pSettings->pData->joystickMode); 
             }
 
             set
@@ -72,9 +72,63 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
             get
             {
                 // A native value outside 1 to 3 still casts, leaving a mode with no label.
-                KCubeJoystickMode mode = (KCubeJoystickMode)(_pSettings->pData->joystickMode);
+                KCubeWheelMode mode = (KCubeWheelMode)(_pSettings->pData->joystickMode);
                 return mode.GetStringValue();
             }
+        }
+
+        public VoltageChangeRates WheelAdjustRate
+        {
+            get { return (VoltageChangeRates)_pSettings->pData->wheelAdjustRate; }
+            set { _pSettings->pData->wheelAdjustRate = (short)value; }
+        }
+
+        public DirectionTypes DirectionSense
+        {
+            get { return (DirectionTypes)_pSettings->pData->directionSense; }
+            set { _pSettings->pData->directionSense = (short)value; }
+        }
+
+        public int VoltageStep
+        {
+            get { return _pSettings->pData->voltageStep; }
+            set { _pSettings->pData->voltageStep = value; }
+        }
+
+        public int PresetVoltage1
+        {
+            get { return _pSettings->pData->presetVoltage1; }
+            set { _pSettings->pData->presetVoltage1 = value; }
+        }
+
+        public int PresetVoltage2
+        {
+            get { return _pSettings->pData->presetVoltage2; }
+            set { _pSettings->pData->presetVoltage2 = value; }
+        }
+
+        public int DisplayIntensity
+        {
+            get { return _pSettings->pData->displayIntensity; }
+            set { _pSettings->pData->displayIntensity = (short)value; }
+        }
+
+        public int DisplayTimeout
+        {
+            get { return _pSettings->pData->displayTimeout; }
+            set { _pSettings->pData->displayTimeout = (short)value; }
+        }
+
+        public int DisplayDimIntensity
+        {
+            get { return _pSettings->pData->displayDimIntensity; }
+            set { _pSettings->pData->displayDimIntensity = (short)value; }
+        }
+
+        /// <summary>The front panel settings may come from the device or the file.</summary>
+        public bool IsActiveSettings(DeviceManagerCLI.DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
+        {
+            return settingsLoadOption == DeviceManagerCLI.DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings;
         }
 
     }

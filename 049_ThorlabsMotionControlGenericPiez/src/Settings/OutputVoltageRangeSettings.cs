@@ -5,7 +5,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     /// <summary>
     /// Wraps the native maximum output voltage setting.
     /// </summary>
-    public unsafe class OutputVoltageRangeSettings
+    public unsafe partial class OutputVoltageRangeSettings
     {
         private readonly GenericPiezo.COutputVoltageRangeSettingsItem.COutputVoltageRangeSettings* _pData;
 

@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.Tools.Common;
+
 namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
 {
     /// <summary>
@@ -7,15 +11,220 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     {
     }
 
-    public class KCubeMMISettingsStrainGauge
+    /// <summary>
+    /// The strain gauge cube's front panel: the display part of the piezo cube's block.
+    /// </summary>
+    public unsafe class KCubeMMISettingsStrainGauge : KCubeMMISettings
     {
+        public KCubeMMISettingsStrainGauge(GenericPiezo.CKCubeMMISettingsItem* pSettings)
+            : base(pSettings)
+        {
+        }
     }
 
-    public class KCubeTriggerConfigSettingsStrainGauge
+    /// <summary>
+    /// The two trigger ports of a strain gauge cube, and the limits and smoothing its limit outputs use.
+    /// </summary>
+    public unsafe class KCubeTriggerConfigSettingsStrainGauge : DeviceSettingsSectionBase
     {
+        private readonly GenericPiezo.CKCubeTriggerConfigSettingsItem.CKCubeTriggerConfigSettings* _pData;
+
+        public enum TriggerPortMode : short
+        {
+            [StringValue("Disabled")]
+            Off = 0x00,
+            [StringValue("Input")]
+            GPI = 0x01,
+            [StringValue("Output")]
+            GPO = 0x0a,
+            [StringValue("Less than lower limit")]
+            SGChanSoftwareIntervalRange = 0x0b,
+            [StringValue("More than lower limit")]
+            SGChanIntervalAutoResetRange = 0x0c,
+            [StringValue("Less than upper limit")]
+            SGChanSoftwareMaximumLimit = 0x0d,
+            [StringValue("More than upper limit")]
+            SGChanMaximumLimitAutoResetting = 0x0e,
+            [StringValue("Between limits")]
+            SGChanIntervalProtection_ChanElement_Laser_HiZTol = 0x0f,
+            [StringValue("Outside limits")]
+            SGChanIntervalToleranceRange = 0x10,
+        }
+
+        public enum TriggerPolarity : short
+        {
+            [StringValue("Active High")]
+            ActiveHigh = 0x01,
+            [StringValue("Active Low")]
+            ActiveLow = 0x02,
+        }
+
+        public KCubeTriggerConfigSettingsStrainGauge(GenericPiezo.CKCubeTriggerConfigSettingsItem* pSettings)
+            : base(SettingsUseType.UseEitherSettings)
+        {
+            _pData = pSettings->pData;
+        }
+
+        public TriggerPortMode Trigger1Mode
+        {
+            get { return (TriggerPortMode)_pData->trigger1Mode; }
+            set { _pData->trigger1Mode = (short)value; }
+        }
+
+        public TriggerPolarity Trigger1Polarity
+        {
+            get { return (TriggerPolarity)_pData->trigger1Polarity; }
+            set { _pData->trigger1Polarity = (short)value; }
+        }
+
+        public TriggerPortMode Trigger2Mode
+        {
+            get { return (TriggerPortMode)_pData->trigger2Mode; }
+            set { _pData->trigger2Mode = (short)value; }
+        }
+
+        public TriggerPolarity Trigger2Polarity
+        {
+            get { return (TriggerPolarity)_pData->trigger2Polarity; }
+            set { _pData->trigger2Polarity = (short)value; }
+        }
+
+        public decimal LowerLimit
+        {
+            get { return _pData->lowerLimit; }
+            set { _pData->lowerLimit = (int)value; }
+        }
+
+        public decimal UpperLimit
+        {
+            get { return _pData->upperLimit; }
+            set { _pData->upperLimit = (int)value; }
+        }
+
+        public int SmoothingSamples
+        {
+            get { return _pData->smoothingSamples; }
+            set { _pData->smoothingSamples = (short)value; }
+        }
+
+        public override Dictionary<string, object> PropertyList()
+        {
+            return new Dictionary<string, object> { { "Trigger 1 Mode", Trigger1Mode.GetStringValue() }, { "Trigger 1 Polarity", Trigger1Polarity.GetStringValue() }, { "Trigger 2 Mode", Trigger2Mode.GetStringValue() }, { "Trigger 2 Polarity", Trigger2Polarity.GetStringValue() }, { "Lower Limit", LowerLimit }, { "Upper Limit", UpperLimit }, { "Smoothing Samples", SmoothingSamples } };
+        }
     }
 
-    public class KCubeTriggerConfigSettings
+    /// <summary>
+    /// The two trigger ports of a piezo cube: a port may step the output when triggered, or signal a move.
+    /// </summary>
+    public unsafe class KCubeTriggerConfigSettings : DeviceSettingsSectionBase
     {
+        private readonly GenericPiezo.CKCubeTriggerConfigSettingsItem.CKCubeTriggerConfigSettings* _pData;
+
+        public enum TriggerPortMode : short
+        {
+            [StringValue("Disabled")]
+            Off = 0x00,
+            [StringValue("Input")]
+            GPI = 0x01,
+            [StringValue("Step Input")]
+            Step_Move_Input = 0x02,
+            [StringValue("Step Down Input")]
+            Step_Down_Input = 0x03,
+            [StringValue("Step Output")]
+            Step_Move_Output = 0x0a,
+        }
+
+        public enum TriggerPolarity : short
+        {
+            [StringValue("High")]
+            TriggerHigh = 0x01,
+            [StringValue("Low")]
+            TriggerLow = 0x02,
+        }
+
+        public KCubeTriggerConfigSettings(GenericPiezo.CKCubeTriggerConfigSettingsItem* pSettings)
+            : base(SettingsUseType.UseEitherSettings)
+        {
+            _pData = pSettings->pData;
+        }
+
+        public TriggerPortMode Trigger1Mode
+        {
+            get { return (TriggerPortMode)_pData->trigger1Mode; }
+            set { _pData->trigger1Mode = (short)value; }
+        }
+
+        public TriggerPolarity Trigger1Polarity
+        {
+            get { return (TriggerPolarity)_pData->trigger1Polarity; }
+            set { _pData->trigger1Polarity = (short)value; }
+        }
+
+        public TriggerPortMode Trigger2Mode
+        {
+            get { return (TriggerPortMode)_pData->trigger2Mode; }
+            set { _pData->trigger2Mode = (short)value; }
+        }
+
+        public TriggerPolarity Trigger2Polarity
+        {
+            get { return (TriggerPolarity)_pData->trigger2Polarity; }
+            set { _pData->trigger2Polarity = (short)value; }
+        }
+
+        public override Dictionary<string, object> PropertyList()
+        {
+            return new Dictionary<string, object> { { "Trigger 1 Mode", Trigger1Mode.GetStringValue() }, { "Trigger 1 Polarity", Trigger1Polarity.GetStringValue() }, { "Trigger 2 Mode", Trigger2Mode.GetStringValue() }, { "Trigger 2 Polarity", Trigger2Polarity.GetStringValue() } };
+        }
+    }
+
+    /// <summary>One set of PID gains of a closed loop; PIDIndex names the set.</summary>
+    public class PIDConstantsSet
+    {
+        public int PIDIndex { get; set; }
+
+        public decimal Proportional { get; set; }
+
+        public decimal Integral { get; set; }
+
+        public decimal Derivative { get; set; }
+
+        public bool PIDDerivFilterOn { get; set; }
+    }
+
+    /// <summary>The device's array of PID gain sets.</summary>
+    public class PIDConstantsSettingsArray : DeviceSettingsSectionBase
+    {
+        private List<PIDConstantsSet> _sets = new List<PIDConstantsSet>();
+
+        public PIDConstantsSettingsArray()
+            : base(SettingsUseType.UseEitherSettings)
+        {
+        }
+
+        public List<PIDConstantsSet> GetData()
+        {
+            return _sets;
+        }
+
+        public void SetData(List<PIDConstantsSet> sets)
+        {
+            _sets = sets;
+        }
+
+        public override Dictionary<string, object> PropertyList()
+        {
+            Dictionary<string, object> list = new Dictionary<string, object>();
+            foreach (PIDConstantsSet set in _sets)
+            {
+                list["PID " + set.PIDIndex] = string.Format("P {0} I {1} D {2}", set.Proportional, set.Integral, set.Derivative);
+            }
+            return list;
+        }
+    }
+
+    public interface IPIDConstArraySettings
+    {
+        PIDConstantsSettingsArray PIDConstArray { get; }
     }
 }
