@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.KCube.SolenoidCLI;
+using Thorlabs.MotionControl.KCube.SolenoidUI.Model;
 using Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels;
+using Thorlabs.MotionControl.KCube.SolenoidUI.Views;
 
 namespace Thorlabs.MotionControl.KCube.SolenoidUI
 {
@@ -10,6 +13,20 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI
     /// </summary>
     public class KCubeSolenoidUI
     {
+        public static DeviceUserControl CreateLargeView(KCubeSolenoid solenoid, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var viewModel = new DisplayViewModel(new KCubeSolenoidModel(solenoid), DisplayTypeEnum.Full);
+            viewModel.Initialize(startupSettingsMode);
+            return new KCubeSolenoidView(viewModel);
+        }
+
+        public static DeviceUserControl CreateSmallView(KCubeSolenoid solenoid, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var viewModel = new DisplayViewModel(new KCubeSolenoidModel(solenoid), DisplayTypeEnum.Small);
+            viewModel.Initialize(startupSettingsMode);
+            return new KCubeSolenoidView(viewModel);
+        }
+
         public static List<int> RegisterDevice()
         {
             var idCodeList = KCubeSolenoid.RegisterDevice();

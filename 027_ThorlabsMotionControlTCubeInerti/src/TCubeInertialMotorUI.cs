@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.TCube.InertialMotorCLI;
+using Thorlabs.MotionControl.TCube.InertialMotorUI.Model;
 using Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels;
+using Thorlabs.MotionControl.TCube.InertialMotorUI.Views;
 
 namespace Thorlabs.MotionControl.TCube.InertialMotorUI
 {
@@ -10,6 +13,20 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI
     /// </summary>
     public class TCubeInertialMotorUI
     {
+        public static DeviceUserControl CreateLargeView(TCubeInertialMotor inertialMotor, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var viewModel = new DisplayViewModel(new TCubeInertialMotorModel(inertialMotor), DisplayTypeEnum.Full);
+            viewModel.Initialize(startupSettingsMode);
+            return new TCubeInertialMotorView(viewModel);
+        }
+
+        public static DeviceUserControl CreateSmallView(TCubeInertialMotor inertialMotor, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var viewModel = new DisplayViewModel(new TCubeInertialMotorModel(inertialMotor), DisplayTypeEnum.Small);
+            viewModel.Initialize(startupSettingsMode);
+            return new TCubeInertialMotorView(viewModel);
+        }
+
         public static List<int> RegisterDevice()
         {
             var idCodeList = TCubeInertialMotor.RegisterDevice();

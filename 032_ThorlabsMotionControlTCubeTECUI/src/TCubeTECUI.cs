@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.TCube.TECCLI;
+using Thorlabs.MotionControl.TCube.TECUI.Model;
 using Thorlabs.MotionControl.TCube.TECUI.ViewModels;
+using Thorlabs.MotionControl.TCube.TECUI.Views;
 
 namespace Thorlabs.MotionControl.TCube.TECUI
 {
@@ -10,6 +13,20 @@ namespace Thorlabs.MotionControl.TCube.TECUI
     /// </summary>
     public class TCubeTECUI
     {
+        public static DeviceUserControl CreateLargeView(TCubeTEC tec, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var viewModel = new DisplayViewModel(new TCubeTECModel(tec), DisplayTypeEnum.Full);
+            viewModel.Initialize(startupSettingsMode);
+            return new TCubeTECView(viewModel);
+        }
+
+        public static DeviceUserControl CreateSmallView(TCubeTEC tec, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var viewModel = new DisplayViewModel(new TCubeTECModel(tec), DisplayTypeEnum.Small);
+            viewModel.Initialize(startupSettingsMode);
+            return new TCubeTECSmallView(viewModel);
+        }
+
         public static List<int> RegisterDevice()
         {
             var idCodeList = TCubeTEC.RegisterDevice();

@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.KCube.LaserSourceCLI;
+using Thorlabs.MotionControl.KCube.LaserSourceUI.Model;
 using Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels;
+using Thorlabs.MotionControl.KCube.LaserSourceUI.Views;
 
 namespace Thorlabs.MotionControl.KCube.LaserSourceUI
 {
@@ -10,6 +13,20 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI
     /// </summary>
     public class KCubeLaserSourceUI
     {
+        public static DeviceUserControl CreateLargeView(KCubeLaserSource laserSource, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var viewModel = new DisplayViewModel(new KCubeLaserSourceModel(laserSource), DisplayTypeEnum.Full);
+            viewModel.Initialize(startupSettingsMode);
+            return new KCubeLaserSourceView(viewModel);
+        }
+
+        public static DeviceUserControl CreateSmallView(KCubeLaserSource laserSource, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var viewModel = new DisplayViewModel(new KCubeLaserSourceModel(laserSource), DisplayTypeEnum.Small);
+            viewModel.Initialize(startupSettingsMode);
+            return new KCubeLaserSourceView(viewModel);
+        }
+
         public static List<int> RegisterDevice()
         {
             var idCodeList = KCubeLaserSource.RegisterDevice();

@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.TCube.LaserSourceCLI;
+using Thorlabs.MotionControl.TCube.LaserSourceUI.Model;
 using Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels;
+using Thorlabs.MotionControl.TCube.LaserSourceUI.Views;
 
 namespace Thorlabs.MotionControl.TCube.LaserSourceUI
 {
@@ -10,6 +13,20 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI
     /// </summary>
     public class TCubeLaserSourceUI
     {
+        public static DeviceUserControl CreateLargeView(TCubeLaserSource laserSource, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var viewModel = new DisplayViewModel(new TCubeLaserSourceModel(laserSource), DisplayTypeEnum.Full);
+            viewModel.Initialize(startupSettingsMode);
+            return new TCubeLaserSourceView(viewModel);
+        }
+
+        public static DeviceUserControl CreateSmallView(TCubeLaserSource laserSource, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var viewModel = new DisplayViewModel(new TCubeLaserSourceModel(laserSource), DisplayTypeEnum.Small);
+            viewModel.Initialize(startupSettingsMode);
+            return new TCubeLaserSourceSmallView(viewModel);
+        }
+
         public static List<int> RegisterDevice()
         {
             var idCodeList = TCubeLaserSource.RegisterDevice();

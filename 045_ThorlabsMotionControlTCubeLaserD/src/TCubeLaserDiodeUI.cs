@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.TCube.LaserDiodeCLI;
+using Thorlabs.MotionControl.TCube.LaserDiodeUI.Model;
 using Thorlabs.MotionControl.TCube.LaserDiodeUI.ViewModels;
+using Thorlabs.MotionControl.TCube.LaserDiodeUI.Views;
 
 namespace Thorlabs.MotionControl.TCube.LaserDiodeUI
 {
@@ -10,6 +13,20 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeUI
     /// </summary>
     public class TCubeLaserDiodeUI
     {
+        public static DeviceUserControl CreateLargeView(TCubeLaserDiode laserDiode, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var viewModel = new DisplayViewModel(new TCubeLaserDiodeModel(laserDiode), DisplayTypeEnum.Full);
+            viewModel.Initialize(startupSettingsMode);
+            return new TCubeLaserDiodeView(viewModel);
+        }
+
+        public static DeviceUserControl CreateSmallView(TCubeLaserDiode laserDiode, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var viewModel = new DisplayViewModel(new TCubeLaserDiodeModel(laserDiode), DisplayTypeEnum.Small);
+            viewModel.Initialize(startupSettingsMode);
+            return new TCubeLaserDiodeView(viewModel);
+        }
+
         public static List<int> RegisterDevice()
         {
             var idCodeList = TCubeLaserDiode.RegisterDevice();

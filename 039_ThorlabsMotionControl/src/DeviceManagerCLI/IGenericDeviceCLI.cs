@@ -9,7 +9,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
     /// The per-channel device contract. Settings exchange, polling, status, comms listening,
     /// sequence state and function actors all meet here.
     /// </summary>
-    public interface IGenericDeviceCLI : IDisposable, IGetFunctionCollection
+    public interface IGenericDeviceCLI : IDisposable
     {
         /// <summary>
         /// Raised when settings change; handlers may run on a thread other than the caller's.
@@ -257,7 +257,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         /// <summary>
         /// Gets the function collection.
         /// </summary>
-        new FunctionActorCollection GetFunctionCollection();
+        FunctionActorCollection GetFunctionCollection();
 
         /// <summary>
         /// Gets the function names.
