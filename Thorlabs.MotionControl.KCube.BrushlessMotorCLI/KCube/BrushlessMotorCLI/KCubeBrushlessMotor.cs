@@ -4,6 +4,7 @@ using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
 using Thorlabs.MotionControl.GenericMotor;
 using Thorlabs.MotionControl.GenericMotorCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
+using Thorlabs.MotionControl.GenericMotorCLI.ControlParameters;
 using Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor;
 using Thorlabs.MotionControl.PrivateInternal.Motor;
 
@@ -15,6 +16,8 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorCLI
     public class KCubeBrushlessMotor : GenericKCubeMotorCLI
     {
         private const int DevicePrefix = 28;
+
+        private PositionLoopParameters _posLoopParameters = new PositionLoopParameters();
 
         protected KCubeBrushlessMotor(string serialNo)
         {
@@ -98,6 +101,36 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorCLI
             DCStatusStruct status = new DCStatusStruct();
             NativeMotor.GetStatus(MotorHandle, &status.Motor);
             return new DCStatus(&status);
+        }
+
+        public PositionLoopParameters GetPosLoopParams()
+        {
+            VerifyCoreStateMachine(1);
+            return new PositionLoopParameters(_posLoopParameters);
+        }
+
+        public void SetPosLoopParams(PositionLoopParameters positionLoopParameters)
+        {
+            VerifyCoreStateMachine(1);
+            _posLoopParameters = new PositionLoopParameters(positionLoopParameters);
+        }
+
+        /// <summary>
+        /// The controller holds no stage definition of its own.
+        /// </summary>
+        public StageAxisDefinition GetStageDefinition()
+        {
+            VerifyCoreStateMachine(1);
+            return new StageAxisDefinition();
+        }
+
+        /// <summary>
+        /// Puts the position loop back to its defaults.
+        /// </summary>
+        public void ResetStageToDefaults()
+        {
+            VerifyCoreStateMachine(1);
+            _posLoopParameters = new PositionLoopParameters();
         }
 
         private void BuildFunctionActorCollection()

@@ -100,6 +100,14 @@ namespace Thorlabs.MotionControl.KCube.DCServoCLI
             return new DCStatus(&status);
         }
 
+        /// <summary>
+        /// The controller holds no loop parameters of its own here, so only the device is checked.
+        /// </summary>
+        public void ResetStageToDefaults()
+        {
+            VerifyCoreStateMachine(1);
+        }
+
         private void BuildFunctionActorCollection()
         {
             _functionActorCollection = new FunctionActorCollection();

@@ -117,6 +117,9 @@ namespace Thorlabs.MotionControl.TCube.DCServoCLI
             _functionActorCollection.SetFunctionActor("Jog", new JogActor(this));
             _functionActorCollection.SetFunctionActor("Stop", new StopMoveActor(this));
             _functionActorCollection.SetFunctionActor("Wait", new WaitActor(this));
+            _functionActorCollection.SetFunctionActor("NameTag", new NameTagActor(this));
+            _functionActorCollection.SetFunctionActor("Repeat", new RepeatActor(this));
+            _functionActorCollection.SetFunctionActor("LogMessage", new LogOutputActor(this));
         }
     }
 
