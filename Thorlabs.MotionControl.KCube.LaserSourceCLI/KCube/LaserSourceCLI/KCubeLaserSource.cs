@@ -17,7 +17,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceCLI
     /// The K-Cube laser source. Its power is set in mW; the laser reads the power set while it is
     /// on.
     /// </summary>
-    public unsafe class KCubeLaserSource : ThorlabsGenericCoreDeviceCLI, IGenericDeviceCLI, ILockableDeviceCLI
+    public unsafe class KCubeLaserSource : GenericDeviceCLI, ILockableDeviceCLI
     {
         /// <summary>The highest power in mW.</summary>
         private const decimal MaxPower = 7M;
@@ -27,14 +27,6 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceCLI
 
         private const short Channel = 1;
 
-        private IntPtr _pController;
-        private readonly FunctionActorCollection _functionActorCollection = new FunctionActorCollection();
-        private Timer _pollingTimer;
-        private int _pollingDuration;
-        private bool _listenToStatus = true;
-        private LoggingCatagoryCLI _loggingMask;
-        private LoggingCatagoryCLI _outputDebugStringMask;
-        private DevParameters _devParams = new DevParameters();
         private LaserSourceConfiguration _configuration;
         private ThorlabsLaserSourceSettings _laserSourceDeviceSettings;
 
@@ -120,7 +112,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceCLI
         /// Takes laser source settings; the input source, display, operating mode and trigger
         /// ports go to the device when it is to be updated.
         /// </summary>
-        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
+        public override void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
         {
             ThorlabsLaserSourceSettings settings = deviceSettings as ThorlabsLaserSourceSettings;
             if (settings == null || !settings.IsSettingsValid)
@@ -146,7 +138,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceCLI
         /// <summary>
         /// Reads what the device holds into the laser source settings.
         /// </summary>
-        public void GetSettings(DeviceSettings deviceSettings)
+        public override void GetSettings(DeviceSettings deviceSettings)
         {
             ThorlabsLaserSourceSettings settings = deviceSettings as ThorlabsLaserSourceSettings;
             if (settings == null || !settings.IsSettingsValid || !IsSettingsInitialized())
@@ -184,12 +176,12 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceCLI
             RequestStatus();
         }
 
-        public void EnableDevice()
+        public override void EnableDevice()
         {
             SetOn();
         }
 
-        public void DisableDevice()
+        public override void DisableDevice()
         {
             SetOff();
         }
@@ -268,7 +260,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceCLI
             }
         }
 
-        public uint GetStatusBits()
+        public override uint GetStatusBits()
         {
             VerifyDevice(1);
             uint bits = LaserSourceStatus.KeyEnabledBit | LaserSourceStatus.SafetyInterlockBit;
@@ -277,7 +269,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceCLI
             return bits;
         }
 
-        public void RequestStatus()
+        public override void RequestStatus()
         {
             VerifyDevice(1);
             if (_listenToStatus)
@@ -366,171 +358,6 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceCLI
                 DisconnectTidyUp();
             }
             base.Dispose(disposing);
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool IsSettingsInitialized()
-        {
-            return _pController != IntPtr.Zero && IsConnected;
-        }
-
-        public void WaitForSettingsInitialized(int timeout)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!IsSettingsInitialized() && watch.ElapsedMilliseconds < timeout)
-            {
-                Thread.Sleep(10);
-            }
-        }
-
-        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool persist)
-        {
-            SetSettings(deviceSettings, true, persist);
-        }
-
-        public void GetSettingsByID(DeviceSettings deviceSettings, DeviceSettingsSectionIDs settingsID)
-        {
-            GetSettings(deviceSettings);
-        }
-
-        public void PersistSettings()
-        {
-            VerifyDevice(1);
-        }
-
-        public void UpdateActors(DeviceSettings deviceSettings, DeviceSettingsSectionIDs? settingsID)
-        {
-        }
-
-        public void RequestStatusBits()
-        {
-            RequestStatus();
-        }
-
-        public void StartPolling(int ms)
-        {
-            StopPolling();
-            _pollingDuration = ms;
-            _pollingTimer = new Timer(delegate
-            {
-                try
-                {
-                    RequestStatus();
-                }
-                catch (DeviceException)
-                {
-                }
-            }, null, 0, ms);
-        }
-
-        public void StopPolling()
-        {
-            _pollingTimer?.Dispose();
-            _pollingTimer = null;
-            _pollingDuration = 0;
-        }
-
-        public int PollingDuration()
-        {
-            return _pollingDuration;
-        }
-
-        public void SetListenToStatus([MarshalAs(UnmanagedType.U1)] bool enable)
-        {
-            _listenToStatus = enable;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool GetListenToStatus()
-        {
-            return _listenToStatus;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool IsDeviceAvailable()
-        {
-            return IsConnected;
-        }
-
-        public void IdentifyDevice()
-        {
-            VerifyDevice(1);
-        }
-
-        public DevParameters GetDevParams()
-        {
-            return new DevParameters(_devParams);
-        }
-
-        public void SetDevParams(DevParameters devParams)
-        {
-            _devParams = new DevParameters(devParams);
-        }
-
-        public void SetMasks(LoggingCatagoryCLI loggingMask, LoggingCatagoryCLI outputDebugStringMask)
-        {
-            _loggingMask = loggingMask;
-            _outputDebugStringMask = outputDebugStringMask;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool GetMasks(ref LoggingCatagoryCLI loggingMask, ref LoggingCatagoryCLI outputDebugStringMask)
-        {
-            loggingMask = _loggingMask;
-            outputDebugStringMask = _outputDebugStringMask;
-            return true;
-        }
-
-        public void EnableCommsListener([MarshalAs(UnmanagedType.U1)] bool enable)
-        {
-        }
-
-        public void TestClientWrite(byte[] buffer)
-        {
-            VerifyDevice(1);
-        }
-
-        public PostSequenceRestoreTypes CanRestorePreSequenceState()
-        {
-            return PostSequenceRestoreTypes.None;
-        }
-
-        public PostSequenceRestoreTypes DefaultRestorePreSequenceState()
-        {
-            return PostSequenceRestoreTypes.None;
-        }
-
-        public void StorePreSequenceState()
-        {
-        }
-
-        public void RestorePreSequenceState([MarshalAs(UnmanagedType.U1)] bool full)
-        {
-        }
-
-        public FunctionActorCollection GetFunctionCollection()
-        {
-            return _functionActorCollection;
-        }
-
-        public List<string> GetFunctionNames()
-        {
-            return _functionActorCollection.GetFunctionNames();
-        }
-
-        public FunctionActor GetFunctionActor(string functionName)
-        {
-            return _functionActorCollection.GetFunctionActor(functionName);
-        }
-
-        public FunctionParameters GetFunctionParameters(string functionName)
-        {
-            return _functionActorCollection.GetFunctionParameters(functionName);
-        }
-
-        public List<FunctionParameterDefinition> GetFunctionParametersDefinitions(string functionName)
-        {
-            return _functionActorCollection.GetFunctionParametersDefinitions(functionName);
         }
 
         #endregion

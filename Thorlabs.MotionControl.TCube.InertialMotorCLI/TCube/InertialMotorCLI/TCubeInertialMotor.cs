@@ -38,7 +38,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorCLI
     /// The T-Cube inertial motor controller: four channels driven in steps. A move reaches its
     /// target, a stepped jog moves by the jog step, a continuous jog runs until stopped.
     /// </summary>
-    public unsafe class TCubeInertialMotor : ThorlabsGenericCoreDeviceCLI, IInertialMotor
+    public unsafe class TCubeInertialMotor : GenericDeviceCLI, IInertialMotor
     {
         public const int DevicePrefix = 65;
 
@@ -46,14 +46,6 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorCLI
 
         private static readonly MotorChannels[] Channels = { MotorChannels.Channel1, MotorChannels.Channel2, MotorChannels.Channel3, MotorChannels.Channel4 };
 
-        private IntPtr _pController;
-        private readonly FunctionActorCollection _functionActorCollection = new FunctionActorCollection();
-        private Timer _pollingTimer;
-        private int _pollingDuration;
-        private bool _listenToStatus = true;
-        private LoggingCatagoryCLI _loggingMask;
-        private LoggingCatagoryCLI _outputDebugStringMask;
-        private DevParameters _devParams = new DevParameters();
         private InertialMotorConfiguration _configuration;
         private ThorlabsInertialMotorSettings _inertialMotorDeviceSettings;
         private long _lastCommandID;
@@ -140,7 +132,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorCLI
         /// Takes inertial motor settings; each channel's drive, jog, button and pot parameters
         /// and the display go to the device when it is to be updated.
         /// </summary>
-        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
+        public override void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
         {
             ThorlabsInertialMotorSettings settings = deviceSettings as ThorlabsInertialMotorSettings;
             if (settings == null || !settings.IsSettingsValid)
@@ -172,7 +164,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorCLI
         /// <summary>
         /// Reads what the device holds into the inertial motor settings.
         /// </summary>
-        public void GetSettings(DeviceSettings deviceSettings)
+        public override void GetSettings(DeviceSettings deviceSettings)
         {
             ThorlabsInertialMotorSettings settings = deviceSettings as ThorlabsInertialMotorSettings;
             if (settings == null || !settings.IsSettingsValid || !IsSettingsInitialized())
@@ -367,7 +359,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorCLI
             get { return Channels.ToDictionary(channel => channel, ChannelStatus); }
         }
 
-        public uint GetStatusBits()
+        public override uint GetStatusBits()
         {
             return ChannelStatus(MotorChannels.Channel1).Status;
         }
@@ -375,7 +367,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorCLI
         /// <summary>
         /// Each channel's status is passed to StatusUpdate while status is listened to.
         /// </summary>
-        public void RequestStatus()
+        public override void RequestStatus()
         {
             VerifyDevice(1);
             if (_listenToStatus)
@@ -387,14 +379,14 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorCLI
             }
         }
 
-        public void EnableDevice()
+        public override void EnableDevice()
         {
             VerifyDevice(1);
             NativeController.Enable(Handle, Channel, true);
             RequestStatus();
         }
 
-        public void DisableDevice()
+        public override void DisableDevice()
         {
             VerifyDevice(1);
             NativeController.Enable(Handle, Channel, false);
@@ -453,171 +445,6 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorCLI
                 DisconnectTidyUp();
             }
             base.Dispose(disposing);
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool IsSettingsInitialized()
-        {
-            return _pController != IntPtr.Zero && IsConnected;
-        }
-
-        public void WaitForSettingsInitialized(int timeout)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!IsSettingsInitialized() && watch.ElapsedMilliseconds < timeout)
-            {
-                Thread.Sleep(10);
-            }
-        }
-
-        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool persist)
-        {
-            SetSettings(deviceSettings, true, persist);
-        }
-
-        public void GetSettingsByID(DeviceSettings deviceSettings, DeviceSettingsSectionIDs settingsID)
-        {
-            GetSettings(deviceSettings);
-        }
-
-        public void PersistSettings()
-        {
-            VerifyDevice(1);
-        }
-
-        public void UpdateActors(DeviceSettings deviceSettings, DeviceSettingsSectionIDs? settingsID)
-        {
-        }
-
-        public void RequestStatusBits()
-        {
-            RequestStatus();
-        }
-
-        public void StartPolling(int ms)
-        {
-            StopPolling();
-            _pollingDuration = ms;
-            _pollingTimer = new Timer(delegate
-            {
-                try
-                {
-                    RequestStatus();
-                }
-                catch (DeviceException)
-                {
-                }
-            }, null, 0, ms);
-        }
-
-        public void StopPolling()
-        {
-            _pollingTimer?.Dispose();
-            _pollingTimer = null;
-            _pollingDuration = 0;
-        }
-
-        public int PollingDuration()
-        {
-            return _pollingDuration;
-        }
-
-        public void SetListenToStatus([MarshalAs(UnmanagedType.U1)] bool enable)
-        {
-            _listenToStatus = enable;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool GetListenToStatus()
-        {
-            return _listenToStatus;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool IsDeviceAvailable()
-        {
-            return IsConnected;
-        }
-
-        public void IdentifyDevice()
-        {
-            VerifyDevice(1);
-        }
-
-        public DevParameters GetDevParams()
-        {
-            return new DevParameters(_devParams);
-        }
-
-        public void SetDevParams(DevParameters devParams)
-        {
-            _devParams = new DevParameters(devParams);
-        }
-
-        public void SetMasks(LoggingCatagoryCLI loggingMask, LoggingCatagoryCLI outputDebugStringMask)
-        {
-            _loggingMask = loggingMask;
-            _outputDebugStringMask = outputDebugStringMask;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool GetMasks(ref LoggingCatagoryCLI loggingMask, ref LoggingCatagoryCLI outputDebugStringMask)
-        {
-            loggingMask = _loggingMask;
-            outputDebugStringMask = _outputDebugStringMask;
-            return true;
-        }
-
-        public void EnableCommsListener([MarshalAs(UnmanagedType.U1)] bool enable)
-        {
-        }
-
-        public void TestClientWrite(byte[] buffer)
-        {
-            VerifyDevice(1);
-        }
-
-        public PostSequenceRestoreTypes CanRestorePreSequenceState()
-        {
-            return PostSequenceRestoreTypes.None;
-        }
-
-        public PostSequenceRestoreTypes DefaultRestorePreSequenceState()
-        {
-            return PostSequenceRestoreTypes.None;
-        }
-
-        public void StorePreSequenceState()
-        {
-        }
-
-        public void RestorePreSequenceState([MarshalAs(UnmanagedType.U1)] bool full)
-        {
-        }
-
-        public FunctionActorCollection GetFunctionCollection()
-        {
-            return _functionActorCollection;
-        }
-
-        public List<string> GetFunctionNames()
-        {
-            return _functionActorCollection.GetFunctionNames();
-        }
-
-        public FunctionActor GetFunctionActor(string functionName)
-        {
-            return _functionActorCollection.GetFunctionActor(functionName);
-        }
-
-        public FunctionParameters GetFunctionParameters(string functionName)
-        {
-            return _functionActorCollection.GetFunctionParameters(functionName);
-        }
-
-        public List<FunctionParameterDefinition> GetFunctionParametersDefinitions(string functionName)
-        {
-            return _functionActorCollection.GetFunctionParametersDefinitions(functionName);
         }
 
         #endregion

@@ -12,7 +12,7 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeCLI
     /// The T-Cube laser diode controller. The set point is a current in mA in constant current
     /// and a power in mW in constant power; the laser reads the set point back while it is on.
     /// </summary>
-    public unsafe class TCubeLaserDiode : ThorlabsGenericCoreDeviceCLI, IGenericDeviceCLI
+    public unsafe class TCubeLaserDiode : GenericDeviceCLI
     {
         public const int DevicePrefix = 64;
 
@@ -21,14 +21,6 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeCLI
 
         private const short Channel = 1;
 
-        private IntPtr _pController;
-        private readonly FunctionActorCollection _functionActorCollection = new FunctionActorCollection();
-        private Timer _pollingTimer;
-        private int _pollingDuration;
-        private bool _listenToStatus = true;
-        private LoggingCatagoryCLI _loggingMask;
-        private LoggingCatagoryCLI _outputDebugStringMask;
-        private DevParameters _devParams = new DevParameters();
         private LaserDiodeConfiguration _configuration;
         private ThorlabsLaserDiodeSettings _laserDiodeDeviceSettings;
 
@@ -115,7 +107,7 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeCLI
         /// <summary>
         /// Takes laser diode settings; polarity, calibration and input source go to the device when it is to be updated.
         /// </summary>
-        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
+        public override void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
         {
             ThorlabsLaserDiodeSettings settings = deviceSettings as ThorlabsLaserDiodeSettings;
             if (settings == null || !settings.IsSettingsValid)
@@ -139,7 +131,7 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeCLI
         /// <summary>
         /// Reads what the device holds into the laser diode settings.
         /// </summary>
-        public void GetSettings(DeviceSettings deviceSettings)
+        public override void GetSettings(DeviceSettings deviceSettings)
         {
             ThorlabsLaserDiodeSettings settings = deviceSettings as ThorlabsLaserDiodeSettings;
             if (settings == null || !settings.IsSettingsValid || !IsSettingsInitialized())
@@ -169,12 +161,12 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeCLI
             RequestStatus();
         }
 
-        public void EnableDevice()
+        public override void EnableDevice()
         {
             SetOn();
         }
 
-        public void DisableDevice()
+        public override void DisableDevice()
         {
             SetOff();
         }
@@ -355,7 +347,7 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeCLI
             }
         }
 
-        public uint GetStatusBits()
+        public override uint GetStatusBits()
         {
             VerifyDevice(1);
             uint bits = LaserDiodeStatus.KeyEnabledBit | LaserDiodeStatus.SafetyInterlockBit | ((uint)TIARange << 4);
@@ -365,7 +357,7 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeCLI
             return bits;
         }
 
-        public void RequestStatus()
+        public override void RequestStatus()
         {
             VerifyDevice(1);
             if (_listenToStatus)
@@ -426,171 +418,6 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeCLI
                 DisconnectTidyUp();
             }
             base.Dispose(disposing);
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool IsSettingsInitialized()
-        {
-            return _pController != IntPtr.Zero && IsConnected;
-        }
-
-        public void WaitForSettingsInitialized(int timeout)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!IsSettingsInitialized() && watch.ElapsedMilliseconds < timeout)
-            {
-                Thread.Sleep(10);
-            }
-        }
-
-        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool persist)
-        {
-            SetSettings(deviceSettings, true, persist);
-        }
-
-        public void GetSettingsByID(DeviceSettings deviceSettings, DeviceSettingsSectionIDs settingsID)
-        {
-            GetSettings(deviceSettings);
-        }
-
-        public void PersistSettings()
-        {
-            VerifyDevice(1);
-        }
-
-        public void UpdateActors(DeviceSettings deviceSettings, DeviceSettingsSectionIDs? settingsID)
-        {
-        }
-
-        public void RequestStatusBits()
-        {
-            RequestStatus();
-        }
-
-        public void StartPolling(int ms)
-        {
-            StopPolling();
-            _pollingDuration = ms;
-            _pollingTimer = new Timer(delegate
-            {
-                try
-                {
-                    RequestStatus();
-                }
-                catch (DeviceException)
-                {
-                }
-            }, null, 0, ms);
-        }
-
-        public void StopPolling()
-        {
-            _pollingTimer?.Dispose();
-            _pollingTimer = null;
-            _pollingDuration = 0;
-        }
-
-        public int PollingDuration()
-        {
-            return _pollingDuration;
-        }
-
-        public void SetListenToStatus([MarshalAs(UnmanagedType.U1)] bool enable)
-        {
-            _listenToStatus = enable;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool GetListenToStatus()
-        {
-            return _listenToStatus;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool IsDeviceAvailable()
-        {
-            return IsConnected;
-        }
-
-        public void IdentifyDevice()
-        {
-            VerifyDevice(1);
-        }
-
-        public DevParameters GetDevParams()
-        {
-            return new DevParameters(_devParams);
-        }
-
-        public void SetDevParams(DevParameters devParams)
-        {
-            _devParams = new DevParameters(devParams);
-        }
-
-        public void SetMasks(LoggingCatagoryCLI loggingMask, LoggingCatagoryCLI outputDebugStringMask)
-        {
-            _loggingMask = loggingMask;
-            _outputDebugStringMask = outputDebugStringMask;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool GetMasks(ref LoggingCatagoryCLI loggingMask, ref LoggingCatagoryCLI outputDebugStringMask)
-        {
-            loggingMask = _loggingMask;
-            outputDebugStringMask = _outputDebugStringMask;
-            return true;
-        }
-
-        public void EnableCommsListener([MarshalAs(UnmanagedType.U1)] bool enable)
-        {
-        }
-
-        public void TestClientWrite(byte[] buffer)
-        {
-            VerifyDevice(1);
-        }
-
-        public PostSequenceRestoreTypes CanRestorePreSequenceState()
-        {
-            return PostSequenceRestoreTypes.None;
-        }
-
-        public PostSequenceRestoreTypes DefaultRestorePreSequenceState()
-        {
-            return PostSequenceRestoreTypes.None;
-        }
-
-        public void StorePreSequenceState()
-        {
-        }
-
-        public void RestorePreSequenceState([MarshalAs(UnmanagedType.U1)] bool full)
-        {
-        }
-
-        public FunctionActorCollection GetFunctionCollection()
-        {
-            return _functionActorCollection;
-        }
-
-        public List<string> GetFunctionNames()
-        {
-            return _functionActorCollection.GetFunctionNames();
-        }
-
-        public FunctionActor GetFunctionActor(string functionName)
-        {
-            return _functionActorCollection.GetFunctionActor(functionName);
-        }
-
-        public FunctionParameters GetFunctionParameters(string functionName)
-        {
-            return _functionActorCollection.GetFunctionParameters(functionName);
-        }
-
-        public List<FunctionParameterDefinition> GetFunctionParametersDefinitions(string functionName)
-        {
-            return _functionActorCollection.GetFunctionParametersDefinitions(functionName);
         }
 
         #endregion

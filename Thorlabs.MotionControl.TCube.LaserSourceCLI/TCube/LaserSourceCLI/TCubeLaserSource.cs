@@ -12,7 +12,7 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceCLI
     /// The T-Cube laser source. Its power is set in mW; the laser reads the power set while it is
     /// on.
     /// </summary>
-    public unsafe class TCubeLaserSource : ThorlabsGenericCoreDeviceCLI, IGenericDeviceCLI
+    public unsafe class TCubeLaserSource : GenericDeviceCLI
     {
         public const int DevicePrefix = 86;
 
@@ -24,14 +24,6 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceCLI
 
         private const short Channel = 1;
 
-        private IntPtr _pController;
-        private readonly FunctionActorCollection _functionActorCollection = new FunctionActorCollection();
-        private Timer _pollingTimer;
-        private int _pollingDuration;
-        private bool _listenToStatus = true;
-        private LoggingCatagoryCLI _loggingMask;
-        private LoggingCatagoryCLI _outputDebugStringMask;
-        private DevParameters _devParams = new DevParameters();
         private LaserSourceConfiguration _configuration;
         private ThorlabsLaserSourceSettings _laserSourceDeviceSettings;
 
@@ -116,7 +108,7 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceCLI
         /// <summary>
         /// Takes laser source settings; the input source and display go to the device when it is to be updated.
         /// </summary>
-        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
+        public override void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
         {
             ThorlabsLaserSourceSettings settings = deviceSettings as ThorlabsLaserSourceSettings;
             if (settings == null || !settings.IsSettingsValid)
@@ -140,7 +132,7 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceCLI
         /// <summary>
         /// Reads what the device holds into the laser source settings.
         /// </summary>
-        public void GetSettings(DeviceSettings deviceSettings)
+        public override void GetSettings(DeviceSettings deviceSettings)
         {
             ThorlabsLaserSourceSettings settings = deviceSettings as ThorlabsLaserSourceSettings;
             if (settings == null || !settings.IsSettingsValid || !IsSettingsInitialized())
@@ -170,12 +162,12 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceCLI
             RequestStatus();
         }
 
-        public void EnableDevice()
+        public override void EnableDevice()
         {
             SetOn();
         }
 
-        public void DisableDevice()
+        public override void DisableDevice()
         {
             SetOff();
         }
@@ -267,7 +259,7 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceCLI
             }
         }
 
-        public uint GetStatusBits()
+        public override uint GetStatusBits()
         {
             VerifyDevice(1);
             uint bits = LaserSourceStatus.KeyEnabledBit | LaserSourceStatus.SafetyInterlockBit;
@@ -275,7 +267,7 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceCLI
             return bits | LaserSourceStatus.ClosedLoopBit;
         }
 
-        public void RequestStatus()
+        public override void RequestStatus()
         {
             VerifyDevice(1);
             if (_listenToStatus)
@@ -336,171 +328,6 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceCLI
                 DisconnectTidyUp();
             }
             base.Dispose(disposing);
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool IsSettingsInitialized()
-        {
-            return _pController != IntPtr.Zero && IsConnected;
-        }
-
-        public void WaitForSettingsInitialized(int timeout)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!IsSettingsInitialized() && watch.ElapsedMilliseconds < timeout)
-            {
-                Thread.Sleep(10);
-            }
-        }
-
-        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool persist)
-        {
-            SetSettings(deviceSettings, true, persist);
-        }
-
-        public void GetSettingsByID(DeviceSettings deviceSettings, DeviceSettingsSectionIDs settingsID)
-        {
-            GetSettings(deviceSettings);
-        }
-
-        public void PersistSettings()
-        {
-            VerifyDevice(1);
-        }
-
-        public void UpdateActors(DeviceSettings deviceSettings, DeviceSettingsSectionIDs? settingsID)
-        {
-        }
-
-        public void RequestStatusBits()
-        {
-            RequestStatus();
-        }
-
-        public void StartPolling(int ms)
-        {
-            StopPolling();
-            _pollingDuration = ms;
-            _pollingTimer = new Timer(delegate
-            {
-                try
-                {
-                    RequestStatus();
-                }
-                catch (DeviceException)
-                {
-                }
-            }, null, 0, ms);
-        }
-
-        public void StopPolling()
-        {
-            _pollingTimer?.Dispose();
-            _pollingTimer = null;
-            _pollingDuration = 0;
-        }
-
-        public int PollingDuration()
-        {
-            return _pollingDuration;
-        }
-
-        public void SetListenToStatus([MarshalAs(UnmanagedType.U1)] bool enable)
-        {
-            _listenToStatus = enable;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool GetListenToStatus()
-        {
-            return _listenToStatus;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool IsDeviceAvailable()
-        {
-            return IsConnected;
-        }
-
-        public void IdentifyDevice()
-        {
-            VerifyDevice(1);
-        }
-
-        public DevParameters GetDevParams()
-        {
-            return new DevParameters(_devParams);
-        }
-
-        public void SetDevParams(DevParameters devParams)
-        {
-            _devParams = new DevParameters(devParams);
-        }
-
-        public void SetMasks(LoggingCatagoryCLI loggingMask, LoggingCatagoryCLI outputDebugStringMask)
-        {
-            _loggingMask = loggingMask;
-            _outputDebugStringMask = outputDebugStringMask;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool GetMasks(ref LoggingCatagoryCLI loggingMask, ref LoggingCatagoryCLI outputDebugStringMask)
-        {
-            loggingMask = _loggingMask;
-            outputDebugStringMask = _outputDebugStringMask;
-            return true;
-        }
-
-        public void EnableCommsListener([MarshalAs(UnmanagedType.U1)] bool enable)
-        {
-        }
-
-        public void TestClientWrite(byte[] buffer)
-        {
-            VerifyDevice(1);
-        }
-
-        public PostSequenceRestoreTypes CanRestorePreSequenceState()
-        {
-            return PostSequenceRestoreTypes.None;
-        }
-
-        public PostSequenceRestoreTypes DefaultRestorePreSequenceState()
-        {
-            return PostSequenceRestoreTypes.None;
-        }
-
-        public void StorePreSequenceState()
-        {
-        }
-
-        public void RestorePreSequenceState([MarshalAs(UnmanagedType.U1)] bool full)
-        {
-        }
-
-        public FunctionActorCollection GetFunctionCollection()
-        {
-            return _functionActorCollection;
-        }
-
-        public List<string> GetFunctionNames()
-        {
-            return _functionActorCollection.GetFunctionNames();
-        }
-
-        public FunctionActor GetFunctionActor(string functionName)
-        {
-            return _functionActorCollection.GetFunctionActor(functionName);
-        }
-
-        public FunctionParameters GetFunctionParameters(string functionName)
-        {
-            return _functionActorCollection.GetFunctionParameters(functionName);
-        }
-
-        public List<FunctionParameterDefinition> GetFunctionParametersDefinitions(string functionName)
-        {
-            return _functionActorCollection.GetFunctionParametersDefinitions(functionName);
         }
 
         #endregion

@@ -12,20 +12,12 @@ namespace Thorlabs.MotionControl.TCube.TECCLI
     /// The T-Cube TEC controller. Temperatures travel to and from the device in hundredths of the
     /// sensor's unit.
     /// </summary>
-    public unsafe class TCubeTEC : ThorlabsGenericCoreDeviceCLI, IGenericDeviceCLI
+    public unsafe class TCubeTEC : GenericDeviceCLI
     {
         public const int DevicePrefix = 87;
 
         private const short Channel = 1;
 
-        private IntPtr _pController;
-        private readonly FunctionActorCollection _functionActorCollection = new FunctionActorCollection();
-        private Timer _pollingTimer;
-        private int _pollingDuration;
-        private bool _listenToStatus = true;
-        private LoggingCatagoryCLI _loggingMask;
-        private LoggingCatagoryCLI _outputDebugStringMask;
-        private DevParameters _devParams = new DevParameters();
         private TECConfiguration _configuration;
         private ThorlabsTECSettings _tecDeviceSettings;
 
@@ -111,7 +103,7 @@ namespace Thorlabs.MotionControl.TCube.TECCLI
         /// Takes TEC settings; the sensor, jog step, current limit, display and loop gains go to
         /// the device when it is to be updated.
         /// </summary>
-        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
+        public override void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
         {
             ThorlabsTECSettings settings = deviceSettings as ThorlabsTECSettings;
             if (settings == null || !settings.IsSettingsValid)
@@ -139,7 +131,7 @@ namespace Thorlabs.MotionControl.TCube.TECCLI
         /// <summary>
         /// Reads what the device holds into the TEC settings.
         /// </summary>
-        public void GetSettings(DeviceSettings deviceSettings)
+        public override void GetSettings(DeviceSettings deviceSettings)
         {
             ThorlabsTECSettings settings = deviceSettings as ThorlabsTECSettings;
             if (settings == null || !settings.IsSettingsValid || !IsSettingsInitialized())
@@ -251,13 +243,13 @@ namespace Thorlabs.MotionControl.TCube.TECCLI
             }
         }
 
-        public uint GetStatusBits()
+        public override uint GetStatusBits()
         {
             VerifyDevice(1);
             return NativeController.IsEnabled(Handle, Channel) ? TECStatus.EnabledBit : 0u;
         }
 
-        public void RequestStatus()
+        public override void RequestStatus()
         {
             VerifyDevice(1);
             if (_listenToStatus)
@@ -266,14 +258,14 @@ namespace Thorlabs.MotionControl.TCube.TECCLI
             }
         }
 
-        public void EnableDevice()
+        public override void EnableDevice()
         {
             VerifyDevice(1);
             NativeController.Enable(Handle, Channel, true);
             RequestStatus();
         }
 
-        public void DisableDevice()
+        public override void DisableDevice()
         {
             VerifyDevice(1);
             NativeController.Enable(Handle, Channel, false);
@@ -332,171 +324,6 @@ namespace Thorlabs.MotionControl.TCube.TECCLI
                 DisconnectTidyUp();
             }
             base.Dispose(disposing);
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool IsSettingsInitialized()
-        {
-            return _pController != IntPtr.Zero && IsConnected;
-        }
-
-        public void WaitForSettingsInitialized(int timeout)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!IsSettingsInitialized() && watch.ElapsedMilliseconds < timeout)
-            {
-                Thread.Sleep(10);
-            }
-        }
-
-        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool persist)
-        {
-            SetSettings(deviceSettings, true, persist);
-        }
-
-        public void GetSettingsByID(DeviceSettings deviceSettings, DeviceSettingsSectionIDs settingsID)
-        {
-            GetSettings(deviceSettings);
-        }
-
-        public void PersistSettings()
-        {
-            VerifyDevice(1);
-        }
-
-        public void UpdateActors(DeviceSettings deviceSettings, DeviceSettingsSectionIDs? settingsID)
-        {
-        }
-
-        public void RequestStatusBits()
-        {
-            RequestStatus();
-        }
-
-        public void StartPolling(int ms)
-        {
-            StopPolling();
-            _pollingDuration = ms;
-            _pollingTimer = new Timer(delegate
-            {
-                try
-                {
-                    RequestStatus();
-                }
-                catch (DeviceException)
-                {
-                }
-            }, null, 0, ms);
-        }
-
-        public void StopPolling()
-        {
-            _pollingTimer?.Dispose();
-            _pollingTimer = null;
-            _pollingDuration = 0;
-        }
-
-        public int PollingDuration()
-        {
-            return _pollingDuration;
-        }
-
-        public void SetListenToStatus([MarshalAs(UnmanagedType.U1)] bool enable)
-        {
-            _listenToStatus = enable;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool GetListenToStatus()
-        {
-            return _listenToStatus;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool IsDeviceAvailable()
-        {
-            return IsConnected;
-        }
-
-        public void IdentifyDevice()
-        {
-            VerifyDevice(1);
-        }
-
-        public DevParameters GetDevParams()
-        {
-            return new DevParameters(_devParams);
-        }
-
-        public void SetDevParams(DevParameters devParams)
-        {
-            _devParams = new DevParameters(devParams);
-        }
-
-        public void SetMasks(LoggingCatagoryCLI loggingMask, LoggingCatagoryCLI outputDebugStringMask)
-        {
-            _loggingMask = loggingMask;
-            _outputDebugStringMask = outputDebugStringMask;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool GetMasks(ref LoggingCatagoryCLI loggingMask, ref LoggingCatagoryCLI outputDebugStringMask)
-        {
-            loggingMask = _loggingMask;
-            outputDebugStringMask = _outputDebugStringMask;
-            return true;
-        }
-
-        public void EnableCommsListener([MarshalAs(UnmanagedType.U1)] bool enable)
-        {
-        }
-
-        public void TestClientWrite(byte[] buffer)
-        {
-            VerifyDevice(1);
-        }
-
-        public PostSequenceRestoreTypes CanRestorePreSequenceState()
-        {
-            return PostSequenceRestoreTypes.None;
-        }
-
-        public PostSequenceRestoreTypes DefaultRestorePreSequenceState()
-        {
-            return PostSequenceRestoreTypes.None;
-        }
-
-        public void StorePreSequenceState()
-        {
-        }
-
-        public void RestorePreSequenceState([MarshalAs(UnmanagedType.U1)] bool full)
-        {
-        }
-
-        public FunctionActorCollection GetFunctionCollection()
-        {
-            return _functionActorCollection;
-        }
-
-        public List<string> GetFunctionNames()
-        {
-            return _functionActorCollection.GetFunctionNames();
-        }
-
-        public FunctionActor GetFunctionActor(string functionName)
-        {
-            return _functionActorCollection.GetFunctionActor(functionName);
-        }
-
-        public FunctionParameters GetFunctionParameters(string functionName)
-        {
-            return _functionActorCollection.GetFunctionParameters(functionName);
-        }
-
-        public List<FunctionParameterDefinition> GetFunctionParametersDefinitions(string functionName)
-        {
-            return _functionActorCollection.GetFunctionParametersDefinitions(functionName);
         }
 
         #endregion

@@ -1,0 +1,198 @@
+namespace Thorlabs.MotionControl.DeviceManagerCLI
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Diagnostics;
+    using System.Runtime.InteropServices;
+    using System.Threading;
+    using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
+
+    public abstract unsafe class GenericDeviceCLI : ThorlabsGenericCoreDeviceCLI, IGenericDeviceCLI
+    {
+        protected IntPtr _pController;
+        private readonly FunctionActorCollection _functionActorCollection = new FunctionActorCollection();
+        private Timer _pollingTimer;
+        private int _pollingDuration;
+        protected bool _listenToStatus = true;
+        private LoggingCatagoryCLI _loggingMask;
+        private LoggingCatagoryCLI _outputDebugStringMask;
+        private DevParameters _devParams = new DevParameters();
+
+        public abstract void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist);
+
+        public abstract void GetSettings(DeviceSettings deviceSettings);
+
+        public abstract uint GetStatusBits();
+
+        public abstract void RequestStatus();
+
+        public abstract void EnableDevice();
+
+        public abstract void DisableDevice();
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsSettingsInitialized()
+        {
+            return _pController != IntPtr.Zero && IsConnected;
+        }
+
+        public void WaitForSettingsInitialized(int timeout)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!IsSettingsInitialized() && watch.ElapsedMilliseconds < timeout)
+            {
+                Thread.Sleep(10);
+            }
+        }
+
+        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool persist)
+        {
+            SetSettings(deviceSettings, true, persist);
+        }
+
+        public void GetSettingsByID(DeviceSettings deviceSettings, DeviceSettingsSectionIDs settingsID)
+        {
+            GetSettings(deviceSettings);
+        }
+
+        public void PersistSettings()
+        {
+            VerifyDevice(1);
+        }
+
+        public void UpdateActors(DeviceSettings deviceSettings, DeviceSettingsSectionIDs? settingsID)
+        {
+        }
+
+        public void RequestStatusBits()
+        {
+            RequestStatus();
+        }
+
+        public void StartPolling(int ms)
+        {
+            StopPolling();
+            _pollingDuration = ms;
+            _pollingTimer = new Timer(delegate
+            {
+                try
+                {
+                    RequestStatus();
+                }
+                catch (DeviceException)
+                {
+                }
+            }, null, 0, ms);
+        }
+
+        public void StopPolling()
+        {
+            _pollingTimer?.Dispose();
+            _pollingTimer = null;
+            _pollingDuration = 0;
+        }
+
+        public int PollingDuration()
+        {
+            return _pollingDuration;
+        }
+
+        public void SetListenToStatus([MarshalAs(UnmanagedType.U1)] bool enable)
+        {
+            _listenToStatus = enable;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetListenToStatus()
+        {
+            return _listenToStatus;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsDeviceAvailable()
+        {
+            return IsConnected;
+        }
+
+        public void IdentifyDevice()
+        {
+            VerifyDevice(1);
+        }
+
+        public DevParameters GetDevParams()
+        {
+            return new DevParameters(_devParams);
+        }
+
+        public void SetDevParams(DevParameters devParams)
+        {
+            _devParams = new DevParameters(devParams);
+        }
+
+        public void SetMasks(LoggingCatagoryCLI loggingMask, LoggingCatagoryCLI outputDebugStringMask)
+        {
+            _loggingMask = loggingMask;
+            _outputDebugStringMask = outputDebugStringMask;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetMasks(ref LoggingCatagoryCLI loggingMask, ref LoggingCatagoryCLI outputDebugStringMask)
+        {
+            loggingMask = _loggingMask;
+            outputDebugStringMask = _outputDebugStringMask;
+            return true;
+        }
+
+        public void EnableCommsListener([MarshalAs(UnmanagedType.U1)] bool enable)
+        {
+        }
+
+        public void TestClientWrite(byte[] buffer)
+        {
+            VerifyDevice(1);
+        }
+
+        public PostSequenceRestoreTypes CanRestorePreSequenceState()
+        {
+            return PostSequenceRestoreTypes.None;
+        }
+
+        public PostSequenceRestoreTypes DefaultRestorePreSequenceState()
+        {
+            return PostSequenceRestoreTypes.None;
+        }
+
+        public void StorePreSequenceState()
+        {
+        }
+
+        public void RestorePreSequenceState([MarshalAs(UnmanagedType.U1)] bool full)
+        {
+        }
+
+        public FunctionActorCollection GetFunctionCollection()
+        {
+            return _functionActorCollection;
+        }
+
+        public List<string> GetFunctionNames()
+        {
+            return _functionActorCollection.GetFunctionNames();
+        }
+
+        public FunctionActor GetFunctionActor(string functionName)
+        {
+            return _functionActorCollection.GetFunctionActor(functionName);
+        }
+
+        public FunctionParameters GetFunctionParameters(string functionName)
+        {
+            return _functionActorCollection.GetFunctionParameters(functionName);
+        }
+
+        public List<FunctionParameterDefinition> GetFunctionParametersDefinitions(string functionName)
+        {
+            return _functionActorCollection.GetFunctionParametersDefinitions(functionName);
+        }
+    }
+}
