@@ -69,7 +69,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
             RequestStatus();
         }
 
-        public void StartPolling(int ms)
+        public virtual void StartPolling(int ms)
         {
             StopPolling();
             _pollingDuration = ms;

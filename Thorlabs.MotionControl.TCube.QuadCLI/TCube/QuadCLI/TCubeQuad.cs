@@ -12,18 +12,10 @@ namespace Thorlabs.MotionControl.TCube.QuadCLI
     /// The T-Cube quad detector: it reads the beam's position on the detector and, in closed loop,
     /// steers the beam to the demanded position.
     /// </summary>
-    public unsafe class TCubeQuad : ThorlabsGenericCoreDeviceCLI, IGenericDeviceCLI
+    public unsafe class TCubeQuad : GenericDeviceCLI
     {
         public const int DevicePrefix = 89;
 
-        private IntPtr _pDetector;
-        private readonly FunctionActorCollection _functionActorCollection = new FunctionActorCollection();
-        private Timer _pollingTimer;
-        private int _pollingDuration;
-        private bool _listenToStatus = true;
-        private LoggingCatagoryCLI _loggingMask;
-        private LoggingCatagoryCLI _outputDebugStringMask;
-        private DevParameters _devParams = new DevParameters();
         private QuadConfiguration _configuration;
         private ThorlabsQuadSettings _quadDeviceSettings;
 
@@ -111,7 +103,7 @@ namespace Thorlabs.MotionControl.TCube.QuadCLI
         /// Takes quad settings; the loop gains, the notch filter and the demand range go to the
         /// device when it is to be updated.
         /// </summary>
-        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
+        public override void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool updateDevice, [MarshalAs(UnmanagedType.U1)] bool persist)
         {
             ThorlabsQuadSettings settings = deviceSettings as ThorlabsQuadSettings;
             if (settings == null || !settings.IsSettingsValid)
@@ -136,7 +128,7 @@ namespace Thorlabs.MotionControl.TCube.QuadCLI
         /// <summary>
         /// Reads what the device holds into the quad settings.
         /// </summary>
-        public void GetSettings(DeviceSettings deviceSettings)
+        public override void GetSettings(DeviceSettings deviceSettings)
         {
             ThorlabsQuadSettings settings = deviceSettings as ThorlabsQuadSettings;
             if (settings == null || !settings.IsSettingsValid || !IsSettingsInitialized())
@@ -240,13 +232,13 @@ namespace Thorlabs.MotionControl.TCube.QuadCLI
             }
         }
 
-        public uint GetStatusBits()
+        public override uint GetStatusBits()
         {
             VerifyDevice(1);
             return NativePositionAligner.StatusBits(Handle);
         }
 
-        public void RequestStatus()
+        public override void RequestStatus()
         {
             VerifyDevice(1);
             if (_listenToStatus)
@@ -255,46 +247,18 @@ namespace Thorlabs.MotionControl.TCube.QuadCLI
             }
         }
 
-        public void RequestStatusBits()
+        public override void StartPolling(int ms)
         {
-            RequestStatus();
-        }
-
-        public void StartPolling(int ms)
-        {
-            StopPolling();
-            _pollingDuration = ms;
-            _pollingTimer = new Timer(delegate
-            {
-                try
-                {
-                    RequestStatus();
-                }
-                catch (DeviceException)
-                {
-                }
-            }, null, 0, ms);
+            base.StartPolling(ms);
             PollingRateEvent?.Invoke(this, new PollingRateChangedEventArgs(ms));
         }
 
-        public void StopPolling()
-        {
-            _pollingTimer?.Dispose();
-            _pollingTimer = null;
-            _pollingDuration = 0;
-        }
-
-        public int PollingDuration()
-        {
-            return _pollingDuration;
-        }
-
-        public void EnableDevice()
+        public override void EnableDevice()
         {
             VerifyDevice(1);
         }
 
-        public void DisableDevice()
+        public override void DisableDevice()
         {
             VerifyDevice(1);
         }
@@ -316,19 +280,19 @@ namespace Thorlabs.MotionControl.TCube.QuadCLI
         public override void Connect(string serialNo)
         {
             ConnectDevice(serialNo);
-            NativeModule.Release((void*)_pDetector);
-            _pDetector = NativePositionAligner.Open(serialNo);
+            NativeModule.Release((void*)_pController);
+            _pController = NativePositionAligner.Open(serialNo);
         }
 
         private long Handle
         {
-            get { return *(long*)_pDetector; }
+            get { return *(long*)_pController; }
         }
 
         protected override void VerifyDevice(int functionDepth)
         {
             base.VerifyDevice(functionDepth + 1);
-            if (_pDetector == IntPtr.Zero || !IsConnected)
+            if (_pController == IntPtr.Zero || !IsConnected)
             {
                 throw new DeviceNotReadyException(SerialNo, new StackFrame(functionDepth, true).GetMethod().Name);
             }
@@ -337,8 +301,8 @@ namespace Thorlabs.MotionControl.TCube.QuadCLI
         public override void DisconnectTidyUp()
         {
             StopPolling();
-            NativeModule.Release((void*)_pDetector);
-            _pDetector = IntPtr.Zero;
+            NativeModule.Release((void*)_pController);
+            _pController = IntPtr.Zero;
         }
 
         protected override void Dispose(bool disposing)
@@ -350,141 +314,9 @@ namespace Thorlabs.MotionControl.TCube.QuadCLI
             base.Dispose(disposing);
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool IsSettingsInitialized()
-        {
-            return _pDetector != IntPtr.Zero && IsConnected;
-        }
-
-        public void WaitForSettingsInitialized(int timeout)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!IsSettingsInitialized() && watch.ElapsedMilliseconds < timeout)
-            {
-                Thread.Sleep(10);
-            }
-        }
-
-        public void SetSettings(DeviceSettings deviceSettings, [MarshalAs(UnmanagedType.U1)] bool persist)
-        {
-            SetSettings(deviceSettings, true, persist);
-        }
-
-        public void GetSettingsByID(DeviceSettings deviceSettings, DeviceSettingsSectionIDs settingsID)
-        {
-            GetSettings(deviceSettings);
-        }
-
-        public void PersistSettings()
-        {
-            VerifyDevice(1);
-        }
-
-        public void UpdateActors(DeviceSettings deviceSettings, DeviceSettingsSectionIDs? settingsID)
-        {
-        }
-
         public void UpdateActors(DeviceSettings deviceSettings)
         {
             UpdateActors(deviceSettings, null);
-        }
-
-        public void SetListenToStatus([MarshalAs(UnmanagedType.U1)] bool enable)
-        {
-            _listenToStatus = enable;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool GetListenToStatus()
-        {
-            return _listenToStatus;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool IsDeviceAvailable()
-        {
-            return IsConnected;
-        }
-
-        public void IdentifyDevice()
-        {
-            VerifyDevice(1);
-        }
-
-        public DevParameters GetDevParams()
-        {
-            return new DevParameters(_devParams);
-        }
-
-        public void SetDevParams(DevParameters devParams)
-        {
-            _devParams = new DevParameters(devParams);
-        }
-
-        public void SetMasks(LoggingCatagoryCLI loggingMask, LoggingCatagoryCLI outputDebugStringMask)
-        {
-            _loggingMask = loggingMask;
-            _outputDebugStringMask = outputDebugStringMask;
-        }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        public bool GetMasks(ref LoggingCatagoryCLI loggingMask, ref LoggingCatagoryCLI outputDebugStringMask)
-        {
-            loggingMask = _loggingMask;
-            outputDebugStringMask = _outputDebugStringMask;
-            return true;
-        }
-
-        public void EnableCommsListener([MarshalAs(UnmanagedType.U1)] bool enable)
-        {
-        }
-
-        public void TestClientWrite(byte[] buffer)
-        {
-            VerifyDevice(1);
-        }
-
-        public PostSequenceRestoreTypes CanRestorePreSequenceState()
-        {
-            return PostSequenceRestoreTypes.None;
-        }
-
-        public PostSequenceRestoreTypes DefaultRestorePreSequenceState()
-        {
-            return PostSequenceRestoreTypes.None;
-        }
-
-        public void StorePreSequenceState()
-        {
-        }
-
-        public void RestorePreSequenceState([MarshalAs(UnmanagedType.U1)] bool full)
-        {
-        }
-
-        public FunctionActorCollection GetFunctionCollection()
-        {
-            return _functionActorCollection;
-        }
-
-        public List<string> GetFunctionNames()
-        {
-            return _functionActorCollection.GetFunctionNames();
-        }
-
-        public FunctionActor GetFunctionActor(string functionName)
-        {
-            return _functionActorCollection.GetFunctionActor(functionName);
-        }
-
-        public FunctionParameters GetFunctionParameters(string functionName)
-        {
-            return _functionActorCollection.GetFunctionParameters(functionName);
-        }
-
-        public List<FunctionParameterDefinition> GetFunctionParametersDefinitions(string functionName)
-        {
-            return _functionActorCollection.GetFunctionParametersDefinitions(functionName);
         }
 
         #endregion
