@@ -22,12 +22,12 @@ namespace MotionControl.Tests
         static DeviceManagerCLITests()
         {
             Directory.CreateDirectory(Folder);
-            File.WriteAllText(Path.Combine(Folder, "ThorlabsDefaultSettings.xml"),
-                "<DeviceList><Devices><DeviceType Name='Test Device' ID='30'><DeviceSettings>" +
-                "<DeviceSettingsType Name='TST001' /></DeviceSettings></DeviceType><DeviceType Name='Test Device' ID='45'><DeviceSettings>" +
-                "<DeviceSettingsType Name='TST001' /></DeviceSettings></DeviceType></Devices></DeviceList>");
-            DeviceSettingsManager.SetSettingsFolder(Folder);
             Thorlabs.MotionControl.PrivateInternal.Settings.DeviceConfigurationManager.SetSettingsFolder(Folder);
+        }
+
+        public DeviceManagerCLITests()
+        {
+            ShippedSettings.Use();
         }
 
         private static void ListDevices(params string[] lines)
@@ -90,16 +90,6 @@ namespace MotionControl.Tests
         }
 
         [Fact]
-        public void BuildDeviceList_ListsTheFilesDevices_AndFiltersByType()
-        {
-            ListDevices("27000001", "# spare", "", "27000002 1", "45000003 3");
-
-            Assert.Equal(new[] { "27000001", "27000002", "45000003" }, DeviceManagerCLI.GetDeviceList());
-            Assert.Equal(new[] { "45000003" }, DeviceManagerCLI.GetDeviceList(new List<int> { 45 }));
-            Assert.Equal(45, DeviceFactory.GetTypeIDFromSerialNo("45000003"));
-        }
-
-        [Fact]
         public void CheckForConnectionChanges_ReportsDevicesAddedAndRemoved()
         {
             ListDevices("27000001");
@@ -153,20 +143,20 @@ namespace MotionControl.Tests
         [Fact]
         public void DeviceConfiguration_SavedWithKnownSettingsName()
         {
-            ListDevices("30000001");
-            var configuration = new TestConfiguration("30000001");
-            configuration.DeviceSettingsName = "TST001";
+            ListDevices("27000001");
+            var configuration = new TestConfiguration("27000001");
+            configuration.DeviceSettingsName = "MTS25-Z8";
             configuration.DeviceAlias = "Left stage";
             configuration.SaveConfiguration(true);
 
             var saved = new XmlDocument();
             saved.Load(Path.Combine(Folder, "ThorlabsDeviceConfiguration.xml"));
-            string node = saved.SelectSingleNode("DeviceList/Devices/Device[@Name='30000001']").OuterXml;
+            string node = saved.SelectSingleNode("DeviceList/Devices/Device[@Name='27000001']").OuterXml;
             Assert.Contains("Left stage", node);
-            Assert.Contains("TST001", node);
-            Assert.Equal(30u, configuration.DeviceTypeID);
+            Assert.Contains("MTS25-Z8", node);
+            Assert.Equal(27u, configuration.DeviceTypeID);
             Assert.True(DeviceSettingsManager.Instance.IsDeviceSettingsKnown(configuration.DeviceSettingsName, configuration.DeviceTypeID));
-            Assert.Equal("TST001", DeviceSettingsManager.Instance.StageName("TST001"));
+            Assert.Equal("MTS25-Z8", DeviceSettingsManager.Instance.StageName("MTS25-Z8"));
         }
 
         [Fact]

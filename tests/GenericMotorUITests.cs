@@ -22,22 +22,13 @@ namespace MotionControl.Tests
 {
     /// <summary>
     /// The motor model, settings sections and actuator choice of GenericMotorUI over a stand-in
-    /// T-Cube DC servo whose stages come from this test's own settings folder.
+    /// T-Cube DC servo whose stages come from the shipped default settings file.
     /// </summary>
     [Collection("NativeDevices")]
     public class GenericMotorUITests : IDisposable
     {
         private const string Serial = "83000201";
         private const string UnitsSerial = "83000202";
-        private const string StageSettings =
-            "<SettingsCollection><Devices><DeviceType Name='DC Servo' ID='83'><DeviceSettings>" +
-            "<DeviceSettingsType Name='Z806' /><DeviceSettingsType Name='MTS25' /></DeviceSettings></DeviceType></Devices>" +
-            "<DeviceSettingsList>" +
-            "<DeviceSettingsDefinition Name='Z806'><Physical><MinPos>0</MinPos><MaxPos>6</MaxPos></Physical></DeviceSettingsDefinition>" +
-            "<DeviceSettingsDefinition Name='MTS25'><Physical><MinPos>0</MinPos><MaxPos>25</MaxPos></Physical>" +
-            "<Jog><JogStepSize>0.25</JogStepSize></Jog></DeviceSettingsDefinition>" +
-            "</DeviceSettingsList></SettingsCollection>";
-
         private readonly string _previousFolder;
         private readonly string _previousConfigurationFolder;
 
@@ -45,12 +36,11 @@ namespace MotionControl.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), "GenericMotorUITests" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "ThorlabsDefaultSettings.xml"), StageSettings);
             _previousFolder = (string)typeof(Thorlabs.MotionControl.PrivateInternal.Settings.DeviceSettingsManager)
                 .GetField("_settingsFolder", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             _previousConfigurationFolder = (string)typeof(Thorlabs.MotionControl.PrivateInternal.Settings.DeviceConfigurationManager)
                 .GetField("_settingsFolder", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            UseFolder(folder);
+            UseFolder(ShippedSettings.Folder);
             Thorlabs.MotionControl.PrivateInternal.Settings.DeviceConfigurationManager.SetSettingsFolder(folder);
 
             string devices = Path.Combine(folder, "devices.txt");
@@ -203,7 +193,7 @@ namespace MotionControl.Tests
                 MotorConfiguration configuration = model.LoadMotorConfiguration(Serial, DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings);
                 var select = new SelectDeviceActuatorViewModel(configuration, "TDC001", Serial, "Z806") { DialogCloseFactory = new Owner() };
                 select.Initialize();
-                Assert.Equal(new[] { "MTS25", "Z806" }, select.DeviceSettingsDetailsCollection.Select(item => item.DisplayName));
+                Assert.Equal(new[] { "MTS25-Z8", "Z806" }, select.DeviceSettingsDetailsCollection.Select(item => item.DisplayName));
                 Assert.Equal("Z806", select.SelectedDeviceSettingsDetails.DisplayName);
 
                 select.SelectedDeviceSettingsDetails = select.DeviceSettingsDetailsCollection[0];
@@ -211,7 +201,7 @@ namespace MotionControl.Tests
                 configuration.UpdateCurrentConfiguration();
                 model.SetSettings(DCMotorSettings.GetSettings(configuration), false);
 
-                Assert.Equal("MTS25", configuration.DeviceSettingsName);
+                Assert.Equal("MTS25-Z8", configuration.DeviceSettingsName);
                 Assert.Equal(25m, model.MotorDeviceSettings.Physical.MaxPosUnit);
                 Assert.Equal(0.25m, model.GetJogParams().StepSize);
             }
@@ -248,8 +238,7 @@ namespace MotionControl.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), "GenericMotorUITests" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            string source = Path.Combine(folder, "shipped.xml"), installed = Path.Combine(folder, "settings", "installed.xml");
-            File.WriteAllText(source, StageSettings);
+            string source = Path.Combine(ShippedSettings.Folder, "ThorlabsDefaultSettings.xml"), installed = Path.Combine(folder, "settings", "installed.xml");
 
             Assert.True(XmlSettingsFile.CheckAndUpdateFile(source, installed, new System.Version(1, 2)));
             Assert.False(XmlSettingsFile.CheckAndUpdateFile(source, installed, new System.Version(1, 2)));

@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Reflection;
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using Xunit;
 
 namespace MotionControl.Tests
 {
@@ -18,5 +20,25 @@ namespace MotionControl.Tests
             Thorlabs.MotionControl.PrivateInternal.Settings.DeviceSettingsManager.Reset();
             typeof(DeviceSettingsManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
         }
+    }
+
+    /// <summary>
+    /// Before the first stand-in test: the shipped settings, and device configurations saved to a
+    /// folder of the run's own.
+    /// </summary>
+    public class ShippedSettingsFixture
+    {
+        public ShippedSettingsFixture()
+        {
+            ShippedSettings.Use();
+            string folder = Path.Combine(Path.GetTempPath(), "MotionControlTests" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            DeviceConfigurationManager.SetSettingsFolder(folder);
+        }
+    }
+
+    [CollectionDefinition("NativeDevices")]
+    public class NativeDevicesCollection : ICollectionFixture<ShippedSettingsFixture>
+    {
     }
 }

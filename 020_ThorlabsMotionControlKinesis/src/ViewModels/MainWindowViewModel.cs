@@ -262,6 +262,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                 UnitsManager.Instance().LoadCollection(App.SettingPath(App.ApplicationName + ".Units.xml", App.ApplicationName));
 
                 CalibrationSettingsModel.DefaultFilePath = App.UserPath;
+                XmlSettingsFile.CheckAndUpdateFile();
                 DeviceDataManager.SetSettingsFolder(settingsPath);
                 DeviceConfigurationManager.SetSettingsFolder(settingsPath);
                 DeviceSettingsManager.SetSettingsFolder(settingsPath);
