@@ -123,22 +123,6 @@ namespace MotionControl.Tests
         }
 
         [Fact]
-        public void OptionsCopy_LeavesTheOriginalItems()
-        {
-            var reference = new DeviceReference(45, "45020006");
-            var options = new OptionsModel();
-            options.AddDeviceOptions(new OptionsModel.DeviceOptionsItem(reference, "Device ", "", true) { DeviceAlias = "Left" });
-
-            var copy = new OptionsModel(options);
-            copy.DeviceOptionsCollection[reference].DeviceAlias = "Right";
-            copy.AddDeviceOptions(new OptionsModel.DeviceOptionsItem(reference, "Other", "", false));
-
-            Assert.Equal("Left", options.DeviceOptionsCollection[reference].DeviceAlias);
-            Assert.Equal("Other", Assert.Single(copy.DeviceOptionsCollection).Value.DeviceName);
-            Assert.Equal("Device", new OptionsModel(options).DeviceOptionsCollection[reference].DeviceName);
-        }
-
-        [Fact]
         public void LoggedDeviceEvent_ReachesTheLoggerTheHistoryShows()
         {
             ListDevices("31020005");

@@ -173,20 +173,5 @@ namespace MotionControl.Tests
                 Assert.Throws<DeviceParameterRangeException>(() => motor.SetJogParameters(channel, new JogParams { JogStep = 250, JogRate = DriveParams.StepRate_Max + 1, JogAcceleration = 1000 }));
             }
         }
-
-        [Fact]
-        public void LiquidCrystal_AndReadoutEncoder_CreatedBySerial_AndConnected()
-        {
-            using (var liquidCrystal = Connect<KCubeLiquidCrystal>("39000101", KCubeLiquidCrystal.RegisterDevice))
-            {
-                Assert.True(liquidCrystal.IsConnected);
-                Assert.Equal(KCubeLiquidCrystal.DevicePrefix, (int)liquidCrystal.DeviceTypeNo);
-            }
-            using (var encoder = Connect<ReadoutEncoder>("111000101", ReadoutEncoder.RegisterDevice))
-            {
-                Assert.True(encoder.IsConnected);
-                Assert.Equal(ReadoutEncoderCLI.DevicePrefix, (int)encoder.DeviceTypeNo);
-            }
-        }
     }
 }

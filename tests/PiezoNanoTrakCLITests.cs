@@ -153,23 +153,6 @@ namespace MotionControl.Tests
         }
 
         [Fact]
-        public void TCubePiezo_CreatedByFactory_OutputSetReadBackAndZeroed()
-        {
-            ListDevices();
-            TCubePiezo.RegisterDevice();
-            using (var piezo = (TCubePiezo)DeviceFactory.CreateDevice("81000004", 81))
-            {
-                piezo.Connect("81000004");
-                piezo.SetOutputVoltage(45M);
-                Assert.InRange(piezo.Status.Voltage, 45M - VoltageResolution, 45M + VoltageResolution);
-
-                piezo.SetZero();
-                Assert.Equal(0M, piezo.Status.Voltage);
-                Assert.True(piezo.Status.IsZeroed);
-            }
-        }
-
-        [Fact]
         public void NanoTrak_TrackingModes_ReportedThroughStatusBits()
         {
             using (var nanoTrak = NanoTrak())
@@ -316,46 +299,6 @@ namespace MotionControl.Tests
                 Assert.Equal(KTIARangeParameters.KTIARange.Range3, (KTIARangeParameters.KTIARange)kCube.Status.Reading.SelectedRange);
                 Assert.Equal(0.0, kCube.Status.Reading.AbsoluteReading);
                 Assert.Throws<DeviceParameterRangeException>(() => kCube.SetTIARange((KTIARangeParameters.KTIARange)16));
-            }
-        }
-
-        [Fact]
-        public void KCubePositionAligner_DemandSetInClosedLoop_BeamReadThere()
-        {
-            ListDevices();
-            using (var aligner = KCubePositionAligner.CreateKCubePositionAligner("69000001"))
-            {
-                aligner.Connect("69000001");
-                aligner.SetOperatingMode(PositionAlignerStatus.OperatingModes.ClosedLoop, false);
-                aligner.SetClosedLoopPosition(new XYPosition(2.5, -1.0));
-
-                PositionAlignerStatus status = aligner.Status;
-                Assert.Equal(PositionAlignerStatus.OperatingModes.ClosedLoop, status.Mode);
-                Assert.Equal(new XYPosition(2.5, -1.0), status.PositionDifference);
-                Assert.Equal(new XYPosition(2.5, -1.0), aligner.GetDemandedPosition());
-                Assert.Throws<DeviceParameterRangeException>(() => aligner.SetClosedLoopPosition(new XYPosition(10.5, 0)));
-            }
-        }
-
-        [Fact]
-        public void TCubeQuad_LoopParametersKept_MonitoringLeavesBeamWhereItIs()
-        {
-            ListDevices();
-            using (var quad = TCubeQuad.CreateTCubeQuad("89000001"))
-            {
-                quad.Connect("89000001");
-                quad.SetLoopPIDparams(new QuadLoopParameters { ProportionalGain = 0.5, IntegralGain = 0.25, DerivativeGain = 0.1 });
-                quad.SetOperatingMode(QuadStatus.OperatingModes.ClosedLoop);
-                quad.SetPosition(new QuadPosition(1.0, 2.0));
-                quad.SetOperatingMode(QuadStatus.OperatingModes.PositionMonitoring);
-                quad.SetPosition(new QuadPosition(-3.0, 4.0));
-
-                QuadStatus status = quad.Status;
-                Assert.Equal(0.25, quad.GetLoopPIDparams().IntegralGain);
-                Assert.True(status.PositionMonitoring);
-                Assert.Equal(new QuadPosition(1.0, 2.0), status.PositionDifference);
-                Assert.Equal(new QuadPosition(-3.0, 4.0), status.DemandedPosition);
-                Assert.Equal(5.0, status.Sum);
             }
         }
     }

@@ -134,8 +134,6 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
 
             if (controlSettings != null)
             {
-                // MergeWithLastCommentIfEqualToDefault is passed for values that are equal to the
-                // default.
                 WriteValue(controlSettings, "OperatingMode", data, defaults);
             }
         }

@@ -249,8 +249,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
             List<DeviceSettingsSectionItems> fullList = new List<DeviceSettingsSectionItems>();
             if (IsSettingsValid)
             {
-                // The General entry is always marked ReadOnly, whatever the sections' own use
-                // types are.
+                // The General entry is always marked OnlyUseFileSettings, whatever the sections'
+                // own use types are.
                 fullList.Add(new DeviceSettingsSectionItems("General", PropertyList(), DeviceSettingsSectionBase.SettingsUseType.OnlyUseFileSettings));
                 // Home, Jog and the other sections are used without null checks, so valid settings
                 // that lack any of them make this throw; Encoder and NonDevice are left out.

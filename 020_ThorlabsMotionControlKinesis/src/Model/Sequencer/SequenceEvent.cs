@@ -126,7 +126,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
                                                                     details.Item3.GetStringValue()
                                                                     );
                                     break;
-                                // Standing and End leave the detail empty but still add an entry.
+                                // Any other state leaves the detail empty but still adds an entry.
                                 default:
                                     break;
                             }
