@@ -6,7 +6,6 @@ using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 using Thorlabs.MotionControl.GenericMotorUI.ViewModels;
 using Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings;
 using Thorlabs.MotionControl.GenericMotorUI.Views.Factories;
-using Thorlabs.MotionControl.GenericMotorUI.Views.Settings;
 using Thorlabs.MotionControl.KCube.StepperMotorCLI;
 
 namespace Thorlabs.MotionControl.KCube.StepperMotorUI.ViewModels

@@ -1,5 +1,4 @@
 using System;
-using Thorlabs.MotionControl.GenericMotorCLI.Internal;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI
 {

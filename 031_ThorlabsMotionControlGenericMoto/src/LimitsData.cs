@@ -4,7 +4,6 @@ using System.Text;
 
 using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 
-using Thorlabs.MotionControl.GenericMotorCLI.Internal;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI
 {

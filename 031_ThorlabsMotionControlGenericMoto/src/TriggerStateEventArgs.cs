@@ -1,6 +1,5 @@
 using System;
 using Thorlabs.MotionControl.GenericMotorCLI.ControlParameters;
-using Thorlabs.MotionControl.Tools.AsyncWork;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
 
 namespace Thorlabs.MotionControl.GenericMotorCLI

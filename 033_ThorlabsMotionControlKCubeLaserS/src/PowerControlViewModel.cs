@@ -3,7 +3,6 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
     using System;
     using System.Linq.Expressions;
     using DeviceManagerUI.ViewModels;
-    using Thorlabs.MotionControl.DeviceManagerUI.Commands;
     using Thorlabs.MotionControl.KCube.LaserSourceCLI;
     using Thorlabs.MotionControl.Tools.Common;
     using Thorlabs.MotionControl.Tools.WPF;

@@ -10,7 +10,6 @@ using Thorlabs.MotionControl.Benchtop.NanoTrakUI.Model;
 using Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
-using Thorlabs.MotionControl.DeviceManagerUI.FactoryInterfaces;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
@@ -20,7 +19,6 @@ using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels.Graphics;
 using Thorlabs.MotionControl.Tools.WPF;
 using Thorlabs.MotionControl.Tools.Logging;
 using Thorlabs.MotionControl.Tools.Common;
-using Thorlabs.MotionControl.DeviceManagerUI.Windows;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
 using static Thorlabs.MotionControl.DeviceManagerUI.ViewModels.DeviceInfoViewModel;
 

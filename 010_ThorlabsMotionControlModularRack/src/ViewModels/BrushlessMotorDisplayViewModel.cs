@@ -12,8 +12,6 @@ using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
 using Thorlabs.MotionControl.GenericMotorUI.Models;
 using Thorlabs.MotionControl.GenericMotorUI.ViewModels;
-using Thorlabs.MotionControl.GenericMotorUI.ViewModels.FactoryInterfaces;
-using Thorlabs.MotionControl.GenericMotorUI.ViewModels.SettingsParameters;
 using Thorlabs.MotionControl.ModularRackUI.Model;
 using Thorlabs.MotionControl.ModularRackUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.Tools.WPF;

@@ -5,8 +5,6 @@ using Thorlabs.MotionControl.DeviceManagerUI.Views.Factories;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.ModularRackUI.ViewModels;
 using Thorlabs.MotionControl.Tools.WPF.UI.Controls;
-using Thorlabs.MotionControl.Tools.WPF.UI.Controls.LED.Buttons.ThemedLedToggleButtons;
-using Thorlabs.MotionControl.Tools.WPF.UI.Controls.RoundedFormControls.Buttons;
 using Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
 
 namespace Thorlabs.MotionControl.ModularRackUI.Views

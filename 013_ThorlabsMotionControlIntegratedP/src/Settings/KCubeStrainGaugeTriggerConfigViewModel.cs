@@ -10,7 +10,6 @@ using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using System.Windows.Controls;
 using Thorlabs.MotionControl.Tools.Common;
 
-using Thorlabs.MotionControl.DeviceManagerUI.Infrastructure;
 using static Thorlabs.MotionControl.GenericPiezoCLI.Settings.KCubeTriggerConfigSettingsStrainGauge;
 using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
 

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.Tools.Logging;
-using Thorlabs.MotionControl.Tools.WPF.Interfaces;
 using Thorlabs.MotionControl.Tools.WPF.UI.Interfaces;
 
 namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels

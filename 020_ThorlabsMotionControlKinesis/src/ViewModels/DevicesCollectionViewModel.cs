@@ -2,7 +2,6 @@ using Thorlabs.MotionControl.Tools.WPF;
 
 namespace Thorlabs.MotionControl.Kinesis.ViewModels
 {
-    using Common;
     using DeviceManagerCLI;
     using DeviceManagerUI;
     using DeviceManagerUI.ViewModels;

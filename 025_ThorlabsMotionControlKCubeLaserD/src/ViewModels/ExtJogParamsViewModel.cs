@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq.Expressions;
 using System.Windows.Input;
 using Thorlabs.MotionControl.DeviceManagerCLI;
-using Thorlabs.MotionControl.DeviceManagerCLI.Helpers;
 using Thorlabs.MotionControl.KCube.LaserDiodeCLI;
 using Thorlabs.MotionControl.KCube.LaserDiodeUI.Model;
 using Thorlabs.MotionControl.Tools.WPF;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Thorlabs.MotionControl.DeviceManagerCLI;
-using Thorlabs.MotionControl.DeviceManagerUI.ModelResources;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.TCube.InertialMotorCLI;
 using InertialMotorStatus = Thorlabs.MotionControl.TCube.InertialMotorCLI.InertialMotorStatus;

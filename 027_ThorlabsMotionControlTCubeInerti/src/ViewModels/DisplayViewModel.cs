@@ -14,7 +14,6 @@ using Thorlabs.MotionControl.Joystick;
 using Thorlabs.MotionControl.TCube.InertialMotorCLI;
 using Thorlabs.MotionControl.TCube.InertialMotorUI.Model;
 using Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels.FactoryInterfaces;
-using Thorlabs.MotionControl.Tools.Common.Extensions.CollectionsExtension;
 using Thorlabs.MotionControl.Tools.Logging;
 using Thorlabs.MotionControl.Tools.WPF;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;

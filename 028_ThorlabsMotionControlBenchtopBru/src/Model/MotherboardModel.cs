@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using Thorlabs.MotionControl.Benchtop.BrushlessMotorCLI;
 using Thorlabs.MotionControl.DeviceManagerCLI;
-using Thorlabs.MotionControl.DeviceManagerUI.Formatters;
 using Thorlabs.MotionControl.DeviceManagerUI.Models.Port;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
 using Thorlabs.MotionControl.GenericMotorCLI.Settings;

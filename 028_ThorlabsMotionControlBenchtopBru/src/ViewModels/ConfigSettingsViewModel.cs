@@ -9,7 +9,6 @@ using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 using Thorlabs.MotionControl.GenericMotorUI.Models;
 using Thorlabs.MotionControl.GenericMotorUI.Models.Brushless;
 using Thorlabs.MotionControl.GenericMotorUI.ViewModels;
-using Thorlabs.MotionControl.GenericMotorUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings;
 using Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings.Triggering;
 using Thorlabs.MotionControl.GenericMotorUI.Views.Factories;

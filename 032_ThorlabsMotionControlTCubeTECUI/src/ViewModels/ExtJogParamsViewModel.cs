@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
-using Thorlabs.MotionControl.DeviceManagerUI.Wpf.UserControls;
 using Thorlabs.MotionControl.TCube.TECCLI;
 using Thorlabs.MotionControl.Tools.Logging;
 using Thorlabs.MotionControl.Tools.WPF;

@@ -1,6 +1,5 @@
 using System.Windows;
 using Thorlabs.MotionControl.DeviceManagerCLI;
-using Thorlabs.MotionControl.DeviceManagerUI.Editor;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.TCube.TECCLI;

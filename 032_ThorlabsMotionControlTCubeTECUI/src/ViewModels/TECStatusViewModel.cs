@@ -4,7 +4,6 @@ using Thorlabs.MotionControl.TCube.TECCLI;
 using Thorlabs.MotionControl.TCube.TECUI.Model;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.Tools.WPF;
-using Thorlabs.MotionControl.Tools.WPF.UserControls;
 
 namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
 {

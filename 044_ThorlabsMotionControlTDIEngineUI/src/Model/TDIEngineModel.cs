@@ -5,7 +5,6 @@ namespace Thorlabs.MotionControl.TDIEngineUI.Model
     using GenericMotorCLI.AdvancedMotor;
     using GenericMotorCLI.ControlParameters;
     using GenericMotorUI.Models;
-    using GenericMotorUI.Models.DataTypes;
     using TDIEngineCLI;
 
     /// <summary>

@@ -5,7 +5,6 @@ using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.Tools.Common.StateMachine;
 using Thorlabs.MotionControl.Tools.Common.StateMachine.MessageQueue;
-using Thorlabs.MotionControl.Tools.Common.StateMachine.StateMachineEventArgs;
 using Thorlabs.MotionControl.Tools.Logging;
 
 namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer

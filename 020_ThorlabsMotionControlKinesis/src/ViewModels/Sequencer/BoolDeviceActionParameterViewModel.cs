@@ -1,7 +1,5 @@
 using System.Windows;
 using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
-using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors.Interfaces;
-using Thorlabs.MotionControl.DeviceManagerCLI.FunctionLookup;
 using Thorlabs.MotionControl.Tools.WPF;
 
 namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer

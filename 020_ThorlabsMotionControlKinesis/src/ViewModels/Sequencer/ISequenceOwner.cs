@@ -4,7 +4,6 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
     using System.Collections.Generic;
     using System.Windows.Input;
     using DeviceManagerCLI;
-    using DeviceManagerCLI.GenericDeviceCore;
     using static DeviceManagerCLI.GenericDeviceHolder;
     using Tools.Logging;
 

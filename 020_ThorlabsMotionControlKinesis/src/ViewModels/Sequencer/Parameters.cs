@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Thorlabs.MotionControl.Kinesis.Utils;
 using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
 using Thorlabs.MotionControl.Tools.WPF;
 

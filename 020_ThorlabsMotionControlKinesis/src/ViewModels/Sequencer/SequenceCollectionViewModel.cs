@@ -12,7 +12,6 @@ using Thorlabs.MotionControl.Kinesis.Model;
 using Thorlabs.MotionControl.Kinesis.Model.Sequencer;
 using Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.FactoryInterfaces;
 using Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.SequenceManager;
-using Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.ViewInterfaces;
 using Thorlabs.MotionControl.Kinesis.Views.Sequencer.Factories;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.Tools.Logging;

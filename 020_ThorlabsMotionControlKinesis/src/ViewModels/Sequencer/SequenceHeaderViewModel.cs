@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.Kinesis.Model.Sequencer;
 using Thorlabs.MotionControl.Kinesis.Model.Sequencer.XML;
-using Thorlabs.MotionControl.Kinesis.ViewModels.Annotations;
 
 namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
 {

@@ -8,7 +8,6 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
 using Thorlabs.MotionControl.GenericMotorUI.Models;
 using Thorlabs.MotionControl.GenericMotorUI.ViewModels;
-using Thorlabs.MotionControl.GenericMotorUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.GenericMotorUI.Views.Factories;
 using Thorlabs.MotionControl.GenericMotorUI.Views;
 using ActuatorSettingsFactoryFactory = Thorlabs.MotionControl.GenericMotorUI.Views.Factories.ActuatorSettingsFactoryFactory;

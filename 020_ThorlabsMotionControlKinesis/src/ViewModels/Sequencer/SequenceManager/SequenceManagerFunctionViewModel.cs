@@ -1,5 +1,4 @@
 using Thorlabs.MotionControl.Tools.WPF;
-using Thorlabs.MotionControl.Tools.WPF.UI.Interaction;
 using Thorlabs.MotionControl.Tools.WPF.UI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.Tools.Logging;
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using Thorlabs.MotionControl.Tools.WPF;
 using Thorlabs.MotionControl.Tools.WPF.UI.ViewModels;
-using Thorlabs.MotionControl.Tools.WPF.UI.Interaction;
 using System.Windows;
 using Thorlabs.MotionControl.Tools.Logging;
 using Thorlabs.MotionControl.DeviceManagerUI;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using static Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
 using Thorlabs.MotionControl.Kinesis.Model.Sequencer;
-using Thorlabs.MotionControl.Kinesis.SequenceCollection;
 using Thorlabs.MotionControl.Tools.WPF;
 
 namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.SequenceManager

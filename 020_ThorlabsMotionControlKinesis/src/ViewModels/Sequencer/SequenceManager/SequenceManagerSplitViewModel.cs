@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Thorlabs.MotionControl.DeviceManagerCLI;
-using Thorlabs.MotionControl.Kinesis.SequenceCollection;
 using Thorlabs.MotionControl.Tools.WPF;
 
 namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.SequenceManager

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using Thorlabs.MotionControl.Kinesis.SequenceCollection;
 using Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.FactoryInterfaces;
 using Thorlabs.MotionControl.Tools.WPF;
 using Thorlabs.MotionControl.Tools.WPF.UI.ViewModels.FactoryInterfaces;

@@ -9,7 +9,6 @@ namespace Thorlabs.MotionControl.KinesisSimulator.ViewModels
     using Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther;
     using Thorlabs.MotionControl.Tools.Logging;
     using Thorlabs.MotionControl.Tools.Common;
-    using Thorlabs.MotionControl.KinesisSimulator.Model.RackModules;
 
     public class GenericPositionEncoderViewModel : GenericChannelViewModel 
     {

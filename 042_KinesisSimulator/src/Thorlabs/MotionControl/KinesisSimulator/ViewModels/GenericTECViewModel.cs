@@ -6,7 +6,6 @@ namespace Thorlabs.MotionControl.KinesisSimulator.ViewModels
 
 	using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
 	using Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther;
-	using Thorlabs.MotionControl.KinesisSimulator.Model.RackModules;
 	using Thorlabs.MotionControl.Tools.Common;
 	using Thorlabs.MotionControl.Tools.WPF;
 

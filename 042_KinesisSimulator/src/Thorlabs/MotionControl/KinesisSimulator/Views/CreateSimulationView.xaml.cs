@@ -10,7 +10,6 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Views
     using System.Windows;
     using System.Windows.Input;
     using System.Windows.Threading;
-    using Devices;
 
     /// <summary>
     /// Interaction logic for CreateSimulationView.xaml

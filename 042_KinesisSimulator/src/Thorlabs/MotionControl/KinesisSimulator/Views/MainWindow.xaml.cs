@@ -6,7 +6,6 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Views
 
     using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
     using Thorlabs.MotionControl.Tools.WPF;
-    using Thorlabs.MotionControl.Tools.WPF.Extensions.SizeChanged;
 
 	/// <summary>
 	/// Interaction logic for MainWindow.xaml

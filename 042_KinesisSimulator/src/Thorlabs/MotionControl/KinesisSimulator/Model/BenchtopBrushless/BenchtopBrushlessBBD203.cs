@@ -3,7 +3,6 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopBrushless
     using System;
 
     using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
-    using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.ProtoSettingsStructures;
     using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors;
 
     /// <summary>

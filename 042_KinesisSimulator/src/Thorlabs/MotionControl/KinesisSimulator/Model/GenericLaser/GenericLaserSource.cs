@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.ParameterStore;
 
 namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericLaser
 {

@@ -6,7 +6,6 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
 
    using Thorlabs.MotionControl.KinesisSimulator.Model.Transport;
    using Thorlabs.MotionControl.Tools.Logging;
-   using Thorlabs.MotionControl.KinesisSimulator.Interfaces;
    using System.Collections.Generic;
 
    /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors;
-using Thorlabs.MotionControl.KinesisSimulator.Model.Simulators;
 using Thorlabs.MotionControl.Tools.Logging;
 
 namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules

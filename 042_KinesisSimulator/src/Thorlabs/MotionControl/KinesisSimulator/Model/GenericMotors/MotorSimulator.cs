@@ -2,7 +2,6 @@ using System;
 using System.Timers;
 
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors.SimulatorSettings;
 using Thorlabs.MotionControl.Tools.Logging;
 using Thorlabs.MotionControl.GenericMotorUI.Models.Settings;
 

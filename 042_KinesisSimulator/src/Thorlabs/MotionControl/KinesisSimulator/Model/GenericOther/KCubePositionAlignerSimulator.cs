@@ -3,7 +3,6 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
     using System.Linq;
 
     using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
-    using Thorlabs.MotionControl.KinesisSimulator.Model.GenericQuadDetector;
 
     /// <summary>
     /// Emulates a position-aligner cube: seeds trigger and output defaults, and derives the trigger

@@ -1,8 +1,5 @@
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericPiezo.Commands;
-using Thorlabs.MotionControl.KinesisSimulator.Model.GenericTCube;
 using Thorlabs.MotionControl.KinesisSimulator.Model.Transport;
-using Thorlabs.MotionControl.KinesisSimulator.Model.Transport.Packet;
 
 namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericPiezo
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO.Pipes;
 using System.Text;
 using System.Threading;
-using Thorlabs.MotionControl.KinesisSimulator.Model.Transport.Enumerations;
 using Thorlabs.MotionControl.Tools.Logging;
 
 namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO.Pipes;
 using System.Text;
 using System.Threading;
-using Thorlabs.MotionControl.KinesisSimulator.Model.Transport.Enumerations;
 using Thorlabs.MotionControl.Tools.Logging;
 
 namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport

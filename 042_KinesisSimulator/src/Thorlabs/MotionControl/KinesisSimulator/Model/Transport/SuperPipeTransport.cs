@@ -1,4 +1,3 @@
-using Thorlabs.MotionControl.KinesisSimulator.Model.Transport.Enumerations;
 
 namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
 {

@@ -1,4 +1,3 @@
-using Thorlabs.MotionControl.KinesisSimulator.Model.Transport.Enumerations;
 using Thorlabs.MotionControl.Tools.Logging;
 using System;
 using System.Net;

@@ -4,7 +4,6 @@ using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
 using Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopDCServo;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther;
-using Thorlabs.MotionControl.KinesisSimulator.Server;
 
 namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
 {

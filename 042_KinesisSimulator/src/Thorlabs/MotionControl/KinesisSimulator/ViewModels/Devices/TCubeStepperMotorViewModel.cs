@@ -2,7 +2,6 @@ using Thorlabs.MotionControl.KinesisSimulator.Model;
 using Thorlabs.MotionControl.KinesisSimulator.ViewModels;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther;
-using Thorlabs.MotionControl.KinesisSimulator.Server;
 
 namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels.Devices
 {

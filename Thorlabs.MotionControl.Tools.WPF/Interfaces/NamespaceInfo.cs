@@ -1,7 +1,0 @@
-namespace Thorlabs.MotionControl.Tools.WPF.Interfaces
-{
-    /// <summary>Holds the namespace that first-commit files import; they call nothing in it.</summary>
-    public static class NamespaceInfo
-    {
-    }
-}
