@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.KCube.LaserDiodeCLI;
-using Thorlabs.MotionControl.KCube.LiquidCrystalCLI;
-using Thorlabs.MotionControl.PositionReadoutEncoderCLI;
 using Thorlabs.MotionControl.TCube.InertialMotorCLI;
 using Thorlabs.MotionControl.TCube.LaserSourceCLI;
 using Thorlabs.MotionControl.TCube.SolenoidCLI;
