@@ -101,13 +101,13 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels
             MMISettings mmiSettings = deviceSettings.MMI;
             if (mmiSettings != null)
             {
-                mmiSettings.DisplayIntensity = DisplayIntensity.Value;
+                mmiSettings.DisplayIntensity = (short)DisplayIntensity.Value;
                 // When brightness is 0, fixed timeout and dim values (10 and 2) are written in
                 // place of the hidden controls.
                 if (mmiSettings.DisplayIntensity > 0)
                 {
-                    mmiSettings.DisplayTimeout = DisplayDimEnable ? DisplayTimeout.Value : 0; // 0 (zero) switches off the timeout functionality
-                    mmiSettings.DisplayDimIntensity = DisplayDimIntensity.Value;
+                    mmiSettings.DisplayTimeout = (short)(DisplayDimEnable ? DisplayTimeout.Value : 0); // 0 (zero) switches off the timeout functionality
+                    mmiSettings.DisplayDimIntensity = (short)DisplayDimIntensity.Value;
                 }
                 else
                 {

@@ -12,7 +12,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerCLI
     /// The K-Cube position aligner: it reads the beam's position on the detector and, in closed loop,
     /// steers the beam to the demanded position.
     /// </summary>
-    public unsafe class KCubePositionAligner : GenericDeviceCLI, IPositionAligner
+    public unsafe class KCubePositionAligner : GenericDeviceCLI, IPositionAligner, ILockableDeviceCLI
     {
         public const int DevicePrefixKPA101 = 69;
 
@@ -332,6 +332,34 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerCLI
         public void UpdateActors(DeviceSettings deviceSettings)
         {
             UpdateActors(deviceSettings, null);
+        }
+
+        #endregion
+
+        #region Front panel lock
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool CanDeviceLockFrontPanel()
+        {
+            return true;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetFrontPanelLocked()
+        {
+            VerifyDevice(1);
+            return NativePositionAligner.Parameter(Handle, "FrontPanelLocked", false);
+        }
+
+        public void RequestFrontPanelLocked()
+        {
+            VerifyDevice(1);
+        }
+
+        public void SetFrontPanelLock([MarshalAs(UnmanagedType.U1)] bool locked)
+        {
+            VerifyDevice(1);
+            NativePositionAligner.SetParameter(Handle, "FrontPanelLocked", locked);
         }
 
         #endregion

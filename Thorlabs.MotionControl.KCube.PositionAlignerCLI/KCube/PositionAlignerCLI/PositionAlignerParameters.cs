@@ -18,6 +18,16 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerCLI
             X = x;
             Y = y;
         }
+
+        public static bool operator ==(XYPosition a, XYPosition b)
+        {
+            return a.X == b.X && a.Y == b.Y;
+        }
+
+        public static bool operator !=(XYPosition a, XYPosition b)
+        {
+            return !(a == b);
+        }
     }
 
     public enum DirectionSense
@@ -33,6 +43,8 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerCLI
     {
         [StringValue("SMA only")] SMAOnly = 1,
         [StringValue("Hub and SMA")] HubAndSMA = 2,
+        /// <summary>The route taken when the settings hold none of the above: SMA only, as devices start.</summary>
+        [StringValue("SMA only")] CentreUm = SMAOnly,
     }
 
     /// <summary>
@@ -118,6 +130,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerCLI
         {
             [StringValue("Monitor")] PositionMonitoring = 1,
             [StringValue("Monitor")] MonitorOpenLoop = PositionMonitoring,
+            [StringValue("Monitor")] Detached = PositionMonitoring,
             [StringValue("Open Loop")] OpenLoop = 2,
             [StringValue("Closed Loop")] ClosedLoop = 3,
         }
@@ -192,6 +205,8 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerCLI
     /// </summary>
     public interface IPositionAligner : IGenericDeviceCLI
     {
+        event EventHandler<PositionAlignerStatusEventArgs> StatusUpdate;
+
         PositionAlignerStatus Status { get; }
 
         ThorlabsPositionAlignerSettings PositionAlignerDeviceSettings { get; }

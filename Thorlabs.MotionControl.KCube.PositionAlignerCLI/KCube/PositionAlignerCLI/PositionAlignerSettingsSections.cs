@@ -17,7 +17,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerCLI
             Undefined = 0,
             PDQ80A = 1,
             PDQ30C = 2,
-            PDP90A = 3,
+            LD_006 = 3,
             Unknown = 255,
         }
 
