@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.KCube.PositionAlignerCLI;
+using Thorlabs.MotionControl.KCube.PositionAlignerUI.Model;
 using Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels;
 
 namespace Thorlabs.MotionControl.KCube.PositionAlignerUI
@@ -10,6 +12,23 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI
     /// </summary>
     public class KCubePositionAlignerUI
     {
+        /// <summary>
+        /// The view model is initialized before the view is built. By default, startup uses file settings.
+        /// </summary>
+        public static DeviceUserControl CreateSmallView(KCubePositionAligner positionAligner, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
+        {
+            var viewModel = new DisplayViewModel(new KCubePositionAlignerModel(positionAligner), DisplayTypeEnum.Small);
+            viewModel.Initialize(startupSettingsMode);
+            return new UIFactory().CreateSmallView(viewModel);
+        }
+
+        public static DeviceUserControl CreateLargeView(KCubePositionAligner positionAligner, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
+        {
+            var viewModel = new DisplayViewModel(new KCubePositionAlignerModel(positionAligner), DisplayTypeEnum.Full);
+            viewModel.Initialize(startupSettingsMode);
+            return new UIFactory().CreateLargeView(viewModel);
+        }
+
         public static List<int> RegisterDevice()
         {
             var idCodeList = KCubePositionAligner.RegisterDevice();
