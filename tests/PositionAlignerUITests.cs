@@ -29,7 +29,6 @@ namespace MotionControl.Tests
             string file = Path.Combine(Path.GetTempPath(), "PositionAlignerUITests.devices");
             File.WriteAllLines(file, new[] { Serial });
             Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
-            ShippedSettings.Use();
             DeviceManagerCLI.BuildDeviceList();
             KCubePositionAligner.RegisterDevice();
             var aligner = (KCubePositionAligner)DeviceFactory.CreateDevice(Serial);
