@@ -13,7 +13,9 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.Models
             Ignore = 0,
             Custom = 1,
             Default = 2,
-            All = Custom | Default
+            All = Custom | Default,
+            // Entries of either kind; the hardware version filter decides what is compatible.
+            CompatibleOnly = All
         }
 
         public static string SettingsIDFromDeviceID(uint deviceID, string actuatorName)

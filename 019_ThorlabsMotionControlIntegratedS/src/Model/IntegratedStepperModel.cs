@@ -42,7 +42,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.Model
         /// </summary>
         public override void FetchDeviceInfo()
         {
-            DeviceInfo = GetDeviceInfo(DeviceInfoType.Single) as SingleDeviceInfo;
+            DeviceInfo = GetDeviceInfo(DeviceInfoType.SingleDeviceInfo) as SingleDeviceInfo;
             VerifyDeviceInfoSerialNo(DeviceInfo);
         }
 

@@ -129,7 +129,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
 
             MotorConfiguration currentDeviceSettings = _integratedStepperModel.LoadMotorConfiguration(SerialNumber, startupSettingsMode);
 
-            string firmwareVersion = _integratedStepperModel.IntegratedStepperMotor.FirmwareVersion;
+            string firmwareVersion = _integratedStepperModel.IntegratedStepperMotor.FirmwareVersion.ToString();
 
             // Cached here because actuator selection passes the hardware version to
             // SettingsFactory.
