@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.KCube.BrushlessMotorCLI;
 using Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels;
@@ -12,6 +13,28 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI
     /// </summary>
     public class KCubeBrushlessMotorUI
     {
+        /// <summary>
+        /// The view model is initialized before the view is built. By default, startup uses file
+        /// settings.
+        /// </summary>
+        public static DeviceUserControl CreateSmallView(KCubeBrushlessMotor kCubeBrushlessMotor, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
+        {
+            return CreateView(DisplayTypeEnum.Small, kCubeBrushlessMotor, startupSettingsMode);
+        }
+
+        public static DeviceUserControl CreateLargeView(KCubeBrushlessMotor kCubeBrushlessMotor, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
+        {
+            return CreateView(DisplayTypeEnum.Full, kCubeBrushlessMotor, startupSettingsMode);
+        }
+
+        private static DeviceUserControl CreateView(DisplayTypeEnum displayType, KCubeBrushlessMotor kCubeBrushlessMotor, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var factory = new UIFactory();
+            var viewModel = (DisplayViewModel)factory.CreateViewModel(displayType, new GenericDeviceHolder(kCubeBrushlessMotor)[1]);
+            viewModel.Initialize(startupSettingsMode);
+            return factory.CreateView(displayType, viewModel);
+        }
+
         public static List<Int32> RegisterDevice()
         {
             var idCodeList = KCubeBrushlessMotor.RegisterDevice();

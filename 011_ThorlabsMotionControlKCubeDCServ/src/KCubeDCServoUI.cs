@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.KCube.DCServoCLI;
 using Thorlabs.MotionControl.KCube.DCServoUI.ViewModels;
@@ -12,6 +13,28 @@ namespace Thorlabs.MotionControl.KCube.DCServoUI
     /// </summary>
     public class KCubeDCServoUI
     {
+        /// <summary>
+        /// The view model is initialized before the view is built. By default, startup uses file
+        /// settings.
+        /// </summary>
+        public static DeviceUserControl CreateSmallView(KCubeDCServo kCubeDCServo, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
+        {
+            return CreateView(DisplayTypeEnum.Small, kCubeDCServo, startupSettingsMode);
+        }
+
+        public static DeviceUserControl CreateLargeView(KCubeDCServo kCubeDCServo, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
+        {
+            return CreateView(DisplayTypeEnum.Full, kCubeDCServo, startupSettingsMode);
+        }
+
+        private static DeviceUserControl CreateView(DisplayTypeEnum displayType, KCubeDCServo kCubeDCServo, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var factory = new UIFactory();
+            var viewModel = (DisplayViewModel)factory.CreateViewModel(displayType, new GenericDeviceHolder(kCubeDCServo)[1]);
+            viewModel.Initialize(startupSettingsMode);
+            return factory.CreateView(displayType, viewModel);
+        }
+
         public static List<Int32> RegisterDevice()
         {
             var idCodeList = KCubeDCServo.RegisterDevice();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.KCube.StepperMotorCLI;
 using Thorlabs.MotionControl.KCube.StepperMotorUI.ViewModels;
@@ -12,6 +13,28 @@ namespace Thorlabs.MotionControl.KCube.StepperMotorUI
     /// </summary>
     public class KCubeStepperUI
     {
+        /// <summary>
+        /// The view model is initialized before the view is built. By default, startup uses file
+        /// settings.
+        /// </summary>
+        public static DeviceUserControl CreateSmallView(KCubeStepper kCubeStepper, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
+        {
+            return CreateView(DisplayTypeEnum.Small, kCubeStepper, startupSettingsMode);
+        }
+
+        public static DeviceUserControl CreateLargeView(KCubeStepper kCubeStepper, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
+        {
+            return CreateView(DisplayTypeEnum.Full, kCubeStepper, startupSettingsMode);
+        }
+
+        private static DeviceUserControl CreateView(DisplayTypeEnum displayType, KCubeStepper kCubeStepper, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var factory = new UIFactory();
+            var viewModel = (DisplayViewModel)factory.CreateViewModel(displayType, new GenericDeviceHolder(kCubeStepper)[1]);
+            viewModel.Initialize(startupSettingsMode);
+            return factory.CreateView(displayType, viewModel);
+        }
+
         public static List<Int32> RegisterDevice()
         {
             var idCodeList = KCubeStepper.RegisterDevice();

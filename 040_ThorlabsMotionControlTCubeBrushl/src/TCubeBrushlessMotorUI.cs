@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.TCube.BrushlessMotorCLI;
 using Thorlabs.MotionControl.TCube.BrushlessMotorUI.ViewModels;
@@ -12,6 +13,28 @@ namespace Thorlabs.MotionControl.TCube.BrushlessMotorUI
     /// </summary>
     public class TCubeBrushlessMotorUI
     {
+        /// <summary>
+        /// The view model is initialized before the view is built. By default, startup uses file
+        /// settings.
+        /// </summary>
+        public static DeviceUserControl CreateSmallView(TCubeBrushlessMotor tCubeBrushlessMotor, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
+        {
+            return CreateView(DisplayTypeEnum.Small, tCubeBrushlessMotor, startupSettingsMode);
+        }
+
+        public static DeviceUserControl CreateLargeView(TCubeBrushlessMotor tCubeBrushlessMotor, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
+        {
+            return CreateView(DisplayTypeEnum.Full, tCubeBrushlessMotor, startupSettingsMode);
+        }
+
+        private static DeviceUserControl CreateView(DisplayTypeEnum displayType, TCubeBrushlessMotor tCubeBrushlessMotor, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            var factory = new UIFactory();
+            var viewModel = (DisplayViewModel)factory.CreateViewModel(displayType, new GenericDeviceHolder(tCubeBrushlessMotor)[1]);
+            viewModel.Initialize(startupSettingsMode);
+            return factory.CreateView(displayType, viewModel);
+        }
+
         public static List<Int32> RegisterDevice()
         {
             var idCodeList = TCubeBrushlessMotor.RegisterDevice();

@@ -8,6 +8,8 @@ using Thorlabs.MotionControl.DeviceManagerUI;
 #endregion
 namespace Thorlabs.MotionControl.Controls.ViewModel
 {
+    using IntegratedStepperMotorsUI = Thorlabs.MotionControl.IntegratedStepperMotorsUI.IntegratedStepperMotorsUI;
+
     /// <summary>
     /// Panel for integrated stepper motors. Unlike the other panels, the caller supplies the
     /// accepted type IDs and the display name, so one class serves several models.
