@@ -20,12 +20,16 @@ namespace MotionControl.Tests
     [Collection("NativeDevices")]
     public class IntegratedStepperUITests
     {
+        static IntegratedStepperUITests()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DeviceManagerCLITests).TypeHandle);
+        }
+
         private static void ListDevices(params string[] serials)
         {
             string file = Path.Combine(Path.GetTempPath(), "IntegratedStepperUITests.devices");
             File.WriteAllLines(file, Array.ConvertAll(serials, serial => serial + " 1 motor"));
             Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
-            ShippedSettings.Use();
             DeviceManagerCLI.BuildDeviceList();
         }
 
