@@ -339,7 +339,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
         /// </summary>
         public void RequestStatus()
         {
-            if (!IsCoreStateMachineValid)
+            if (!IsCoreStateMachineValid || !IsConnected)
             {
                 return;
             }
@@ -445,6 +445,11 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
         }
 
         #endregion
+
+        public override void DisconnectTidyUp()
+        {
+            StopPolling();
+        }
 
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
