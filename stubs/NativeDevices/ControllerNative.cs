@@ -13,10 +13,30 @@ public static class NativeController
     public const string JogStepForward = "JogStepForward";
     public const string JogStepReverse = "JogStepReverse";
 
-    private sealed class Controller
+    private sealed class Controller : NativeModule.IKeepsState
     {
         public NativeDevice Device;
         public readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+        private Dictionary<string, object> _stored;
+
+        public void StoreState()
+        {
+            lock (this)
+            {
+                _stored = new Dictionary<string, object>(Values);
+            }
+        }
+
+        public void RestoreState()
+        {
+            lock (this)
+            {
+                foreach (KeyValuePair<string, object> value in _stored ?? new Dictionary<string, object>())
+                {
+                    Values[value.Key] = value.Value;
+                }
+            }
+        }
     }
 
     private static readonly Dictionary<string, Controller> _controllers = new Dictionary<string, Controller>();

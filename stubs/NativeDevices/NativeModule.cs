@@ -134,6 +134,26 @@ public static unsafe partial class NativeModule
         Marshal.FreeHGlobal((IntPtr)block);
     }
 
+    /// <summary>A native object that can keep a copy of its values and put them back.</summary>
+    internal interface IKeepsState
+    {
+        void StoreState();
+
+        void RestoreState();
+    }
+
+    /// <summary>Keeps a copy of the values of the controller behind the handle.</summary>
+    public static void StoreState(long handle)
+    {
+        ((IKeepsState)Target(handle)).StoreState();
+    }
+
+    /// <summary>Puts back the values StoreState kept, if any.</summary>
+    public static void RestoreState(long handle)
+    {
+        ((IKeepsState)Target(handle)).RestoreState();
+    }
+
     public static IntPtr CreateCoreDevice(string serialNo)
     {
         return Alloc(Device(serialNo));

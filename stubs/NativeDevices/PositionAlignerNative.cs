@@ -11,12 +11,44 @@ public static class NativePositionAligner
     public const double SumVolts = 5.0;
 
     /// <summary>What a detector keeps; modes are 1 monitoring, 2 open loop, 3 closed loop.</summary>
-    public sealed class Detector
+    public sealed class Detector : NativeModule.IKeepsState
     {
         public short Mode = 2;
         public double DemandX, DemandY;
         public double DiffX, DiffY;
         public readonly Dictionary<string, object> Parameters = new Dictionary<string, object>();
+        private Detector _stored;
+
+        public void StoreState()
+        {
+            lock (this)
+            {
+                _stored = new Detector { Mode = Mode, DemandX = DemandX, DemandY = DemandY, DiffX = DiffX, DiffY = DiffY };
+                foreach (KeyValuePair<string, object> parameter in Parameters)
+                {
+                    _stored.Parameters.Add(parameter.Key, parameter.Value);
+                }
+            }
+        }
+
+        public void RestoreState()
+        {
+            lock (this)
+            {
+                if (_stored != null)
+                {
+                    Mode = _stored.Mode;
+                    DemandX = _stored.DemandX;
+                    DemandY = _stored.DemandY;
+                    DiffX = _stored.DiffX;
+                    DiffY = _stored.DiffY;
+                    foreach (KeyValuePair<string, object> parameter in _stored.Parameters)
+                    {
+                        Parameters[parameter.Key] = parameter.Value;
+                    }
+                }
+            }
+        }
     }
 
     private static readonly Dictionary<string, Detector> _detectors = new Dictionary<string, Detector>();

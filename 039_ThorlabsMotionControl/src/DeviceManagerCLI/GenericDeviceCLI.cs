@@ -14,6 +14,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         private Timer _pollingTimer;
         private int _pollingDuration;
         protected bool _listenToStatus = true;
+        private bool _commsListener;
         private LoggingCatagoryCLI _loggingMask;
         private LoggingCatagoryCLI _outputDebugStringMask;
         private DevParameters _devParams = new DevParameters();
@@ -62,6 +63,14 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
 
         public void UpdateActors(DeviceSettings deviceSettings, DeviceSettingsSectionIDs? settingsID)
         {
+            foreach (string name in _functionActorCollection.GetFunctionNames())
+            {
+                FunctionActor actor = _functionActorCollection.GetFunctionActor(name);
+                if (actor != null && actor.UsesSettingsID(settingsID))
+                {
+                    actor.UpdateSettings(deviceSettings, settingsID);
+                }
+            }
         }
 
         public void RequestStatusBits()
@@ -145,16 +154,24 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
 
         public void EnableCommsListener([MarshalAs(UnmanagedType.U1)] bool enable)
         {
+            _commsListener = enable;
         }
 
         public void TestClientWrite(byte[] buffer)
         {
             VerifyDevice(1);
+            if (_commsListener)
+            {
+                raise_CommsListener(this, new CommsListenerEventArgs(0, BitConverter.ToString(buffer)));
+            }
         }
 
+        /// <summary>
+        /// What the device holds before a sequence can be put back after it.
+        /// </summary>
         public PostSequenceRestoreTypes CanRestorePreSequenceState()
         {
-            return PostSequenceRestoreTypes.None;
+            return PostSequenceRestoreTypes.All;
         }
 
         public PostSequenceRestoreTypes DefaultRestorePreSequenceState()
@@ -164,10 +181,15 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
 
         public void StorePreSequenceState()
         {
+            VerifyDevice(1);
+            NativeModule.StoreState(*(long*)_pController);
         }
 
         public void RestorePreSequenceState([MarshalAs(UnmanagedType.U1)] bool full)
         {
+            VerifyDevice(1);
+            NativeModule.RestoreState(*(long*)_pController);
+            RequestStatus();
         }
 
         public FunctionActorCollection GetFunctionCollection()
