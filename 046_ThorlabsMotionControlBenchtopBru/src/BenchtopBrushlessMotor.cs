@@ -89,12 +89,18 @@ public partial class BenchtopBrushlessMotor : ThorlabsGenericCoreDeviceCLI, IGen
 
 	private void ReleaseNativeResources()
 	{
+		foreach (BrushlessMotorChannel channel in _brushlessMotorChannel.Values)
+		{
+			channel.Dispose();
+		}
+		_brushlessMotorChannel.Clear();
 	}
 
 	public static List<int> SupportedDevices()
 	{
 		List<int> list = new List<int>();
 		list.Add(DevicePrefix);
+		list.Add(DevicePrefix103);
 		return list;
 	}
 
