@@ -6,7 +6,9 @@ using Thorlabs.MotionControl.Benchtop.BrushlessMotorCLI;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.Kinesis.TestClient.ViewModels;
 using Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.FreeFormMessages;
+using Thorlabs.MotionControl.KCube.StrainGaugeCLI;
 using Thorlabs.MotionControl.PolarizerCLI;
+using Thorlabs.MotionControl.TCube.PiezoCLI;
 using Thorlabs.MotionControl.TCube.TECCLI;
 using Xunit;
 
@@ -117,6 +119,38 @@ namespace MotionControl.Tests
                 Assert.NotNull(controller);
                 controller.Connect("103000201");
                 Assert.True(controller.GetChannel(1).IsConnected);
+            }
+        }
+
+        [Fact]
+        public void TEC_ActualTemperatureAndCurrent_ComeFromTheDevice()
+        {
+            using (TCubeTEC tec = ConnectTEC("87000203"))
+            {
+                tec.SetTemperature(25m);
+                Assert.Equal(20m, tec.Status.ActualValue);
+
+                tec.EnableDevice();
+
+                Assert.Equal(25m, tec.Status.ActualValue);
+                Assert.Equal(50, tec.Status.ActualCurrent);
+            }
+        }
+
+        [Fact]
+        public void StrainGauge_ReadsTheStageThePiezoDrives()
+        {
+            ListDevices("81000201", "59000201");
+            using (TCubePiezo piezo = TCubePiezo.CreateTCubePiezo("81000201"))
+            using (KCubeStrainGauge gauge = KCubeStrainGauge.CreateKCubeStrainGauge("59000201"))
+            {
+                piezo.Connect("81000201");
+                gauge.Connect("59000201");
+                gauge.SetDisplayMode(Thorlabs.MotionControl.GenericPiezoCLI.Settings.DisplayModeSettings.TSGDisplayModes.Position);
+
+                piezo.SetOutputVoltage(piezo.GetMaxOutputVoltage());
+
+                Assert.Equal(gauge.GetMaxTravel(), gauge.GetReading());
             }
         }
     }

@@ -314,7 +314,7 @@ namespace MotionControl.Tests
 
                 Assert.Equal(NanoTrakStatusBase.OperatingModes.HorizontalTracking, kCube.Status.OperatingMode);
                 Assert.Equal(KTIARangeParameters.KTIARange.Range3, (KTIARangeParameters.KTIARange)kCube.Status.Reading.SelectedRange);
-                Assert.Equal(0.0, kCube.Status.Reading.AbsoluteReading);
+                Assert.Equal(100e-9, kCube.Status.Reading.AbsoluteReading, 12);
                 Assert.Throws<DeviceParameterRangeException>(() => kCube.SetTIARange((KTIARangeParameters.KTIARange)16));
             }
         }
@@ -355,7 +355,7 @@ namespace MotionControl.Tests
                 Assert.True(status.PositionMonitoring);
                 Assert.Equal(new QuadPosition(1.0, 2.0), status.PositionDifference);
                 Assert.Equal(new QuadPosition(-3.0, 4.0), status.DemandedPosition);
-                Assert.Equal(5.0, status.Sum);
+                Assert.Equal(4.875, status.Sum);
             }
         }
     }

@@ -3,7 +3,9 @@
 // readout encoder (not in this repo). A controller keeps what is set, by name and channel, and
 // reports it back: an output (current, power, temperature, state, position) reads the value set,
 // enable and disable flip a channel's state, a move reaches its target, a jog moves the position
-// by the channel's jog step and a zero sets it to 0.
+// by the channel's jog step. A solenoid counts each switch to active (state 1); a TEC enabled holds its
+// set temperature (hundredths of a degree) drawing 1 mA per 0.1 degree away from the ambient 20 degrees,
+// and disabled sits at the ambient with no current.
 using System;
 using System.Collections.Generic;
 
@@ -12,6 +14,7 @@ public static class NativeController
     public const string Position = "Position";
     public const string JogStepForward = "JogStepForward";
     public const string JogStepReverse = "JogStepReverse";
+    private const short Ambient = 2000;
 
     private sealed class Controller : NativeModule.IKeepsState
     {
@@ -71,7 +74,13 @@ public static class NativeController
         Controller controller = Of(handle);
         lock (controller)
         {
+            object old;
+            controller.Values.TryGetValue(name + channel, out old);
             controller.Values[name + channel] = value;
+            if (name == "OperatingState" && value.Equals(1) && !value.Equals(old))
+            {
+                controller.Values["ToggleCount" + channel] = Get(handle, "ToggleCount", channel, 0u) + 1u;
+            }
         }
     }
 
@@ -81,7 +90,23 @@ public static class NativeController
         lock (controller)
         {
             object value;
-            return controller.Values.TryGetValue(name + channel, out value) ? (T)value : defaultValue;
+            return controller.Values.TryGetValue(name + channel, out value) || (value = Reading(controller, name, channel)) != null ? (T)value : defaultValue;
+        }
+    }
+
+    /// <summary>The TEC readings, from the set temperature and the enabled state.</summary>
+    private static object Reading(Controller controller, string name, short channel)
+    {
+        object enabled, set;
+        short temperature = controller.Values.TryGetValue("Enabled" + channel, out enabled) && (bool)enabled && controller.Values.TryGetValue("Temperature" + channel, out set) ? (short)set : Ambient;
+        switch (name)
+        {
+            case "TemperatureActual":
+                return temperature;
+            case "Current":
+                return (short)((temperature - Ambient) / 10);
+            default:
+                return null;
         }
     }
 
@@ -104,10 +129,5 @@ public static class NativeController
     {
         int position = Get(handle, Position, channel, 0);
         MoveTo(handle, channel, forward ? position + Get(handle, JogStepForward, channel, 0) : position - Get(handle, JogStepReverse, channel, 0));
-    }
-
-    public static void Zero(long handle, short channel)
-    {
-        MoveTo(handle, channel, 0);
     }
 }

@@ -280,21 +280,6 @@ namespace Thorlabs.MotionControl.GenericMotor
             }
         }
 
-        public static void MoveRelative(long id, int distance)
-        {
-            MoveTo(id, GetPosition(id) + distance);
-        }
-
-        /// <summary>
-        /// Steps by the jog step size kept in the jog block (direction 1 forward, 2 reverse).
-        /// </summary>
-        public static void MoveJog(long id, short direction)
-        {
-            MOT_JogParameters jog = new MOT_JogParameters();
-            GetBlock(id, JogBlock, ref jog);
-            MoveRelative(id, direction == 2 ? -jog.stepSize : jog.stepSize);
-        }
-
         /// <summary>
         /// Starts moving in the direction given (1 forward, 2 reverse) until stopped.
         /// </summary>

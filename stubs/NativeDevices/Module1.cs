@@ -3,6 +3,18 @@
 // A log entry's category is its logging mask bit.
 public static unsafe partial class Module1
 {
+    // The device families, by the type prefixes the CLI libraries register.
+    private static readonly int[] PiezoTypes = { 29, 41, 44, 51, 59, 71, 81, 84, 92, 95, 113 };
+    private static readonly int[] DCMotorTypes = { 27, 28, 43, 67, 73, 79, 83, 101, 103, 105 };
+    private static readonly int[] StepperMotorTypes = { 26, 40, 45, 49, 50, 55, 70, 80 };
+    private static readonly int[] LaserTypes = { 56, 64, 86, 98 };
+    private static readonly int[] OtherTypes = { 22, 24, 37, 38, 39, 52, 57, 65, 68, 69, 74, 77, 82, 85, 87, 89, 97, 111, 112 };
+
+    private static bool IsOf(long handle, int[] types)
+    {
+        return System.Array.IndexOf(types, NativeModule.Device(handle).TypeId) >= 0;
+    }
+
     public static void dow()
     {
         NativeModule.BuildDeviceList();
@@ -49,14 +61,17 @@ public static unsafe partial class Module1
         return (char*)NativeModule.Device(handle).NameText;
     }
 
+    /// <summary>The wake-up time in ms: a rack's bays report in turn, 100 ms apart; a single device is awake at once.</summary>
     public static short dnq(long handle)
     {
-        return 0;
+        NativeDevice device = NativeModule.Device(handle);
+        return (short)(device.Channels > 1 ? 100 * device.Channels : 0);
     }
 
+    /// <summary>The product id is the device type.</summary>
     public static ulong dnp(long handle)
     {
-        return 0;
+        return (ulong)NativeModule.Device(handle).TypeId;
     }
 
     public static ulong dno(long handle)
@@ -76,27 +91,28 @@ public static unsafe partial class Module1
 
     public static bool dnl(long handle)
     {
-        return false;
+        return IsOf(handle, PiezoTypes);
     }
 
     public static bool dnk(long handle)
     {
-        return false;
+        return IsOf(handle, DCMotorTypes);
     }
 
     public static bool dnj(long handle)
     {
-        return false;
+        return IsOf(handle, StepperMotorTypes);
     }
 
     public static bool dni(long handle)
     {
-        return false;
+        return IsOf(handle, LaserTypes);
     }
 
+    /// <summary>A custom type is one that none of the lists above names.</summary>
     public static bool dnh(long handle)
     {
-        return false;
+        return dnn(handle) && !dnl(handle) && !dnk(handle) && !dnj(handle) && !dni(handle) && !IsOf(handle, OtherTypes);
     }
 
     public static bool dng(long handle)

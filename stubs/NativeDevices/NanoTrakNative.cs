@@ -233,12 +233,12 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
             public object CircleParams;
             public object CircleDiameterLUT;
             public object PhaseCompensation;
-            public object TIARangeParams;
             public object LowPassFilters;
             public short RangeMode = 1;
             public short OddOrEven = 1;
             public short Range = (short)NT_TIARange.NT_TIARange5_300nA;
-            public double Reading;
+            /// <summary>The signal: the stand-in beam is brightest (100 nA) at the middle of the travel (5, 5) and fades as the circle moves off it.</summary>
+            public double Reading => 100e-9 / (1 + (PositionH - 5.0) * (PositionH - 5.0) + (PositionV - 5.0) * (PositionV - 5.0));
             public short Gain;
             public ushort FeedbackSource = 1;
             public int LEDs;

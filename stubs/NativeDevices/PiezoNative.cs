@@ -207,6 +207,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
 
         private class Piezo
         {
+            public short Channel;
             public short Output;
             public short Position;
             public uint Status = ActuatorFitted | Enabled;
@@ -236,7 +237,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
                 string key = serialNo + "/" + channel;
                 if (!_piezos.TryGetValue(key, out piezo))
                 {
-                    piezo = new Piezo { MaxVoltage = maxVoltage, MaxTravel = maxTravel };
+                    piezo = new Piezo { Channel = channel, MaxVoltage = maxVoltage, MaxTravel = maxTravel };
                     if (maxTravel > 0)
                     {
                         piezo.Status |= FeedbackConnected;
@@ -278,6 +279,25 @@ namespace Thorlabs.MotionControl.GenericPiezo
                 piezo.Output = counts;
                 piezo.Position = Math.Max(counts, (short)0);
             }
+            MoveStage(piezo);
+        }
+
+        /// <summary>
+        /// A strain gauge (a piezo opened without an output) reads the stage that the piezo outputs on
+        /// its channel number drive.
+        /// </summary>
+        private static void MoveStage(Piezo drive)
+        {
+            lock (_piezos)
+            {
+                foreach (Piezo gauge in _piezos.Values)
+                {
+                    if (gauge.MaxVoltage == 0 && gauge.Channel == drive.Channel && drive.MaxVoltage != 0)
+                    {
+                        gauge.Position = drive.Position;
+                    }
+                }
+            }
         }
 
         public static short GetPosition(long id)
@@ -294,6 +314,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
                 piezo.Position = counts;
                 piezo.Output = counts;
             }
+            MoveStage(piezo);
         }
 
         public static short GetMaxOutputVoltage(long id)
@@ -320,6 +341,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
                 piezo.Output = 0;
                 piezo.Status = (piezo.Status & ~Zeroing) | Zeroed;
             }
+            MoveStage(piezo);
         }
 
         public static short GetPositionControlMode(long id)

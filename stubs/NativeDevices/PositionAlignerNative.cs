@@ -1,7 +1,8 @@
 // Stands in for the native libraries of the T-Cube quad detector and the K-Cube position aligner (not
 // in this repo): the operating mode, the demanded position and the parameters set, which are kept and
-// reported back, and the beam the detector sees. The stand-in beam has a sum of SumVolts; outside
-// monitoring it sits where the position is driven to, in monitoring it stays put.
+// reported back, and the beam the detector sees. The stand-in beam has a sum of SumVolts when it sits
+// at the centre, less the further off it sits (none at a +/-10 V corner), and none while the detector is
+// disabled; outside monitoring it sits where the position is driven to, in monitoring it stays put.
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +15,7 @@ public static class NativePositionAligner
     public sealed class Detector : NativeModule.IKeepsState
     {
         public short Mode = 2;
+        public bool Enabled = true;
         public double DemandX, DemandY;
         public double DiffX, DiffY;
         public readonly Dictionary<string, object> Parameters = new Dictionary<string, object>();
@@ -79,8 +81,23 @@ public static class NativePositionAligner
 
     public static uint StatusBits(long id)
     {
-        short mode = Get(id).Mode;
-        return Enabled | (mode == 1 ? Monitoring : mode == 3 ? ClosedLoop : OpenLoop);
+        Detector detector = Get(id);
+        short mode = detector.Mode;
+        return (detector.Enabled ? Enabled : 0) | (mode == 1 ? Monitoring : mode == 3 ? ClosedLoop : OpenLoop);
+    }
+
+    public static void Enable(long id, bool enable)
+    {
+        Get(id).Enabled = enable;
+    }
+
+    public static double Sum(long id)
+    {
+        Detector detector = Get(id);
+        lock (detector)
+        {
+            return detector.Enabled ? SumVolts * Math.Max(0, 1 - (detector.DiffX * detector.DiffX + detector.DiffY * detector.DiffY) / 200) : 0;
+        }
     }
 
     public static void SetMode(long id, short mode)

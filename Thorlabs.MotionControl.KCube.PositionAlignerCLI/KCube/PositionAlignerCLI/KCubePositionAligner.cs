@@ -243,7 +243,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerCLI
             {
                 VerifyDevice(1);
                 NativePositionAligner.Detector detector = NativePositionAligner.Get(Handle);
-                return new PositionAlignerStatus(GetStatusBits(), new XYPosition(detector.DiffX, detector.DiffY), new XYPosition(detector.DemandX, detector.DemandY), NativePositionAligner.SumVolts);
+                return new PositionAlignerStatus(GetStatusBits(), new XYPosition(detector.DiffX, detector.DiffY), new XYPosition(detector.DemandX, detector.DemandY), NativePositionAligner.Sum(Handle));
             }
         }
 
@@ -271,11 +271,15 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerCLI
         public override void EnableDevice()
         {
             VerifyDevice(1);
+            NativePositionAligner.Enable(Handle, true);
+            RequestStatus();
         }
 
         public override void DisableDevice()
         {
             VerifyDevice(1);
+            NativePositionAligner.Enable(Handle, false);
+            RequestStatus();
         }
 
         #endregion

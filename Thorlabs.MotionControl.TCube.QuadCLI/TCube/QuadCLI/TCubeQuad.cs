@@ -228,7 +228,7 @@ namespace Thorlabs.MotionControl.TCube.QuadCLI
             {
                 VerifyDevice(1);
                 NativePositionAligner.Detector detector = NativePositionAligner.Get(Handle);
-                return new QuadStatus(GetStatusBits(), new QuadPosition(detector.DiffX, detector.DiffY), new QuadPosition(detector.DemandX, detector.DemandY), NativePositionAligner.SumVolts);
+                return new QuadStatus(GetStatusBits(), new QuadPosition(detector.DiffX, detector.DiffY), new QuadPosition(detector.DemandX, detector.DemandY), NativePositionAligner.Sum(Handle));
             }
         }
 
@@ -256,11 +256,15 @@ namespace Thorlabs.MotionControl.TCube.QuadCLI
         public override void EnableDevice()
         {
             VerifyDevice(1);
+            NativePositionAligner.Enable(Handle, true);
+            RequestStatus();
         }
 
         public override void DisableDevice()
         {
             VerifyDevice(1);
+            NativePositionAligner.Enable(Handle, false);
+            RequestStatus();
         }
 
         #endregion

@@ -238,7 +238,7 @@ namespace Thorlabs.MotionControl.TCube.TECCLI
             get
             {
                 VerifyDevice(1);
-                decimal actual = NativeController.Get(Handle, "Temperature", Channel, (short)2000) / 100M;
+                decimal actual = NativeController.Get(Handle, "TemperatureActual", Channel, (short)2000) / 100M;
                 return new TECStatus(GetStatusBits(), GetSensorType(), GetDisplayMode(), GetTemperatureSet(), actual, NativeController.Get(Handle, "Current", Channel, (short)0));
             }
         }
