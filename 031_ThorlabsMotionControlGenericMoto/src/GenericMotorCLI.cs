@@ -289,13 +289,22 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
 
         public DevParameters GetDevParams()
         {
-            VerifyDevice(1);
-            return new DevParameters();
+            VerifyCoreStateMachine(1);
+            DevParameters devParams = new DevParameters();
+            for (int i = 0; i < devParams.DevParams.Length; i++)
+            {
+                NativeMotor.GetBlock(MotorHandle, MotorBlocks.DevParams + i, ref devParams.DevParams[i]);
+            }
+            return devParams;
         }
 
         public void SetDevParams(DevParameters devParams)
         {
-            VerifyDevice(1);
+            VerifyCoreStateMachine(1);
+            for (int i = 0; i < devParams.DevParams.Length; i++)
+            {
+                NativeMotor.SetBlock(MotorHandle, MotorBlocks.DevParams + i, devParams.DevParams[i]);
+            }
         }
 
         public void EnableDevice()
@@ -475,7 +484,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
     }
 
     /// <summary>
-    /// Ids of the parameter blocks a motor keeps beside velocity, jog, home and limit switch.
+    /// Ids of the parameter blocks a motor keeps beside velocity, jog, home and limit switch; the ten
+    /// device parameters and the potentiometer's threshold and velocity pairs each take a block.
     /// </summary>
     public static class MotorBlocks
     {
@@ -485,5 +495,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
         public const int MoveRelativeDistance = 13;
         public const int DigitalOutputs = 14;
         public const int FrontPanelLocked = 15;
+        public const int DevParams = 30;
+        public const int Potentiometer = 40;
     }
 }

@@ -20,7 +20,6 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsCLI
 
         public const int DevicePrefixCageRotator = 55;
 
-        private PotentiometerParameters_DeviceUnit _potentiometerParameters = new PotentiometerParameters_DeviceUnit();
 
         protected IntegratedStepperMotor(string serialNo)
         {
@@ -96,7 +95,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsCLI
         public PotentiometerParameters_DeviceUnit GetPotentiometerParams_DeviceUnit()
         {
             VerifyCoreStateMachine(1);
-            return new PotentiometerParameters_DeviceUnit(_potentiometerParameters);
+            return GetPotentiometerBlocks();
         }
 
         /// <summary>
@@ -105,7 +104,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsCLI
         protected void ResetStageParameters()
         {
             VerifyCoreStateMachine(2);
-            _potentiometerParameters = new PotentiometerParameters_DeviceUnit();
+            SetPotentiometerBlocks(new PotentiometerParameters_DeviceUnit());
         }
     }
 

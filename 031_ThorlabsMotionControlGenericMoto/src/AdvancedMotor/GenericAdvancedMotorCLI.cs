@@ -55,6 +55,29 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             NativeMotor.SetBlock(MotorHandle, blockId, value);
         }
 
+        /// <summary>
+        /// The potentiometer's preset thresholds and velocities as the device holds them.
+        /// </summary>
+        protected PotentiometerParameters_DeviceUnit GetPotentiometerBlocks()
+        {
+            PotentiometerParameters_DeviceUnit parameters = new PotentiometerParameters_DeviceUnit();
+            for (uint i = 0; i < 4; i++)
+            {
+                parameters[i].Threshold = GetBlock<int>(MotorBlocks.Potentiometer + 2 * (int)i);
+                parameters[i].Velocity = GetBlock<int>(MotorBlocks.Potentiometer + 2 * (int)i + 1);
+            }
+            return parameters;
+        }
+
+        protected void SetPotentiometerBlocks(PotentiometerParameters_DeviceUnit parameters)
+        {
+            for (uint i = 0; i < 4; i++)
+            {
+                SetBlock(MotorBlocks.Potentiometer + 2 * (int)i, parameters[i].Threshold);
+                SetBlock(MotorBlocks.Potentiometer + 2 * (int)i + 1, parameters[i].Velocity);
+            }
+        }
+
         #region Calibration
 
         public void SetCalibrationFile(string filename, [MarshalAs(UnmanagedType.U1)] bool enabled)
@@ -326,6 +349,12 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                 if (settings.Misc != null)
                 {
                     SetBacklash(settings.Misc.BacklashDistUnit);
+                }
+                Thorlabs.MotionControl.GenericMotorCLI.Settings.PotentiometerSettings pot = (settings as Thorlabs.MotionControl.GenericMotorCLI.Settings.IPotentiometerDeviceSettings)?.Potentiometer ?? (settings as DCMotorSettings)?.Potentiometer;
+                for (int i = 0; pot != null && i < 4; i++)
+                {
+                    SetBlock(MotorBlocks.Potentiometer + 2 * i, pot.Positions[i]);
+                    SetBlock(MotorBlocks.Potentiometer + 2 * i + 1, c.RealToDeviceUnit(pot.VelocityUnit[i], DeviceUnitConverter.UnitType.Velocity));
                 }
             }
             if (persist)

@@ -16,7 +16,6 @@ namespace Thorlabs.MotionControl.TCube.DCServoCLI
     {
         private const int DevicePrefix = 83;
 
-        private PotentiometerParameters_DeviceUnit _potentiometerParameters = new PotentiometerParameters_DeviceUnit();
 
         protected TCubeDCServo(string serialNo)
         {
@@ -105,7 +104,7 @@ namespace Thorlabs.MotionControl.TCube.DCServoCLI
         public PotentiometerParameters_DeviceUnit GetPotentiometerParams_DeviceUnit()
         {
             VerifyCoreStateMachine(1);
-            return new PotentiometerParameters_DeviceUnit(_potentiometerParameters);
+            return GetPotentiometerBlocks();
         }
 
         private void BuildFunctionActorCollection()
