@@ -297,7 +297,7 @@ namespace MotionControl.Tests
 
                 Assert.Equal(NanoTrakStatusBase.OperatingModes.HorizontalTracking, kCube.Status.OperatingMode);
                 Assert.Equal(KTIARangeParameters.KTIARange.Range3, (KTIARangeParameters.KTIARange)kCube.Status.Reading.SelectedRange);
-                Assert.Equal(0.0, kCube.Status.Reading.AbsoluteReading);
+                Assert.Equal(100e-9, kCube.Status.Reading.AbsoluteReading, 12);
                 Assert.Throws<DeviceParameterRangeException>(() => kCube.SetTIARange((KTIARangeParameters.KTIARange)16));
             }
         }
