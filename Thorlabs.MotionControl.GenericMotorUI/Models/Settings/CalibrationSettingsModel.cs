@@ -1,5 +1,3 @@
-using System.IO;
-
 namespace Thorlabs.MotionControl.GenericMotorUI.Models.Settings
 {
     /// <summary>
@@ -8,14 +6,5 @@ namespace Thorlabs.MotionControl.GenericMotorUI.Models.Settings
     public static class CalibrationSettingsModel
     {
         public static string DefaultFilePath { get; set; }
-
-        public static string FullPath(string path)
-        {
-            if (string.IsNullOrEmpty(path) || Path.IsPathRooted(path) || string.IsNullOrEmpty(DefaultFilePath))
-            {
-                return path;
-            }
-            return Path.Combine(DefaultFilePath, path);
-        }
     }
 }

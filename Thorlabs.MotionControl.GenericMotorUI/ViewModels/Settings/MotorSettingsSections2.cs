@@ -92,8 +92,6 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings
 
         public bool ShowZeroOffset { get; }
 
-        public bool ShowVelocity => !_ignoresHomeVelocity;
-
         public HomeSettings.HomeDirection HomeDirection { get; set; }
 
         public HomeSettings.HomeLimSwitches HomeLimitSwitch { get; set; }
@@ -228,11 +226,6 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings
         }
 
         public DecimalUpDownViewModel MMToRealFactor { get; private set; }
-
-        /// <summary>
-        /// The units chosen before, for the units box to offer.
-        /// </summary>
-        public IEnumerable<string> KnownUnits => Models.Settings.UnitsManager.Instance().Units.Select(item => item.Name);
 
         public override void GetSettings(IMotorDeviceSettings deviceSettings, DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadType)
         {

@@ -320,7 +320,6 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings
 
         public bool Enabled { get { return _enabled; } set { Set(ref _enabled, value); } }
         public string Path { get { return _path; } set { Set(ref _path, value); } }
-        public string FullPath => CalibrationSettingsModel.FullPath(_path);
 
         public override void GetSettings(IMotorDeviceSettings deviceSettings, DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadType)
         {
@@ -692,7 +691,6 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings
     public class ResetStageToDefaultsViewModel : SettingsBaseViewModel<IMotorDeviceSettings>
     {
         private readonly IResetStageToDefaultsHandler _resetStageToDefaultsHandler;
-        private ICommand _resetCommand;
 
         public ResetStageToDefaultsViewModel(IEditableSource owner, IResetStageToDefaultsHandler resetStageToDefaultsHandler, int column = 1)
             : base(owner, column, false)
@@ -703,12 +701,6 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings
         public bool ResetStageToDefaultsActive => _resetStageToDefaultsHandler != null && _resetStageToDefaultsHandler.ResetStageToDefaultsActive;
 
         public override bool DisplaySetting => CurrentSettings && _resetStageToDefaultsHandler != null;
-
-        public ICommand ClickResetStageToDefaultsCommand => _resetCommand ?? (_resetCommand = new RelayCommand(() =>
-        {
-            _resetStageToDefaultsHandler?.ResetStageToDefaults();
-            RaisePropertyChanged(() => ResetStageToDefaultsActive);
-        }));
 
         public override void GetSettings(IMotorDeviceSettings deviceSettings, DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadType)
         {

@@ -11,7 +11,6 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorCLI
         public const uint MovingForwardBit = 0x10;
         public const uint MovingReverseBit = 0x20;
         public const uint EnabledBit = 0x80000000;
-        public const uint ErrorBit = 0x40000000;
 
         public enum MotorChannels
         {
@@ -41,7 +40,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorCLI
 
         public bool IsMoving => (Status & (MovingForwardBit | MovingReverseBit)) != 0;
 
-        public bool IsError => (Status & ErrorBit) != 0;
+        public bool IsError => (Status & 0x40000000) != 0;
 
         public override bool Equals(object obj)
         {

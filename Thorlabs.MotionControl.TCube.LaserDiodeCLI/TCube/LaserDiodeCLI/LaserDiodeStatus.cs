@@ -14,11 +14,6 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeCLI
         public const uint ConstPBit = 0x4;
         public const uint SafetyInterlockBit = 0x8;
         public const uint PolarityBit = 0x100;
-        public const uint CurrentLimitBit = 0x400;
-        public const uint OpenCircuitBit = 0x800;
-        public const uint TIAOverRangeBit = 0x2000;
-        public const uint TIAUnderRangeBit = 0x4000;
-        public const uint ErrorBit = 0x40000000;
 
         public enum PolarityModes
         {
@@ -89,15 +84,15 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeCLI
 
         public bool SafetyInterlockEnabled => (Status & SafetyInterlockBit) != 0;
 
-        public bool CurrentLimitReached => (Status & CurrentLimitBit) != 0;
+        public bool CurrentLimitReached => (Status & 0x400) != 0;
 
-        public bool LaserOpenCircuit => (Status & OpenCircuitBit) != 0;
+        public bool LaserOpenCircuit => (Status & 0x800) != 0;
 
-        public bool TIA_OverLimit => (Status & TIAOverRangeBit) != 0;
+        public bool TIA_OverLimit => (Status & 0x2000) != 0;
 
-        public bool TIA_UnderLimit => (Status & TIAUnderRangeBit) != 0;
+        public bool TIA_UnderLimit => (Status & 0x4000) != 0;
 
-        public bool IsError => (Status & ErrorBit) != 0;
+        public bool IsError => (Status & 0x40000000) != 0;
 
         public override bool Equals(object obj)
         {

@@ -8,7 +8,6 @@ namespace Thorlabs.MotionControl.TCube.TECCLI
     public class TECStatus
     {
         public const uint EnabledBit = 0x00000001;
-        public const uint ErrorBit = 0x40000000;
 
         public TECStatus()
         {
