@@ -15,6 +15,7 @@ namespace Thorlabs.MotionControl.Kinesis.Views.Sequencer
             Owner = parent;
             DataContext = viewModel;
             viewModel.DialogCloseFactory = new DialogCloseFactory(this);
+            viewModel.StartRunfactory = new Factories.EditSequenceFactory(this);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Thorlabs.MotionControl.Kinesis.Views.Sequencer.Factories
     /// Opens the sequence editing and run-options dialogs as modal windows owned by the window
     /// passed in.
     /// </summary>
-    public class EditSequenceFactory : IEditSequenceFactory
+    public class EditSequenceFactory : IEditSequenceFactory, IStartRunFactory
     {
         private readonly Window _window;
         public EditSequenceFactory(Window window)
