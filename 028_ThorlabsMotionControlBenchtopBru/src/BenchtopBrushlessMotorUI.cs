@@ -4,7 +4,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI
     using Thorlabs.MotionControl.Benchtop.BrushlessMotorCLI;
     using Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.Views;
     using Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels;
-    using Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+    using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
     using Thorlabs.MotionControl.DeviceManagerUI;
 
     /// <summary>

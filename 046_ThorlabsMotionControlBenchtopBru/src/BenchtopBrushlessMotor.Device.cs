@@ -38,7 +38,7 @@ public partial class BenchtopBrushlessMotor
 		{
 			if (IsBayValid(channel) && !_brushlessMotorChannel.ContainsKey(channel))
 			{
-				BrushlessMotorChannel brushlessMotorChannel = new BrushlessMotorChannel(channel, channel);
+				BrushlessMotorChannel brushlessMotorChannel = DeviceTypeNo == DevicePrefix103 ? new Brushless30XMotorChannel(channel, channel) : new BrushlessMotorChannel(channel, channel);
 				brushlessMotorChannel.Connect(serialNo);
 				_brushlessMotorChannel.Add(channel, brushlessMotorChannel);
 			}

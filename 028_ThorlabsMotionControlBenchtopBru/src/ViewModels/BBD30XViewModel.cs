@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using Thorlabs.MotionControl.Benchtop.BrushlessMotorCLI;
 using Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.Model;
-using Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.DeviceManagerCLI;

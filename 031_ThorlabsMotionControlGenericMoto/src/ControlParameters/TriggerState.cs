@@ -17,6 +17,16 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
         /// Code 2.
         /// </summary>
         [StringValue("Disabled")]
-        TrigState_Disabled = 0x0002
+        TrigState_Disabled = 0x0002,
+
+        /// <summary>
+        /// The position trigger is not used.
+        /// </summary>
+        NotUsed = 0x0003,
+
+        /// <summary>
+        /// The position trigger input is used.
+        /// </summary>
+        TriggerInput = 0x0004
     }
 }
