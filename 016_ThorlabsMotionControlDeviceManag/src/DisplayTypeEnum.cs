@@ -8,6 +8,8 @@ namespace Thorlabs.MotionControl.DeviceManagerUI
         Full = 0,
         Preview = 1,
         Small = Preview,
-        Large = Full
+        Large = Full,
+        SmallView = Preview,
+        LargeView = Full
     }
 }
