@@ -33,7 +33,8 @@ namespace Thorlabs.MotionControl.DeviceManagerUI
             TEC,
             InertiaMotor,
             Polarizer,
-            LiquidCrystal
+            LiquidCrystal,
+            Benchtop
         }
 
         public static BitmapImage _defaultImage;

@@ -30,7 +30,14 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
             Frequency = 3,
 
             /// <summary> Angular Acceleration</summary>
-            AngularAcceleration = 4
+            AngularAcceleration = 4,
+
+            /// <summary> The names the UI parts give the position, velocity and acceleration units</summary>
+            LengthUnits = Length,
+            LinearPosition = Length,
+            AngularPosition = Length,
+            LinearVelocity = Velocity,
+            LinearAcceleration = Acceleration
         }
 
         /// <summary> Initializes a new instance of the <see cref="DeviceUnitConverter"/> class.</summary>

@@ -43,7 +43,10 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.Models
         {
             ChannelInfo,
             ControllerInfo,
-            SingleDeviceInfo
+            SingleDeviceInfo,
+            Channel = ChannelInfo,
+            Rack = ControllerInfo,
+            RackAndChannel = ControllerInfo
         }
 
         public DeviceManagerCLI.ThorlabsConnectionManager.DeviceTypes DeviceType => Controller?.DeviceType ?? DeviceManagerCLI.ThorlabsConnectionManager.DeviceTypes.UknownTypeDevice;

@@ -37,6 +37,22 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
         protected bool _hasPositionTriggerEnableFeature;
         protected bool _isPositionTriggerEnabled;
 
+        protected BenchtopBrushlessBaseViewModel(BenchtopBrushlessMotorModel benchtopBrushlessMotor, DisplayTypeEnum displayType, short channel, DeviceSettingsFactory deviceSettingsFactory)
+            : this(benchtopBrushlessMotor, displayType, channel, deviceSettingsFactory, null)
+        {
+        }
+
+        /// <summary>
+        /// A channel of a multi-channel controller shares the controller's motherboard model.
+        /// </summary>
+        protected BenchtopBrushlessBaseViewModel(BenchtopBrushlessMotorModel benchtopBrushlessMotor, DisplayTypeEnum displayType, short channel, DeviceSettingsFactory deviceSettingsFactory, MotherboardModel motherboard)
+            : base(deviceSettingsFactory, benchtopBrushlessMotor, displayType, new DCMotorStatusViewModel(), benchtopBrushlessMotor.DeviceID, channel)
+        {
+            _channel = channel;
+            _motherBoardModel = motherboard;
+            Construct(benchtopBrushlessMotor, channel);
+        }
+
         protected abstract void InitializeConfigSettings();
         protected abstract void CreateStageSettings();
 
@@ -213,7 +229,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
         /// </summary>
         protected override void OnSettingsUpdate(object sender, SettingsUpdateEventArgs e)
         {
-            OnSettingsUpdateMessageQueuePerChannel(sender, e);
+            base.OnSettingsUpdate(sender, e);
         }
 
         /// <summary>

@@ -220,8 +220,8 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
             // edits back to the owner.
             _updateOwner = false; ;
             // Setting through the property also records it as the desired mode.
-            JogMode = moveSettings.ControlMode;
-            JogStopMode = moveSettings.JogStopMode;
+            JogMode = (JogModesX)moveSettings.ControlMode;
+            JogStopMode = (StopModesX)moveSettings.JogStopMode;
             _updateOwner = true;
             // Set last so PutSettings only writes after every editor has been built.
             IsValid = true;

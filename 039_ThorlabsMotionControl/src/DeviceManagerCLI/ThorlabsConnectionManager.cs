@@ -51,7 +51,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
             UknownTypeDevice = 0,
             MultiDevice = 1,
             SingleDevice = 2,
-            MultiDeviceChannel = 3
+            MultiDeviceChannel = 3,
+            Rack = MultiDeviceChannel
         }
 
         /// <summary>
