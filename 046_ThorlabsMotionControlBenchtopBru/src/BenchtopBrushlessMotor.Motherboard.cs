@@ -16,9 +16,14 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorCLI;
 public partial class BenchtopBrushlessMotor
 {
 	/// <summary>
+	/// Block id the board holds once settings have been written to it.
+	/// </summary>
+	private const int MotherboardSettingsBlock = 100;
+
+	/// <summary>
 	/// Block ids of the board's aux I/O ports: the port number is added to this.
 	/// </summary>
-	private const int AuxIOPortBlock = 100;
+	private const int AuxIOPortBlock = 101;
 
 	[StructLayout(LayoutKind.Sequential)]
 	private struct AuxIOPortBlockData
@@ -56,8 +61,8 @@ public partial class BenchtopBrushlessMotor
 	{
 		get
 		{
-			AuxIOPortBlockData data = new AuxIOPortBlockData();
-			return NativeMotor.GetBlock(BoardHandle, AuxIOPortBlock + 1, ref data);
+			int known = 0;
+			return NativeMotor.GetBlock(BoardHandle, MotherboardSettingsBlock, ref known);
 		}
 	}
 
@@ -71,6 +76,7 @@ public partial class BenchtopBrushlessMotor
 		{
 			NativeMotor.SetBlock(BoardHandle, AuxIOPortBlock + port.PortNumber, new AuxIOPortBlockData { Mode = (short)port.PortMode, SWState = port.SWState });
 		}
+		NativeMotor.SetBlock(BoardHandle, MotherboardSettingsBlock, 1);
 	}
 
 	/// <summary>

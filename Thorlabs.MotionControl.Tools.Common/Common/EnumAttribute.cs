@@ -27,14 +27,20 @@ namespace Thorlabs.MotionControl.Tools.Common
         }
 
         /// <summary>
-        /// Every member mapped to its StringValue text, in declaration order.
+        /// Every described member mapped to its StringValue text, in declaration order; a member
+        /// without a StringValue is left out when others have one (e.g. a "not set" value), and
+        /// an enum with no StringValue at all lists every member by name.
         /// </summary>
         public static Dictionary<T, string> EnumDescriptions<T>()
         {
             var descriptions = new Dictionary<T, string>();
+            bool described = typeof(T).GetFields().Any(field => field.IsDefined(typeof(StringValueAttribute), false));
             foreach (T item in EnumValues<T>())
             {
-                descriptions[item] = GetStringValue((Enum)(object)item);
+                if (!described || typeof(T).GetField(item.ToString()).IsDefined(typeof(StringValueAttribute), false))
+                {
+                    descriptions[item] = GetStringValue((Enum)(object)item);
+                }
             }
             return descriptions;
         }
