@@ -30,14 +30,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
             Frequency = 3,
 
             /// <summary> Angular Acceleration</summary>
-            AngularAcceleration = 4,
-
-            /// <summary> The names the UI parts give the position, velocity and acceleration units</summary>
-            LengthUnits = Length,
-            LinearPosition = Length,
-            AngularPosition = Length,
-            LinearVelocity = Velocity,
-            LinearAcceleration = Acceleration
+            AngularAcceleration = 4
         }
 
         /// <summary> Initializes a new instance of the <see cref="DeviceUnitConverter"/> class.</summary>

@@ -94,7 +94,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
             PositionController = new PositionControlViewModel(ConnectionState);
              _benchtopBrushlessMotor = benchtopBrushlessMotor;
             Identity = SerialNumber;
-            if (_benchtopBrushlessMotor.Device.DeviceType == ThorlabsConnectionManager.DeviceTypes.Rack)
+            if (_benchtopBrushlessMotor.Device.DeviceType == ThorlabsConnectionManager.DeviceTypes.MultiDeviceChannel)
                 Identity += "-" + _channel;
             DeviceTypePrefix = _benchtopBrushlessMotor.DeviceTypeNo;
         }
@@ -175,7 +175,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
 
 
             // The channel is shown only for rack devices, which matches the Identity suffix rule.
-            ShowChannel = _benchtopBrushlessMotor.Device.DeviceType == ThorlabsConnectionManager.DeviceTypes.Rack;
+            ShowChannel = _benchtopBrushlessMotor.Device.DeviceType == ThorlabsConnectionManager.DeviceTypes.MultiDeviceChannel;
         }
 
         public override void HandleKeyboardEvents(KeyEventArgs keyEventArgs, bool down)

@@ -86,12 +86,12 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
             {
                 // Velocity and acceleration always use linear unit labels, even for a rotary
                 // stage.
-                JogStepSizeViewModel.SetUnits(UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.LinearPosition));
-                JogMaxVelocityViewModel.SetUnits(UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.LinearVelocity));
-                JogAccelerationViewModel.SetUnits(UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.LinearAcceleration));
-                PresetPosition1ViewModel.SetUnits(UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.LinearPosition));
-                PresetPosition2ViewModel.SetUnits(UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.LinearPosition));
-                PresetPosition3ViewModel.SetUnits(UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.LinearPosition));
+                JogStepSizeViewModel.SetUnits(UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Length));
+                JogMaxVelocityViewModel.SetUnits(UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Velocity));
+                JogAccelerationViewModel.SetUnits(UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Acceleration));
+                PresetPosition1ViewModel.SetUnits(UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Length));
+                PresetPosition2ViewModel.SetUnits(UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Length));
+                PresetPosition3ViewModel.SetUnits(UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Length));
             }
         }
         #endregion
@@ -127,30 +127,30 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
                 // Make tight fit to allowable range!
                 for (maxSmallStepDeviceUnits = 0.1M; maxSmallStepDeviceUnits*10 <= range; maxSmallStepDeviceUnits *= 10);
                 // The smallest step is one device unit expressed as a real value.
-                minSmallStepDeviceUnits = _deviceUnitConverter.DeviceUnitToSmallestNonZeroReal(1, DeviceUnitConverter.UnitType.LinearPosition);
+                minSmallStepDeviceUnits = _deviceUnitConverter.DeviceUnitToSmallestNonZeroReal(1, DeviceUnitConverter.UnitType.Length);
                 
                 JogStepSizeViewModel = new MMScaledDecimalUpDownViewModel(_owner,
                    moveSettings.JogStepSize,
                    minSmallStepDeviceUnits,
                    maxSmallStepDeviceUnits,
-                   UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.LinearPosition));
+                   UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Length));
             }
             else
             {
                 // Make tight fit to allowable range!
                 for (maxSmallStepDeviceUnits = 360.0M; maxSmallStepDeviceUnits > range && maxSmallStepDeviceUnits > 10.0M; maxSmallStepDeviceUnits -= 10);
-                minSmallStepDeviceUnits = _deviceUnitConverter.DeviceUnitToSmallestNonZeroReal(1, DeviceUnitConverter.UnitType.AngularPosition);
+                minSmallStepDeviceUnits = _deviceUnitConverter.DeviceUnitToSmallestNonZeroReal(1, DeviceUnitConverter.UnitType.Length);
 
-                if (rotationSettings == null || rotationSettings.RotationMode == RotationSettings.RotationModes.Unbounded )
+                if (rotationSettings == null || rotationSettings.RotationMode == RotationSettings.RotationModes.RotationalUnlimited )
                 {
                     JogStepSizeViewModel = new MMScaledDecimalUpDownViewModel(
                         _owner,
                         moveSettings.JogStepSize,
                         minSmallStepDeviceUnits,
                         maxSmallStepDeviceUnits,
-                        UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.AngularPosition));
+                        UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Length));
                 }
-                else if (rotationSettings.RotationMode == RotationSettings.RotationModes.RollingBounded)
+                else if (rotationSettings.RotationMode == RotationSettings.RotationModes.RotationalRange)
                 {
                     // In rolling bounded mode the step may be up to a full turn regardless of
                     // range.
@@ -159,7 +159,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
                         moveSettings.JogStepSize,
                         minSmallStepDeviceUnits,
                         360,
-                        UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.AngularPosition));
+                        UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Length));
                 }
                 else
                 {
@@ -169,7 +169,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
                         moveSettings.JogStepSize,
                         0.0001M,
                         360,
-                        UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.AngularPosition));
+                        UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Length));
                 }
             }
             // Each new editor takes the current factor at once, since the units event only updates
@@ -180,7 +180,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
                                                 _owner, moveSettings.JogMaxVel,
                                                 0,
                                                 currentPosition.MaxVelUnit ,
-                                                UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.LinearVelocity));
+                                                UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Velocity));
             JogMaxVelocityViewModel.SetFactor(UnitsManager.Factor);
 
             JogAccelerationViewModel = new MMScaledDecimalUpDownViewModel(
@@ -188,7 +188,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
                                                         moveSettings.JogAccn,
                                                         0,
                                                         currentPosition.MaxAccnUnit ,
-                                                        UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.LinearAcceleration));
+                                                        UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Acceleration));
             JogAccelerationViewModel.SetFactor(UnitsManager.Factor);
 
             // Presets are limited to the stage travel limits.
@@ -197,7 +197,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
                 moveSettings.PresetPosition1,
                 currentPosition.MinPosUnit,
                 currentPosition.MaxPosUnit,
-                UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.LinearPosition));
+                UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Length));
             PresetPosition1ViewModel.SetFactor(UnitsManager.Factor);
 
             PresetPosition2ViewModel = new MMScaledDecimalUpDownViewModel(
@@ -205,7 +205,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
                 moveSettings.PresetPosition2,
                 currentPosition.MinPosUnit,
                 currentPosition.MaxPosUnit,
-                UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.LinearPosition));
+                UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Length));
             PresetPosition2ViewModel.SetFactor(UnitsManager.Factor);
 
             PresetPosition3ViewModel = new MMScaledDecimalUpDownViewModel(
@@ -213,7 +213,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
                 moveSettings.PresetPosition3,
                 currentPosition.MinPosUnit,
                 currentPosition.MaxPosUnit,
-                UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.LinearPosition));
+                UnitsManager.DeviceUnits.DisplayUnits(DeviceUnitConverter.UnitType.Length));
             PresetPosition3ViewModel.SetFactor(UnitsManager.Factor);
 
             // Owner updates are suppressed while loading so that setting the modes does not flag

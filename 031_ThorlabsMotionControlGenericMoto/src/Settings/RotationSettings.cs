@@ -68,10 +68,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
             /// will end up in the same final position as moving right 0 full rotations.
             /// </summary>
             [StringValue("Equivalent angle")]
-            RotationalRange = 2,
-
-            Unbounded = RotationalUnlimited,
-            RollingBounded = RotationalRange
+            RotationalRange = 2
         }
 
         /// <summary>

@@ -51,8 +51,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
             UknownTypeDevice = 0,
             MultiDevice = 1,
             SingleDevice = 2,
-            MultiDeviceChannel = 3,
-            Rack = MultiDeviceChannel
+            MultiDeviceChannel = 3
         }
 
         /// <summary>

@@ -59,7 +59,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.Model.MultiChannel
             {
                 MaxValue = advancedMotorLimits.LengthMaximum,
                 MinValue = advancedMotorLimits.LengthMinimum,
-                RealToDeviceUnitRatio = advancedMotorLimits.RealToDeviceUnit(CONVERSION_VELOCITY_RAMP, GenericMotorCLI.DeviceUnitConverter.UnitType.LengthUnits, ACCELERATION),
+                RealToDeviceUnitRatio = advancedMotorLimits.RealToDeviceUnit(CONVERSION_VELOCITY_RAMP, GenericMotorCLI.DeviceUnitConverter.UnitType.Length, ACCELERATION),
                 Units = advancedMotorLimits.LengthUnits,
             };
 
