@@ -16,6 +16,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             NTUnits = 1,
             [StringValue("Microns")]
             Microns = 2,
+            [StringValue("Volts")]
+            Volt = 3,
         };
         #endregion
 
@@ -33,7 +35,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 
         public static string GetDisplayUnits(DisplayUnits displayUnits, bool longUnits)
         {
-            // Every value other than NTUnits, including undefined ones, yields "µm".
+            // Every value other than NTUnits and Volt, including undefined ones, yields "µm".
+            if (displayUnits == DisplayUnits.Volt) return "V";
             return displayUnits == DisplayUnits.NTUnits ? (longUnits ? "NT Units" : "NTUs") : "µm";
         } 
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.GenericNanoTrak;
 
 namespace Thorlabs.MotionControl.GenericNanoTrakCLI
@@ -28,6 +29,36 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 
     public partial class GUISettings
     {
+        public unsafe double RelativeCircleHorizontalIncrements
+        {
+            get { return _pData->horzIncrements; }
+            set { _pData->horzIncrements = value; }
+        }
+
+        public unsafe double RelativeCircleVerticalIncrements
+        {
+            get { return _pData->vertIncrements; }
+            set { _pData->vertIncrements = value; }
+        }
+
+        public unsafe double RelativeCircleCalibration
+        {
+            get { return _pData->calibration; }
+            set { _pData->calibration = value; }
+        }
+
+        public unsafe DisplayUnits RelativeCircleDisplayUnits
+        {
+            get { return (DisplayUnits)_pData->displayUnits; }
+            set { _pData->displayUnits = (short)value; }
+        }
+
+        /// <summary>The display section is only ever taken from the file, so it is always active.</summary>
+        public bool IsActiveSettings(DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
+        {
+            return true;
+        }
+
         public unsafe Dictionary<string, string> PropertyList()
         {
             Dictionary<string, string> d = new Dictionary<string, string>();
@@ -38,6 +69,36 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 
     public partial class InputSignalAmplifierSettings
     {
+        public unsafe TIAOddOrEven ChangeRangeMode
+        {
+            get { return (TIAOddOrEven)_pData->changeRangeMode; }
+            set { _pData->changeRangeMode = (short)value; }
+        }
+
+        public unsafe int SettleSamples
+        {
+            get { return _pData->settleSamples; }
+            set { _pData->settleSamples = value; }
+        }
+
+        public unsafe double LowerRangeChangeLimit
+        {
+            get { return _pData->lowerRangeChangeLimit; }
+            set { _pData->lowerRangeChangeLimit = value; }
+        }
+
+        public unsafe double UpperRangeChangeLimit
+        {
+            get { return _pData->upperRangeChangeLimit; }
+            set { _pData->upperRangeChangeLimit = value; }
+        }
+
+        /// <summary>The section may come from the device or the file: it is active when the file is used.</summary>
+        public bool IsActiveSettings(DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
+        {
+            return settingsLoadOption == DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings;
+        }
+
         public unsafe Dictionary<string, string> PropertyList()
         {
             Dictionary<string, string> d = new Dictionary<string, string>();
@@ -48,6 +109,72 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 
     public partial class TrackingSettings
     {
+        public unsafe double CircleOscFrequency
+        {
+            get { return _pCircleData->circleOscFrequency; }
+            set { _pCircleData->circleOscFrequency = value; }
+        }
+
+        public unsafe CircleParameters.CircleDiameterModes DiameterMode
+        {
+            get { return (CircleParameters.CircleDiameterModes)_pCircleData->diameterMode; }
+            set { _pCircleData->diameterMode = (short)value; }
+        }
+
+        public unsafe double HorizontalPhaseCompensation
+        {
+            get { return _pMiscData->horzPhaseCompensation; }
+            set { _pMiscData->horzPhaseCompensation = value; }
+        }
+
+        public unsafe double VerticalPhaseCompensation
+        {
+            get { return _pMiscData->vertPhaseCompensation; }
+            set { _pMiscData->vertPhaseCompensation = value; }
+        }
+
+        public unsafe double TrackThreshold
+        {
+            get { return _pMiscData->trackThreshold; }
+            set { _pMiscData->trackThreshold = value; }
+        }
+
+        /// <summary>
+        /// The circle diameter of each TIA range set, held in the range's slot ((int)range - 1) with
+        /// one bit a range marking the slots set, and the table's first range.
+        /// </summary>
+        public unsafe CircleDiameterLUT LUTDiameters
+        {
+            get
+            {
+                var table = new Dictionary<TIARangeParameters.TIARange, double>();
+                for (int range = 1; range <= 16; range++)
+                {
+                    if ((_pMiscData->lutRanges & (1 << range)) != 0)
+                    {
+                        table.Add((TIARangeParameters.TIARange)range, _pMiscData->lutDiameters[range - 1]);
+                    }
+                }
+                return new CircleDiameterLUT(table, (TIARangeParameters.TIARange)_pMiscData->lutFirstRange);
+            }
+            set
+            {
+                _pMiscData->lutRanges = 0;
+                foreach (KeyValuePair<TIARangeParameters.TIARange, double> item in value.LookUpTable())
+                {
+                    _pMiscData->lutRanges |= 1 << (int)item.Key;
+                    _pMiscData->lutDiameters[(int)item.Key - 1] = item.Value;
+                }
+                _pMiscData->lutFirstRange = (short)value.FirstElement();
+            }
+        }
+
+        /// <summary>The section may come from the device or the file: it is active when the file is used.</summary>
+        public bool IsActiveSettings(DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
+        {
+            return settingsLoadOption == DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings;
+        }
+
         public Dictionary<string, string> PropertyList()
         {
             Dictionary<string, string> d = new Dictionary<string, string>();

@@ -24,6 +24,14 @@ namespace Thorlabs.MotionControl.Tools.Common
             return (int)Math.Min(Math.Max(scaled, min), max);
         }
 
+        /// <summary>
+        /// The same value without trailing zeros: 1.500 gives 1.5.
+        /// </summary>
+        public static decimal Normalize(this decimal value)
+        {
+            return value / 1.000000000000000000000000000000000m;
+        }
+
         public static int ToIntScale(this decimal value, decimal scale, int min, int max)
         {
             return value.ToInt(scale, min, max);

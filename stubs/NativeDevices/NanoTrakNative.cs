@@ -98,11 +98,17 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public struct CTrackingCircleSettings
         {
             public double userDiameter;
+            public double circleOscFrequency;
+            public short diameterMode;
         }
 
-        public struct CTrackingMiscSettings
+        public unsafe struct CTrackingMiscSettings
         {
             public int loopGain;
+            public double horzPhaseCompensation, vertPhaseCompensation, trackThreshold;
+            public short lutFirstRange;
+            public int lutRanges;
+            public fixed double lutDiameters[16];
         }
     }
 
@@ -133,6 +139,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public struct CGUISettings
         {
             public bool labels;
+            public double horzIncrements, vertIncrements, calibration;
+            public short displayUnits;
         }
     }
 
@@ -190,6 +198,9 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public struct CInputSignalAmplifierSettings
         {
             public ushort frequency;
+            public short changeRangeMode;
+            public int settleSamples;
+            public double lowerRangeChangeLimit, upperRangeChangeLimit;
         }
     }
 

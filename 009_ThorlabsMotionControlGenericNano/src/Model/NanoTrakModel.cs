@@ -6,6 +6,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
     using Thorlabs.MotionControl.GenericNanoTrakCLI;
 
     using static Thorlabs.MotionControl.GenericNanoTrakCLI.TIARangeParameters;
+    using TIARangeModes = Thorlabs.MotionControl.GenericNanoTrakCLI.TIARangeModes;
 
     using NanoTrakStatusBase = Thorlabs.MotionControl.GenericNanoTrakCLI.NanoTrakStatusBase;
 
@@ -102,7 +103,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
                 
             // Manual mode is set first so the requested range is not replaced by automatic
             // ranging; the device's odd or even setting is passed through.
-            SetTIARangeMode(TIARangeModes.Manual, parameters.ChangeToOddOrEven);
+            SetTIARangeMode(TIARangeModes.Manual, (TIAOddOrEven)parameters.ChangeToOddOrEven);
             // A step of two keeps the same parity, e.g. 10 becomes 12 and 12 becomes 14, up to 16.
             var nextRange = (TIARange)Status.Reading.SelectedRange + 2;
             SetTIARange(nextRange);
@@ -121,7 +122,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
                 return false;
             }
             
-            SetTIARangeMode(TIARangeModes.Manual, parameters.ChangeToOddOrEven);
+            SetTIARangeMode(TIARangeModes.Manual, (TIAOddOrEven)parameters.ChangeToOddOrEven);
             
             var nextRange = (TIARange)Status.Reading.SelectedRange - 2;
             SetTIARange(nextRange);

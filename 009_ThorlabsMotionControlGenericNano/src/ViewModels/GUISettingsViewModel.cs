@@ -2,8 +2,7 @@ using System.ComponentModel;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
 using Thorlabs.MotionControl.Tools.Common;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
-using static Thorlabs.MotionControl.GenericNanoTrakCLI.Settings.GUISettings;
+using static Thorlabs.MotionControl.GenericNanoTrakCLI.GUISettings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,7 +55,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
             DisplayUnitsTable = EnumAttribute.EnumDescriptions<DisplayUnits>();
             if (_fixedFactor.HasValue && _fixedFactor.Value <= 0)
             {
-                DisplayUnitsTable.Remove(GUISettings.DisplayUnits.UM);
+                DisplayUnitsTable.Remove(GUISettings.DisplayUnits.Microns);
             }
         }
 
@@ -113,8 +112,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
                 RelativeCircleCalibration.Value = _factor;
                 // With a fixed factor the units are forced to NanoTrak units whatever was stored;
                 // otherwise an invalid stored value falls back to NanoTrak units.
-                RelativeCircleDisplayUnits = HasFixedFactor ? GUISettings.DisplayUnits.NanoTrakUnits : EnumAttribute.ValidateValue<DisplayUnits>(settings.RelativeCircleDisplayUnits, GUISettings.DisplayUnits.NanoTrakUnits);
-                ShowMicrons = RelativeCircleDisplayUnits == GUISettings.DisplayUnits.UM;
+                RelativeCircleDisplayUnits = HasFixedFactor ? GUISettings.DisplayUnits.NTUnits : EnumAttribute.ValidateValue<DisplayUnits>(settings.RelativeCircleDisplayUnits, GUISettings.DisplayUnits.NTUnits);
+                ShowMicrons = RelativeCircleDisplayUnits == GUISettings.DisplayUnits.Microns;
 
                 RelativeCircleHorizontalIncrements = new NanoTrak3StateParameterViewModel(_owner, RelativeCircleDisplayUnits, RelativeCircleCalibration.Value, _horizontalIncrements, MIN_NT_INCREMENT, MAX_NT_INCREMENT, 0.01M);
                 RelativeCircleVerticalIncrements = new NanoTrak3StateParameterViewModel(_owner, RelativeCircleDisplayUnits, RelativeCircleCalibration.Value, _verticalIncrements, MIN_NT_INCREMENT, MAX_NT_INCREMENT, 0.01M);
@@ -197,7 +196,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
                 _relativeCircleDisplayUnits = value;
                 RaisePropertyChanged(() => RelativeCircleDisplayUnits);
                 RaisePropertyChanged(() => DisplayUnits);
-                ShowMicrons = _relativeCircleDisplayUnits == GUISettings.DisplayUnits.UM;
+                ShowMicrons = _relativeCircleDisplayUnits == GUISettings.DisplayUnits.Microns;
                 NotifyChanges();
             }
 

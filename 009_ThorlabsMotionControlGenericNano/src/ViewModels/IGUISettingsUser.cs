@@ -1,6 +1,6 @@
 namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
 {
-    using static Thorlabs.MotionControl.GenericNanoTrakCLI.Settings.GUISettings;
+    using static Thorlabs.MotionControl.GenericNanoTrakCLI.GUISettings;
 
     /// <summary>
     /// Implemented by view models that need the display units and scale stored in the device's GUI

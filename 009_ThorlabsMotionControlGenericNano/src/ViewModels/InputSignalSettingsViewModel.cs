@@ -3,7 +3,6 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
 using static Thorlabs.MotionControl.GenericNanoTrakCLI.LowPassFilters;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
 using static Thorlabs.MotionControl.GenericNanoTrakCLI.TIARangeParameters;
 using Thorlabs.MotionControl.Tools.Common;
 

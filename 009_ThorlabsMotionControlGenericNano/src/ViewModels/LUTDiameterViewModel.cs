@@ -2,7 +2,6 @@ using System;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
 using static Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.KTIARangeParameters;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
 using static Thorlabs.MotionControl.GenericNanoTrakCLI.TIARangeParameters;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.Tools.WPF;

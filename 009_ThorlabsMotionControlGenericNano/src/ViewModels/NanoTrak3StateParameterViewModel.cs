@@ -1,5 +1,5 @@
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
+using Thorlabs.MotionControl.GenericNanoTrakCLI;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.Tools.WPF;
 
@@ -86,12 +86,12 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
       {
          switch (_units)
          {
-            case GUISettings.DisplayUnits.Ntu:
+            case GUISettings.DisplayUnits.NTUnits:
                return Parameter.Value.Normalize();
             case GUISettings.DisplayUnits.Volt:
                // Volts are ten times NTU: 5 V is stored as 0.5 NTU.
                return (Parameter.Value / 10).Normalize();
-            case GUISettings.DisplayUnits.Micrometer:
+            case GUISettings.DisplayUnits.Microns:
                // A zero micrometre factor throws DivideByZeroException here.
                return (Parameter.Value / _umNTUFactor).Normalize();
          }
@@ -104,11 +104,11 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
       {
          switch (_units)
          {
-            case GUISettings.DisplayUnits.Ntu:
+            case GUISettings.DisplayUnits.NTUnits:
                return value.Normalize();
             case GUISettings.DisplayUnits.Volt:
                return (value * 10).Normalize();
-            case GUISettings.DisplayUnits.Micrometer:
+            case GUISettings.DisplayUnits.Microns:
                return (value * _umNTUFactor).Normalize();
          }
 

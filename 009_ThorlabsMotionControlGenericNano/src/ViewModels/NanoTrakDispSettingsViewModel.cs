@@ -2,7 +2,7 @@ using System;
 using System.Linq.Expressions;
 using Thorlabs.MotionControl.Tools.WPF;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
+using TrackingSettingsBase = Thorlabs.MotionControl.GenericNanoTrakCLI.TrackingSettings;
 using static Thorlabs.MotionControl.Tools.Common.EnumAttribute;
 
 
@@ -50,7 +50,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
          // angle, so 0 and 12.34 show as "°/12.3°".
          PhaseCompensationStr = String.Format("{0:#.#}{2}/{1:#.#}{2}", XPhaseCompensation, YPhaseCompensation, "°");
          CircleDiameterMode = tracking.DiameterMode;
-         CircleDiameterModeStr = GetStringValue(_circleDiameterMode);
+         CircleDiameterModeStr = _circleDiameterMode.GetStringValue();
       }
 
       public double CircleDiameter
@@ -101,13 +101,13 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
          CircleDiameter = circleDiameter;
          switch (_units)
          {
-            case GUISettings.DisplayUnits.Ntu:
+            case GUISettings.DisplayUnits.NTUnits:
                CircleDiameterStr = String.Format("{0:0.##} {1}", _circleDiameter, _unitsStr);
                break;
             case GUISettings.DisplayUnits.Volt:
                CircleDiameterStr = String.Format("{0:0.#} {1}", _circleDiameter * 10, _unitsStr);
                break;
-            case GUISettings.DisplayUnits.Micrometer:
+            case GUISettings.DisplayUnits.Microns:
                CircleDiameterStr = String.Format("{0:0.##} {1}", _circleDiameter * _unitFactor, _unitsStr);
                break;
          }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
+using IOBaseSettings = Thorlabs.MotionControl.GenericNanoTrakCLI.IOSettingsSettings;
 using Thorlabs.MotionControl.GenericNanoTrakUI.Model;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
@@ -339,17 +339,17 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
             {
                 switch (_connectionState.CurrentState)
                 {
-                    case ThorlabsConnectionManager.ConnectionStates.Timeout:
-                    case ThorlabsConnectionManager.ConnectionStates.Error:
+                    case ThorlabsConnectionManager.ConnectionStates.ConnectionFault:
+                    case ThorlabsConnectionManager.ConnectionStates.Unavailable:
                         AbsoluteReadingStr = _connectionState.ConnectionText;
                         SMAReadingStr = _connectionState.ConnectionText;
                         break;
-                    case ThorlabsConnectionManager.ConnectionStates.Closed:
+                    case ThorlabsConnectionManager.ConnectionStates.Disconnected:
                         AbsoluteReadingStr = _connectionState.ConnectionText;
                         SMAReadingStr = _connectionState.ConnectionText;
                         break;
                     // In the Ready state the absolute and SMA strings keep their previous text.
-                    case ThorlabsConnectionManager.ConnectionStates.Ready:
+                    case ThorlabsConnectionManager.ConnectionStates.Connected:
                         break;
                 }
                 RangeStr = "";

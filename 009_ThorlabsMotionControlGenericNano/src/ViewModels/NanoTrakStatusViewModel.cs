@@ -1,6 +1,6 @@
 using System;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
+using IOBaseSettings = Thorlabs.MotionControl.GenericNanoTrakCLI.IOSettingsSettings;
 using Thorlabs.MotionControl.GenericNanoTrakUI.Model;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 
@@ -59,14 +59,14 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
 
         public bool IsPercentage
         {
-            get { return _smaUnits == IOSettingsSettings.SMAUnits.Percentage; }
-            set { if (value) { SMAMode = IOSettingsSettings.SMAUnits.Percentage; } }
+            get { return _smaUnits == IOSettingsSettings.SMAUnits.FullRange; }
+            set { if (value) { SMAMode = IOSettingsSettings.SMAUnits.FullRange; } }
         }
 
         public bool IsUser
         {
-            get { return _smaUnits == IOSettingsSettings.SMAUnits.User; }
-            set { if (value) { SMAMode = IOSettingsSettings.SMAUnits.User; } }
+            get { return _smaUnits == IOSettingsSettings.SMAUnits.UserDefined; }
+            set { if (value) { SMAMode = IOSettingsSettings.SMAUnits.UserDefined; } }
         }
 
         public override void UpdateStatus(NanoTrakStatus status)
@@ -134,8 +134,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
             }
         }
 
-        public bool IsTIAFeedback {  get { return _feedbackSource == IOSettingsSettings.FeedbackSources.PDILock; } }
-        public bool IsSMAFeedback { get { return _feedbackSource != IOSettingsSettings.FeedbackSources.PDILock; } }
+        public bool IsTIAFeedback {  get { return _feedbackSource == IOSettingsSettings.FeedbackSources.TIA; } }
+        public bool IsSMAFeedback { get { return _feedbackSource != IOSettingsSettings.FeedbackSources.TIA; } }
 
         /// <summary>
         /// SMAMode and the base display modes are set before FeedbackSource, whose setter refreshes
@@ -150,19 +150,19 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
             // Feedback sources not listed leave SmaPercentageFactor at its previous value.
             switch (FeedbackSource)
             {
-                case IOSettingsSettings.FeedbackSources.PDILock:
+                case IOSettingsSettings.FeedbackSources.TIA:
                     SmaPercentageFactor = 1;
                     break;
-                case IOSettingsSettings.FeedbackSources.BForceGauge:
+                case IOSettingsSettings.FeedbackSources.BNC_10V:
                     SmaPercentageFactor = 10;
                     break;
-                case IOSettingsSettings.FeedbackSources.SingleQuadCell:
+                case IOSettingsSettings.FeedbackSources.BNC_5V:
                     SmaPercentageFactor = 5;
                     break;
-                case IOSettingsSettings.FeedbackSources.CForceGauge:
+                case IOSettingsSettings.FeedbackSources.BNC_2V:
                     SmaPercentageFactor = 2;
                     break;
-                case IOSettingsSettings.FeedbackSources.DForceGauge:
+                case IOSettingsSettings.FeedbackSources.BNC_1V:
                     SmaPercentageFactor = 1;
                     break;
             }
@@ -182,12 +182,12 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
                 case IOSettingsSettings.SMAUnits.Voltage :
                     SMAReadingStr = String.Format("{0:0.0000000} V", AbsoluteReading);
                     break;
-                case IOSettingsSettings.SMAUnits.Percentage :
+                case IOSettingsSettings.SMAUnits.FullRange :
                     // Percentage is the reading divided by the source factor, e.g. 2.5 V with
                     // factor 5 shows 50.0000000 %.
                     SMAReadingStr = String.Format("{0:0.0000000} %", AbsoluteReading/SmaPercentageFactor*100);
                     break;
-                case IOSettingsSettings.SMAUnits.User :
+                case IOSettingsSettings.SMAUnits.UserDefined :
                     // User units scale the same normalised reading by SmaUserFactor, e.g. 2.5 V,
                     // factor 5, user factor 8 gives 4.000 User.
                     SMAReadingStr = String.Format("{0:0.000} User", AbsoluteReading / SmaPercentageFactor * SmaUserFactor);

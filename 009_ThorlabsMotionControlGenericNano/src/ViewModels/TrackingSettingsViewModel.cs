@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
 using static Thorlabs.MotionControl.GenericNanoTrakCLI.CircleParameters;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
 using static Thorlabs.MotionControl.GenericNanoTrakCLI.TIARangeParameters;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.DeviceManagerCLI;
@@ -28,7 +27,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
 
         DoubleUpDownViewModel _circleOscFrequency;
 
-        TIARange _tiaRange = TIARange.Range5;
+        TIARange _tiaRange = TIARange.Range300nA;
 
         CircleDiameterModes _circleDiameterModes;
 
@@ -73,7 +72,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
             base.GetSettings(deviceSettings, settingsLoadOption);
 
             // do nothing if the settings are invalid
-            var nanoTrakSettings = deviceSettings as IAPTNanoTrakDeviceSettings; 
+            var nanoTrakSettings = deviceSettings as INanoTrakDeviceSettings; 
             if (nanoTrakSettings != null)
             {
                 var ts = nanoTrakSettings.Tracking;
@@ -147,7 +146,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
         /// <param name="deviceSettings"></param>
         public override void PutSettings(INanoTrakDeviceSettings deviceSettings)
         {
-            var nanoTrakSettings = deviceSettings as IAPTNanoTrakDeviceSettings;
+            var nanoTrakSettings = deviceSettings as INanoTrakDeviceSettings;
 
             if (nanoTrakSettings != null)
             {
