@@ -11,6 +11,17 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             return NativeNanoTrak.Settings(*(long*)NativePtr());
         }
 
+        /// <summary>The device's own settings block: neither a user-made nor an uploaded profile.</summary>
+        public override bool IsCustomSettings
+        {
+            get { return false; }
+        }
+
+        public override bool IsUploadedSettings
+        {
+            get { return false; }
+        }
+
         public virtual unsafe GUISettings GUI
         {
             get { return new GUISettings(&Block()->GUI); }

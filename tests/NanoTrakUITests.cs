@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
+using Thorlabs.MotionControl.GenericNanoTrakCLI;
+using Thorlabs.MotionControl.GenericNanoTrakCLI.KCube;
+using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;
+using Thorlabs.MotionControl.KCube.NanoTrakCLI;
+using Xunit;
+
+namespace MotionControl.Tests
+{
+    /// <summary>
+    /// The NanoTrak UI parts' models and view models on stand-in devices.
+    /// </summary>
+    [Collection("NativeDevices")]
+    public class NanoTrakUITests
+    {
+        private static void ListDevices()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "NanoTrakUITests.devices");
+            File.WriteAllLines(path, new[] { "57000001" });
+            Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", path);
+            NativeModule.BuildDeviceList();
+        }
+
+        private class Owner : IEditableSource
+        {
+            public void MarkAsModified() { }
+            public void SetBusyState(SettingsBaseViewModel vm, bool state) { }
+        }
+
+        [Fact]
+        public void TrackingSettingsViewModel_ReadsDeviceTrackingSettings_WritesEditsBack()
+        {
+            ListDevices();
+            using (var nanoTrak = KCubeNanoTrak.CreateKCubeNanoTrak("57000001"))
+            {
+                nanoTrak.Connect("57000001");
+                INanoTrakDeviceSettings settings = ((IGenericKCubeNanoTrak)nanoTrak).NanoTrakDeviceSettings;
+                settings.GUI.RelativeCircleDisplayUnits = GUISettings.DisplayUnits.NTUnits;
+                settings.GUI.RelativeCircleCalibration = 2.0;
+                settings.Tracking.LoopGain = 600;
+                settings.Tracking.UserDiameter = 1.5;
+                settings.Tracking.CircleOscFrequency = 35.0;
+                settings.Tracking.HorizontalPhaseCompensation = -29.0;
+
+                var tracking = new TrackingSettingsViewModel(new Owner());
+                tracking.GetSettings(settings, DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings);
+
+                Assert.True(tracking.IsValid);
+                Assert.Equal(600, tracking.LoopGain.Value);
+                Assert.Equal(1.5M, tracking.UserDiameter.Value);
+                Assert.Equal(35.0, tracking.CircleOscFrequency.Value);
+                Assert.Equal(-29.0, tracking.HorizontalPhaseCompensation.Value);
+
+                tracking.LoopGain.Value = 1200;
+                tracking.UserDiameter.Parameter.Value = 2.5M;
+                tracking.PutSettings(settings);
+
+                INanoTrakDeviceSettings readBack = ((IGenericKCubeNanoTrak)nanoTrak).NanoTrakDeviceSettings;
+                Assert.Equal(1200, readBack.Tracking.LoopGain);
+                Assert.Equal(2.5, readBack.Tracking.UserDiameter);
+                Assert.Equal(35.0, readBack.Tracking.CircleOscFrequency);
+            }
+        }
+    }
+}
