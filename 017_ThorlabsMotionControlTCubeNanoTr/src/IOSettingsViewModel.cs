@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
+using IOBaseSettings = Thorlabs.MotionControl.GenericNanoTrakCLI.IOSettingsSettings;
 using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;
 using Thorlabs.MotionControl.TCube.NanoTrakCLI;
 using Thorlabs.MotionControl.Tools.Common;
@@ -41,10 +41,10 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
             FeedbackSourceTable = new Dictionary<IOSettingsSettings.FeedbackSources, string>
                                   {
                                       {
-                                          IOSettingsSettings.FeedbackSources.None,
-                                          EnumAttribute.GetStringValue(IOSettingsSettings.FeedbackSources.None)
+                                          IOSettingsSettings.FeedbackSources.Undefined,
+                                          EnumAttribute.GetStringValue(IOSettingsSettings.FeedbackSources.Undefined)
                                           },
-                                      {IOSettingsSettings.FeedbackSources.ZeroToTenSMAInput, "10v SMA"}
+                                      {IOSettingsSettings.FeedbackSources.BNC_10V, "10v SMA"}
                                   };
 
             // The remaining tables list every member of their enum with its description attribute.
@@ -213,16 +213,16 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
                     // Stored enum values are validated and replaced by the given default when out
                     // of range, so a corrupted profile still loads.
                     FeedbackSource =
-                        EnumAttribute.ValidateValue(settings.InputSource, IOSettingsSettings.FeedbackSources.None);
+                        EnumAttribute.ValidateValue(settings.InputSource, IOSettingsSettings.FeedbackSources.Undefined);
                     // Calibration values are edited in the range 0 to 1e7 with a step of 1 and no
                     // unit suffix.
                     OutputCalibration = new DoubleUpDownViewModel(_owner, settings.OutputCalibration, 0, 1e7, 1, "");
                     VoltageCalibration = new DoubleUpDownViewModel(_owner, settings.VoltageCalibration, 0, 1e7, 1, "");
-                    VoltageRange = EnumAttribute.ValidateValue(settings.OutputRange, IOSettings.VoltageRanges.OneHundredVolts);
-                    OutputRouting = EnumAttribute.ValidateValue(settings.OutputRouting, IOSettings.OutputRoutings.VoltageOutput);
+                    VoltageRange = EnumAttribute.ValidateValue(settings.OutputRange, IOSettings.VoltageRanges.Range_10v);
+                    OutputRouting = EnumAttribute.ValidateValue(settings.OutputRouting, IOSettings.OutputRoutings.SMAOnly);
                     // PowerInputUnit is copied without validation, unlike the other enums.
                     PowerInputUnit = settings.PowerInputUnit;
-                    SmaUnit = EnumAttribute.ValidateValue(settings.SMAUnit, IOSettingsSettings.SMAUnits.Normalized);
+                    SmaUnit = EnumAttribute.ValidateValue(settings.SMAUnit, IOSettingsSettings.SMAUnits.Voltage);
 
                     // Must be restored before IsValid is set, or later user edits would not reach
                     // the owner.

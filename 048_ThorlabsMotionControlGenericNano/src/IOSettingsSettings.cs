@@ -5,7 +5,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 {
 using Thorlabs.MotionControl.GenericNanoTrak;
 	
-	public class IOSettingsSettings
+	public partial class IOSettingsSettings
 	{
 		unsafe CIOSettingsItem* _pSettings = null;
 		unsafe CIOSettingsItem.CIOSettings* _pData = null;

@@ -194,4 +194,43 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             return d;
         }
     }
+
+    public partial class IOSettingsSettings
+    {
+        public unsafe double OutputCalibration
+        {
+            get { return _pData->outputCalibration; }
+            set { _pData->outputCalibration = value; }
+        }
+
+        public unsafe double VoltageCalibration
+        {
+            get { return _pData->voltageCalibration; }
+            set { _pData->voltageCalibration = value; }
+        }
+
+        public unsafe IOSettings.VoltageRanges OutputRange
+        {
+            get { return (IOSettings.VoltageRanges)_pData->outputRange; }
+            set { _pData->outputRange = (ushort)value; }
+        }
+
+        public unsafe IOSettings.OutputRoutings OutputRouting
+        {
+            get { return (IOSettings.OutputRoutings)_pData->outputRouting; }
+            set { _pData->outputRouting = (ushort)value; }
+        }
+
+        public unsafe SMAUnits SMAUnit
+        {
+            get { return (SMAUnits)_pData->smaUnit; }
+            set { _pData->smaUnit = (ushort)value; }
+        }
+
+        /// <summary>The section may come from the device or the file: it is active when the file is used.</summary>
+        public bool IsActiveSettings(DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
+        {
+            return settingsLoadOption == DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings;
+        }
+    }
 }

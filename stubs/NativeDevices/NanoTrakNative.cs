@@ -178,6 +178,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public struct CIOSettings
         {
             public ushort signalInput;
+            public ushort outputRange, outputRouting, smaUnit;
+            public double outputCalibration, voltageCalibration;
         }
 
         public struct CUnitSettings
