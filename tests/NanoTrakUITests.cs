@@ -6,6 +6,9 @@ using Thorlabs.MotionControl.GenericNanoTrakCLI;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.KCube;
 using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;
 using Thorlabs.MotionControl.KCube.NanoTrakCLI;
+using Thorlabs.MotionControl.TCube.QuadCLI;
+using Thorlabs.MotionControl.TCube.QuadUI.Model;
+using Thorlabs.MotionControl.TCube.QuadUI.ViewModels;
 using Xunit;
 
 namespace MotionControl.Tests
@@ -19,7 +22,7 @@ namespace MotionControl.Tests
         private static void ListDevices()
         {
             string path = Path.Combine(Path.GetTempPath(), "NanoTrakUITests.devices");
-            File.WriteAllLines(path, new[] { "57000001" });
+            File.WriteAllLines(path, new[] { "57000001", "89000001" });
             Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", path);
             NativeModule.BuildDeviceList();
         }
@@ -38,7 +41,7 @@ namespace MotionControl.Tests
             {
                 nanoTrak.Connect("57000001");
                 INanoTrakDeviceSettings settings = ((IGenericKCubeNanoTrak)nanoTrak).NanoTrakDeviceSettings;
-                settings.GUI.RelativeCircleDisplayUnits = GUISettings.DisplayUnits.NTUnits;
+                settings.GUI.RelativeCircleDisplayUnits = Thorlabs.MotionControl.GenericNanoTrakCLI.GUISettings.DisplayUnits.NTUnits;
                 settings.GUI.RelativeCircleCalibration = 2.0;
                 settings.Tracking.LoopGain = 600;
                 settings.Tracking.UserDiameter = 1.5;
@@ -62,6 +65,28 @@ namespace MotionControl.Tests
                 Assert.Equal(1200, readBack.Tracking.LoopGain);
                 Assert.Equal(2.5, readBack.Tracking.UserDiameter);
                 Assert.Equal(35.0, readBack.Tracking.CircleOscFrequency);
+            }
+        }
+    
+        [Fact]
+        public void QuadPanel_OperatingModeAndPositionDemandSet_DeviceReportsThem()
+        {
+            ListDevices();
+            using (var quad = TCubeQuad.CreateTCubeQuad("89000001"))
+            {
+                quad.Connect("89000001");
+                var model = new TCubeQuadModel(quad);
+                var status = new QuadStatusViewModel(model) { Connected = true };
+                status.UpdateStatus(model.Status);
+
+                status.ClosedLoop = true;
+                model.SetPosition(new QuadPosition(2.5, -1.0));
+                status.UpdateStatus(model.Status);
+
+                Assert.Equal(QuadStatus.OperatingModes.ClosedLoop, model.Status.Mode);
+                Assert.True(status.ClosedLoop);
+                Assert.Equal(new QuadPosition(2.5, -1.0), model.GetDemandedPosition());
+                Assert.Equal(2.5, status.XDemandPosition);
             }
         }
     }

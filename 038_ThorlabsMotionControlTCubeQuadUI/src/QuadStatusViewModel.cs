@@ -5,6 +5,7 @@ using Thorlabs.MotionControl.TCube.QuadCLI;
 using Thorlabs.MotionControl.Tools.Logging;
 using Thorlabs.MotionControl.Tools.WPF;
 using Thorlabs.MotionControl.TCube.QuadUI.Model;
+using Thorlabs.MotionControl.GenericNanoTrakUI.Model;
 
 namespace Thorlabs.MotionControl.TCube.QuadUI.ViewModels
 {
