@@ -6,6 +6,7 @@ using Thorlabs.MotionControl.GenericNanoTrakCLI;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.KCube;
 using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;
 using Thorlabs.MotionControl.KCube.NanoTrakCLI;
+using Thorlabs.MotionControl.KCube.NanoTrakUI.Model;
 using Thorlabs.MotionControl.TCube.QuadCLI;
 using Thorlabs.MotionControl.TCube.QuadUI.Model;
 using Thorlabs.MotionControl.TCube.QuadUI.ViewModels;
@@ -31,6 +32,30 @@ namespace MotionControl.Tests
         {
             public void MarkAsModified() { }
             public void SetBusyState(SettingsBaseViewModel vm, bool state) { }
+        }
+
+        [Fact]
+        public void KCubeNanoTrakPanelModel_LatchTrackAndCirclePosition_ReadBack()
+        {
+            ListDevices();
+            using (var nanoTrak = KCubeNanoTrak.CreateKCubeNanoTrak("57000001"))
+            {
+                nanoTrak.Connect("57000001");
+                var model = new KCubeNanoTrakModel(nanoTrak);
+
+                model.SetMode(NanoTrakStatusBase.OperatingModes.Latch);
+                Assert.Equal(NanoTrakStatusBase.OperatingModes.Latch, model.Status.OperatingMode);
+
+                model.SetMode(NanoTrakStatusBase.OperatingModes.Tracking);
+                Assert.Equal(NanoTrakStatusBase.OperatingModes.Tracking, model.Status.OperatingMode);
+
+                model.SetMode(NanoTrakStatusBase.OperatingModes.Latch);
+                model.SetCircleHomePosition(new HVPosition(3.0, 7.0));
+                model.HomeCircle();
+                HVPosition position = model.GetCirclePosition();
+                Assert.Equal(3.0, position.HPosition);
+                Assert.Equal(7.0, position.VPosition);
+            }
         }
 
         [Fact]

@@ -75,5 +75,75 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakCLI
         {
             get { return (KCubeNanoTrakDeviceSettings)NanoTrakDeviceSettings; }
         }
+
+        private readonly Dictionary<int, XYScanLine> _xyScan = new Dictionary<int, XYScanLine>();
+
+        /// <summary>
+        /// Scans the 96 x 96 grid: each line holds the relative reading at each point (0 to 255 of
+        /// the selected range). The stand-in's signal does not depend on position, so the scan
+        /// completes at once.
+        /// </summary>
+        public void RequestXYScan()
+        {
+            TIAReading reading = GetReading();
+            byte value = (byte)Math.Round(255 * Math.Min(1.0, Math.Max(0.0, reading.RelativeReading)));
+            lock (_xyScan)
+            {
+                _xyScan.Clear();
+                for (int lineNo = 0; lineNo < 96; lineNo++)
+                {
+                    var data = new byte[96];
+                    for (int i = 0; i < data.Length; i++)
+                    {
+                        data[i] = value;
+                    }
+                    _xyScan[lineNo] = new XYScanLine { ScanData = data, TIARange = (KTIARangeParameters.KTIARange)reading.SelectedRange };
+                }
+            }
+        }
+
+        public void StopXYScan()
+        {
+            VerifyDevice(1);
+        }
+
+        public bool IsXYScanning()
+        {
+            return false;
+        }
+
+        public bool IsXYScanAvailable()
+        {
+            lock (_xyScan)
+            {
+                return _xyScan.Count == 96;
+            }
+        }
+
+        public bool IsXYScanLineAvailable(int lineNo)
+        {
+            lock (_xyScan)
+            {
+                return _xyScan.ContainsKey(lineNo);
+            }
+        }
+
+        public XYScanLine GetXYScanLine(int lineNo)
+        {
+            lock (_xyScan)
+            {
+                return _xyScan[lineNo];
+            }
+        }
+    }
+
+    /// <summary>
+    /// One line of an XY scan: a reading byte for each point, and the TIA range it was taken in.
+    /// </summary>
+    public class XYScanLine
+    {
+        public byte[] ScanData { get; set; }
+
+        public KTIARangeParameters.KTIARange TIARange { get; set; }
     }
 }
