@@ -1,5 +1,4 @@
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
 using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;
 using Thorlabs.MotionControl.Benchtop.NanoTrakCLI;
 using Thorlabs.MotionControl.Tools.Common;

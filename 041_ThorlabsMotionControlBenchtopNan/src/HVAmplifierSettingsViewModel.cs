@@ -38,7 +38,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
             Benchtop.NanoTrakCLI.ThorlabsNanoTrakSettings deviceConfiguration = deviceSettings as Benchtop.NanoTrakCLI.ThorlabsNanoTrakSettings;
             if (deviceConfiguration != null)
             {
-                GenericNanoTrakCLI.Settings.HVAmplifierSettings hvAmplifier = deviceConfiguration.HVAmplifier;
+                GenericNanoTrakCLI.HVAmplifierSettings hvAmplifier = deviceConfiguration.HVAmplifier;
 
                 if (hvAmplifier != null)
                 {
@@ -73,7 +73,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
             Benchtop.NanoTrakCLI.ThorlabsNanoTrakSettings deviceConfiguration = deviceSettings as Benchtop.NanoTrakCLI.ThorlabsNanoTrakSettings;
             if (deviceConfiguration != null)
             {
-                GenericNanoTrakCLI.Settings.HVAmplifierSettings hvAmplifier = deviceConfiguration.HVAmplifier;
+                GenericNanoTrakCLI.HVAmplifierSettings hvAmplifier = deviceConfiguration.HVAmplifier;
 
                 if (hvAmplifier != null)
                 {

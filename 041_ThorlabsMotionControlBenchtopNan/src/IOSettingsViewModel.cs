@@ -5,7 +5,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
     using Thorlabs.MotionControl.DeviceManagerCLI;
     using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
     using Thorlabs.MotionControl.GenericNanoTrakCLI;
-    using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
+    using IOBaseSettings = Thorlabs.MotionControl.GenericNanoTrakCLI.IOSettingsSettings;
     using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;
     using Thorlabs.MotionControl.Tools.Common;
 
@@ -48,14 +48,14 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
                     _updateOwner = false;
                     // A stored input source that is not a defined enum value falls back to the
                     // camera source, so the view always holds a valid choice.
-                    FeedbackSource =  EnumAttribute.ValidateValue(ioSettings.InputSource, IOSettingsSettings.FeedbackSources.InputSourceCameraMACamera);
+                    FeedbackSource =  EnumAttribute.ValidateValue(ioSettings.InputSource, IOSettingsSettings.FeedbackSources.TIA);
                     // New up-down view models are built on every load, limited to 0 through 1e7
                     // with a step of 1; a stored value outside that range depends on how the
                     // up-down model clamps it.
                     OutputCalibration = new DoubleUpDownViewModel(_owner, ioSettings.OutputCalibration, 0.0, 1.0e7, 1.0, "", "");
                     VoltageCalibration = new DoubleUpDownViewModel(_owner, ioSettings.VoltageCalibration, 0.0, 1.0e7, 1.0, "", "");
                     // An undefined stored power unit falls back to amps.
-                    PowerInputUnit = EnumAttribute.ValidateValue(ioSettings.PowerInputUnit, IOBaseSettings.PowerInputUnits.PowerInputUnitAmps);
+                    PowerInputUnit = EnumAttribute.ValidateValue(ioSettings.PowerInputUnit, IOBaseSettings.PowerInputUnits.Amps);
                     // Unlike the other enums, the SMA unit is copied as it is, with no check on
                     // its value.
                     SmaUnit = ioSettings.SMAUnit;

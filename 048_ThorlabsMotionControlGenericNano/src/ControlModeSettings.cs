@@ -5,7 +5,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
     /// <summary>
     /// Wrapper for the CControlModeSettingsItem::CControlModeSettings union.
     /// </summary>
-    public class ControlModeSettings
+    public partial class ControlModeSettings
     {
         unsafe readonly Thorlabs.MotionControl.GenericNanoTrak.CControlModeSettingsItem* _pSettings;
         unsafe readonly Thorlabs.MotionControl.GenericNanoTrak.CControlModeSettingsItem.CControlModeSettings* _pData;

@@ -75,6 +75,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             BNCModeTrigger = 0,
             [StringValue("LV Output")]
             BNCModeLVOut = 0xffff,
+            [StringValue("Unknown")]
+            TriggerModeUnknown = 1,
         };  
 
         #endregion

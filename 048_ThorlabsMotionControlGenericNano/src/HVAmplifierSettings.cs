@@ -5,7 +5,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 {
     using Thorlabs.MotionControl.GenericNanoTrak;
 
-    public class HVAmplifierSettings
+    public partial class HVAmplifierSettings
     {
         unsafe CHVAmplifierSettingsItem* _pSettings = null;
         /// <summary>

@@ -233,4 +233,70 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             return settingsLoadOption == DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings;
         }
     }
+
+    public partial class HVAmplifierSettings
+    {
+        public unsafe HVAmplifier.OutputLowPassFilters LowPassFilter1
+        {
+            get { return (HVAmplifier.OutputLowPassFilters)_pData1->lowPassFilter; }
+            set { _pData1->lowPassFilter = (ushort)value; }
+        }
+
+        public unsafe HVAmplifier.FeedbackSignalSelections FeedbackSignal1
+        {
+            get { return (HVAmplifier.FeedbackSignalSelections)_pData1->feedbackSignal; }
+            set { _pData1->feedbackSignal = (ushort)value; }
+        }
+
+        public unsafe HVAmplifier.BNCTriggerModes TriggerMode1
+        {
+            get { return (HVAmplifier.BNCTriggerModes)_pData1->triggerMode; }
+            set { _pData1->triggerMode = (ushort)value; }
+        }
+
+        public unsafe HVAmplifier.OutputLowPassFilters LowPassFilter2
+        {
+            get { return (HVAmplifier.OutputLowPassFilters)_pData2->lowPassFilter; }
+            set { _pData2->lowPassFilter = (ushort)value; }
+        }
+
+        public unsafe HVAmplifier.FeedbackSignalSelections FeedbackSignal2
+        {
+            get { return (HVAmplifier.FeedbackSignalSelections)_pData2->feedbackSignal; }
+            set { _pData2->feedbackSignal = (ushort)value; }
+        }
+
+        public unsafe HVAmplifier.BNCTriggerModes TriggerMode2
+        {
+            get { return (HVAmplifier.BNCTriggerModes)_pData2->triggerMode; }
+            set { _pData2->triggerMode = (ushort)value; }
+        }
+
+        /// <summary>The section may come from the device or the file: it is active when the file is used.</summary>
+        public bool IsActiveSettings(DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
+        {
+            return settingsLoadOption == DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings;
+        }
+    }
+
+    public partial class ControlModeSettings
+    {
+        public unsafe NanoTrakControlModeTypes ControlMode
+        {
+            get { return (NanoTrakControlModeTypes)_pData->controlMode; }
+            set { _pData->controlMode = (short)value; }
+        }
+
+        public unsafe bool Chan2Enable
+        {
+            get { return _pData->chan2Enable; }
+            set { _pData->chan2Enable = value; }
+        }
+
+        /// <summary>The section may come from the device or the file: it is active when the file is used.</summary>
+        public bool IsActiveSettings(DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
+        {
+            return settingsLoadOption == DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings;
+        }
+    }
 }

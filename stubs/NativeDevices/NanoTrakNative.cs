@@ -87,6 +87,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public struct CControlModeSettings
         {
             public bool chan1Enable;
+            public bool chan2Enable;
+            public short controlMode;
         }
     }
 
@@ -157,6 +159,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public struct CHVAmplifierSettings
         {
             public ushort currentLimit;
+            public ushort lowPassFilter, feedbackSignal, triggerMode;
         }
     }
 
