@@ -87,6 +87,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public struct CControlModeSettings
         {
             public bool chan1Enable;
+            public bool chan2Enable;
+            public short controlMode;
         }
     }
 
@@ -98,11 +100,17 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public struct CTrackingCircleSettings
         {
             public double userDiameter;
+            public double circleOscFrequency;
+            public short diameterMode;
         }
 
-        public struct CTrackingMiscSettings
+        public unsafe struct CTrackingMiscSettings
         {
             public int loopGain;
+            public double horzPhaseCompensation, vertPhaseCompensation, trackThreshold;
+            public short lutFirstRange;
+            public int lutRanges;
+            public fixed double lutDiameters[16];
         }
     }
 
@@ -133,6 +141,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public struct CGUISettings
         {
             public bool labels;
+            public double horzIncrements, vertIncrements, calibration;
+            public short displayUnits;
         }
     }
 
@@ -149,6 +159,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public struct CHVAmplifierSettings
         {
             public ushort currentLimit;
+            public ushort lowPassFilter, feedbackSignal, triggerMode;
         }
     }
 
@@ -170,6 +181,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public struct CIOSettings
         {
             public ushort signalInput;
+            public ushort outputRange, outputRouting, smaUnit;
+            public double outputCalibration, voltageCalibration;
         }
 
         public struct CUnitSettings
@@ -190,6 +203,9 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public struct CInputSignalAmplifierSettings
         {
             public ushort frequency;
+            public short changeRangeMode;
+            public int settleSamples;
+            public double lowerRangeChangeLimit, upperRangeChangeLimit;
         }
     }
 
