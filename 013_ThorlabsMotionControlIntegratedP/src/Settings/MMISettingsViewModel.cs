@@ -4,6 +4,7 @@ using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using static Thorlabs.MotionControl.GenericPiezoCLI.Settings.KCubeMMISettings;
+using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.Settings;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using System.Windows;

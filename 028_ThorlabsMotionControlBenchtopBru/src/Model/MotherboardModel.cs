@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using Thorlabs.MotionControl.Benchtop.BrushlessMotorCLI;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using IOConfig = Thorlabs.MotionControl.DeviceManagerCLI.IOConfig;
-using Thorlabs.MotionControl.DeviceManagerUI.Formatters;
 using Thorlabs.MotionControl.DeviceManagerUI.Models.Port;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
 using Thorlabs.MotionControl.GenericMotorCLI.Settings;

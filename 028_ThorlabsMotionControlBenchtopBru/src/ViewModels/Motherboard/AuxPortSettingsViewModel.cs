@@ -5,6 +5,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels.Motherboar
     using Thorlabs.MotionControl.DeviceManagerCLI.IOConfig;
     using Thorlabs.MotionControl.DeviceManagerCLI.Settings;
     using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
+    using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.Settings.Port;
     using Thorlabs.MotionControl.GenericMotorCLI;
     using Tools.Common;
     using Tools.Logging;

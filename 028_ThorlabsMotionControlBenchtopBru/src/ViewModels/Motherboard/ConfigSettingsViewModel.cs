@@ -11,6 +11,8 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels.Motherboar
     using Thorlabs.MotionControl.DeviceManagerCLI.Settings;
     using Thorlabs.MotionControl.DeviceManagerUI.Models;
     using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
+    using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.Settings;
+    using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.Settings.Port;
     using Tools.WPF;
     using Tools.Common;
 
