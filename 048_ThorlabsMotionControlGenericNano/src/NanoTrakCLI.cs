@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 {
@@ -135,7 +136,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 
         public new Dictionary<string, Dictionary<string, string>> FullPropertyList()
         {
-            var dictionary = new Dictionary<string, Dictionary<string, string>>();
+            var dictionary = base.FullPropertyList().ToDictionary(section => section.Title, section => section.Items.ToDictionary(item => item.Key, item => Convert.ToString(item.Value)));
             // Sub-sections are added only when the settings are valid, so an invalid device still
             // returns just the base entries.
             if (base.IsSettingsValid)
