@@ -20,7 +20,6 @@ namespace Thorlabs.MotionControl.Kinesis.Views.Sequencer
             // Assigns the same SelectedItems list each time, so listeners may see no value change
             // after the first assignment.
             SelectedItemsList = SelectedItems;
-            GetBindingExpression(SelectedItemsListProperty)?.UpdateSource();
         }
 
         public static readonly DependencyProperty SelectedItemsListProperty =
