@@ -1,4 +1,5 @@
 using static Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits;
+using Thorlabs.MotionControl.GenericPiezoCLI;
 using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
 using Thorlabs.MotionControl.GenericPiezoUI.Models;
 using Thorlabs.MotionControl.Tools.WPF;

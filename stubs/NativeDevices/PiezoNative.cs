@@ -65,6 +65,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
         public struct CFeedbackLoopSettings
         {
             public short proportionalIndex;
+            public short integralIndex;
         }
     }
 

@@ -52,7 +52,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
                 _updateOwner = false;
 
                 // WavelengthMode is the fallback passed for the stored mode.
-                DisplayMode = EnumAttribute.ValidateValue(vc.DisplayMode, DisplayModeSettings.TSGDisplayModes.WavelengthMode);
+                DisplayMode = EnumAttribute.ValidateValue(vc.DisplayMode, DisplayModeSettings.TSGDisplayModes.Position);
 
                 _updateOwner = true;
 

@@ -53,7 +53,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
                     _updateOwner = false;
                     // PositionMode is passed as the fallback for a stored mode that does not
                     // validate.
-                    HubMode = EnumAttribute.ValidateValue<HubAnalogueModes>(hubInputSource.HubMode, HubAnalogueModes.PositionMode);
+                    HubMode = EnumAttribute.ValidateValue<HubAnalogueModes>(hubInputSource.HubMode, HubAnalogueModes.AnalogueCh1);
                     _updateOwner = true;
 
                     ActiveSettings = hubInputSource.IsActiveSettings(settingsLoadOption);

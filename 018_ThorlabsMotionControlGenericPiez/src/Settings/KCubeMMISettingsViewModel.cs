@@ -91,7 +91,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
                 return false;
             }
 
-            if (newMode == PiezoControlModeTypes.Voltage || newMode == PiezoControlModeTypes.OpenLoop)
+            if (newMode == PiezoControlModeTypes.OpenLoopSmooth || newMode == PiezoControlModeTypes.OpenLoop)
             {
                 // The max and step are set before the converted value is assigned, so the value is
                 // applied against the new range. The step field (fullTravel false) is held to 0–10
@@ -132,7 +132,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
 
         private void SetVoltageRateText(PiezoControlModeTypes controlMode)
         {
-            VoltageRateText = controlMode == PiezoControlModeTypes.Voltage ||
+            VoltageRateText = controlMode == PiezoControlModeTypes.OpenLoopSmooth ||
                               controlMode == PiezoControlModeTypes.OpenLoop
                 ? "Voltage Adjust Rate"
                 : "Position Adjust Rate";
@@ -140,7 +140,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
 
         private void SetWheelModes(PiezoControlModeTypes controlMode, KCubeMMISettings.KCubeWheelMode mode)
         {
-            WheelModes = controlMode == PiezoControlModeTypes.Voltage ||
+            WheelModes = controlMode == PiezoControlModeTypes.OpenLoopSmooth ||
                          controlMode == PiezoControlModeTypes.OpenLoop
                 ? _wheelModesV
                 : _wheelModesP;
@@ -170,7 +170,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
             // Reads the current mode directly, so the load does not depend on a ControlModeChanged
             // event having fired.
             _currentControlMode = _feedbackControlModeSource.ControlMode;
-            if (_currentControlMode == PiezoControlModeTypes.Voltage || _currentControlMode == PiezoControlModeTypes.OpenLoop)
+            if (_currentControlMode == PiezoControlModeTypes.OpenLoopSmooth || _currentControlMode == PiezoControlModeTypes.OpenLoop)
             {
                 // Stored counts are shown in volts, rounded to two places. The step is limited to
                 // 0.01–10, presets to 0–maxVoltage.
@@ -248,7 +248,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
 
                 mmiSettings.WheelAdjustRate = VoltageChangeRate;
 
-                if (_currentControlMode == PiezoControlModeTypes.Voltage || _currentControlMode == PiezoControlModeTypes.OpenLoop)
+                if (_currentControlMode == PiezoControlModeTypes.OpenLoopSmooth || _currentControlMode == PiezoControlModeTypes.OpenLoop)
                 {
                     // Converts back to device counts using the mode the fields are shown in. With
                     // maxVoltage 75, 37.5 V becomes 16383.5 before ToInt.

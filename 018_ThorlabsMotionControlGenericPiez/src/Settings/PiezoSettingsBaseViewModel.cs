@@ -13,7 +13,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
     {
         #region Constructor
 
-        protected PiezoSettingsBaseViewModel(IEditableSource owner, bool advancedSettings) : base(owner, advancedSettings)
+        protected PiezoSettingsBaseViewModel(IEditableSource owner, bool advancedSettings = false) : base(owner, advancedSettings)
         {
         }
         #endregion // Constructor

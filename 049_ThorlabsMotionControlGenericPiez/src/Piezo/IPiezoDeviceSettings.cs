@@ -20,5 +20,11 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
         public bool VariableMaxVoltage { get; set; }
 
         public decimal MaxTravel { get; set; }
+
+        /// <summary>The model shown on the panel: the output range, and the travel when a position sensor is fitted.</summary>
+        public string Model()
+        {
+            return MaxTravel > 0 ? $"{MaxVoltage}V {MaxTravel:0.##}µm" : $"{MaxVoltage}V";
+        }
     }
 }

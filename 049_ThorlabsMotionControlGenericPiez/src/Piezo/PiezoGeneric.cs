@@ -226,6 +226,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
         /// one for this device.
         /// </summary>
         PiezoConfiguration GetPiezoConfiguration(String serialNo);
+        PiezoConfiguration GetPiezoConfiguration(String serialNo, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode);
 
         PiezoConfiguration PiezoConfiguration { get; }
 

@@ -657,6 +657,28 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
             return configuration;
         }
 
+        /// <summary>
+        /// Looks up the configuration. With device settings the device keeps its own; otherwise the
+        /// stored settings of the configuration are sent to the device.
+        /// </summary>
+        public virtual PiezoConfiguration GetPiezoConfiguration(string serialNo, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            PiezoConfiguration configuration = GetPiezoConfiguration(serialNo);
+            if (startupSettingsMode != DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings)
+            {
+                IntPtr name = Marshal.StringToHGlobalAnsi(configuration.DeviceSettingsName);
+                try
+                {
+                    SetSettings(new GenericPiezoSettings(NativePiezo.OpenSettings(0), (sbyte*)name), true, false);
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(name);
+                }
+            }
+            return configuration;
+        }
+
         public virtual PiezoSettingsOptions SettingsOptions()
         {
             return new PiezoSettingsOptions { MaxVoltage = (int)GetMaxOutputVoltage(), MaxTravel = GetMaxTravel() };

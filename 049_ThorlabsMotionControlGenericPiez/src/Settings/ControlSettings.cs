@@ -14,7 +14,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
             Backward = 2,
         }
 
-        public struct JogStepStruct
+        public class JogStepStruct
         {
             public decimal VoltageStepSize;
             public decimal PercentageStepSize;

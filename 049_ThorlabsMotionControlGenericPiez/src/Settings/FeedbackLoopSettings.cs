@@ -38,5 +38,14 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
             // instead of throwing.
             set { _pData->proportionalIndex = (short) value; }
         }
+
+        /// <summary>
+        /// Gets or sets the integral index.
+        /// </summary>
+        public unsafe int IntegralIndex
+        {
+            get { return _pData->integralIndex; }
+            set { _pData->integralIndex = (short) value; }
+        }
     }
 }

@@ -7,8 +7,114 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     /// <summary>
     /// Settings sections that only some piezo and strain gauge cubes have; their devices fill them in.
     /// </summary>
-    public class ForceCalibrationSettings
+    public class ForceCalibrationSettings : DeviceSettingsSectionBase
     {
+        private readonly PrivateInternal.Piezo.ForceCalibrationSettings _internal;
+
+        public ForceCalibrationSettings(PrivateInternal.Piezo.ForceCalibrationSettings settings)
+            : base(settings.UseType)
+        {
+            _internal = settings;
+        }
+
+        /// <summary>The force calibration factor (the stored ForceFactor).</summary>
+        public decimal ForceCalib
+        {
+            get { return _internal.ForceFactor; }
+            set { _internal.ForceFactor = value; }
+        }
+
+        public bool ForceEnabled
+        {
+            get { return _internal.ForceEnabled; }
+            set { _internal.ForceEnabled = value; }
+        }
+
+        public override Dictionary<string, object> PropertyList()
+        {
+            return new Dictionary<string, object> { { "Force Calibration", ForceCalib }, { "Force Enabled", ForceEnabled } };
+        }
+    }
+
+    /// <summary>The travel range of the piezo stage, used when the stage position is shown.</summary>
+    public class PiezoTravelRangeSettings : DeviceSettingsSectionBase
+    {
+        public PiezoTravelRangeSettings()
+            : base(SettingsUseType.OnlyUseDeviceSettings)
+        {
+        }
+
+        public bool UseStagePosition { get; set; }
+
+        public decimal PiezoStageTravel { get; set; }
+
+        public decimal MaxTravelRange { get; set; }
+
+        public override Dictionary<string, object> PropertyList()
+        {
+            return new Dictionary<string, object> { { "Use Stage Position", UseStagePosition }, { "Piezo Stage Travel", PiezoStageTravel }, { "Max Travel Range", MaxTravelRange } };
+        }
+    }
+
+    public interface IPiezoTravelRangeSettings
+    {
+        PiezoTravelRangeSettings TravelRangeSettings { get; }
+    }
+
+    /// <summary>One PID selection criteria: which gain set applies, its priority and its target error window.</summary>
+    public class PIDCriteriaParams
+    {
+        public PIDCriteriaParams(byte criteriaId, ushort pidConstIndex, ushort priority, ushort targetErrorWindow)
+        {
+            CriteriaId = criteriaId;
+            PIDConstIndex = pidConstIndex;
+            Priority = priority;
+            TargetErrorWindow = targetErrorWindow;
+        }
+
+        public byte CriteriaId { get; set; }
+
+        public ushort PIDConstIndex { get; set; }
+
+        public ushort Priority { get; set; }
+
+        public ushort TargetErrorWindow { get; set; }
+    }
+
+    /// <summary>The device's array of PID selection criteria.</summary>
+    public class PIDCriteriaSettingsArray : DeviceSettingsSectionBase
+    {
+        private List<PIDCriteriaParams> _criteria = new List<PIDCriteriaParams>();
+
+        public PIDCriteriaSettingsArray()
+            : base(SettingsUseType.UseEitherSettings)
+        {
+        }
+
+        public List<PIDCriteriaParams> GetData()
+        {
+            return _criteria;
+        }
+
+        public void SetData(List<PIDCriteriaParams> criteria)
+        {
+            _criteria = criteria;
+        }
+
+        public override Dictionary<string, object> PropertyList()
+        {
+            Dictionary<string, object> list = new Dictionary<string, object>();
+            foreach (PIDCriteriaParams criteria in _criteria)
+            {
+                list["Criteria " + criteria.CriteriaId] = string.Format("PID {0} Priority {1} Window {2}", criteria.PIDConstIndex, criteria.Priority, criteria.TargetErrorWindow);
+            }
+            return list;
+        }
+    }
+
+    public interface IPIDCriteriaArraySettings
+    {
+        PIDCriteriaSettingsArray PIDCriteriaArray { get; }
     }
 
     /// <summary>

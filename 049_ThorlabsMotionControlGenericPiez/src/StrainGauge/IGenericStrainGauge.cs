@@ -106,6 +106,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
         /// Looks up the configuration for the given serial number.
         /// </summary>
         StrainGaugeConfiguration GetStrainGaugeConfiguration(string serialNo);
+        StrainGaugeConfiguration GetStrainGaugeConfiguration(string serialNo, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode);
 
         StrainGaugeConfiguration StrainGaugeConfiguration { get; }
 

@@ -463,6 +463,28 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
             return configuration;
         }
 
+        /// <summary>
+        /// Looks up the configuration. With device settings the device keeps its own; otherwise the
+        /// stored settings of the configuration are sent to the device.
+        /// </summary>
+        public virtual StrainGaugeConfiguration GetStrainGaugeConfiguration(string serialNo, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            StrainGaugeConfiguration configuration = GetStrainGaugeConfiguration(serialNo);
+            if (startupSettingsMode != DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings)
+            {
+                IntPtr name = Marshal.StringToHGlobalAnsi(configuration.DeviceSettingsName);
+                try
+                {
+                    SetSettings(new GenericStrainGaugeSettings(NativePiezo.OpenStrainGaugeSettings(0), (sbyte*)name), true, false);
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(name);
+                }
+            }
+            return configuration;
+        }
+
         #endregion
 
         #region Sequences

@@ -509,7 +509,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.Models
             {
                 VerifyDeviceConnected(GetCurrentMethod());
                 Device.SetSettings(deviceSettings, persist);
-                Device.UpdateActors(deviceSettings);
+                Device.UpdateActors(deviceSettings, null);
             }
             catch (DeviceException e)
             {
