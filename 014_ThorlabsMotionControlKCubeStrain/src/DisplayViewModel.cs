@@ -141,12 +141,12 @@ namespace Thorlabs.MotionControl.KCube.StrainGaugeUI.ViewModels
         {
             switch (settingsID)
             {
-                case DeviceSettingsSectionIDs.Input:
+                case DeviceSettingsSectionIDs.KCubeMMI:
                     // Input section changes can alter lock state, so the locking view is
                     // refreshed.
                     _deviceLocking.Refresh();
                     break;
-                case DeviceSettingsSectionIDs.Settings:
+                case DeviceSettingsSectionIDs.StrainGaugeForceCalibrationSettings:
                     if (currentSettings is StrainGaugeDeviceSettings strainGaugeSettings)
                     {
                         UpdateForceCalib(strainGaugeSettings);

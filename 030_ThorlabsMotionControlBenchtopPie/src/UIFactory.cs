@@ -2,12 +2,12 @@ using Thorlabs.MotionControl.Benchtop.PiezoCLI;
 using Thorlabs.MotionControl.Benchtop.PiezoUI.Model;
 using Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels;
 using Thorlabs.MotionControl.Benchtop.PiezoUI.Views;
-using Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 
 namespace Thorlabs.MotionControl.Benchtop.PiezoUI
 {
+   using static Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
    public class UIFactory: IUIFactory
    {
       public GenericDeviceModel CreateModel(GenericDevice device)

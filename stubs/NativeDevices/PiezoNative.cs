@@ -153,6 +153,17 @@ namespace Thorlabs.MotionControl.GenericPiezo
         }
     }
 
+    public unsafe struct CForceCalibrationSettingsItem
+    {
+        public CForceCalibrationSettings* pData;
+
+        public struct CForceCalibrationSettings
+        {
+            public decimal forceCalib;
+            public short forceEnabled;
+        }
+    }
+
     /// <summary>The settings block of a piezo channel: each item points at its data in the same block.</summary>
     public unsafe struct CPiezoSettings
     {
@@ -185,6 +196,8 @@ namespace Thorlabs.MotionControl.GenericPiezo
         public CDisplaySettingsItem.CDisplaySettings DisplayData;
         public CDisplayModeSettingItem.CDisplayModeSetting DisplayModeData;
         public CAnalogOutputSettingsItem.CAnalogOutputSettings AnalogOutputData;
+        public CForceCalibrationSettingsItem ForceCalibration;
+        public CForceCalibrationSettingsItem.CForceCalibrationSettings ForceCalibrationData;
     }
 
     /// <summary>
@@ -418,6 +431,8 @@ namespace Thorlabs.MotionControl.GenericPiezo
             s->DisplayData.displayIntensity = 100;
             s->DisplayModeData.displayMode = 1;
             s->AnalogOutputData.analougeOutput = 1;
+            s->ForceCalibration.pData = &s->ForceCalibrationData;
+            s->ForceCalibrationData.forceCalib = 30M;
             KCubeDefaults(&s->KCubeMMI, &s->KCubeMMIData, &s->KCubeTriggerConfig, &s->KCubeTriggerConfigData);
             return block;
         }
@@ -490,6 +505,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
                 to->DisplayData = from->DisplayData;
                 to->DisplayModeData = from->DisplayModeData;
                 to->AnalogOutputData = from->AnalogOutputData;
+                to->ForceCalibrationData = from->ForceCalibrationData;
             }
         }
     }

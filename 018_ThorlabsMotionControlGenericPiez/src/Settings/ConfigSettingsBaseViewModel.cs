@@ -114,6 +114,24 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
             MessageBox.Show("Settings not available", "Error");
         }
 
+        /// <summary>
+        /// Writes every item that loaded back into the given settings.
+        /// </summary>
+        public void PutSettings(T deviceSettings)
+        {
+            if (deviceSettings == null)
+            {
+                return;
+            }
+            foreach (SettingsPages<T> page in _pageSettings)
+            {
+                foreach (var item in page.AllPageContent.Where(item => item.IsValid))
+                {
+                    item.PutSettings(deviceSettings);
+                }
+            }
+        }
+
         public SettingsPages<T> this[int index]
         {
             get

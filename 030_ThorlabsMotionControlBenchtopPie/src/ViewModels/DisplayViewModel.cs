@@ -4,7 +4,6 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Thorlabs.MotionControl.Benchtop.PiezoCLI;
 using Thorlabs.MotionControl.Benchtop.PiezoUI.Model;
-using Thorlabs.MotionControl.Benchtop.PiezoUI.Properties;
 using Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;

@@ -7,27 +7,27 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     /// <summary>
     /// Settings sections that only some piezo and strain gauge cubes have; their devices fill them in.
     /// </summary>
-    public class ForceCalibrationSettings : DeviceSettingsSectionBase
+    public unsafe class ForceCalibrationSettings : DeviceSettingsSectionBase
     {
-        private readonly PrivateInternal.Piezo.ForceCalibrationSettings _internal;
+        private readonly GenericPiezo.CForceCalibrationSettingsItem.CForceCalibrationSettings* _pData;
 
-        public ForceCalibrationSettings(PrivateInternal.Piezo.ForceCalibrationSettings settings)
-            : base(settings.UseType)
+        public ForceCalibrationSettings(GenericPiezo.CForceCalibrationSettingsItem* pSettings)
+            : base(SettingsUseType.OnlyUseFileSettings)
         {
-            _internal = settings;
+            _pData = pSettings->pData;
         }
 
-        /// <summary>The force calibration factor (the stored ForceFactor).</summary>
+        /// <summary>The force calibration factor.</summary>
         public decimal ForceCalib
         {
-            get { return _internal.ForceFactor; }
-            set { _internal.ForceFactor = value; }
+            get { return _pData->forceCalib; }
+            set { _pData->forceCalib = value; }
         }
 
         public bool ForceEnabled
         {
-            get { return _internal.ForceEnabled; }
-            set { _internal.ForceEnabled = value; }
+            get { return _pData->forceEnabled != 0; }
+            set { _pData->forceEnabled = (short)(value ? 1 : 0); }
         }
 
         public override Dictionary<string, object> PropertyList()

@@ -17,7 +17,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
     {
     }
 
-    public unsafe partial class StrainGaugeDeviceSettings
+    public unsafe partial class StrainGaugeDeviceSettings : IForceCalibrationSettings
     {
         /// <summary>
         /// Settings named as the configuration names them; a new block holds the defaults.
@@ -58,6 +58,11 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
         public virtual AnalogOutputSettings AnalogOutput
         {
             get { return new AnalogOutputSettings(&Block()->AnalogOutput); }
+        }
+
+        public virtual ForceCalibrationSettings ForceCalibration
+        {
+            get { return new ForceCalibrationSettings(&Block()->ForceCalibration); }
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge;
 
@@ -7,9 +8,10 @@ namespace Thorlabs.MotionControl.KCube.StrainGaugeCLI
     /// <summary>
     /// The K-Cube strain gauge reader: one channel.
     /// </summary>
-    public class KCubeStrainGauge : ThorlabsGenericStrainGaugeCLI
+    public class KCubeStrainGauge : ThorlabsGenericStrainGaugeCLI, ILockableDeviceCLI
     {
         private const int DevicePrefix = 59;
+        private bool _frontPanelLocked;
 
         protected KCubeStrainGauge(string serialNo)
         {
@@ -24,6 +26,30 @@ namespace Thorlabs.MotionControl.KCube.StrainGaugeCLI
         private static IGenericCoreDeviceCLI CreateDevice(int deviceTypeID, string serialNo)
         {
             return CreateKCubeStrainGauge(serialNo);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool CanDeviceLockFrontPanel()
+        {
+            return true;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetFrontPanelLocked()
+        {
+            VerifyDevice(1);
+            return _frontPanelLocked;
+        }
+
+        public void RequestFrontPanelLocked()
+        {
+            VerifyDevice(1);
+        }
+
+        public void SetFrontPanelLock([MarshalAs(UnmanagedType.U1)] bool locked)
+        {
+            VerifyDevice(1);
+            _frontPanelLocked = locked;
         }
 
         /// <summary>
