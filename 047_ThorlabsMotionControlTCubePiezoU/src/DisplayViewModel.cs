@@ -89,7 +89,7 @@ namespace Thorlabs.MotionControl.TCube.PiezoUI.ViewModels
             UpdateSettings(piezoDeviceSettings);
             // Derives the start-up mode from the status bits, because no mode-change event has
             // arrived yet.
-            UpdateControlMode(_piezoModel.Status.IsClosedLoop ? PiezoControlModeTypes.CLVoltageFeedback : PiezoControlModeTypes.OLVoltage);
+            UpdateControlMode(_piezoModel.Status.IsClosedLoop ? PiezoControlModeTypes.CloseLoop : PiezoControlModeTypes.OpenLoop);
         }
 
         public override void Uninitialize()
@@ -237,7 +237,7 @@ namespace Thorlabs.MotionControl.TCube.PiezoUI.ViewModels
 
         protected override void UpdateUI(DeviceSettings currentSettings, DeviceSettingsSectionIDs settingsID)
         {
-            if (settingsID == DeviceSettingsSectionIDs.DisplaySettings)
+            if (settingsID == DeviceSettingsSectionIDs.PiezoDisplaySettings)
                 JogParameters.Update();
         }
 
@@ -305,7 +305,7 @@ namespace Thorlabs.MotionControl.TCube.PiezoUI.ViewModels
         {
             // Both closed-loop feedback types map to travel display, and every other mode maps to
             // voltage.
-            if (mode == PiezoControlModeTypes.CLVoltageFeedback || mode == PiezoControlModeTypes.CLTravelFeedback)
+            if (mode == PiezoControlModeTypes.CloseLoop || mode == PiezoControlModeTypes.CloseLoopSmooth)
             {
                 UpdateControlMode(GenericPiezoCLI.DeviceUnits.ControlDisplayModes.Control, GenericPiezoCLI.DeviceUnits.ControlDisplayModes.Control);
             }

@@ -48,5 +48,36 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
         }
 
         #endregion Properties
+
+        #region Methods
+
+        /// <summary>
+        /// Loads the display intensity (0 to 100); without a display section the page stays invalid.
+        /// </summary>
+        public override void GetSettings(T deviceSettings, DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
+        {
+            IsValid = false;
+            base.GetSettings(deviceSettings, settingsLoadOption);
+
+            DisplaySettings display = deviceSettings.Display;
+            if (display != null)
+            {
+                _updateOwner = false;
+                DisplayIntensityViewModel = new IntegerUpDownViewModel(_owner, display.DisplayIntensity, 0, 100, 1);
+                _updateOwner = true;
+                IsValid = true;
+            }
+        }
+
+        public override void PutSettings(T deviceSettings)
+        {
+            DisplaySettings display = deviceSettings.Display;
+            if (display != null)
+            {
+                display.DisplayIntensity = _displayIntensityViewModel.Value;
+            }
+        }
+
+        #endregion Methods
     }
 }
