@@ -7,7 +7,6 @@ using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
 using static Thorlabs.MotionControl.GenericPiezoCLI.Settings.InputSourceSettings;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings;
-using Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings.ParameterSettings;
 using Thorlabs.MotionControl.Tools.Common;
 
 namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
@@ -58,8 +57,8 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
 
             var inputSourceDictionary = new Dictionary<PiezoInputSourceFlags, string>
             {
-                [PiezoInputSourceFlags.Software] = EnumAttribute.GetStringValue(PiezoInputSourceFlags.Software),
-                [PiezoInputSourceFlags.AnalogInput] = EnumAttribute.GetStringValue(PiezoInputSourceFlags.AnalogInput),
+                [PiezoInputSourceFlags.SoftwareOnly] = EnumAttribute.GetStringValue(PiezoInputSourceFlags.SoftwareOnly),
+                [PiezoInputSourceFlags.ExternalSignal] = EnumAttribute.GetStringValue(PiezoInputSourceFlags.ExternalSignal),
                 [PiezoInputSourceFlags.Potentiometer] = "Software + Wheel"
             };
 

@@ -6,7 +6,6 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings;
-using Thorlabs.MotionControl.GenericPiezoUI.Views.Settings;
 using Thorlabs.MotionControl.Tools.Common;
 
 namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels

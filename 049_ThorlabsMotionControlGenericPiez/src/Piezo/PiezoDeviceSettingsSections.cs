@@ -5,6 +5,28 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
 
     public abstract unsafe partial class PiezoDeviceSettings : IFeedbackLoopDeviceSettings, IInputSourceDeviceSettings, IVoltageRangeDeviceSettings
     {
+        private int _internalVersion;
+
+        /// <summary>
+        /// A native settings block carries no stored details: it is neither custom nor uploaded,
+        /// and its edit count is kept here.
+        /// </summary>
+        public override bool IsCustomSettings
+        {
+            get { return false; }
+        }
+
+        public override bool IsUploadedSettings
+        {
+            get { return false; }
+        }
+
+        public override int InternalVersion
+        {
+            get { return _internalVersion; }
+            set { _internalVersion = value; }
+        }
+
         /// <summary>
         /// The native settings block; each section reads and writes its part of it in place.
         /// </summary>

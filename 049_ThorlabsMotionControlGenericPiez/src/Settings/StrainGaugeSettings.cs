@@ -36,31 +36,6 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
         }
     }
 
-    /// <summary>The travel range of the piezo stage, used when the stage position is shown.</summary>
-    public class PiezoTravelRangeSettings : DeviceSettingsSectionBase
-    {
-        public PiezoTravelRangeSettings()
-            : base(SettingsUseType.OnlyUseDeviceSettings)
-        {
-        }
-
-        public bool UseStagePosition { get; set; }
-
-        public decimal PiezoStageTravel { get; set; }
-
-        public decimal MaxTravelRange { get; set; }
-
-        public override Dictionary<string, object> PropertyList()
-        {
-            return new Dictionary<string, object> { { "Use Stage Position", UseStagePosition }, { "Piezo Stage Travel", PiezoStageTravel }, { "Max Travel Range", MaxTravelRange } };
-        }
-    }
-
-    public interface IPiezoTravelRangeSettings
-    {
-        PiezoTravelRangeSettings TravelRangeSettings { get; }
-    }
-
     /// <summary>One PID selection criteria: which gain set applies, its priority and its target error window.</summary>
     public class PIDCriteriaParams
     {
@@ -332,5 +307,36 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     public interface IPIDConstArraySettings
     {
         PIDConstantsSettingsArray PIDConstArray { get; }
+    }
+}
+
+namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
+{
+    using System.Collections.Generic;
+    using Thorlabs.MotionControl.DeviceManagerCLI;
+
+    /// <summary>The travel range of the piezo stage, used when the stage position is shown.</summary>
+    public class PiezoTravelRangeSettings : DeviceSettingsSectionBase
+    {
+        public PiezoTravelRangeSettings()
+            : base(SettingsUseType.OnlyUseDeviceSettings)
+        {
+        }
+
+        public bool UseStagePosition { get; set; }
+
+        public decimal PiezoStageTravel { get; set; }
+
+        public decimal MaxTravelRange { get; set; }
+
+        public override Dictionary<string, object> PropertyList()
+        {
+            return new Dictionary<string, object> { { "Use Stage Position", UseStagePosition }, { "Piezo Stage Travel", PiezoStageTravel }, { "Max Travel Range", MaxTravelRange } };
+        }
+    }
+
+    public interface IPiezoTravelRangeSettings
+    {
+        PiezoTravelRangeSettings TravelRangeSettings { get; }
     }
 }

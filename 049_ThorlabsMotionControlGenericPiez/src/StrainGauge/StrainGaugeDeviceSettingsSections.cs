@@ -40,6 +40,28 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
             }
         }
 
+        private int _internalVersion;
+
+        /// <summary>
+        /// A native settings block carries no stored details: it is neither custom nor uploaded,
+        /// and its edit count is kept here.
+        /// </summary>
+        public override bool IsCustomSettings
+        {
+            get { return false; }
+        }
+
+        public override bool IsUploadedSettings
+        {
+            get { return false; }
+        }
+
+        public override int InternalVersion
+        {
+            get { return _internalVersion; }
+            set { _internalVersion = value; }
+        }
+
         private CStrainGaugeSettings* Block()
         {
             return NativePiezo.StrainGaugeSettings(*(long*)this.NativePtr());
