@@ -181,6 +181,8 @@ namespace Thorlabs.MotionControl.GenericPiezo
         public CFeedbackLoopSettingsItem.CFeedbackLoopSettings FeedbackLoopData;
         public CInputSourceSettingsItem.CInputSourceSettings InputSourceData;
         public COutputVoltageRangeSettingsItem.COutputVoltageRangeSettings OutputVoltageRangeData;
+        public CForceCalibrationSettingsItem ForceCalibration;
+        public CForceCalibrationSettingsItem.CForceCalibrationSettings ForceCalibrationData;
     }
 
     /// <summary>The settings block of a strain gauge channel.</summary>
@@ -416,6 +418,8 @@ namespace Thorlabs.MotionControl.GenericPiezo
             s->ControlData.positionStepSize = 0.1M;
             s->DisplayData.displayIntensity = 100;
             s->OutputVoltageRangeData.maxOutputVoltage = maxOutputVoltage;
+            s->ForceCalibration.pData = &s->ForceCalibrationData;
+            s->ForceCalibrationData.forceCalib = 30M;
             KCubeDefaults(&s->KCubeMMI, &s->KCubeMMIData, &s->KCubeTriggerConfig, &s->KCubeTriggerConfigData);
             return block;
         }
@@ -490,6 +494,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
                 to->FeedbackLoopData = from->FeedbackLoopData;
                 to->InputSourceData = from->InputSourceData;
                 to->OutputVoltageRangeData = from->OutputVoltageRangeData;
+                to->ForceCalibrationData = from->ForceCalibrationData;
                 to->KCubeMMIData = from->KCubeMMIData;
                 to->KCubeTriggerConfigData = from->KCubeTriggerConfigData;
             }

@@ -34,7 +34,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// </summary>
         public override DeviceUserControl CreateUserControl(int channel, bool largeView, out Thorlabs.MotionControl.DeviceManagerUI.IDeviceViewModel deviceViewModel)
         {
-            var retVal = largeView ? Benchtop.PiezoUI.BenchtopPiezoUI.CreateLargeView(Device, (short)channel, DeviceManagerCLI.DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings) : Benchtop.PiezoUI.BenchtopPiezoUI.CreateSmallView(Device, (short)channel, DeviceManagerCLI.DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings);
+            var retVal = largeView ? (DeviceUserControl)Benchtop.PiezoUI.BenchtopPiezoUI.CreateLargeView(Device, (short)channel, DeviceManagerCLI.DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings) : Benchtop.PiezoUI.BenchtopPiezoUI.CreateSmallView(Device, (short)channel, DeviceManagerCLI.DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings);
             deviceViewModel = retVal.DeviceViewModel;
             // Channel is set only after the panel exists, so GenericPiezo is null until a panel
             // has been built.

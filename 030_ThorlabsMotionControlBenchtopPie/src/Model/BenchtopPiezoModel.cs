@@ -70,10 +70,10 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI.Model
         {
             // Device-level information is read first; it is the record passed to the serial number
             // check below.
-            DeviceInfo = GetDeviceInfo(DeviceManagerUI.Models.GenericDeviceModel.DeviceInfoType.Device);
+            DeviceInfo = GetDeviceInfo(DeviceManagerUI.Models.GenericDeviceModel.DeviceInfoType.ControllerInfo);
             // The "as" cast leaves ChannelInfo null when the returned record is not a
             // ChannelDeviceInfo.
-            ChannelInfo = GetDeviceInfo(DeviceManagerUI.Models.GenericDeviceModel.DeviceInfoType.Channel) as DeviceManagerCLI.ChannelDeviceInfo;
+            ChannelInfo = GetDeviceInfo(DeviceManagerUI.Models.GenericDeviceModel.DeviceInfoType.ChannelInfo) as DeviceManagerCLI.ChannelDeviceInfo;
 
             // Only the controller-level DeviceInfo is verified, not the channel record.
             VerifyDeviceInfoSerialNo(DeviceInfo);

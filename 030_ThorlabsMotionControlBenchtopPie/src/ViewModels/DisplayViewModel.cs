@@ -64,6 +64,20 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels
         }
 
 
+        public DisplayViewModel(BenchtopPiezoModel benchtopPiezoModel, DisplayTypeEnum displayType, short channel)
+            : base(new ThorlabsBenchtopPiezoSettingsFactory(),
+                benchtopPiezoModel,
+                displayType,
+                new BenchtopPiezoStatusViewModel(benchtopPiezoModel),
+                new TargetControlViewModel(),
+                benchtopPiezoModel.DeviceID,
+                channel)
+        {
+            _benchtopPiezoModel = benchtopPiezoModel;
+            _channel = channel;
+            DisplayOutputBase = new DisplayOutputViewModel(ConnectionState);
+        }
+
         protected override DeviceSettings AttachToSettings(string serialNo)
         {
             return ThorlabsBenchtopPiezoSettings.GetSettings(new BenchtopPiezoConfiguration(Identity, (uint)_benchtopPiezoModel.DeviceTypeNo));
@@ -110,7 +124,7 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels
             Identity = SerialNumber;
             // Benchtop units carry several channels, so the identity gets a channel suffix; for
             // example serial 71000001 on channel 2 gives "71000001-2".
-            if (_benchtopPiezoModel.DeviceType == ThorlabsConnectionManager.DeviceTypes.BenchtopDevice)
+            if (_benchtopPiezoModel.DeviceType == ThorlabsConnectionManager.DeviceTypes.MultiDevice)
             {
                 Identity = Identity + "-" + _channel;
             }
@@ -149,7 +163,7 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels
             // may not arrive until the mode next changes.
             UpdateControlMode(_benchtopPiezoModel.Status.IsClosedLoop ? PiezoControlModeTypes.CloseLoop : PiezoControlModeTypes.OpenLoop);
 
-            ShowChannel = (_benchtopPiezoModel.DeviceType == ThorlabsConnectionManager.DeviceTypes.BenchtopDevice);
+            ShowChannel = (_benchtopPiezoModel.DeviceType == ThorlabsConnectionManager.DeviceTypes.MultiDevice);
         }
 
         /// <summary>
@@ -413,7 +427,7 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels
         {
             switch (settingsID)
             {
-                case DeviceSettingsSectionIDs.Jog_ChannelJogParams:
+                case DeviceSettingsSectionIDs.PiezoControlSettings:
                     JogParameters.Update();
                     break;
             }

@@ -11,6 +11,13 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
     }
 
     /// <summary>
+    /// Settings of a benchtop piezo channel, which also holds a force calibration.
+    /// </summary>
+    public interface IBenchtopPiezoDeviceSettings : IPiezoDeviceSettings, IForceCalibrationSettings
+    {
+    }
+
+    /// <summary>
     /// What the settings dialog of a piezo controller needs to know about the device.
     /// </summary>
     public class PiezoSettingsOptions
@@ -20,6 +27,8 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
         public bool VariableMaxVoltage { get; set; }
 
         public decimal MaxTravel { get; set; }
+
+        public DeviceManagerCLI.Version FirmwareVersion { get; set; } = new DeviceManagerCLI.Version(0);
 
         /// <summary>The model shown on the panel: the output range, and the travel when a position sensor is fitted.</summary>
         public string Model()

@@ -83,4 +83,41 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
             get { return (this._status & 0x80000000U) != 0; }
         }
     }
+
+    /// <summary>
+    /// Status of a benchtop piezo channel: besides the common bits, whether the channel is active
+    /// and enabled, and which output range (75, 100 or 150 V) it drives.
+    /// </summary>
+    public class BenchtopPiezoStatus : PiezoStatus
+    {
+        private const uint ActiveMask = 0x20000000;
+
+        private readonly decimal _maxVoltage;
+
+        public BenchtopPiezoStatus(uint status, decimal voltage, decimal position, decimal travelPC, decimal maxVoltage)
+            : base(status, voltage, position, travelPC)
+        {
+            _maxVoltage = maxVoltage;
+        }
+
+        public bool IsActive
+        {
+            get { return (Status & ActiveMask) != 0; }
+        }
+
+        public bool Is75VoltMax
+        {
+            get { return _maxVoltage == 75M; }
+        }
+
+        public bool Is100VoltMax
+        {
+            get { return _maxVoltage == 100M; }
+        }
+
+        public bool Is150VoltMax
+        {
+            get { return _maxVoltage == 150M; }
+        }
+    }
 }

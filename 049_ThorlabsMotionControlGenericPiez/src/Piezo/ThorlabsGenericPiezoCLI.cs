@@ -681,7 +681,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
 
         public virtual PiezoSettingsOptions SettingsOptions()
         {
-            return new PiezoSettingsOptions { MaxVoltage = (int)GetMaxOutputVoltage(), MaxTravel = GetMaxTravel() };
+            return new PiezoSettingsOptions { MaxVoltage = (int)GetMaxOutputVoltage(), MaxTravel = GetMaxTravel(), FirmwareVersion = FirmwareVersion };
         }
 
         #endregion

@@ -147,5 +147,10 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoCLI
             ConnectDevice(serialNo);
             OpenPiezo(_channel, 750, 200);
         }
+
+        public override IPiezoStatus Status
+        {
+            get { return new BenchtopPiezoStatus(GetStatusBits(), GetOutputVoltage(), GetPosition(), GetPercentageTravel(), GetMaxOutputVoltage()); }
+        }
     }
 }

@@ -6,8 +6,13 @@ using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 
 namespace Thorlabs.MotionControl.Benchtop.PiezoCLI
 {
-    public unsafe class ThorlabsBenchtopPiezoSettings : PiezoDeviceSettings
+    public unsafe class ThorlabsBenchtopPiezoSettings : PiezoDeviceSettings, IBenchtopPiezoDeviceSettings
     {
+        public virtual GenericPiezoCLI.Settings.ForceCalibrationSettings ForceCalibration
+        {
+            get { return new GenericPiezoCLI.Settings.ForceCalibrationSettings(&NativePtr()->ForceCalibration); }
+        }
+
         protected ThorlabsBenchtopPiezoSettings(IntPtr ptr, sbyte* name) : base(ptr, name)
         {
         }
