@@ -18,13 +18,22 @@ namespace MotionControl.Tests
     /// The piezo and strain gauge panels' models and settings pages on stand-in K-Cubes.
     /// </summary>
     [Collection("NativeDevices")]
-    public class PiezoUITests
+    public class PiezoUITests : IDisposable
     {
         private const decimal VoltageResolution = 75M / 32767M;
 
         static PiezoUITests()
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DeviceManagerCLITests).TypeHandle);
+        }
+
+        /// <summary>
+        /// Other tests rely on the K-Cube types being unregistered.
+        /// </summary>
+        public void Dispose()
+        {
+            DeviceFactory.UnregisterDevice(29);
+            DeviceFactory.UnregisterDevice(59);
         }
 
         private class Owner : IEditableSource
