@@ -7,8 +7,89 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     /// <summary>
     /// Settings sections that only some piezo and strain gauge cubes have; their devices fill them in.
     /// </summary>
-    public class ForceCalibrationSettings
+    public unsafe class ForceCalibrationSettings : DeviceSettingsSectionBase
     {
+        private readonly GenericPiezo.CForceCalibrationSettingsItem.CForceCalibrationSettings* _pData;
+
+        public ForceCalibrationSettings(GenericPiezo.CForceCalibrationSettingsItem* pSettings)
+            : base(SettingsUseType.OnlyUseFileSettings)
+        {
+            _pData = pSettings->pData;
+        }
+
+        /// <summary>The force calibration factor.</summary>
+        public decimal ForceCalib
+        {
+            get { return _pData->forceCalib; }
+            set { _pData->forceCalib = value; }
+        }
+
+        public bool ForceEnabled
+        {
+            get { return _pData->forceEnabled != 0; }
+            set { _pData->forceEnabled = (short)(value ? 1 : 0); }
+        }
+
+        public override Dictionary<string, object> PropertyList()
+        {
+            return new Dictionary<string, object> { { "Force Calibration", ForceCalib }, { "Force Enabled", ForceEnabled } };
+        }
+    }
+
+    /// <summary>One PID selection criteria: which gain set applies, its priority and its target error window.</summary>
+    public class PIDCriteriaParams
+    {
+        public PIDCriteriaParams(byte criteriaId, ushort pidConstIndex, ushort priority, ushort targetErrorWindow)
+        {
+            CriteriaId = criteriaId;
+            PIDConstIndex = pidConstIndex;
+            Priority = priority;
+            TargetErrorWindow = targetErrorWindow;
+        }
+
+        public byte CriteriaId { get; set; }
+
+        public ushort PIDConstIndex { get; set; }
+
+        public ushort Priority { get; set; }
+
+        public ushort TargetErrorWindow { get; set; }
+    }
+
+    /// <summary>The device's array of PID selection criteria.</summary>
+    public class PIDCriteriaSettingsArray : DeviceSettingsSectionBase
+    {
+        private List<PIDCriteriaParams> _criteria = new List<PIDCriteriaParams>();
+
+        public PIDCriteriaSettingsArray()
+            : base(SettingsUseType.UseEitherSettings)
+        {
+        }
+
+        public List<PIDCriteriaParams> GetData()
+        {
+            return _criteria;
+        }
+
+        public void SetData(List<PIDCriteriaParams> criteria)
+        {
+            _criteria = criteria;
+        }
+
+        public override Dictionary<string, object> PropertyList()
+        {
+            Dictionary<string, object> list = new Dictionary<string, object>();
+            foreach (PIDCriteriaParams criteria in _criteria)
+            {
+                list["Criteria " + criteria.CriteriaId] = string.Format("PID {0} Priority {1} Window {2}", criteria.PIDConstIndex, criteria.Priority, criteria.TargetErrorWindow);
+            }
+            return list;
+        }
+    }
+
+    public interface IPIDCriteriaArraySettings
+    {
+        PIDCriteriaSettingsArray PIDCriteriaArray { get; }
     }
 
     /// <summary>
@@ -226,5 +307,36 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
     public interface IPIDConstArraySettings
     {
         PIDConstantsSettingsArray PIDConstArray { get; }
+    }
+}
+
+namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
+{
+    using System.Collections.Generic;
+    using Thorlabs.MotionControl.DeviceManagerCLI;
+
+    /// <summary>The travel range of the piezo stage, used when the stage position is shown.</summary>
+    public class PiezoTravelRangeSettings : DeviceSettingsSectionBase
+    {
+        public PiezoTravelRangeSettings()
+            : base(SettingsUseType.OnlyUseDeviceSettings)
+        {
+        }
+
+        public bool UseStagePosition { get; set; }
+
+        public decimal PiezoStageTravel { get; set; }
+
+        public decimal MaxTravelRange { get; set; }
+
+        public override Dictionary<string, object> PropertyList()
+        {
+            return new Dictionary<string, object> { { "Use Stage Position", UseStagePosition }, { "Piezo Stage Travel", PiezoStageTravel }, { "Max Travel Range", MaxTravelRange } };
+        }
+    }
+
+    public interface IPiezoTravelRangeSettings
+    {
+        PiezoTravelRangeSettings TravelRangeSettings { get; }
     }
 }
