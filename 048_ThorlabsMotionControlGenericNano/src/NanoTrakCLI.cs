@@ -250,6 +250,9 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
     public class NanoTrakConfiguration
        : DeviceManagerCLI.DeviceConfiguration
     {
+        /// <summary>The settings name of a K-Cube NanoTrak's defaults.</summary>
+        public const string DefaultKCubeName = "KNA101";
+
         protected class NanoTrakConfigurationPtr : NativeConfigurationBase
         {
             public unsafe NanoTrakConfigurationPtr(std.NativeBlock16N* ptr)

@@ -1,3 +1,4 @@
+using System;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.Tools.Common;
 
@@ -117,6 +118,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
     {
         T Status { get; }
 
+        event EventHandler<NanoTrakStatusEventArgs<T>> StatusUpdate;
+
         void SetMode(NanoTrakStatusBase.OperatingModes mode);
 
         void SetTIARangeMode(TIARangeModes mode, TIAOddOrEven oddOrEven);
@@ -140,6 +143,20 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 
     public partial class ThorlabsGenericNanoTrakCLI : IGenericNanoTrakBase<NanoTrakStatus>
     {
+        private EventHandler<NanoTrakStatusEventArgs<NanoTrakStatus>> _statusUpdate;
+
+        event EventHandler<NanoTrakStatusEventArgs<NanoTrakStatus>> IGenericNanoTrakBase<NanoTrakStatus>.StatusUpdate
+        {
+            add { _statusUpdate += value; }
+            remove { _statusUpdate -= value; }
+        }
+
+        /// <summary>Passes a status reply to the listeners of the status type the device reports.</summary>
+        protected virtual void OnStatusUpdate()
+        {
+            _statusUpdate?.Invoke(this, new NanoTrakStatusEventArgs<NanoTrakStatus>(Status));
+        }
+
         public virtual void SetMode(NanoTrakStatusBase.OperatingModes mode)
         {
             SetMode((NanoTrakStatus.OperatingModes)mode);
@@ -170,5 +187,21 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             configuration.UpdateCurrentConfiguration((DeviceSettingsSectionBase.SettingsUseOptionType)startupSettingsMode);
             return configuration;
         }
+    }
+}
+
+namespace Thorlabs.MotionControl.GenericNanoTrakCLI
+{
+    /// <summary>
+    /// A status reply of a NanoTrak, in the status type of the device.
+    /// </summary>
+    public class NanoTrakStatusEventArgs<T> : EventArgs where T : NanoTrakStatusBase
+    {
+        public NanoTrakStatusEventArgs(T status)
+        {
+            Status = status;
+        }
+
+        public T Status { get; }
     }
 }

@@ -75,7 +75,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
         /// <summary>
         /// The values the device keeps; checks the device is ready first.
         /// </summary>
-        private NativeNanoTrak.Values Values(int functionDepth)
+        protected NativeNanoTrak.Values Values(int functionDepth)
         {
             VerifyDevice(functionDepth + 1);
             return NativeNanoTrak.Get(*(long*)_pNanoTrak);
@@ -194,6 +194,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             if (_listenToStatus)
             {
                 StatusUpdate?.Invoke(this, new NanoTrakStatusEventArgs(Status));
+                OnStatusUpdate();
             }
         }
 

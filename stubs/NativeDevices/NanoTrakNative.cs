@@ -227,6 +227,21 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         public CHVAmplifierSettingsItem.CHVAmplifierSettings HVAmplifier2Data;
         public CControlModeSettingsItem ControlMode;
         public CControlModeSettingsItem.CControlModeSettings ControlModeData;
+        public CKCubeSettings KCubeData;
+    }
+
+    /// <summary>The sections only a K-Cube NanoTrak has: IO routing and ranges, MMI, triggers, feedback loops.</summary>
+    public unsafe struct CKCubeSettings
+    {
+        public ushort lowVoltageRange, lowVoltageRouting, highVoltageRange1, highVoltageRange2;
+        public ushort signalInputRoute, signalOutputRoute, inputBoost, io1Unit;
+        public fixed char io1UserUnit[16];
+        public ushort wheelAdjustRate;
+        public int displayIntensity;
+        public ushort trigger1Mode, trigger1Polarity, trigger2Mode, trigger2Polarity;
+        public fixed int integralIndex[2];
+        public fixed int proportionalIndex[2];
+        public fixed ushort feedbackMode[2];
     }
 
     /// <summary>
@@ -259,6 +274,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
             public ushort FeedbackSource = 1;
             public int LEDs;
             public double CircleDiameter;
+            public bool FrontPanelLocked;
         }
 
         private class Block
@@ -281,6 +297,12 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
                 Ptr->GUIData.labels = true;
                 Ptr->CircleData.userDiameter = 1.0;
                 Ptr->MiscData.loopGain = 1;
+                Ptr->KCubeData.wheelAdjustRate = 1;
+                Ptr->KCubeData.displayIntensity = 60;
+                Ptr->KCubeData.trigger1Polarity = 1;
+                Ptr->KCubeData.trigger2Polarity = 1;
+                Ptr->KCubeData.feedbackMode[0] = 1;
+                Ptr->KCubeData.feedbackMode[1] = 1;
             }
 
             ~Block()
@@ -373,6 +395,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
             to->HVAmplifier1Data = from->HVAmplifier1Data;
             to->HVAmplifier2Data = from->HVAmplifier2Data;
             to->ControlModeData = from->ControlModeData;
+            to->KCubeData = from->KCubeData;
         }
     }
 }

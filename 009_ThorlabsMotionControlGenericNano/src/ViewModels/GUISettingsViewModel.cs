@@ -47,7 +47,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
         /// A fixed factor above zero overrides the stored calibration. A fixed factor of zero or
         /// less means microns cannot be shown, so that unit is dropped from the choice list.
         /// </summary>
-        public GUISettingsViewModel(IEditableSource owner, IGUISettingsUser guiOwner, double? fixedFactor)
+        public GUISettingsViewModel(IEditableSource owner, IGUISettingsUser guiOwner, double? fixedFactor = null)
             : base(owner, false)
         {
             _guiOwner = guiOwner;

@@ -68,7 +68,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
             _nanoTrakModel = nanoTrakModel;
             // The range view model always starts with this fixed range, whatever the device
             // actually has.
-            KCubeRangeViewModel rangeViewModel = new KCubeRangeViewModel(KTIARange.DEF_KTIA_TZ0x4);
+            KCubeRangeViewModel rangeViewModel = new KCubeRangeViewModel((KTIARange)0x4);
 
             _status = new KCubeNanoTrakStatusViewModel(ConnectionState, _nanoTrakModel, rangeViewModel);
             DisplayType = displayType;
@@ -206,7 +206,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
         {
             switch (settingsID)
             {
-                case DeviceSettingsSectionIDs.GUI:
+                case DeviceSettingsSectionIDs.NanoTrakGUISettings:
                     // A GUI section update only rescales the graphic, and settings that are not
                     // ThorlabsNanoTrakSettings are ignored.
                     if (currentSettings is ThorlabsNanoTrakSettings gui)
@@ -214,14 +214,14 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
                         SetPositionGraphicScales(gui);
                     }
                     break;
-                case DeviceSettingsSectionIDs.Control:
-                case DeviceSettingsSectionIDs.Tracking:
+                case DeviceSettingsSectionIDs.NanoTrakControlModeSettings:
+                case DeviceSettingsSectionIDs.NanoTrakTrackingSettings:
                     if (currentSettings is ThorlabsNanoTrakSettings nanoTrakSettings)
                     {
                         _settingsDisplay.UpdateValues(nanoTrakSettings);
                     }
                     break;
-                case DeviceSettingsSectionIDs.Locking:
+                case DeviceSettingsSectionIDs.KCubeLockState:
                     _deviceLocking.Refresh();
                     break;
                 default:

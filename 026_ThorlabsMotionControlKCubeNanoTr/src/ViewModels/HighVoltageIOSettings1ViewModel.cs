@@ -7,6 +7,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
     using Thorlabs.MotionControl.GenericNanoTrakCLI;
     using Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters;
     using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
+    using IOBaseSettings = Thorlabs.MotionControl.GenericNanoTrakCLI.IOSettingsSettings;
     using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;
     using Thorlabs.MotionControl.KCube.NanoTrakCLI;
     using Thorlabs.MotionControl.Tools.Common;

@@ -5,6 +5,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
     using Thorlabs.MotionControl.GenericNanoTrakCLI;
     using Thorlabs.MotionControl.GenericNanoTrakCLI.KCube;
     using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
+    using TrackingSettingsBase = Thorlabs.MotionControl.GenericNanoTrakCLI.TrackingSettings;
     using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;
     using Thorlabs.MotionControl.KCube.NanoTrakCLI;
 

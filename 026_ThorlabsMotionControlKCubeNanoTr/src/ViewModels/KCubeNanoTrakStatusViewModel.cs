@@ -4,6 +4,7 @@ using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.KCube;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
+using IOBaseSettings = Thorlabs.MotionControl.GenericNanoTrakCLI.IOSettingsSettings;
 using Thorlabs.MotionControl.GenericNanoTrakUI.Model;
 using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;
 
@@ -89,7 +90,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
 
                 // false keeps this device-driven selection from being sent back to the device as a
                 // new range request.
-                Range.SetSelectedItem(Status.Reading.SelectedRange, false);
+                Range.SetSelectedItem((GenericNanoTrakCLI.ControlParameters.KTIARangeParameters.KTIARange)Status.Reading.SelectedRange, false);
 
                 XPositionRollingAverage.AddValue(Status.CirclePosition.HPosition);
                 YPositionRollingAverage.AddValue(Status.CirclePosition.VPosition);

@@ -43,7 +43,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI.KCube
     /// <summary>
     /// The settings of a K-Cube NanoTrak.
     /// </summary>
-    public abstract class KCubeNanoTrakDeviceSettings : NanoTrakDeviceSettings
+    public abstract partial class KCubeNanoTrakDeviceSettings : NanoTrakDeviceSettings
     {
         protected unsafe KCubeNanoTrakDeviceSettings(System.IntPtr ptr, sbyte* name) : base(ptr, name)
         {

@@ -4,13 +4,14 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.KCube;
+using Thorlabs.MotionControl.GenericNanoTrak;
 
 namespace Thorlabs.MotionControl.KCube.NanoTrakCLI
 {
     /// <summary>
     /// The K-Cube NanoTrak: one tracking channel whose TIA ranges run from 5nA to 5mA.
     /// </summary>
-    public unsafe class KCubeNanoTrak : ThorlabsGenericNanoTrakCLI, IGenericKCubeNanoTrak
+    public unsafe class KCubeNanoTrak : ThorlabsGenericNanoTrakCLI, IGenericKCubeNanoTrak, ILockableDeviceCLI
     {
         public const int KCUBE_NANOTRAK_DEVICE_ID = 57;
 
@@ -48,6 +49,23 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakCLI
             get { return new KCubeNanoTrakStatus(GetStatusBits(), GetReading(), GetCirclePosition(), GetCircleDiameter()); }
         }
 
+        private EventHandler<NanoTrakStatusEventArgs<KCubeNanoTrakStatus>> _kCubeStatusUpdate;
+
+        event EventHandler<NanoTrakStatusEventArgs<KCubeNanoTrakStatus>> IGenericNanoTrakBase<KCubeNanoTrakStatus>.StatusUpdate
+        {
+            add { _kCubeStatusUpdate += value; }
+            remove { _kCubeStatusUpdate -= value; }
+        }
+
+        protected override void OnStatusUpdate()
+        {
+            base.OnStatusUpdate();
+            _kCubeStatusUpdate?.Invoke(this, new NanoTrakStatusEventArgs<KCubeNanoTrakStatus>(((IGenericNanoTrakBase<KCubeNanoTrakStatus>)this).Status));
+        }
+
+        /// <summary>Raised with true when an XY scan starts and false when it ends.</summary>
+        public event EventHandler<bool> ScanningUpdate;
+
         /// <summary>
         /// A range outside the K-Cube's is refused.
         /// </summary>
@@ -76,6 +94,34 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakCLI
             get { return (KCubeNanoTrakDeviceSettings)NanoTrakDeviceSettings; }
         }
 
+        public bool CanDeviceLockFrontPanel()
+        {
+            return true;
+        }
+
+        public bool GetFrontPanelLocked()
+        {
+            NativeNanoTrak.Values values = Values(1);
+            lock (values)
+            {
+                return values.FrontPanelLocked;
+            }
+        }
+
+        public void RequestFrontPanelLocked()
+        {
+            VerifyDevice(1);
+        }
+
+        public void SetFrontPanelLock(bool locked)
+        {
+            NativeNanoTrak.Values values = Values(1);
+            lock (values)
+            {
+                values.FrontPanelLocked = locked;
+            }
+        }
+
         private readonly Dictionary<int, XYScanLine> _xyScan = new Dictionary<int, XYScanLine>();
 
         /// <summary>
@@ -85,6 +131,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakCLI
         /// </summary>
         public void RequestXYScan()
         {
+            ScanningUpdate?.Invoke(this, true);
             TIAReading reading = GetReading();
             byte value = (byte)Math.Round(255 * Math.Min(1.0, Math.Max(0.0, reading.RelativeReading)));
             lock (_xyScan)
@@ -100,6 +147,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakCLI
                     _xyScan[lineNo] = new XYScanLine { ScanData = data, TIARange = (KTIARangeParameters.KTIARange)reading.SelectedRange };
                 }
             }
+            ScanningUpdate?.Invoke(this, false);
         }
 
         public void StopXYScan()
