@@ -39,6 +39,17 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakCLI
             return new List<int> { KCUBE_NANOTRAK_DEVICE_ID };
         }
 
+        public static List<int> SupportedDevices()
+        {
+            return new List<int> { KCUBE_NANOTRAK_DEVICE_ID };
+        }
+
+        public static List<int> UnregisterDevice()
+        {
+            DeviceFactory.UnregisterDevice(KCUBE_NANOTRAK_DEVICE_ID);
+            return SupportedDevices();
+        }
+
         protected override NanoTrakDeviceSettings CreateNanoTrakDeviceSettings(IntPtr ptr, sbyte* name)
         {
             return new ThorlabsNanoTrakSettings(ptr, name);
