@@ -15,14 +15,14 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI
     /// </summary>
     public class KCubeNanoTrakUI
     {
-        public static KCubeNanoTrakSmallView CreateSmallView(KCubeNanoTrak kCubeNanoTrak, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
+        public static DeviceUserControl CreateSmallView(KCubeNanoTrak kCubeNanoTrak, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
         {
             var viewModel = new DisplayViewModel(new KCubeNanoTrakModel(kCubeNanoTrak), DisplayTypeEnum.Small);
             viewModel.Initialize(startupSettingsMode);
             return new KCubeNanoTrakSmallView(viewModel);
         }
 
-        public static KCubeNanoTrakView CreateLargeView(KCubeNanoTrak kCubeNanoTrak, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
+        public static DeviceUserControl CreateLargeView(KCubeNanoTrak kCubeNanoTrak, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
         {
             var viewModel = new DisplayViewModel(new KCubeNanoTrakModel(kCubeNanoTrak), DisplayTypeEnum.Full);
             viewModel.Initialize(startupSettingsMode);
