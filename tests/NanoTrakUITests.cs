@@ -3,10 +3,12 @@ using System.IO;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
+using Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.KCube;
 using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;
 using Thorlabs.MotionControl.KCube.NanoTrakCLI;
 using Thorlabs.MotionControl.KCube.NanoTrakUI.Model;
+using Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels;
 using Thorlabs.MotionControl.TCube.QuadCLI;
 using Thorlabs.MotionControl.TCube.QuadUI.Model;
 using Thorlabs.MotionControl.TCube.QuadUI.ViewModels;
@@ -93,6 +95,32 @@ namespace MotionControl.Tests
             }
         }
     
+        [Fact]
+        public void KCubeIOSettingsPage_ReadsDeviceRoutings_WritesEditsBack()
+        {
+            ListDevices();
+            using (var nanoTrak = KCubeNanoTrak.CreateKCubeNanoTrak("57000001"))
+            {
+                nanoTrak.Connect("57000001");
+                var settings = (ThorlabsNanoTrakSettings)((IGenericKCubeNanoTrak)nanoTrak).NanoTrakDeviceSettings;
+                settings.IOSettings.SignalInputRoute = KIOSettings.SignalInputRoutings.X_CH1_Y_CH2;
+                settings.IOSettings.HighVoltageOutputRange1 = KIOSettings.CH1HighVoltageRanges.VOLTS150;
+
+                var page = new HighVoltageIOSettings2ViewModel(new Owner());
+                page.GetSettings(settings, DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings);
+                Assert.True(page.IsValid);
+                Assert.Equal(KIOSettings.SignalInputRoutings.X_CH1_Y_CH2, page.SignalInputRouting);
+                Assert.Equal(KIOSettings.CH1HighVoltageRanges.VOLTS150, page.CH1HighVoltageRange);
+
+                page.SignalInputRouting = KIOSettings.SignalInputRoutings.NO_INPUT_OR_INPUT_DISABLED;
+                page.PutSettings(settings);
+
+                var readBack = (ThorlabsNanoTrakSettings)((IGenericKCubeNanoTrak)nanoTrak).NanoTrakDeviceSettings;
+                Assert.Equal(KIOSettings.SignalInputRoutings.NO_INPUT_OR_INPUT_DISABLED, readBack.IOSettings.SignalInputRoute);
+                Assert.Equal(KIOSettings.CH1HighVoltageRanges.VOLTS150, readBack.IOSettings.HighVoltageOutputRange1);
+            }
+        }
+
         [Fact]
         public void QuadPanel_OperatingModeAndPositionDemandSet_DeviceReportsThem()
         {
