@@ -14,6 +14,8 @@ using Thorlabs.MotionControl.Tools.WPF;
 using Thorlabs.MotionControl.Tools.Logging;
 using Thorlabs.MotionControl.TCube.QuadUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.TCube.QuadUI.ViewModels.Graphics;
+using Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels.Graphics;
+using Version = Thorlabs.MotionControl.DeviceManagerCLI.Version;
 using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
@@ -230,20 +232,20 @@ namespace Thorlabs.MotionControl.TCube.QuadUI.ViewModels
         {
             switch (settingsID)
             {
-                case DeviceSettingsSectionIDs.GuiSettings:
+                case DeviceSettingsSectionIDs.QuadGUISettings:
                     var guiSettings = currentSettings as ThorlabsQuadSettings;
                     if(guiSettings != null)
                         SetPositionGraphicScales(guiSettings);
                     break;
                 // A change to the demand limits also changes the graphic axes, so the scales are
                 // recalculated along with the parameters.
-                case DeviceSettingsSectionIDs.PositionDemanding:
+                case DeviceSettingsSectionIDs.QuadPositionDemandingSettings:
                     PosDemandParameters.Update(_quadModel.GetPosDemandParams());
                     var pdSettings = currentSettings as ThorlabsQuadSettings;
                     if (pdSettings != null)
                         SetPositionGraphicScales(pdSettings);
                     break;
-                case DeviceSettingsSectionIDs.FeedbackLoop:
+                case DeviceSettingsSectionIDs.QuadFeedbackLoopSettings:
                     FeedbackLoopParameters.Update(_quadModel.GetLoopPIDparams());
                     break;
             }
@@ -518,7 +520,7 @@ namespace Thorlabs.MotionControl.TCube.QuadUI.ViewModels
         protected override void UpdateStatusDisplay()
         {
 	        ResetVisibility = !ConnectionState.Connected;
-            ConnectionText = _quadModel.USBConnected == ThorlabsConnectionManager.ConnectionStates.Unplugged ? "Unplugged" : ConnectionState.ConnectedText;
+            ConnectionText = _quadModel.USBConnected == ThorlabsConnectionManager.ConnectionStates.USBPowerConnected ? "Unplugged" : ConnectionState.ConnectedText;
             StatusText = "IsReady";
             _status.Connected = ConnectionState.Connected;
         }

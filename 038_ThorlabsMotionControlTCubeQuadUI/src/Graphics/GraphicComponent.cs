@@ -1,5 +1,6 @@
 using System.Windows;
 using Thorlabs.MotionControl.Tools.WPF;
+using Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels.Graphics;
 
 namespace Thorlabs.MotionControl.TCube.QuadUI.ViewModels.Graphics
 {

@@ -17,6 +17,16 @@ namespace Thorlabs.MotionControl.TCube.QuadCLI
             X = x;
             Y = y;
         }
+
+        public static bool operator ==(QuadPosition a, QuadPosition b)
+        {
+            return a.X == b.X && a.Y == b.Y;
+        }
+
+        public static bool operator !=(QuadPosition a, QuadPosition b)
+        {
+            return !(a == b);
+        }
     }
 
     /// <summary>

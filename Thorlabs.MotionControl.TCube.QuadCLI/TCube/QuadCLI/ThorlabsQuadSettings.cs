@@ -207,6 +207,9 @@ namespace Thorlabs.MotionControl.TCube.QuadCLI
     /// </summary>
     public class QuadConfiguration : DeviceConfiguration
     {
+        public const string DefaultTQDName = "TQD001";
+        public const string DefaultTPAName = "TPA101";
+
         public QuadConfiguration(string serialNo)
             : base(serialNo)
         {
