@@ -132,7 +132,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
             _nanoTrakModel = nanoTrakModel;
 
             // The output range view model starts at TIA3.
-            RangeViewModel output = new RangeViewModel(GenericNanoTrakCLI.TIARangeParameters.TIARange.TIA3);
+            RangeViewModel output = new RangeViewModel(GenericNanoTrakCLI.TIARangeParameters.TIARange.Range3nA);
             _status = new NanoTrakStatusViewModel(ConnectionState, _nanoTrakModel, output);
 
             DisplayType = displayType;
@@ -194,7 +194,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
             // These subscriptions are undone one for one in Uninitialize. Any handler added here
             // must also be removed there, or the model and status objects keep this view model
             // alive.
-            _nanoTrakModel.Device.StatusUpdate += StatusUpdate;
+            _nanoTrakModel.NanoTrak.StatusUpdate += StatusUpdate;
             DeviceStatus.CircleDefUpdate += DeviceStatus_CircleDefUpdate;
             DeviceStatus.CircleDiameterChanged += DeviceStatus_CircleDiameterChanged;
             PositionGraphic.OutputChanged += PositionGraphicOutputChanged;
@@ -244,7 +244,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
             PositionGraphic.PropertyChanged -= PositionGraphic_PropertyChanged;
 
 
-            _nanoTrakModel.Device.StatusUpdate -= StatusUpdate;
+            _nanoTrakModel.NanoTrak.StatusUpdate -= StatusUpdate;
  
             base.Uninitialize();
 
@@ -257,7 +257,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
         {
             switch (settingsID)
             {
-                case DeviceSettingsSectionIDs.GUI:
+                case DeviceSettingsSectionIDs.NanoTrakGUISettings:
 
                     // A change to the GUI section only affects how the position graphic is scaled
                     // and labelled.
@@ -268,9 +268,9 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
 
                 // The IO, Output and Display sections only refresh the settings form values. Any
                 // other section is ignored.
-                case DeviceSettingsSectionIDs.IO:
-                case DeviceSettingsSectionIDs.Output:
-                case DeviceSettingsSectionIDs.Display:
+                case DeviceSettingsSectionIDs.NanoTrakIOSettings:
+                case DeviceSettingsSectionIDs.NanoTrakHVAmplifierSettings:
+                case DeviceSettingsSectionIDs.NanoTrakDisplaySettings:
 
                     ThorlabsNanoTrakSettings nanoTrakSettings = currentSettings as ThorlabsNanoTrakSettings;
                     if (nanoTrakSettings != null)
@@ -625,7 +625,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
             // ResetVisibility will contro the Reset button
             ResetVisibility = !ConnectionState.Connected;
             // A USB state other than NoError takes priority over the normal connected text.
-            ConnectionText = _nanoTrakModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.NoError ? "Unplugged" : ConnectionState.ConnectedText;
+            ConnectionText = _nanoTrakModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Connected ? "Unplugged" : ConnectionState.ConnectedText;
 
             // Status will be served up through the StatusTextChanged event
             StatusText = "IsReady";
@@ -660,7 +660,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
         /// The status goes to DeviceStatus twice: once inside UpdateStatusBitsDisplay and again
         /// here through the same object.
         /// </summary>
-        private void StatusUpdate(object sender, NanoTrakStatusEventArgs<NanoTrakStatus> e)
+        private void StatusUpdate(object sender, NanoTrakStatusEventArgs e)
         {
             UpdateStatusBitsDisplay(e.Status);
             _status.UpdateStatus(e.Status);

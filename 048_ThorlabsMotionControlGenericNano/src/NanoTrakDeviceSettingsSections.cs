@@ -64,6 +64,29 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             set { _pData->displayUnits = (short)value; }
         }
 
+        /// <summary>The name of the units the relative circle is shown in.</summary>
+        public string GetDisplayUnits(bool longUnits)
+        {
+            return GetDisplayUnits(RelativeCircleDisplayUnits, longUnits);
+        }
+
+        /// <summary>The factor from NanoTrak units to the display units: 10 for volts, the calibration for microns, else 1.</summary>
+        public double RelativeCircleCalibrationByMode
+        {
+            get
+            {
+                switch (RelativeCircleDisplayUnits)
+                {
+                    case DisplayUnits.Volt:
+                        return 10.0;
+                    case DisplayUnits.Microns:
+                        return RelativeCircleCalibration;
+                    default:
+                        return 1.0;
+                }
+            }
+        }
+
         /// <summary>The display section is only ever taken from the file, so it is always active.</summary>
         public bool IsActiveSettings(DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
         {

@@ -436,6 +436,18 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             }
         }
 
+        /// <summary>
+        /// The travel of the horizontal and vertical outputs, in microns.
+        /// </summary>
+        public virtual Tools.Common.Pair<double, double> GetMaxTravel()
+        {
+            NativeNanoTrak.Values values = Values(1);
+            lock (values)
+            {
+                return new Tools.Common.Pair<double, double>(values.MaxTravelH, values.MaxTravelV);
+            }
+        }
+
         public virtual void RequestCircleParams()
         {
             VerifyDevice(1);

@@ -246,6 +246,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
             public double Threshold;
             public double HomeH = 5.0, HomeV = 5.0;
             public double PositionH = 5.0, PositionV = 5.0;
+            /// <summary>The travel of the piezos on the horizontal and vertical outputs, in microns.</summary>
+            public double MaxTravelH = 20.0, MaxTravelV = 20.0;
             public object CircleParams;
             public object CircleDiameterLUT;
             public object PhaseCompensation;

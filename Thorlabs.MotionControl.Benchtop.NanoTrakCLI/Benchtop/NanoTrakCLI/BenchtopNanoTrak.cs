@@ -39,6 +39,11 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakCLI
             return CreateBenchtopNanoTrak(serialNo);
         }
 
+        public static List<int> SupportedDevices()
+        {
+            return new List<int> { OLD_NANOTRAK_DEVICE_ID };
+        }
+
         /// <summary>
         /// Registers the benchtop NanoTrak type with the device factory.
         /// </summary>
@@ -46,6 +51,15 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakCLI
         {
             DeviceFactory.RegisterDevice(OLD_NANOTRAK_DEVICE_ID, CreateDevice);
             return new List<int> { OLD_NANOTRAK_DEVICE_ID };
+        }
+
+        /// <summary>
+        /// Removes the benchtop NanoTrak type from the device factory.
+        /// </summary>
+        public static List<int> UnregisterDevice()
+        {
+            DeviceFactory.UnregisterDevice(OLD_NANOTRAK_DEVICE_ID);
+            return SupportedDevices();
         }
     }
 }

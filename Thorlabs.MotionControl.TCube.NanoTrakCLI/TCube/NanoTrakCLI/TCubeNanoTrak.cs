@@ -27,6 +27,11 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakCLI
             return CreateTCubeNanoTrak(serialNo);
         }
 
+        public static List<int> SupportedDevices()
+        {
+            return new List<int> { DevicePrefix };
+        }
+
         /// <summary>
         /// Registers the T-Cube NanoTrak type with the device factory.
         /// </summary>
@@ -34,6 +39,15 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakCLI
         {
             DeviceFactory.RegisterDevice(DevicePrefix, CreateDevice);
             return new List<int> { DevicePrefix };
+        }
+
+        /// <summary>
+        /// Removes the T-Cube NanoTrak type from the device factory.
+        /// </summary>
+        public static List<int> UnregisterDevice()
+        {
+            DeviceFactory.UnregisterDevice(DevicePrefix);
+            return SupportedDevices();
         }
 
         protected override NanoTrakDeviceSettings CreateNanoTrakDeviceSettings(IntPtr ptr, sbyte* name)

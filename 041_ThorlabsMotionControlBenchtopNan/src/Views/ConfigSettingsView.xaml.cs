@@ -1,0 +1,10 @@
+namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.Views
+{
+    public partial class ConfigSettingsView
+    {
+        public ConfigSettingsView()
+        {
+            InitializeComponent();
+        }
+    }
+}
