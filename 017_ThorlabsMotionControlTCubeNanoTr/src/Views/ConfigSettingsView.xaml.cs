@@ -1,0 +1,10 @@
+namespace Thorlabs.MotionControl.TCube.NanoTrakUI.Views
+{
+    public partial class ConfigSettingsView
+    {
+        public ConfigSettingsView()
+        {
+            InitializeComponent();
+        }
+    }
+}
