@@ -6,38 +6,6 @@ using Thorlabs.MotionControl.GenericNanoTrak;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters;
 using Thorlabs.MotionControl.Tools.Common;
 
-namespace Thorlabs.MotionControl.GenericNanoTrakCLI
-{
-    public partial class GUISettings
-    {
-        /// <summary>The short or long name of the units the circle is shown in.</summary>
-        public string GetDisplayUnits(bool longUnits)
-        {
-            return GetDisplayUnits(RelativeCircleDisplayUnits, longUnits);
-        }
-
-        /// <summary>
-        /// The factor from NanoTrak units to the display units: 1 for NanoTrak units, 10 for volts,
-        /// the calibration for microns.
-        /// </summary>
-        public double RelativeCircleCalibrationByMode
-        {
-            get
-            {
-                switch (RelativeCircleDisplayUnits)
-                {
-                    case DisplayUnits.Volt:
-                        return 10.0;
-                    case DisplayUnits.Microns:
-                        return RelativeCircleCalibration;
-                    default:
-                        return 1.0;
-                }
-            }
-        }
-    }
-}
-
 namespace Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters
 {
     /// <summary>
