@@ -281,6 +281,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
 
         private class Block
         {
+            // Never freed: the settings wrappers keep this pointer for as long as they live.
             public readonly CNanoTrakSettings* Ptr = (CNanoTrakSettings*)Marshal.AllocHGlobal(sizeof(CNanoTrakSettings));
 
             public Block()
@@ -305,11 +306,6 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
                 Ptr->KCubeData.trigger2Polarity = 1;
                 Ptr->KCubeData.feedbackMode[0] = 1;
                 Ptr->KCubeData.feedbackMode[1] = 1;
-            }
-
-            ~Block()
-            {
-                Marshal.FreeHGlobal((IntPtr)Ptr);
             }
         }
 

@@ -126,12 +126,13 @@ public static unsafe partial class NativeModule
     {
         if (block == null)
             return;
+        // The block itself stays allocated: a wrapper released twice (Dispose, then its finalizer)
+        // or read late by a poll finds id 0 rather than freed memory.
         lock (_lock)
         {
             _handles.Remove(*(long*)block);
+            *(long*)block = 0;
         }
-        *(long*)block = 0;
-        Marshal.FreeHGlobal((IntPtr)block);
     }
 
     /// <summary>A native object that can keep a copy of its values and put them back.</summary>

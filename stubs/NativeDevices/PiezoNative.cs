@@ -213,12 +213,8 @@ namespace Thorlabs.MotionControl.GenericPiezo
 
         private class Block<T> where T : unmanaged
         {
+            // Never freed: the settings wrappers keep this pointer for as long as they live.
             public readonly T* Ptr = (T*)Marshal.AllocHGlobal(sizeof(T));
-
-            ~Block()
-            {
-                Marshal.FreeHGlobal((IntPtr)Ptr);
-            }
         }
 
         private class Piezo
