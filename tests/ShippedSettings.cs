@@ -4,6 +4,10 @@ using System.Reflection;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Xunit;
 
+// Mono on this machine now and then crashes when several test collections start loading the
+// project's assemblies at once, so the collections run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace MotionControl.Tests
 {
     /// <summary>

@@ -18,6 +18,7 @@ public static unsafe partial class NativeModule
 
     private static readonly object _lock = new object();
     private static readonly Dictionary<long, object> _handles = new Dictionary<long, object>();
+    private static readonly HashSet<IntPtr> _blocks = new HashSet<IntPtr>();
     private static readonly Dictionary<string, NativeDevice> _devices = new Dictionary<string, NativeDevice>();
     private static readonly List<LogCallback> _logCallbacks = new List<LogCallback>();
     private static List<string> _deviceList = new List<string>();
@@ -118,6 +119,7 @@ public static unsafe partial class NativeModule
         {
             *(long*)block = ++_lastId;
             _handles.Add(_lastId, target);
+            _blocks.Add(block);
         }
         return block;
     }
@@ -127,9 +129,12 @@ public static unsafe partial class NativeModule
         if (block == null)
             return;
         // The block itself stays allocated: a wrapper released twice (Dispose, then its finalizer)
-        // or read late by a poll finds id 0 rather than freed memory.
+        // or read late by a poll finds id 0 rather than freed memory. A block this module did not
+        // hand out is left alone.
         lock (_lock)
         {
+            if (!_blocks.Contains((IntPtr)block))
+                return;
             _handles.Remove(*(long*)block);
             *(long*)block = 0;
         }
