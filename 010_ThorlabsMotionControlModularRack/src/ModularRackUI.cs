@@ -6,10 +6,10 @@ using Thorlabs.MotionControl.DeviceManagerUI.Properties;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 
 
-using Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
 
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
-using Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
+using static Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
 
 
 

@@ -1,4 +1,3 @@
-using Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Models;
 
@@ -6,7 +5,7 @@ using Thorlabs.MotionControl.ModularRackCLI.BrushlessMotor;
 using Thorlabs.MotionControl.ModularRackCLI.NanoTrak;
 using Thorlabs.MotionControl.ModularRackCLI.Piezo;
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
-using Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
+using static Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
 using Thorlabs.MotionControl.ModularRackCLI.StepperMotor;
 
 using Thorlabs.MotionControl.ModularRackUI.Model;
@@ -17,6 +16,7 @@ using Thorlabs.MotionControl.Benchtop.NanoTrakCLI;
 
 namespace Thorlabs.MotionControl.ModularRackUI
 {
+    using static Thorlabs.MotionControl.DeviceManagerCLI.GenericDeviceHolder;
     /// <summary>
     /// Device manager factory for rack channels. It resolves a GenericDevice to its rack slot and
     /// builds the model, view model or view for that slot's module type.

@@ -2,7 +2,7 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.GenericMotorUI.Models;
 using Thorlabs.MotionControl.ModularRackCLI.BrushlessMotor;
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
-using Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
+using static Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
 using Thorlabs.MotionControl.GenericMotorCLI.ControlParameters;
 using Thorlabs.MotionControl.GenericMotorUI.ViewModels;

@@ -3,7 +3,7 @@ using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 using Thorlabs.MotionControl.GenericPiezoUI.Models;
 using Thorlabs.MotionControl.ModularRackCLI.Piezo;
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
-using Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
+using static Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
 
 namespace Thorlabs.MotionControl.ModularRackUI.Model
 {

@@ -19,7 +19,7 @@ using System.Windows.Input;
 using Thorlabs.MotionControl.GenericMotorCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 using Thorlabs.MotionControl.ModularRackCLI.BrushlessMotor;
-using Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
+using static Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
 using Thorlabs.MotionControl.Tools.Logging;
 using Version = Thorlabs.MotionControl.DeviceManagerCLI.Version;
 using Thorlabs.MotionControl.ModularRackUI;

@@ -10,7 +10,7 @@ using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels;
 using Thorlabs.MotionControl.ModularRackCLI.Piezo;
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
-using Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
+using static Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
 using Thorlabs.MotionControl.ModularRackUI.Model;
 using Thorlabs.MotionControl.ModularRackUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.Tools.Logging;

@@ -10,7 +10,7 @@ using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 using Thorlabs.MotionControl.GenericMotorUI.ViewModels;
 using Thorlabs.MotionControl.ModularRackCLI;
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
-using Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
+using static Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
 using Thorlabs.MotionControl.ModularRackCLI.StepperMotor;
 using Thorlabs.MotionControl.ModularRackUI.Model;
 using Thorlabs.MotionControl.ModularRackUI.ViewModels.FactoryInterfaces;

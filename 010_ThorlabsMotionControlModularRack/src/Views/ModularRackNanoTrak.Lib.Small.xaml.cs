@@ -5,7 +5,7 @@ using Thorlabs.MotionControl.DeviceManagerUI.Views.Factories;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.ModularRackUI.ViewModels;
 using Thorlabs.MotionControl.Tools.WPF.UI.Controls;
-using Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
+using static Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
 
 namespace Thorlabs.MotionControl.ModularRackUI.Views
 {

@@ -9,5 +9,6 @@ namespace Thorlabs.MotionControl.ModularRackCLI.NoStd
         public const int CmdCategory_StepperMotor = 50;
         public const int CmdCategory_Piezo = 51;
         public const int CmdCategory_NanoTrak = 52;
+        public const int CmdCategory_BrushlessMotor = 54;
     }
 }

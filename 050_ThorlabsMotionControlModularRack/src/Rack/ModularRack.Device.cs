@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.ModularRackCLI.BrushlessMotor;
 using Thorlabs.MotionControl.ModularRackCLI.NanoTrak;
 using Thorlabs.MotionControl.ModularRackCLI.NoStd;
 using Thorlabs.MotionControl.ModularRackCLI.Piezo;
@@ -60,6 +61,11 @@ namespace Thorlabs.MotionControl.ModularRackCLI.Rack
             if (_devicePrefix == MC.CmdCategory_NanoTrak)
             {
                 return new NanoTrakChannel(bay, 1);
+            }
+            if (_devicePrefix == MC.CmdCategory_BrushlessMotor)
+            {
+                // The benchtop brushless channel opens the motor by its channel number.
+                return new BrushlessMotorChannel(bay, bay);
             }
             return new StepperMotorChannel(bay, 1);
         }

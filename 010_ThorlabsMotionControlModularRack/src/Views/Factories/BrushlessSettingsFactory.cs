@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.Views;
 using Thorlabs.MotionControl.DeviceManagerCLI;
-using Thorlabs.MotionControl.DeviceManagerUI.Models.DeviceSettingsManagerExt;
+using static Thorlabs.MotionControl.DeviceManagerUI.Models.DeviceSettingsManagerExt;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;

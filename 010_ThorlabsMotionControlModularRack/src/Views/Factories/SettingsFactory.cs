@@ -5,7 +5,7 @@ using Thorlabs.MotionControl.Benchtop.PiezoUI.Views;
 using Thorlabs.MotionControl.Benchtop.StepperMotorUI.ViewModels;
 using Thorlabs.MotionControl.Benchtop.StepperMotorUI.Views;
 using Thorlabs.MotionControl.DeviceManagerCLI;
-using Thorlabs.MotionControl.DeviceManagerUI.Models.DeviceSettingsManagerExt;
+using static Thorlabs.MotionControl.DeviceManagerUI.Models.DeviceSettingsManagerExt;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.DeviceManagerUI.Views;

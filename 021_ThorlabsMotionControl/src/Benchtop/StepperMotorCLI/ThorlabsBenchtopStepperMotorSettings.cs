@@ -11,7 +11,7 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 namespace Thorlabs.MotionControl.Benchtop.StepperMotorCLI
 {
     // technically this represents the ClientSettings on a per device basis.  For now use this class like a monolithic Settings
-    public class ThorlabsBenchtopStepperMotorSettings : StepperMotorSettings, IBStepperMotorDeviceSettings
+    public class ThorlabsBenchtopStepperMotorSettings : StepperMotorSettings, IBStepperMotorDeviceSettings, IJoystickDeviceSettings, IPIDLoopEncoderSettings
     {
         #region Constructors and Destructors
 
