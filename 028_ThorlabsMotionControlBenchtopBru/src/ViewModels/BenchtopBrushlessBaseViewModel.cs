@@ -9,7 +9,7 @@ using Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.Model;
 using Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.Model.MultiChannel;
 using Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.DeviceManagerCLI;
-using Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
@@ -36,6 +36,22 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
 
         protected bool _hasPositionTriggerEnableFeature;
         protected bool _isPositionTriggerEnabled;
+
+        protected BenchtopBrushlessBaseViewModel(BenchtopBrushlessMotorModel benchtopBrushlessMotor, DisplayTypeEnum displayType, short channel, DeviceSettingsFactory deviceSettingsFactory)
+            : this(benchtopBrushlessMotor, displayType, channel, deviceSettingsFactory, null)
+        {
+        }
+
+        /// <summary>
+        /// A channel of a multi-channel controller shares the controller's motherboard model.
+        /// </summary>
+        protected BenchtopBrushlessBaseViewModel(BenchtopBrushlessMotorModel benchtopBrushlessMotor, DisplayTypeEnum displayType, short channel, DeviceSettingsFactory deviceSettingsFactory, MotherboardModel motherboard)
+            : base(deviceSettingsFactory, benchtopBrushlessMotor, displayType, new DCMotorStatusViewModel(), benchtopBrushlessMotor.DeviceID, channel)
+        {
+            _channel = channel;
+            _motherBoardModel = motherboard;
+            Construct(benchtopBrushlessMotor, channel);
+        }
 
         protected abstract void InitializeConfigSettings();
         protected abstract void CreateStageSettings();
@@ -78,7 +94,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
             PositionController = new PositionControlViewModel(ConnectionState);
              _benchtopBrushlessMotor = benchtopBrushlessMotor;
             Identity = SerialNumber;
-            if (_benchtopBrushlessMotor.Device.DeviceType == ThorlabsConnectionManager.DeviceTypes.Rack)
+            if (_benchtopBrushlessMotor.Device.DeviceType == ThorlabsConnectionManager.DeviceTypes.MultiDeviceChannel)
                 Identity += "-" + _channel;
             DeviceTypePrefix = _benchtopBrushlessMotor.DeviceTypeNo;
         }
@@ -159,7 +175,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
 
 
             // The channel is shown only for rack devices, which matches the Identity suffix rule.
-            ShowChannel = _benchtopBrushlessMotor.Device.DeviceType == ThorlabsConnectionManager.DeviceTypes.Rack;
+            ShowChannel = _benchtopBrushlessMotor.Device.DeviceType == ThorlabsConnectionManager.DeviceTypes.MultiDeviceChannel;
         }
 
         public override void HandleKeyboardEvents(KeyEventArgs keyEventArgs, bool down)
@@ -213,7 +229,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
         /// </summary>
         protected override void OnSettingsUpdate(object sender, SettingsUpdateEventArgs e)
         {
-            OnSettingsUpdateMessageQueuePerChannel(sender, e);
+            base.OnSettingsUpdate(sender, e);
         }
 
         /// <summary>
