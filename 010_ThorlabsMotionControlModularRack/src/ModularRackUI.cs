@@ -138,21 +138,21 @@ namespace Thorlabs.MotionControl.ModularRackUI
                 {
                     // Every module type is given a new UIFactory. The device category it is filed
                     // under in the device manager differs for each type.
-                    case ModularRackDevices.ModularRackPrecisionMotionController:
+                    case ModularRackDevices.ModularRackNanoTrak:
                         DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.DDS220);
                         // Images are taken from the static GetImage of each view model with false,
                         // so no view model instance is needed at registration time.
                         DeviceManager.RegisterImage(device, NanoTrakDisplayViewModel.GetImage(false));
                         break;
-                    case ModularRackDevices.ModularRackPZMPiezoController:
+                    case ModularRackDevices.ModularRackPiezo:
                         DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.Piezo);
                         DeviceManager.RegisterImage(device, PiezoDisplayViewModel.GetImage(false));
                         break;
-                    case ModularRackDevices.ModularRackStepperMotorController:
+                    case ModularRackDevices.ModularRackStepperMotor:
                         DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.Stepper);
                         DeviceManager.RegisterImage(device, StepperMotorDisplayViewModel.GetImage(false));
                         break;
-                    case ModularRackDevices.ModularRackBrushlessMotorController:
+                    case ModularRackDevices.ModularRackBrushlessMotor:
                         DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.PrecisionMotor);
                         DeviceManager.RegisterImage(device, BrushlessMotorDisplayViewModel.GetImage(false));
                         break;

@@ -36,19 +36,19 @@ namespace Thorlabs.MotionControl.ModularRackUI
             // model is built. If either disagrees, the method falls through to null.
             switch (modularRackDevice.ModularRackDeviceType)
             {
-                case ModularRackDevices.ModularRackPZMPiezoController:
+                case ModularRackDevices.ModularRackPiezo:
                     if (modularRackDevice is PiezoChannel)
                     {
                         return new ModularRackPiezoModel(modularRack, device.Channel);
                     }
                     break;
-                case ModularRackDevices.ModularRackStepperMotorController:
+                case ModularRackDevices.ModularRackStepperMotor:
                     if (modularRackDevice is StepperMotorChannel)
                     {
                         return new ModularRackStepperMotorModel(modularRack, device.Channel);
                     }
                     break;
-                case ModularRackDevices.ModularRackPrecisionMotionController:
+                case ModularRackDevices.ModularRackNanoTrak:
                     if (modularRackDevice is NanoTrakChannel)
                     {
                         return new ModularRackNanoTrakModel(modularRack, device.Channel);
@@ -76,19 +76,19 @@ namespace Thorlabs.MotionControl.ModularRackUI
 
             switch (modularRackDevice.ModularRackDeviceType)
             {
-                case ModularRackDevices.ModularRackPZMPiezoController:
+                case ModularRackDevices.ModularRackPiezo:
                     if (modularRackDevice is Thorlabs.MotionControl.ModularRackCLI.Piezo.PiezoChannel)
                     {
                         return new PiezoDisplayViewModel(new ModularRackPiezoModel(modularRack, device.Channel), viewType, device.Channel);
                     }
                     break;
-                case ModularRackDevices.ModularRackStepperMotorController:
+                case ModularRackDevices.ModularRackStepperMotor:
                     if (modularRackDevice is Thorlabs.MotionControl.ModularRackCLI.StepperMotor.StepperMotorChannel)
                     {
                         return new StepperMotorDisplayViewModel(new ModularRackStepperMotorModel(modularRack, device.Channel), viewType, device.Channel);
                     }
                     break;
-                case ModularRackDevices.ModularRackPrecisionMotionController:
+                case ModularRackDevices.ModularRackNanoTrak:
                     if (modularRackDevice is Thorlabs.MotionControl.ModularRackCLI.NanoTrak.NanoTrakChannel)
                     {
                         var model = new ModularRackNanoTrakModel(modularRack, device.Channel);
@@ -97,7 +97,7 @@ namespace Thorlabs.MotionControl.ModularRackUI
                         return new NanoTrakDisplayViewModel(new ThorlabsNanoTrakSettingsFactory(), model, viewType);
                     }
                     break;
-                case ModularRackDevices.ModularRackBrushlessMotorController:
+                case ModularRackDevices.ModularRackBrushlessMotor:
                     if (modularRackDevice is Thorlabs.MotionControl.ModularRackCLI.BrushlessMotor.BrushlessMotorChannel)
                     {
                         return new BrushlessMotorDisplayViewModel(new ModularRackBrushlessMotorModel(modularRack, device.Channel), viewType, device.Channel);
@@ -142,7 +142,7 @@ namespace Thorlabs.MotionControl.ModularRackUI
             // view.
             switch (modularRackDevice.ModularRackDeviceType)
             {
-                case ModularRackDevices.ModularRackPZMPiezoController:
+                case ModularRackDevices.ModularRackPiezo:
                     if (deviceViewModel is PiezoDisplayViewModel)
                     {
                         // Any value other than Large, including Small, produces the small view.
@@ -152,7 +152,7 @@ namespace Thorlabs.MotionControl.ModularRackUI
                             return new ModularRackPiezoSmallView(deviceViewModel as Thorlabs.MotionControl.ModularRackUI.ViewModels.PiezoDisplayViewModel);
                     }
                     break;
-                case ModularRackDevices.ModularRackStepperMotorController:
+                case ModularRackDevices.ModularRackStepperMotor:
                     if (deviceViewModel is Thorlabs.MotionControl.ModularRackUI.ViewModels.StepperMotorDisplayViewModel)
                     {
                         if (viewType == DisplayTypeEnum.Large)
@@ -161,7 +161,7 @@ namespace Thorlabs.MotionControl.ModularRackUI
                             return new ModularRackStepperMotorSmallView(deviceViewModel as Thorlabs.MotionControl.ModularRackUI.ViewModels.StepperMotorDisplayViewModel);
                     }
                     break;
-                case ModularRackDevices.ModularRackPrecisionMotionController:
+                case ModularRackDevices.ModularRackNanoTrak:
                     if (deviceViewModel is NanoTrakDisplayViewModel)
                     {
                         if (viewType == DisplayTypeEnum.Large)
@@ -170,7 +170,7 @@ namespace Thorlabs.MotionControl.ModularRackUI
                             return new ModularRackNanoTrakSmallView(deviceViewModel as Thorlabs.MotionControl.ModularRackUI.ViewModels.NanoTrakDisplayViewModel);
                     }
                     break;
-                case ModularRackDevices.ModularRackBrushlessMotorController:
+                case ModularRackDevices.ModularRackBrushlessMotor:
                     if (deviceViewModel is BrushlessMotorDisplayViewModel)
                     {
                         if (viewType == DisplayTypeEnum.Large)

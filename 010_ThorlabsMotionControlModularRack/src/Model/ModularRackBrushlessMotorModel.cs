@@ -28,7 +28,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.Model
 
         #region Implement IModularRackDevice
 
-        public ModularRackDevices ModularRackDeviceType => ModularRackDevices.BrushlessMotorUnit;
+        public ModularRackDevices ModularRackDeviceType => ModularRackDevices.ModularRackBrushlessMotor;
 
         #endregion
 

@@ -28,7 +28,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.Model
 
         #region Implement ModularRackDevice
 
-        public ModularRackDevices ModularRackDeviceType => ModularRackDevices.NanoTrakUnit;
+        public ModularRackDevices ModularRackDeviceType => ModularRackDevices.ModularRackNanoTrak;
 
         #endregion
 

@@ -26,7 +26,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.Model
 
         #region Implement IModularRackDevice
 
-        public ModularRackDevices ModularRackDeviceType => ModularRackDevices.PiezoUnit;
+        public ModularRackDevices ModularRackDeviceType => ModularRackDevices.ModularRackPiezo;
 
         #endregion
 

@@ -37,7 +37,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.Model
 
         public ModularRackCLI.Rack.ChannelDefinitions.ModularRackDevices ModularRackDeviceType
         {
-            get { return ModularRackCLI.Rack.ChannelDefinitions.ModularRackDevices.StepperMotor; }
+            get { return ModularRackCLI.Rack.ChannelDefinitions.ModularRackDevices.ModularRackStepperMotor; }
         }
 
         public ModularRack Rack

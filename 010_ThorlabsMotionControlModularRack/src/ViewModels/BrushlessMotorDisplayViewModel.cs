@@ -242,7 +242,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
             }
         }
 
-        public ModularRackDevices ModularRackDeviceType { get { return ModularRackDevices.Brushless_Motor; } }
+        public ModularRackDevices ModularRackDeviceType { get { return ModularRackDevices.ModularRackBrushlessMotor; } }
 
         /// <summary>
         /// The persist flag is not passed on; settings are always applied with persist set to

@@ -179,7 +179,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         /// Gets the type of the modular rack device.
         /// </summary>
         /// <value>The type of the modular rack device.</value>
-        public ModularRackDevices ModularRackDeviceType => ModularRackDevices.Benchtop_NanoTrak;
+        public ModularRackDevices ModularRackDeviceType => ModularRackDevices.ModularRackNanoTrak;
 
         private void DeviceStatus_CircleDefUpdate(object sender, NanoTrakStatusViewModel.CircleDefUpdateEventArgs e)
         {

@@ -245,7 +245,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         /// </summary>
         public ModularRackDevices ModularRackDeviceType
         {
-            get { return ModularRackDevices.ModularPiezo; }
+            get { return ModularRackDevices.ModularRackPiezo; }
         }
         #endregion
 

@@ -234,7 +234,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         #endregion
 
         #region Implement ModularRackDevice
-        public ModularRackDevices ModularRackDeviceType => ModularRackDevices.StepperMotorUnit;
+        public ModularRackDevices ModularRackDeviceType => ModularRackDevices.ModularRackStepperMotor;
         #endregion
 
 

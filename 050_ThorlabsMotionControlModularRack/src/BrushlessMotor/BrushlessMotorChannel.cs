@@ -5,10 +5,11 @@ using Thorlabs.MotionControl.ModularRackCLI.Rack;
 namespace Thorlabs.MotionControl.ModularRackCLI.BrushlessMotor
 {
     /// <summary>
-    /// A rack bay channel driving a brushless motor module: the benchtop brushless motor channel
-    /// (046), in a bay; it reports its module kind as ModularRackBrushlessMotor.
+    /// A rack bay channel driving a brushless motor module: 046's brushless channel with indexed
+    /// position loops and a position trigger, in a bay; it reports its module kind as
+    /// ModularRackBrushlessMotor.
     /// </summary>
-    public class BrushlessMotorChannel : Benchtop.BrushlessMotorCLI.BrushlessMotorChannel, IRackableDeviceCLI, IModularRackDevice
+    public class BrushlessMotorChannel : Benchtop.BrushlessMotorCLI.Brushless30XMotorChannel, IRackableDeviceCLI, IModularRackDevice
     {
         public BrushlessMotorChannel(Int16 bay, Int16 channel)
             : base(bay, channel)

@@ -19,20 +19,6 @@ namespace Thorlabs.MotionControl.ModularRackCLI.Rack
             ModularRackPiezo = 51,
             ModularRackNanoTrak = 52,
             ModularRackBrushlessMotor = 54,
-
-            // The names the UI library (010) gives the same module kinds.
-            ModularRackStepperMotorController = ModularRackStepperMotor,
-            StepperMotor = ModularRackStepperMotor,
-            StepperMotorUnit = ModularRackStepperMotor,
-            ModularRackPZMPiezoController = ModularRackPiezo,
-            PiezoUnit = ModularRackPiezo,
-            ModularPiezo = ModularRackPiezo,
-            ModularRackPrecisionMotionController = ModularRackNanoTrak,
-            NanoTrakUnit = ModularRackNanoTrak,
-            Benchtop_NanoTrak = ModularRackNanoTrak,
-            ModularRackBrushlessMotorController = ModularRackBrushlessMotor,
-            BrushlessMotorUnit = ModularRackBrushlessMotor,
-            Brushless_Motor = ModularRackBrushlessMotor,
         }
 
     }
