@@ -64,6 +64,23 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             set { _pData->displayUnits = (short)value; }
         }
 
+        /// <summary>
+        /// The units the relative circle is shown in.
+        /// </summary>
+        public string GetDisplayUnits(bool longUnits)
+        {
+            return GetDisplayUnits(RelativeCircleDisplayUnits, longUnits);
+        }
+
+        /// <summary>
+        /// The factor from NanoTrak units to the display units: the calibration when shown in
+        /// microns, else 1.
+        /// </summary>
+        public double RelativeCircleCalibrationByMode
+        {
+            get { return RelativeCircleDisplayUnits == DisplayUnits.Microns ? RelativeCircleCalibration : 1.0; }
+        }
+
         /// <summary>The display section is only ever taken from the file, so it is always active.</summary>
         public bool IsActiveSettings(DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
         {

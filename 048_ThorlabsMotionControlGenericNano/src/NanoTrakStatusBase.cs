@@ -115,6 +115,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
     /// </summary>
     public interface IGenericNanoTrakBase<T> : IGenericDeviceCLI where T : NanoTrakStatusBase
     {
+        event NanoTrakStatusUpdateDelegate StatusUpdate;
+
         T Status { get; }
 
         void SetMode(NanoTrakStatusBase.OperatingModes mode);

@@ -1,6 +1,6 @@
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.TIARangeParameters;
+using static Thorlabs.MotionControl.GenericNanoTrakCLI.TIARangeParameters;
 using Thorlabs.MotionControl.ModularRackCLI.NanoTrak;
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
 using static Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.Model
         readonly ModularRack _modularRack;
         readonly NanoTrakChannel _channel;
 
-        public ModularRackNanoTrakModel(ModularRack modularRack, short channel) : base(TIARange.ModularRange)
+        public ModularRackNanoTrakModel(ModularRack modularRack, short channel) : base(TIARange.Range3nA)
         {
             _modularRack = modularRack;
             // Gives null if the slot does not hold a NanoTrak channel. Channel, Device and

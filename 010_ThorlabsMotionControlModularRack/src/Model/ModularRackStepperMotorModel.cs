@@ -69,8 +69,8 @@ namespace Thorlabs.MotionControl.ModularRackUI.Model
         {
             // Both infos come through the same GetDeviceInfo call; a result of the wrong type
             // becomes null through the "as" casts.
-            DeviceInfo = GetDeviceInfo(DeviceInfoType.DeviceInfo) as RackDeviceInfo;
-            ChannelInfo = GetDeviceInfo(DeviceInfoType.ChannelInfo) as ChannelDeviceInfo;
+            DeviceInfo = GetDeviceInfo(DeviceInfoType.Rack) as RackDeviceInfo;
+            ChannelInfo = GetDeviceInfo(DeviceInfoType.Channel) as ChannelDeviceInfo;
             // Runs after DeviceInfo is assigned, since it checks the rack info just fetched.
             VerifyDeviceInfoSerialNo(DeviceInfo);
         }

@@ -1,3 +1,5 @@
+using Thorlabs.MotionControl.GenericMotorCLI;
+
 namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
 {
     using System.Collections.Generic;
@@ -5,7 +7,6 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
 
     using Thorlabs.MotionControl.DeviceManagerUI.Models.Port;
     using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
-    using Thorlabs.MotionControl.GenericMotorCLI;
     using Thorlabs.MotionControl.GenericMotorUI.Models;
     using Thorlabs.MotionControl.GenericMotorUI.Models.Brushless;
     using Thorlabs.MotionControl.GenericMotorUI.ViewModels;

@@ -412,8 +412,8 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         {
             // On maps to toggling the trigger output at position, off turns the output off.
             TriggerState state = IsPositionTriggerEnabled
-                ? TriggerState.ATM_TriggerOutputToggleAtPositionActivated
-                : TriggerState.ATM_TriggerOutputOff;
+                ? TriggerState.TrigState_Enabled
+                : TriggerState.TrigState_Disabled;
 
             _modularRackModel.Channel.SetPositionTriggerState(state);
         }

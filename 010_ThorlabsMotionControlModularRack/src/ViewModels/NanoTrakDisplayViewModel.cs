@@ -15,7 +15,6 @@ using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
-using Thorlabs.MotionControl.GenericNanoTrakCLI.Settings;
 using Thorlabs.MotionControl.GenericNanoTrakUI.Model;
 using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;
 using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels.Graphics;
@@ -77,12 +76,12 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         #region Constructors
 
         public NanoTrakDisplayViewModel(DeviceSettingsFactory deviceSettingsFactory, ModularRackNanoTrakModel nanoTrakModel, DisplayTypeEnum displayType)
-            : base(new ConnectionState(), deviceSettingsFactory, nanoTrakModel, displayType, (short)nanoTrakModel.Channel.DeviceID)
+            : base(new ConnectionState(), deviceSettingsFactory, nanoTrakModel, displayType, nanoTrakModel.Channel.DeviceID)
         {
             _nanoTrakModel = nanoTrakModel;
 
             // The status display starts with the 50 dB range.
-            var dispRange = new RangeViewModel(TIARangeParameters.TIARange.TIA50dB);
+            var dispRange = new RangeViewModel(TIARangeParameters.TIARange.Range3nA);
             _status = new NanoTrakStatusViewModel(ConnectionState, _nanoTrakModel, dispRange);
             DisplayType = displayType;
         }
@@ -203,7 +202,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
             // This must run before Disconnect, which sets the model to null; moving it later would
             // throw.
             _nanoTrakModel.Device.StatusUpdate -= StatusUpdate;
-            ConnectionState.SetState(ThorlabsConnectionManager.ConnectionStates.NotConnected);
+            ConnectionState.SetState(ThorlabsConnectionManager.ConnectionStates.Disconnected);
             Disconnect();
         }
         #endregion Initialization
@@ -215,7 +214,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
             // won't change, but specific device settings might have..
             switch (settingsID)
             {
-                case DeviceSettingsSectionIDs.GUISettings:
+                case DeviceSettingsSectionIDs.NanoTrakGUISettings:
                     // GUI section changes only touch scales and labels; IO and tracking changes
                     // refresh the settings panel. Other section IDs are ignored.
                     if (currentSettings is ThorlabsNanoTrakSettings nanoTrakSettingsGUI)
@@ -224,8 +223,8 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
                     }
                     break;
 
-                case DeviceSettingsSectionIDs.IOSettings:
-                case DeviceSettingsSectionIDs.TrackingSettings:
+                case DeviceSettingsSectionIDs.NanoTrakIOSettings:
+                case DeviceSettingsSectionIDs.NanoTrakTrackingSettings:
                     if (currentSettings is ThorlabsNanoTrakSettings nanoTrakSettings)
                     {
                         _settingsDisplay.UpdateValues(nanoTrakSettings);
@@ -475,7 +474,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
             ResetVisibility = !ConnectionState.Connected;
             // Any USB state other than NotConnected shows "Unplugged"; only NotConnected shows the
             // connection state's own text.
-            ConnectionText = _nanoTrakModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.NotConnected ? "Unplugged" : ConnectionState.ConnectedText;
+            ConnectionText = _nanoTrakModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Disconnected ? "Unplugged" : ConnectionState.ConnectedText;
 
             StatusText = "IsReady";
         }
@@ -498,7 +497,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
             IsReady = !IsBusy;
         }
 
-        private void StatusUpdate(object sender, NanoTrakStatusEventArgs<NanoTrakStatus> e)
+        private void StatusUpdate(object sender, NanoTrakStatusEventArgs e)
         {
             UpdateStatusBitsDisplay(e.Status);
             // The status receives the same update twice, once inside UpdateStatusBitsDisplay and

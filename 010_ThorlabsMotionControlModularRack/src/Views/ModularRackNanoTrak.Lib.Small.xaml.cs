@@ -1,5 +1,4 @@
 using System.Windows;
-using Thorlabs.MotionControl.Benchtop.NanoTrakUI.Views.Common.Movement;
 using Thorlabs.MotionControl.Benchtop.NanoTrakUI.Views.Factories;
 using Thorlabs.MotionControl.DeviceManagerUI.Views.Factories;
 using Thorlabs.MotionControl.DeviceManagerUI;

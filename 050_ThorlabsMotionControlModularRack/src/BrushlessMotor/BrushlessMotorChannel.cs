@@ -1,5 +1,6 @@
 using System;
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.ModularRackCLI.NoStd;
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
 
 namespace Thorlabs.MotionControl.ModularRackCLI.BrushlessMotor
@@ -36,6 +37,23 @@ namespace Thorlabs.MotionControl.ModularRackCLI.BrushlessMotor
 
         public virtual void Reset()
         {
+        }
+
+        public override GenericMotorCLI.Settings.MotorConfiguration GetMotorConfiguration(string serialNo, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
+        {
+            return new ModularBrushlessMotorConfiguration(serialNo);
+        }
+    }
+
+    /// <summary>
+    /// The configuration of a modular rack brushless motor channel.
+    /// </summary>
+    public class ModularBrushlessMotorConfiguration : GenericMotorCLI.Settings.MotorConfiguration
+    {
+        public ModularBrushlessMotorConfiguration(string serialNo)
+            : base(serialNo)
+        {
+            PrivateInternal.Motor.BrushlessMotorSettingsCollection.RegisterDeviceSettingsFactory((uint)MC.CmdCategory_BrushlessMotor);
         }
     }
 }

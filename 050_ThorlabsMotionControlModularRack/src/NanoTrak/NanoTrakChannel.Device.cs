@@ -1,3 +1,6 @@
+using Thorlabs.MotionControl.GenericNanoTrakCLI;
+using Thorlabs.MotionControl.Tools.Common;
+
 namespace Thorlabs.MotionControl.ModularRackCLI.NanoTrak
 {
     public partial class NanoTrakChannel
@@ -22,6 +25,26 @@ namespace Thorlabs.MotionControl.ModularRackCLI.NanoTrak
         public virtual void DisconnectDevice()
         {
             NativeDestroy();
+        }
+
+        /// <summary>
+        /// The horizontal and vertical travel of the circle: its positions span 0 to 10 NanoTrak
+        /// units on each axis (the range the circle home position is checked against).
+        /// </summary>
+        public Pair<double, double> GetMaxTravel()
+        {
+            return new Pair<double, double>(10.0, 10.0);
+        }
+    }
+
+    /// <summary>
+    /// The configuration of a modular rack NanoTrak channel.
+    /// </summary>
+    public class ModularNanoTrakConfiguration : NanoTrakConfiguration
+    {
+        public ModularNanoTrakConfiguration(string serialNo)
+        {
+            Internal = PrivateInternal.Settings.DeviceConfigurationManager.Instance.GetDeviceConfiguration(serialNo);
         }
     }
 }

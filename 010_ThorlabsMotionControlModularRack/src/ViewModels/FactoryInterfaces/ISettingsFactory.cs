@@ -22,7 +22,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels.FactoryInterfaces
         /// <param name="hardwareVersion">The hardware version.</param>
         /// <param name="usesJoystick">if set to <c>true</c> [uses joystick].</param>
         /// <param name="usePIDEncoding">if set to <c>true</c> [use pid encoding], expecting a float parameter instead of long</param>
-        bool ShowSettings(IMotorMoveSettings motorMoveSettings, int hardwareVersion, bool usesJoystick, bool usePIDEncoding);
+        bool ShowSettings(IMotorMoveSettings motorMoveSettings, int hardwareVersion, bool usesJoystick, bool usePIDEncoding = false);
 
         /// <summary>
         /// Shows the settings.
@@ -51,7 +51,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels.FactoryInterfaces
         /// <param name="device">device ID.</param>
         /// <param name="serialNo">The serial no.</param>
         /// <param name="autoSelect">if set to <c>true</c> [auto select].</param>
-        bool SelectActuator(DeviceConfiguration settings, bool confirm, string device, string serialNo, bool autoSelect);
+        bool SelectActuator(DeviceConfiguration settings, bool confirm, string device, string serialNo, bool autoSelect = true);
 
         /// <summary>
         /// Overload taking the actuator name reported as connected, instead of a confirm flag.
@@ -66,7 +66,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels.FactoryInterfaces
         /// Returns the actuator view model built with the confirm and autoSelect rules, without
         /// showing a dialog, so the caller can decide whether to prompt.
         /// </summary>
-        SelectDeviceActuatorViewModel AutoSelectActuator(DeviceConfiguration settings, bool confirm, string device, string serialNo, bool autoSelect);
+        SelectDeviceActuatorViewModel AutoSelectActuator(DeviceConfiguration settings, bool confirm, string device, string serialNo, bool autoSelect = true);
         
         /// <summary>
         /// Shows the selection dialog owned by parent for a view model from AutoSelectActuator;
