@@ -65,6 +65,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
         public struct CFeedbackLoopSettings
         {
             public short proportionalIndex;
+            public short integralIndex;
         }
     }
 
@@ -152,6 +153,17 @@ namespace Thorlabs.MotionControl.GenericPiezo
         }
     }
 
+    public unsafe struct CForceCalibrationSettingsItem
+    {
+        public CForceCalibrationSettings* pData;
+
+        public struct CForceCalibrationSettings
+        {
+            public decimal forceCalib;
+            public short forceEnabled;
+        }
+    }
+
     /// <summary>The settings block of a piezo channel: each item points at its data in the same block.</summary>
     public unsafe struct CPiezoSettings
     {
@@ -169,6 +181,8 @@ namespace Thorlabs.MotionControl.GenericPiezo
         public CFeedbackLoopSettingsItem.CFeedbackLoopSettings FeedbackLoopData;
         public CInputSourceSettingsItem.CInputSourceSettings InputSourceData;
         public COutputVoltageRangeSettingsItem.COutputVoltageRangeSettings OutputVoltageRangeData;
+        public CForceCalibrationSettingsItem ForceCalibration;
+        public CForceCalibrationSettingsItem.CForceCalibrationSettings ForceCalibrationData;
     }
 
     /// <summary>The settings block of a strain gauge channel.</summary>
@@ -184,6 +198,8 @@ namespace Thorlabs.MotionControl.GenericPiezo
         public CDisplaySettingsItem.CDisplaySettings DisplayData;
         public CDisplayModeSettingItem.CDisplayModeSetting DisplayModeData;
         public CAnalogOutputSettingsItem.CAnalogOutputSettings AnalogOutputData;
+        public CForceCalibrationSettingsItem ForceCalibration;
+        public CForceCalibrationSettingsItem.CForceCalibrationSettings ForceCalibrationData;
     }
 
     /// <summary>
@@ -424,6 +440,8 @@ namespace Thorlabs.MotionControl.GenericPiezo
             s->ControlData.positionStepSize = 0.1M;
             s->DisplayData.displayIntensity = 100;
             s->OutputVoltageRangeData.maxOutputVoltage = maxOutputVoltage;
+            s->ForceCalibration.pData = &s->ForceCalibrationData;
+            s->ForceCalibrationData.forceCalib = 30M;
             KCubeDefaults(&s->KCubeMMI, &s->KCubeMMIData, &s->KCubeTriggerConfig, &s->KCubeTriggerConfigData);
             return block;
         }
@@ -439,6 +457,8 @@ namespace Thorlabs.MotionControl.GenericPiezo
             s->DisplayData.displayIntensity = 100;
             s->DisplayModeData.displayMode = 1;
             s->AnalogOutputData.analougeOutput = 1;
+            s->ForceCalibration.pData = &s->ForceCalibrationData;
+            s->ForceCalibrationData.forceCalib = 30M;
             KCubeDefaults(&s->KCubeMMI, &s->KCubeMMIData, &s->KCubeTriggerConfig, &s->KCubeTriggerConfigData);
             return block;
         }
@@ -496,6 +516,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
                 to->FeedbackLoopData = from->FeedbackLoopData;
                 to->InputSourceData = from->InputSourceData;
                 to->OutputVoltageRangeData = from->OutputVoltageRangeData;
+                to->ForceCalibrationData = from->ForceCalibrationData;
                 to->KCubeMMIData = from->KCubeMMIData;
                 to->KCubeTriggerConfigData = from->KCubeTriggerConfigData;
             }
@@ -511,6 +532,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
                 to->DisplayData = from->DisplayData;
                 to->DisplayModeData = from->DisplayModeData;
                 to->AnalogOutputData = from->AnalogOutputData;
+                to->ForceCalibrationData = from->ForceCalibrationData;
             }
         }
     }

@@ -17,7 +17,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
     {
     }
 
-    public unsafe partial class StrainGaugeDeviceSettings
+    public unsafe partial class StrainGaugeDeviceSettings : IForceCalibrationSettings
     {
         /// <summary>
         /// Settings named as the configuration names them; a new block holds the defaults.
@@ -40,6 +40,28 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
             }
         }
 
+        private int _internalVersion;
+
+        /// <summary>
+        /// A native settings block carries no stored details: it is neither custom nor uploaded,
+        /// and its edit count is kept here.
+        /// </summary>
+        public override bool IsCustomSettings
+        {
+            get { return false; }
+        }
+
+        public override bool IsUploadedSettings
+        {
+            get { return false; }
+        }
+
+        public override int InternalVersion
+        {
+            get { return _internalVersion; }
+            set { _internalVersion = value; }
+        }
+
         private CStrainGaugeSettings* Block()
         {
             return NativePiezo.StrainGaugeSettings(*(long*)this.NativePtr());
@@ -58,6 +80,11 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
         public virtual AnalogOutputSettings AnalogOutput
         {
             get { return new AnalogOutputSettings(&Block()->AnalogOutput); }
+        }
+
+        public virtual ForceCalibrationSettings ForceCalibration
+        {
+            get { return new ForceCalibrationSettings(&Block()->ForceCalibration); }
         }
     }
 }
