@@ -139,7 +139,7 @@ namespace Thorlabs.MotionControl.ModularRackUI
                     // Every module type is given a new UIFactory. The device category it is filed
                     // under in the device manager differs for each type.
                     case ModularRackDevices.ModularRackNanoTrak:
-                        DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.DDS220);
+                        DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.NanoTrak);
                         // Images are taken from the static GetImage of each view model with false,
                         // so no view model instance is needed at registration time.
                         DeviceManager.RegisterImage(device, NanoTrakDisplayViewModel.GetImage(false));
@@ -149,11 +149,11 @@ namespace Thorlabs.MotionControl.ModularRackUI
                         DeviceManager.RegisterImage(device, PiezoDisplayViewModel.GetImage(false));
                         break;
                     case ModularRackDevices.ModularRackStepperMotor:
-                        DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.Stepper);
+                        DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.StepperMotor);
                         DeviceManager.RegisterImage(device, StepperMotorDisplayViewModel.GetImage(false));
                         break;
                     case ModularRackDevices.ModularRackBrushlessMotor:
-                        DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.PrecisionMotor);
+                        DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.BrushlessMotor);
                         DeviceManager.RegisterImage(device, BrushlessMotorDisplayViewModel.GetImage(false));
                         break;
                 }

@@ -46,7 +46,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         {
             // The channel is narrowed to short, so a value outside the short range wraps instead
             // of failing.
-            var retVal = largeView ?  ModularRackUI.ModularRackUI.CreateNanoTrakLargeView(Device, (short)channel, DeviceSettingsUseOptionType.UseFileSettings) : ModularRackUI.ModularRackUI.CreateNanoTrakSmallView(Device, (short)channel, DeviceSettingsUseOptionType.UseFileSettings);
+            Thorlabs.MotionControl.DeviceManagerUI.DeviceUserControl retVal = largeView ?  ModularRackUI.ModularRackUI.CreateNanoTrakLargeView(Device, (short)channel, DeviceSettingsUseOptionType.UseFileSettings) : ModularRackUI.ModularRackUI.CreateNanoTrakSmallView(Device, (short)channel, DeviceSettingsUseOptionType.UseFileSettings);
             deviceViewModel = retVal.DeviceViewModel;
             // The channel is read only after the panel exists, so ModularNanoTrak and
             // GenericNanoTrak stay null until a panel has been built.

@@ -46,7 +46,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         {
             // The panel loads its settings from file, and the channel is narrowed to short as the
             // rack UI expects.
-            var retVal = largeView ? ModularRackUI.ModularRackUI.CreatePiezoLargeView(Device, (short)channel, DeviceSettingsUseOptionType.UseFileSettings) : ModularRackUI.ModularRackUI.CreatePiezoSmallView(Device, (short)channel, DeviceSettingsUseOptionType.UseFileSettings);
+            Thorlabs.MotionControl.DeviceManagerUI.DeviceUserControl retVal = largeView ? ModularRackUI.ModularRackUI.CreatePiezoLargeView(Device, (short)channel, DeviceSettingsUseOptionType.UseFileSettings) : ModularRackUI.ModularRackUI.CreatePiezoSmallView(Device, (short)channel, DeviceSettingsUseOptionType.UseFileSettings);
             deviceViewModel = retVal.DeviceViewModel;
             // ModularPiezo and GenericPiezo stay null until the first panel has been built, and
             // each later call replaces them with the newly chosen channel.

@@ -46,7 +46,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         {
             // Both panel sizes load their settings from file, and the channel is narrowed to
             // short.
-            var retVal = largeView ? ModularRackUI.ModularRackUI.CreateStepperMotorLargeView(Device, (short)channel, DeviceSettingsUseOptionType.UseFileSettings) : ModularRackUI.ModularRackUI.CreateStepperMotorSmallView(Device, (short)channel, DeviceSettingsUseOptionType.UseFileSettings);
+            Thorlabs.MotionControl.DeviceManagerUI.DeviceUserControl retVal = largeView ? ModularRackUI.ModularRackUI.CreateStepperMotorLargeView(Device, (short)channel, DeviceSettingsUseOptionType.UseFileSettings) : ModularRackUI.ModularRackUI.CreateStepperMotorSmallView(Device, (short)channel, DeviceSettingsUseOptionType.UseFileSettings);
             deviceViewModel = retVal.DeviceViewModel;
             // ModularStepperMotor and GenericStepperMotor stay null until a panel has been built,
             // and each later call replaces them with the newly chosen channel.

@@ -164,7 +164,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
             // The starting mode comes from the status's closed-loop flag. It is set here rather
             // than waiting for the first ControlModeUpdate event.
             UpdateControlMode(_modularPiezo.Status.IsClosedLoop
-                ? Thorlabs.MotionControl.GenericPiezoCLI.Piezo.PiezoControlModeTypes.ClosedLoop
+                ? Thorlabs.MotionControl.GenericPiezoCLI.Piezo.PiezoControlModeTypes.CloseLoop
                 : PiezoControlModeTypes.OpenLoop);
         }
 
@@ -390,7 +390,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         protected override void UpdateUI(DeviceSettings currentSettings, DeviceSettingsSectionIDs settingsID)
         {
             // Only jog section updates refresh the UI; every other section ID is ignored.
-            if (settingsID == DeviceSettingsSectionIDs.DT_KCubeBrushlessMotor_Jog)
+            if (settingsID == DeviceSettingsSectionIDs.PiezoControlSettings)
             {
                 JogParameters.Update();
             }
@@ -523,7 +523,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
 
             // Both closed-loop variants map to the position display; every other mode, including
             // open loop, falls back to the voltage display.
-            if (mode == PiezoControlModeTypes.ClosedLoop || mode == PiezoControlModeTypes.ClosedLoopSmoothed)
+            if (mode == PiezoControlModeTypes.CloseLoop || mode == PiezoControlModeTypes.CloseLoopSmooth)
             {
                 UpdateControlMode(Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits.ControlDisplayModes.Position);
             }

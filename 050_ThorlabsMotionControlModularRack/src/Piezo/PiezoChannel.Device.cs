@@ -24,4 +24,21 @@ namespace Thorlabs.MotionControl.ModularRackCLI.Piezo
             DestroyNative();
         }
     }
+
+    /// <summary>
+    /// The configuration of a modular rack piezo channel, named by its identity; one of the piezo
+    /// module's device type is made when there is none yet.
+    /// </summary>
+    public class ModularPiezoConfiguration : GenericPiezoCLI.Piezo.PiezoConfiguration
+    {
+        public ModularPiezoConfiguration(string identity)
+        {
+            PrivateInternal.Settings.DeviceConfigurationManager manager = PrivateInternal.Settings.DeviceConfigurationManager.Instance;
+            if (manager.GetDeviceConfiguration(identity) == null)
+            {
+                manager.CreateDeviceConfiguration((uint)NoStd.MC.CmdCategory_Piezo, identity, false);
+            }
+            Internal = manager.GetDeviceConfiguration(identity);
+        }
+    }
 }

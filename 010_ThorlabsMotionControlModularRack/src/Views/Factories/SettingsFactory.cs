@@ -91,7 +91,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.Views.Factories
         {
             SelectDeviceActuatorViewModel viewModel = new SelectDeviceActuatorViewModel(settings, device, serialNo, null)
             {
-                FilterOptions = CustomFilterOptions.CompatibleAdvancedMotors | CustomFilterOptions.CompatibleBiSlotAdvancedMotors,
+                FilterOptions = CustomFilterOptions.CompatibleOnly,
             };
             viewModel.Initialize();
             if (autoSelect && viewModel.AutoSelectBasedOn(deviceName))
@@ -122,7 +122,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.Views.Factories
         {
             SelectDeviceActuatorViewModel viewModel = new SelectDeviceActuatorViewModel(settings, device, serialNo, null)
             {
-                FilterOptions = CustomFilterOptions.CompatibleAdvancedMotors | CustomFilterOptions.CompatibleBiSlotAdvancedMotors,
+                FilterOptions = CustomFilterOptions.CompatibleOnly,
             };
             viewModel.Initialize();
             if (settings.DeviceSettingsName == DeviceSettingsManager.Instance.CurrentSettingsName())
