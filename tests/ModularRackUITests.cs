@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using Thorlabs.MotionControl.Benchtop.StepperMotorCLI;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
 using Thorlabs.MotionControl.ModularRackUI.Model;
@@ -39,6 +40,10 @@ namespace MotionControl.Tests
             using (ModularRack rack = Connect(ThorlabsModularRackComponentConstants.ModularStepperMotorUnit))
             {
                 var model = new ModularRackStepperMotorModel(rack, 2);
+                // As the channel's panel starts: the channel's configuration gives benchtop stepper settings.
+                model.LoadMotorConfiguration(Serial + "-2", DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
+                Assert.IsType<ThorlabsBenchtopStepperMotorSettings>(model.MotorDeviceSettings);
+
                 using (var done = new ManualResetEventSlim())
                 {
                     model.Home(id => done.Set());

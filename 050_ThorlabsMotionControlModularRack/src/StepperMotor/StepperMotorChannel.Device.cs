@@ -38,6 +38,14 @@ namespace Thorlabs.MotionControl.ModularRackCLI.StepperMotor
             return new ModularStepperMotorConfiguration(serialNo);
         }
 
+        /// <summary>
+        /// The channel's settings are benchtop stepper settings.
+        /// </summary>
+        protected override GenericMotorCLI.Settings.MotorDeviceSettings GetCurrentMotorSettings(GenericMotorCLI.Settings.MotorConfiguration configuration)
+        {
+            return configuration.GetCurrentDeviceSettings<Benchtop.StepperMotorCLI.ThorlabsBenchtopStepperMotorSettings>();
+        }
+
         public override ThorlabsConnectionManager.CommsStatusType CommsStatus
         {
             get { return ThorlabsConnectionManager.CommsStatusType.OK; }
@@ -61,7 +69,8 @@ namespace Thorlabs.MotionControl.ModularRackCLI.StepperMotor
     }
 
     /// <summary>
-    /// The configuration of a modular rack stepper motor channel.
+    /// The configuration of a modular rack stepper motor channel, named by its identity (serial
+    /// number and channel); one of the stepper module's device type is made when there is none yet.
     /// </summary>
     public class ModularStepperMotorConfiguration : GenericMotorCLI.Settings.MotorConfiguration
     {
@@ -69,6 +78,12 @@ namespace Thorlabs.MotionControl.ModularRackCLI.StepperMotor
             : base(serialNo)
         {
             PrivateInternal.Motor.BenchtopStepperMotorSettingsCollection.RegisterDeviceSettingsFactory((uint)MC.CmdCategory_StepperMotor);
+            if (Internal == null)
+            {
+                PrivateInternal.Settings.DeviceConfigurationManager manager = PrivateInternal.Settings.DeviceConfigurationManager.Instance;
+                manager.CreateDeviceConfiguration((uint)MC.CmdCategory_StepperMotor, serialNo, true);
+                Internal = manager.GetDeviceConfiguration(serialNo);
+            }
         }
     }
 }
