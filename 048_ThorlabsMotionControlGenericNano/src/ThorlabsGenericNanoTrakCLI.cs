@@ -75,7 +75,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
         /// <summary>
         /// The values the device keeps; checks the device is ready first.
         /// </summary>
-        private NativeNanoTrak.Values Values(int functionDepth)
+        protected NativeNanoTrak.Values Values(int functionDepth)
         {
             VerifyDevice(functionDepth + 1);
             return NativeNanoTrak.Get(*(long*)_pNanoTrak);
@@ -194,6 +194,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             if (_listenToStatus)
             {
                 StatusUpdate?.Invoke(this, new NanoTrakStatusEventArgs(Status));
+                OnStatusUpdate();
             }
         }
 
@@ -433,6 +434,18 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             lock (values)
             {
                 return new HVPosition(values.PositionH, values.PositionV);
+            }
+        }
+
+        /// <summary>
+        /// The travel of the horizontal and vertical outputs, in microns.
+        /// </summary>
+        public virtual Tools.Common.Pair<double, double> GetMaxTravel()
+        {
+            NativeNanoTrak.Values values = Values(1);
+            lock (values)
+            {
+                return new Tools.Common.Pair<double, double>(values.MaxTravelH, values.MaxTravelV);
             }
         }
 

@@ -497,7 +497,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
             IsReady = !IsBusy;
         }
 
-        private void StatusUpdate(object sender, NanoTrakStatusEventArgs e)
+        private void StatusUpdate(object sender, NanoTrakStatusEventArgs<NanoTrakStatus> e)
         {
             UpdateStatusBitsDisplay(e.Status);
             // The status receives the same update twice, once inside UpdateStatusBitsDisplay and

@@ -11,7 +11,7 @@ using Thorlabs.MotionControl.GenericNanoTrakCLI;
 namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.Views.Factories
 {
     /// <summary>
-    /// Opens the settings and actuator selection dialogs, owned by the window holding the control.
+    /// Opens the NanoTrak settings dialogs, owned by the window holding the given control.
     /// </summary>
     public class SettingsFactory : ISettingsFactory
     {
@@ -22,39 +22,36 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.Views.Factories
             _control = control;
         }
 
-        /// <summary>
-        /// An unset dialog result counts as accepted.
-        /// </summary>
         public bool ShowSettings(NanoTrakConfiguration settings, Version version, double? fixedFactor, out bool persist)
         {
-            var viewModel = new SettingsViewModel(settings, version, fixedFactor);
-            var view = new SettingsView(Window.GetWindow(_control), viewModel, new DeviceSettingsFactoryFactory(), new ConfigSettingsView(), new ConfigSettingsView());
-            bool? result = view.ShowDialog();
-            persist = viewModel.PersistSettings;
-            return result ?? true;
+            SettingsViewModel vm = new SettingsViewModel(settings, version, fixedFactor);
+            SettingsView sw = new SettingsView(Window.GetWindow(_control), vm,
+                                               new DeviceSettingsFactoryFactory(),
+                                               new ConfigSettingsView(),
+                                               new ConfigSettingsView());
+
+            bool show = sw.ShowDialog() ?? true;
+            persist = vm.PersistSettings;
+            return show;
         }
 
         public bool SelectActuator(DeviceConfiguration settings, string connectedActuator, string device, string serialNo)
         {
-            return UserSelectActuator(AutoSelectActuator(settings, connectedActuator, device, serialNo), Window.GetWindow(_control));
+            var vm = AutoSelectActuator(settings, connectedActuator, device, serialNo);
+            return vm == null ? true : UserSelectActuator(vm, Window.GetWindow(_control));
         }
 
-        /// <summary>
-        /// Null when the settings were chosen from the connected actuator's name.
-        /// </summary>
         public SelectDeviceSettingsViewModel AutoSelectActuator(DeviceConfiguration settings, string connectedActuator, string device, string serialNo)
         {
-            var viewModel = new SelectDeviceSettingsViewModel(settings, connectedActuator, device, serialNo);
-            return viewModel.AutoSelectBasedOn(connectedActuator) ? null : viewModel;
+            var vm = new SelectDeviceSettingsViewModel(settings, connectedActuator, device, serialNo);
+            return vm.AutoSelectBasedOn(connectedActuator) ? null : vm;
         }
 
         public bool UserSelectActuator(SelectDeviceSettingsViewModel selectActuatorViewModel, Window parent)
         {
-            if (selectActuatorViewModel == null)
-            {
-                return true;
-            }
-            return new SelectDeviceSettingsView(parent, selectActuatorViewModel).ShowDialog() ?? true;
+            if (selectActuatorViewModel == null) return true;
+            SelectDeviceSettingsView dv = new SelectDeviceSettingsView(parent, selectActuatorViewModel);
+            return dv.ShowDialog() ?? true;
         }
     }
 }
