@@ -6,10 +6,10 @@ using Thorlabs.MotionControl.DeviceManagerUI.Properties;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 
 
-using Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
+using static Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration;
 
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
-using Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
+using static Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
 
 
 
@@ -138,22 +138,22 @@ namespace Thorlabs.MotionControl.ModularRackUI
                 {
                     // Every module type is given a new UIFactory. The device category it is filed
                     // under in the device manager differs for each type.
-                    case ModularRackDevices.ModularRackPrecisionMotionController:
-                        DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.DDS220);
+                    case ModularRackDevices.ModularRackNanoTrak:
+                        DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.NanoTrak);
                         // Images are taken from the static GetImage of each view model with false,
                         // so no view model instance is needed at registration time.
                         DeviceManager.RegisterImage(device, NanoTrakDisplayViewModel.GetImage(false));
                         break;
-                    case ModularRackDevices.ModularRackPZMPiezoController:
+                    case ModularRackDevices.ModularRackPiezo:
                         DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.Piezo);
                         DeviceManager.RegisterImage(device, PiezoDisplayViewModel.GetImage(false));
                         break;
-                    case ModularRackDevices.ModularRackStepperMotorController:
-                        DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.Stepper);
+                    case ModularRackDevices.ModularRackStepperMotor:
+                        DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.StepperMotor);
                         DeviceManager.RegisterImage(device, StepperMotorDisplayViewModel.GetImage(false));
                         break;
-                    case ModularRackDevices.ModularRackBrushlessMotorController:
-                        DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.PrecisionMotor);
+                    case ModularRackDevices.ModularRackBrushlessMotor:
+                        DeviceManager.RegisterUI(device, new UIFactory(), DeviceManager.DeviceCatagory.BrushlessMotor);
                         DeviceManager.RegisterImage(device, BrushlessMotorDisplayViewModel.GetImage(false));
                         break;
                 }

@@ -19,7 +19,7 @@ using System.Windows.Input;
 using Thorlabs.MotionControl.GenericMotorCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 using Thorlabs.MotionControl.ModularRackCLI.BrushlessMotor;
-using Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
+using static Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
 using Thorlabs.MotionControl.Tools.Logging;
 using Version = Thorlabs.MotionControl.DeviceManagerCLI.Version;
 using Thorlabs.MotionControl.ModularRackUI;
@@ -242,7 +242,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
             }
         }
 
-        public ModularRackDevices ModularRackDeviceType { get { return ModularRackDevices.Brushless_Motor; } }
+        public ModularRackDevices ModularRackDeviceType { get { return ModularRackDevices.ModularRackBrushlessMotor; } }
 
         /// <summary>
         /// The persist flag is not passed on; settings are always applied with persist set to
@@ -412,8 +412,8 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         {
             // On maps to toggling the trigger output at position, off turns the output off.
             TriggerState state = IsPositionTriggerEnabled
-                ? TriggerState.ATM_TriggerOutputToggleAtPositionActivated
-                : TriggerState.ATM_TriggerOutputOff;
+                ? TriggerState.TrigState_Enabled
+                : TriggerState.TrigState_Disabled;
 
             _modularRackModel.Channel.SetPositionTriggerState(state);
         }

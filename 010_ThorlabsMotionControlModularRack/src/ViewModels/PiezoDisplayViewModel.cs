@@ -10,7 +10,7 @@ using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels;
 using Thorlabs.MotionControl.ModularRackCLI.Piezo;
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
-using Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
+using static Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
 using Thorlabs.MotionControl.ModularRackUI.Model;
 using Thorlabs.MotionControl.ModularRackUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.Tools.Logging;
@@ -164,7 +164,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
             // The starting mode comes from the status's closed-loop flag. It is set here rather
             // than waiting for the first ControlModeUpdate event.
             UpdateControlMode(_modularPiezo.Status.IsClosedLoop
-                ? Thorlabs.MotionControl.GenericPiezoCLI.Piezo.PiezoControlModeTypes.ClosedLoop
+                ? Thorlabs.MotionControl.GenericPiezoCLI.Piezo.PiezoControlModeTypes.CloseLoop
                 : PiezoControlModeTypes.OpenLoop);
         }
 
@@ -245,7 +245,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         /// </summary>
         public ModularRackDevices ModularRackDeviceType
         {
-            get { return ModularRackDevices.ModularPiezo; }
+            get { return ModularRackDevices.ModularRackPiezo; }
         }
         #endregion
 
@@ -390,7 +390,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         protected override void UpdateUI(DeviceSettings currentSettings, DeviceSettingsSectionIDs settingsID)
         {
             // Only jog section updates refresh the UI; every other section ID is ignored.
-            if (settingsID == DeviceSettingsSectionIDs.DT_KCubeBrushlessMotor_Jog)
+            if (settingsID == DeviceSettingsSectionIDs.PiezoControlSettings)
             {
                 JogParameters.Update();
             }
@@ -523,7 +523,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
 
             // Both closed-loop variants map to the position display; every other mode, including
             // open loop, falls back to the voltage display.
-            if (mode == PiezoControlModeTypes.ClosedLoop || mode == PiezoControlModeTypes.ClosedLoopSmoothed)
+            if (mode == PiezoControlModeTypes.CloseLoop || mode == PiezoControlModeTypes.CloseLoopSmooth)
             {
                 UpdateControlMode(Thorlabs.MotionControl.GenericPiezoCLI.DeviceUnits.ControlDisplayModes.Position);
             }

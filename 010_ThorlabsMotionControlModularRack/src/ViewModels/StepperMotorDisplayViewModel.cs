@@ -10,7 +10,7 @@ using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 using Thorlabs.MotionControl.GenericMotorUI.ViewModels;
 using Thorlabs.MotionControl.ModularRackCLI;
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
-using Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
+using static Thorlabs.MotionControl.ModularRackCLI.Rack.ChannelDefinitions;
 using Thorlabs.MotionControl.ModularRackCLI.StepperMotor;
 using Thorlabs.MotionControl.ModularRackUI.Model;
 using Thorlabs.MotionControl.ModularRackUI.ViewModels.FactoryInterfaces;
@@ -234,7 +234,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         #endregion
 
         #region Implement ModularRackDevice
-        public ModularRackDevices ModularRackDeviceType => ModularRackDevices.StepperMotorUnit;
+        public ModularRackDevices ModularRackDeviceType => ModularRackDevices.ModularRackStepperMotor;
         #endregion
 
 

@@ -18,6 +18,7 @@ namespace Thorlabs.MotionControl.ModularRackCLI.Rack
             ModularRackStepperMotor = 50,
             ModularRackPiezo = 51,
             ModularRackNanoTrak = 52,
+            ModularRackBrushlessMotor = 54,
         }
 
     }

@@ -5,7 +5,7 @@ using Thorlabs.MotionControl.Benchtop.PiezoUI.Views;
 using Thorlabs.MotionControl.Benchtop.StepperMotorUI.ViewModels;
 using Thorlabs.MotionControl.Benchtop.StepperMotorUI.Views;
 using Thorlabs.MotionControl.DeviceManagerCLI;
-using Thorlabs.MotionControl.DeviceManagerUI.Models.DeviceSettingsManagerExt;
+using static Thorlabs.MotionControl.DeviceManagerUI.Models.DeviceSettingsManagerExt;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.FactoryInterfaces;
 using Thorlabs.MotionControl.DeviceManagerUI.Views;
@@ -91,7 +91,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.Views.Factories
         {
             SelectDeviceActuatorViewModel viewModel = new SelectDeviceActuatorViewModel(settings, device, serialNo, null)
             {
-                FilterOptions = CustomFilterOptions.CompatibleAdvancedMotors | CustomFilterOptions.CompatibleBiSlotAdvancedMotors,
+                FilterOptions = CustomFilterOptions.CompatibleOnly,
             };
             viewModel.Initialize();
             if (autoSelect && viewModel.AutoSelectBasedOn(deviceName))
@@ -122,7 +122,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.Views.Factories
         {
             SelectDeviceActuatorViewModel viewModel = new SelectDeviceActuatorViewModel(settings, device, serialNo, null)
             {
-                FilterOptions = CustomFilterOptions.CompatibleAdvancedMotors | CustomFilterOptions.CompatibleBiSlotAdvancedMotors,
+                FilterOptions = CustomFilterOptions.CompatibleOnly,
             };
             viewModel.Initialize();
             if (settings.DeviceSettingsName == DeviceSettingsManager.Instance.CurrentSettingsName())
