@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.GenericPiezo;
+using Thorlabs.MotionControl.GenericPiezoCLI.ControlParameters;
 using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 
 namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
@@ -22,6 +24,35 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
         {
             SetPositionControlMode(PiezoControlModeTypes.OpenLoop);
             SetZeroOutput();
+        }
+
+        public virtual void RequestIOParams()
+        {
+            VerifyDevice(1);
+        }
+
+        public virtual IOParams GetIOParams()
+        {
+            VerifyDevice(1);
+            return new IOParams { ControlSrc = (IOSettings.IPPIOControlModes)NativePiezo.GetIOControlSource(Id) };
+        }
+
+        public virtual void SetIOParams(IOParams ioParams)
+        {
+            VerifyDevice(1);
+            NativePiezo.SetIOControlSource(Id, (short)ioParams.ControlSrc);
+        }
+
+        public virtual KCubeTriggerConfigParamsStrainGauge GetTriggerConfigParams()
+        {
+            VerifyDevice(1);
+            return NativePiezo.GetTriggerConfigParams(Id) as KCubeTriggerConfigParamsStrainGauge;
+        }
+
+        public virtual void SetTriggerConfigParams(KCubeTriggerConfigParamsStrainGauge triggerConfigParams)
+        {
+            VerifyDevice(1);
+            NativePiezo.SetTriggerConfigParams(Id, triggerConfigParams);
         }
     }
 

@@ -3,13 +3,24 @@ using System.Runtime.InteropServices;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.GenericPiezo;
 using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
+using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
 
 namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
 {
-    public unsafe class ThorlabsIntegratedPrecisionPiezoSettings : PiezoDeviceSettings
+    public unsafe class ThorlabsIntegratedPrecisionPiezoSettings : PiezoDeviceSettings, IIntegratedPrecisionPiezoDeviceSettings
     {
         protected ThorlabsIntegratedPrecisionPiezoSettings(IntPtr ptr, sbyte* name) : base(ptr, name)
         {
+        }
+
+        public IOSettings IO
+        {
+            get { return new IOSettings(&NativePtr()->PPCIO); }
+        }
+
+        public KCubeTriggerConfigSettingsStrainGauge TriggerConfigSettings
+        {
+            get { return new KCubeTriggerConfigSettingsStrainGauge(&NativePtr()->KCubeTriggerConfig); }
         }
 
         public static ThorlabsIntegratedPrecisionPiezoSettings GetSettings(DeviceConfiguration deviceConfiguration)

@@ -133,6 +133,21 @@ namespace Thorlabs.MotionControl.GenericPiezo
         }
     }
 
+    public unsafe struct CPPCIOSettingsItem
+    {
+        public CPPCIOSettings* pData;
+
+        public struct CPPCIOSettings
+        {
+            public short controlSource;
+            public short monitorOutputSignal;
+            public short monitorOutputBandwidth;
+            public short feedbackSource;
+            public short displayIntensity;
+            public short invertFeedback;
+        }
+    }
+
     public unsafe struct CDisplayModeSettingItem
     {
         public CDisplayModeSetting* pData;
@@ -183,6 +198,8 @@ namespace Thorlabs.MotionControl.GenericPiezo
         public COutputVoltageRangeSettingsItem.COutputVoltageRangeSettings OutputVoltageRangeData;
         public CForceCalibrationSettingsItem ForceCalibration;
         public CForceCalibrationSettingsItem.CForceCalibrationSettings ForceCalibrationData;
+        public CPPCIOSettingsItem PPCIO;
+        public CPPCIOSettingsItem.CPPCIOSettings PPCIOData;
     }
 
     /// <summary>The settings block of a strain gauge channel.</summary>
@@ -230,6 +247,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
             public short Proportional;
             public short Integral;
             public object WaveParams;
+            public object TriggerConfigParams;
             public readonly Dictionary<short, ushort> WaveSamples = new Dictionary<short, ushort>();
             public Block<CPiezoSettings> Settings;
             public Block<CStrainGaugeSettings> StrainGaugeSettings;
@@ -403,6 +421,27 @@ namespace Thorlabs.MotionControl.GenericPiezo
             Get(id).WaveParams = waveParams;
         }
 
+        /// <summary>The control source of the IO settings the piezo runs with.</summary>
+        public static short GetIOControlSource(long id)
+        {
+            return Get(id).Settings.Ptr->PPCIOData.controlSource;
+        }
+
+        public static void SetIOControlSource(long id, short source)
+        {
+            Get(id).Settings.Ptr->PPCIOData.controlSource = source;
+        }
+
+        public static object GetTriggerConfigParams(long id)
+        {
+            return Get(id).TriggerConfigParams;
+        }
+
+        public static void SetTriggerConfigParams(long id, object triggerConfigParams)
+        {
+            Get(id).TriggerConfigParams = triggerConfigParams;
+        }
+
         public static void SetLUTwaveSample(long id, short index, ushort value)
         {
             Piezo piezo = Get(id);
@@ -439,6 +478,13 @@ namespace Thorlabs.MotionControl.GenericPiezo
             s->ForceCalibration.pData = &s->ForceCalibrationData;
             s->ForceCalibrationData.forceCalib = 30M;
             KCubeDefaults(&s->KCubeMMI, &s->KCubeMMIData, &s->KCubeTriggerConfig, &s->KCubeTriggerConfigData);
+            // IO of an integrated precision piezo: software control, raw position monitor output
+            // unfiltered, bright display, strain gauge feedback.
+            s->PPCIO.pData = &s->PPCIOData;
+            s->PPCIOData.monitorOutputSignal = 2;
+            s->PPCIOData.monitorOutputBandwidth = 1;
+            s->PPCIOData.feedbackSource = 1;
+            s->PPCIOData.displayIntensity = 1;
             return block;
         }
 
@@ -515,6 +561,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
                 to->ForceCalibrationData = from->ForceCalibrationData;
                 to->KCubeMMIData = from->KCubeMMIData;
                 to->KCubeTriggerConfigData = from->KCubeTriggerConfigData;
+                to->PPCIOData = from->PPCIOData;
             }
         }
 

@@ -2,7 +2,6 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings 
 
     using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
     using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
-    using Thorlabs.MotionControl.GenericPiezoUI.Helpers;
     using Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings;
     using Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI;
     using System;

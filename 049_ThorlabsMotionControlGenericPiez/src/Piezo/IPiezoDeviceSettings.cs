@@ -22,6 +22,14 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
     /// </summary>
     public class PiezoSettingsOptions
     {
+        public enum PiezoTypes
+        {
+            Piezo,
+            IntegratedPrecisionPiezo,
+        }
+
+        public PiezoTypes PiezoType { get; set; }
+
         public int MaxVoltage { get; set; }
 
         public bool VariableMaxVoltage { get; set; }

@@ -66,7 +66,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
             MaxTravelChanged?.Invoke(this, new MaxTravelEventArgs(GetMaxTravel()));
         }
 
-        private long Id
+        protected long Id
         {
             get { return *(long*)_pPiezo; }
         }
