@@ -164,7 +164,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
         /// <param name="piezoModel">The piezo model.</param>
         /// <param name="displayType">Type of the display.</param>
         public DisplayViewModel(IntegratedPrecisionPiezoModel piezoModel, DisplayTypeEnum displayType)
-            : base(new Models.ConnectionState(), new ThorlabsIntegratedPrecisionPiezoSettingsFactory(), piezoModel, displayType, piezoModel.DeviceID)
+            : base(new DeviceManagerUI.Models.ConnectionState(), new ThorlabsIntegratedPrecisionPiezoSettingsFactory(), piezoModel, displayType, piezoModel.DeviceID)
         {
             this.TargetControllerBase = new TargetControlViewModel();
 
@@ -292,7 +292,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
             // Reset is offered only while the device is disconnected.
             ResetVisibility = !ConnectionState.Connected;
             // An unplugged USB state takes priority over the connection state's own text.
-            this.ConnectionText = _integratedPrecisionPiezo.USBConnected == ThorlabsConnectionManager.ConnectionStates.Unplugged ? "Unplugged" : ConnectionState.ConnectedText;
+            this.ConnectionText = _integratedPrecisionPiezo.USBConnected == ThorlabsConnectionManager.ConnectionStates.Disconnected ? "Unplugged" : ConnectionState.ConnectedText;
             this.StatusText = "IsReady";
 
             DisplayOutputBase.UpdateDisplay();
@@ -485,7 +485,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
                         // prompt), then starts continuous jogging in the current target mode.
                         // StartJogging runs even if the user cancels the prompt.
                         this.JogBack();
-                        _integratedPrecisionPiezo.StartJogging(PiezoJogDirection.JogDirectionReverse, TargetControllerBase.Mode);
+                        _integratedPrecisionPiezo.StartJogging(PiezoJogDirection.Backward, TargetControllerBase.Mode);
                     }
                     else
                     {
@@ -513,7 +513,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
                         // prompt), then starts continuous jogging forwards. StartJogging runs even
                         // if the prompt is cancelled.
                         this.JogForward();
-                        _integratedPrecisionPiezo.StartJogging(PiezoJogDirection.JogDirectionForwards, TargetControllerBase.Mode);
+                        _integratedPrecisionPiezo.StartJogging(PiezoJogDirection.Forward, TargetControllerBase.Mode);
                     }
                     else
                     {
@@ -829,7 +829,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
             MaxTravel = (_integratedPrecisionPiezo.GetMaxTravel() / 10M).ToString() + " µm";
             this.UpdateStatusBitsDisplay(_integratedPrecisionPiezo.Status);
             // The channel number is shown only for the precision piezo controller device type.
-            ShowChannel = _integratedPrecisionPiezo.DeviceType == ThorlabsConnectionManager.DeviceTypes.PrecisionPiezoController;
+            ShowChannel = _integratedPrecisionPiezo.DeviceType == ThorlabsConnectionManager.DeviceTypes.MultiDevice;
 
             _deviceLocking.Refresh();
         }
@@ -1107,7 +1107,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
         {
             // Only the forward jog section triggers a jog parameter update; other settings
             // sections are ignored here.
-            if (settingsID == DeviceSettingsSectionIDs.SectionIDForwardJogParams)
+            if (settingsID == DeviceSettingsSectionIDs.PiezoControlSettings)
             {
                 this.JogParameters.Update();
             }

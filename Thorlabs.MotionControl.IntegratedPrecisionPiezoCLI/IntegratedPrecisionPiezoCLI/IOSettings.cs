@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.GenericPiezo;
+using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 
 namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
 {
@@ -94,6 +95,24 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
                 { "Control Mode", ControlMode }, { "Output Mode", OutputMode }, { "Output Bandwidth", OutputBandwidth },
                 { "Feedback Source", FeedbackSource }, { "Display Intensity", DisplayIntensity }, { "Invert Feedback", InvertFeedback }
             };
+        }
+    }
+
+    /// <summary>
+    /// The status of an integrated precision piezo; IsActive reads the channel active bit.
+    /// </summary>
+    public class IntegratedPrecisionPiezoStatus : PiezoStatus
+    {
+        private const uint ActiveMask = 0x20000000;
+
+        public IntegratedPrecisionPiezoStatus(uint status, decimal voltage, decimal position, decimal travelPC)
+            : base(status, voltage, position, travelPC)
+        {
+        }
+
+        public bool IsActive
+        {
+            get { return (Status & ActiveMask) != 0; }
         }
     }
 

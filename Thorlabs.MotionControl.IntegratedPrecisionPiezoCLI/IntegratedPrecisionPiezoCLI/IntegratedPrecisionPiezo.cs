@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.GenericPiezo;
 using Thorlabs.MotionControl.GenericPiezoCLI.ControlParameters;
@@ -59,7 +60,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
     /// <summary>
     /// An integrated precision piezo: the controller and its one channel in one.
     /// </summary>
-    public class IntegratedPrecisionPiezo : IntegratedPrecisionPiezoChannel
+    public class IntegratedPrecisionPiezo : IntegratedPrecisionPiezoChannel, ILockableDeviceCLI
     {
         public const int DevicePrefix = 92;
 
@@ -76,6 +77,30 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
         private static IGenericCoreDeviceCLI CreateDevice(int deviceTypeID, string serialNo)
         {
             return CreateIntegratedPrecisionPiezo(serialNo);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool CanDeviceLockFrontPanel()
+        {
+            return true;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetFrontPanelLocked()
+        {
+            VerifyDevice(1);
+            return NativePiezo.GetFrontPanelLocked(Id);
+        }
+
+        public void RequestFrontPanelLocked()
+        {
+            VerifyDevice(1);
+        }
+
+        public void SetFrontPanelLock([MarshalAs(UnmanagedType.U1)] bool locked)
+        {
+            VerifyDevice(1);
+            NativePiezo.SetFrontPanelLocked(Id, locked);
         }
 
         public static List<int> RegisterDevice()

@@ -7,7 +7,7 @@ using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
 
 namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
 {
-    public unsafe class ThorlabsIntegratedPrecisionPiezoSettings : PiezoDeviceSettings, IIntegratedPrecisionPiezoDeviceSettings
+    public unsafe class ThorlabsIntegratedPrecisionPiezoSettings : PiezoDeviceSettings, IIntegratedPrecisionPiezoDeviceSettings, IKCubeMMISettings
     {
         protected ThorlabsIntegratedPrecisionPiezoSettings(IntPtr ptr, sbyte* name) : base(ptr, name)
         {
@@ -16,6 +16,11 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
         public IOSettings IO
         {
             get { return new IOSettings(&NativePtr()->PPCIO); }
+        }
+
+        public KCubeMMISettings MMISettings
+        {
+            get { return new KCubeMMISettings(&NativePtr()->KCubeMMI); }
         }
 
         public KCubeTriggerConfigSettingsStrainGauge TriggerConfigSettings

@@ -248,6 +248,7 @@ namespace Thorlabs.MotionControl.GenericPiezo
             public short Integral;
             public object WaveParams;
             public object TriggerConfigParams;
+            public bool FrontPanelLocked;
             public readonly Dictionary<short, ushort> WaveSamples = new Dictionary<short, ushort>();
             public Block<CPiezoSettings> Settings;
             public Block<CStrainGaugeSettings> StrainGaugeSettings;
@@ -430,6 +431,16 @@ namespace Thorlabs.MotionControl.GenericPiezo
         public static void SetIOControlSource(long id, short source)
         {
             Get(id).Settings.Ptr->PPCIOData.controlSource = source;
+        }
+
+        public static bool GetFrontPanelLocked(long id)
+        {
+            return Get(id).FrontPanelLocked;
+        }
+
+        public static void SetFrontPanelLocked(long id, bool locked)
+        {
+            Get(id).FrontPanelLocked = locked;
         }
 
         public static object GetTriggerConfigParams(long id)

@@ -79,7 +79,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
             controlPage = new SettingsPages<IPiezoDeviceSettings>("Advanced", new List<SettingsBaseViewModel<IPiezoDeviceSettings>>
                 {
                     new PIDConstantsSettingsArrayViewModel(owner, false, _isClosedLoop),
-                    new PIDCriteriaSettingsArrayViewModel(owner, nearTargetScGain, 1, isClosedLoopMode: _isClosedLoop, analogMode: false),
+                    new PIDCriteriaSettingsArrayViewModel(owner, nearTargetScGain, 1, _isClosedLoop, false),
                 });
             pages.Add(controlPage);
 

@@ -4,6 +4,7 @@ using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using static Thorlabs.MotionControl.GenericPiezoCLI.Settings.KCubeMMISettings;
+using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels.Settings;
 using Thorlabs.MotionControl.Tools.Common;
 using Thorlabs.MotionControl.DeviceManagerCLI;
@@ -74,8 +75,8 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
             DisplayDimIntensity = _mmiSettings.DisplayDimIntensity;
 
             // Unknown stored enum values fall back to Normal direction and Medium rate.
-            DirectionSense = EnumAttribute.ValidateValue<DirectionTypes>(_mmiSettings.DirectionSense, DirectionTypes.Normal);
-            VoltageChangeRate = EnumAttribute.ValidateValue<VoltageChangeRates>(_mmiSettings.WheelAdjustRate, VoltageChangeRates.Medium);
+            DirectionSense = EnumAttribute.ValidateValue<DirectionTypes>(_mmiSettings.DirectionSense, DirectionTypes.Forward);
+            VoltageChangeRate = EnumAttribute.ValidateValue<VoltageChangeRates>(_mmiSettings.WheelAdjustRate, KCubeMMISettings.VoltageChangeRates.Medium);
 
 
 

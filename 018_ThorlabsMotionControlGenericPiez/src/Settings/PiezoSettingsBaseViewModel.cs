@@ -27,6 +27,11 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
         {
             return DeviceUnits.DisplayUnits(mode);
         }
+
+        protected string DisplayUnits(DeviceUnits.ControlDisplayModes mode)
+        {
+            return DeviceUnits.DisplayUnits(mode);
+        }
         #endregion // Protected Methods
     }
 }

@@ -130,6 +130,20 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Settings
             SGChanIntervalProtection_ChanElement_Laser_HiZTol = 0x0f,
             [StringValue("Outside limits")]
             SGChanIntervalToleranceRange = 0x10,
+            [StringValue("Disabled")]
+            Disabled = Off,
+            [StringValue("Less than lower limit")]
+            PositionBelowLowerLimit = SGChanSoftwareIntervalRange,
+            [StringValue("More than lower limit")]
+            PositionAboveLowerLimit = SGChanIntervalAutoResetRange,
+            [StringValue("Less than upper limit")]
+            PositionBelowUpperLimit = SGChanSoftwareMaximumLimit,
+            [StringValue("More than upper limit")]
+            PositionAboveUpperLimit = SGChanMaximumLimitAutoResetting,
+            [StringValue("Between limits")]
+            InsideLimits = SGChanIntervalProtection_ChanElement_Laser_HiZTol,
+            [StringValue("Outside limits")]
+            OutsideLimits = SGChanIntervalToleranceRange,
         }
 
         public enum TriggerPolarity : short

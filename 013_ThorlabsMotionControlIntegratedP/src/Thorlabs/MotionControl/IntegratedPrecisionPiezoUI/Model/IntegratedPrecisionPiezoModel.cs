@@ -59,9 +59,9 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.Model
 
         public override void FetchDeviceInfo()
         {
-            DeviceInfo = GetDeviceInfo(DeviceInfoType.DEVICE_INFO);
+            DeviceInfo = GetDeviceInfo(DeviceInfoType.ControllerInfo);
             // ChannelInfo is null when the channel info returned is not a SingleDeviceInfo.
-            ChannelInfo = GetDeviceInfo(DeviceInfoType.CHANNEL_INFO) as SingleDeviceInfo;
+            ChannelInfo = GetDeviceInfo(DeviceInfoType.ChannelInfo) as SingleDeviceInfo;
             // Verification runs only after both info records have been fetched.
             VerifyDeviceInfoSerialNo(DeviceInfo);
         }
