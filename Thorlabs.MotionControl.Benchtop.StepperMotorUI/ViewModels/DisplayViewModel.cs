@@ -31,11 +31,7 @@ namespace Thorlabs.MotionControl.Benchtop.StepperMotorUI.ViewModels
         {
             PositionController = new PositionControlViewModel(ConnectionState);
             _stepperModel = stepperModel;
-            // A channel's settings are kept under the controller serial and the channel number.
-            Identity = SerialNumber + "-" + channel;
         }
-
-        public string Identity { get; }
 
         public ICommand ClickSettingsCommand
         {
@@ -65,7 +61,8 @@ namespace Thorlabs.MotionControl.Benchtop.StepperMotorUI.ViewModels
         public void Initialize(DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
         {
             _stepperModel.WaitForSettingsInitialized(5000);
-            MotorConfiguration motorConfig = _stepperModel.LoadMotorConfiguration(Identity, startupSettingsMode);
+            // A channel's settings are kept under its full name, the controller serial and the channel.
+            MotorConfiguration motorConfig = _stepperModel.LoadMotorConfiguration(DeviceReference.Device.Fullname, startupSettingsMode);
             _stepperModel.FetchDeviceInfo();
             _hardwareVersion = _stepperModel.DeviceInfo.HardwareVersion;
             if (!(_stepperModel.MotorDeviceSettings is ThorlabsBenchtopStepperMotorSettings) || motorConfig == null)

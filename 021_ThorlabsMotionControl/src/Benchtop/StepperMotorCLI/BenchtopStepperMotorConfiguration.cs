@@ -17,6 +17,13 @@ namespace Thorlabs.MotionControl.Benchtop.StepperMotorCLI
             // Registers the settings factory for this device type id each time a configuration is
             // built.
             Thorlabs.MotionControl.PrivateInternal.Motor.BenchtopStepperMotorSettingsCollection.RegisterDeviceSettingsFactory(deviceTypeID);
+            // A channel's configuration (named serial-channel) is made when there is none yet.
+            if (Internal == null)
+            {
+                var manager = Thorlabs.MotionControl.PrivateInternal.Settings.DeviceConfigurationManager.Instance;
+                manager.CreateDeviceConfiguration(deviceTypeID, serialNo, true);
+                Internal = manager.GetDeviceConfiguration(serialNo);
+            }
         }
     }
 }

@@ -24,6 +24,14 @@ namespace Thorlabs.MotionControl.Benchtop.StepperMotorCLI
             return new BenchtopStepperMotorConfiguration(serialNo, (uint)(Int32.Parse(SerialNo) / 1000000));
         }
 
+        /// <summary>
+        /// The channel's settings are benchtop stepper settings.
+        /// </summary>
+        protected override GenericMotorCLI.Settings.MotorDeviceSettings GetCurrentMotorSettings(GenericMotorCLI.Settings.MotorConfiguration configuration)
+        {
+            return configuration.GetCurrentDeviceSettings<ThorlabsBenchtopStepperMotorSettings>();
+        }
+
         public override ThorlabsConnectionManager.CommsStatusType CommsStatus
         {
             get { return ThorlabsConnectionManager.CommsStatusType.OK; }
