@@ -28,7 +28,7 @@ namespace Thorlabs.MotionControl.KCube.StepperMotorUI.Views.Factories
         public bool ShowSettings(IMotorMoveSettings motorMoveSettings, Version version, int hardwareVersion, int connectedActuator, out bool persist)
         {
             var vm = new SettingsViewModel(motorMoveSettings, version, hardwareVersion, connectedActuator);
-            var dialog = new MotorSettingsView(Window.GetWindow(_control), vm, new ActuatorSettingsFactoryFactory(), new UserControl(), new UserControl());
+            var dialog = new MotorSettingsView(Window.GetWindow(_control), vm, new ActuatorSettingsFactoryFactory(), new ConfigSettingsView(), new ConfigSettingsView());
             var showResult = dialog.ShowDialog();
             persist = vm.PersistSettings;
             return showResult ?? true;

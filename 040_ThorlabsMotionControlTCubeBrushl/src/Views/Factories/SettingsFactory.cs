@@ -31,7 +31,7 @@ namespace Thorlabs.MotionControl.TCube.BrushlessMotorUI.Views.Factories
             var parent = Window.GetWindow(_control);
             var vm = new SettingsViewModel(motorMoveSettings, tunerContent, resetStageToDefaultsHandler);
             vm.ConfigSettingsViewModel.SetParent(parent);
-            var dialog = new MotorSettingsView(parent, vm, new ActuatorSettingsFactoryFactory(), new UserControl(), new UserControl());
+            var dialog = new MotorSettingsView(parent, vm, new ActuatorSettingsFactoryFactory(), new ConfigSettingsView(), new ConfigSettingsView());
             var showResult = dialog.ShowDialog();
             persist = vm.PersistSettings;
             return showResult ?? true;
