@@ -1,6 +1,7 @@
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Views.Factories;
 using Thorlabs.MotionControl.VerticalStageUI.ViewModels;
+using Thorlabs.MotionControl.VerticalStageUI.Views.Factories;
 
 namespace Thorlabs.MotionControl.VerticalStageUI.Views
 {
@@ -11,6 +12,7 @@ namespace Thorlabs.MotionControl.VerticalStageUI.Views
         {
             InitializeComponent();
             viewModel.ShowDeviceInfoFactory = new DeviceInfoFactory(this);
+            viewModel.SettingsFactory = new SettingsFactory(this);
         }
     }
 }
