@@ -225,6 +225,12 @@ namespace MotionControl.Tests
                 var saved = new ServoSettings(0m, 25m);
                 saved.Jog.JogStepSize = 0.75m;
                 saved.Home.HomeVel = 1.5m;
+                decimal[] thresholds = { 10m, 40m, 80m, 120m }, velocities = { 0.5m, 1m, 1.5m, 2m };
+                for (int i = 0; i < 4; i++)
+                {
+                    saved.Potentiometer.Positions[i] = (int)thresholds[i];
+                    saved.Potentiometer.VelocityUnit[i] = velocities[i];
+                }
                 servo.SetSettings(saved, true, false);
 
                 var loaded = new ServoSettings(0m, 25m);
@@ -232,6 +238,11 @@ namespace MotionControl.Tests
 
                 Assert.Equal(0.75m, loaded.Jog.JogStepSize);
                 Assert.Equal(1.5m, loaded.Home.HomeVel);
+                for (int i = 0; i < 4; i++)
+                {
+                    Assert.Equal((int)thresholds[i], loaded.Potentiometer.Positions[i]);
+                    Assert.Equal(velocities[i], Math.Round(loaded.Potentiometer.VelocityUnit[i], 3));
+                }
                 Assert.Equal(0.75m, servo.GetJogStepSize());
             }
         }

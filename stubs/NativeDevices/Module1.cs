@@ -4,11 +4,11 @@
 public static unsafe partial class Module1
 {
     // The device families, by the type prefixes the CLI libraries register.
-    private static readonly int[] PiezoTypes = { 29, 41, 44, 51, 59, 71, 81, 84, 92, 95, 113 };
+    private static readonly int[] PiezoTypes = { 29, 41, 44, 51, 59, 71, 81, 84, 92, 95 };
     private static readonly int[] DCMotorTypes = { 27, 28, 43, 67, 73, 79, 83, 101, 103, 105 };
     private static readonly int[] StepperMotorTypes = { 26, 40, 45, 49, 50, 55, 70, 80 };
     private static readonly int[] LaserTypes = { 56, 64, 86, 98 };
-    private static readonly int[] OtherTypes = { 22, 24, 37, 38, 39, 52, 57, 65, 68, 69, 74, 77, 82, 85, 87, 89, 97, 111, 112 };
+    private static readonly int[] OtherTypes = { 22, 24, 37, 38, 52, 57, 65, 68, 69, 74, 77, 82, 85, 87, 89, 97, 111, 112 };
 
     private static bool IsOf(long handle, int[] types)
     {

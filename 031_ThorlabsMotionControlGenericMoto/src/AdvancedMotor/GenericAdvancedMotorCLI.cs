@@ -416,6 +416,12 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             {
                 settings.Misc.BacklashDistUnit = GetBacklash();
             }
+            Thorlabs.MotionControl.GenericMotorCLI.Settings.PotentiometerSettings pot = (settings as Thorlabs.MotionControl.GenericMotorCLI.Settings.IPotentiometerDeviceSettings)?.Potentiometer ?? (settings as DCMotorSettings)?.Potentiometer;
+            for (int i = 0; pot != null && i < 4; i++)
+            {
+                pot.Positions[i] = GetBlock<int>(MotorBlocks.Potentiometer + 2 * i);
+                pot.VelocityUnit[i] = c.DeviceUnitToReal(GetBlock<int>(MotorBlocks.Potentiometer + 2 * i + 1), DeviceUnitConverter.UnitType.Velocity);
+            }
         }
 
         #endregion

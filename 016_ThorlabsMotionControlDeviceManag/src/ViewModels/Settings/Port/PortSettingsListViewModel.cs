@@ -17,13 +17,10 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels.Settings.Port
         public PortSettingsListViewModel(IEditableSource owner, IList<PortInformation> ports, Dictionary<int, DevicePhysicalInfoModel> channelLimits, IAuxPortBNCFunctions auxPortFunctions)
             : base(owner, false)
         {
-            ChannelLimits = channelLimits;
             Ports = ports.Select(port => new PortViewModel(this, port, auxPortFunctions)).ToList();
         }
 
         public IList<PortViewModel> Ports { get; }
-
-        public Dictionary<int, DevicePhysicalInfoModel> ChannelLimits { get; }
 
         public override void GetSettings(IIOPortConfigurationSettingsArray deviceSettings, DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadType)
         {
