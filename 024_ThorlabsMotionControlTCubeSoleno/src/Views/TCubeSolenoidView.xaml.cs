@@ -1,6 +1,7 @@
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Views.Factories;
 using Thorlabs.MotionControl.TCube.SolenoidUI.ViewModels;
+using Thorlabs.MotionControl.TCube.SolenoidUI.Views.Factories;
 
 namespace Thorlabs.MotionControl.TCube.SolenoidUI.Views
 {
@@ -9,6 +10,7 @@ namespace Thorlabs.MotionControl.TCube.SolenoidUI.Views
         public TCubeSolenoidView(DisplayViewModel viewModel) : base(viewModel)
         {
             InitializeComponent();
+            viewModel.SettingsFactory = new SettingsFactory(this);
             viewModel.ShowDeviceInfoFactory = new DeviceInfoFactory(this);
         }
     }
