@@ -1,6 +1,7 @@
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Views.Factories;
 using Thorlabs.MotionControl.FilterFlipperUI.ViewModels;
+using Thorlabs.MotionControl.FilterFlipperUI.Views.Factories;
 
 namespace Thorlabs.MotionControl.FilterFlipperUI.Views
 {
@@ -10,6 +11,7 @@ namespace Thorlabs.MotionControl.FilterFlipperUI.Views
             : base(viewModel)
         {
             InitializeComponent();
+            viewModel.SettingsFactory = new SettingsFactory(this);
             viewModel.ShowDeviceInfoFactory = new DeviceInfoFactory(this);
         }
     }
