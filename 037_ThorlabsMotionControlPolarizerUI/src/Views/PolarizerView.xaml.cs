@@ -1,6 +1,7 @@
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Views.Factories;
 using Thorlabs.MotionControl.PolarizerUI.ViewModels;
+using Thorlabs.MotionControl.PolarizerUI.Views.Factories;
 
 namespace Thorlabs.MotionControl.PolarizerUI.Views
 {
@@ -10,6 +11,7 @@ namespace Thorlabs.MotionControl.PolarizerUI.Views
             : base(viewModel)
         {
             InitializeComponent();
+            viewModel.SettingsFactory = new SettingsFactory(this);
             viewModel.ShowDeviceInfoFactory = new DeviceInfoFactory(this);
         }
     }
