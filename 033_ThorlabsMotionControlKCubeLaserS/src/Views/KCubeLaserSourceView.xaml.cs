@@ -1,6 +1,7 @@
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Views.Factories;
 using Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels;
+using Thorlabs.MotionControl.KCube.LaserSourceUI.Views.Factories;
 
 namespace Thorlabs.MotionControl.KCube.LaserSourceUI.Views
 {
@@ -9,6 +10,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.Views
         public KCubeLaserSourceView(DisplayViewModel viewModel) : base(viewModel)
         {
             InitializeComponent();
+            viewModel.SettingsFactory = new SettingsFactory(this);
             viewModel.ShowDeviceInfoFactory = new DeviceInfoFactory(this);
         }
     }
