@@ -1,6 +1,7 @@
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Views.Factories;
 using Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels;
+using Thorlabs.MotionControl.KCube.LaserDiodeUI.Views.Factories;
 
 namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.Views
 {
@@ -9,6 +10,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.Views
         public KCubeLaserDiodeSmallView(DisplayViewModel viewModel) : base(viewModel)
         {
             InitializeComponent();
+            viewModel.SettingsFactory = new SettingsFactory(this);
             viewModel.ShowDeviceInfoFactory = new DeviceInfoFactory(this);
         }
     }
