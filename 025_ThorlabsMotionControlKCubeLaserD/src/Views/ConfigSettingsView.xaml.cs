@@ -12,7 +12,6 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.Views
         /// </summary>
         public ConfigSettingsView()
         {
-            // The paired XAML declares only the named root, so this control shows no content.
             this.InitializeComponent();
         }
     }
