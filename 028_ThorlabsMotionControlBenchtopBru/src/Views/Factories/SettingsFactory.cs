@@ -64,11 +64,14 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.Views.Factories
             var settingsView = new MultiSettingsView(Window.GetWindow(_control), viewModel,
                 new ActuatorSettingsFactoryFactory(), new ConfigSettingsView(), new ConfigSettingsView());
 
+            var pageCloseFactory = new SettingsPageCloseFactory(viewModel);
+            settings.Motherboard.DialogCloseFactory = pageCloseFactory;
             // Each channel's tuner needs the dialog as its parent window, so this must run after
             // the view is built and before it is shown.
             foreach (var channel in settings.Channels)
             {
                 channel.SettingsViewModel.ConfigSettingsViewModel.SetParent(settingsView);
+                channel.SettingsViewModel.DialogCloseFactory = pageCloseFactory;
             }
 
             // The dialog result is ignored; the caller always gets the same settings model,
