@@ -5,7 +5,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.Views
     public partial class ConfigSettingsView : UserControl
     {
         /// <summary>
-        /// Has no content. SettingsFactory passes two instances into the settings dialog.
+        /// The pages of the settings dialog; SettingsFactory passes two instances into it.
         /// </summary>
         public ConfigSettingsView()
         {
