@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.GenericNanoTrakCLI;
 using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
@@ -299,6 +300,25 @@ namespace MotionControl.Tests
                 Assert.Equal(KTIARangeParameters.KTIARange.Range3, (KTIARangeParameters.KTIARange)kCube.Status.Reading.SelectedRange);
                 Assert.Equal(100e-9, kCube.Status.Reading.AbsoluteReading, 12);
                 Assert.Throws<DeviceParameterRangeException>(() => kCube.SetTIARange((KTIARangeParameters.KTIARange)16));
+            }
+        }
+
+        [Fact]
+        public void KCubeNanoTrak_XYScan_HoldsTheSignalAtEachPointAndReportsScanningWhileItRuns()
+        {
+            ListDevices();
+            using (var nanoTrak = KCubeNanoTrak.CreateKCubeNanoTrak("57000001"))
+            {
+                nanoTrak.Connect("57000001");
+                ((IGenericKCubeNanoTrak)nanoTrak).SetTIARange(KTIARangeParameters.KTIARange.Range5);
+                Assert.False(nanoTrak.IsXYScanning());
+
+                nanoTrak.RequestXYScan();
+                Assert.True(nanoTrak.IsXYScanning());
+                Assert.True(SpinWait.SpinUntil(() => nanoTrak.IsXYScanLineAvailable(0), 10000));
+
+                Assert.False(nanoTrak.IsXYScanning());
+                Assert.True(nanoTrak.GetXYScanLine(48).ScanData[48] > nanoTrak.GetXYScanLine(0).ScanData[0] + 50);
             }
         }
     }

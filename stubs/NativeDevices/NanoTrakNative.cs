@@ -2,7 +2,8 @@
 // controller (operating mode, circle parameters and position, TIA range and reading, gain, filter,
 // feedback source) and the settings block that the NanoTrak settings classes point into. A NanoTrak
 // keeps what is set and reports it back: homing the circle moves it to its home position, tracking
-// modes set the tracking status bits, latch clears them; the signal reads back as last set.
+// modes set the tracking status bits, latch clears them; the signal comes from a beam model of the
+// circle's position, and an XY scan takes that signal over the whole travel, line by line.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -270,14 +271,107 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
             public short RangeMode = 1;
             public short OddOrEven = 1;
             public short Range = (short)NT_TIARange.NT_TIARange5_300nA;
-            /// <summary>The signal: the stand-in beam is brightest (100 nA) at the middle of the travel (5, 5) and fades as the circle moves off it.</summary>
-            public double Reading => 100e-9 / (1 + (PositionH - 5.0) * (PositionH - 5.0) + (PositionV - 5.0) * (PositionV - 5.0));
+            /// <summary>The signal at the circle's position.</summary>
+            public double Reading => ReadingAt(PositionH, PositionV);
             public short Gain;
             public ushort FeedbackSource = 1;
             public int LEDs;
             public double CircleDiameter;
             public bool FrontPanelLocked;
+
+            /// <summary>The lines of the last XY scan taken so far, by line number.</summary>
+            private readonly Dictionary<int, byte[]> _xyScanLines = new Dictionary<int, byte[]>();
+            private DateTime _xyScanStarted;
+            /// <summary>The next line the scan takes, or -1 when no scan runs.</summary>
+            private int _xyScanNextLine = -1;
+
+            /// <summary>The range the last XY scan was taken in.</summary>
+            public short XYScanRange { get; private set; }
+
+            /// <summary>The signal with the circle at (h, v): the stand-in beam is brightest (100 nA) at the middle of the travel (5, 5) and fades off it.</summary>
+            public double ReadingAt(double h, double v)
+            {
+                return 100e-9 / (1 + (h - 5.0) * (h - 5.0) + (v - 5.0) * (v - 5.0));
+            }
+
+            /// <summary>
+            /// Starts an XY scan of the 0 to 10 square in 96 x 96 points: one line (a horizontal
+            /// position, its 96 points up the vertical travel) each XYScanLineTime, from line 95
+            /// down to line 0. Each point holds the reading there as 0 to 255 of the range's full
+            /// scale. The circle stays where it is.
+            /// </summary>
+            public void RequestXYScan()
+            {
+                lock (this)
+                {
+                    _xyScanLines.Clear();
+                    XYScanRange = Range;
+                    _xyScanStarted = DateTime.UtcNow;
+                    _xyScanNextLine = XYScanPoints - 1;
+                }
+            }
+
+            /// <summary>Ends the scan; the lines taken so far stay.</summary>
+            public void StopXYScan()
+            {
+                lock (this)
+                {
+                    TakeXYScanLines();
+                    _xyScanNextLine = -1;
+                }
+            }
+
+            public bool IsXYScanning
+            {
+                get
+                {
+                    lock (this)
+                    {
+                        TakeXYScanLines();
+                        return _xyScanNextLine >= 0;
+                    }
+                }
+            }
+
+            /// <summary>A line of the last scan, or null while it is not taken.</summary>
+            public byte[] XYScanLine(int lineNo)
+            {
+                lock (this)
+                {
+                    TakeXYScanLines();
+                    byte[] line;
+                    return _xyScanLines.TryGetValue(lineNo, out line) ? (byte[])line.Clone() : null;
+                }
+            }
+
+            /// <summary>Takes the lines whose time has come.</summary>
+            private void TakeXYScanLines()
+            {
+                if (_xyScanNextLine < 0)
+                {
+                    return;
+                }
+                long taken = (DateTime.UtcNow - _xyScanStarted).Ticks / XYScanLineTime.Ticks;
+                double fullScale = RangeFullScale[XYScanRange - (short)NT_TIARange.NT_TIARange1_3nA];
+                while (_xyScanNextLine >= 0 && XYScanPoints - 1 - _xyScanNextLine < taken)
+                {
+                    var line = new byte[XYScanPoints];
+                    for (int i = 0; i < XYScanPoints; i++)
+                    {
+                        double reading = ReadingAt(10.0 * _xyScanNextLine / (XYScanPoints - 1), 10.0 * i / (XYScanPoints - 1));
+                        line[i] = (byte)Math.Round(255 * Math.Min(1.0, reading / fullScale));
+                    }
+                    _xyScanLines[_xyScanNextLine--] = line;
+                }
+            }
         }
+
+        /// <summary>The points on each side of an XY scan, and the time one line of it takes.</summary>
+        public const int XYScanPoints = 96;
+        public static readonly TimeSpan XYScanLineTime = TimeSpan.FromMilliseconds(20);
+
+        /// <summary>The full scale of each TIA range, in amps, from NT_TIARange1_3nA up.</summary>
+        private static readonly double[] RangeFullScale = { 3e-9, 10e-9, 30e-9, 100e-9, 300e-9, 1e-6, 3e-6, 10e-6, 30e-6, 100e-6, 300e-6, 1e-3, 3e-3, 10e-3 };
 
         private class Block
         {

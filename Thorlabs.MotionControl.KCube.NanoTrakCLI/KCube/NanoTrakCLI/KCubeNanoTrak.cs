@@ -72,6 +72,10 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakCLI
         {
             base.OnStatusUpdate();
             _kCubeStatusUpdate?.Invoke(this, new NanoTrakStatusEventArgs<KCubeNanoTrakStatus>(((IGenericNanoTrakBase<KCubeNanoTrakStatus>)this).Status));
+            if (_xyScanReported && !IsXYScanning())
+            {
+                ReportXYScanEnded();
+            }
         }
 
         /// <summary>Raised with true when an XY scan starts and false when it ends.</summary>
@@ -133,65 +137,66 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakCLI
             }
         }
 
-        private readonly Dictionary<int, XYScanLine> _xyScan = new Dictionary<int, XYScanLine>();
+        /// <summary>Set while a scan this device started has not been reported as ended.</summary>
+        private bool _xyScanReported;
 
         /// <summary>
-        /// Scans the 96 x 96 grid: each line holds the relative reading at each point (0 to 255 of
-        /// the selected range). The stand-in's signal does not depend on position, so the scan
-        /// completes at once.
+        /// Starts the device's scan of the 96 x 96 grid over the whole travel; its lines come in
+        /// from 95 down to 0 while it runs, each holding the reading at its 96 points (0 to 255 of
+        /// the range it is taken in).
         /// </summary>
         public void RequestXYScan()
         {
+            Values(1).RequestXYScan();
+            _xyScanReported = true;
             ScanningUpdate?.Invoke(this, true);
-            TIAReading reading = GetReading();
-            byte value = (byte)Math.Round(255 * Math.Min(1.0, Math.Max(0.0, reading.RelativeReading)));
-            lock (_xyScan)
-            {
-                _xyScan.Clear();
-                for (int lineNo = 0; lineNo < 96; lineNo++)
-                {
-                    var data = new byte[96];
-                    for (int i = 0; i < data.Length; i++)
-                    {
-                        data[i] = value;
-                    }
-                    _xyScan[lineNo] = new XYScanLine { ScanData = data, TIARange = (KTIARangeParameters.KTIARange)reading.SelectedRange };
-                }
-            }
-            ScanningUpdate?.Invoke(this, false);
         }
 
         public void StopXYScan()
         {
-            VerifyDevice(1);
+            Values(1).StopXYScan();
+            ReportXYScanEnded();
         }
 
         public bool IsXYScanning()
         {
-            return false;
+            return Values(1).IsXYScanning;
         }
 
+        /// <summary>
+        /// Raises ScanningUpdate with false once for a scan that has ended; the status poll calls
+        /// it, so a scan that ends by itself is reported too.
+        /// </summary>
+        private void ReportXYScanEnded()
+        {
+            lock (this)
+            {
+                if (!_xyScanReported)
+                {
+                    return;
+                }
+                _xyScanReported = false;
+            }
+            ScanningUpdate?.Invoke(this, false);
+        }
+
+        /// <summary>A whole scan is in once its last line, line 0, is.</summary>
         public bool IsXYScanAvailable()
         {
-            lock (_xyScan)
-            {
-                return _xyScan.Count == 96;
-            }
+            return IsXYScanLineAvailable(0);
         }
 
         public bool IsXYScanLineAvailable(int lineNo)
         {
-            lock (_xyScan)
-            {
-                return _xyScan.ContainsKey(lineNo);
-            }
+            return Values(1).XYScanLine(lineNo) != null;
         }
 
         public XYScanLine GetXYScanLine(int lineNo)
         {
-            lock (_xyScan)
+            NativeNanoTrak.Values values = Values(1);
+            lock (values)
             {
-                return _xyScan[lineNo];
+                return new XYScanLine { ScanData = values.XYScanLine(lineNo), TIARange = (KTIARangeParameters.KTIARange)values.XYScanRange };
             }
         }
     }
