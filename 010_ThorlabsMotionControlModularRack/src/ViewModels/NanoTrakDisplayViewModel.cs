@@ -80,7 +80,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         {
             _nanoTrakModel = nanoTrakModel;
 
-            // The status display starts with the 50 dB range.
+            // The status display starts with the 3 nA range.
             var dispRange = new RangeViewModel(TIARangeParameters.TIARange.Range3nA);
             _status = new NanoTrakStatusViewModel(ConnectionState, _nanoTrakModel, dispRange);
             DisplayType = displayType;
@@ -472,9 +472,9 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         protected override void UpdateStatusDisplay()
         {
             ResetVisibility = !ConnectionState.Connected;
-            // Any USB state other than NotConnected shows "Unplugged"; only NotConnected shows the
+            // Any USB state other than Connected shows "Unplugged"; a connected channel shows the
             // connection state's own text.
-            ConnectionText = _nanoTrakModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Disconnected ? "Unplugged" : ConnectionState.ConnectedText;
+            ConnectionText = _nanoTrakModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Connected ? "Unplugged" : ConnectionState.ConnectedText;
 
             StatusText = "IsReady";
         }
