@@ -131,7 +131,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
         {
             _nanoTrakModel = nanoTrakModel;
 
-            // The output range view model starts at TIA3.
+            // The output range view model starts at the 3 nA range.
             RangeViewModel output = new RangeViewModel(GenericNanoTrakCLI.TIARangeParameters.TIARange.Range3nA);
             _status = new NanoTrakStatusViewModel(ConnectionState, _nanoTrakModel, output);
 
@@ -624,7 +624,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
 
             // ResetVisibility will contro the Reset button
             ResetVisibility = !ConnectionState.Connected;
-            // A USB state other than NoError takes priority over the normal connected text.
+            // A USB state other than Connected shows "Unplugged" in place of the normal connected text.
             ConnectionText = _nanoTrakModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Connected ? "Unplugged" : ConnectionState.ConnectedText;
 
             // Status will be served up through the StatusTextChanged event

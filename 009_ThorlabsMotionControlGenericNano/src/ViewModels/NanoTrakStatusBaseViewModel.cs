@@ -348,7 +348,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
                         AbsoluteReadingStr = _connectionState.ConnectionText;
                         SMAReadingStr = _connectionState.ConnectionText;
                         break;
-                    // In the Ready state the absolute and SMA strings keep their previous text.
+                    // Connected with no valid status: the absolute and SMA strings keep their previous text.
                     case ThorlabsConnectionManager.ConnectionStates.Connected:
                         break;
                 }
