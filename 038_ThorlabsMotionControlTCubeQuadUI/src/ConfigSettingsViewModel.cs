@@ -25,8 +25,25 @@ namespace Thorlabs.MotionControl.TCube.QuadUI.ViewModels
 
         public void Initialize(IEditableSource owner, IQuadDeviceSettings deviceSettings, bool currentSettings, DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
         {
+            _pageSettings.Add(new QuadSettingsPages("Control", new List<SettingsBaseViewModel<IQuadDeviceSettings>>
+                {
+                    new QuadLoopParametersSettingsViewModel(owner),
+                    new QuadPosDemandSettingsViewModel(owner)
+                }));
+            _pageSettings.Add(new QuadSettingsPages("Display", new List<SettingsBaseViewModel<IQuadDeviceSettings>>
+                {
+                    new QuadGUISettingsViewModel(owner)
+                }));
             GetSettings(deviceSettings, currentSettings, settingsLoadOption);
             SetEditable(Tools.Common.AccessLevels.EnableRestrictedSettings);
+        }
+
+        /// <summary>
+        /// The pages Initialize builds, in the order the dialog shows them.
+        /// </summary>
+        public List<QuadSettingsPages> PageSettings
+        {
+            get { return _pageSettings; }
         }
 
         public void SetEditable(bool canEdit)
