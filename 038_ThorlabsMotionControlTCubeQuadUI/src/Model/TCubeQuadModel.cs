@@ -180,5 +180,18 @@ namespace Thorlabs.MotionControl.TCube.QuadUI.Model
                 return null;
             }
         }
+
+        public void SetNotchFilterparams(QuadNotchFilterParameters parameters)
+        {
+            try
+            {
+                VerifyDeviceConnected(GetCurrentMethod());
+                _quad.SetNotchFilterparams(parameters);
+            }
+            catch (DeviceException ex)
+            {
+                ReportDeviceExceptions(ex);
+            }
+        }
     }
 }

@@ -14,6 +14,7 @@ namespace Thorlabs.MotionControl.TCube.QuadUI.Views
         {
             this.InitializeComponent();
 
+            viewModel.FilterTunerFactory = new FilterTunerFactory(this);
             viewModel.SettingsFactory = new SettingsFactory(this);
             viewModel.ShowDeviceInfoFactory = new DeviceInfoFactory(this);
         }

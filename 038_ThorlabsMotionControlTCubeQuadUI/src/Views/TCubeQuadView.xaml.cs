@@ -20,6 +20,7 @@ namespace Thorlabs.MotionControl.TCube.QuadUI.Views
 
             _viewModel = viewModel;
 
+            viewModel.FilterTunerFactory = new FilterTunerFactory(this);
             viewModel.SettingsFactory = new SettingsFactory(this);
             viewModel.ShowDeviceInfoFactory = new DeviceInfoFactory(this);
         }
