@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.TCube.QuadCLI;
-using Thorlabs.MotionControl.TCube.QuadUI.Model;
 using Thorlabs.MotionControl.TCube.QuadUI.ViewModels;
 
 namespace Thorlabs.MotionControl.TCube.QuadUI
@@ -12,23 +10,6 @@ namespace Thorlabs.MotionControl.TCube.QuadUI
     /// </summary>
     public class TCubeQuadUI
     {
-        /// <summary>
-        /// The view model is initialized before the view is built. By default, startup uses file settings.
-        /// </summary>
-        public static DeviceUserControl CreateSmallView(TCubeQuad quad, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
-        {
-            var viewModel = new DisplayViewModel(new TCubeQuadModel(quad), DisplayTypeEnum.Small);
-            viewModel.Initialize(startupSettingsMode);
-            return new UIFactory().CreateSmallView(viewModel);
-        }
-
-        public static DeviceUserControl CreateLargeView(TCubeQuad quad, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
-        {
-            var viewModel = new DisplayViewModel(new TCubeQuadModel(quad), DisplayTypeEnum.Full);
-            viewModel.Initialize(startupSettingsMode);
-            return new UIFactory().CreateLargeView(viewModel);
-        }
-
         public static List<int> RegisterDevice()
         {
             var idCodeList = TCubeQuad.RegisterDevice();
