@@ -18,7 +18,11 @@ namespace Thorlabs.MotionControl.Joystick.Views.Factories
         public bool ShowHidConfiguration()
         {
             HidConfigurationView view = new HidConfigurationView { Owner = _owner };
-            view.DataContext = new HidDeviceManagerViewModel { DialogCloseFactory = new DialogCloseFactory(view) };
+            view.DataContext = new HidDeviceManagerViewModel
+            {
+                DialogCloseFactory = new DialogCloseFactory(view),
+                ShowHidCalibrationFactory = new ShowHidCalibrationFactory(view)
+            };
             return view.ShowDialog() == true;
         }
     }
