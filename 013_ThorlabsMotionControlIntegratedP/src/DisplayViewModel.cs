@@ -828,7 +828,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
             // "20 µm".
             MaxTravel = (_integratedPrecisionPiezo.GetMaxTravel() / 10M).ToString() + " µm";
             this.UpdateStatusBitsDisplay(_integratedPrecisionPiezo.Status);
-            // The channel number is shown only for the precision piezo controller device type.
+            // The channel number is shown only for the MultiDevice device type.
             ShowChannel = _integratedPrecisionPiezo.DeviceType == ThorlabsConnectionManager.DeviceTypes.MultiDevice;
 
             _deviceLocking.Refresh();
@@ -1105,7 +1105,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
         // part of CommonDisplayViewModel.UpdateUI
         protected override void UpdateUI(DeviceSettings currentSettings, DeviceSettingsSectionIDs settingsID)
         {
-            // Only the forward jog section triggers a jog parameter update; other settings
+            // Only the piezo control section triggers a jog parameter update; other settings
             // sections are ignored here.
             if (settingsID == DeviceSettingsSectionIDs.PiezoControlSettings)
             {

@@ -142,7 +142,7 @@ namespace Thorlabs.MotionControl.KCube.StrainGaugeUI.ViewModels
             switch (settingsID)
             {
                 case DeviceSettingsSectionIDs.KCubeMMI:
-                    // Input section changes can alter lock state, so the locking view is
+                    // MMI (front panel) section changes can alter lock state, so the locking view is
                     // refreshed.
                     _deviceLocking.Refresh();
                     break;

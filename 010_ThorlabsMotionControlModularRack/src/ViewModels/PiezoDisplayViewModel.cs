@@ -389,7 +389,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         /// <param name="settingsID">The settings identifier.</param>
         protected override void UpdateUI(DeviceSettings currentSettings, DeviceSettingsSectionIDs settingsID)
         {
-            // Only jog section updates refresh the UI; every other section ID is ignored.
+            // Only piezo control section updates refresh the jog parameters; every other section ID is ignored.
             if (settingsID == DeviceSettingsSectionIDs.PiezoControlSettings)
             {
                 JogParameters.Update();

@@ -51,7 +51,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
             {
                 _updateOwner = false;
 
-                // WavelengthMode is the fallback passed for the stored mode.
+                // Position is the fallback passed for the stored mode.
                 DisplayMode = EnumAttribute.ValidateValue(vc.DisplayMode, DisplayModeSettings.TSGDisplayModes.Position);
 
                 _updateOwner = true;

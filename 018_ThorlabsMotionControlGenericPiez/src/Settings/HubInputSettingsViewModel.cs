@@ -51,7 +51,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
                     // The HubMode setter calls MarkAsModified on every assignment, including this
                     // load. _updateOwner is cleared only around it.
                     _updateOwner = false;
-                    // PositionMode is passed as the fallback for a stored mode that does not
+                    // AnalogueCh1 is passed as the fallback for a stored mode that does not
                     // validate.
                     HubMode = EnumAttribute.ValidateValue<HubAnalogueModes>(hubInputSource.HubMode, HubAnalogueModes.AnalogueCh1);
                     _updateOwner = true;

@@ -57,7 +57,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
             if (inputSource != null)
             {
                 _updateOwner = false;
-                // None is passed as the fallback for a stored source that does not validate. The
+                // SoftwareOnly is passed as the fallback for a stored source that does not validate. The
                 // setter's MarkAsModified call runs here too.
                 InputSource = EnumAttribute.ValidateValue<PiezoInputSourceFlags>(inputSource.InputSource, PiezoInputSourceFlags.SoftwareOnly);
                 _updateOwner = true;
