@@ -1,12 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Thorlabs.MotionControl.Controls.Model;
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
+using Thorlabs.MotionControl.GenericMotorCLI.Settings;
+using Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings;
 using Thorlabs.MotionControl.IntegratedStepperMotorsCLI;
 using Thorlabs.MotionControl.IntegratedStepperMotorsUI;
 using Thorlabs.MotionControl.IntegratedStepperMotorsUI.Model;
+using Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels;
 using Thorlabs.MotionControl.KCube.DCServoCLI;
 using Xunit;
 
@@ -31,6 +36,12 @@ namespace MotionControl.Tests
             File.WriteAllLines(file, Array.ConvertAll(serials, serial => serial + " 1 motor"));
             Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
             DeviceManagerCLI.BuildDeviceList();
+        }
+
+        private class Owner : IEditableSource
+        {
+            public void MarkAsModified() { }
+            public void SetBusyState(SettingsBaseViewModel vm, bool state) { }
         }
 
         [Fact]
@@ -66,6 +77,34 @@ namespace MotionControl.Tests
             Assert.True(deviceModel.CreateDevice("27000601"));
             Assert.True(Assert.IsType<KCubeDCServo>(deviceModel.Device).IsConnected);
             Assert.True(deviceModel.CloseDevice());
+        }
+
+        [Fact]
+        public void CageRotatorSettings_ResetPageCommand_ResetsTheStageThroughItsModel()
+        {
+            ListDevices("55000601");
+            var rotator = Assert.IsType<CageRotator>(IntegratedStepperMotorsUI.CreateDevice("55000601"));
+            using (rotator)
+            {
+                rotator.Connect("55000601");
+                var model = new CageRotatorModel(rotator);
+                MotorConfiguration configuration = model.LoadMotorConfiguration("55000601", DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
+
+                // The pages as CageRotatorSettingsViewModel builds them for the settings dialog,
+                // showing the device's current settings, with the model as the reset handler.
+                var pages = new CageRotatorConfigSettingsViewModel(model.UnitConverter, model);
+                pages.Initialize(new Owner(), CageRotatorMotorSettings.GetSettings(configuration), true, configuration.WorkingSettingsLoadOption);
+                var reset = pages.PageSettings.Single(page => page.PageName == "Defaults").PageContent.OfType<ResetStageToDefaultsViewModel>().Single();
+                var raised = new List<string>();
+                reset.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
+                Assert.False(reset.ResetStageToDefaultsActive);
+
+                reset.ClickResetStageToDefaultsCommand.Execute(null);
+
+                Assert.True(model.ResetStageToDefaultsActive);
+                Assert.True(reset.ResetStageToDefaultsActive);
+                Assert.Contains("ResetStageToDefaultsActive", raised);
+            }
         }
     }
 }

@@ -691,6 +691,7 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings
     public class ResetStageToDefaultsViewModel : SettingsBaseViewModel<IMotorDeviceSettings>
     {
         private readonly IResetStageToDefaultsHandler _resetStageToDefaultsHandler;
+        private ICommand _resetCommand;
 
         public ResetStageToDefaultsViewModel(IEditableSource owner, IResetStageToDefaultsHandler resetStageToDefaultsHandler, int column = 1)
             : base(owner, column, false)
@@ -701,6 +702,12 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings
         public bool ResetStageToDefaultsActive => _resetStageToDefaultsHandler != null && _resetStageToDefaultsHandler.ResetStageToDefaultsActive;
 
         public override bool DisplaySetting => CurrentSettings && _resetStageToDefaultsHandler != null;
+
+        public ICommand ClickResetStageToDefaultsCommand => _resetCommand ?? (_resetCommand = new RelayCommand(() =>
+        {
+            _resetStageToDefaultsHandler?.ResetStageToDefaults();
+            RaisePropertyChanged(() => ResetStageToDefaultsActive);
+        }));
 
         public override void GetSettings(IMotorDeviceSettings deviceSettings, DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadType)
         {
