@@ -1,7 +1,18 @@
 using System;
 using System.IO;
+using System.Linq;
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.GenericMotorCLI;
+using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
 using Thorlabs.MotionControl.GenericMotorCLI.ControlParameters;
+using Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor;
+using Thorlabs.MotionControl.GenericMotorCLI.Settings;
+using Thorlabs.MotionControl.GenericMotorUI.Models;
+using Thorlabs.MotionControl.GenericMotorUI.ViewModels;
+using Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings;
+using Thorlabs.MotionControl.KCube.DCServoCLI;
+using Thorlabs.MotionControl.KCube.DCServoUI.Model;
+using Thorlabs.MotionControl.KCube.DCServoUI.ViewModels;
 using Thorlabs.MotionControl.TCube.BrushlessMotorCLI;
 using Thorlabs.MotionControl.TCube.BrushlessMotorUI.Model;
 using Thorlabs.MotionControl.TCube.DCServoCLI;
@@ -11,7 +22,8 @@ using Xunit;
 namespace MotionControl.Tests
 {
     /// <summary>
-    /// The device models of the T-Cube motor UI parts over stand-in devices.
+    /// The device models of the T-Cube motor UI parts, and the K-Cube DC servo's settings dialog
+    /// model, over stand-in devices.
     /// </summary>
     [Collection("NativeDevices")]
     public class MotorUITests
@@ -27,6 +39,25 @@ namespace MotionControl.Tests
             File.WriteAllLines(file, new[] { serial + " 1 motor" });
             Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
             DeviceManagerCLI.BuildDeviceList();
+        }
+
+        /// <summary>What a motor panel hands its settings dialog.</summary>
+        private class MoveSettings : IMotorMoveSettings
+        {
+            private readonly GenericAdvancedMotorModel _model;
+
+            public MoveSettings(GenericAdvancedMotorModel model, MotorConfiguration configuration)
+            {
+                _model = model;
+                DeviceConfiguration = configuration;
+            }
+
+            public MotorConfiguration DeviceConfiguration { get; }
+            public string ActuatorName => DeviceConfiguration.DeviceSettingsName;
+            public string ActuatorGenericName => DeviceConfiguration.DeviceSettingsGenericName;
+            public string ActuatorFilter => DeviceConfiguration.DeviceSettingsUnaliasedName;
+            public DeviceUnitConverter UnitConverter => _model.UnitConverter;
+            public AdvancedMotorLimits AdvancedMotorLimits => _model.MotorLimits();
         }
 
         [Fact]
@@ -67,6 +98,38 @@ namespace MotionControl.Tests
                 model.SetPosLoopParams(loop);
                 model.ResetStageToDefaults();
                 Assert.Equal(120, model.GetPosLoopParams().ProportionalGain);
+            }
+        }
+
+        [Fact]
+        public void KCubeDCServoSettings_ChangedJogStep_GoesIntoTheStageSettings()
+        {
+            ListDevices("27000401");
+            using (KCubeDCServo servo = KCubeDCServo.CreateKCubeDCServo("27000401"))
+            {
+                servo.Connect("27000401");
+                var model = new KCubeDCServoModel(servo);
+                model.FetchDeviceInfo();
+                MotorConfiguration configuration = model.LoadMotorConfiguration("27000401", DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings);
+                configuration.DeviceSettingsName = "MTS25-Z8";
+                configuration.UpdateCurrentConfiguration();
+                model.SetSettings(KCubeDCMotorSettings.GetSettings(configuration), false);
+
+                // As the panel's settings factory builds it.
+                int stageID = model.GetStageID();
+                var settings = new SettingsViewModel(new MoveSettings(model, configuration), model, stageID, model.FindActuatorFromDeviceInfo(stageID));
+                var jog = settings.ConfigSettingsViewModel.PageSettings[0].PageContent.OfType<JogSettingsViewModel>().Single();
+                Assert.True(settings.ShowCurrentSettings);
+                Assert.Equal(0.25m, jog.StepSize.ValueMM);
+
+                // Leaving the device settings tab for the startup settings tab puts the edit back
+                // (OK does the same, then asks through a message box).
+                jog.StepSize.Value = 0.75m;
+                settings.SelectedTabIndex = 2;
+
+                Assert.Equal(0.75m, KCubeDCMotorSettings.GetSettings(configuration).Jog.JogStepSize);
+                model.SetSettings(KCubeDCMotorSettings.GetSettings(configuration), false);
+                Assert.Equal(0.75m, model.GetJogParams().StepSize);
             }
         }
     }

@@ -1,6 +1,7 @@
 using Thorlabs.MotionControl.DeviceManagerUI;
 using Thorlabs.MotionControl.DeviceManagerUI.Views.Factories;
 using Thorlabs.MotionControl.KCube.DCServoUI.ViewModels;
+using Thorlabs.MotionControl.KCube.DCServoUI.Views.Factories;
 
 namespace Thorlabs.MotionControl.KCube.DCServoUI.Views
 {
@@ -10,6 +11,7 @@ namespace Thorlabs.MotionControl.KCube.DCServoUI.Views
             : base(viewModel)
         {
             InitializeComponent();
+            viewModel.SettingsFactory = new SettingsFactory(this);
             viewModel.ShowDeviceInfoFactory = new DeviceInfoFactory(this);
         }
     }

@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
+using Thorlabs.MotionControl.GenericMotorCLI;
+using Thorlabs.MotionControl.GenericMotorCLI.Settings;
+using Thorlabs.MotionControl.GenericMotorUI.ViewModels;
+using Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings;
+
+namespace Thorlabs.MotionControl.KCube.DCServoUI.ViewModels
+{
+    /// <summary>
+    /// The settings pages of the K-Cube DC servo: the DC servo pages, the K-Cube wheel and a
+    /// page that puts the stage back to its defaults.
+    /// </summary>
+    public class ConfigSettingsViewModel : ConfigSettingsBaseViewModel
+    {
+        private readonly IResetStageToDefaultsHandler _resetStageToDefaults;
+
+        public ConfigSettingsViewModel(DeviceUnitConverter deviceUnitConverter, IResetStageToDefaultsHandler resetStageToDefaults)
+            : base(deviceUnitConverter)
+        {
+            _resetStageToDefaults = resetStageToDefaults;
+        }
+
+        /// <summary>
+        /// The jog and rotation sections share one rotation mode link.
+        /// </summary>
+        public override List<MotorSettingsPages> BuildPageStructure(IEditableSource owner)
+        {
+            var rotationModeLink = new RotationSettingsViewModel.RotationModeLink();
+            var pages = new List<MotorSettingsPages>();
+
+            pages.Add(new MotorSettingsPages("Moves / Jogs", new List<SettingsBaseViewModel<IMotorDeviceSettings>>
+            {
+                new DisplayUnitsSettingsViewModel(UnitsManager, owner),
+                new JogSettingsViewModel(UnitsManager, UnitConverter, owner, rotationModeLink),
+                new VelocitySettingsViewModel(UnitsManager, owner),
+                new BacklashSettingsViewModel(UnitsManager, owner)
+            }));
+
+            pages.Add(new MotorSettingsPages("Rotation", new List<SettingsBaseViewModel<IMotorDeviceSettings>>
+            {
+                new RotationSettingsViewModel(UnitsManager, owner, rotationModeLink)
+            }));
+
+            pages.Add(new MotorSettingsPages("Stage / Axis", new List<SettingsBaseViewModel<IMotorDeviceSettings>>
+            {
+                new PhysicalSettingsViewModel(UnitsManager, owner),
+                new StageSettingsViewModel(UnitsManager, owner),
+                new HomingSettingsViewModel(UnitsManager, owner),
+                new LimitSwitchesSettingsViewModel(UnitsManager, owner),
+                new SoftwareLimitsModesSettingsViewModel(owner)
+            }));
+
+            pages.Add(new MotorSettingsPages("Advanced", new List<SettingsBaseViewModel<IMotorDeviceSettings>>
+            {
+                new ServoSettingsViewModel(UnitsManager, owner),
+                new KCubeMMISettingsViewModel(UnitsManager, owner),
+                new DriveArraySettingsViewModel(UnitsManager, owner)
+            }));
+
+            pages.Add(new MotorSettingsPages("Defaults", new List<SettingsBaseViewModel<IMotorDeviceSettings>>
+            {
+                new ResetStageToDefaultsViewModel(owner, _resetStageToDefaults)
+            }));
+
+            return pages;
+        }
+    }
+}
