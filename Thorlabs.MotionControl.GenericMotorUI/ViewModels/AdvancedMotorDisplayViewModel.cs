@@ -9,6 +9,7 @@ using Thorlabs.MotionControl.GenericMotorCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
 using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 using Thorlabs.MotionControl.GenericMotorUI.Models;
+using Thorlabs.MotionControl.Tools.WPF;
 
 namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels
 {
@@ -22,6 +23,7 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels
         private readonly MotorMoveSettingsSource _motorMoveSettings;
         private PositionControlViewModel _positionController;
         private string _actuatorProductID;
+        private ICommand _identifyCommand;
 
         protected AdvancedMotorDisplayViewModel(DeviceSettingsFactory deviceSettingsFactory, GenericAdvancedMotorModel motorModel,
             DisplayTypeEnum displayType, MotorStatusViewModel statusViewModel, string deviceID, short? channel = null)
@@ -67,6 +69,11 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels
         public ButtonArrayVelocityControllerViewModel ButtonVelocityController { get; }
 
         public IMotorMoveSettings MotorMoveSettings => _motorMoveSettings;
+
+        /// <summary>
+        /// Flashes the device's front panel LED.
+        /// </summary>
+        public ICommand ClickIdentifyCommand => _identifyCommand ?? (_identifyCommand = new RelayCommand(() => _motorModel.IdentifyDevice()));
 
         public string ActuatorProductID
         {
