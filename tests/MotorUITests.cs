@@ -122,8 +122,8 @@ namespace MotionControl.Tests
                 Assert.True(settings.ShowCurrentSettings);
                 Assert.Equal(0.25m, jog.StepSize.ValueMM);
 
-                // Leaving the device settings tab for the startup settings tab puts the edit back
-                // (OK does the same, then asks through a message box).
+                // Leaving the device settings tab for the startup settings tab puts the edit back,
+                // as OK does (OK's method names a message box, which does not load under Mono).
                 jog.StepSize.Value = 0.75m;
                 settings.SelectedTabIndex = 2;
 
