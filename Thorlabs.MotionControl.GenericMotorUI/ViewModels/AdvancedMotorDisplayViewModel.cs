@@ -24,6 +24,8 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels
         private PositionControlViewModel _positionController;
         private string _actuatorProductID;
         private ICommand _identifyCommand;
+        private ICommand _enableCommand;
+        private ICommand _disableCommand;
 
         protected AdvancedMotorDisplayViewModel(DeviceSettingsFactory deviceSettingsFactory, GenericAdvancedMotorModel motorModel,
             DisplayTypeEnum displayType, MotorStatusViewModel statusViewModel, string deviceID, short? channel = null)
@@ -71,9 +73,13 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels
         public IMotorMoveSettings MotorMoveSettings => _motorMoveSettings;
 
         /// <summary>
-        /// Flashes the device's front panel LED.
+        /// Flashes the device's front panel LED; enable and disable switch the motor drive on and off.
         /// </summary>
         public ICommand ClickIdentifyCommand => _identifyCommand ?? (_identifyCommand = new RelayCommand(() => _motorModel.IdentifyDevice()));
+
+        public ICommand ClickEnableCommand => _enableCommand ?? (_enableCommand = new RelayCommand(() => _motorModel.EnableDevice()));
+
+        public ICommand ClickDisableCommand => _disableCommand ?? (_disableCommand = new RelayCommand(() => _motorModel.DisableDevice()));
 
         public string ActuatorProductID
         {
