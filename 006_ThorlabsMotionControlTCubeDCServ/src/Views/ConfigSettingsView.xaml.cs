@@ -9,7 +9,7 @@ namespace Thorlabs.MotionControl.TCube.DCServoUI.Views
     public partial class ConfigSettingsView : UserControl
     {
         /// <summary>
-        /// Has no content. SettingsFactory passes two instances into the motor settings dialog.
+        /// The settings pages; SettingsFactory passes two instances into the motor settings dialog.
         /// </summary>
         public ConfigSettingsView()
         {
