@@ -1,10 +1,12 @@
 namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
 {
-    public interface IDCMotorDeviceSettings
+    using Thorlabs.MotionControl.GenericMotorCLI.Settings;
+
+    public interface IDCMotorDeviceSettings : IDCServoSettings, IPhysicalDeviceSettings, IRotationalDeviceSettings
     {
     }
 
-    public interface IBrushlessMotorDeviceSettings
+    public interface IBrushlessMotorDeviceSettings : IRotationalDeviceSettings
     {
     }
 

@@ -1,14 +1,16 @@
 namespace Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor
 {
-    public interface IKCubeDCMotorDeviceSettings
+    using Thorlabs.MotionControl.GenericMotorCLI.Settings;
+
+    public interface IKCubeDCMotorDeviceSettings : IDCServoSettings, IPhysicalDeviceSettings, IRotationalDeviceSettings, IKCubeMMISettings
     {
     }
 
-    public interface IKCubeBrushlessMotorDeviceSettings
+    public interface IKCubeBrushlessMotorDeviceSettings : IRotationalDeviceSettings, IKCubeMMISettings
     {
     }
 
-    public interface IKCubeStepperMotorDeviceSettings
+    public interface IKCubeStepperMotorDeviceSettings : IPhysicalDeviceSettings, IRotationalDeviceSettings, IKCubeMMISettings
     {
     }
 }
