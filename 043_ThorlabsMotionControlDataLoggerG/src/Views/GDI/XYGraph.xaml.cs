@@ -322,6 +322,7 @@ namespace Thorlabs.MotionControl.DataLogger.Graphing.Views.GDI
             // The bitmap is recreated at the new size of the border that hosts the image. Labels
             // are then placed using the label panels' current sizes.
             GraphSurface.CreateBitmap(e.NewSize);
+            _graphImage.Source = GraphSurface.GraphSource;
             GraphData.RepositionLabels(_xAxisLabelsItems.ActualWidth, _xAxisLabelsItems.ActualHeight, _yAxisLabelsItems.ActualWidth, _yAxisLabelsItems.ActualHeight);
         }
 
