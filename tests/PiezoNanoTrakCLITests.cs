@@ -311,14 +311,22 @@ namespace MotionControl.Tests
             {
                 nanoTrak.Connect("57000001");
                 ((IGenericKCubeNanoTrak)nanoTrak).SetTIARange(KTIARangeParameters.KTIARange.Range5);
+                var scanning = new List<bool>();
+                nanoTrak.ScanningUpdate += (sender, isScanning) => scanning.Add(isScanning);
                 Assert.False(nanoTrak.IsXYScanning());
 
                 nanoTrak.RequestXYScan();
                 Assert.True(nanoTrak.IsXYScanning());
                 Assert.True(SpinWait.SpinUntil(() => nanoTrak.IsXYScanLineAvailable(0), 10000));
+                nanoTrak.RequestStatus();
 
                 Assert.False(nanoTrak.IsXYScanning());
-                Assert.True(nanoTrak.GetXYScanLine(48).ScanData[48] > nanoTrak.GetXYScanLine(0).ScanData[0] + 50);
+                Assert.Equal(new[] { true, false }, scanning);
+                // The 100 nA peak, as 255ths of Range5's 500 nA: the scanner panel's autoscale reads it back as 100 nA.
+                XYScanLine peak = nanoTrak.GetXYScanLine(48);
+                Assert.Equal(KTIARangeParameters.KTIARange.Range5, peak.TIARange);
+                Assert.InRange(peak.ScanData[48], 50, 52);
+                Assert.True(peak.ScanData[48] > nanoTrak.GetXYScanLine(0).ScanData[0] + 40);
             }
         }
     }

@@ -289,7 +289,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
             public short XYScanRange { get; private set; }
 
             /// <summary>The signal with the circle at (h, v): the stand-in beam is brightest (100 nA) at the middle of the travel (5, 5) and fades off it.</summary>
-            public double ReadingAt(double h, double v)
+            private double ReadingAt(double h, double v)
             {
                 return 100e-9 / (1 + (h - 5.0) * (h - 5.0) + (v - 5.0) * (v - 5.0));
             }
@@ -367,11 +367,11 @@ namespace Thorlabs.MotionControl.GenericNanoTrak
         }
 
         /// <summary>The points on each side of an XY scan, and the time one line of it takes.</summary>
-        public const int XYScanPoints = 96;
-        public static readonly TimeSpan XYScanLineTime = TimeSpan.FromMilliseconds(20);
+        private const int XYScanPoints = 96;
+        private static readonly TimeSpan XYScanLineTime = TimeSpan.FromMilliseconds(20);
 
-        /// <summary>The full scale of each TIA range, in amps, from NT_TIARange1_3nA up.</summary>
-        private static readonly double[] RangeFullScale = { 3e-9, 10e-9, 30e-9, 100e-9, 300e-9, 1e-6, 3e-6, 10e-6, 30e-6, 100e-6, 300e-6, 1e-3, 3e-3, 10e-3 };
+        /// <summary>The full scale of each K-Cube TIA range (only the K-Cube scans), in amps, from Range1 (NT_TIARange1_3nA) up.</summary>
+        private static readonly double[] RangeFullScale = { 5e-9, 16.6e-9, 50e-9, 166e-9, 500e-9, 1.66e-6, 5e-6, 16.6e-6, 50e-6, 166e-6, 500e-6, 1.66e-3, 5e-3 };
 
         private class Block
         {

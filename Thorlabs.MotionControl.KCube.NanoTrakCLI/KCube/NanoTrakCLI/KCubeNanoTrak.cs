@@ -169,7 +169,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakCLI
         /// </summary>
         private void ReportXYScanEnded()
         {
-            lock (this)
+            lock (Values(1))
             {
                 if (!_xyScanReported)
                 {

@@ -8,7 +8,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Views
 	public partial class InertialMotorView
 	{
 		/// <summary>
-		/// Code-behind only loads the XAML, which declares a single channel selector.
+		/// Code-behind only loads the XAML, which binds the channel, positions and target and the zero, jog, move and stop commands.
 		/// </summary>
 		public InertialMotorView()
 		{
