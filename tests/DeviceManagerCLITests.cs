@@ -59,7 +59,7 @@ namespace MotionControl.Tests
             }
         }
 
-        private class TestLogCollector : LogCollector
+        internal class TestLogCollector : LogCollector
         {
             public readonly List<LogItem> Items = new List<LogItem>();
 

@@ -78,6 +78,28 @@ namespace MotionControl.Tests
             }
         }
 
+        /// <summary>
+        /// A motor panel's identify button runs its model's IdentifyDevice, as
+        /// AdvancedMotorDisplayViewModel.ClickIdentifyCommand does (the view model itself names WPF types).
+        /// </summary>
+        [Fact]
+        public void MotorPanelIdentify_ReachesTheDevice()
+        {
+            ListDevices("83000402");
+            TCubeDCServo.RegisterDevice();
+            using (var servo = (TCubeDCServo)DeviceFactory.CreateDevice("83000402"))
+            using (var collector = new DeviceManagerCLITests.TestLogCollector())
+            {
+                servo.Connect("83000402");
+                var model = new TCubeDCServoModel(servo);
+                LogCollector.StartLogging((uint)LoggingCatagoryCLI.Information, 0);
+                Assert.True(model.IdentifyDevice());
+                LogCollector.SetMasks(0, 0);
+
+                Assert.Contains(collector.Items, item => item.IDString == "83000402" && item.Message == "Device identified");
+            }
+        }
+
         [Fact]
         public void BrushlessModel_ResetsStageToDefaultsOnlyOnce()
         {

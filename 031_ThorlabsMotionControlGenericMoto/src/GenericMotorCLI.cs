@@ -282,9 +282,10 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
             return IsConnected;
         }
 
-        public void IdentifyDevice()
+        public unsafe void IdentifyDevice()
         {
             VerifyDeviceConnected(1);
+            NativeModule.Identify(*(long*)_pCoreDevice.Ptr());
         }
 
         public DevParameters GetDevParams()

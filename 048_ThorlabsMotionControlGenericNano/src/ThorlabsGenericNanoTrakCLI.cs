@@ -115,6 +115,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
         public virtual void IdentifyDevice()
         {
             VerifyDevice(1);
+            NativeModule.Identify(*(long*)_pCoreDevice.Ptr());
         }
 
         public virtual void EnableDevice()

@@ -23,9 +23,9 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels
         private readonly MotorMoveSettingsSource _motorMoveSettings;
         private PositionControlViewModel _positionController;
         private string _actuatorProductID;
-        private ICommand _identifyCommand;
-        private ICommand _enableCommand;
-        private ICommand _disableCommand;
+        private ICommand _getIdentifyCommand;
+        private ICommand _getEnableCommand;
+        private ICommand _getDisableCommand;
 
         protected AdvancedMotorDisplayViewModel(DeviceSettingsFactory deviceSettingsFactory, GenericAdvancedMotorModel motorModel,
             DisplayTypeEnum displayType, MotorStatusViewModel statusViewModel, string deviceID, short? channel = null)
@@ -73,13 +73,19 @@ namespace Thorlabs.MotionControl.GenericMotorUI.ViewModels
         public IMotorMoveSettings MotorMoveSettings => _motorMoveSettings;
 
         /// <summary>
-        /// Flashes the device's front panel LED; enable and disable switch the motor drive on and off.
+        /// Sends identify to the device, which flashes its front panel LED.
         /// </summary>
-        public ICommand ClickIdentifyCommand => _identifyCommand ?? (_identifyCommand = new RelayCommand(() => _motorModel.IdentifyDevice()));
+        public ICommand ClickIdentifyCommand => _getIdentifyCommand ?? (_getIdentifyCommand = new RelayCommand(() => _motorModel.IdentifyDevice()));
 
-        public ICommand ClickEnableCommand => _enableCommand ?? (_enableCommand = new RelayCommand(() => _motorModel.EnableDevice()));
+        /// <summary>
+        /// Enables the motor, then requests the status so the panel shows it enabled.
+        /// </summary>
+        public ICommand ClickEnableCommand => _getEnableCommand ?? (_getEnableCommand = new RelayCommand(() => _motorModel.EnableDevice()));
 
-        public ICommand ClickDisableCommand => _disableCommand ?? (_disableCommand = new RelayCommand(() => _motorModel.DisableDevice()));
+        /// <summary>
+        /// Disables the motor, then requests the status so the panel shows it disabled.
+        /// </summary>
+        public ICommand ClickDisableCommand => _getDisableCommand ?? (_getDisableCommand = new RelayCommand(() => _motorModel.DisableDevice()));
 
         public string ActuatorProductID
         {

@@ -195,6 +195,12 @@ public static unsafe partial class NativeModule
         }
     }
 
+    /// <summary>The device flashes its front panel LED; the stand-in logs the request.</summary>
+    public static void Identify(long handle)
+    {
+        Log(0x8, Device(handle).SerialNo, "Device identified");
+    }
+
     private static IntPtr Error(string deviceID, string functionName, string message)
     {
         var exception = (CDeviceException*)Marshal.AllocHGlobal(sizeof(CDeviceException));

@@ -126,6 +126,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public void IdentifyDevice()
         {
             VerifyDevice(1);
+            NativeModule.Identify(*(long*)_pCoreDevice.Ptr());
         }
 
         public DevParameters GetDevParams()

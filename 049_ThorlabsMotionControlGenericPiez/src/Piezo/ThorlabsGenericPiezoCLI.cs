@@ -113,6 +113,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
         public virtual void IdentifyDevice()
         {
             VerifyDevice(1);
+            NativeModule.Identify(*(long*)_pCoreDevice.Ptr());
         }
 
         public virtual void EnableDevice()

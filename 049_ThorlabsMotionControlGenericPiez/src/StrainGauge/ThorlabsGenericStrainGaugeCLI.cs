@@ -125,6 +125,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
         public virtual void IdentifyDevice()
         {
             VerifyDevice(1);
+            NativeModule.Identify(*(long*)_pCoreDevice.Ptr());
         }
 
         public virtual void EnableDevice()
