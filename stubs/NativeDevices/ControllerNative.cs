@@ -119,6 +119,12 @@ public static class NativeController
         return Get(handle, "Enabled", channel, false);
     }
 
+    /// <summary>A solenoid's key switch: on unless "KeyEnabled" is set off.</summary>
+    public static bool IsKeyEnabled(long handle, short channel)
+    {
+        return Get(handle, "KeyEnabled", channel, true);
+    }
+
     public static void MoveTo(long handle, short channel, int position)
     {
         Set(handle, Position, channel, position);
