@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
 
@@ -70,6 +71,8 @@ namespace Xceed.Wpf.Toolkit
         public DropDownButton()
         {
             _popup = new Popup { PlacementTarget = this, Placement = PlacementMode.Bottom, StaysOpen = false };
+            // The popup is no child of the button, so its content takes the button's DataContext through it.
+            _popup.SetBinding(DataContextProperty, new Binding(nameof(DataContext)) { Source = this });
             _popup.Closed += (s, e) => IsOpen = false;
         }
 
