@@ -27,6 +27,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
         VoltageChangeRates _voltageChangeRate;
         Dictionary<VoltageChangeRates, String> _voltageChangeRates;
         DirectionTypes _directionSense;
+        Dictionary<DirectionTypes, String> _wheelDirections;
         KCubeWheelMode _wheelMode;
         Dictionary<KCubeWheelMode, String> _wheelModes;
 
@@ -34,13 +35,14 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
 
 
         /// <summary>
-        /// The feedback control mode and maxVoltage arguments are not used here. WheelModes is
-        /// never filled in this class.
+        /// The feedback control mode and maxVoltage arguments are not used here.
         /// </summary>
         public MMISettingsViewModel(IEditableSource owner, FeedbackLoopControlViewModel.FeedbackControlMode feedbackControlModeSource, int maxVoltage)
             : base(owner, false)
         {
             VoltageChangeRates = EnumAttribute.EnumDescriptions<VoltageChangeRates>();
+            WheelModes = EnumAttribute.EnumDescriptions<KCubeWheelMode>();
+            WheelDirections = EnumAttribute.EnumDescriptions<DirectionTypes>();
 
             VoltageRateText = "Knob Sensitivity";
 
@@ -74,9 +76,10 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
             DisplayTimeout = new IntegerUpDownViewModel(_owner, _mmiSettings.DisplayTimeout, 1, 480, 1, "seconds");
             DisplayDimIntensity = _mmiSettings.DisplayDimIntensity;
 
-            // Unknown stored enum values fall back to Normal direction and Medium rate.
+            // Unknown stored enum values fall back to Forward direction, Medium rate and Step mode.
             DirectionSense = EnumAttribute.ValidateValue<DirectionTypes>(_mmiSettings.DirectionSense, DirectionTypes.Forward);
             VoltageChangeRate = EnumAttribute.ValidateValue<VoltageChangeRates>(_mmiSettings.WheelAdjustRate, KCubeMMISettings.VoltageChangeRates.Medium);
+            WheelMode = EnumAttribute.ValidateValue<KCubeWheelMode>(_mmiSettings.WheelMode, KCubeWheelMode.Step);
 
 
 
@@ -87,9 +90,8 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
         }
 
         /// <summary>
-        /// Copies every field back to the device settings, including WheelMode, which GetSettings
-        /// never loads. If the settings are not panel settings, it does nothing and shows no
-        /// message.
+        /// Copies every field back to the device settings. If the settings are not panel settings,
+        /// it does nothing and shows no message.
         /// </summary>
         public override void PutSettings(IPiezoDeviceSettings deviceSettings)
         {
@@ -114,15 +116,13 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
 
         }
 
-        /// <summary>
-        /// This plain property and the others like it raise no change notification and do not mark
-        /// the page as modified. Only VoltageChangeRate and the DisplayTimeout view model do.
-        /// </summary>
         public int DisplayIntensity
         {
             set
             {
                 _displayIntensity = value;
+                RaisePropertyChanged(() => DisplayIntensity);
+                MarkAsModified();
             }
             get
             {
@@ -146,6 +146,8 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
             set
             {
                 _displayDimIntensity = value;
+                RaisePropertyChanged(() => DisplayDimIntensity);
+                MarkAsModified();
             }
             get
             {
@@ -154,25 +156,25 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
         }
         public int VoltageStep
         {
-            set { _voltageStep = value; }
+            set { _voltageStep = value; RaisePropertyChanged(() => VoltageStep); MarkAsModified(); }
             get { return _voltageStep; }
         }
 
         public int PresetVoltage1
         {
-            set { _presetVoltage1 = value; }
+            set { _presetVoltage1 = value; RaisePropertyChanged(() => PresetVoltage1); MarkAsModified(); }
             get { return _presetVoltage1; }
         }
 
         public int PresetVoltage2
         {
-            set { _presetVoltage2 = value; }
+            set { _presetVoltage2 = value; RaisePropertyChanged(() => PresetVoltage2); MarkAsModified(); }
             get { return _presetVoltage2; }
         }
 
         public DirectionTypes DirectionSense
         {
-            set { _directionSense = value; }
+            set { _directionSense = value; RaisePropertyChanged(() => DirectionSense); MarkAsModified(); }
             get { return _directionSense; }
         }
 
@@ -189,9 +191,6 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
             }
 
         }
-        /// <summary>
-        /// This is the only scalar setter that marks the page as modified when the user edits it.
-        /// </summary>
         public VoltageChangeRates VoltageChangeRate
         {
             set
@@ -221,6 +220,20 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
 
         }
 
+        public Dictionary<DirectionTypes, String> WheelDirections
+        {
+            set
+            {
+                _wheelDirections = value;
+                RaisePropertyChanged(() => WheelDirections);
+            }
+            get
+            {
+                return _wheelDirections;
+            }
+
+        }
+
         public string VoltageRateText
         {
             set
@@ -237,7 +250,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
 
         public KCubeWheelMode WheelMode
         {
-            set { _wheelMode = value; }
+            set { _wheelMode = value; RaisePropertyChanged(() => WheelMode); MarkAsModified(); }
             get { return _wheelMode; }
         }
 
