@@ -126,6 +126,7 @@ namespace Thorlabs.MotionControl.TCube.SolenoidUI.ViewModels
             {
                 _unlimitedCycles = value;
                 RaisePropertyChanged(() => UnlimitedCycles);
+                MarkAsModified();
             }
         }
     }
