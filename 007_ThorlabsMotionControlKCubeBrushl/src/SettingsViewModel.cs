@@ -11,7 +11,7 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels
     /// Settings dialog model of the brushless K-Cube; the pages are the config settings view
     /// model's, which is also the data context.
     /// </summary>
-    public class SettingsViewModel : MotorSettingsViewModel, IEditableActuatorSource
+    public class SettingsViewModel : MotorSettingsViewModel, IEditableSource
     {
         private readonly ConfigSettingsViewModel _configSettingsViewModel;
 
@@ -88,7 +88,6 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels
             return KCubeBrushlessMotorSettings.GetSettings(Settings);
         }
 
-        string IEditableActuatorSource.SerialNumber => SerialNumber;
         void IEditableSource.MarkAsModified() => MarkAsModified();
         void IEditableSource.SetBusyState(SettingsBaseViewModel vm, bool state) => SetBusyState(vm, state);
     }
