@@ -2,15 +2,16 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
 {
     using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 
-    public interface IDCMotorDeviceSettings : IDCServoSettings, IPhysicalDeviceSettings, IRotationalDeviceSettings
+    public interface IDCMotorDeviceSettings : IDCServoSettings, IPhysicalDeviceSettings, IRotationalDeviceSettings, IPotentiometerDeviceSettings, IButtonDeviceSettings
     {
     }
 
-    public interface IBrushlessMotorDeviceSettings : IRotationalDeviceSettings
+    public interface IBrushlessMotorDeviceSettings : IRotationalDeviceSettings, IBrushlessStageAxis, IBrushlessPositionLoopSettings, IBrushlessCurrentLoopSettings,
+        IBrushlessElectricOutputSettings, IBrushlessTrackSettleSettings, IBrushlessVelocityProfileSettings, IJoystickDeviceSettings, IHardwareTriggeringSettings
     {
     }
 
-    public interface IBrushlessTunedMotorSettings
+    public interface IBrushlessTunedMotorSettings : IRotationalDeviceSettings
     {
     }
 }

@@ -5,7 +5,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
     /// <summary>
     /// Settings for stepper motors; device specific settings derive from it.
     /// </summary>
-    public class StepperMotorSettings : MotorDeviceSettings
+    public class StepperMotorSettings : MotorDeviceSettings, IRotationalDeviceSettings
     {
         protected StepperMotorSettings()
             : base()
