@@ -4,6 +4,7 @@ using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
 using Thorlabs.MotionControl.GenericMotor;
 using Thorlabs.MotionControl.GenericMotorCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
+using Thorlabs.MotionControl.GenericMotorCLI.ControlParameters;
 using Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor;
 using Thorlabs.MotionControl.PrivateInternal.Motor;
 
@@ -12,9 +13,11 @@ namespace Thorlabs.MotionControl.KCube.DCServoCLI
     /// <summary>
     /// The K-Cube DC servo motor controller, a single motor channel with a front panel.
     /// </summary>
-    public class KCubeDCServo : GenericKCubeMotorCLI
+    public class KCubeDCServo : GenericKCubeMotorCLI, IDCPIDParameters
     {
         private const int DevicePrefix = 27;
+
+        private DCPIDParameters _pidParameters = new DCPIDParameters();
 
         protected KCubeDCServo(string serialNo)
         {
@@ -100,12 +103,30 @@ namespace Thorlabs.MotionControl.KCube.DCServoCLI
             return new DCStatus(&status);
         }
 
+        public void RequestDCPIDParams()
+        {
+            VerifyCoreStateMachine(1);
+        }
+
+        public DCPIDParameters GetDCPIDParams()
+        {
+            VerifyCoreStateMachine(1);
+            return new DCPIDParameters(_pidParameters);
+        }
+
+        public void SetDCPIDParams(DCPIDParameters dcPIDParameters)
+        {
+            VerifyCoreStateMachine(1);
+            _pidParameters = new DCPIDParameters(dcPIDParameters);
+        }
+
         /// <summary>
-        /// The controller holds no loop parameters of its own here, so only the device is checked.
+        /// Puts the PID loop back to its defaults.
         /// </summary>
         public void ResetStageToDefaults()
         {
             VerifyCoreStateMachine(1);
+            _pidParameters = new DCPIDParameters();
         }
 
         private void BuildFunctionActorCollection()
