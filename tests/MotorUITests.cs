@@ -10,6 +10,8 @@ using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 using Thorlabs.MotionControl.GenericMotorUI.Models;
 using Thorlabs.MotionControl.GenericMotorUI.ViewModels;
 using Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings;
+using Thorlabs.MotionControl.KCube.BrushlessMotorCLI;
+using Thorlabs.MotionControl.KCube.BrushlessMotorUI.Model;
 using Thorlabs.MotionControl.KCube.DCServoCLI;
 using Thorlabs.MotionControl.KCube.DCServoUI.Model;
 using Thorlabs.MotionControl.KCube.DCServoUI.ViewModels;
@@ -22,8 +24,8 @@ using Xunit;
 namespace MotionControl.Tests
 {
     /// <summary>
-    /// The device models of the T-Cube motor UI parts, and the K-Cube DC servo's settings dialog
-    /// model, over stand-in devices.
+    /// The device models of the T-Cube motor UI parts, and the K-Cube DC servo's and brushless
+    /// motor's settings dialog models, over stand-in devices.
     /// </summary>
     [Collection("NativeDevices")]
     public class MotorUITests
@@ -39,6 +41,12 @@ namespace MotionControl.Tests
             File.WriteAllLines(file, new[] { serial + " 1 motor" });
             Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
             DeviceManagerCLI.BuildDeviceList();
+        }
+
+        private class Owner : Thorlabs.MotionControl.DeviceManagerUI.ViewModels.IEditableSource
+        {
+            public void MarkAsModified() { }
+            public void SetBusyState(Thorlabs.MotionControl.DeviceManagerUI.ViewModels.SettingsBaseViewModel vm, bool state) { }
         }
 
         /// <summary>What a motor panel hands its settings dialog.</summary>
@@ -117,7 +125,7 @@ namespace MotionControl.Tests
 
                 // As the panel's settings factory builds it.
                 int stageID = model.GetStageID();
-                var settings = new SettingsViewModel(new MoveSettings(model, configuration), model, stageID, model.FindActuatorFromDeviceInfo(stageID));
+                var settings = new SettingsViewModel(new MoveSettings(model, configuration), servo.FirmwareVersion, model, stageID, model.FindActuatorFromDeviceInfo(stageID));
                 var jog = settings.ConfigSettingsViewModel.PageSettings[0].PageContent.OfType<JogSettingsViewModel>().Single();
                 Assert.True(settings.ShowCurrentSettings);
                 Assert.Equal(0.25m, jog.StepSize.ValueMM);
@@ -130,6 +138,31 @@ namespace MotionControl.Tests
                 Assert.Equal(0.75m, KCubeDCMotorSettings.GetSettings(configuration).Jog.JogStepSize);
                 model.SetSettings(KCubeDCMotorSettings.GetSettings(configuration), false);
                 Assert.Equal(0.75m, model.GetJogParams().StepSize);
+            }
+        }
+
+        [Fact]
+        public void KCubeBrushlessSettings_StageAxisPageIsValid_AndItsEditReachesTheDevice()
+        {
+            ListDevices("28000401");
+            using (KCubeBrushlessMotor motor = KCubeBrushlessMotor.CreateKCubeBrushlessMotor("28000401"))
+            {
+                motor.Connect("28000401");
+                var model = new KCubeBrushlessMotorModel(motor);
+                MotorConfiguration configuration = model.LoadMotorConfiguration("28000401", DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
+                KCubeBrushlessMotorSettings settings = KCubeBrushlessMotorSettings.GetSettings(configuration);
+
+                // The pages as 007's settings dialog builds them over the device's current settings
+                // (its dialog model names a message box, which does not load under Mono).
+                var pages = new Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels.ConfigSettingsViewModel(model.UnitConverter, motor.FirmwareVersion, model, model);
+                pages.Initialize(new Owner(), settings, true, configuration.WorkingSettingsLoadOption);
+                var page = pages.PageSettings.Single(item => item.PageName == "Stage / Axis");
+                Assert.True(page.IsValid);
+
+                page.PageContent.OfType<HomingSettingsViewModel>().Single().Velocity.Value = 1.5m;
+                pages.PutSettings(settings);
+                model.SetSettings(settings, false);
+                Assert.Equal(1.5m, motor.GetHomingVelocity());
             }
         }
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericMotorCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.Settings;
@@ -8,16 +9,18 @@ using Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings;
 namespace Thorlabs.MotionControl.KCube.DCServoUI.ViewModels
 {
     /// <summary>
-    /// The settings pages of the K-Cube DC servo: the DC servo pages, the K-Cube wheel and a
-    /// page that puts the stage back to its defaults.
+    /// The settings pages of the K-Cube DC servo: the DC servo pages, the K-Cube wheel, the
+    /// triggering the firmware offers and a page that puts the stage back to its defaults.
     /// </summary>
     public class ConfigSettingsViewModel : ConfigSettingsBaseViewModel
     {
         private readonly IResetStageToDefaultsHandler _resetStageToDefaults;
+        private Version _version;
 
-        public ConfigSettingsViewModel(DeviceUnitConverter deviceUnitConverter, IResetStageToDefaultsHandler resetStageToDefaults)
+        public ConfigSettingsViewModel(DeviceUnitConverter deviceUnitConverter, Version version, IResetStageToDefaultsHandler resetStageToDefaults)
             : base(deviceUnitConverter)
         {
+            _version = version;
             _resetStageToDefaults = resetStageToDefaults;
         }
 
@@ -56,6 +59,14 @@ namespace Thorlabs.MotionControl.KCube.DCServoUI.ViewModels
                 new ServoSettingsViewModel(UnitsManager, owner),
                 new KCubeMMISettingsViewModel(UnitsManager, owner),
                 new DriveArraySettingsViewModel(UnitsManager, owner)
+            }));
+
+            // The firmware line decides the triggering, as on the brushless K-Cube.
+            bool triggeringIsAvailable = _version.Major == 1 ? _version >= new Version(1, 0, 6) : _version >= new Version(2, 0, 3);
+
+            pages.Add(new MotorSettingsPages("Triggering", new List<SettingsBaseViewModel<IMotorDeviceSettings>>
+            {
+                new KCubeTriggerConfigViewModel(UnitsManager, owner, 0.001m, 1000, triggeringIsAvailable, 1)
             }));
 
             pages.Add(new MotorSettingsPages("Defaults", new List<SettingsBaseViewModel<IMotorDeviceSettings>>

@@ -20,11 +20,11 @@ namespace Thorlabs.MotionControl.KCube.DCServoUI.ViewModels
         /// connectedActuator is the stage ID the device reports and baseSettingsID the actuator it
         /// names; both go to the actuator chooser.
         /// </summary>
-        public SettingsViewModel(IMotorMoveSettings motorMoveSettings, IResetStageToDefaultsHandler resetStageToDefaultsHandler, int connectedActuator, string baseSettingsID)
+        public SettingsViewModel(IMotorMoveSettings motorMoveSettings, Version version, IResetStageToDefaultsHandler resetStageToDefaultsHandler, int connectedActuator, string baseSettingsID)
             : base(motorMoveSettings, baseSettingsID)
         {
             _connectedActuator = connectedActuator;
-            _configSettingsViewModel = new ConfigSettingsViewModel(motorMoveSettings.UnitConverter, resetStageToDefaultsHandler);
+            _configSettingsViewModel = new ConfigSettingsViewModel(motorMoveSettings.UnitConverter, version, resetStageToDefaultsHandler);
             Initialize();
             KCubeDCMotorSettings settings = GetKCubeDCMotorSettings();
             CurrentSettingsModified = settings.InternalVersion > 0;

@@ -22,11 +22,11 @@ namespace Thorlabs.MotionControl.KCube.DCServoUI.Views.Factories
         }
 
         /// <summary>
-        /// The settings pages take no version. A null dialog result counts as true.
+        /// The firmware version decides the triggering page. A null dialog result counts as true.
         /// </summary>
         public bool ShowSettings(IMotorMoveSettings motorMoveSettings, Version version, IResetStageToDefaultsHandler resetStageToDefaultsHandler, int connectedActuator, string baseSettingsID, out bool persist)
         {
-            var vm = new SettingsViewModel(motorMoveSettings, resetStageToDefaultsHandler, connectedActuator, baseSettingsID);
+            var vm = new SettingsViewModel(motorMoveSettings, version, resetStageToDefaultsHandler, connectedActuator, baseSettingsID);
             var dialog = new MotorSettingsView(Window.GetWindow(_control), vm, new ActuatorSettingsFactoryFactory(), new ConfigSettingsView(), new ConfigSettingsView());
             var showResult = dialog.ShowDialog();
             persist = vm.PersistSettings;
