@@ -106,8 +106,29 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
                 // e.g. 45 becomes 0.45.
                 Bar.SetBarValue((RelativeReadingRollingAverage.Average) / 100.0);
 
+                RaisePropertyChanged(() => ChannelsEnabled);
+                RaisePropertyChanged(() => ChannelsDisabled);
                 base.UpdateStatus(connectionChanged);
             }
+        }
+
+        /// <summary>
+        /// Whether the channels are enabled, for the enable LED; setting it true enables them, as
+        /// setting Latch or Tracking sets that mode.
+        /// </summary>
+        public bool ChannelsEnabled
+        {
+            get { return Status.ChannelAEnabled; }
+            set { if (value && _nanoTrak != null && Connected) { _nanoTrak.EnableDevice(); } }
+        }
+
+        /// <summary>
+        /// Whether the channels are disabled, for the disable LED; setting it true disables them.
+        /// </summary>
+        public bool ChannelsDisabled
+        {
+            get { return !Status.ChannelAEnabled; }
+            set { if (value && _nanoTrak != null && Connected) { _nanoTrak.DisableDevice(); } }
         }
 
         private void RangeOnItemSelectedEvent(object sender, RangeViewModel.SelectedRangeEventArgs selectedRangeEventArgs)

@@ -179,7 +179,7 @@ namespace Thorlabs.MotionControl.TCube.SolenoidCLI
             {
                 VerifyDevice(1);
                 return new SolenoidStatus(GetOperatingMode(), (SolenoidStatus.OperatingStates)NativeController.Get(Handle, "OperatingState", Channel, (int)SolenoidStatus.OperatingStates.Inactive),
-                                          NativeController.IsEnabled(Handle, Channel), NativeController.Get(Handle, "ToggleCount", Channel, 0u));
+                                          NativeController.IsKeyEnabled(Handle, Channel), NativeController.Get(Handle, "ToggleCount", Channel, 0u));
             }
         }
 
