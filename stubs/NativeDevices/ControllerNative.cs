@@ -1,11 +1,10 @@
 // Stands in for the native libraries of the T-Cube and K-Cube laser diode, laser source, TEC,
-// solenoid and inertial motor controllers (not in this repo). A controller keeps what is set,
-// by name and channel, and
-// reports it back: an output (current, power, temperature, state, position) reads the value set,
-// enable and disable flip a channel's state, a move reaches its target, a jog moves the position
-// by the channel's jog step. A solenoid counts each switch to active (state 1); a TEC enabled holds its
-// set temperature (hundredths of a degree) drawing 1 mA per 0.1 degree away from the ambient 20 degrees,
-// and disabled sits at the ambient with no current.
+// solenoid and inertial motor controllers (not in this repo). A controller keeps what is set, by
+// name and channel, and reports it back: an output (current, power, temperature, state, position)
+// reads the value set, enable and disable flip a channel's state, a move reaches its target, a jog
+// moves the position by the channel's jog step. A solenoid counts each switch to active (state 1);
+// a TEC enabled holds its set temperature (hundredths of a degree) drawing 1 mA per 0.1 degree away
+// from the ambient 20 degrees, and disabled sits at the ambient with no current.
 using System;
 using System.Collections.Generic;
 
