@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using Thorlabs.MotionControl.Benchtop.StepperMotorCLI;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.Kinesis;
 using Thorlabs.MotionControl.Kinesis.Model;
@@ -13,8 +16,8 @@ using Xunit;
 namespace MotionControl.Tests
 {
     /// <summary>
-    /// Part 020's models on the device stand-in. DeviceModel (the permitted device types and the
-    /// open devices) reaches App, a WPF Application, and does not load here.
+    /// Part 020's models on the device stand-in. DeviceModel's constructor (the permitted device
+    /// types) reaches App, a WPF Application, and is not run here.
     /// </summary>
     [Collection("NativeDevices")]
     public class KinesisTests
@@ -73,6 +76,24 @@ namespace MotionControl.Tests
             Assert.Empty(reconnect._reconnectDevices);
             Assert.False(devices.AddDevice("83020001", out short wakeupTime));
             Assert.Equal(0, wakeupTime);
+        }
+
+        [Fact]
+        public void ConnectDevice_GivesAMultiChannelControllerItsChannels()
+        {
+            ListDevices("70020003 3 motor");
+            DeviceManagerCLI.BuildDeviceList();
+            BenchtopStepperMotor.RegisterDevice();
+            // Made without its constructor, which registers the UI libraries beside App's exe.
+            var model = (DeviceModel)FormatterServices.GetUninitializedObject(typeof(DeviceModel));
+            GC.SuppressFinalize(model);
+            typeof(DeviceModel).GetField("_devices", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(model, new Dictionary<string, GenericDeviceHolder>());
+
+            Assert.True(model.ConnectDevice("70020003"));
+            GenericDeviceHolder holder = model["70020003"];
+            Assert.Equal(new short[] { 1, 2, 3 }, holder.Channels.OrderBy(channel => channel));
+            Assert.All(holder.Channels, channel => Assert.True(holder[channel].IsDeviceAvailable));
+            model.CloseDevice("70020003");
         }
 
         [Fact]

@@ -212,21 +212,20 @@ namespace Thorlabs.MotionControl.Kinesis.Model {
                 _devices.TryGetValue(serialNo, out deviceHolder);                               
             }
            
-            if (deviceHolder == null) {
-                IGenericCoreDeviceCLI newCoreDevice = DeviceFactory.CreateDevice(serialNo);                
-                if (newCoreDevice != null)
-                    deviceHolder = new GenericDeviceHolder(newCoreDevice);               
-            }
+            // A new holder is built once the device is connected: a multi-channel controller holds
+            // its channels only then.
+            IGenericCoreDeviceCLI coreDevice = deviceHolder != null ? deviceHolder.CoreDevice : DeviceFactory.CreateDevice(serialNo);
 
             // Reached when the factory cannot make a device for this serial number, which is
             // logged as an unknown type.
-            if (deviceHolder == null  || deviceHolder.CoreDevice == null) {
+            if (coreDevice == null) {
                 EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(Thorlabs.MotionControl.Tools.Common.EventGroup.Devices), "Unknown Device Type", serialNo);
                 return false;
             }
-            var coreDevice = deviceHolder.CoreDevice;
             try {
                 coreDevice.Connect(serialNo);
+                if (deviceHolder == null)
+                    deviceHolder = new GenericDeviceHolder(coreDevice);
                 Boolean isConnected = (coreDevice.IsConnected);
                 // The holder is stored even when IsConnected comes back false. Only a
                 // DeviceException keeps it out of _devices.
