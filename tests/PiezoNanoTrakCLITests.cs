@@ -299,6 +299,8 @@ namespace MotionControl.Tests
                 Assert.Equal(NanoTrakStatusBase.OperatingModes.HorizontalTracking, kCube.Status.OperatingMode);
                 Assert.Equal(KTIARangeParameters.KTIARange.Range3, (KTIARangeParameters.KTIARange)kCube.Status.Reading.SelectedRange);
                 Assert.Equal(100e-9, kCube.Status.Reading.AbsoluteReading, 12);
+                kCube.SetTIARange(KTIARangeParameters.KTIARange.Range4);
+                Assert.Equal(60.241, kCube.Status.Reading.RelativeReading, 3);
                 Assert.Throws<DeviceParameterRangeException>(() => kCube.SetTIARange((KTIARangeParameters.KTIARange)16));
             }
         }

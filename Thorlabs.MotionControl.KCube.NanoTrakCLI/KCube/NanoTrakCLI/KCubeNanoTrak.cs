@@ -55,6 +55,19 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakCLI
             return new ThorlabsNanoTrakSettings(ptr, name);
         }
 
+        /// <summary>The full scale of each K-Cube TIA range, in amps, from Range1 up.</summary>
+        private static readonly double[] _kRangeFullScale = { 5e-9, 16.6e-9, 50e-9, 166e-9, 500e-9, 1.66e-6, 5e-6, 16.6e-6, 50e-6, 166e-6, 500e-6, 1.66e-3, 5e-3 };
+
+        /// <summary>
+        /// The signal in amps and as a percentage of the full scale of the K-Cube TIA range it is read in.
+        /// </summary>
+        public override TIAReading GetReading()
+        {
+            TIAReading reading = base.GetReading();
+            reading.RelativeReading = reading.AbsoluteReading * 100.0 / _kRangeFullScale[(int)reading.SelectedRange - (int)KTIARangeParameters.KTIARange.Range1];
+            return reading;
+        }
+
         KCubeNanoTrakStatus IGenericNanoTrakBase<KCubeNanoTrakStatus>.Status
         {
             get { return new KCubeNanoTrakStatus(GetStatusBits(), GetReading(), GetCirclePosition(), GetCircleDiameter()); }
