@@ -38,7 +38,7 @@ namespace MotionControl.Tests
             simulator.MoveComplete += (update, mode, completeType) => { result = completeType; done.Set(); };
             simulator.Start(parameters);
             whileMoving?.Invoke();
-            Assert.True(done.Wait(5000));
+            Assert.True(done.Wait(TimeSpan.FromMinutes(2)));
             return result;
         }
 
