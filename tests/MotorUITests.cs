@@ -19,13 +19,15 @@ using Thorlabs.MotionControl.TCube.BrushlessMotorCLI;
 using Thorlabs.MotionControl.TCube.BrushlessMotorUI.Model;
 using Thorlabs.MotionControl.TCube.DCServoCLI;
 using Thorlabs.MotionControl.TCube.DCServoUI.Model;
+using Thorlabs.MotionControl.TCube.StepperMotorCLI;
+using Thorlabs.MotionControl.TCube.StepperMotorUI.Model;
 using Xunit;
 
 namespace MotionControl.Tests
 {
     /// <summary>
-    /// The device models of the T-Cube motor UI parts, and the K-Cube DC servo's and brushless
-    /// motor's settings dialog models, over stand-in devices.
+    /// The device models of the T-Cube motor UI parts, and the K-Cube DC servo's, brushless
+    /// motor's and T-Cube stepper's settings dialog models, over stand-in devices.
     /// </summary>
     [Collection("NativeDevices")]
     public class MotorUITests
@@ -185,6 +187,44 @@ namespace MotionControl.Tests
                 pages.PutSettings(settings);
                 model.SetSettings(settings, false);
                 Assert.Equal(1.5m, motor.GetHomingVelocity());
+            }
+        }
+
+        /// <summary>012's settings pages but the Advanced one.</summary>
+        private class TCubeStepperPages : Thorlabs.MotionControl.TCube.StepperMotorUI.ViewModels.ConfigSettingsViewModel
+        {
+            public TCubeStepperPages(DeviceUnitConverter converter) : base(converter, true, true) { }
+
+            public override System.Collections.Generic.List<MotorSettingsPages> BuildPageStructure(Thorlabs.MotionControl.DeviceManagerUI.ViewModels.IEditableSource owner)
+            {
+                return base.BuildPageStructure(owner).Where(page => page.PageName != "Advanced").ToList();
+            }
+        }
+
+        [Fact]
+        public void TCubeStepperSettings_StagePagesAreValid_AndAnEditedLimitReachesTheDevice()
+        {
+            ListDevices("80000401");
+            using (TCubeStepper motor = TCubeStepper.CreateTCubeStepper("80000401"))
+            {
+                motor.Connect("80000401");
+                var model = new TCubeStepperModel(motor);
+                MotorConfiguration configuration = model.LoadMotorConfiguration("80000401", DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
+                ThorlabsTCubeStepperMotorSettings settings = ThorlabsTCubeStepperMotorSettings.GetSettings(configuration);
+
+                // The pages as 012's settings dialog builds them for hardware version 3 (its dialog
+                // model and the Advanced page's potentiometer view name a message box, which does
+                // not load under Mono).
+                var pages = new TCubeStepperPages(model.UnitConverter);
+                pages.Initialize(new Owner(), settings, true, configuration.WorkingSettingsLoadOption);
+                Assert.True(pages.PageSettings.Single(item => item.PageName == "Moves / Jogs").IsValid);
+                var page = pages.PageSettings.Single(item => item.PageName == "Stage / Axis");
+                Assert.True(page.IsValid);
+
+                page.PageContent.OfType<LimitSwitchesSettingsViewModel>().Single().ClockwiseSoftLimit.Value = 12.5m;
+                pages.PutSettings(settings);
+                model.SetSettings(settings, false);
+                Assert.Equal(12.5m, motor.GetLimitSwitchParams().ClockwisePosition);
             }
         }
     }

@@ -30,9 +30,14 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsCLI
     /// <summary>
     /// The settings of a cage rotator.
     /// </summary>
-    public class CageRotatorMotorSettings : ThorlabsIntegratedStepperMotorSettings
+    public class CageRotatorMotorSettings : ThorlabsIntegratedStepperMotorSettings, IHardwareTriggeringSettings
     {
         protected CageRotatorMotorSettings() : base() { }
+
+        public virtual HardwareTriggeringSettings HardwareTriggering
+        {
+            get { return new HardwareTriggeringSettings(((PrivateInternal.Motor.IntegratedStepperMotorSettingsCollection)_internal).HardwareTriggering()); }
+        }
 
         public static new CageRotatorMotorSettings GetSettings(string deviceName, string serialNo, uint deviceTypeID)
         {
