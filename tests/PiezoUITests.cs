@@ -46,7 +46,7 @@ namespace MotionControl.Tests
         private static void ListDevices()
         {
             string file = Path.Combine(Path.GetTempPath(), "PiezoUITests.devices");
-            File.WriteAllLines(file, new[] { "29000301", "29000302", "59000301" });
+            File.WriteAllLines(file, new[] { "29000301", "29000302", "29000303", "59000301" });
             Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
             DeviceManagerCLI.BuildDeviceList();
             KCubePiezo.RegisterDevice();
@@ -123,6 +123,26 @@ namespace MotionControl.Tests
                 FeedbackLoopSettings feedbackLoop = model.PiezoDeviceSettings.FeedbackLoop;
                 Assert.Equal(55, feedbackLoop.IntegralIndex);
                 Assert.Equal(30, feedbackLoop.ProportionalIndex);
+            }
+        }
+
+        [Fact]
+        public void SettingsCheck_ClonesUnderSettingsName_DialogReadsDetails()
+        {
+            ListDevices();
+            using (var piezo = (KCubePiezo)DeviceFactory.CreateDevice("29000303"))
+            {
+                piezo.Connect("29000303");
+                // As 005's InitDeviceConfig: the settings of the panel's configuration cloned under "KCube.Piezo".
+                PiezoConfiguration configuration = piezo.GetPiezoConfiguration("29000303", DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
+                KCubePiezoSettings current = KCubePiezoSettings.GetSettings(configuration);
+                Assert.True(DeviceSettingsManager.Instance.CloneSettings(current, "KCube.Piezo", "29000303", configuration.DeviceTypeID, "Default"));
+                Assert.True(DeviceSettingsManager.Instance.IsDeviceSettingsKnown("KCube.Piezo", configuration.DeviceTypeID));
+
+                // As 016's SettingsCollectionViewModel.UpdateSettings reads the named settings.
+                IDeviceSettingsBase named = KCubePiezoSettings.GetSettings("KCube.Piezo", "29000303", configuration.DeviceTypeID);
+                Assert.True(named.IsDefaultSettings);
+                Assert.Equal(0, named.InternalVersion);
             }
         }
     }

@@ -11,7 +11,9 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
             return NativeNanoTrak.Settings(*(long*)NativePtr());
         }
 
-        /// <summary>The device's own settings block: neither a user-made nor an uploaded profile.</summary>
+        private int _internalVersion;
+
+        /// <summary>The device's own settings block: neither a user-made nor an uploaded profile but the default; its edit count is kept here.</summary>
         public override bool IsCustomSettings
         {
             get { return false; }
@@ -20,6 +22,17 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
         public override bool IsUploadedSettings
         {
             get { return false; }
+        }
+
+        public override bool IsDefaultSettings
+        {
+            get { return true; }
+        }
+
+        public override int InternalVersion
+        {
+            get { return _internalVersion; }
+            set { _internalVersion = value; }
         }
 
         public virtual unsafe GUISettings GUI

@@ -7,10 +7,33 @@ using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
 
 namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
 {
-    public unsafe class ThorlabsIntegratedPrecisionPiezoSettings : PiezoDeviceSettings, IIntegratedPrecisionPiezoDeviceSettings, IKCubeMMISettings
+    public unsafe class ThorlabsIntegratedPrecisionPiezoSettings : PiezoDeviceSettings, IIntegratedPrecisionPiezoDeviceSettings, IKCubeMMISettings, IPIDConstArraySettings, IPIDCriteriaArraySettings
     {
+        private readonly PIDConstantsSettingsArray _pidConstArray = new PIDConstantsSettingsArray();
+        private readonly PIDCriteriaSettingsArray _pidCriteriaArray = new PIDCriteriaSettingsArray();
+
+        /// <summary>
+        /// The PID gain sets and criteria are not in the native block: they start as the integrated
+        /// precision piezo settings collection sizes them, two gain sets and the near target criterion 64.
+        /// </summary>
         protected ThorlabsIntegratedPrecisionPiezoSettings(IntPtr ptr, sbyte* name) : base(ptr, name)
         {
+            _pidConstArray.SetData(new System.Collections.Generic.List<PIDConstantsSet>
+            {
+                new PIDConstantsSet { PIDIndex = 0, Proportional = 100, Integral = 100, Derivative = 100 },
+                new PIDConstantsSet { PIDIndex = 1, Proportional = 100, Integral = 100, Derivative = 100 },
+            });
+            _pidCriteriaArray.SetData(new System.Collections.Generic.List<PIDCriteriaParams> { new PIDCriteriaParams(64, 0, 0, 0) });
+        }
+
+        public PIDConstantsSettingsArray PIDConstArray
+        {
+            get { return _pidConstArray; }
+        }
+
+        public PIDCriteriaSettingsArray PIDCriteriaArray
+        {
+            get { return _pidCriteriaArray; }
         }
 
         public IOSettings IO
@@ -38,6 +61,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
         /// </summary>
         public static ThorlabsIntegratedPrecisionPiezoSettings GetSettings(string deviceName, string serialNo, uint deviceTypeID)
         {
+            PrivateInternal.Piezo.IntegratedPrecisionPiezoDeviceSettingsCollection.RegisterDeviceSettingsFactory(deviceTypeID);
             IntPtr name = Marshal.StringToHGlobalAnsi(deviceName);
             try
             {

@@ -253,8 +253,9 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         {
             Thorlabs.MotionControl.PrivateInternal.Settings.DeviceSettingsManager internalManager = _internal;
             // sourceSettings is dereferenced here, so a null argument throws
-            // NullReferenceException before the internal manager is called.
-            Thorlabs.MotionControl.PrivateInternal.Settings.DeviceSettings src = sourceSettings.Internal;
+            // NullReferenceException before the internal manager is called. Settings held in a
+            // native block have no internal object: the device type's registered settings stand in.
+            Thorlabs.MotionControl.PrivateInternal.Settings.DeviceSettings src = sourceSettings.Internal ?? internalManager.CreateDeviceSettings(deviceTypeID);
             return internalManager.CloneSettings(src, customName, serialNo, deviceTypeID,deviceName);
         }
 

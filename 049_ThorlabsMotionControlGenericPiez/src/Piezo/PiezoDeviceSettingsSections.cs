@@ -8,8 +8,8 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
         private int _internalVersion;
 
         /// <summary>
-        /// A native settings block carries no stored details: it is neither custom nor uploaded,
-        /// and its edit count is kept here.
+        /// A native settings block carries no stored details: it is neither custom nor uploaded
+        /// but the default, and its edit count is kept here.
         /// </summary>
         public override bool IsCustomSettings
         {
@@ -19,6 +19,11 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.Piezo
         public override bool IsUploadedSettings
         {
             get { return false; }
+        }
+
+        public override bool IsDefaultSettings
+        {
+            get { return true; }
         }
 
         public override int InternalVersion

@@ -43,8 +43,8 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
         private int _internalVersion;
 
         /// <summary>
-        /// A native settings block carries no stored details: it is neither custom nor uploaded,
-        /// and its edit count is kept here.
+        /// A native settings block carries no stored details: it is neither custom nor uploaded
+        /// but the default, and its edit count is kept here.
         /// </summary>
         public override bool IsCustomSettings
         {
@@ -54,6 +54,11 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
         public override bool IsUploadedSettings
         {
             get { return false; }
+        }
+
+        public override bool IsDefaultSettings
+        {
+            get { return true; }
         }
 
         public override int InternalVersion

@@ -27,6 +27,11 @@ namespace Thorlabs.MotionControl.ModularRackCLI.NanoTrak
             NativeDestroy();
         }
 
+        protected override unsafe NanoTrakDeviceSettings CreateNanoTrakDeviceSettings(System.IntPtr ptr, sbyte* name)
+        {
+            return new Benchtop.NanoTrakCLI.ThorlabsNanoTrakSettings(ptr, name);
+        }
+
         /// <summary>
         /// The horizontal and vertical travel of the circle: its positions span 0 to 10 NanoTrak
         /// units on each axis (the range the circle home position is checked against).

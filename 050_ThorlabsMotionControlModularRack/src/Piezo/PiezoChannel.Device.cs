@@ -23,6 +23,11 @@ namespace Thorlabs.MotionControl.ModularRackCLI.Piezo
         {
             DestroyNative();
         }
+
+        public override GenericPiezoCLI.Piezo.PiezoConfiguration GetPiezoConfiguration(string serialNo)
+        {
+            return new ModularPiezoConfiguration(serialNo);
+        }
     }
 
     /// <summary>

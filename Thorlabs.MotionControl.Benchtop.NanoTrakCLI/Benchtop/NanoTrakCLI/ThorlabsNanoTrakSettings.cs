@@ -45,6 +45,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakCLI
         /// </summary>
         public static ThorlabsNanoTrakSettings GetSettings(string deviceName, string serialNo, uint deviceTypeID)
         {
+            PrivateInternal.NanoTrak.BenchtopNanoTrakSettingsCollection.RegisterDeviceSettingsFactory(deviceTypeID);
             IntPtr name = Marshal.StringToHGlobalAnsi(deviceName);
             try
             {

@@ -152,5 +152,10 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoCLI
         {
             get { return new BenchtopPiezoStatus(GetStatusBits(), GetOutputVoltage(), GetPosition(), GetPercentageTravel(), GetMaxOutputVoltage()); }
         }
+
+        public override PiezoConfiguration GetPiezoConfiguration(string serialNo)
+        {
+            return new BenchtopPiezoConfiguration(serialNo, (uint)DeviceTypeNo);
+        }
     }
 }

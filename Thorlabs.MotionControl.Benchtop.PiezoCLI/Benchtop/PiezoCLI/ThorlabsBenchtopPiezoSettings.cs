@@ -27,6 +27,7 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoCLI
         /// </summary>
         public static ThorlabsBenchtopPiezoSettings GetSettings(string deviceName, string serialNo, uint deviceTypeID)
         {
+            PrivateInternal.Piezo.BenchtopPiezoDeviceSettingsCollection.RegisterDeviceSettingsFactory(deviceTypeID);
             IntPtr name = Marshal.StringToHGlobalAnsi(deviceName);
             try
             {

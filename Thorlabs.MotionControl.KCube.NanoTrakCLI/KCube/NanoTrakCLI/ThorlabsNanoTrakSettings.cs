@@ -23,6 +23,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakCLI
         /// </summary>
         public static ThorlabsNanoTrakSettings GetSettings(string deviceName, string serialNo, uint deviceTypeID)
         {
+            PrivateInternal.NanoTrak.KCubeNanoTrakSettingsCollection.RegisterDeviceSettingsFactory(deviceTypeID);
             IntPtr name = Marshal.StringToHGlobalAnsi(deviceName);
             try
             {

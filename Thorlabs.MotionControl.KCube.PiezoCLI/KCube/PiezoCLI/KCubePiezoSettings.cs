@@ -22,6 +22,7 @@ namespace Thorlabs.MotionControl.KCube.PiezoCLI
         /// </summary>
         public static KCubePiezoSettings GetSettings(string deviceName, string serialNo, uint deviceTypeID)
         {
+            PrivateInternal.Piezo.KCubePiezoSettingsCollection.RegisterDeviceSettingsFactory(deviceTypeID);
             IntPtr name = Marshal.StringToHGlobalAnsi(deviceName);
             try
             {

@@ -22,6 +22,7 @@ namespace Thorlabs.MotionControl.KCube.StrainGaugeCLI
         /// </summary>
         public new static KCubeStrainGaugeSettings GetSettings(string deviceName, string serialNo, uint deviceTypeID)
         {
+            PrivateInternal.Piezo.KCubeStrainGaugeSettingsCollection.RegisterDeviceSettingsFactory(deviceTypeID);
             IntPtr name = Marshal.StringToHGlobalAnsi(deviceName);
             try
             {

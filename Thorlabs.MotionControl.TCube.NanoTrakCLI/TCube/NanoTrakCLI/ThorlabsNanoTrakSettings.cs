@@ -30,6 +30,7 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakCLI
         /// </summary>
         public static ThorlabsNanoTrakSettings GetSettings(string deviceName, string serialNo, uint deviceTypeID)
         {
+            PrivateInternal.NanoTrak.TCubeNanoTrakSettingsCollection.RegisterDeviceSettingsFactory(deviceTypeID);
             IntPtr name = Marshal.StringToHGlobalAnsi(deviceName);
             try
             {

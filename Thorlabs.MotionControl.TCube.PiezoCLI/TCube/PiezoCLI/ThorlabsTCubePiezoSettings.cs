@@ -22,6 +22,7 @@ namespace Thorlabs.MotionControl.TCube.PiezoCLI
         /// </summary>
         public static ThorlabsTCubePiezoSettings GetSettings(string deviceName, string serialNo, uint deviceTypeID)
         {
+            PrivateInternal.Piezo.TCubePiezoDeviceSettingsCollection.RegisterDeviceSettingsFactory(deviceTypeID);
             IntPtr name = Marshal.StringToHGlobalAnsi(deviceName);
             try
             {
