@@ -7,6 +7,9 @@ using Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels.Motherboard;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerCLI.IOConfig;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
+using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
+using Thorlabs.MotionControl.GenericMotorCLI.Settings;
+using Thorlabs.MotionControl.GenericMotorUI.ViewModels.Settings;
 using Xunit;
 
 namespace MotionControl.Tests
@@ -23,10 +26,10 @@ namespace MotionControl.Tests
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DeviceManagerCLITests).TypeHandle);
         }
 
-        private static BenchtopBrushlessMotor Connect(string serial)
+        private static BenchtopBrushlessMotor Connect(string serial, string stage = "")
         {
             string file = Path.Combine(Path.GetTempPath(), "BenchtopBrushlessUITests.devices");
-            File.WriteAllLines(file, new[] { serial + " 2 motor" });
+            File.WriteAllLines(file, new[] { serial + " 2 motor " + stage });
             Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
             DeviceManagerCLI.BuildDeviceList();
             BenchtopBrushlessMotor motor = BenchtopBrushlessMotor.CreateBenchtopBrushlessMotor(serial);
@@ -63,6 +66,26 @@ namespace MotionControl.Tests
 
                 model.MoveTo(3m, 1000);
                 Assert.Equal(3m, model.CurrentPosition());
+            }
+        }
+
+        [Fact]
+        public void BBD30XChannelModel_IdentifiesItsStage_LoadsItsConfiguration_AndReadsTheTunedStageAxis()
+        {
+            using (BenchtopBrushlessMotor motor = Connect("103000203", "DDS300"))
+            {
+                var model = new BenchtopBrushlessMotorModel(motor, 1);
+                Assert.Equal("DDS300", model.GetStageAxisDefinition().PartNumber);
+
+                // Under the identity the panel gives a channel of a multi-channel controller.
+                MotorConfiguration configuration = model.LoadMotorConfiguration("103000203-1", DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
+                var settings = Assert.IsType<BrushlessTunedMotorSettings>(model.MotorDeviceSettings);
+
+                // The stage axis section of the dialog's Stage / Axis page (the dialog's pages
+                // include the PID tuner, which names WPF types and does not load under Mono).
+                var stageAxis = new StageAxisSettingsViewModel(new SettingsUnitsManager(model.UnitConverter), new Owner(), 2);
+                stageAxis.GetSettings(settings, configuration.WorkingSettingsLoadOption);
+                Assert.True(stageAxis.IsValid);
             }
         }
 

@@ -19,6 +19,14 @@ public class Brushless30XMotorChannel : BrushlessMotorChannel
 	{
 	}
 
+	/// <summary>
+	/// The channel's settings are brushless tuned motor settings.
+	/// </summary>
+	protected override GenericMotorCLI.Settings.MotorDeviceSettings GetCurrentMotorSettings(GenericMotorCLI.Settings.MotorConfiguration configuration)
+	{
+		return configuration.GetCurrentDeviceSettings<GenericMotorCLI.AdvancedMotor.BrushlessTunedMotorSettings>();
+	}
+
 	public PositionLoopParameters GetPosLoopParams(byte index)
 	{
 		return GetPosLoopParamsAt(index);

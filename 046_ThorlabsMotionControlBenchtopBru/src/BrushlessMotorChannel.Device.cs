@@ -22,6 +22,23 @@ public partial class BrushlessMotorChannel
 		return new BenchtopBrushlessMotorConfiguration(serialNo);
 	}
 
+	/// <summary>
+	/// The channel's settings are brushless motor settings.
+	/// </summary>
+	protected override GenericMotorCLI.Settings.MotorDeviceSettings GetCurrentMotorSettings(GenericMotorCLI.Settings.MotorConfiguration configuration)
+	{
+		return configuration.GetCurrentDeviceSettings<GenericMotorCLI.AdvancedMotor.BrushlessMotorSettings>();
+	}
+
+	/// <summary>
+	/// A channel reports its controller's information with its channel number.
+	/// </summary>
+	public override unsafe DeviceInfo GetDeviceInfo()
+	{
+		VerifyDevice(1);
+		return new ChannelDeviceInfo(global::NativeModule.GetHardwareInfo(*(long*)_pCoreDevice.Ptr()), _channel);
+	}
+
 	public override ThorlabsConnectionManager.CommsStatusType CommsStatus => ThorlabsConnectionManager.CommsStatusType.OK;
 
 	public override ThorlabsConnectionManager.DeviceTypes DeviceType => ThorlabsConnectionManager.DeviceTypes.MultiDeviceChannel;
@@ -47,6 +64,13 @@ public class BenchtopBrushlessMotorConfiguration : GenericMotorCLI.Settings.Moto
 		: base(serialNo)
 	{
 		PrivateInternal.Motor.BrushlessMotorSettingsCollection.RegisterDeviceSettingsFactory((uint)BenchtopBrushlessMotor.DevicePrefix73);
-		PrivateInternal.Motor.BrushlessMotorSettingsCollection.RegisterDeviceSettingsFactory((uint)BenchtopBrushlessMotor.DevicePrefix103);
+		PrivateInternal.Motor.BrushlessTunedMotorSettingsCollection.RegisterDeviceSettingsFactory((uint)BenchtopBrushlessMotor.DevicePrefix103);
+		// A channel's configuration (named serial-channel) is made when there is none yet.
+		if (Internal == null)
+		{
+			var manager = PrivateInternal.Settings.DeviceConfigurationManager.Instance;
+			manager.CreateDeviceConfiguration((uint)DeviceFactory.GetTypeIDFromSerialNo(serialNo), serialNo, true);
+			Internal = manager.GetDeviceConfiguration(serialNo);
+		}
 	}
 }

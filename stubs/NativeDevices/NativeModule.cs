@@ -1,8 +1,8 @@
 // Stand-in for the native device manager library and the devices behind it (not in this repo).
 // A device is a plain in-memory object for each serial number listed in the text file that the
 // MOTIONCONTROL_DEVICES_FILE environment variable names: one serial number a line, optionally
-// followed by its channel count and the word "motor" for a motor; blank lines and lines starting
-// with '#' are skipped.
+// followed by its channel count and the word "motor" for a motor, which may name its stage next
+// (e.g. "28000001 1 motor DDSM100"); blank lines and lines starting with '#' are skipped.
 // Native objects are handed out as unmanaged blocks whose first 64 bits hold an id into the table here.
 using System;
 using System.Collections.Generic;
@@ -41,7 +41,9 @@ public static unsafe partial class NativeModule
             short channels;
             NativeDevice device = Device(parts[0]);
             device.Channels = parts.Length > 1 && short.TryParse(parts[1], out channels) && channels > 0 ? channels : (short)1;
-            device.IsMotor = Array.IndexOf(parts, "motor") > 0;
+            int motor = Array.IndexOf(parts, "motor");
+            device.IsMotor = motor > 0;
+            device.Stage = motor > 0 && motor + 1 < parts.Length ? parts[motor + 1] : null;
             list.Add(parts[0]);
         }
         lock (_lock)
@@ -201,6 +203,12 @@ public static unsafe partial class NativeModule
         Log(0x8, Device(handle).SerialNo, "Device identified");
     }
 
+    /// <summary>The part number of the stage the device reads from its stage; null when the line names none.</summary>
+    public static string StageName(long handle)
+    {
+        return Device(handle).Stage;
+    }
+
     private static IntPtr Error(string deviceID, string functionName, string message)
     {
         var exception = (CDeviceException*)Marshal.AllocHGlobal(sizeof(CDeviceException));
@@ -309,6 +317,8 @@ public sealed class NativeDevice
     public short Channels { get; internal set; }
 
     public bool IsMotor { get; internal set; }
+
+    public string Stage { get; internal set; }
 
     public bool Connected { get; internal set; }
 }

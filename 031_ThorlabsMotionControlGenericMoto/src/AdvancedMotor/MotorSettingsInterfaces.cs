@@ -11,7 +11,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
     {
     }
 
-    public interface IBrushlessTunedMotorSettings : IRotationalDeviceSettings
+    public interface IBrushlessTunedMotorSettings : IRotationalDeviceSettings, IBrushlessStageAxis, IBrushlessPositionLoopSettingsArray, IBrushlessCurrentLoopSettingsArray,
+        IBrushlessElectricOutputSettings, IBrushlessTrackSettleSettings, IBrushlessVelocityProfileSettings, IJoystickDeviceSettings, ILCDMoveSettings
     {
     }
 }

@@ -116,12 +116,12 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorCLI
         }
 
         /// <summary>
-        /// The controller holds no stage definition of its own.
+        /// The stage definition the controller reads from its stage: its part number.
         /// </summary>
-        public StageAxisDefinition GetStageDefinition()
+        public unsafe StageAxisDefinition GetStageDefinition()
         {
             VerifyCoreStateMachine(1);
-            return new StageAxisDefinition();
+            return new StageAxisDefinition(0, 0, NativeModule.StageName(*(long*)_pCoreDevice.Ptr()), 0, 0);
         }
 
         /// <summary>
