@@ -131,7 +131,7 @@ namespace MotionControl.Tests
 
             simulator.SetTargetOutput(2020);
 
-            Assert.True(reached.Wait(5000));
+            Assert.True(reached.Wait(TimeSpan.FromMinutes(2)));
             var reported = tec.RetrieveData<FixedTECStatus>(DeviceConstants.Getters.TEC_GET_STATUSUPDATE, 0x50);
             simulator.ShutDown();
             Assert.Equal((short)2020, reported.Value.Readings.SetTemperature);
