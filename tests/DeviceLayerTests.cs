@@ -8,6 +8,7 @@ using Thorlabs.MotionControl.Kinesis.TestClient.ViewModels;
 using Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.FreeFormMessages;
 using Thorlabs.MotionControl.KCube.StrainGaugeCLI;
 using Thorlabs.MotionControl.PolarizerCLI;
+using Thorlabs.MotionControl.TCube.InertialMotorCLI;
 using Thorlabs.MotionControl.TCube.PiezoCLI;
 using Thorlabs.MotionControl.TCube.TECCLI;
 using Xunit;
@@ -70,6 +71,37 @@ namespace MotionControl.Tests
 
                 Assert.Equal(0, polarizer.PollingDuration());
                 Assert.False(polarizer.IsConnected);
+            }
+        }
+
+        [Fact]
+        public void InertialMotor_DisconnectedDuringAStatusPoll_WaitsUntilThePollHasReadItsChannels()
+        {
+            ListDevices("65000201 1");
+            TCubeInertialMotor.RegisterDevice();
+            using (var motor = (TCubeInertialMotor)DeviceFactory.CreateDevice("65000201"))
+            using (var polled = new ManualResetEventSlim())
+            using (var read = new ManualResetEventSlim())
+            {
+                motor.Connect("65000201");
+                Exception readError = null;
+                motor.StatusUpdate += (sender, e) =>
+                {
+                    if (polled.IsSet) return;
+                    polled.Set();
+                    Thread.Sleep(200);
+                    try { motor.ChannelStatus(e.Status.Channel); }
+                    catch (Exception ex) { readError = ex; }
+                    read.Set();
+                };
+                motor.StartPolling(5);
+                Assert.True(polled.Wait(10000));
+
+                motor.Disconnect(true);
+
+                Assert.True(read.Wait(10000));
+                Assert.Null(readError);
+                Assert.False(motor.IsConnected);
             }
         }
 

@@ -68,7 +68,7 @@ namespace Thorlabs.MotionControl.ModularRackUI
         public static ModularRackPiezoView CreatePiezoLargeView(ModularRackCLI.Rack.ModularRack modularRack, short channel,
                                                                           DeviceSettingsUseOptionType startupSettingsMode = DeviceSettingsUseOptionType.UseDeviceSettings)
         {
-            var viewModel = new PiezoDisplayViewModel(new ModularRackPiezoModel(modularRack, channel), DisplayTypeEnum.Small, channel);
+            var viewModel = new PiezoDisplayViewModel(new ModularRackPiezoModel(modularRack, channel), DisplayTypeEnum.Large, channel);
             viewModel.Initialize(startupSettingsMode);
             return new ModularRackPiezoView(viewModel);
         }
@@ -81,7 +81,7 @@ namespace Thorlabs.MotionControl.ModularRackUI
                                                                       DeviceSettingsUseOptionType startupSettingsMode = DeviceSettingsUseOptionType.UseDeviceSettings)
         {
             var model = new ModularRackNanoTrakModel(modularRack, channel);
-            var viewModel = new NanoTrakDisplayViewModel(new ThorlabsNanoTrakSettingsFactory(), model, DisplayTypeEnum.Small);
+            var viewModel = new NanoTrakDisplayViewModel(new ThorlabsNanoTrakSettingsFactory(), model, DisplayTypeEnum.Large);
 
             viewModel.Initialize(startupSettingsMode);
             return new ModularRackNanoTrakView(viewModel);

@@ -165,10 +165,10 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         {
             if (_deviceViewModel != null)
             {
-                // Rebuilds the view for the stored channel from the current DisplayType, then
-                // replaces both the view and _deviceViewModel.
+                // Rebuilds the view for the stored channel at the other size than the current
+                // DisplayType, then replaces both the view and _deviceViewModel.
                 DeviceView =
-                    CreateUserControl(_channel, _deviceViewModel.DisplayType == DisplayTypeEnum.Large, out _deviceViewModel);
+                    CreateUserControl(_channel, _deviceViewModel.DisplayType != DisplayTypeEnum.Large, out _deviceViewModel);
 
                 Title =
                     _deviceViewModel.DeviceTitle;

@@ -12,6 +12,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         protected IntPtr _pController;
         private readonly FunctionActorCollection _functionActorCollection = new FunctionActorCollection();
         private Timer _pollingTimer;
+        private readonly object _pollingLock = new object();
         private int _pollingDuration;
         protected bool _listenToStatus = true;
         private bool _commsListener;
@@ -84,14 +85,26 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
             _pollingDuration = ms;
             _pollingTimer = new Timer(delegate
             {
-                try
+                lock (_pollingLock)
                 {
-                    RequestStatus();
-                }
-                catch (DeviceException)
-                {
+                    try
+                    {
+                        RequestStatus();
+                    }
+                    catch (DeviceException)
+                    {
+                    }
                 }
             }, null, 0, ms);
+        }
+
+        /// <summary>A disconnect waits for a status poll under way, so no poll reports a device closed under it.</summary>
+        public override void Disconnect(bool shutDown)
+        {
+            lock (_pollingLock)
+            {
+                base.Disconnect(shutDown);
+            }
         }
 
         public void StopPolling()
