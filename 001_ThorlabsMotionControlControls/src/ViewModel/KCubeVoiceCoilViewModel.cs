@@ -34,7 +34,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
             // factory, handed the KCubeVoiceCoil device, which is null if the model's device is of
             // another type.
             DeviceUserControl control = largeView ? KCubeBrushlessMotorUI.CreateLargeView(Device, Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings) :
-                                                    KCubeBrushlessMotorUI.CreateLargeView(Device, Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
+                                                    KCubeBrushlessMotorUI.CreateSmallView(Device, Thorlabs.MotionControl.DeviceManagerCLI.DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
             // return the viewmodel back
             deviceViewModel = control.DeviceViewModel;
             return control;
