@@ -274,7 +274,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.InertiaMotor
         {
             // Each channel in data is looked up in defaults by key, so defaults must hold every
             // key that data has.
-            return data.All(item => item.Value.Equals(defaults[item.Key]));
+            return data.All(item => ((IEquatable<KIM_LimitSwitchParameters>)item.Value).Equals(defaults[item.Key]));
         }
 
 
