@@ -260,7 +260,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.InertiaMotor
 
                 // Each channel is looked up by key in other; both sides always hold the same four
                 // keys, so that lookup cannot miss.
-                return CommonDefaultData.Equals(other.CommonDefaultData) && ChannelData.All(item => item.Value.Equals(other.ChannelData[item.Key]));
+                return CommonDefaultData.Equals(other.CommonDefaultData) && ChannelData.All(item => ((IEquatable<KIM_MMIChannelParameters>)item.Value).Equals(other.ChannelData[item.Key]));
             }
 
             #endregion
@@ -419,7 +419,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.InertiaMotor
         /// <returns>A flag specifying if the two sets of data matched.</returns>
         protected internal override bool Compare(MMISettingsData data, MMISettingsData defaults)
         {
-            return data.Equals(defaults);
+            return ((IEquatable<MMISettingsData>)data).Equals(defaults);
         }
     }
 }
