@@ -76,14 +76,14 @@ namespace Thorlabs.MotionControl.PrivateInternal.Internal
             }
             try
             {
-                // Looks up a static ToString(T, CultureInfo); if there is none, falls back to
+                // Looks up an instance ToString(IFormatProvider); if there is none, falls back to
                 // parameter.ToString() in the current culture.
                 System.Reflection.MethodInfo toStringMethodInfo =
                     type.GetMethod("ToString",
-                                   new[] { type, typeof(CultureInfo) });
+                                   new[] { typeof(IFormatProvider) });
                 if (toStringMethodInfo != null)
                 {
-                    _parameterMap[attribute][name] = (string)toStringMethodInfo.Invoke(null, new object[] { parameter, CultureInfo.InvariantCulture });
+                    _parameterMap[attribute][name] = (string)toStringMethodInfo.Invoke(parameter, new object[] { CultureInfo.InvariantCulture });
                     return;
                 }
             }
