@@ -278,8 +278,8 @@ namespace Thorlabs.MotionControl.PrivateInternal.Internal
             }
             else
             {
-                // Written in the current culture, unlike the decimal and double overloads.
-                valueElement.InnerText = value.ToString();
+                // Written in the invariant culture, like the decimal and double overloads.
+                valueElement.InnerText = Convert.ToString(value, CultureInfo.InvariantCulture);
             }
         }
     }
