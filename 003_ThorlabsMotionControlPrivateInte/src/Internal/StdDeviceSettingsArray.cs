@@ -62,7 +62,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Internal
                 {
                     item.Index++;
                 }
-                _data.Add(item);
+                _data.Add(item.Clone());
                 _defaults.Add(item);
             }
         }
@@ -96,6 +96,10 @@ namespace Thorlabs.MotionControl.PrivateInternal.Internal
                 for (XmlNode node = arrayElement.FirstChild; node != null; node = node.NextSibling)
                 {
                     XmlElement element = node as XmlElement;
+                    if (element == null)
+                    {
+                        continue;
+                    }
                     T readItem = new T();
                     settingsItem.ReadSettingsFromParentElement(element, ref readItem, readItem.GetDefaultValues());
                     // Position comes from the stored index, not the order of elements, so elements
