@@ -86,8 +86,8 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor {
 				"General",
 				ReadWriteOptions.MainSettingsOnly) {
 			_defaults = new GeneralSettingsData() {
-				StageID					= (StageIDTypes)0,
-				AxisID					= (AxisIDTypes)0,
+				StageID					= StageIDTypes.Type_Unknown,
+				AxisID					= AxisIDTypes.Unknown,
 				EncoderFitted			= false,
 				CanUseCalibrationData	= false,
 			};
