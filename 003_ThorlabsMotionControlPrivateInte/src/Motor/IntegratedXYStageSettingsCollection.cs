@@ -116,9 +116,10 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor {
 		public override void Merge( Thorlabs.MotionControl.PrivateInternal.Settings.DeviceSettings deviceSettings, DeviceSettingsSectionBase.DeviceSettingsUseOptionType mergeOption, DeviceSettingsSectionBase.MergeMode mergeMode ) {
 			base.Merge( deviceSettings, mergeOption, mergeMode );
 
-			// Both sections are always merged with MergeLoadedSettings, whatever mergeMode the
+			// All three sections are always merged with MergeLoadedSettings, whatever mergeMode the
 			// caller passed.
-			MergeSettings( deviceSettings, mergeOption, DeviceSettingsSectionIDs.StepperHardwareTriggeringSettings, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings );
+			MergeSettings( deviceSettings, mergeOption, DeviceSettingsSectionIDs.KCubeTriggerConfig, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings );
+			MergeSettings( deviceSettings, mergeOption, DeviceSettingsSectionIDs.KCubeTriggerParams, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings );
 			MergeSettings( deviceSettings, mergeOption, DeviceSettingsSectionIDs.EncoderSettings, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings );
 		}
 
