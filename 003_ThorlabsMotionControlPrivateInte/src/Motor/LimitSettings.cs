@@ -76,14 +76,14 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
                     // The approach policy is always taken from the stored settings, regardless of
                     // the persistence flag.
                     _data.LimitsSoftwareApproachPolicy = settings._data.LimitsSoftwareApproachPolicy;
-                    // SoftLimitMode is not merged here, so it keeps its current value even when
-                    // the other limit fields are replaced.
+                    // SoftLimitMode is merged together with the other limit fields.
                     if (!UsePersistedValues || mergeMode == MergeMode.MergeModifiedSettings)
                     {
                         _data.CCWHardLimit = settings._data.CCWHardLimit;
                         _data.CCWSoftLimit = settings._data.CCWSoftLimit;
                         _data.CWHardLimit = settings._data.CWHardLimit;
                         _data.CWSoftLimit = settings._data.CWSoftLimit;
+                        _data.SoftLimitMode = settings._data.SoftLimitMode;
                     }
                 }
             }
