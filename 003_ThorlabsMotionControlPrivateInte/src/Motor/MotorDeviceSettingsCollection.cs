@@ -110,9 +110,9 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
         protected internal MotorDeviceSettingsCollection(DeviceSettingsDetails settingsState, MotorDeviceSettingsCollection source)
             : base(source, settingsState)
         {
-            // Only PhysicalSettings is copied from source. ControlSettings stays null on a copy,
-            // so ValidateDriveArrayVelocities throws when called on a copy.
-            PhysicalSettings = source.PhysicalSettings;
+            // PhysicalSettings and ControlSettings refer to this copy's own sections.
+            PhysicalSettings = Physical();
+            ControlSettings = Control();
         }
 
         ~MotorDeviceSettingsCollection() { }
