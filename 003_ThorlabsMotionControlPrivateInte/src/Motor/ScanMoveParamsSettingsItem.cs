@@ -135,20 +135,19 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
         }
 
         /// <summary>
-        /// Writes into _data and ignores the ref parameter, so the caller's data struct is not
-        /// updated by this call.
+        /// Writes into the ref parameter, so the caller's data struct is updated by this call.
         /// </summary>
         public void ReadSettingsFromParentElement(XmlElement parent, ref MOT_ScanMoveParamsData data, MOT_ScanMoveParamsData defaults)
         {
             // Each missing XML value falls back to the matching field of the supplied defaults,
             // not to the current value.
-            _data.StartPosition = ReadValue(parent, "StartPosition", defaults.StartPosition);
-            _data.Amplitude = ReadValue(parent, "Amplitude", defaults.Amplitude);
-            _data.Frequency = ReadValue(parent, "Frequency", defaults.Frequency);
-            _data.AngularAcceleration = ReadValue(parent, "AngularAcceleration", defaults.AngularAcceleration);
-            _data.NumberOfCycles = ReadValue(parent, "NumberOfCycles", defaults.NumberOfCycles);
-            _data.ScanPattern = ReadValue(parent, "ScanPattern", defaults.ScanPattern);
-            _data.TriggerMode = ReadValue(parent, "TriggerMode", defaults.TriggerMode);
+            data.StartPosition = ReadValue(parent, "StartPosition", defaults.StartPosition);
+            data.Amplitude = ReadValue(parent, "Amplitude", defaults.Amplitude);
+            data.Frequency = ReadValue(parent, "Frequency", defaults.Frequency);
+            data.AngularAcceleration = ReadValue(parent, "AngularAcceleration", defaults.AngularAcceleration);
+            data.NumberOfCycles = ReadValue(parent, "NumberOfCycles", defaults.NumberOfCycles);
+            data.ScanPattern = ReadValue(parent, "ScanPattern", defaults.ScanPattern);
+            data.TriggerMode = ReadValue(parent, "TriggerMode", defaults.TriggerMode);
         }
 
         protected internal override void WriteSettings(XmlElement xmlElement, MOT_ScanMoveParamsData data, MOT_ScanMoveParamsData defaults, bool overrideSettings)
