@@ -161,9 +161,9 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
             {
                 StageAxisSettings defaultData = defaultSettings as StageAxisSettings;
 
-                // An override is written only when both base and axis data equal the defaults; any
-                // difference removes this section's element instead.
-                if (base.Compare(_baseData, defaultData._baseData) && Compare(_data, defaultData._data))
+                // An override is written only when base or axis data differ from the defaults; when
+                // both match, this section's element is removed instead.
+                if (!(base.Compare(_baseData, defaultData._baseData) && Compare(_data, defaultData._data)))
                 {
                     // Only the base data is written as the override, matching what
                     // ReadOverrideSettings reads back.
