@@ -38,8 +38,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
         }
 
         /// <summary>
-        /// Only this section's own data is taken from source. The base part starts from whatever
-        /// base() sets.
+        /// This section's own data and the base part are both taken from source.
         /// </summary>
         internal IOSettings(IOSettings source) :  base()
         {
@@ -52,6 +51,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
             };
             // The struct is copied, so later edits to the clone never reach source.
             _data = source._data;
+            base.Copy(source);
         }
         #endregion
         
