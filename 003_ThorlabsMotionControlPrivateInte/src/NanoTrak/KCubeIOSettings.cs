@@ -123,8 +123,8 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
 
         /// <summary>
         /// Copy constructor used by Clone. The defaults are rebuilt here, so the clone gets a fresh
-        /// default set; only the current data is copied from the source. The base-class data is not
-        /// copied by this constructor.
+        /// default set; only the current data is copied from the source. The base-class data is
+        /// copied from the source as well.
         /// </summary>
         internal KCubeIOSettings(KCubeIOSettings source)
         {
@@ -143,6 +143,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
 
             // Struct assignment: the clone's data is independent of the source from this point on.
             _data = source._data;
+            _baseData = source._baseData;
         }
         #endregion
 
