@@ -703,9 +703,13 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
         {
             for (var m=Min(); m <= Max(); m++)
             {
-                var v = LutDiameters[m];
-                // The loop writes entries 2 to 14. Entries 0 and 1 are written below, after the
-                // loop.
+                decimal v;
+                if (!LutDiameters.TryGetValue(m, out v))
+                {
+                    continue;
+                }
+                // The loop writes entries 2 to 14 for the ranges held in the table. Entries 0 and 1
+                // are written below, after the loop.
                 lut.LUTdiameter[(short)m-1] = (ushort)v.ToIntScale(10.0m, 0, UInt16.MaxValue);
             }
 
