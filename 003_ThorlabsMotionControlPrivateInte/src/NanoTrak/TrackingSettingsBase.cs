@@ -175,9 +175,9 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
                 data.LoopGain = ReadValue(miscTrackingInitParamsElement, "LoopGain", defaults.LoopGain);
                 data.TrackThreshold = ReadValue(miscTrackingInitParamsElement, "TrackThreshold", defaults.TrackThreshold);
                 data.HorzPhaseCompensation = ReadValue(miscTrackingInitParamsElement, "HorzPhaseCompensation",
-                    -defaults.HorzPhaseCompensation);
+                    defaults.HorzPhaseCompensation);
                 data.VertPhaseCompensation = ReadValue(miscTrackingInitParamsElement, "VertPhaseCompensation",
-                    -defaults.VertPhaseCompensation);
+                    defaults.VertPhaseCompensation);
                 return true;
             }
             return false;
