@@ -17,9 +17,8 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo.PDXC2
         internal ClosedLoopItem() : base(DeviceSettingsSectionIDs.PDXC2ClosedLoopSettings, DeviceSettingsUseType.OnlyUseDeviceSettings, "PDXC2ClosedLoopSettings", ReadWriteOptions.All)
         {
             _defaults = new ClosedLoopData().GetDefaultValues();
-            // _data and _defaults start as the same object, so editing Data() before any read or
-            // reset also changes the defaults used when writing.
-            _data = _defaults;
+            // _data starts as a copy of _defaults, so editing Data() leaves the defaults untouched.
+            _data = _defaults.Clone();
         }
 
         internal ClosedLoopItem(ClosedLoopItem source) : base(DeviceSettingsSectionIDs.PDXC2ClosedLoopSettings, DeviceSettingsUseType.OnlyUseDeviceSettings, "PDXC2ClosedLoopSettings", ReadWriteOptions.All)
@@ -34,9 +33,8 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo.PDXC2
         {
             if (source is ClosedLoopItem src)
             {
-                // Shares the source's data object rather than copying it; later edits on either
-                // side show in both.
-                _data = src._data;
+                // Copies the source's data object, so later edits on either side stay separate.
+                _data = src._data.Clone();
             }
         }
 
@@ -103,15 +101,18 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo.PDXC2
 
         protected internal override void ResetSettings()
         {
-            // Points back at the shared defaults object instead of a copy.
-            _data = _defaults;
+            // Takes a copy of the defaults object.
+            _data = _defaults.Clone();
         }
 
         protected internal override bool Compare(ClosedLoopData data, ClosedLoopData defaults)
         {
-            // ClosedLoopData does not override Equals, so this compares references: it is true
-            // only when data and defaults are the same object.
-            return data.Equals(defaults);
+            // ClosedLoopData does not override Equals, so the values are compared one by one.
+            return data.Acceleration.Equals(defaults.Acceleration)
+                && data.Differential.Equals(defaults.Differential)
+                && data.Integral.Equals(defaults.Integral)
+                && data.Proportional.Equals(defaults.Proportional)
+                && data.RefSpeed.Equals(defaults.RefSpeed);
         }
 
         internal  void SetData(ClosedLoopData data)
