@@ -428,7 +428,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
                 // The log key "ForceCalibrationFactor" differs from the XML element name
                 // "ForceCalibration" used when reading and writing.
                 logCollection.AddOrReplace("ForceCalibrationFactor", _data.ForceFactor);
-                if (IsStrainGauge)
+                if (!IsStrainGauge)
                 {
                     logCollection.AddOrReplace("ForceEnabled", _data.ForceEnabled);
                 }
