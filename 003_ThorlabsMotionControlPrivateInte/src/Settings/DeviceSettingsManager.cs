@@ -124,10 +124,15 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
                 _settingsFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), companyName, "MotionControl");
             }
 
-            // The default file is loaded without a fallback. If it is missing or malformed, the
-            // constructor throws, Instance() logs the error, resets and returns null.
-            // DefaultSettingsXml is not used on this path.
-            _xmlDefaultSettingsDocument.Load(Path.Combine(_settingsFolder, DefaultSettingsFileName));
+            // If the default file is missing or malformed, DefaultSettingsXml is loaded in its place.
+            try
+            {
+                _xmlDefaultSettingsDocument.Load(Path.Combine(_settingsFolder, DefaultSettingsFileName));
+            }
+            catch (Exception)
+            {
+                _xmlDefaultSettingsDocument.LoadXml(DefaultSettingsXml);
+            }
             
             
             try
