@@ -371,7 +371,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
                     x = _fineJog ? _storedJogStep.V1 / 10 : _storedJogStep.V1;
                     y = _fineJog ? _storedJogStep.V2 / 10 : _storedJogStep.V2;
                 }
-                var currentPosition = GetDemandedPosition();
+                var currentPosition = Device.GetDemandedPosition();
                 // Clamping keeps repeated ticks from pushing the demand past the -10..10 range,
                 // e.g. 9.8 + 0.5 gives 10.
                 currentPosition.X = Math.Min(Math.Max(currentPosition.X + x, -10), 10);
@@ -406,7 +406,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
                 return StopJogging();
             }
 
-            if (!IsJogging())
+            if (!temp && !IsJogging())
             {
                 return StartJogging(StoredRepeatJoggingCallback);
             }
