@@ -330,7 +330,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels {
                 -(positionAlignerSettings.PositionDemanding.MaxYDemand - positionAlignerSettings.PositionDemanding.MinYDemand));
             _positionGraphic.XYIntercept = new Point(
                 positionAlignerSettings.PositionDemanding.MinXDemand,
-                -positionAlignerSettings.PositionDemanding.MinYDemand);
+                positionAlignerSettings.PositionDemanding.MaxYDemand);
             _positionGraphic.OverlaySumMask = positionAlignerSettings.GUI.OverlaySumMask;
             _positionGraphic.NormalizeXYToSum = positionAlignerSettings.GUI.NormalizeXYToSum;
             _positionGraphic.DisplayLabels = positionAlignerSettings.GUI.DisplayLabels;

@@ -486,9 +486,12 @@ namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
             {
                if (value)
                {
-                  JogBack();
-                  // Jogging starts even when the user cancelled the prompt in JogBack.
-                  _tecModel.StartJogging(TECLimits.TECJogDirection.Reverse);
+                  // Jogging starts only when the user did not cancel the prompt.
+                  if (CheckJogParamUpdates())
+                  {
+                     _tecModel.JogBack();
+                     _tecModel.StartJogging(TECLimits.TECJogDirection.Reverse);
+                  }
                }
                else
                {
@@ -509,8 +512,11 @@ namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
             {
                if (value)
                {
-                  JogForward();
-                  _tecModel.StartJogging(TECLimits.TECJogDirection.Forward);
+                  if (CheckJogParamUpdates())
+                  {
+                     _tecModel.JogForward();
+                     _tecModel.StartJogging(TECLimits.TECJogDirection.Forward);
+                  }
                }
                else
                {
