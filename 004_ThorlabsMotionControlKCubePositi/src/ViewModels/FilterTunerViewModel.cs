@@ -90,6 +90,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels
             // waits for any running timer callback, so no timer write follows this.
             _filterTunerController.SetNotchEnabled(_originalNotchEnabled);
             _filterTunerController.ShutDown();
+            _filterTunerController.SetCenterFrequency(_filterTunerController.CenterFrequency());
             _filterTunerController.Dispose();
             DialogCloseFactory.CloseDialog();
         }
