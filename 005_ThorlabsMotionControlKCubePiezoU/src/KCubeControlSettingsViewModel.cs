@@ -141,6 +141,8 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
                 }
             }
 
+            _positionMode = _maxTravel > 0;
+
             if (deviceSettings.Control != null)
             {
                 // _updateOwner stays off while the boxes are rebuilt, so setting their values
@@ -152,7 +154,7 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
                 // This allows us to alter the currentmode withouth losing settings.
                 _percentage = deviceSettings.Control.PercentageStepSize;
 
-                // _positionMode is set by UpdateMaxTravel, not by the _maxTravel value read above.
+                // _positionMode follows the _maxTravel value read above.
                 if (_positionMode)
                 {
                     PercentageStepViewModel = new DecimalUpDownViewModel(_owner, FromPercentage(_percentage), 0.01M, _maxTravel, 0.1M, DisplayUnits(2), "Position Step Size");
