@@ -111,13 +111,13 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
         public IGenericKCubeNanoTrak NanoTrak => Device as IGenericKCubeNanoTrak;
 
         /// <summary>
-        /// Returning false tells the joystick action that nothing changed because the range is
-        /// already at or above the upper bound.
+        /// Returning false tells the joystick action that nothing changed because a step would
+        /// pass the upper bound.
         /// </summary>
         private bool IncrementRange()
         {
             var parameters = NanoTrak.GetTIArangeParams();
-            if ((int)Status.Reading.SelectedRange >= (int)_maxRange)
+            if ((int)Status.Reading.SelectedRange + 2 > (int)_maxRange)
             {
                 return false;
             }
@@ -133,13 +133,13 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
         }
 
         /// <summary>
-        /// Mirrors IncrementRange: returns false when the range is already at or below the lower
+        /// Mirrors IncrementRange: returns false when a step would pass the lower
         /// bound, otherwise switches to manual and steps down by two.
         /// </summary>
         private bool DeccrementRange()
         {
             var parameters = NanoTrak.GetTIArangeParams();
-            if ((int)Status.Reading.SelectedRange <= (int)_minRange)
+            if ((int)Status.Reading.SelectedRange - 2 < (int)_minRange)
             {
                 return false;
             }
