@@ -320,7 +320,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
                 {
                     ReportDeviceExceptions(e);
                     // Returns the default for T, null for a reference type, when the device check
-                    // fails; the jog callback reads CirclePosition from it without checking.
+                    // fails; the jog callback skips the tick when it is null.
                     return default(T);
                 }
             }
@@ -348,7 +348,10 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
                     vStep = _fineJog ? _storedJogStep.V2 / 10 : _storedJogStep.V2;
                 }
 
-                var position = Status.CirclePosition;
+                var status = Status;
+                if (status == null)
+                    return;
+                var position = status.CirclePosition;
                 // The circle position is clamped to 0 to 10 on each axis, the same range the plot
                 // uses.
                 position.HPosition = Math.Min(Math.Max(position.HPosition + hStep, 0), 10);
