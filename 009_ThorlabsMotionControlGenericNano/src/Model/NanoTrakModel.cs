@@ -90,13 +90,13 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
         public IGenericNanoTrak NanoTrak => Device as IGenericNanoTrak;
 
         /// <summary>
-        /// Returns false at the upper bound so the joystick action reports no change; otherwise it
+        /// Returns false when two ranges up would pass the upper bound so the joystick action reports no change; otherwise it
         /// moves two ranges up in manual mode.
         /// </summary>
         private bool IncrementRange()
         {
             var parameters = NanoTrak.GetTIArangeParams();
-            if ((int)Status.Reading.SelectedRange >= (int)_maxRange)
+            if ((int)Status.Reading.SelectedRange + 2 > (int)_maxRange)
             {
                 return false;
             }
@@ -111,13 +111,13 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
         }
 
         /// <summary>
-        /// Returns false at or below the lower bound; otherwise it moves two ranges down in manual
+        /// Returns false when two ranges down would pass the lower bound; otherwise it moves two ranges down in manual
         /// mode.
         /// </summary>
         private bool DeccrementRange()
         {
             var parameters = NanoTrak.GetTIArangeParams();
-            if ((int)Status.Reading.SelectedRange <= (int)_minRange)
+            if ((int)Status.Reading.SelectedRange - 2 < (int)_minRange)
             {
                 return false;
             }
