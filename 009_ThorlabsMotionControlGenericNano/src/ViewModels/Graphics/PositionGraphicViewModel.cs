@@ -738,6 +738,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels.Graphics
             {
                 SetYPositionViewModel.Value = OutputPoint.Position.Y * _unitsFactor;
             }
+            IsValid = !SetXPositionViewModel.IsInvalid && !SetYPositionViewModel.IsInvalid;
             IsOpen = true;
         }
 
