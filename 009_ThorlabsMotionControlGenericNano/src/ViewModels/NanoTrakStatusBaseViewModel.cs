@@ -416,10 +416,13 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
                 UpdateCircle();
                 if (setValue)
                 {
-                    // Only a user-originated change (setValue true) is written to the device and
-                    // announced for unit storage. A value read from the device updates only the
-                    // display.
-                    _nanoTrak.SetCircleParams(circleDiameter);
+                    // Only a user-originated change (setValue true) is written to the device, when
+                    // connected, and announced for unit storage. A value read from the device
+                    // updates only the display.
+                    if (_nanoTrak != null && _connectionState.Connected)
+                    {
+                        _nanoTrak.SetCircleParams(circleDiameter);
+                    }
                     CircleDiameterChanged?.Invoke(this, new PropertyChangedEventArgs<double>(GetPropertyName(() => CircleDiameter), circleDiameter));
                 }
             }
