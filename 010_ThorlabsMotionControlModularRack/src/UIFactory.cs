@@ -109,9 +109,10 @@ namespace Thorlabs.MotionControl.ModularRackUI
 
         public Thorlabs.MotionControl.DeviceManagerUI.DeviceUserControl CreateView(DisplayTypeEnum viewType, GenericDevice device = null)
         {
-            // If no view model can be built, the null is passed on to the overload below. That
-            // overload dereferences it on its first line.
+            // If no view model can be built, no view is built either and null is returned.
             IDeviceViewModel viewModel = this.CreateViewModel(viewType, device);
+            if (viewModel == null)
+                return null;
             return CreateView(viewType, viewModel);
         }
 
