@@ -124,13 +124,13 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
 
         #region base class overrides
 
-        // Attach the View Model DeviceSettings to the Model's BenchTopStepperMotorSetting using
+        // Attach the View Model DeviceSettings to the Model's BrushlessTunedMotorSettings using
         // the same settings structure.
         protected override DeviceSettings AttachToSettings(string SerialNo)
         {
             // we need a device configuration before we can get the settings
             var modularConfig = new ModularBrushlessMotorConfiguration(Identity);
-            return Benchtop.StepperMotorCLI.ThorlabsBenchtopStepperMotorSettings.GetSettings(modularConfig);
+            return BrushlessTunedMotorSettings.GetSettings(modularConfig);
         }
 
         #endregion
