@@ -508,14 +508,19 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         // Notification that the control mode has changed from the device.  
         void ControlModeUpdate(object sender, ControlModeEventArgs controlModeEventArgs)
         {
-            // The control mode update is pushed onto a thread-pool task rather than run on the
+            // The control mode update is posted to the UI dispatcher rather than run on the
             // thread that raised the event. So UpdateControlMode and the display, target and jog
-            // updates it drives run off that thread, in no guaranteed order relative to other
-            // updates.
-            Task.Run(() =>
+            // updates it drives run on the GUI thread. With no Application, as when the panel is
+            // hosted outside a WPF application, it runs on the calling thread.
+            if (Application.Current == null)
             {
                 UpdateControlMode(controlModeEventArgs.ControlMode);
-            });
+                return;
+            }
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                UpdateControlMode(controlModeEventArgs.ControlMode);
+            }));
         }
 
         protected override void UpdateControlMode(PiezoControlModeTypes mode)
