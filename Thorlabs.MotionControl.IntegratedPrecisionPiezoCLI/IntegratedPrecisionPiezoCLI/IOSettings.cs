@@ -75,6 +75,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
         public IPPIOFeedbackSourceDefinitions FeedbackSource
         {
             get { return (IPPIOFeedbackSourceDefinitions)_pData->feedbackSource; }
+            set { _pData->feedbackSource = (short)value; }
         }
 
         public IPPIODisplayIntensitys DisplayIntensity
@@ -86,6 +87,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoCLI
         public bool InvertFeedback
         {
             get { return _pData->invertFeedback != 0; }
+            set { _pData->invertFeedback = (short)(value ? 1 : 0); }
         }
 
         public override Dictionary<string, object> PropertyList()

@@ -107,7 +107,9 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings 
                 ioSettings.ControlMode = ControlMode;
                 ioSettings.OutputMode = OutputMode;
                 ioSettings.OutputBandwidth = OutputBandwidth;
+                ioSettings.FeedbackSource = FeedbackSource;
                 ioSettings.DisplayIntensity = DisplayIntensity;
+                ioSettings.InvertFeedback = InvertFeedbackSource;
             }
         }
 
