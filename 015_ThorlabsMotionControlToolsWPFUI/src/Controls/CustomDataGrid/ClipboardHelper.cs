@@ -112,8 +112,12 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls.CustomDataGrid
                     case '\n':
                         if (quoteCount % 2 == 0)
                         {
-                            // '\n' only moves the row into the table. The field before it must
-                            // already have been added by a preceding '\r'.
+                            // '\n' moves the row into the table. The field before it is added
+                            // here unless a preceding '\r' already added it.
+                            if (!newLineFound)
+                            {
+                                dataRow.Add(UnquoteString(rawDataString.Substring(lastSeparatorIndex, matchIndex - lastSeparatorIndex)));
+                            }
                             resultTable.Add(dataRow);
                             dataRow = new List<string>();
                             lastSeparatorIndex = matchIndex + 1;
