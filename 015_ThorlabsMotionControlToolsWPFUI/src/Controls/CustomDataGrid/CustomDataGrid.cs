@@ -44,6 +44,27 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls.CustomDataGrid
             CommandManager.RegisterClassCommandBinding(typeof(CustomDataGrid),
                 new CommandBinding(ApplicationCommands.Paste, OnExecutedPaste, OnCanExecutePaste)
             );
+            EventManager.RegisterClassHandler(typeof(DataGridCell), PreviewMouseLeftButtonDownEvent,
+                new RoutedEventHandler(OnCellPreviewMouseLeftButtonDown));
+            EventManager.RegisterClassHandler(typeof(DataGridCell), PreviewMouseLeftButtonUpEvent,
+                new RoutedEventHandler(OnCellPreviewMouseLeftButtonUp));
+            EventManager.RegisterClassHandler(typeof(DataGridCell), PreviewTextInputEvent,
+                new RoutedEventHandler(OnCellPreviewTextInput));
+        }
+
+        private static void OnCellPreviewMouseLeftButtonDown(object sender, RoutedEventArgs e)
+        {
+            (FindVisualParent<DataGrid>(sender as DataGridCell) as CustomDataGrid)?.OnPreviewMouseLeftButtonDown(sender, e);
+        }
+
+        private static void OnCellPreviewMouseLeftButtonUp(object sender, RoutedEventArgs e)
+        {
+            (FindVisualParent<DataGrid>(sender as DataGridCell) as CustomDataGrid)?.OnPreviewMouseLeftButtonUp(sender, e);
+        }
+
+        private static void OnCellPreviewTextInput(object sender, RoutedEventArgs e)
+        {
+            (FindVisualParent<DataGrid>(sender as DataGridCell) as CustomDataGrid)?.OnPreviewPreviewTextInput(sender, e);
         }
 
         private static void OnCanExecutePaste(object target, CanExecuteRoutedEventArgs args)
@@ -135,7 +156,7 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls.CustomDataGrid
                 var dataRow = item.Item as DataRowView;
                 if (dataRow == null) { return false; }
                 // X is the column's index in Columns and Y the item's index in Items.
-                selectedCells.Add(new Point(Columns.IndexOf(item.Column), Items.IndexOf(dataRow)));
+                selectedCells.Add(new Point(item.Column?.DisplayIndex ?? -1, Items.IndexOf(dataRow)));
             }
             if (selectedCells.Count == 0) { return false; }
 
@@ -152,7 +173,7 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls.CustomDataGrid
             }
             if (minXCoordinate < 0 || maxXCoordinate < 0)
             {
-                minXCoordinate = Columns.IndexOf(CurrentColumn);
+                minXCoordinate = CurrentColumn?.DisplayIndex ?? -1;
                 maxXCoordinate = minXCoordinate;
             }
 
@@ -508,12 +529,6 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls.CustomDataGrid
         #region Fast Edit Mode
         public CustomDataGrid()
         {
-            EventManager.RegisterClassHandler(typeof(DataGridCell), PreviewMouseLeftButtonDownEvent,
-                new RoutedEventHandler(OnPreviewMouseLeftButtonDown));
-            EventManager.RegisterClassHandler(typeof(DataGridCell), PreviewMouseLeftButtonUpEvent,
-                new RoutedEventHandler(OnPreviewMouseLeftButtonUp));
-            EventManager.RegisterClassHandler(typeof(DataGridCell), PreviewTextInputEvent,
-                new RoutedEventHandler(OnPreviewPreviewTextInput));
             CellEditEnding += DataGrid1CellEditEnding;
             BeginningEdit += CustomDataGridBeginningEdit;
             AutoCommit = false;
