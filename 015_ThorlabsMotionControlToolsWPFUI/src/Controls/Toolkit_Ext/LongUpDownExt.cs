@@ -110,7 +110,13 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls.Toolkit_Ext
                     // Rounds to the next multiple of Increment: value 7 with step 5 gives
                     // remainder 2, so 7 + 5 - 2 = 10.
                     long remainder = Value.Value % Increment.Value;
-                    Value = (Value.Value + Increment.Value) - remainder;
+                    if (remainder < 0)
+                        remainder += Increment.Value;
+                    long step = Increment.Value - remainder;
+                    long max = Maximum.HasValue ? Maximum.Value : long.MaxValue;
+                    // The result is held at Maximum rather than passing it or wrapping past the
+                    // long range.
+                    Value = Value.Value > max - step ? max : Value.Value + step;
                 }
             }
             else
@@ -123,6 +129,8 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls.Toolkit_Ext
                 if (Increment.HasValue && Increment.Value > 0)
                 {
                     long remainder = Value.Value % Increment.Value;
+                    if (remainder < 0)
+                        remainder += Increment.Value;
                     // A value already on a multiple drops a full step (10 to 5). Otherwise it
                     // drops by the remainder (7 to 5).
                     if (remainder == 0)
