@@ -168,10 +168,10 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls.Toolkit_Ext
                     // below never sees zero.
                     if (Increment.Value > 0)
                     {
-                        // Truncation gives the index of the multiple at or below a positive value,
+                        // Flooring gives the index of the multiple at or below the value,
                         // so the step lands on the next multiple: 2.3 with increment 0.5 gives
                         // index 4 and 2.5, and 2.5 gives 3.0.
-                        int idxCurrent = (int) (Value.Value / Increment.Value);
+                        int idxCurrent = (int) Math.Floor(Value.Value / Increment.Value);
 
                         Value = (idxCurrent + 1) * Increment.Value;
                     }
@@ -192,7 +192,7 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls.Toolkit_Ext
                 {
                     if (Increment.Value > 0)
                     {
-                        int idxCurrent = (int) (Value.Value / Increment.Value);
+                        int idxCurrent = (int) Math.Floor(Value.Value / Increment.Value);
                         float lowerval = idxCurrent * Increment.Value;
 
                         // Off a multiple the value snaps down to it; on a multiple it steps one
