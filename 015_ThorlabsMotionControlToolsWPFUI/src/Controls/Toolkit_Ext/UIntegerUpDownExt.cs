@@ -110,7 +110,9 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls.Toolkit_Ext
                     // Rounds up to the next multiple of Increment: value 7 with step 5 gives
                     // remainder 2, so 7 + 5 - 2 = 10.
                     uint remainder = Value.Value % Increment.Value;
-                    Value = (Value.Value + Increment.Value) - remainder;
+                    ulong next = ((ulong)Value.Value + Increment.Value) - remainder;
+                    ulong max = Maximum.HasValue ? Maximum.Value : uint.MaxValue;
+                    Value = (uint)Math.Min(next, max);
                 }
             }
             else
