@@ -111,7 +111,14 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls.Toolkit_Ext
                     // Rounds up to the next multiple of Increment: value 7 with step 5 gives
                     // remainder 2, so 7 + 5 - 2 = 10.
                     ulong remainder = Value.Value % Increment.Value;
-                    Value = (Value.Value + Increment.Value) - remainder;
+                    ulong step = Increment.Value - remainder;
+                    ulong max = Maximum.HasValue ? Maximum.Value : ulong.MaxValue;
+                    // The result is held at Maximum rather than passing it or wrapping past the
+                    // ulong range.
+                    if (Value.Value >= max || step > max - Value.Value)
+                        Value = max;
+                    else
+                        Value = Value.Value + step;
                 }
             }
             else
