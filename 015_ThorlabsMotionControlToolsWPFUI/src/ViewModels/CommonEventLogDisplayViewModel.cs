@@ -125,12 +125,16 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels
         }
 
         /// <summary>
-        /// Lists only errors already in the logger; with none, the dialog opens empty. Clears
+        /// A given exception is recorded first under id "$240010", so it appears in the list. Clears
         /// afterwards when ClearOnDisplay is set.
         /// </summary>
         public void DisplayError(string functionName, Exception ex, Dictionary<string, object> pars = null, string details = null)
         {
             var item = new EventLogDisplayContent();
+            if (ex != null)
+            {
+                _eventLogger.RecordError(Logging.EventGroupId(10), functionName, ex, pars, details);
+            }
             if (_eventLogger.ErrorsRecorded)
             {
                 item.AddTextItem(_eventLogger.ErrorList, Colors.Red, FontWeights.Normal);
