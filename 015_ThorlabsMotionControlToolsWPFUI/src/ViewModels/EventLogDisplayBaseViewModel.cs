@@ -162,8 +162,8 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels
 
         /// <summary>
         /// Trims errors and warnings together down to trimErrorTo, and other entries down to
-        /// trimNonErrorsTo. A limit of zero or less turns that trim off. Take removes from the
-        /// front of each filtered list, in list order.
+        /// trimNonErrorsTo. A limit of zero or less turns that trim off. Skip keeps the front of
+        /// each filtered list and the rest is removed, in list order.
         /// </summary>
         protected virtual void TrimLists(int trimErrorTo, int trimNonErrorsTo)
         {
@@ -176,12 +176,12 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels
                     List<EventLogDisplayItemViewModel> list =
                         _errorDisplayItemList.Where(item => item.EventLogType == EventCatagory.Error || item.EventLogType == EventCatagory.Warning).ToList();
                     // Example: 12 errors and warnings with trimErrorTo 10 gives removeCount 2, so
-                    // the first two are removed.
+                    // the last two are removed.
                     int removeCount = list.Count - trimErrorTo;
 
                     if (removeCount > 0)
                     {
-                        removeList.AddRange(list.Take(list.Count - trimErrorTo));
+                        removeList.AddRange(list.Skip(trimErrorTo));
 
                         int removedErrorCount = removeList.Count(item => item.EventLogType == EventCatagory.Error);
                         // Anything removed that is not an error is a warning, because the list
@@ -198,7 +198,7 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels
                         _errorDisplayItemList.Where(item => item.EventLogType != EventCatagory.Error && item.EventLogType != EventCatagory.Warning).ToList();
                     if (list.Count - trimNonErrorsTo > 0)
                     {
-                        removeList.AddRange(list.Take(list.Count - trimNonErrorsTo));
+                        removeList.AddRange(list.Skip(trimNonErrorsTo));
                     }
                 }
 
