@@ -222,7 +222,7 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels
                                                                                     { 
                                                                                         {EventCatagory.Error, "Error"},
                                                                                         {EventCatagory.Warning, "Warning"},
-                                                                                        {EventCatagory.Critical, "Diagnostics"},
+                                                                                        {EventCatagory.Critical, "Critical"},
                                                                                         {EventCatagory.Diagnostics, "Diagnostics"},
                                                                                         {EventCatagory.Information, "Information"},
                                                                                         {EventCatagory.TimeLog, "Time Log"},
