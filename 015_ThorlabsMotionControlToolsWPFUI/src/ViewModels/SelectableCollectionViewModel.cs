@@ -60,6 +60,7 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels
                 Items.Remove(theId);
             }
             IsEnabled = Items.Any();
+            SelectionUpdated();
         }
         public void AddItem(string newItem, string description, List<string> subItems)
         {
@@ -115,6 +116,7 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels
                 Items.Remove(id);
             }
             IsEnabled = Items.Any();
+            SelectionUpdated();
         }
 
         private ObservableCollection<SelectableItemBaseViewModel> _selectableItems =
