@@ -14,8 +14,8 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels
             TextItem = text;
             FontWeightItem = fontWeight;
             // Each item gets its own brush. A default Color has alpha zero, so text created
-            // without a color renders transparent.
-            ForeColor = new SolidColorBrush(color);
+            // without a color uses black instead.
+            ForeColor = new SolidColorBrush(color == default(Color) ? Colors.Black : color);
         }
         
         public Brush ForeColor
