@@ -60,9 +60,12 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels
             }
             else
             {
-                var op = Dispatcher.BeginInvoke(DispatcherPriority.DataBind, action);
                 // The callback runs on the dispatcher thread once the queued action completes.
-                op.Completed += (s, e) => callback();
+                Dispatcher.BeginInvoke(DispatcherPriority.DataBind, new Action(() =>
+                {
+                    action();
+                    callback();
+                }));
             }
         }
 
@@ -84,18 +87,24 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels
                 if (_activeList.Contains(id)) return false;
                 _activeList.Add(id);
             }
-            var op = Dispatcher.BeginInvoke(DispatcherPriority.DataBind, action);
             // The id is released only on completion, so an operation that never completes keeps
             // its id blocked.
-            op.Completed += (s, e) =>
+            Dispatcher.BeginInvoke(DispatcherPriority.DataBind, new Action(() =>
             {
-                callback?.Invoke();
-                lock (_activeList)
+                try
                 {
-                    if (_activeList.Contains(id))
-                        _activeList.Remove(id);
+                    action();
                 }
-            };
+                finally
+                {
+                    callback?.Invoke();
+                    lock (_activeList)
+                    {
+                        if (_activeList.Contains(id))
+                            _activeList.Remove(id);
+                    }
+                }
+            }));
             return true;
         }
     }
