@@ -16,7 +16,7 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
         {
             // The limits and step are set before Value, so bindings already see the range when the
             // first value arrives.
-            _updateOwner = true;
+            _updateOwner = false;
 
             MinValue = minValue;
             MaxValue = maxValue;
