@@ -340,11 +340,13 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
             {
                 rmitem.Dispose();
                 // Removes from the live collection; it does not go through the setter, so the
-                // selection summary is not recalculated here.
+                // selection summary is recalculated after the loop.
                 _selectableItems.Remove(rmitem);
                 SerialNos.Remove(id);
                 rm = true;
             }
+
+            SelectionUpdated();
 
             IsEnabled = _isEnabled = SerialNos.Any();
 
@@ -447,6 +449,8 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
                 SerialNos.Remove(id);
                 rm = true;
             }
+
+            SelectionUpdated();
             
             IsEnabled = _isEnabled = SerialNos.Any();
             if (rm)
