@@ -99,7 +99,11 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
                 // multi-item lists are ignored, which keeps the single-device rule.
                 if (value != null && value.Count == 1)
                 {
+                    _content.DeviceReference.DeviceDetailsChanged -= DeviceReference_DeviceDetailsChanged;
+                    _content.DeviceUserControl.DeviceViewModel.SettingsUpdated -= DeviceHolderViewModel_SettingsUpdated;
                     _content = value.First();
+                    _content.DeviceUserControl.DeviceViewModel.SettingsUpdated += DeviceHolderViewModel_SettingsUpdated;
+                    _content.DeviceReference.DeviceDetailsChanged += DeviceReference_DeviceDetailsChanged;
                 }
             }
         }
