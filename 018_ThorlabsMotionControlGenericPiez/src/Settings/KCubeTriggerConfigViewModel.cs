@@ -60,7 +60,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
         /// </summary>
         private bool FeedbackControlModeSource_ControlModeChanged(PiezoControlModeTypes controlMode)
         {
-            if (_currentControlMode == controlMode)
+            if (_currentControlMode == controlMode || JogStep == null)
             {
                 return false;
             }
