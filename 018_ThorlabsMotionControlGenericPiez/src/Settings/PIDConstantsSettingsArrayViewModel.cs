@@ -85,7 +85,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
 
             if (IsValid)
             {
-                if (ReadOnlyMessage != string.Empty)
+                if (!string.IsNullOrEmpty(ReadOnlyMessage))
                 {
                     CanEdit = false;
                 }
@@ -211,7 +211,10 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
             set
             {               
                 _filterEnabled = value;
-                SelectedPIDConstantSet.PIDDerivFilterOn = _filterEnabled;
+                if (SelectedPIDConstantSet != null)
+                {
+                    SelectedPIDConstantSet.PIDDerivFilterOn = _filterEnabled;
+                }
                 RaisePropertyChanged(() => FilterEnabled);
             }
         }
@@ -235,15 +238,24 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
         /// </summary>
         private void DerivativeChanged(object sender, PropertyChangedEventArgs e)
         {
-            SelectedPIDConstantSet.Derivative = _derivativeViewModel.Value;
+            if (SelectedPIDConstantSet != null)
+            {
+                SelectedPIDConstantSet.Derivative = _derivativeViewModel.Value;
+            }
         }
         private void IntegralChanged(object sender, PropertyChangedEventArgs e)
         {
-            SelectedPIDConstantSet.Integral = _integralViewModel.Value;
+            if (SelectedPIDConstantSet != null)
+            {
+                SelectedPIDConstantSet.Integral = _integralViewModel.Value;
+            }
         }
         private void ProportionalChanged(object sender, PropertyChangedEventArgs e)
         {
-            SelectedPIDConstantSet.Proportional = _proportionalViewModel.Value;
+            if (SelectedPIDConstantSet != null)
+            {
+                SelectedPIDConstantSet.Proportional = _proportionalViewModel.Value;
+            }
         }
 
         /// <summary>
