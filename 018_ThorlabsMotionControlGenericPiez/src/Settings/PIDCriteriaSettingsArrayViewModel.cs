@@ -105,7 +105,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
 
             if (IsValid)
             {
-                if (ReadOnlyMessage != string.Empty)
+                if (!string.IsNullOrEmpty(ReadOnlyMessage))
                 {
                     CanEdit = false;
                 }
