@@ -74,7 +74,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
 
         public void SetDisplay()
         {
-            if (!_connectionState.Connected)
+            if (_connectionState != null && !_connectionState.Connected)
             {
                 Display = _connectionState.ConnectionText;
             }
@@ -82,7 +82,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
             {
                 // The reading always has three decimals, for example 12.5 becomes "12.500". The
                 // decimal separator follows the current culture.
-                string tmp = _status.Reading.ToString("0.000") + UnicodeHelper.GetUnicodeChar(UnicodeHelper.UnicodeChar.Micro);
+                string tmp = _status.Reading.ToString("0.000");
                 string toolTipHdr = string.Empty;
                 // Any other reading mode adds no unit and leaves the tooltip header empty, so the
                 // tooltip starts with " = ".
