@@ -187,7 +187,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model {
         }
 
         /// <summary>
-        /// Returns true only while the device is busy, and false when it is unknown or has no core
+        /// Returns true only while the device is not busy, and false when it is unknown or has no core
         /// device.
         /// </summary>
         public Boolean CanCloseDevice(String serialNo) {
@@ -196,7 +196,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model {
                 _devices.TryGetValue(serialNo, out deviceHolder);                
             }
             if (deviceHolder == null || deviceHolder.CoreDevice == null) return false;
-            return deviceHolder.CoreDevice.IsDeviceBusy;
+            return !deviceHolder.CoreDevice.IsDeviceBusy;
         }
 
         /// <summary>
