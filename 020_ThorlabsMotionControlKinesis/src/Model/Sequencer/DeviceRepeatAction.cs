@@ -49,10 +49,9 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
         public DeviceRepeatAction(DeviceRepeatAction deviceAction)
             : base(deviceAction)
         {
-            // Clones the parameters so copies stay independent of the source; base(deviceAction)
-            // clones its own parameter object separately, so this field and FunctionParameters do
-            // not refer to the same object.
-            _repeatParameters = deviceAction._repeatParameters.Clone() as RepeatFunctionParameters;
+            // Uses the parameter object cloned by base(deviceAction) so copies stay independent of
+            // the source while this field and FunctionParameters refer to the same object.
+            _repeatParameters = FunctionParameters as RepeatFunctionParameters;
         }
 
         #endregion
