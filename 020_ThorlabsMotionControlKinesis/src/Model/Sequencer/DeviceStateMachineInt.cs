@@ -303,12 +303,14 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
                                     // A result greater than 1 is taken as a device command ID to
                                     // wait for. Any other result moves straight on to the next
                                     // action.
+                                    sm.CurrentActor = functionActor;
+                                    sm.CurrentFunctionParameters = action.FunctionParameters;
                                     if (waitableActor.Invoke(action.FunctionParameters, sm.Logger, sm.FunctionActionCallback) > 1)
                                     {
-                                        sm.CurrentActor = functionActor;
-                                        sm.CurrentFunctionParameters = action.FunctionParameters;
                                         return new ActionCommand(DeviceCommand.WaitOnCommand);
                                     }
+                                    sm.CurrentActor = null;
+                                    sm.CurrentFunctionParameters = null;
                                     return new ActionCommand(DeviceCommand.NextCommand);
                                 }
 
@@ -410,6 +412,14 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
                             return new WorkingState(StateMachine);
                         case DeviceCommand.WaitOnCommand:
                             return new WaitingOnDeviceState(StateMachine);
+                        case DeviceCommand.CommandComplete:
+                            // A completion that arrives before WaitOnCommand is posted again so
+                            // that WaitingOnDeviceState receives it.
+                            if (_workState == WorkState.WaitingOnCommand)
+                            {
+                                AddMessage(actionCommand);
+                            }
+                            break;
                         case DeviceCommand.WaitOnTime:
                             var waitCommand = actionCommand as WaitCommand;
                             if (waitCommand != null)
@@ -595,9 +605,9 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
                         case DeviceCommand.Pause:
                             _timer.Dispose();
                             // Carries the unexpired part of the wait into PausedState. For
-                            // example, 5000 ms paused 2000 ms in leaves 3000. A negative value is
-                            // possible if the end time has already passed.
-                            return new PausedState(StateMachine, (int)(_endTime - DateTime.Now).TotalMilliseconds);
+                            // example, 5000 ms paused 2000 ms in leaves 3000. If the end time has
+                            // already passed, zero is carried.
+                            return new PausedState(StateMachine, Math.Max(0, (int)(_endTime - DateTime.Now).TotalMilliseconds));
                     }
                 }
                 return null;
