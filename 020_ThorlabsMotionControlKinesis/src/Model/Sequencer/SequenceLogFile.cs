@@ -41,15 +41,17 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
             // Ignores a second start while a load is still running, so the worker is never started
             // twice.
             if (IsProcessing) return;
-            PostWorkEventDelegate postWorkAction = delegate {
+            PostWorkEventDelegate postWorkAction = delegate(object result) {
+                if (!(result is bool) || !(bool)result) return false;
                 EventLogManager.DefaultLogger.RecordDiagnostic(Logging.EventGroupId(9999), "Sequence File Loaded Succesfully");
                 return true; };
 
-            RunBackgroundFunction(delegate
+            RunBackgroundFunction(delegate(object sender, DoWorkEventArgs e)
             {
                 try
                 {
                     LoadFile();
+                    e.Result = true;
                 }
                 catch (Exception ex)
                 {
@@ -64,9 +66,10 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
 
             PostWorkEvent = postWorkAction;
 
+            BackgroundWorker.DoWork -= DoWorkEventHandler;
             DoWorkEventHandler = task;
-            // The handler is added on every run and never removed; a later run would also invoke
-            // earlier tasks.
+            // The previous run's handler is removed before the new one is added, so only the
+            // current task runs.
             BackgroundWorker.DoWork += DoWorkEventHandler;
             // start async
             if (param == null)
@@ -186,6 +189,9 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
                 // the file.
                 _eventLoggerEntries.Clear();
                 _eventLoggerEntries.Add(new EventLoggerEntry("File", "Failed to load sequence log", EventCatagory.Error, null, new Dictionary<string, object> {{ "Filename", Filepath }}, DateTime.Now));
+                Loading = false;
+                SequenceLoadEvent?.Invoke(this, new SequenceLoadEventArgs(Filepath, true, new List<EventLoggerEntry>(_eventLoggerEntries)));
+                throw;
             }
             finally
             {
