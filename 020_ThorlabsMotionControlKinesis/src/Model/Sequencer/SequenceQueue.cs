@@ -85,7 +85,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
                     {
                         return new RunItem(treeItem.Index);
                     }
-                    return new RunItem(treeItem);
+                    return treeItem != null ? new RunItem(treeItem) : null;
                 }
                 // When a loop finishes its frame is popped and null is returned; the caller then
                 // moves on with the parent loop.
