@@ -109,6 +109,8 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
                     break;
                 case RunningState.Waiting:
                 case RunningState.Working:
+                    if (_runningState == RunningState.Working)
+                        _waitStopWatch.Stop();
                     StartStopWatches(waitingTime);
                     if (currentState == RunningState.Paused || currentState == RunningState.Pausing)
                     {
@@ -483,8 +485,11 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
             // Device tracking runs before the lock is taken, because DeviceRunStates has its own
             // lock.
             _deviceRunDetails.Update(deviceReference, currentItem, pauseState);
-            UpdateRunningState();
-            RaiseUpdateRunState(false, true);
+            lock (_lockObject)
+            {
+                UpdateRunningState();
+                RaiseUpdateRunState(false, true);
+            }
         }
 
         public RunningState State => _runningState;
