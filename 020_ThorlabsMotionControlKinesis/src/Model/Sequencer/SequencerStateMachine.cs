@@ -1183,6 +1183,11 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
                     _devices.Add(key,synchstate);
                 }
                 
+                if (!deviceCollection.ContainsKey(key))
+                {
+                    continue;
+                }
+
                 // Store current "pre-sequence" state
                 if (key.Channel == 0)
                 {//brick or rack
@@ -1199,9 +1204,8 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
                 }
                 else
                 {//module, lm or single channel device
-                    // This index is not guarded against a missing key. The state machine creation
-                    // above is guarded, but here a run-enabled device missing from
-                    // deviceCollection throws.
+                    // A run-enabled device missing from deviceCollection is skipped above, so
+                    // this index always finds its key.
                     deviceCollection[key].Device.StorePreSequenceState();
                 }
             }
