@@ -70,6 +70,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer.XML
             this.ShowRepeatOptions = true;
             this.ShowLoggingOptions = false;
             this.ShowHelpOptions = true;
+            this.ContentPaneWidth = 450d;
         }
 
         /// <summary>
@@ -110,8 +111,8 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer.XML
         public bool ShowHelpOptions { get; set; }
 
         /// <summary>
-        /// The constructor does not set this, so a new instance starts at 0; the 450 DefaultValue
-        /// only keeps a stored 450 out of the file.
+        /// The constructor sets this to 450, matching the DefaultValue that keeps a stored 450
+        /// out of the file.
         /// </summary>
         [XmlAttribute()]
         [DefaultValue(450d)]
