@@ -613,6 +613,11 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                 }
 
                 var viewModel = ConvertToGroup(selectedViews);
+                if (viewModel == null)
+                {
+                    selectedViews.ForEach(RedisplayDeviceView);
+                    throw new InvalidOperationException("Channels of " + serialNo + " could not be grouped");
+                }
 
                 // The merged group takes the size of the first view and is never maximised.
                 viewModel.SetPosition(selectedViews.First().SmallView, false);
@@ -625,6 +630,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
             }
             catch(Exception ex)
             {
+                EventLogManager.DefaultLogger.RecordError(Logging.EventGroupId(12), "Error during GroupDevice", ex);
             }
         }
 
