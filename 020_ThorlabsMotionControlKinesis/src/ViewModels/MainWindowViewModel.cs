@@ -686,8 +686,8 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                             MessageBoxImage.Asterisk);
 
                         // This prompt offers only Yes or No, so there is no way back to cancel at
-                        // this point. Choosing Yes returns the save outcome straight away, which
-                        // means the sequence stop loop below is skipped on that path.
+                        // this point. Choosing Yes saves first and, when every save succeeds,
+                        // continues to the sequence stop loop below.
                         switch (resultq)
                         {
                             case MessageBoxResult.No:
@@ -696,15 +696,21 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                                 // All stops at the first save that returns false, so later
                                 // modified sequences are not saved and shutdown is refused. The
                                 // value is true when every modified sequence saves.
-                                return DeviceCollection.SequenceCollection.SequenceViewModels.Where(
+                                if (!DeviceCollection.SequenceCollection.SequenceViewModels.Where(
                                     viewModel =>
                                     viewModel.SequenceViewModel.IsModified).All(
-                                        viewModel => viewModel.SaveSequence());
+                                        viewModel => viewModel.SaveSequence()))
+                                {
+                                    return false;
+                                }
+
+                                break;
                         }
                     }
 
                     // Only sequences whose running view model reports Running are stopped. This is
-                    // reached after the user answers No to saving, or when nothing is modified.
+                    // reached after the user answers No to saving, after all saves succeed, or
+                    // when nothing is modified.
                     foreach (var item in DeviceCollection.SequenceCollection.SequenceViewModels)
                     {
                         if (item.RunningSequenceViewModel.Running)
