@@ -36,9 +36,9 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
         {
             _longDescription = longDescription;
             // Every parameter is built against the same FunctionParameters of the underlying
-            // action, so edits go straight into the model. The factory can return null, which
-            // would break the CanChange filter below.
-            var parameters = parameterDefinitions.Select(functionParameterDefinition => DeviceActionParameterViewModel.Factory(deviceSequence.FunctionParameters, functionParameterDefinition, this)).ToList();
+            // action, so edits go straight into the model. The factory can return null, so such
+            // entries are skipped before the CanChange filter below.
+            var parameters = parameterDefinitions.Select(functionParameterDefinition => DeviceActionParameterViewModel.Factory(deviceSequence.FunctionParameters, functionParameterDefinition, this)).Where(deviceActionParameterViewModel => deviceActionParameterViewModel != null).ToList();
             var changeableParameters = parameters.Where(deviceActionParameterViewModel => deviceActionParameterViewModel.Definition.CanChange).ToList();
             // All parameters are kept for validation, while only changeable ones are exposed for
             // editing.
