@@ -243,7 +243,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
                 // row 2 gives 2 + 2 = 4 > 3 and is rejected.
                 if (n1 >= 0 && n1 + nToRemove <= _deviceSequence.DeviceActions.Count)
                 {
-                    var remainingRepeatTags = _deviceSequence.DeviceActions.OfType<DeviceRepeatAction>().Where(item => SelectedItems.Contains(item)).Select(item => item.Parameters.NameTag).ToList();
+                    var remainingRepeatTags = Children.OfType<DeviceRepeatActionViewModel>().Where(item => !SelectedItems.Contains(item)).Select(item => item.NameTag).ToList();
                     // Any stops at the first name tag whose connection removal reports a cancel,
                     // and the whole removal is then abandoned.
                     if (SelectedItems.OfType<DeviceNameTagActionViewModel>().Any(vm => RemoveNameTagConnection(remainingRepeatTags, vm, cut)))
@@ -875,10 +875,6 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
                         // while the rest are still pasted.
                         if (QuickValidate(deviceAction, FunctionParameterDefinition.ValidationMethod.Strict))
                         {
-                            if (deviceAction is DeviceNameTagAction)
-                            {
-                                StoreUsedNames(null);
-                            }
                             // if a repeat step and no front id in clipboard (want to move future tags back to here)
                             var repeatStep = deviceAction as DeviceRepeatAction;
                             if (repeatStep != null)
