@@ -207,10 +207,10 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
                 }
                 else
                 {
-                    // These bounds differ from the repeat branch above, which compares against
-                    // MaxIndex and 1 instead.
-                    CanStepForward = RunIndex < MaxIndex - 1;
-                    CanStepBack = RunIndex > 0;
+                    // These bounds match the repeat branch above, which also compares against
+                    // MaxIndex and 1.
+                    CanStepForward = RunIndex < MaxIndex;
+                    CanStepBack = RunIndex > 1;
                 }
             }
             else
