@@ -57,9 +57,15 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
                 _dispatcher.BeginInvoke(new Action(() => { AddSequence(loggerStateEventArgs.SequenceID); }));
             }
             // A stopped run only disconnects when it has a tab; stops for unknown IDs are ignored.
-            if ((loggerStateEventArgs.SequenceState == false) && (IsLoggerViewModelOpen(loggerStateEventArgs.SequenceID)))
+            if (loggerStateEventArgs.SequenceState == false)
             {
-                _dispatcher.BeginInvoke(new Action(() => { DisconnectSequence(loggerStateEventArgs.SequenceID); }));
+                _dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (IsLoggerViewModelOpen(loggerStateEventArgs.SequenceID))
+                    {
+                        DisconnectSequence(loggerStateEventArgs.SequenceID);
+                    }
+                }));
             }
         }
 
