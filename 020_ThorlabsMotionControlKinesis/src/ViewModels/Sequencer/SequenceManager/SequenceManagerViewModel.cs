@@ -92,6 +92,10 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.SequenceManager
             {
                 temp.Add(new SequenceManagerSplitViewModel(_data));
             }
+            if ((functionMask & FunctionMask.MergeSequences) == FunctionMask.MergeSequences)
+            {
+                temp.Add(new SequenceManagerMergeViewModel(_data));
+            }
             Functions = new ObservableCollection<SequenceManagerFunctionViewModel>(temp);
             // The first built function is shown by default; an empty mask leaves none selected.
             if (temp.Count > 0) SelectedFunction = temp[0];
