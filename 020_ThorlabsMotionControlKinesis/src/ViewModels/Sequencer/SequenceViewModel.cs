@@ -84,9 +84,16 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
         public SequenceViewModel(Sequence sequence, ISequenceOwner sequenceOwner, ISequenceElementOwner sequenceElementOwner, ITopLevelSequeneceItem topLevel)
             : base(sequenceOwner, sequenceElementOwner, topLevel)
         {
+            _factories.Add(typeof(SequenceEvent), (sequenceEvent, owner, elementOwner) => new SequenceEventViewModel(sequenceEvent as SequenceEvent, owner, elementOwner, this.TopLevel));
+            _factories.Add(typeof(SequenceWaitEvent), (sequenceEvent, owner, elementOwner) => new SequenceWaitEventViewModel(sequenceEvent as SequenceWaitEvent, owner, elementOwner, this.TopLevel));
+            _factories.Add(typeof(SequenceRepeatEvent), (sequenceEvent, owner, elementOwner) => new SequenceRepeatEventViewModel(sequenceEvent as SequenceRepeatEvent, owner, elementOwner, this.TopLevel));
+            _factories.Add(typeof(SequenceNameTagEvent), (sequenceEvent, owner, elementOwner) => new SequenceNameTagEventViewModel(sequenceEvent as SequenceNameTagEvent, owner, elementOwner, this.TopLevel));
+            _factories.Add(typeof(SequencePauseEvent), (sequenceEvent, owner, elementOwner) => new SequencePauseEventViewModel(sequenceEvent as SequencePauseEvent, owner, elementOwner, this.TopLevel));
+
             _sequence = sequence;
             _sequence.Devices.DevicesUpdated += Devices_DevicesUpdated;
             CreateViewModels();
+            _level = LevelTypes.Sequence;
         }
 
         private void Devices_DevicesUpdated(object sender, EventArgs e)
@@ -401,11 +408,11 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
                 // events, which keeps the end marker out of any RemoveRange.
                 if (firstIndex >= 0 && firstIndex + count <= _sequence.SequenceEventCollection.Count)
                 {
-                    // This gathers the name tags of the selected repeat events. Only tags in this
+                    // This gathers the name tags of the repeat events outside the selection. Only tags in this
                     // list are redirected when their name tag step is removed.
                     var remainingRepeatTags =
                         _sequence.SequenceEventCollection.OfType<SequenceRepeatEvent>()
-                            .Where(item => SelectedItems.Contains(item))
+                            .Where(item => !SelectedItems.OfType<SequenceEventBaseViewModel>().Any(vm => vm.SequenceEvent == item))
                             .Select(item => item.NameTag)
                             .ToList();
 
@@ -828,7 +835,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
                 StoreUsedNames(null);
             }
 
-            // Only repeats whose tag is both this name tag and one of the selected repeat tags are
+            // Only repeats whose tag is both this name tag and one of the remaining repeat tags are
             // affected.
             var repList = Children.OfType<SequenceRepeatEventViewModel>().
                 Where(item => item.NameTag == nameTagEvent.NameTag &&
@@ -942,12 +949,6 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
                     int index = IndexOf(FirstSelectedItem);
                     foreach (SequenceEventBase se in items)
                     {
-                        if (se is SequenceNameTagEvent)
-                        {
-                            // Stop reversing names
-                            StoreUsedNames(null);
-                        }
-
                         SequenceRepeatEvent repeatEvent = se as SequenceRepeatEvent;
                         // A pasted repeat whose target tag is neither visible from the insert
                         // point nor part of the pasted block is sent to "End".
