@@ -75,7 +75,7 @@ namespace Thorlabs.MotionControl.KCube.StepperMotorUI.ViewModels
                 VelocityViewModel = new MMScaledDecimalUpDownViewModel(_owner,
                     jogger.VelocityUnit[0],0.000m,
                     physicalSettings.MaxVelUnit,
-                    UnitsManager.DeviceUnits.DisplayUnits(UnitsManager.ChannelIndex),
+                    UnitsManager.DeviceUnits.DisplayUnits(1),
                     "");
                 VelocityViewModel.SetFactor(UnitsManager.Factor);
                 ActiveSettings = jogger.IsActiveSettings(settingsLoadType);
