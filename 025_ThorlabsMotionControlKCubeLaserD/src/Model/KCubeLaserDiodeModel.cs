@@ -659,6 +659,8 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.Model
 
             this._busy = true;
 
+            try
+            {
             // Forward from 10.00 with step 0.01 sends 10.01, 10.02, 10.03 on successive ticks;
             // reverse subtracts the same step.
             this._nextJogPosition += (this._repeatDirection == LaserDiodeJogBySettings.LaserDiodeJogDirection.Forward) ? this._repeatJogStep : -this._repeatJogStep;
@@ -690,8 +692,15 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.Model
 
                 this._repeatJogStep = this._repeatSteps[this._repeatJogIndex];
             }
-
-            this._busy = false;
+            }
+            catch (DeviceException ex)
+            {
+                this.ReportDeviceExceptions(ex);
+            }
+            finally
+            {
+                this._busy = false;
+            }
         }
 
         /// <summary>
