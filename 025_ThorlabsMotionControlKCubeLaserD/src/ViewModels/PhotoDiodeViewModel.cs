@@ -54,6 +54,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
         public override void PutSettings(ILaserDiodeDeviceSettings deviceSettings)
         {
             // Applying settings always ends adjustment mode and detaches from status updates.
+            EnableTIAGainAdjust = false;
             StopAdjust();
         }
 
@@ -61,7 +62,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
         {
             if (EnableTIAGainAdjust)
             {
-                StopAdjust();
+                EnableTIAGainAdjust = false;
             }
         }
 
