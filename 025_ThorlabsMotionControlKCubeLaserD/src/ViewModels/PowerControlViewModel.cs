@@ -521,7 +521,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
                 if (ConstP) 
                 {
                     // The unit text here is fixed per mode and does not come from _units.
-                    return this._currentSetPoint.ToString("0.# µW");
+                    return this._currentSetPoint.ToString("0.# mW");
                 }
                 else
                 {
