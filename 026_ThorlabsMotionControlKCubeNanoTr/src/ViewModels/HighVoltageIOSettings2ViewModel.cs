@@ -123,8 +123,8 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
                 HighVoltageIOSettingsSettings ioSettings = (settings as KCubeNanoTrakDeviceSettings).IOSettings;
                 if (ioSettings != null)
                 {
-                    ioSettings.LowVoltageOutputRange = LowVoltageRanges.VOLTS100;
-                    ioSettings.LowVoltageOutputRouting = LowVoltageOutputRoutings.VOLTS75;
+                    ioSettings.LowVoltageOutputRange = LowVoltageRange;
+                    ioSettings.LowVoltageOutputRouting = LowOutputRouting;
                     ioSettings.HighVoltageOutputRange1 = CH1HighVoltageRange;
                     ioSettings.HighVoltageOutputRange2 = CH2HighVoltageRange;
                     ioSettings.SignalInputRoute = SignalInputRouting;
