@@ -106,6 +106,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
                 _range = value;
                 RaisePropertyChanged(() => Range);
                 RaisePropertyChanged(() => RangeIndex);
+                RaisePropertyChanged(() => RangeLimit);
             }
         }
 
