@@ -142,7 +142,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
         private void ClearScanData()
         {
             _largestByte = 0;
-            _scanData.Clear();
+            lock (_scanData) _scanData.Clear();
             _scanLineCount = 0;
             ClearImage();
 
@@ -201,12 +201,13 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
         {
             if (_scanner.IsXYScanLineAvailable(lineNo))
             {
-                _scanData[lineNo] = _scanner.GetXYScanLine(lineNo);
+                var line = _scanner.GetXYScanLine(lineNo);
+                lock (_scanData) _scanData[lineNo] = line;
                 // Max() throws when a line arrives with an empty ScanData array.
-                _largestByte = Math.Max(_largestByte, _scanData[lineNo].ScanData.Max());
+                _largestByte = Math.Max(_largestByte, line.ScanData.Max());
                 // The bitmap belongs to the UI thread, so drawing is queued there; this method
                 // also runs on the timer thread.
-                _wrappedDispatcher.BeginInvoke(() => UpdateRow(lineNo, _scanData[lineNo].ScanData));
+                _wrappedDispatcher.BeginInvoke(() => UpdateRow(lineNo, line.ScanData));
                 // Line 0 comes last, so the labels are refreshed once the whole scan is in, using
                 // the final peak.
                 if (lineNo == 0) UpdateMinMaxScale();
@@ -289,7 +290,9 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
             // drawn as 50.
             Double scale = (255.0 / _largestByte);
 
-            foreach (var scanData in _scanData)
+            List<KeyValuePair<int, XYScanLine>> lines;
+            lock (_scanData) lines = _scanData.ToList();
+            foreach (var scanData in lines)
             {
                 // Each line gets its own array, so queued draws do not read data that is changed
                 // later.
