@@ -238,8 +238,8 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
                 RaisePropertyChanged(() => ReverseButtonPressed);
 
                 // Press-and-hold jogging applies only in continuous mode; a cancelled jog-settings
-                // prompt blocks both start and stop.
-                if ((_jogParamsViewModel.JogMode == InertialMotorJogMode.Continuous) && CheckJogParamUpdates() && (state != value))
+                // prompt blocks the start only, so a release always stops.
+                if ((_jogParamsViewModel.JogMode == InertialMotorJogMode.Continuous) && (value == false || CheckJogParamUpdates()) && (state != value))
                 {
                     // _isMouseDown is shared with the forward button, so only one continuous jog
                     // can run at a time, and only the press that started it can stop it.
@@ -266,7 +266,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
                 RaisePropertyChanged(() => ForwardButtonPressed);
 
                 // Same press/release handling as the reverse button; see ReverseButtonPressed.
-                if ((_jogParamsViewModel.JogMode == InertialMotorJogMode.Continuous) && CheckJogParamUpdates() && (state != value))
+                if ((_jogParamsViewModel.JogMode == InertialMotorJogMode.Continuous) && (value == false || CheckJogParamUpdates()) && (state != value))
                 {
                     if (value == true && IsBusy == false && _isMouseDown == false)
                     {
