@@ -167,8 +167,8 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
         public bool JogModeModified => !(_jogMode == _currentJogMode);
 
         /// <summary>
-        /// Changing the step size does not raise CanApply, unlike JogMode, so the Apply button
-        /// state refreshes only through other notifications.
+        /// Changing the step size raises CanApply, like JogMode, so the Apply button
+        /// state refreshes on each edit.
         /// </summary>
         public int StepSize
         {
@@ -179,6 +179,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
                 RaisePropertyChanged(() => StepSize);
                 RaisePropertyChanged(() => StepSizeModified);
                 RaisePropertyChanged(() => Modified);
+                RaisePropertyChanged(() => CanApply);
             }
         }
 
@@ -191,6 +192,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
                 RaisePropertyChanged(() => StepRate);
                 RaisePropertyChanged(() => StepRateModified);
                 RaisePropertyChanged(() => Modified);
+                RaisePropertyChanged(() => CanApply);
             }
         }
 
@@ -203,6 +205,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
                 RaisePropertyChanged(() => StepAcceleration);
                 RaisePropertyChanged(() => StepAccelerationModified);
                 RaisePropertyChanged(() => Modified);
+                RaisePropertyChanged(() => CanApply);
             }
         }
 
