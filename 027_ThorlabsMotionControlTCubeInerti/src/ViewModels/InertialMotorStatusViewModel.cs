@@ -27,8 +27,8 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
         }
 
         /// <summary>
-        /// Built this way the view model has no connection state, and SetDisplay reads that state,
-        /// so UpdateStatus then relies on it being set elsewhere.
+        /// Built this way the view model has no connection state, so SetDisplay always shows the
+        /// position.
         /// </summary>
         public InertialMotorStatusViewModel(InertialMotorStatus status)
         {
@@ -54,7 +54,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
 
         private void SetDisplay()
         {
-            if (!_connectionState.Connected)
+            if (_connectionState != null && !_connectionState.Connected)
             {
                 DisplayString = _connectionState.ConnectionText;
             }
