@@ -261,9 +261,9 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels
         public bool CanShowForce => _forceEnabled;
 
         /// <summary>
-        /// This formats the max travel value, not a force derived from the calibration.
+        /// The maximum force, reached at max travel, equals the calibration value.
         /// </summary>
-        public string MaxForce => _maxTravel.ToString("0 N");
+        public string MaxForce => _forceCalib.ToString("0 N");
 
         #endregion
     }
