@@ -25,12 +25,13 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             this.Direction = MotorDirection.Forward;
         }
         /// <summary>
-        /// Direction is the only value copied here; the base values, Reset and ParameterStore start
-        /// from defaults.
+        /// The base values, Direction and Reset are copied here; ParameterStore starts from its
+        /// default.
         /// </summary>
-        public JogExtFunctionParameters(JogExtFunctionParameters functionActor)
+        public JogExtFunctionParameters(JogExtFunctionParameters functionActor) : base(functionActor)
         {
             this.Direction = functionActor.Direction;
+            this.Reset = functionActor.Reset;
         }
 
         public JogExtFunctionParameters()
@@ -77,9 +78,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         {
             base.PopulateFromCollection(parameters);
             this.Direction = ReadAndCheckEnum(parameters, "Direction", MotorDirection.Forward);
-            // The flag is read from "RestoreParameters" but written under "RestoreParams", so it
-            // does not survive a round trip.
-            this.Reset = ReadParameter(parameters, "RestoreParameters", false);
+            // The flag is read from "RestoreParams", the key it is written under.
+            this.Reset = ReadParameter(parameters, "RestoreParams", false);
             return true;
         }
 
