@@ -31,6 +31,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         {
             StepSize = functionActor.StepSize;
             Direction = functionActor.Direction;
+            Reset = functionActor.Reset;
         }
 
 
@@ -98,9 +99,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
 
             Direction = ReadAndCheckEnum(parameters, "Direction", MotorDirection.Forward);
 
-            // Reads the key "RestoreParameters", but CreateCollection writes "RestoreParams", so a
-            // saved Reset value comes back as false.
-            Reset = ReadParameter(parameters, "RestoreParameters", false);
+            // Reads the key "RestoreParams", the same key that CreateCollection writes.
+            Reset = ReadParameter(parameters, "RestoreParams", false);
 
             return true;
         }
