@@ -23,13 +23,14 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         }
 
         /// <summary>
-        /// Copies the position only; Reset and ParameterStore are left at their defaults in the
+        /// Copies the position and Reset; ParameterStore is left at its default in the
         /// copy.
         /// </summary>
         public MoveToExtFunctionParameters(MoveToExtFunctionParameters functionActor) : base(functionActor)
         {
             decimal position = functionActor.Position;
             this.Position = position;
+            this.Reset = functionActor.Reset;
         }
 
         public MoveToExtFunctionParameters()
@@ -90,9 +91,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             decimal num1 = (decimal)num;
             decimal num2 = base.ReadParameter<decimal>(parameters, "MoveTo", num1);
             this.Position = num2;
-            // Reads "RestoreParameters" while CreateCollection writes "RestoreParams", so a saved
-            // restore flag reads back as false.
-            this.Reset = base.ReadParameter<bool>(parameters, "RestoreParameters", false);
+            // Reads the same "RestoreParams" key that CreateCollection writes.
+            this.Reset = base.ReadParameter<bool>(parameters, "RestoreParams", false);
             return true;
         }
 
