@@ -25,7 +25,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         }
 
         /// <summary>
-        /// Unlike velocity, the limits here are taken without FromMM conversion.
+        /// As with velocity, the upper limit here is taken with FromMM conversion.
         /// </summary>
         public override void UpdateSettings(MotorDeviceSettings motorSettings)
         {
@@ -35,7 +35,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             base.UpdateSettings(motorSettings);
             MinValue = (decimal)mimRate;
             // Upper bound is the device's maximum acceleration as stored in its physical settings.
-            MaxValue = motorSettings.Physical.MaxAccnUnit;
+            MaxValue = FromMM(motorSettings.Physical.MaxAccnUnit);
             this.Step = Utility.GetBestStep(MinValue, MaxValue);
             factor = (decimal)maxMultiplier;
             // Reports no unit text and a factor of 1, so the displayed acceleration is not
