@@ -53,18 +53,18 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool Verify(FunctionParameters functionParameters, IGenericDeviceCLI device, MotorDeviceSettings settings)
         {
-            // Step size must be at least 1 while velocity and acceleration may be zero.
-            int accnMinGuard = 0, stepMinGuard = 1;
+            // Step size must be greater than zero while velocity and acceleration may be zero.
+            int accnMinGuard = 0, stepMinGuard = 0;
             SetJogParsFunctionParameters setStepSizeFunctionParameters = functionParameters as SetJogParsFunctionParameters;
             GenericAdvancedMotorCLI advMotor = device as GenericAdvancedMotorCLI;
 
             if ((setStepSizeFunctionParameters != null) && (advMotor != null) && (settings != null))
             {
-                // Every bound is inclusive; e.g. with MaxVelUnit 2.4, a velocity of 2.4 passes and
+                // Every bound except the step size minimum is inclusive; e.g. with MaxVelUnit 2.4, a velocity of 2.4 passes and
                 // 2.5 fails.
                 return ((setStepSizeFunctionParameters.Acceleration >= accnMinGuard) && (setStepSizeFunctionParameters.Acceleration <= settings.Physical.MaxAccnUnit)
                     && (setStepSizeFunctionParameters.MaxVelocity >= accnMinGuard) && (setStepSizeFunctionParameters.MaxVelocity <= settings.Physical.MaxVelUnit)
-                    && (setStepSizeFunctionParameters.StepSize >= stepMinGuard) && (setStepSizeFunctionParameters.StepSize <= advMotor.MotorPositionLimits.MaxValue)
+                    && (setStepSizeFunctionParameters.StepSize > stepMinGuard) && (setStepSizeFunctionParameters.StepSize <= advMotor.MotorPositionLimits.MaxValue)
                     && ((setStepSizeFunctionParameters.StopMode == JogParametersBase.StopModes.Immediate) ||
                     (setStepSizeFunctionParameters.StopMode == JogParametersBase.StopModes.Profiled)));
             }
