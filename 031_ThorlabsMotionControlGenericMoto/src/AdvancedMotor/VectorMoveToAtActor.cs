@@ -119,7 +119,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                         if (rack.IsBayValid(bay))
                         {
                             GenericAdvancedMotorCLI device1 = rack[bay] as GenericAdvancedMotorCLI;
-                            parameterStore.Add(bay, device1.GetVelocityParams_DeviceUnit());
+                            if (device1 != null)
+                                parameterStore.Add(bay, device1.GetVelocityParams_DeviceUnit());
                         }
                     }
                     parameters.ParameterStore = parameterStore;
