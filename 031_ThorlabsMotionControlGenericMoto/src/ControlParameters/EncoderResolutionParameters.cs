@@ -19,9 +19,14 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
             _encoderResolutionWholeNumber = (Int32)preciseEncoderResolution;
             double fraction = (double)((double)preciseEncoderResolution - (double)_encoderResolutionWholeNumber);
             // The fraction is scaled by 65536 and rounded by adding 0.5. For example, 0.75 gives
-            // 49152. A fraction that rounds up to 65536 is masked to 0 without carrying into the
+            // 49152. A fraction that rounds up to 65536 is masked to 0 and carried into the
             // whole part.
-            _encoderResolutionFraction = (ushort) ((uint)(Math.Pow(2, 16) * fraction + 0.5) & UInt16.MaxValue);
+            double scaledFraction = Math.Pow(2, 16) * fraction + 0.5;
+            if (scaledFraction >= Math.Pow(2, 16))
+            {
+                _encoderResolutionWholeNumber++;
+            }
+            _encoderResolutionFraction = (ushort) ((uint)scaledFraction & UInt16.MaxValue);
         }
 
         public EncoderResolutionParameters()
