@@ -18,13 +18,13 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
         #region Constructors
 
         /// <summary>
-        /// The jog parameters are deep copied, but the preset array is shared with the source, so a
-        /// preset change through either object shows in both.
+        /// The jog parameters and the preset array are both copied, so a preset change through
+        /// either object does not show in the other.
         /// </summary>
         public LCDMoveParameters(LCDMoveParameters LCDMoveParameters)
         {
             _jogParams = new JogParameters(LCDMoveParameters._jogParams);
-            _presetPositions = LCDMoveParameters._presetPositions;
+            _presetPositions = (decimal[])LCDMoveParameters._presetPositions.Clone();
         }
 
         /// <summary>
