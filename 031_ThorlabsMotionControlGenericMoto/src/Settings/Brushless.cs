@@ -145,7 +145,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
                 comparee._integralGain == _integralGain &&
                 comparee._integralLimit == _integralLimit &&
                 comparee._positionErrorLimit == _positionErrorLimit &&
-                comparee._proportionalGain == _proportionalGain)
+                comparee._proportionalGain == _proportionalGain &&
+                comparee._velocityFeedForward == _velocityFeedForward)
                 return true;
 
             return false;
