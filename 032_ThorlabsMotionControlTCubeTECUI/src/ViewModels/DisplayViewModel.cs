@@ -313,8 +313,8 @@ namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
          // The reset option is only visible while disconnected.
          ResetVisibility = !ConnectionState.Connected;
 
-         // Shows "Unplugged" whenever the USB state is anything other than Disconnected.
-         ConnectionText = _tecModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Disconnected
+         // Shows "Unplugged" whenever the USB state is Disconnected.
+         ConnectionText = _tecModel.USBConnected == ThorlabsConnectionManager.ConnectionStates.Disconnected
                               ? "Unplugged"
                               : ConnectionState.ConnectedText;
          StatusText = "IsReady";
