@@ -37,8 +37,8 @@ namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
         }
 
         /// <summary>
-        /// This constructor leaves the model and connection state null, and SetDisplay reads the
-        /// connection state.
+        /// This constructor leaves the model and connection state null, so SetDisplay always shows
+        /// the readings.
         /// </summary>
         public TECStatusViewModel(TECStatus status)
         {
@@ -76,7 +76,7 @@ namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
         {
             // When disconnected, only the main string changes; the set string and tooltip keep
             // their last values.
-            if (!_connectionState.Connected)
+            if (_connectionState != null && !_connectionState.Connected)
             {
                 DisplayString = _connectionState.ConnectionText;
                 return;
