@@ -41,8 +41,8 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
         }
 
         /// <summary>
-        /// This constructor sets neither the connection state nor the device, so UpdateDisplay and
-        /// the LaserEnabled setter need the other constructor.
+        /// This constructor sets neither the connection state nor the device, so UpdateDisplay
+        /// always shows the readings and the LaserEnabled setter needs the other constructor.
         /// </summary>
         public LaserSourceStatusViewModel(LaserSourceStatus status)
         {
@@ -77,7 +77,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
 
         public void UpdateDisplay()
         {
-            if (!_connectionState.Connected)
+            if (_connectionState != null && !_connectionState.Connected)
             {
                 DisplayPower = _connectionState.ConnectionText;
                 DisplayCurrent = "";
@@ -203,6 +203,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
                 RaisePropertyChanged(() => IsMilliWatts);
                 RaisePropertyChanged(() => IsMilliDB);
                 RaisePropertyChanged(() => IsMilliAmps);
+                UpdateDisplay();
             }
         }
 
@@ -217,6 +218,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
                 RaisePropertyChanged(() => IsMilliWatts);
                 RaisePropertyChanged(() => IsMilliDB);
                 RaisePropertyChanged(() => IsMilliAmps);
+                UpdateDisplay();
             }
         }
 
@@ -231,6 +233,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
                 RaisePropertyChanged(() => IsMilliWatts);
                 RaisePropertyChanged(() => IsMilliDB);
                 RaisePropertyChanged(() => IsMilliAmps);
+                UpdateDisplay();
             }
         }
     }
