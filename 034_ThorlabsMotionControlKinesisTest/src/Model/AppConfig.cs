@@ -16,8 +16,7 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.Model
     public class AppConfig
     {
         /// <summary>
-        /// Matches the true DefaultValue attributes; LogExtDiagnostics is also declared true there
-        /// but stays false here.
+        /// Matches the true DefaultValue attributes.
         /// </summary>
         public AppConfig()
         {
@@ -130,7 +129,7 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.Model
         [XmlAttribute, DefaultValue(false)]
         public bool LogDiagnostics { get; set; }
 
-        [XmlAttribute, DefaultValue(true)]
+        [XmlAttribute, DefaultValue(false)]
         public bool LogExtDiagnostics { get; set; }
 
         [XmlAttribute, DefaultValue(false)]
