@@ -25,9 +25,9 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.Model.FreeFormMessages
 
         public override void SetLongValue(long longValue)
         {
-            // The modulus is 2^35, so values from 2^31 up to that bound make Convert.ToInt32 throw
-            // OverflowException.
-            Data = Convert.ToInt32(longValue % ((Int32.MaxValue + 1L) * 16));
+            // The modulus is 2^31, so values outside the Int32 range wrap before Convert.ToInt32
+            // is applied.
+            Data = Convert.ToInt32(longValue % (Int32.MaxValue + 1L));
         }
 
         public override string ToString()
