@@ -81,9 +81,13 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.DeviceFunctions
             // explicitly.
             RaisePropertyChanged(() => Groups);
 
-            // Selects the first element, or null if there are none; null source means every group
+            // Selects the first element when there is one; null source means every group
             // updates its selection.
-            SetSelected(null, _allDeviceElements.Keys.FirstOrDefault());
+            var firstElementName = _allDeviceElements.Keys.FirstOrDefault();
+            if (firstElementName != null)
+            {
+                SetSelected(null, firstElementName);
+            }
 
             return Initialized;
         }
