@@ -251,7 +251,7 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.DeviceFunctions
                     // All display items are flattened and repacked into the setter's argument
                     // array, so the display must match the setter's parameter layout.
                     object[] setterObjs = ElementCollectionItemViewModel.GetFlattenedObjects(DisplayCollection).ToArray();
-                    object[] objArray = Element.GetDetails().ObjectListToObject(setterObjs);
+                    object[] objArray = setter.GetDetails().ObjectListToObject(setterObjs);
                     method.Invoke(Device, objArray);
                 }
                 else
