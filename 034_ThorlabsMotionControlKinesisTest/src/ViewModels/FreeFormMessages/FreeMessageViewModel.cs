@@ -69,9 +69,9 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.FreeFormMessages
             var oldName = Message?.Message.MessageName;
             Message = FreeMessageItemBaseViewModel.CreateViewModel(messageType);
             MessageName = oldName;
-            // The old message's handler is not detached, and the new message's display text is not
-            // pushed until a parameter changes.
+            // The old message's handler is not detached.
             Message.ParameterChanged += ParameterChanged;
+            OutputDisplayString = Message.OutputDisplayString();
         }
         private void ParameterChanged(FreeMessageItemBaseViewModel message, string displayString)
         {
