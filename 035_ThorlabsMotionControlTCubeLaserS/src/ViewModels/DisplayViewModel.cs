@@ -390,9 +390,9 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels
         protected override void UpdateStatusDisplay()
         {
             ResetVisibility = !ConnectionState.Connected;
-            // Shows "Unplugged" when USBConnected reports Connected; any other state shows the
-            // connection state's own text.
-            ConnectionText = (_laserSourceModel.USBConnected == ThorlabsConnectionManager.ConnectionStates.Connected) ? "Unplugged" : ConnectionState.ConnectedText;
+            // Shows "Unplugged" when USBConnected reports any state other than Connected; otherwise
+            // shows the connection state's own text.
+            ConnectionText = (_laserSourceModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Connected) ? "Unplugged" : ConnectionState.ConnectedText;
             StatusText = "IsReady";
             _powerControlViewModel.Connected = ConnectionState.Connected;
         }
@@ -618,10 +618,13 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels
                 {
                     if (value == true)
                     {
-                        // The jog step runs only if CheckJogParamUpdates does not cancel, but
-                        // continuous jogging starts on the next line either way.
-                        JogBack();
-                        _laserSourceModel.StartJogging(LaserSourceJogBySettings.LaserSourceJogDirection.Backward);
+                        // The jog step and continuous jogging run only if CheckJogParamUpdates does
+                        // not cancel.
+                        if (CheckJogParamUpdates())
+                        {
+                            _laserSourceModel.JogBack();
+                            _laserSourceModel.StartJogging(LaserSourceJogBySettings.LaserSourceJogDirection.Backward);
+                        }
                     }
                     else
                     {
@@ -653,8 +656,11 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels
                 {
                     if (value == true)
                     {
-                        JogForward();
-                        _laserSourceModel.StartJogging(LaserSourceJogBySettings.LaserSourceJogDirection.Forward);
+                        if (CheckJogParamUpdates())
+                        {
+                            _laserSourceModel.JogForward();
+                            _laserSourceModel.StartJogging(LaserSourceJogBySettings.LaserSourceJogDirection.Forward);
+                        }
                     }
                     else
                     {
