@@ -242,7 +242,7 @@ namespace Thorlabs.MotionControl.Joystick.Model
 
         private void PollDevices()
         {
-            while (_polling)
+            while (_polling && _pollingThread == Thread.CurrentThread)
             {
                 // The device is fetched again on every pass, so a change of selection takes effect
                 // without restarting the thread.
@@ -252,7 +252,7 @@ namespace Thorlabs.MotionControl.Joystick.Model
                     device.ReadDeviceStates();
                 }
             }
-            _pollingThread = null;
+            Interlocked.CompareExchange(ref _pollingThread, null, Thread.CurrentThread);
         }
 
         internal bool RefreshDeviceList()
