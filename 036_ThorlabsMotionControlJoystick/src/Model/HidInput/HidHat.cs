@@ -53,6 +53,8 @@ namespace Thorlabs.MotionControl.Joystick.Model.HidInput
         {
             // Clearing to null makes the next report count as a change, even if it repeats the
             // last value.
+            if (UseAsButtonArray && _value.HasValue && _value.Value != 0)
+                _buttons[(short)_value.Value].State = false;
             _value = null;
         }
 
