@@ -211,6 +211,7 @@ namespace Thorlabs.MotionControl.Joystick.ViewModels
             this.MapButtonsAndValues();
 
             AvailableMaps = HidConnectionManager.Instance().GetAvailableMaps(_deviceManager.SelectedDeviceName);
+            this._selectedMap = null;
 
             // Map choice falls through three options: the map stored for this device, then the
             // first available map, then BlankName. SetSelectedMap returns false when the name is
@@ -245,11 +246,11 @@ namespace Thorlabs.MotionControl.Joystick.ViewModels
             if (this._deviceManager.DeviceList == null)
                 return;
 
-            // Keys are short product names, so two devices whose short names match make
-            // ToDictionary throw.
+            // Keys are short product names, so when two devices' short names match, only the
+            // first of them is listed.
             this.DeviceCollection =
-                this._deviceManager.DeviceList.Values.ToDictionary(device => HidDeviceManager.MakeShortName(device.Product),
-                    device => new HidDeviceViewModel(device));
+                this._deviceManager.DeviceList.Values.GroupBy(device => HidDeviceManager.MakeShortName(device.Product))
+                    .ToDictionary(group => group.Key, group => new HidDeviceViewModel(group.First()));
             // The BlankName entry stands for "no device" and is mapped to null. Because of it,
             // Count is at least 1 and the check below always passes.
             DeviceCollection.Add(HidDeviceManager.BlankName, null);
