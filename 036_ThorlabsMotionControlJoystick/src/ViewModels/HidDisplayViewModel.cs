@@ -274,8 +274,7 @@ namespace Thorlabs.MotionControl.Joystick.ViewModels
             // Provisional value from the raw map. It is replaced below by whether any row actually
             // survived filtering.
             HasItems = cfgMap != null && cfgMap.Count>0;
-            // With no map, the previous lists are left as they were, so the final HasItems
-            // reflects the last successful load.
+            // With no map, the previous lists are cleared, so the final HasItems is false.
             if (cfgMap != null)
             {
                 //Load Analog Items
@@ -284,6 +283,12 @@ namespace Thorlabs.MotionControl.Joystick.ViewModels
                 UpdateButtonItems(cfgMap, selectedName);
                 //Load Hats
                 UpdateHatItems(cfgMap, selectedName);
+            }
+            else
+            {
+                AnalogItems = new List<HidDisplayItemViewModel>();
+                ButtonItems = new List<HidDisplayItemViewModel>();
+                HatItems = new List<HidDisplayItemViewModel>();
             }
             // A map can be non-empty yet produce no rows when none of its names or actions
             // resolve, so HasItems is recomputed from the built lists.
