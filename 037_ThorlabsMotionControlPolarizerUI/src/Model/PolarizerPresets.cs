@@ -94,11 +94,11 @@ namespace Thorlabs.MotionControl.PolarizerUI.Model
             {
                 if (XmlUtilities.ReadAttribute(xmlElement, "PresetCount", out int count))
                 {
-                    this.PresetCount = count;
+                    SetPresetCount(count);
                 }
                 else
                 {
-                    this.PresetCount = 3;
+                    SetPresetCount(3);
                 }
                 foreach (var preset in _presets)
                 {
