@@ -38,6 +38,7 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
         bool _isReady;
         bool _isError;
         private object _lockObject = new object();
+        private System.Threading.Timer _updatePositionsTimer;
 
         ICommand _getSettingsCommand;
         ICommand _getIdentifyCommand;
@@ -269,6 +270,10 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
         /// <param name="param">The parameter to pass to the background task</param>
         private void RunBackgroundFunction(DoWorkEventHandler task, PostWorkEventDelegate postWorkAction = null, object param = null)
         {
+            if (BackgroundWorker.IsBusy)
+            {
+                return;
+            }
             IsProcessing = true;
             PostWorkEvent = postWorkAction;
 
@@ -440,10 +445,15 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
 
         private void UpdatePositions()
         {
-            decimal pa = _polarizerModel.Polarizer.Position(PolarizerPaddles.Paddle1);
-            decimal pb = _polarizerModel.Polarizer.Position(PolarizerPaddles.Paddle2);
+            var model = _polarizerModel;
+            if (model == null)
+            {
+                return;
+            }
+            decimal pa = model.Polarizer.Position(PolarizerPaddles.Paddle1);
+            decimal pb = model.Polarizer.Position(PolarizerPaddles.Paddle2);
             // Paddle 3 is read even on a two-paddle device, so the model must accept that paddle.
-            decimal pc = _polarizerModel.Polarizer.Position(PolarizerPaddles.Paddle3);
+            decimal pc = model.Polarizer.Position(PolarizerPaddles.Paddle3);
              _presetManager.UpdateLastPositions(pa, pb, pc);
         }
 
@@ -466,7 +476,7 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
                     // Positions are read half a second after motion stops, once and never again,
                     // since the period is infinite; the timer callback runs on a thread-pool
                     // thread, not the UI thread.
-                    new System.Threading.Timer(OnUpdatePositionsTimerElapsed, null, 500, Timeout.Infinite);
+                    _updatePositionsTimer = new System.Threading.Timer(OnUpdatePositionsTimerElapsed, null, 500, Timeout.Infinite);
                 }
             }
         }
@@ -493,7 +503,7 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
             }
             if (busyBefore)
             {
-                new System.Threading.Timer(OnUpdatePositionsTimerElapsed, null, 500, Timeout.Infinite);
+                _updatePositionsTimer = new System.Threading.Timer(OnUpdatePositionsTimerElapsed, null, 500, Timeout.Infinite);
             }
         }
 
