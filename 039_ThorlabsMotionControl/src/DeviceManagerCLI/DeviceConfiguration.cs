@@ -86,8 +86,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
 
         /// <summary>
         /// Nothing in this class ever assigns this field, so it stays UseConfiguredSettings.
-        /// WorkingSettingsLoadOption reads it, while ApplicationSettingsLoadOption reads and writes
-        /// the internal static instead.
+        /// WorkingSettingsLoadOption and ApplicationSettingsLoadOption both use the internal static
+        /// instead.
         /// </summary>
         static DeviceSettingsUseOptionType _applicationForceSettingsLoadOption = DeviceSettingsUseOptionType.UseConfiguredSettings;
 
@@ -282,14 +282,14 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         {
             get
             {
-                switch (_applicationForceSettingsLoadOption)
+                switch (ApplicationSettingsLoadOption)
                 {
                     case DeviceSettingsUseOptionType.UseDeviceSettings:
                         return DeviceSettingsSectionBase.SettingsUseOptionType.UseDeviceSettings;
                     case DeviceSettingsUseOptionType.UseFileSettings:
                         return DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings;
                 }
-                // If the code gets here then  _applicationForceSettingsLoadOption == UseConfiguredSettings
+                // If the code gets here then  ApplicationSettingsLoadOption == UseConfiguredSettings
                 return LoadSettingsOption;
             }
         }
@@ -419,8 +419,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
 
         /// <summary>
         /// For any value other than the two handled cases, this falls back to the working option.
-        /// That option always resolves to one of those two cases, so the recursion ends after one
-        /// step.
+        /// If that option is the same unhandled value, the configured settings are used directly,
+        /// so the recursion ends after one step.
         /// </summary>
         public bool UpdateCurrentConfiguration(DeviceSettingsSectionBase.SettingsUseOptionType startupSettingsMode)
         {
@@ -432,7 +432,10 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
                     return UpdateCurrentConfiguration(DeviceSettingsUseOptionType.UseFileSettings, MergeMode.MergeLoadedSettings);
             }
 
-            return UpdateCurrentConfiguration(WorkingSettingsLoadOption);
+            DeviceSettingsSectionBase.SettingsUseOptionType workingOption = WorkingSettingsLoadOption;
+            if (workingOption == startupSettingsMode)
+                return UpdateCurrentConfiguration(DeviceSettingsUseOptionType.UseConfiguredSettings, MergeMode.MergeLoadedSettings);
+            return UpdateCurrentConfiguration(workingOption);
         }
 
         /// <summary>
