@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 
 // Note: the <summary> blocks shown below are parsed for inclusion in the help documentaion
@@ -81,12 +82,15 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         }
 
         /// <summary>
-        /// List.Equals compares the two list references, not their contents, so two instances are
-        /// equal only if they share one list. A null operand throws NullReferenceException.
+        /// Channel lists are compared by contents, in order. A null operand is equal only to null.
         /// </summary>
         public static bool operator ==(DeviceChannels obj1, DeviceChannels obj2)
         {
-            return (obj1._serialNo == obj2._serialNo && obj1._channels.Equals(obj2._channels));
+            if (object.ReferenceEquals(obj1, obj2))
+                return true;
+            if (((object)obj1 == null) || ((object)obj2 == null))
+                return false;
+            return (obj1._serialNo == obj2._serialNo && obj1._channels.SequenceEqual(obj2._channels));
         }
 
         public static bool operator !=(DeviceChannels obj1, DeviceChannels obj2)
