@@ -148,7 +148,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
 
         /// <summary>
         /// An actor already stored under the same key is overwritten. The key is appended to the
-        /// group's list on every call, and any other group that listed it earlier keeps it.
+        /// group's list unless already listed there, and any other group that listed it earlier keeps it.
         /// </summary>
         public void SetFunctionActor(FunctionGroups group, string function, string functionName, FunctionActor functionActor)
         {
@@ -156,7 +156,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             _functionNames[function] = functionName;
             if (!_groups.ContainsKey(group))
                 _groups.Add(group, new List<String>());
-            _groups[group].Add(function);
+            if (!_groups[group].Contains(function))
+                _groups[group].Add(function);
         }
 
         public void SetFunctionActor(FunctionGroups group, string function, FunctionActor functionActor)
@@ -166,7 +167,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             _functionNames[function] = function;
             if (!_groups.ContainsKey(group))
                 _groups.Add(group, new List<String>());
-            _groups[group].Add(function);
+            if (!_groups[group].Contains(function))
+                _groups[group].Add(function);
         }
 
         public void SetFunctionActor(string function, FunctionActor functionActor)
