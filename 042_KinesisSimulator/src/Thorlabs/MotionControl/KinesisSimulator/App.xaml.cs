@@ -201,9 +201,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator
             }
             catch (Exception exception)
             {
-                // Any startup failure is reported and swallowed; no main window may exist
-                // afterwards.
+                // Any startup failure is reported and the application is shut down.
                 MessageBox.Show("Caught exception: " + exception.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                Shutdown();
             }
 
         }
