@@ -351,11 +351,11 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
             public bool LogDiagnostics { get; set; }
 
             /// <summary>
-            /// DefaultValue is true here, yet the constructor leaves this false, so a false value
-            /// is never written and a true one reloads as false.
+            /// DefaultValue is false here, matching the constructor, so a false value is not
+            /// written and reloads as false.
             /// </summary>
             [System.Xml.Serialization.XmlAttribute]
-            [DefaultValue(true)]
+            [DefaultValue(false)]
             public bool LogExtDiagnostics { get; set; }
 
             [System.Xml.Serialization.XmlAttribute]
