@@ -116,9 +116,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopBrushless
             if (simulator == null) return;
 
             simulator.PopulateHeader(simulator.Bay, (uint)DeviceID, "BCC101", (ushort)StateFlags.InUse, new DeviceVersion((byte)this.HardwareVersion, 0, 1), "BCC101 Brushless Servo Drive Card", (ushort)this.HardwareVersion, 0, 0, 1);
-            // Only channel 0 of the construction definition is updated, whichever bay the
-            // simulator occupies.
-            ConstructionDefinition.Channels[0].ActuatorName = actuator;
+            // The channel of the construction definition matching the simulator's bay is updated.
+            ConstructionDefinition.Channels[simulator.Bay - 0x21].ActuatorName = actuator;
             simulator.InitializeSimulation(DeviceID, actuator, MotorSimulator.MotorVersion.Brushless);
 
           
