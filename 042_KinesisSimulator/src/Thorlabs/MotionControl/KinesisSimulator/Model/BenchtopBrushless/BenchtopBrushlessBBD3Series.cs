@@ -201,9 +201,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopBrushless
             }
           
 
-            // Success expects exactly four registered simulators, so the total depends on the bay
-            // count and on whether the ethernet card was added.
-            return SimulatorCount == 4;
+            // Success expects the motherboard, one simulator per bay and, when used, the ethernet card.
+            int expectedCount = 1 + _noOfBays + (CommsMode == SimulationServer.CommsModeType.Ethernet ? 1 : 0);
+            return SimulatorCount == expectedCount;
         }
 
 
@@ -211,11 +211,11 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopBrushless
         {
             if (simulator == null) return;
 
-            simulator.PopulateHeader(simulator.Bay, (uint)DeviceID, _modelCode, (ushort)StateFlags.InUse, new DeviceVersion((byte)this.HardwareVersion, 0, 1), CardName, (ushort)this.HardwareVersion, 0, 0, 1);
-            // Only channel 0 of the construction definition is updated, whichever bay the
-            // simulator occupies.
-            ConstructionDefinition.Channels[0].ActuatorName = actuator;
-            simulator.InitializeSimulation(DeviceID, actuator, MotorSimulator.MotorVersion.Brushless);
+            long subDeviceID = DeviceID + (BRUSHLESS_SERVO_VIRTUAL_CONTROL_CARD_PREFIX - DeviceType) * 1000000 + (simulator.Bay - 0x20);
+            simulator.PopulateHeader(simulator.Bay, (uint)subDeviceID, _channelCode, (ushort)StateFlags.InUse, new DeviceVersion((byte)this.HardwareVersion, 0, 1), CardName, (ushort)this.HardwareVersion, 0, 0, 1);
+            // The channel of the construction definition matching the simulator's bay is updated.
+            ConstructionDefinition.Channels[simulator.Bay - 0x21].ActuatorName = actuator;
+            simulator.InitializeSimulation(subDeviceID, actuator, MotorSimulator.MotorVersion.Brushless);
         }
 
 
