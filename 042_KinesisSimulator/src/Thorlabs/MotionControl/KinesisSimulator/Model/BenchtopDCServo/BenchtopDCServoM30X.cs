@@ -98,9 +98,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopDCServo
 
 
             
-            // Expects three simulators, but only the core and one motor are added here, so this
-            // returns true only if the base class registered another simulator.
-            return (SimulatorCount == 3);
+            // Expects two simulators: the core and the single X motor added here.
+            return (SimulatorCount == 2);
         }
 
         #endregion
