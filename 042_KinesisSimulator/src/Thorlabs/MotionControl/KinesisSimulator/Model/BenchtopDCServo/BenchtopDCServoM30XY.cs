@@ -105,8 +105,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopDCServo
             if (simulators.InitializeSimulation(DeviceID, ConstructionDefinition.Channels[1].ActuatorName, MotorSimulator.MotorVersion.DCMotor))
                 AddSimulation(34, simulators);
             
-            // Success means the core plus both axis motors registered, four simulators in total.
-            return (SimulatorCount == 4);
+            // Success means the core plus both axis motors registered, three simulators in total.
+            return (SimulatorCount == 3);
         }
 
         #endregion
