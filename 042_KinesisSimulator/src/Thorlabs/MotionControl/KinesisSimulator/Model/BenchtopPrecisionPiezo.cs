@@ -133,9 +133,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
                     AddSimulation(bay, motor);
             }
 
-            // Success requires the controller plus two cards: 1 + 2 = 4 is not reached with only
-            // two cards, so this check fails unless another simulation is added elsewhere.
-            return SimulatorCount == 4;
+            // Success requires the controller plus two cards: 1 + 2 = 3 simulations.
+            return SimulatorCount == 3;
         }
 
         #endregion
