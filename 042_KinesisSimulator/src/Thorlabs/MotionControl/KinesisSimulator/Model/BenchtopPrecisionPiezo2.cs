@@ -66,9 +66,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
                 if (piezodrive.InitializeSimulation(DeviceID))
                     AddSimulation(channel, piezodrive);
             }
-            // One core simulator plus two channels should give 4; any fewer means an
+            // One core simulator plus two channels should give 3; any fewer means an
             // InitializeSimulation call failed and startup is reported as failed.
-            return SimulatorCount == 4;
+            return SimulatorCount == 3;
         }
     }
 }
