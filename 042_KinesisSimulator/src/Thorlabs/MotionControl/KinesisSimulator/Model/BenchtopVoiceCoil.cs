@@ -136,7 +136,12 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
             if (simulator == null)
                 return;
 
-            var stageID = GetStageID(actuator);
+            var settingsName = actuator;
+            var deviceOnFile = Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors.DeviceSettings.Instance.DeviceCollection.Devices.FirstOrDefault(item => item.ID == DeviceTypeID);
+            var settingsOnFile = deviceOnFile?.DeviceSettings.FirstOrDefault(item => item.Name == settingsName);
+            if (settingsOnFile?.Settings != null)
+                settingsName = settingsOnFile.Settings;
+            var stageID = GetStageID(settingsName);
 
             simulator.PopulateHeader(
                 0x50,
