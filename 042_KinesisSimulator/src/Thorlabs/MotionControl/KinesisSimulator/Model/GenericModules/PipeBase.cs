@@ -45,12 +45,13 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
 
         /// <summary>
         /// Inverse of BytesToString. Returns null for null, empty or unframed text. Note that
-        /// "DATA()" splits to one empty item, which byte.Parse rejects with an exception.
+        /// "DATA()" gives an empty array.
         /// </summary>
         public static byte[] StringToBytes(string str)
         {
             if (string.IsNullOrEmpty(str)) return null;
             if (!str.StartsWith("DATA(") || !str.EndsWith(")")) return null;
+            if (str.Length == 6) return new byte[0];
             return str.Substring(5, str.Length - 6).Split(',').AsEnumerable().Select(s => byte.Parse(s, NumberStyles.HexNumber)).ToArray();
         }
 
