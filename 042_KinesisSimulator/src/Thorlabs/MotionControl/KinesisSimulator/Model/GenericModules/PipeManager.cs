@@ -64,7 +64,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
 
         public void CloseClient()
         {
-            if (IsClientRunning) { _pipeClient.ClosePipe(); }
+            _pipeClient.ClosePipe();
         }
 
         public bool SendToClient(string str)
