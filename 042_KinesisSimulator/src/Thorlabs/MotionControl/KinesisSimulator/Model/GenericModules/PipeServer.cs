@@ -16,6 +16,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
         private Thread _thread;
         private bool _isRunning;
         private NamedPipeServerStream _pipeServer;
+        private readonly Decoder _decoder = Encoding.Unicode.GetDecoder();
 
         public delegate void PipeMessageReceivedDelegate(object sender, string bytes);
         public event PipeMessageReceivedDelegate PipeMessageReceived;
@@ -51,8 +52,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
 
                 // The cancel event is set before Join so a thread blocked in WaitAny wakes up;
                 // otherwise Join would hang until a client connected or sent data.
-                _cancelAction.Set();
                 _isRunning = false;
+                _cancelAction.Set();
                 _thread.Join();
                 _thread = null;
             }
@@ -75,6 +76,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                     // Clears a cancel that may be left over from a previous connection, so the new
                     // wait is not aborted immediately.
                     _cancelAction.Reset();
+                    if (!_isRunning) { break; }
+                    _decoder.Reset();
 
                     // Asynchronous mode is required for the Begin/End calls below, which let the
                     // cancel event interrupt a blocking wait.
@@ -179,7 +182,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
             if (_pipeServer.IsConnected == false) { return false; }
 
             // Only 255 bytes are read per call, which leaves room for the terminator written at
-            // buffer[bytesRead]. As UTF-16, that is up to 127 characters per read. A longer
+            // buffer[bytesRead]. As UTF-16, that is about 127 characters per read. A longer
             // message arrives split across several PipeMessageReceived calls.
             byte[] buffer = new byte[256];
             _completeAction.Reset();
@@ -195,7 +198,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                     {
                         // Send back to UI
                         buffer[bytesRead] = 0;
-                        var str = Encoding.Unicode.GetString(buffer, 0, bytesRead);
+                        char[] chars = new char[_decoder.GetCharCount(buffer, 0, bytesRead)];
+                        int charCount = _decoder.GetChars(buffer, 0, bytesRead, chars, 0);
+                        var str = new string(chars, 0, charCount);
                         BroadcastMessageUpdate(str);
                         // Raised without a null check, so the event must have a subscriber before
                         // data arrives, or the catch below logs an error.
