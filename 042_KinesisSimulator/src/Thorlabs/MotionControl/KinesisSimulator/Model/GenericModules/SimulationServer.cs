@@ -25,6 +25,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
         private bool _disposed;
         private Thread _thread;
         private RunningStates _isRunning;
+        private readonly object _stateLock = new object();
         protected readonly CommsModeType _commsMode;
 
         public enum CommsModeType
@@ -172,7 +173,10 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
             // check. Join then blocks until that loop exits.
             if (_thread == null) return;
 
-            _isRunning = RunningStates.Stopped;
+            lock (_stateLock)
+            {
+                _isRunning = RunningStates.Stopped;
+            }
             _receivedQueue.CancelPending();
             _thread.Join();
             _thread = null;
@@ -182,7 +186,11 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
         {
             // Messages that arrived before the thread began running are discarded.
             _receivedQueue.Clear();
-            _isRunning = RunningStates.Running;
+            lock (_stateLock)
+            {
+                if (_isRunning == RunningStates.Initializing)
+                    _isRunning = RunningStates.Running;
+            }
 
             while (_isRunning != RunningStates.Stopped)
             {
