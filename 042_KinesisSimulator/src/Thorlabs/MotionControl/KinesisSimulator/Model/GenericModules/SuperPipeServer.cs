@@ -102,8 +102,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
             {
                 if (_thread == null) return;
 
-                _cancelAction.Set();
                 _isRunning = false;
+                _cancelAction.Set();
                 _thread.Join();
                 _thread = null;
             }
@@ -172,6 +172,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                     // Clears any leftover cancel signal, for example from a callback after the
                     // previous pipe was disposed, so it cannot abort the new wait.
                     _cancelAction.Reset();
+                    if (!_isRunning) break;
                                          
                     _pipeServer = new NamedPipeServerStream(
                         _pipeName,                                  // The unique pipe name.
