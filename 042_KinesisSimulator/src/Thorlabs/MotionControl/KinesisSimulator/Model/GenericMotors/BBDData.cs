@@ -55,8 +55,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
 						if (_instance == null)
 						{
 							// Attempt to load system-wide data from the current application path
-							_instance = new BBDData();
-							_instance.LoadStages(Path.Combine(ApplicationPath, "BBD_Stages.xml"));
+							BBDData instance = new BBDData();
+							instance.LoadStages(Path.Combine(ApplicationPath, "BBD_Stages.xml"));
+							_instance = instance;
 						}
 					}
 				}
