@@ -90,9 +90,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
             switch (unitType)
             {
                 case UnitTypes.Length:
-                    // Adding 0.5 before the truncating int cast rounds halves upward for positive
-                    // values, e.g. 2.5 becomes 3, but negative values move toward zero, e.g. -2.7
-                    // becomes -2.
+                    // Adding 0.5 before flooring rounds to the nearest count with halves going
+                    // upward, e.g. 2.5 becomes 3 and -2.7 becomes -3.
                     intermediate = (value/_lengthFactor) + (decimal)0.5;
                     break;
                 case UnitTypes.Velocity:
@@ -106,7 +105,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
             // Clamping to the int range before the cast avoids an OverflowException from
             // converting an out-of-range decimal; values beyond the range saturate at int.MinValue
             // or int.MaxValue.
-            return (int)System.Math.Min(System.Math.Max(intermediate, int.MinValue), int.MaxValue);
+            return (int)System.Math.Floor(System.Math.Min(System.Math.Max(intermediate, int.MinValue), int.MaxValue));
         }
     }
 
