@@ -70,6 +70,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
             do
             {
                 randomPosition = (decimal) _random.NextDouble();
+                // A range that [0,1) misses is drawn across instead, or the loop never ends.
+                if (minPos >= 1 || maxPos < 0)
+                    randomPosition = minPos + (maxPos - minPos) * randomPosition;
             } while (randomPosition < minPos | randomPosition > maxPos);
             return randomPosition;
         }
