@@ -53,7 +53,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericNanoTrak
         protected OutputSimulator _outputSimulatorSum;
         private float _trackingThreshold = 0.0000001F;
         private NT_Mode _currentMode = NT_Mode.NT_Tracking;
-        private NT_TIARangeMode _tiaRangeMode = NT_TIARangeMode.NT_AutoRangeAtParameter;
+        private NT_TIARangeMode _tiaRangeMode = NT_TIARangeMode.NT_AutoRangeAtSelected;
         private NT_TIARange _tiaRange = NT_TIARange.NT_TIARange13_3mA;
 
         public NanoTrakSimulator(long deviceID, int deviceType, byte deviceAddress, GenericNanoTrakDevice GenericQuad)
@@ -106,15 +106,15 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericNanoTrak
         }
 
         /// <summary>
-        /// Assumes InitializeSimulation has already run; before that the simulator fields are null.
+        /// The simulator fields stay null until InitializeSimulation has run.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
             if (!Disposed)
             {
-                _outputSimulatorX.Dispose();
-                _outputSimulatorY.Dispose();
-                _outputSimulatorSum.Dispose();
+                if (_outputSimulatorX != null) _outputSimulatorX.Dispose();
+                if (_outputSimulatorY != null) _outputSimulatorY.Dispose();
+                if (_outputSimulatorSum != null) _outputSimulatorSum.Dispose();
                 base.Dispose(disposing);
             }
         }
