@@ -281,8 +281,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
 
             var direction = (TravelDirection)Utilities.DeserializeMsg<byte>(data, 1);
 
-            // Forwards targets position 1 and any other direction targets 2.
-            this._targetPosition = direction == TravelDirection.Forwards ? 1 : 2;
+            // Forwards targets position 2 and any other direction targets 1.
+            this._targetPosition = direction == TravelDirection.Forwards ? 2 : 1;
 
             // Jogging to the current position starts no timer, but still refreshes the status.
             if (this._targetPosition != this._status.Position)
