@@ -16,7 +16,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
             // Sub-stores created here must cover every sub-parameter that a set message may store.
             ParameterStore2.CreateSubStore(new List<DeviceConstants.SubParameters>
             { DeviceConstants.SubParameters.Parameter1, DeviceConstants.SubParameters.Parameter3, DeviceConstants.SubParameters.Parameter5, DeviceConstants.SubParameters.Parameter7, DeviceConstants.SubParameters.Parameter9, DeviceConstants.SubParameters.ParameterB,
-                DeviceConstants.SubParameters.ParameterD, DeviceConstants.SubParameters.ParameterE
+                DeviceConstants.SubParameters.ParameterD, DeviceConstants.SubParameters.ParameterE, DeviceConstants.SubParameters.Parameter1D
             });
         }
 
