@@ -109,7 +109,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
             GenericDevice.UpdateData(DeviceConstants.Getters.PZMOT_GET_STAGEAXISPARAMS, bay, (short)255);
             // Default motion parameters: home at step 0, one-step jogs on every paddle and
             // velocity at 100 percent, which CalcRealVelocity turns into 2740 steps per second.
-            GenericDevice.UpdateData(DeviceConstants.Getters.MGMSG_MOT_GET_POTPARAMS, bay,
+            GenericDevice.UpdateData(DeviceConstants.Getters.MOT_GET_POLPARAMS, bay,
                 new PolarizerParameters()
                 {
                     HomePosition = 0,
@@ -117,7 +117,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
                     JogStepSize2 = 1,
                     JogStepSize3 = 1,
                     Velocity = 100,
-                });
+                }, true);
 
             var dev = new TLI_DEVPARAMS();
             dev.Data = new int[10];
@@ -209,7 +209,23 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
         public bool MoveStop(DeviceConstants.Commands cmd, byte[] data)
         {
             EventLogManager.DefaultLogger.RecordDiagnostic(DeviceIDStr, "Move Stop Simulation received", Cmd(cmd));
-            return InvokeFunction(() => { MoveStop(data); });
+            try
+            {
+                if (_moveSimulators == null)
+                    throw new SimulatorException("Simulator not initialized");
+
+                MoveStop(data);
+                return true;
+            }
+            catch (SimulatorException ex)
+            {
+                EventLogManager.DefaultLogger.RecordError(DeviceIDStr, "Simulator Error", ex.Message);
+            }
+            catch (Exception ex)
+            {
+                EventLogManager.DefaultLogger.RecordError(DeviceIDStr, "Unknown Simulator Error", ex);
+            }
+            return false;
         }
 
         /// <summary>
@@ -437,7 +453,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
                 // Get position
                 int position = Utilities.DeserializeMsg<int>(data, 2);
 
-                decimal degrees = position;
+                decimal degrees = StepsToDegrees(position);
 
                 _moveSimulators[channel].UpdateCurrentPosition(degrees);
 
@@ -559,7 +575,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
 
         protected PolarizerParameters? GetParameters()
         {
-            return Device.RetrieveData<PolarizerParameters>(DeviceConstants.Getters.MGMSG_MOT_GET_TRIGIOCONFIG, DeviceAddress);
+            return Device.RetrieveData<PolarizerParameters>(DeviceConstants.Getters.MOT_GET_POLPARAMS, DeviceAddress);
         }
 
         /// <summary>
