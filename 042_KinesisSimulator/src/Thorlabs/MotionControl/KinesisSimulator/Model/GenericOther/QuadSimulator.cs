@@ -412,7 +412,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
                 GenericQuad.UpdateData<FixedQuadReading>(DeviceConstants.SubParameters.Parameter3, fqs._readings, initialUpdate);
                 GenericQuad.UpdateData<UInt32>(DeviceConstants.SubParameters.Parameter9, fqs._status, initialUpdate);
                 // Written without the initial-update flag, unlike the three writes above.
-                GenericQuad.UpdateData<QD_Position>(DeviceConstants.SubParameters.ParameterD, fqs._readings._demandedPos);
+                GenericQuad.UpdateData<QD_Position>(DeviceConstants.SubParameters.ParameterD, new QD_Position() { _x = Status.DemandedPosX, _y = Status.DemandedPosY });
             }
             return GetUpdateStatusGetter();
         }
