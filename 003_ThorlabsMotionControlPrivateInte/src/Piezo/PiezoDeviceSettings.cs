@@ -121,6 +121,10 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
                 for (XmlNode child = element.FirstChild; child != null; child = child.NextSibling)
                 {
                     XmlElement childElement = child as XmlElement;
+                    if (childElement == null)
+                    {
+                        continue;
+                    }
                     PIDConstSettings.PPC_PIDConsts pid = new PIDConstSettings.PPC_PIDConsts();
                     _itemSettings.ReadSettingsFromParentElement(childElement, ref pid, _itemSettings.Defaults);
                     // An index past the last slot fails the whole read. With 4 slots, an index of
@@ -404,6 +408,10 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
                 for (XmlNode child = element.FirstChild; child != null; child = child.NextSibling)
                 {
                     XmlElement childElement = child as XmlElement;
+                    if (childElement == null)
+                    {
+                        continue;
+                    }
                     PIDCriteria crit = new PIDCriteria();
                     // A fresh PIDCriteria serves as the defaults, so any value missing from the
                     // file reads as 0.
