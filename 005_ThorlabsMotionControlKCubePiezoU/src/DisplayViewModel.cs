@@ -296,10 +296,16 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
 
         void ControlModeUpdate(object sender, ControlModeEventArgs controlModeEventArgs)
         {
-            // The mode change runs on a thread-pool task, not on the event's thread.
-            System.Threading.Tasks.Task.Run( () => {
+            // The mode change is posted to the GUI thread; with no Application it runs on the
+            // event's thread.
+            if (System.Windows.Application.Current == null)
+            {
+                UpdateControlMode(controlModeEventArgs.ControlMode);
+                return;
+            }
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => {
                UpdateControlMode(controlModeEventArgs.ControlMode);
-            });
+            }));
         }
 
         protected override void UpdateControlMode(PiezoControlModeTypes mode)

@@ -448,15 +448,21 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels
         }
 
         /// <summary>
-        /// One handler serves all channels of a benchtop unit. The update runs on a worker task so
-        /// the device event thread is not blocked.
+        /// One handler serves all channels of a benchtop unit. The update is posted to the GUI
+        /// thread so the device event thread is not blocked; with no Application it runs on the
+        /// calling thread.
         /// </summary>
         private void ControlModeUpdate(object sender, ControlModeEventArgs controlModeEventArgs)
         {
-            System.Threading.Tasks.Task.Run(() =>
+            if (Application.Current == null)
             {
                 UpdateControlMode(controlModeEventArgs.ControlMode);
-            });
+                return;
+            }
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                UpdateControlMode(controlModeEventArgs.ControlMode);
+            }));
         }
 
 
