@@ -365,8 +365,8 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
         protected override void UpdateStatusDisplay()
         {
             ResetVisibility = !ConnectionState.Connected;
-            // "Unplugged" is shown for every USB state other than Disconnected.
-            ConnectionText = _solenoidModel.USBConnected == ThorlabsConnectionManager.ConnectionStates.Disconnected ? ConnectionState.ConnectedText : "Unplugged";
+            // "Unplugged" is shown when the USB state is Disconnected.
+            ConnectionText = _solenoidModel.USBConnected == ThorlabsConnectionManager.ConnectionStates.Disconnected ? "Unplugged" : ConnectionState.ConnectedText;
             StatusText = "";
         }
         #region Button handlers

@@ -297,9 +297,9 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
             // The reset control is shown only while disconnected.
             ResetVisibility = !ConnectionState.Connected;
 
-            // The text is "Unplugged" for any USB state other than NotConnected, otherwise the
+            // The text is "Unplugged" when the USB state is Disconnected, otherwise the
             // connection state text.
-            ConnectionText = (_laserSourceModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Disconnected) ? "Unplugged" : ConnectionState.ConnectedText;
+            ConnectionText = (_laserSourceModel.USBConnected == ThorlabsConnectionManager.ConnectionStates.Disconnected) ? "Unplugged" : ConnectionState.ConnectedText;
             StatusText = "IsReady";
 
             ConnectionState.SetState(ConnectionState.CurrentState);
@@ -461,8 +461,12 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
                 {
                     if (value)
                     {
-                        JogBack();
-                        _laserSourceModel.StartJogging(LaserSourceJogBySettings.LaserSourceJogDirection.JogMinus);
+                        // Jogging starts only when the user did not cancel the prompt.
+                        if (CheckJogParamUpdates())
+                        {
+                            _laserSourceModel.JogBack();
+                            _laserSourceModel.StartJogging(LaserSourceJogBySettings.LaserSourceJogDirection.JogMinus);
+                        }
                     }
                     else
                     {
@@ -487,8 +491,11 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
                 {
                     if (value)
                     {
-                        JogForward();
-                        _laserSourceModel.StartJogging(LaserSourceJogBySettings.LaserSourceJogDirection.JogPlus);
+                        if (CheckJogParamUpdates())
+                        {
+                            _laserSourceModel.JogForward();
+                            _laserSourceModel.StartJogging(LaserSourceJogBySettings.LaserSourceJogDirection.JogPlus);
+                        }
                     }
                     else
                     {

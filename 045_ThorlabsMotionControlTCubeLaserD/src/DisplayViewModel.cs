@@ -430,7 +430,7 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeUI.ViewModels
             ResetVisibility = !ConnectionState.Connected;
 
             // The device may be still connected but the USB cable may be unplugged.
-            ConnectionText = _laserDiodeModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Disconnected ? "Unplugged" : ConnectionState.ConnectedText;
+            ConnectionText = _laserDiodeModel.USBConnected == ThorlabsConnectionManager.ConnectionStates.Disconnected ? "Unplugged" : ConnectionState.ConnectedText;
 
             StatusText = "IsReady";
 

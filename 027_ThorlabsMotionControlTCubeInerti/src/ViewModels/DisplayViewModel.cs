@@ -426,9 +426,9 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
         protected override void UpdateStatusDisplay()
         {
             ResetVisibility = !ConnectionState.Connected;
-            // Any USB state other than Null is shown as "Unplugged" in place of the connection
+            // A Disconnected USB state is shown as "Unplugged" in place of the connection
             // text.
-            ConnectionText = _inertialMotorModel.USBConnected != ThorlabsConnectionManager.ConnectionStates.Disconnected ? "Unplugged" : ConnectionState.ConnectedText;
+            ConnectionText = _inertialMotorModel.USBConnected == ThorlabsConnectionManager.ConnectionStates.Disconnected ? "Unplugged" : ConnectionState.ConnectedText;
 
             StatusText = "IsReady";
         }
