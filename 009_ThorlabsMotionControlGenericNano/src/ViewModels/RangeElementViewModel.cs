@@ -170,6 +170,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
                 _range = value;
                 RaisePropertyChanged(() => Range);
                 RaisePropertyChanged(() => RangeIndex);
+                RaisePropertyChanged(() => RangeLimit);
             }
         }
 
