@@ -130,7 +130,12 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
             {
                 // The setter ignores null and any list that does not hold exactly one item, so the
                 // content cannot be replaced with a multi-channel list this way.
-                if (value != null && value.Count==1) _content = value;
+                if (value != null && value.Count==1)
+                {
+                    _content.ForEach(item => item.DeviceUserControl.DeviceViewModel.SettingsUpdated -= DeviceHolderViewModel_SettingsUpdated);
+                    _content = value;
+                    _content.ForEach(item => item.DeviceUserControl.DeviceViewModel.SettingsUpdated += DeviceHolderViewModel_SettingsUpdated);
+                }
             }
         }
 
