@@ -119,6 +119,10 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
 
         private bool FeedbackControlModeSource_ControlModeChanged(PiezoControlModeTypes controlMode)
         {
+            if (VoltageStep == null)
+            {
+                return false;
+            }
             var voltageStepChanged = ConvertPositionValue(VoltageStep, controlMode, false, "{0} Step");
             ConvertPositionValue(PresetVoltage1, controlMode, true, "Preset {0} 1");
             ConvertPositionValue(PresetVoltage2, controlMode, true, "Preset {0} 2");
