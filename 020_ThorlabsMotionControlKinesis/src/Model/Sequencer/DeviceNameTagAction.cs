@@ -51,9 +51,9 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
         public DeviceNameTagAction(DeviceNameTagAction deviceAction)
             : base(deviceAction)
         {
-            // Clones the parameters so the copy and source do not share a parameter object;
-            // base(deviceAction) has already cloned its own parameter object separately.
-            _nameTagParameters = deviceAction._nameTagParameters.Clone() as NameTagFunctionParameters;
+            // Uses the parameter object cloned by base(deviceAction) so the copy and source do not
+            // share a parameter object while this field and FunctionParameters refer to the same one.
+            _nameTagParameters = FunctionParameters as NameTagFunctionParameters;
         }
         #endregion
         #region Properties
