@@ -104,7 +104,7 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeUI.ViewModels
         {
             // While disconnected the power field carries the connection text and the other fields
             // are blanked.
-            if (!_connectionState.Connected)
+            if (_connectionState != null && !_connectionState.Connected)
             {
                 DisplayPower = _connectionState.ConnectionText;
                 DisplayVoltage = "";
@@ -340,13 +340,14 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeUI.ViewModels
             set
             {
                 // Setting false does nothing; the radio pair is switched by setting the other
-                // property true. UpdateDisplay is not called here.
+                // property true.
                 if (value)
                 {
                     PowerUnits =
                         LaserDiodeCLI.LaserDiodeStatus.PowerUnits.POWERUNITS_DBM;
                     RaisePropertyChanged(() => IsDb);
                     RaisePropertyChanged(() => IsWatts);
+                    UpdateDisplay();
                 }
             }
         }
@@ -362,6 +363,7 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeUI.ViewModels
                         LaserDiodeCLI.LaserDiodeStatus.PowerUnits.POWERUNITS_WATTS;
                     RaisePropertyChanged(() => IsDb);
                     RaisePropertyChanged(() => IsWatts);
+                    UpdateDisplay();
                 }
             }
         }

@@ -43,7 +43,8 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
 
         /// <summary>
         /// This constructor leaves the connection state and device model unset, so UpdateDisplay
-        /// and the ConstP, ConstI and LaserEnabled setters need the other constructor.
+        /// always shows the readings and the ConstP, ConstI and LaserEnabled setters need the
+        /// other constructor.
         /// </summary>
         public LaserDiodeStatusViewModel(LaserDiodeStatus status)
         {
@@ -103,7 +104,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
         {
             // While disconnected the power field shows the connection text and the other readouts
             // are blanked.
-            if (!_connectionState.Connected)
+            if (_connectionState != null && !_connectionState.Connected)
             {
                 DisplayPower = _connectionState.ConnectionText;
                 DisplayVoltage = "";

@@ -42,8 +42,9 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels
         }
 
         /// <summary>
-        /// This constructor leaves the connection state and laser source null, so UpdateDisplay and
-        /// the setters that use them cannot be called on such an instance.
+        /// This constructor leaves the connection state and laser source null, so UpdateDisplay
+        /// always shows the readings and the setters that use the laser source cannot be called on
+        /// such an instance.
         /// </summary>
         public LaserSourceStatusViewModel(LaserSourceStatus status)
         {
@@ -90,7 +91,7 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels
 
             // While disconnected the power field shows the connection text and the current field
             // is blanked.
-            if (!_connectionState.Connected)
+            if (_connectionState != null && !_connectionState.Connected)
             {
                 DisplayPower = _connectionState.ConnectionText;
                 DisplayCurrent = "";
