@@ -155,10 +155,6 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
                     // before a successful GetSettings would dereference null fields here.
                     ioSettings.OutputCalibration = _outputCalibration.Value;
                     ioSettings.VoltageCalibration = _voltageCalibration.Value;
-                    // The low-voltage output range and routing are not editable on this page;
-                    // every save forces them to 0 to 5 V and Off, whatever the device held before.
-                    ioSettings.LowVoltageOutputRange = KIOSettings.LowVoltageRanges.ZeroTo5V;
-                    ioSettings.LowVoltageOutputRouting = KIOSettings.LowVoltageOutputRoutings.Off;
                     ioSettings.PowerInputUnit = _powerInputUnits;
                     ioSettings.IO1Unit = _IO1Unit;
                     ioSettings.IO1UserUnit = IO1UserUnits;
