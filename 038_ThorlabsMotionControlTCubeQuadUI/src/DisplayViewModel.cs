@@ -346,7 +346,7 @@ namespace Thorlabs.MotionControl.TCube.QuadUI.ViewModels
             _positionGraphic.XYScale = new Point(quadSettings.PositionDemanding.MaxXDemand - quadSettings.PositionDemanding.MinXDemand,
                                   -(quadSettings.PositionDemanding.MaxYDemand - quadSettings.PositionDemanding.MinYDemand));
             _positionGraphic.XYIntercept = new Point(quadSettings.PositionDemanding.MinXDemand,
-                                             -quadSettings.PositionDemanding.MinYDemand);
+                                             quadSettings.PositionDemanding.MaxYDemand);
             _positionGraphic.OverlaySumMask = quadSettings.GUI.OverlaySumMask;
             _positionGraphic.NormalizeXYToSum = quadSettings.GUI.NormalizeXYToSum;
             _positionGraphic.DisplayLabels = quadSettings.GUI.DisplayLabels;
