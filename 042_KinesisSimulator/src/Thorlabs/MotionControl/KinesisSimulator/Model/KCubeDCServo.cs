@@ -132,9 +132,13 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
             if (simulator == null)
                 return;
 
-            // Unlike initial setup, the actuator name is used directly, with no parent-setting
-            // redirection.
-            ushort stageID = GetStageID(actuator);
+            // As in initial setup, a child setting takes the stage ID of its parent name.
+            string settingsName = actuator;
+            var xmlDevice = DeviceSettings.Instance.DeviceCollection.Devices.FirstOrDefault(item => (long) item.ID == DeviceTypeID);
+            var xmlSettings = xmlDevice?.DeviceSettings.FirstOrDefault(item => item.Name == settingsName);
+            if (xmlSettings?.Settings != null)
+                settingsName = xmlSettings.Settings;
+            ushort stageID = GetStageID(settingsName);
 
             simulator.PopulateHeader(
                 0x50, 

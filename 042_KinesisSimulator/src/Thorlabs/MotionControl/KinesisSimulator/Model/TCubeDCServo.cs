@@ -130,15 +130,21 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
         }
 
         /// <summary>
-        /// Unlike initialisation, this resolves the stage ID from the actuator name directly,
-        /// without following any settings redirection.
+        /// As in initialisation, the stage ID follows one level of settings redirection.
         /// </summary>
         public override void UpdateActuator(MotorSimulator simulator, string actuator)
         {
             if (simulator == null)
                 return;
 
-            var stageId = GetStageID(actuator);
+            var settingsName = actuator;
+            var dtypeDefinition = DeviceSettings.Instance.DeviceCollection.Devices.FirstOrDefault(item => item.ID == DeviceTypeID);
+            var dsettingsDefinition = dtypeDefinition?.DeviceSettings.FirstOrDefault(item => item.Name == settingsName);
+            if (dsettingsDefinition?.Settings != null)
+            {
+                settingsName = dsettingsDefinition.Settings;
+            }
+            var stageId = GetStageID(settingsName);
 
             simulator.PopulateHeader((byte)DeviceConstants.IDConstants.CHANNEL_1, (uint)DeviceID,
                                     "TDC001", DeviceConstants.HW_TYPE_LINEAR, new DeviceVersion((byte)HardwareVersion, 0, 5), DeviceTypeName,
