@@ -139,9 +139,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
 
                 // This wakes whichever WaitAny is pending, whether for a connection or a read. The
                 // loop then ends because _isRunning is false.
-                _cancelAction.Set();
-
                 _isRunning = false;
+
+                _cancelAction.Set();
 
                 // Join runs while the static lock is held. If the read callback is blocked in
                 // GetListener, it waits for that same lock.
@@ -208,9 +208,10 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
 
                     StatusEvent.BroadcastStatusUpdate(StatusType.Disconnected);
 
-                    // Clears any cancel left over from a previous cycle. A Terminate call that
-                    // lands just before this point is lost.
+                    // Clears any cancel left over from a previous cycle; a Terminate call that
+                    // lands just before this point is caught by the check below.
                     _cancelAction.Reset();
+                    if (!_isRunning) break;
 
                     _pipeServer = new NamedPipeServerStream(
                         _pipeName,
