@@ -34,7 +34,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LiquidCrystal
                 Mode = AnalogInputSettings.Modes.Disabled,
             };
 
-            _data = _defaults;
+            _data = new AnalogInputSettingsData(_defaults);
         }
 
         internal AnalogInputSettings(AnalogInputSettings source) : base(DeviceSettingsSectionIDs.LiquidCrystalAnalogInput, DeviceSettingsUseType.UseEitherSettings, "AnalogInput", ReadWriteOptions.All)
@@ -53,9 +53,9 @@ namespace Thorlabs.MotionControl.PrivateInternal.LiquidCrystal
         {
             if (source is AnalogInputSettings src)
             {
-                // Shares the source's data object, so changing Mode on the copy also changes the
-                // source.
-                _data = src._data;
+                // Copies the source's data object, so changing Mode on the copy leaves the source
+                // untouched.
+                _data = new AnalogInputSettingsData(src._data);
             }
         }
 
@@ -66,8 +66,8 @@ namespace Thorlabs.MotionControl.PrivateInternal.LiquidCrystal
         public AnalogInputSettings.Modes Mode
         {
             get { return _data.Mode; }
-            // Writes into the current data object, which after construction or reset is the
-            // defaults object itself.
+            // Writes into the current data object, which is a copy of the defaults after
+            // construction or reset.
             set { _data.Mode = value; }
         }
 
@@ -104,16 +104,15 @@ namespace Thorlabs.MotionControl.PrivateInternal.LiquidCrystal
 
         protected internal override void ResetSettings()
         {
-            _data = _defaults;
+            _data = new AnalogInputSettingsData(_defaults);
         }
 
         /// <summary>
-        /// Goes through the object's own Equals, which is reference equality, not the IEquatable
-        /// Mode comparison.
+        /// Goes through the IEquatable Mode comparison, not the object's own reference equality.
         /// </summary>
         protected internal override bool Compare(AnalogInputSettingsData data, AnalogInputSettingsData defaults)
         {
-            return data.Equals(defaults);
+            return ((IEquatable<AnalogInputSettingsData>)data).Equals(defaults);
         }
 
         internal AnalogInputSettingsData GetData()
