@@ -2,6 +2,12 @@ using System;
 using System.IO;
 using System.Threading;
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.DeviceManagerUI.Models;
+using Thorlabs.MotionControl.KCube.LaserDiodeCLI;
+using Thorlabs.MotionControl.KCube.LaserDiodeUI.Model;
+using Thorlabs.MotionControl.KCube.LaserSourceCLI;
+using Thorlabs.MotionControl.KCube.LaserSourceUI.Model;
+using Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels;
 using Thorlabs.MotionControl.TCube.TECCLI;
 using Thorlabs.MotionControl.TCube.TECUI.Model;
 using Xunit;
@@ -9,7 +15,8 @@ using Xunit;
 namespace MotionControl.Tests
 {
     /// <summary>
-    /// The TEC panel's model: a held jog button repeats the jog until it is released.
+    /// The TEC and laser panels' models and status: a held jog button repeats the jog until it is
+    /// released.
     /// </summary>
     [Collection("NativeDevices")]
     public class LaserTecUITests
@@ -46,6 +53,66 @@ namespace MotionControl.Tests
                 Assert.True(released <= 20m);
                 Thread.Sleep(500);
                 Assert.Equal(released, tec.GetTemperatureSet());
+            }
+        }
+
+        [Fact]
+        public void KCubeLaserDiodeModel_HeldJogRefusedAtTheLimit_LaterHeldJogsStillRun()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "LaserTecUITests.devices");
+            File.WriteAllLines(file, new[] { "98000201" });
+            Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
+            DeviceManagerCLI.BuildDeviceList();
+            KCubeLaserDiode.RegisterDevice();
+            using (var laser = (KCubeLaserDiode)DeviceFactory.CreateDevice("98000201"))
+            {
+                laser.Connect("98000201");
+                laser.SetConstI();
+                laser.SetJogStepSize(1m);
+                decimal top = KCubeLaserDiode.MaxLaserDiodeCurrent - 0.5m;
+                laser.SetLaserSetPoint(top);
+                var model = new KCubeLaserDiodeModel(laser);
+
+                // Every repeat goes past the limit and is refused by the device.
+                Assert.True(model.StartJogging(LaserDiodeJogBySettings.LaserDiodeJogDirection.Forward));
+                Thread.Sleep(900);
+                model.StopJogging();
+                Thread.Sleep(100);
+                Assert.Equal(top, laser.GetLaserSetPoint());
+
+                Assert.True(model.StartJogging(LaserDiodeJogBySettings.LaserDiodeJogDirection.Reverse));
+                Thread.Sleep(900);
+                model.StopJogging();
+                Thread.Sleep(100);
+                Assert.True(laser.GetLaserSetPoint() < top);
+            }
+        }
+
+        [Fact]
+        public void KCubeLaserSourceStatus_UnitSwitchedToDbm_RedrawsThePowerReading()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "LaserTecUITests.devices");
+            File.WriteAllLines(file, new[] { "56000201" });
+            Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
+            DeviceManagerCLI.BuildDeviceList();
+            KCubeLaserSource.RegisterDevice();
+            using (var laser = (KCubeLaserSource)DeviceFactory.CreateDevice("56000201"))
+            {
+                laser.Connect("56000201");
+                laser.SetPower(2m);
+                laser.SetOn();
+                var model = new KCubeLaserSourceModel(laser);
+                var connection = new ConnectionState();
+                connection.SetState(ThorlabsConnectionManager.ConnectionStates.Connected);
+                var status = new LaserSourceStatusViewModel(model, connection);
+                status.IsMilliWatts = true;
+                status.UpdateStatus(model.Status);
+                Assert.StartsWith("2.00", status.DisplayPower);
+
+                // 2 mW is 10 * log10(2) = 3.01 dBm; the device status has not changed.
+                status.IsMilliDB = true;
+                Assert.StartsWith("3.01", status.DisplayPower);
+                Assert.EndsWith("dBm", status.DisplayPower);
             }
         }
     }

@@ -3,14 +3,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Thorlabs.MotionControl.Benchtop.BrushlessMotorCLI;
+using Thorlabs.MotionControl.Benchtop.StepperMotorCLI;
 using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
 using Thorlabs.MotionControl.GenericMotorCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
 using Thorlabs.MotionControl.FilterFlipperCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor;
+using Thorlabs.MotionControl.GenericMotorCLI.Settings;
 using Thorlabs.MotionControl.GenericMotorCLI.SimpleMotor;
 using Thorlabs.MotionControl.IntegratedStepperMotorsCLI;
+using Thorlabs.MotionControl.Kinesis.Model.Sequencer;
+using Thorlabs.MotionControl.Kinesis.Model.Sequencer.XML;
 using Thorlabs.MotionControl.PolarizerCLI;
 using Thorlabs.MotionControl.KCube.StepperMotorCLI;
 using Thorlabs.MotionControl.ModularRackCLI.Rack;
@@ -336,6 +340,51 @@ namespace MotionControl.Tests
                 Assert.Equal(90m, rotator.DevicePosition);
                 rotator.LoadMotorConfiguration("55000101", DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
                 Assert.IsType<CageRotatorMotorSettings>(rotator.MotorDeviceSettings);
+            }
+        }
+
+        [Fact]
+        public void SequenceSteps_RestoreParametersFlag_SurvivesSaveLoadAndCopy()
+        {
+            ListDevices("73000102 1 motor");
+            BenchtopBrushlessMotor.RegisterDevice();
+            using (var controller = (BenchtopBrushlessMotor)DeviceFactory.CreateDevice("73000102"))
+            {
+                controller.Connect("73000102");
+                FunctionActorCollection functions = controller.GetChannel(1).GetFunctionCollection();
+                foreach (string name in new[] { "MoveToAt", "MoveRelativeAt", "JogAt" })
+                {
+                    FunctionParameters parameters = functions.GetFunctionParameters(name);
+                    ((IResetParamsFunction)parameters).Reset = true;
+                    IDeviceAction step = DeviceAction.BuildDeviceAction(name, functions.GetFunctionDisplayName(name), parameters);
+
+                    var loaded = (DeviceAction)new DeviceActionXML(step).BuildObject(functions);
+                    var copied = (DeviceAction)step.Clone();
+
+                    Assert.True(((IResetParamsFunction)loaded.FunctionParameters).Reset, name);
+                    Assert.True(((IResetParamsFunction)copied.FunctionParameters).Reset, name);
+                }
+            }
+        }
+
+        [Fact]
+        public void SetJogParamsStep_SubUnitStepSize_IsAccepted()
+        {
+            ListDevices("70000104 1 motor");
+            using (BenchtopStepperMotor motor = BenchtopStepperMotor.CreateBenchtopStepperMotor("70000104"))
+            {
+                motor.Connect("70000104");
+                StepperMotorChannel channel = motor.GetChannel(1);
+                MotorConfiguration configuration = channel.LoadMotorConfiguration("70000104-1", DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
+                configuration.DeviceSettingsName = "DRV013";
+                configuration.UpdateCurrentConfiguration();
+                channel.SetSettings(ThorlabsBenchtopStepperMotorSettings.GetSettings(configuration), false);
+
+                FunctionActorCollection functions = channel.GetFunctionCollection();
+                var parameters = (SetJogParsFunctionParameters)functions.GetFunctionParameters("SetJogParams");
+                parameters.StepSize = 0.5m;
+
+                Assert.True(functions.VerifyParameters("SetJogParams", parameters));
             }
         }
     }

@@ -6,6 +6,7 @@ using Thorlabs.MotionControl.GenericNanoTrakCLI;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters;
 using Thorlabs.MotionControl.GenericNanoTrakCLI.KCube;
 using Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels;
+using Thorlabs.MotionControl.Joystick.Model.ActionManager;
 using Thorlabs.MotionControl.KCube.NanoTrakCLI;
 using Thorlabs.MotionControl.KCube.NanoTrakUI.Model;
 using Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels;
@@ -57,6 +58,24 @@ namespace MotionControl.Tests
                 HVPosition position = model.GetCirclePosition();
                 Assert.Equal(3.0, position.HPosition);
                 Assert.Equal(7.0, position.VPosition);
+            }
+        }
+
+        [Fact]
+        public void KCubeNanoTrakJoystick_IncrementRangeOneBelowTheTop_KeepsTheRange()
+        {
+            ListDevices();
+            using (var nanoTrak = KCubeNanoTrak.CreateKCubeNanoTrak("57000001"))
+            {
+                nanoTrak.Connect("57000001");
+                var model = new KCubeNanoTrakModel(nanoTrak);
+                model.PopulateHidInputs("57000001");
+                var increment = (FireAction)HidActionManager.Instance().FindAction(HidActionMapItem.MakeUniqueKey("57000001", "Increment Range"));
+
+                // One below the model's top range of 14: two more would pass it.
+                model.SetTIARange(KTIARangeParameters.KTIARange.Range11);
+                Assert.False(increment.Execute());
+                Assert.Equal(KTIARangeParameters.KTIARange.Range11, model.GetTIARange());
             }
         }
 
@@ -118,6 +137,34 @@ namespace MotionControl.Tests
                 var readBack = (ThorlabsNanoTrakSettings)((IGenericKCubeNanoTrak)nanoTrak).NanoTrakDeviceSettings;
                 Assert.Equal(KIOSettings.SignalInputRoutings.NO_INPUT_OR_INPUT_DISABLED, readBack.IOSettings.SignalInputRoute);
                 Assert.Equal(KIOSettings.CH1HighVoltageRanges.VOLTS150, readBack.IOSettings.HighVoltageOutputRange1);
+            }
+        }
+
+        [Fact]
+        public void KCubeIOSettingsPages_LowVoltageEdits_WrittenBack()
+        {
+            ListDevices();
+            using (var nanoTrak = KCubeNanoTrak.CreateKCubeNanoTrak("57000001"))
+            {
+                nanoTrak.Connect("57000001");
+                var settings = (ThorlabsNanoTrakSettings)((IGenericKCubeNanoTrak)nanoTrak).NanoTrakDeviceSettings;
+                settings.IOSettings.LowVoltageOutputRange = KIOSettings.LowVoltageRanges.ZeroTo5V;
+                settings.IOSettings.LowVoltageOutputRouting = KIOSettings.LowVoltageOutputRoutings.VOLTS75;
+
+                // The Input / Output page's first two sections, in the order ConfigSettingsViewModel
+                // loads and writes them.
+                var routings = new HighVoltageIOSettings2ViewModel(new Owner());
+                var calibrations = new HighVoltageIOSettings1ViewModel(new Owner());
+                routings.GetSettings(settings, DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings);
+                calibrations.GetSettings(settings, DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings);
+                routings.LowVoltageRange = KIOSettings.LowVoltageRanges.VOLTS100;
+                routings.LowOutputRouting = KIOSettings.LowVoltageOutputRoutings.Off;
+                routings.PutSettings(settings);
+                calibrations.PutSettings(settings);
+
+                var readBack = (ThorlabsNanoTrakSettings)((IGenericKCubeNanoTrak)nanoTrak).NanoTrakDeviceSettings;
+                Assert.Equal(KIOSettings.LowVoltageRanges.VOLTS100, readBack.IOSettings.LowVoltageOutputRange);
+                Assert.Equal(KIOSettings.LowVoltageOutputRoutings.Off, readBack.IOSettings.LowVoltageOutputRouting);
             }
         }
 

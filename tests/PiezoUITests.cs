@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.DeviceManagerUI.Models;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
 using Thorlabs.MotionControl.GenericPiezoCLI.Piezo;
 using Thorlabs.MotionControl.GenericPiezoCLI.Settings;
+using Thorlabs.MotionControl.GenericPiezoUI.ViewModels;
 using Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings;
 using Thorlabs.MotionControl.KCube.PiezoCLI;
 using Thorlabs.MotionControl.KCube.PiezoUI.Model;
@@ -92,6 +94,28 @@ namespace MotionControl.Tests
                 Assert.Equal(DisplayModeSettings.TSGDisplayModes.Voltage, model.Status.ReadingMode);
                 Assert.Equal(0M, model.Status.Reading);
                 Assert.True(model.Status.IsZeroed);
+            }
+        }
+
+        [Fact]
+        public void StrainGaugeStatus_VoltageReading_ShownInVolts()
+        {
+            ListDevices();
+            using (var strainGauge = (KCubeStrainGauge)DeviceFactory.CreateDevice("59000301"))
+            {
+                strainGauge.Connect("59000301");
+                var model = new KCubeStrainGaugeModel(strainGauge);
+                var settings = model.StrainGaugeDeviceSettings;
+                settings.DisplayMode.DisplayMode = DisplayModeSettings.TSGDisplayModes.Voltage;
+                model.SetSettings(settings, false);
+
+                // As AdvancedStrainGaugeDisplayViewModel builds the panel's reading.
+                var connection = new ConnectionState();
+                connection.SetState(ThorlabsConnectionManager.ConnectionStates.Connected);
+                var status = new StrainGaugeStatusViewModel(model, connection);
+                status.UpdateStatus(model.Status);
+
+                Assert.Equal(model.Status.Reading.ToString("0.000") + "V", status.Display);
             }
         }
 

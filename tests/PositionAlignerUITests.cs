@@ -6,6 +6,7 @@ using Thorlabs.MotionControl.KCube.PositionAlignerCLI;
 using Thorlabs.MotionControl.KCube.PositionAlignerUI.Model;
 using Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels;
 using Thorlabs.MotionControl.Tools.Logging;
+using Thorlabs.MotionControl.Tools.WPF.UI.ViewModels.FactoryInterfaces;
 using Xunit;
 
 namespace MotionControl.Tests
@@ -34,6 +35,29 @@ namespace MotionControl.Tests
             var aligner = (KCubePositionAligner)DeviceFactory.CreateDevice(Serial);
             aligner.Connect(Serial);
             return aligner;
+        }
+
+        private class Dialog : IDialogCloseFactory
+        {
+            public void CloseDialog() { }
+
+            public void CancelDialog() { }
+        }
+
+        [Fact]
+        public void FilterTuner_OkBeforeTheNextTick_SendsTheChosenFrequency()
+        {
+            using (KCubePositionAligner aligner = Connect())
+            {
+                var model = new KCubePositionAlignerModel(aligner);
+                aligner.SetNotchFilterparams(new PositionAlignerNotchFilterParameters { NotchFilterCenterFrequency = 1000 });
+                var tuner = new FilterTunerViewModel(model) { DialogCloseFactory = new Dialog() };
+
+                tuner.NotchFilterCenterFrequency1 = 2000;
+                tuner.ClickOKCommand.Execute(null);
+
+                Assert.Equal(2000, aligner.GetNotchFilterparams().NotchFilterCenterFrequency);
+            }
         }
 
         [Fact]

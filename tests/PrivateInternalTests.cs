@@ -1,6 +1,12 @@
+using System.Globalization;
 using System.Xml;
+using Thorlabs.MotionControl.DeviceManagerCLI.IOConfig;
+using Thorlabs.MotionControl.DeviceManagerCLI.Settings;
 using Thorlabs.MotionControl.PrivateInternal.Internal;
 using Thorlabs.MotionControl.PrivateInternal.Motor;
+using Thorlabs.MotionControl.PrivateInternal.NanoTrak;
+using Thorlabs.MotionControl.PrivateInternal.Piezo;
+using Thorlabs.MotionControl.PrivateInternal.Settings;
 using Xunit;
 
 namespace MotionControl.Tests
@@ -88,6 +94,59 @@ namespace MotionControl.Tests
             section.JogAccn = 5m;
             section.MergeSettings(source, DeviceSettingsSectionBase.DeviceSettingsUseOptionType.UseDeviceSettings, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings);
             Assert.Equal(5m, source.JogAccn);
+        }
+
+        [Fact]
+        public void TrackingSettings_PhaseCompensationLeftAtDefault_ReadsBackTheDefault()
+        {
+            var root = NewRoot();
+            var tracking = new TrackingSettings(TrackingSettings.NT_TIARange.NT_TIARange1_3nA) { LoopGain = 700 };
+            tracking.WriteSettings(root);
+
+            var read = new TrackingSettings(TrackingSettings.NT_TIARange.NT_TIARange1_3nA);
+            read.ReadSettings(root);
+            Assert.Equal(700, read.LoopGain);
+            Assert.Equal(-29.25m, read.HorzPhaseCompensation);
+            Assert.Equal(-29.25m, read.VertPhaseCompensation);
+        }
+
+        [Fact]
+        public void AnalogMonitorArray_SetThroughItsWrapper_IsWrittenAndReadBack()
+        {
+            var root = NewRoot();
+            var monitors = new AnalogMonitorConfigSettingsArray(2);
+            new AnalogMonitorConfigurationSettingsArray(monitors).SetData(new[]
+            {
+                new AnalogMonitorConfigurationSet(0, 1, AnalogMonitorVariableTypes.PositionError, 5, 0),
+                new AnalogMonitorConfigurationSet(1, 2, AnalogMonitorVariableTypes.PositionError, 7, 0),
+            });
+            monitors.WriteSettings(root);
+
+            var read = new AnalogMonitorConfigSettingsArray(2);
+            read.ReadSettings(root);
+            Assert.Equal(7u, read.GetData(1).Scale);
+            Assert.Equal(2, read.GetData(1).MotorChannelNo);
+        }
+
+        [Fact]
+        public void NotchOverride_WrittenWhereCommaIsTheDecimalSeparator_ReadsBackTheSameValue()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                var root = NewRoot();
+                var notch = new NotchParamsSettings { Filter1Q = 1.5f };
+                notch.WriteOverrideSettings(root, new NotchParamsSettings());
+
+                var read = new NotchParamsSettings();
+                read.ReadOverrideSettings(root);
+                Assert.Equal(1.5f, read.Filter1Q);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -182,6 +182,37 @@ namespace MotionControl.Tests
         }
 
         [Fact]
+        public void CopiedSequence_EditedRepeatCount_IsWhatTheCopySaves()
+        {
+            using (var controller = Connect())
+            {
+                var device = new GenericDeviceHolder(controller)[1];
+                DeviceSequence copy = RepeatedMove(device).Clone();
+
+                // As the repeat step's view model edits it.
+                ((DeviceRepeatAction)copy.DeviceActions[0]).Parameters.RepeatCount = 5;
+                copy.BuildSequenceStructure();
+                var loaded = new DeviceSequence(SaveAndLoad(copy), new Dictionary<DeviceReference, GenericDeviceHolder.GenericDevice> { { device.ID, device } }, device.ID, true);
+
+                Assert.Equal(5, ((DeviceRepeatAction)loaded.DeviceActions[0]).Parameters.RepeatCount);
+            }
+        }
+
+        [Fact]
+        public void MissingLogFile_LoadCompletes_WithItsErrorEntry()
+        {
+            var log = new SequenceLogFile(Path.Combine(Folder, "Missing.log"));
+            var entries = new List<Thorlabs.MotionControl.Tools.Logging.EventLoggerEntry>();
+            using (var loaded = new ManualResetEventSlim())
+            {
+                log.SequenceLoadEvent += (s, e) => { entries.AddRange(e.NewEntries); if (e.Completed) loaded.Set(); };
+                log.StartLoading();
+                Assert.True(loaded.Wait(5000));
+            }
+            Assert.Equal("Failed to load sequence log", Assert.Single(entries).Description);
+        }
+
+        [Fact]
         public void Pause_HoldsTheRunUntilResumed()
         {
             using (var controller = Connect())

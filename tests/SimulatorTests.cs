@@ -108,6 +108,61 @@ namespace MotionControl.Tests
         }
 
         [Fact]
+        public void Polarizer_MoveAbsolute_ReachesItsTarget()
+        {
+            var polarizer = new Polarizer3(Polarizer.DeviceTypeID, 38000001, "38000001");
+            polarizer.Initialize();
+            var simulator = polarizer.GetSimulator();
+            var arrived = new ManualResetEventSlim();
+            simulator.StatusUpdated += status =>
+            {
+                var paddle = status.GetChannelStatus(1);
+                if (paddle.Position >= 1369 && !paddle.InMotionMovingForward) arrived.Set();
+            };
+
+            // Paddle 1 to 1370 steps.
+            Assert.True(simulator.MoveAbsolute(DeviceConstants.Commands.MOT_MOVE_ABSOLUTE, new byte[] { 1, 0, 0x5A, 0x05, 0, 0 }));
+
+            Assert.True(arrived.Wait(TimeSpan.FromMinutes(1)));
+            simulator.ShutDown();
+        }
+
+        [Fact]
+        public void Polarizer_Stop_HaltsAMoveUnderWay()
+        {
+            var polarizer = new Polarizer3(Polarizer.DeviceTypeID, 38000002, "38000002");
+            polarizer.Initialize();
+            var simulator = polarizer.GetSimulator();
+            PolarizerStatus last = null;
+            simulator.StatusUpdated += status => last = status;
+            // Paddle 1 towards 1,000,000 steps, far more than it travels before the stop.
+            Assert.True(simulator.MoveAbsolute(DeviceConstants.Commands.MOT_MOVE_ABSOLUTE, new byte[] { 1, 0, 0x40, 0x42, 0x0F, 0 }));
+            Thread.Sleep(200);
+
+            Assert.True(simulator.MoveStop(DeviceConstants.Commands.MOT_MOVE_STOP, new byte[] { 1, 0 }));
+
+            Assert.False(last.GetChannelStatus(1).InMotionMovingForward);
+            Assert.InRange(last.GetChannelStatus(1).Position, 1, 999999);
+            simulator.ShutDown();
+        }
+
+        [Fact]
+        public void FilterFlipper_ForwardJog_EndsAtPositionTwo()
+        {
+            var flipper = new FilterFlipper(FilterFlipper.DeviceTypeID, 37000001, "37000001");
+            flipper.Initialize();
+            var arrived = new ManualResetEventSlim();
+            FilterFlipperStatus last = null;
+            flipper.GetSimulator().StatusUpdated += status => { last = status; if (status.Position != 0) arrived.Set(); };
+
+            Assert.True(flipper.GetSimulator().MoveJog(DeviceConstants.Commands.MOT_MOVE_JOG, new byte[] { 1, (byte)TravelDirection.Forwards }));
+
+            Assert.True(arrived.Wait(TimeSpan.FromMinutes(1)));
+            Assert.Equal(2, last.Position);
+            Assert.True(last.ForwardHardwareLimit);
+        }
+
+        [Fact]
         public void Move_WithoutVelocity_IsRefused()
         {
             var simulator = new MoveSimulator(1, 0, 100, false);

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Thorlabs.MotionControl.DeviceManagerCLI;
+using Thorlabs.MotionControl.Kinesis.TestClient.Model.FreeFormMessages;
 using Thorlabs.MotionControl.Kinesis.TestClient.ViewModels;
 using Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.DeviceFunctions;
+using Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.FreeFormMessages;
 using Thorlabs.MotionControl.TCube.DCServoCLI;
 using Xunit;
 
@@ -33,6 +35,24 @@ namespace MotionControl.Tests
             public void AddItem(OutputViewModel.OutputTypes outputType, string text, Exception ex) => AddItem(outputType, text);
 
             public void AddItem(OutputViewModel.OutputItem item) => AddItem(item.OutputType, item.Text);
+        }
+
+        private class Store : IFreeMessageOwner
+        {
+            public bool StoreMessage(MessageBase message) => true;
+        }
+
+        [Fact]
+        public void FreeMessage_OtherMessageType_ShowsTheNewMessage()
+        {
+            var freeMessage = new FreeMessageViewModel(new Store(), null, new Output());
+            freeMessage.Initialize();
+            string header = freeMessage.OutputDisplayString;
+
+            freeMessage.MessageType = MessageBase.MessageTypes.SimpleData;
+
+            Assert.NotEqual(header, freeMessage.Message.OutputDisplayString());
+            Assert.Equal(freeMessage.Message.OutputDisplayString(), freeMessage.OutputDisplayString);
         }
 
         [Fact]
