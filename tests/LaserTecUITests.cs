@@ -26,13 +26,18 @@ namespace MotionControl.Tests
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DeviceManagerCLITests).TypeHandle);
         }
 
+        private static void ListDevices(string serialNo)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "LaserTecUITests.devices");
+            File.WriteAllLines(file, new[] { serialNo });
+            Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
+            DeviceManagerCLI.BuildDeviceList();
+        }
+
         [Fact]
         public void TECModel_HeldJog_RepeatsUntilReleased()
         {
-            string file = Path.Combine(Path.GetTempPath(), "LaserTecUITests.devices");
-            File.WriteAllLines(file, new[] { "87000201" });
-            Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
-            DeviceManagerCLI.BuildDeviceList();
+            ListDevices("87000201");
             TCubeTEC.RegisterDevice();
             using (var tec = (TCubeTEC)DeviceFactory.CreateDevice("87000201"))
             {
@@ -59,10 +64,7 @@ namespace MotionControl.Tests
         [Fact]
         public void KCubeLaserDiodeModel_HeldJogRefusedAtTheLimit_LaterHeldJogsStillRun()
         {
-            string file = Path.Combine(Path.GetTempPath(), "LaserTecUITests.devices");
-            File.WriteAllLines(file, new[] { "98000201" });
-            Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
-            DeviceManagerCLI.BuildDeviceList();
+            ListDevices("98000201");
             KCubeLaserDiode.RegisterDevice();
             using (var laser = (KCubeLaserDiode)DeviceFactory.CreateDevice("98000201"))
             {
@@ -91,10 +93,7 @@ namespace MotionControl.Tests
         [Fact]
         public void KCubeLaserSourceStatus_UnitSwitchedToDbm_RedrawsThePowerReading()
         {
-            string file = Path.Combine(Path.GetTempPath(), "LaserTecUITests.devices");
-            File.WriteAllLines(file, new[] { "56000201" });
-            Environment.SetEnvironmentVariable("MOTIONCONTROL_DEVICES_FILE", file);
-            DeviceManagerCLI.BuildDeviceList();
+            ListDevices("56000201");
             KCubeLaserSource.RegisterDevice();
             using (var laser = (KCubeLaserSource)DeviceFactory.CreateDevice("56000201"))
             {
