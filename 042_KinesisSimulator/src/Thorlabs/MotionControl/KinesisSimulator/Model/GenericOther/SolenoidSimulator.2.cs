@@ -268,7 +268,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
             {
                 // Only an actual change of trigger level in Triggered mode does anything; repeated
                 // levels and other modes are ignored.
-                if (this.IsTriggered != triggerState && this._operatingMode == SolOperatingMode.Triggered)
+                if (this.IsTriggered != triggerState && this.CanTrigger)
                 {
                     this.IsTriggered = triggerState;
                     this.TriggerSimulation();
