@@ -459,6 +459,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericPiezo
                 _followSimulator.SetOutputVoltage(_LUTarray[0]);
             }
 
+            _LUTsimulationTimer?.Dispose();
             _LUTsimulationTimer = new Timer(SimulationLUTtimerCallback, 1, TimeSpan.FromMilliseconds(Math.Max(_cycleParams.preCycleDelay, 1) / (double)LUTtimeDivisor), new TimeSpan(0));
 
         }
