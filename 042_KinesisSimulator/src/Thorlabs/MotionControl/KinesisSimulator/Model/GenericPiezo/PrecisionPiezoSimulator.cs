@@ -248,16 +248,16 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericPiezo
                         Status.IsClosedLoop = false;
                         // In open loop the difference signals drift. In closed loop they carry
                         // noise instead.
-                        _outputSimulatorX.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Drift;
-                        _outputSimulatorY.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Drift;
-                        _outputSimulatorSum.OutputMode = OutputSimulator.OutputModes.All;
+                        if (_outputSimulatorX != null) _outputSimulatorX.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Drift;
+                        if (_outputSimulatorY != null) _outputSimulatorY.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Drift;
+                        if (_outputSimulatorSum != null) _outputSimulatorSum.OutputMode = OutputSimulator.OutputModes.All;
                     }
                     else
                     {
                         Status.IsClosedLoop = true;
-                        _outputSimulatorX.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Noise;
-                        _outputSimulatorY.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Noise;
-                        _outputSimulatorSum.OutputMode = OutputSimulator.OutputModes.All;
+                        if (_outputSimulatorX != null) _outputSimulatorX.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Noise;
+                        if (_outputSimulatorY != null) _outputSimulatorY.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Noise;
+                        if (_outputSimulatorSum != null) _outputSimulatorSum.OutputMode = OutputSimulator.OutputModes.All;
                     }
                 }
                 else
@@ -265,16 +265,16 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericPiezo
                     if (status.Value.mode == PiezoControlMode.OpenLoop)
                     {
                         Status.IsClosedLoop = false;
-                        _outputSimulatorX.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Drift;
-                        _outputSimulatorY.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Drift;
-                        _outputSimulatorSum.OutputMode = OutputSimulator.OutputModes.All;
+                        if (_outputSimulatorX != null) _outputSimulatorX.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Drift;
+                        if (_outputSimulatorY != null) _outputSimulatorY.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Drift;
+                        if (_outputSimulatorSum != null) _outputSimulatorSum.OutputMode = OutputSimulator.OutputModes.All;
                     }
                     else
                     {
                         Status.IsClosedLoop = true;
-                        _outputSimulatorX.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Noise;
-                        _outputSimulatorY.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Noise;
-                        _outputSimulatorSum.OutputMode = OutputSimulator.OutputModes.All;
+                        if (_outputSimulatorX != null) _outputSimulatorX.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Noise;
+                        if (_outputSimulatorY != null) _outputSimulatorY.OutputMode = OutputSimulator.OutputModes.Position | OutputSimulator.OutputModes.Noise;
+                        if (_outputSimulatorSum != null) _outputSimulatorSum.OutputMode = OutputSimulator.OutputModes.All;
                     }
                 }
 
