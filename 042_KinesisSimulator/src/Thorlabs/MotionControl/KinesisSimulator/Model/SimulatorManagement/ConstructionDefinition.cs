@@ -90,11 +90,12 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
         }
 
         /// <summary>
-        /// Copies the source with a new transport; group and category are not copied and keep their
-        /// default of zero.
+        /// Copies the source with a new transport, including its group and category.
         /// </summary>
         public ConstructionDefinition(ConstructionDefinition source, TransportInfo transportInfo)
         {
+            DeviceGroup = source.DeviceGroup;
+            DeviceCatagory = source.DeviceCatagory;
             DeviceType = source.DeviceType;
             DeviceName = source.DeviceName;
             ConfigurableChannels = source.ConfigurableChannels;
