@@ -136,8 +136,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
                         SuperPipeClient._superPipeName, 
                         PipeDirection.Out);
 
-                    // Connect waits 1000 ms. On a timeout the client object remains non-null, so
-                    // later calls to OpenPipe return false until ClosePipe is called.
+                    // Connect waits 1000 ms. On a timeout the client object is released and
+                    // OpenPipe returns false, so a later call can try again.
                     _pipeClient.Connect(1000);
 
                     if (_pipeClient.IsConnected)
@@ -162,6 +162,11 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
                     _logger.LogError(EventCatagory.Exceptions, "Pipe connection failed", te);
 
                     StatusEvent.BroadcastStatusUpdate(StatusType.Disconnected);
+
+                    _pipeClient.Dispose();
+                    _pipeClient = null;
+
+                    return false;
                 }
                 catch (Exception ex)
                 {
@@ -172,8 +177,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
                     return false;
                 }
 
-                // True is returned after a timeout as well, so the result does not mean the pipe
-                // is connected.
+                // True is returned once Connect has returned without an exception.
                 return true;
             }
         }
