@@ -163,6 +163,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
 
         public void RemoveEndPoint (int id)
         {
+            bool closeRequired = false;
+
             lock (_lock)
             {
                 if (_endPoints.Keys.Contains(id))
@@ -180,8 +182,13 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
                 //  Shutdown the server if we're not expecting any more connections
                 if (_runningState == RunningStates.Running && _endPoints.Count == 0)
                 {
-                    CloseServer();
+                    closeRequired = true;
                 }
+            }
+
+            if (closeRequired)
+            {
+                CloseServer();
             }
         }
 
@@ -226,7 +233,14 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
                             var transportId = pair.Key;
 
                             //  Find the callback delegate assocated
-                            var callback = _listeners.First(kvp => kvp.Key == transportId).Value;
+                            OnClientAcceptDelegate callback;
+                            lock (_lock)
+                            {
+                                if (!_listeners.TryGetValue(transportId, out callback))
+                                {
+                                    continue;
+                                }
+                            }
 
                             try
                             {
@@ -264,14 +278,19 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
             }
             finally
             {
-                // The finally block also clears every callback, so the channels must be added
-                // again after a restart.
+                // The finally block also clears every endpoint and callback, so the channels must
+                // be added again after a restart.
                 foreach (var s in listenerSockets.Values)
                 {
                     s.Close(100);
                 }
 
-                _listeners.Clear();
+                lock (_lock)
+                {
+                    _endPoints.Clear();
+                    _listeners.Clear();
+                    _listenerUpdateRequired = true;
+                }
 
                 _logger.LogStatusUpdate(EventCatagory.Communications, "TCPIP Listener disposed");
             }
