@@ -91,19 +91,15 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
 
         public override void CloseComms()
         {
-            // The stop flag is checked only between Receive calls, so Join waits until data
-            // arrives or the peer closes the socket.
+            // The stop flag is checked only between Receive calls, so the socket is closed to
+            // release a blocked Receive before the Join.
             _runningState = RunningStates.Stopped;
 
             _logger.LogStatusUpdate(
                 EventCatagory.Communications, 
                 String.Format("Disconnecting TCPIP transport - closing channel {0} thread", ID));
 
-            if (_thread != null)
-            {
-                _thread.Join();
-                _thread = null;
-            }
+            StopReceiveThread();
             
             TcpIpListener.Instance.RemoveEndPoint(ID);
 
@@ -120,11 +116,12 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
         }
 
         /// <summary>
-        /// Runs on the listener thread. Each accept replaces _socket and _thread without stopping
-        /// the previous receive thread.
+        /// Runs on the listener thread. Each accept stops the previous receive thread before
+        /// replacing _socket and _thread.
         /// </summary>
         public void LaunchProcess(System.Net.Sockets.Socket socket)
         {
+            StopReceiveThread();
             _connected = true;
             _thread = new Thread(ThreadStartProc);
             _socket = socket;
@@ -132,6 +129,21 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
 
             //  begin received loop
             _thread.Start();
+        }
+
+        private void StopReceiveThread()
+        {
+            Socket socket = _socket;
+            if (socket != null)
+            {
+                socket.Close();
+            }
+
+            if (_thread != null)
+            {
+                _thread.Join();
+                _thread = null;
+            }
         }
 
         private int GetMessageLength(byte[] data, int startIndex, int noOfDataBytes)
@@ -156,8 +168,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
         }
 
         /// <summary>
-        /// Messages are assumed to arrive whole within one Receive. A message split across two
-        /// reads is not reassembled, and any tail shorter than 6 bytes is dropped.
+        /// A message split across reads is kept at the start of the buffer and completed by the
+        /// following Receive calls.
         /// </summary>
         private void ThreadStartProc()
         {
@@ -165,10 +177,16 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
             {
                 StateObject state = new StateObject();
                 state.WorkSocket = _socket;
+                int pending = 0;
 
                 while (_runningState == RunningStates.Running)
                 {
-                    int bytesRead = _socket.Receive(state.Buffer);
+                    if (pending == state.Buffer.Length)
+                    {
+                        Array.Resize(ref state.Buffer, state.Buffer.Length * 2);
+                    }
+
+                    int bytesRead = _socket.Receive(state.Buffer, pending, state.Buffer.Length - pending, SocketFlags.None);
 
                     if (bytesRead == 0)
                     {
@@ -181,14 +199,15 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
                         int messageOffset = 0;
                         int messageLength = 0;
                         int noMessages = 0;
+                        int available = pending + bytesRead;
 
                         //  Read the next message from the buffer passing it over and repeat until the buffer is exhausted
-                        while ((messageLength = GetMessageLength(state.Buffer, messageOffset, bytesRead)) > 0)
+                        while ((messageLength = GetMessageLength(state.Buffer, messageOffset, available)) > 0
+                            && messageLength <= available - messageOffset)
                         {
                             noMessages++;
 
-                            // A long message whose length runs past bytesRead makes GetString
-                            // throw, and that exception ends the thread.
+                            // Only messages held whole in the buffer are decoded here.
                             string messageStr = Encoding.Unicode.GetString(state.Buffer, messageOffset, messageLength);
 
                             _listener.ProcessMessage(this, messageStr);
@@ -206,6 +225,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
                                     noMessages, state.Buffer.Length));
                             }
                         }
+
+                        pending = available - messageOffset;
+                        System.Buffer.BlockCopy(state.Buffer, messageOffset, state.Buffer, 0, pending);
 
                         _logger.LogCommsUpdate(ExtendedLoggingCatagory.RawSocketCommunication, 
                             String.Format("TCPIP transport read {0} byte from socket", bytesRead));
@@ -241,11 +263,12 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
 
         public override bool SendMessage(byte[] byteArray)
         {
-            // This throws if no client has been accepted yet, or once the receive thread has
-            // cleared _socket.
-            if (_socket.Connected && byteArray != null && byteArray.Length > 0)
+            // This returns false if no client has been accepted yet, or once the receive thread
+            // has cleared _socket.
+            Socket socket = _socket;
+            if (socket != null && socket.Connected && byteArray != null && byteArray.Length > 0)
             {
-                return _socket.Send(byteArray) == byteArray.Length;
+                return socket.Send(byteArray) == byteArray.Length;
             }
             return false;
         }
