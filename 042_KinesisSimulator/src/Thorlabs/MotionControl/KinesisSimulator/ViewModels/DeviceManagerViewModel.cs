@@ -136,7 +136,7 @@ namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels
         private void AddSimulation()
         {
             // Passes the IDs already in use so the factory can pick one that does not clash.
-            GenericDeviceViewModel genericDeviceViewModel = CreateSimulationFactory.CreateSimulation(_manager.GetSimulationIDCollection());
+            GenericDeviceViewModel genericDeviceViewModel = CreateSimulationFactory.CreateSimulation(_deviceCollection.Keys.ToList());
             AddSimulation(genericDeviceViewModel);
         }
 
@@ -430,7 +430,7 @@ namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels
         private void LoadSimulations(SimulationSettings simulationSettings)
         {
 
-            List<long> currentIDs = _manager.GetSimulationIDCollection();
+            List<long> currentIDs = _deviceCollection.Keys.ToList();
             Dictionary<long, XmlSimulation> loadedSimulations = 
                 simulationSettings.SimulationCollection.Simulations.ToDictionary(
                     item => item.ID, 
