@@ -85,6 +85,8 @@ namespace Thorlabs.MotionControl.DataLogger.Graphing.Model
             // The source rectangle starts at measure.Height and has a negative height, so the text
             // is flipped vertically as it is copied.
             graphics.DrawImage((Image)bitmapTxt, new RectangleF(position.X + offset.Width, position.Y + offset.Height, width, height), new RectangleF(0, measure.Height, measure.Width, -measure.Height), GraphicsUnit.Pixel);
+            grfx.Dispose();
+            bitmapTxt.Dispose();
 
             if (Border)
             {
