@@ -292,6 +292,7 @@ namespace Thorlabs.MotionControl.DataLogger.DataLogger
             _updateTimer.Dispose();
             _updateTimer = null;
             IsRunning = false;
+            OnUpdateTimerCallback(this);
             Broadcast();
         }
 
@@ -430,6 +431,8 @@ namespace Thorlabs.MotionControl.DataLogger.DataLogger
             {
                 try
                 {
+                    if (string.IsNullOrEmpty(Path.GetDirectoryName(filename)))
+                        filename = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), filename);
                     using (var wr = new StreamWriter(filename, true))
                     {
                         //Save file as csv type
@@ -581,7 +584,8 @@ namespace Thorlabs.MotionControl.DataLogger.DataLogger
                 _firstIndex = null;
             }
 
-            AppendData(StreamDataFile, newdata);
+            if (StreamDataToFile)
+                AppendData(StreamDataFile, newdata);
             Broadcast(DataLoggingEventType.NewData, DateTime.Now - _logStartTime, newdata, firstindex);
         }
 
@@ -596,6 +600,10 @@ namespace Thorlabs.MotionControl.DataLogger.DataLogger
                 var newdata = GetLogItem( DateTime.Now - _logStartTime);
                 _dataCollection.Add(newdata);
 
+                if (_newData == null)
+                    _newData = new List<T>();
+                _newData.Add(newdata);
+
                 if (_dataCollection.Count >= MaxReadings)
                 {
                     switch (MaxReadingMode)
@@ -607,7 +615,7 @@ namespace Thorlabs.MotionControl.DataLogger.DataLogger
                             StopLogging();
                             break;
                         case MaxReadingModes.RemoveFirst:
-                            while (_dataCollection.Count >= MaxReadings)
+                            while (_dataCollection.Count > 1 && _dataCollection.Count >= MaxReadings)
                             {
                                 _dataCollection.RemoveAt(0);
                                 // Records where the series now starts, so listeners can trim their
@@ -617,10 +625,6 @@ namespace Thorlabs.MotionControl.DataLogger.DataLogger
                             break;
                     }
                 }
-
-                if (_newData == null)
-                    _newData = new List<T>();
-                _newData.Add(newdata);
             }
         }
         #endregion
