@@ -117,7 +117,7 @@ namespace Thorlabs.MotionControl.DataLogger.DataLogger
             var segment = source.Split(new[] { Separator }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < segment.Length; i++)
             {
-                if (segment[i] != _dataAccessors[i].Title)
+                if (i >= _dataAccessors.Count || segment[i] != _dataAccessors[i].Title)
                     return false;
             }
             return true;
