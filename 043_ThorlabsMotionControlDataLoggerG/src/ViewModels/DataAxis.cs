@@ -119,7 +119,7 @@ namespace Thorlabs.MotionControl.DataLogger.Graphing.ViewModels
                 // 0.5, so the range becomes 5.0..5.5 pushed down to 4.5..5.5, capped at -10..10.
                 var axisInterval = maxAxis.CompareTo(0.0) == 0 ? 0.5 : Math.Abs(maxAxis/10);
                 maxAxis = Math.Min(maxAxis + axisInterval, 10);
-                minAxis = Math.Max(maxAxis - 2 * axisInterval, -10);
+                minAxis = maxAxis > -10 ? Math.Max(maxAxis - 2 * axisInterval, -10) : maxAxis - 2 * axisInterval;
             }
         }
 
@@ -130,7 +130,7 @@ namespace Thorlabs.MotionControl.DataLogger.Graphing.ViewModels
             {
                 var axisInterval = MaxAxis.CompareTo(0.0) == 0 ? 0.5 : Math.Abs(MaxAxis / 10);
                 MaxAxis = Math.Min(MaxAxis + axisInterval, 10);
-                MinAxis = Math.Max(MaxAxis - 2*axisInterval, -10);
+                MinAxis = MaxAxis > -10 ? Math.Max(MaxAxis - 2*axisInterval, -10) : MaxAxis - 2*axisInterval;
             }
         }
 
