@@ -56,6 +56,8 @@ namespace Thorlabs.MotionControl.DataLogger.Graphing.ViewModels
             else
             {   //expand the array if we are removing/adding different data   
                 var startIndex = ValueToIndex(start);
+                Start = start;
+                End = end;
 
                 ArraySize = (int)((end - start) / interval);
                 var newPointsCollection = new Point[ArraySize];
