@@ -80,6 +80,7 @@ namespace Thorlabs.MotionControl.DataLogger.Graphing.ViewModels
             // nothing set leaves the data unchanged.
             DataSource = new List<XYGraphItemViewModel>();
             XYScaleFactor = new Point(1, 1);
+            XYScale = new Point(1, 1);
             XYIntercept = new Point(0, 0);
         }
 
