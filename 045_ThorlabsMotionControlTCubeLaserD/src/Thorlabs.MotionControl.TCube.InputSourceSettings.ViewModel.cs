@@ -40,6 +40,9 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeUI.ViewModels
                 _updateOwner = false;  //ensure "modified" is not set
 
                 _flags = inputSourceSettings.InputSource;
+                RaisePropertyChanged(() => SoftwareOnly);
+                RaisePropertyChanged(() => Potentiometer);
+                RaisePropertyChanged(() => ExternalSignal);
                 _updateOwner = true;
 
                 ActiveSettings = (inputSourceSettings as DeviceSettingsSectionBase).IsActiveSettings(settingsLoadOption);
