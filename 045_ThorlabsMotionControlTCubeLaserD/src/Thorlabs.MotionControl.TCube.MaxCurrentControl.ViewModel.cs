@@ -80,7 +80,11 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeUI.ViewModels
                     RaisePropertyChanged(() => EnableMaxAdjust);
 
                     //reset laser diode state.
-                    EnableLaserDiode = false;
+                    if (_enableLaserDiode)
+                    {
+                        _enableLaserDiode = false;
+                        RaisePropertyChanged(() => EnableLaserDiode);
+                    }
                 }
             }
         }
