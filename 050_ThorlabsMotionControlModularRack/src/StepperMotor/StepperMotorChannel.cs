@@ -11,8 +11,7 @@ namespace Thorlabs.MotionControl.ModularRackCLI.StepperMotor
         #region Variables
 
         /// <summary>
-        /// Must be set before IsConnected is read, because that property calls IsValid on it
-        /// without a null check.
+        /// May be null until set; IsConnected then returns false.
         /// </summary>
         private NativeStateMachinePtr _pStateMachine;
         private Int16 _bay = 0;
@@ -78,7 +77,7 @@ namespace Thorlabs.MotionControl.ModularRackCLI.StepperMotor
         {
             get
             {
-                if (_pStateMachine.IsValid())
+                if (_pStateMachine != null && _pStateMachine.IsValid())
                 {
                     // Any non-zero native result counts as connected.
                     return m_IsDeviceConnected(_pStateMachine.Ptr()) != 0;
