@@ -217,7 +217,7 @@ namespace Thorlabs.MotionControl.FilterFlipperUI.ViewModels
 
         public void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _filterFlipperModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _filterFlipperModel != null && _filterFlipperModel.DeviceInfo != null)
             {
                 BitmapImage bitmap = new BitmapImage();
                 bitmap.BeginInit();

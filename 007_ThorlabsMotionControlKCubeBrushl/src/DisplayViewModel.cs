@@ -150,7 +150,7 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels
         public void ShowDeviceInfo()
         {
             // If either the factory or the device info is missing, nothing is shown.
-            if ((ShowDeviceInfoFactory != null) && (_cubeBrushlessMotor.DeviceInfo != null))
+            if ((ShowDeviceInfoFactory != null) && (_cubeBrushlessMotor != null) && (_cubeBrushlessMotor.DeviceInfo != null))
             {
                 // A new image is loaded on each call; the cached GetImage is not used here.
                 var image = new BitmapImage();

@@ -228,7 +228,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
         {
             _solenoidModel.Disconnect(true);
             // After this every handler that reads _solenoidModel must null-check it; the button
-            // handlers do, but RefreshDisplay and ShowDeviceInfo do not.
+            // handlers do, but RefreshDisplay does not.
             _solenoidModel = null;
         }
         
@@ -240,7 +240,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
         /// </summary>
         public void ShowDeviceInfo()
         {
-            if ((ShowDeviceInfoFactory != null) && (_solenoidModel.DeviceInfo != null))
+            if ((ShowDeviceInfoFactory != null) && (_solenoidModel != null) && (_solenoidModel.DeviceInfo != null))
             {
                 // show info
                 BitmapImage image = new BitmapImage();

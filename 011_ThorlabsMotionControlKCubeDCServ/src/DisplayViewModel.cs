@@ -210,7 +210,7 @@ namespace Thorlabs.MotionControl.KCube.DCServoUI.ViewModels
         public void ShowDeviceInfo()
         {
             // Without a factory or device info, nothing is shown.
-            if (ShowDeviceInfoFactory != null && _model.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _model != null && _model.DeviceInfo != null)
             {
                 // A separate image is built here rather than the cached large image, with
                 // BeginInit and EndInit around setting the source.

@@ -220,7 +220,7 @@ namespace Thorlabs.MotionControl.TCube.StepperMotorUI.ViewModels
         {
             // Nothing is shown when no factory was injected or the device has not reported its
             // info.
-            if (ShowDeviceInfoFactory != null && _cubeStepperModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _cubeStepperModel != null && _cubeStepperModel.DeviceInfo != null)
             {
                 // Create Image source
                 BitmapImage bitmapImage = new BitmapImage();

@@ -867,7 +867,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
         public void ShowDeviceInfo()
         {
             // Nothing is shown without a factory or channel info.
-            if (ShowDeviceInfoFactory != null && _integratedPrecisionPiezo.ChannelInfo != null)
+            if (ShowDeviceInfoFactory != null && _integratedPrecisionPiezo != null && _integratedPrecisionPiezo.ChannelInfo != null)
             {
                 // A new image is built for each call instead of using the shared large image, and
                 // it is shown faded at 0.35 opacity.

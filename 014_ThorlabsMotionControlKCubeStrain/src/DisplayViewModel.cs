@@ -169,7 +169,7 @@ namespace Thorlabs.MotionControl.KCube.StrainGaugeUI.ViewModels
 
         public void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory == null || _cube.DeviceInfo == null)
+            if (ShowDeviceInfoFactory == null || _cube == null || _cube.DeviceInfo == null)
             {
                 return;
             }

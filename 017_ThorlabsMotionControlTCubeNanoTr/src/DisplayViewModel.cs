@@ -416,7 +416,7 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
         public void ShowDeviceInfo()
         {
 
-            if (ShowDeviceInfoFactory != null && _nanoTrakModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _nanoTrakModel != null && _nanoTrakModel.DeviceInfo != null)
             {
                 BitmapImage logo = new BitmapImage();
 

@@ -175,7 +175,7 @@ namespace Thorlabs.MotionControl.VerticalStageUI.ViewModels
         {
             // Returns without showing anything when there is no factory or no device info. It
             // reads _model without a null check.
-            if (ShowDeviceInfoFactory != null && _model.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _model != null && _model.DeviceInfo != null)
             {
                 // add device specific image to page
                 BitmapImage image = new System.Windows.Media.Imaging.BitmapImage();

@@ -243,7 +243,7 @@ namespace Thorlabs.MotionControl.KCube.StepperMotorUI.ViewModels
         /// </summary>
         public void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _cubeStepperModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _cubeStepperModel != null && _cubeStepperModel.DeviceInfo != null)
             {
                 var bitmapImage = new BitmapImage();
                 bitmapImage.BeginInit();

@@ -298,7 +298,7 @@ namespace Thorlabs.MotionControl.TCube.SolenoidUI.ViewModels
         /// </summary>
         public void ShowDeviceInfo()
         {
-            if ((ShowDeviceInfoFactory != null) && (_solenoidModel.DeviceInfo != null))
+            if ((ShowDeviceInfoFactory != null) && (_solenoidModel != null) && (_solenoidModel.DeviceInfo != null))
             {
                 // A fresh image is built for each dialog rather than reusing the cached static
                 // one.

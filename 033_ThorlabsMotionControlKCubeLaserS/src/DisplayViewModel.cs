@@ -198,7 +198,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
 
         public void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _laserSourceModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _laserSourceModel != null && _laserSourceModel.DeviceInfo != null)
             {
                 var image = new BitmapImage();
                 image.BeginInit();

@@ -374,7 +374,7 @@ namespace Thorlabs.MotionControl.TCube.QuadUI.ViewModels
 
         public void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _quadModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _quadModel != null && _quadModel.DeviceInfo != null)
             {
                 BitmapImage showImage = new BitmapImage();
                 showImage.BeginInit();

@@ -357,7 +357,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels {
         /// Get and display device info
         /// </summary>
         public void ShowDeviceInfo() {
-            if (ShowDeviceInfoFactory != null && _positionAlignerModel.DeviceInfo != null) {
+            if (ShowDeviceInfoFactory != null && _positionAlignerModel != null && _positionAlignerModel.DeviceInfo != null) {
                 // A new image is created for each info dialog rather than reusing the cached
                 // static one.
                 var bi = new BitmapImage();

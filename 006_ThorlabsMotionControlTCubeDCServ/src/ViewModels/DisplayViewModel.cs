@@ -202,7 +202,7 @@ namespace Thorlabs.MotionControl.TCube.DCServoUI.ViewModels
 
         public void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _model.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _model != null && _model.DeviceInfo != null)
             {
                 var deviceoInfo = new BitmapImage();
                 deviceoInfo.BeginInit();

@@ -223,7 +223,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         public void ShowDeviceInfo()
         {
             // Details are shown only when a factory is supplied and the model holds device info.
-            if (ShowDeviceInfoFactory != null && _modularRackModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _modularRackModel != null && _modularRackModel.DeviceInfo != null)
             {
                 // A fresh large rack image is built for each call rather than reusing the shared
                 // static one.

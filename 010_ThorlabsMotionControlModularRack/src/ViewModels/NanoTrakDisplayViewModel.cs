@@ -350,7 +350,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         /// </summary>
         public void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _nanoTrakModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _nanoTrakModel != null && _nanoTrakModel.DeviceInfo != null)
             {
                 var bi = new BitmapImage();
                 bi.BeginInit();

@@ -212,7 +212,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
             // Does nothing if no factory is set or device info has not been fetched yet.
             // _modularRackModel must not be null here, so this must not be called after
             // Disconnect.
-            if (ShowDeviceInfoFactory != null && _modularRackModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _modularRackModel != null && _modularRackModel.DeviceInfo != null)
             {
                 var uriSource = new Uri("pack://application:,,,/Thorlabs.MotionControl.ModularRackUI;component/Images/RackLarge.png");
 

@@ -65,7 +65,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
 
         public override void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && IntegratedStepperModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && IntegratedStepperModel != null && IntegratedStepperModel.DeviceInfo != null)
             {
                 // A fresh image is built for the info dialog rather than reusing the cached large
                 // image.

@@ -67,7 +67,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
         public override void ShowDeviceInfo()
         {
             // Does nothing unless both the info factory and the device info are available.
-            if (ShowDeviceInfoFactory != null && IntegratedStepperModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && IntegratedStepperModel != null && IntegratedStepperModel.DeviceInfo != null)
             {
                 // A new image is loaded each time the panel opens instead of reusing the cached
                 // large image.

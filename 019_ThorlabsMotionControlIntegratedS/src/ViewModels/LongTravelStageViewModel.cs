@@ -47,7 +47,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
 
         public override void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && IntegratedStepperModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && IntegratedStepperModel != null && IntegratedStepperModel.DeviceInfo != null)
             {
                 // A fresh image is built here rather than reusing the cached large image, so the
                 // info dialog gets its own BitmapImage instance.

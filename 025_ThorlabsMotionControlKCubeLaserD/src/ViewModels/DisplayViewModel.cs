@@ -516,7 +516,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
         /// </summary>
         public void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _laserDiodeModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _laserDiodeModel != null && _laserDiodeModel.DeviceInfo != null)
             {
                 BitmapImage image = new BitmapImage();
                 image.BeginInit();

@@ -339,7 +339,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
 
         public void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _nanoTrakModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _nanoTrakModel != null && _nanoTrakModel.DeviceInfo != null)
             {
                 var img = new BitmapImage();
                 img.BeginInit();

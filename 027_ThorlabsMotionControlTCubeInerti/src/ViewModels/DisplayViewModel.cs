@@ -325,7 +325,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
 
         public void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _inertialMotorModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _inertialMotorModel != null && _inertialMotorModel.DeviceInfo != null)
             {
                 // A separate bitmap is built here instead of using the cached GetImage(true)
                 // instance.

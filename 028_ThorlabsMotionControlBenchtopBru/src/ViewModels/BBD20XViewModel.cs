@@ -111,7 +111,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
         }
         public override void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _benchtopBrushlessMotor.ChannelInfo != null)
+            if (ShowDeviceInfoFactory != null && _benchtopBrushlessMotor != null && _benchtopBrushlessMotor.ChannelInfo != null)
             {
                 // A fresh image is built on each call rather than reusing the cached large image.
                 var bitmapImage = new BitmapImage();

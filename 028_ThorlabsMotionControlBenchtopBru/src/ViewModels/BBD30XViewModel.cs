@@ -173,7 +173,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
 
         public override void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _benchtopBrushlessMotor.ChannelInfo != null)
+            if (ShowDeviceInfoFactory != null && _benchtopBrushlessMotor != null && _benchtopBrushlessMotor.ChannelInfo != null)
             {
                 var image = new BitmapImage();
                 image.BeginInit();

@@ -205,7 +205,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
         public virtual void ShowDeviceInfo()
         {
             // A fresh image is built on every call rather than reusing the cached static one.
-            if (ShowDeviceInfoFactory != null && _benchtopBrushlessMotor.ChannelInfo != null)
+            if (ShowDeviceInfoFactory != null && _benchtopBrushlessMotor != null && _benchtopBrushlessMotor.ChannelInfo != null)
             {
                 var image = new BitmapImage();
                 image.BeginInit();

@@ -209,7 +209,7 @@ namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
       public void ShowDeviceInfo()
       {
          // Does nothing when there is no info factory or device info has not been fetched yet.
-         if ((ShowDeviceInfoFactory != null) && (_tecModel.DeviceInfo != null))
+         if ((ShowDeviceInfoFactory != null) && (_tecModel != null) && (_tecModel.DeviceInfo != null))
          {
             System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
             bitmapImage.BeginInit();

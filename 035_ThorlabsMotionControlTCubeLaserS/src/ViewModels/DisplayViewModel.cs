@@ -276,7 +276,7 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels
 
         public void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _laserSourceModel.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _laserSourceModel != null && _laserSourceModel.DeviceInfo != null)
             {
                 BitmapImage img = new BitmapImage();
                 img.BeginInit();

@@ -333,7 +333,7 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
 
         public void ShowDeviceInfo()
         {
-            if (this.ShowDeviceInfoFactory != null && _polarizerModel.DeviceInfo != null)
+            if (this.ShowDeviceInfoFactory != null && _polarizerModel != null && _polarizerModel.DeviceInfo != null)
             {
                 BitmapImage image = new BitmapImage();
                 image.BeginInit();

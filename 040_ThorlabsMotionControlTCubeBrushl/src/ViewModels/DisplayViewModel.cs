@@ -98,7 +98,7 @@ namespace Thorlabs.MotionControl.TCube.BrushlessMotorUI.ViewModels
 
         public void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _brushlessMotor.DeviceInfo != null)
+            if (ShowDeviceInfoFactory != null && _brushlessMotor != null && _brushlessMotor.DeviceInfo != null)
             {
                 var data = new DeviceInfoViewModel.DeviceInfoData { Image = GetImage(true), ActuatorName = ActuatorProductID };
                 ShowDeviceInfoFactory.ShowDeviceInfo(_brushlessMotor.DeviceInfo, data);

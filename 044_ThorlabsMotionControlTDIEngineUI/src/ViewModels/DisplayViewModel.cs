@@ -242,8 +242,8 @@ namespace Thorlabs.MotionControl.TDIEngineUI.ViewModels
         {
             base.Disconnect();
             // The engine reference is cleared after the base disconnect, which is why later
-            // members check _tdiEngine for null. ChannelInfo, RackInfo, ShowDeviceInfo and the
-            // settings check methods still read it directly, however.
+            // members check _tdiEngine for null. ChannelInfo, RackInfo and the settings check
+            // methods still read it directly, however.
             _tdiEngine = null;
         }
 
@@ -284,7 +284,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI.ViewModels
         {
             // Device info is only shown when a factory has been assigned and the engine reports
             // channel info. Otherwise the call does nothing.
-            if (ShowDeviceInfoFactory != null && _tdiEngine.ChannelInfo != null)
+            if (ShowDeviceInfoFactory != null && _tdiEngine != null && _tdiEngine.ChannelInfo != null)
             {
                 var bitmapImage = new BitmapImage();
                 bitmapImage.BeginInit();
