@@ -254,7 +254,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.ViewModels
         {
             // Passes the IDs already in use to the factory, which can then pick an ID that does
             // not clash.
-            var newSim = CreateSimulationFactory.CreateSimulation(_manager.GetSimulationIDCollection());
+            var newSim = CreateSimulationFactory.CreateSimulation(_deviceCollection.Keys.ToList());
             AddSimulation(newSim);
         }
 
@@ -622,7 +622,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.ViewModels
         {
             // Reconciles by ID: simulations missing from the settings are removed and new ones are
             // added. IDs present in both are left as they are, even if their settings differ.
-            List<long> currentIDs = _manager.GetSimulationIDCollection();
+            List<long> currentIDs = _deviceCollection.Keys.ToList();
 
             // ToDictionary throws if the settings hold two simulations with the same ID.
             Dictionary<long, XmlSimulation> collect = simulationSettings.SimulationCollection.Simulations.ToDictionary(item => item.ID, item => item);
