@@ -5,6 +5,7 @@ using Thorlabs.MotionControl.KinesisSimulator.Model;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther;
+using Thorlabs.MotionControl.KinesisSimulator.Model.GenericPiezo;
 using Xunit;
 
 namespace MotionControl.Tests
@@ -254,6 +255,67 @@ namespace MotionControl.Tests
             Assert.False(manager.RemoveSimulation(87000002));
             Assert.Empty(manager.GetSimulationIDCollection());
             Assert.Equal(new[] { DeviceManager.DeviceChangeType.DeviceAdded, DeviceManager.DeviceChangeType.DeviceRemoved }, changes.ToArray());
+        }
+
+        // Issue 53 (part 042, models): solenoid trigger, precision piezo control mode, LUT restart.
+
+        [Fact]
+        public void Solenoid_TriggerAfterDeactivation_LeavesTheShutterClosed()
+        {
+            var solenoid = new TCubeSolenoid(TCubeSolenoid.DeviceTypeID, 85000001, "85000001");
+            solenoid.Initialize();
+            var simulator = solenoid.GetSimulator();
+            SolenoidStatus last = null;
+            simulator.StatusUpdated += status => last = status;
+            simulator.SetOperatingMode(SolenoidSimulator.SolOperatingMode.Triggered);
+            simulator.SetActiveState(SolenoidSimulator.SolActiveModes.Active);
+            simulator.SetActiveState(SolenoidSimulator.SolActiveModes.Inactive);
+
+            simulator.SetTrigger(true);
+
+            Assert.False(simulator.IsTriggered);
+            Assert.False(last.IsOpen);
+        }
+
+        [Fact]
+        public void PrecisionPiezo001_ClosedLoop_IsTakenWithoutOutputSimulators()
+        {
+            var definition = new ConstructionDefinition(BenchtopPrecisionPiezo001.DeviceTypeID, BenchtopPrecisionPiezo001.DeviceTypeName,
+                ConstructionDefinition.DeviceGroups.Benchtop, ConstructionDefinition.DeviceCatagories.Piezo, null, 1);
+            definition[0] = new ConstructionDefinition.ConstructionDefinitionItem { ActuatorName = "PFM450" };
+            var piezo = new BenchtopPrecisionPiezo001(definition, BenchtopPrecisionPiezo001.DeviceTypeID, 44000001, "44000001");
+            piezo.Initialize();
+            var simulator = piezo.GetSimulator(0x50);
+
+            Assert.True(simulator.SimulateControlMode(true));
+            simulator.ShutDown();
+        }
+
+        [Fact]
+        public void PiezoLut_StartedTwice_StopsOnStop()
+        {
+            var piezo = new TCubePiezo(TCubePiezo.DeviceTypeID, 81000001, "81000001");
+            piezo.Initialize();
+            var simulator = piezo.GetSimulator(0x21);
+            short voltage = -1;
+            simulator.StatusUpdated += status => voltage = status.Voltage;
+            // Both LUT samples are 1000; the run repeats every 100 ms (400 ms stored, divided by 4).
+            for (int i = 0; i < 2; i++)
+            {
+                piezo.UpdateData(DeviceConstants.Getters.PZ_GET_OUTPUTLUT, 0x21, i | (1000 << 16), true);
+                simulator.SimulateOutputLUTsample();
+            }
+            piezo.UpdateData(DeviceConstants.Getters.PZ_GET_OUTPUTLUTPARAMS, 0x21,
+                new LUTparams { mode = 1, cycleLength = 2, LUTValueDelay = 400, preCycleDelay = 400, postCycleDelay = 400 }, true);
+
+            simulator.StartLUT(DeviceConstants.Commands.PZ_START_LUTOUTPUT, new byte[0]);
+            simulator.StartLUT(DeviceConstants.Commands.PZ_START_LUTOUTPUT, new byte[0]);
+            Thread.Sleep(300);
+            simulator.StopLUT(DeviceConstants.Commands.PZ_STOP_LUTOUTPUT, new byte[0]);
+            Thread.Sleep(800);
+
+            simulator.ShutDown();
+            Assert.Equal((short)0, voltage);
         }
     }
 }
