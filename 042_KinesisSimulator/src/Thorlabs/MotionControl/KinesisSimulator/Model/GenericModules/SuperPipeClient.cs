@@ -77,9 +77,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
         protected const string _superPipeName = "Thorlabs.MotionControl.SimulatorToKinesis";
 
         /// <summary>
-        /// Returns false only when a pipe object already exists or an unexpected error occurs; a
-        /// timeout still returns true with the pipe left unconnected, so a later OpenPipe returns
-        /// false until ClosePipe clears it.
+        /// Returns false when a pipe object already exists, the connect times out or an unexpected
+        /// error occurs; after a timeout the pipe object is released, so a later OpenPipe can try
+        /// again.
         /// </summary>
         public bool OpenPipe()
         {
@@ -122,6 +122,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                 {
                     LogError(EventCatagory.Error, "Pipe connection failed", te);
                     BroadcastStatusUpdate(PipeStatus.Disconnected);
+                    _pipeClient.Dispose();
+                    _pipeClient = null;
+                    return false;
                 }
                 catch (Exception ex)
                 {
