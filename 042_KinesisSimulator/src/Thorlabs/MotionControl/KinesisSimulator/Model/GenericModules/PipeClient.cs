@@ -94,6 +94,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                 {
                     LogError(Tools.Logging.EventCatagory.Errors, "Pipe connection failed", tte);
                     BroadcastStatusUpdate(PipeStatus.Disconnected, PipeMessage.Status);
+                    _pipeClient.Dispose();
+                    _pipeClient = null;
+                    return false;
                 }
                 catch (Exception e)
                 {
