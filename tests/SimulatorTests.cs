@@ -317,5 +317,134 @@ namespace MotionControl.Tests
             simulator.ShutDown();
             Assert.Equal((short)0, voltage);
         }
+
+        // Issue 53, part 042 transports: the TCP channel (TcpIpTransport, TcpIpListener) on a free
+        // loopback port, and the pipe client to the control software.
+
+        private class TcpOwner : Thorlabs.MotionControl.KinesisSimulator.Model.Transport.ITransportOwner
+        {
+            public readonly List<string> Messages = new List<string>();
+            public int ID => 1;
+            public void ProcessMessage(object sender, string str) { lock (Messages) Messages.Add(str); }
+            public bool WaitFor(int count) => SpinWait.SpinUntil(() => { lock (Messages) return Messages.Count >= count; }, 5000);
+        }
+
+        private static Thorlabs.MotionControl.KinesisSimulator.Model.Transport.TcpIpTransport StartTcpChannel(TcpOwner owner, out int port)
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var transport = new Thorlabs.MotionControl.KinesisSimulator.Model.Transport.TcpIpTransport(port,
+                new Thorlabs.MotionControl.KinesisSimulator.Model.Transport.ComSpec("127.0.0.1", (uint)port));
+            transport.InitiateComms(owner);
+            return transport;
+        }
+
+        /// <summary>The listener binds on its own thread, so a refused connect is tried again.</summary>
+        private static System.Net.Sockets.TcpClient ConnectTcp(int port)
+        {
+            for (int attempt = 0; ; attempt++)
+            {
+                try { return new System.Net.Sockets.TcpClient("127.0.0.1", port) { NoDelay = true }; }
+                catch (System.Net.Sockets.SocketException) when (attempt < 50) { Thread.Sleep(100); }
+            }
+        }
+
+        [Fact]
+        public void TcpChannel_JoinsAMessageSplitAcrossReads()
+        {
+            var owner = new TcpOwner();
+            var transport = StartTcpChannel(owner, out int port);
+            var client = ConnectTcp(port);
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => transport.IsConnected, 5000));
+                // A long message: its six byte header is flagged 0x80 and announces two data bytes.
+                var message = new byte[] { 0x13, 0x04, 0x02, 0x00, 0xD0, 0x01, 0x01, 0x00 };
+                client.GetStream().Write(message, 0, 4);
+                Thread.Sleep(200);
+                client.GetStream().Write(message, 4, 4);
+
+                Assert.True(owner.WaitFor(1));
+                Assert.Equal(System.Text.Encoding.Unicode.GetString(message), owner.Messages[0]);
+            }
+            finally
+            {
+                client.Close();
+                transport.CloseComms();
+            }
+        }
+
+        [Fact]
+        public void TcpChannel_CloseCommsReturnsWhileTheClientSendsNothing()
+        {
+            var transport = StartTcpChannel(new TcpOwner(), out int port);
+            var client = ConnectTcp(port);
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => transport.IsConnected, 5000));
+
+                Assert.True(System.Threading.Tasks.Task.Run(() => transport.CloseComms()).Wait(10000));
+                Assert.False(transport.IsConnected);
+            }
+            finally
+            {
+                client.Close();
+            }
+        }
+
+        [Fact]
+        public void TcpChannel_ASecondClientKeepsItsLinkWhenTheFirstCloses()
+        {
+            var owner = new TcpOwner();
+            var transport = StartTcpChannel(owner, out int port);
+            var identify = new byte[] { 0x23, 0x02, 0x01, 0x00, 0x50, 0x01 };
+            var first = ConnectTcp(port);
+            System.Net.Sockets.TcpClient second = null;
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => transport.IsConnected, 5000));
+                second = ConnectTcp(port);
+                second.GetStream().Write(identify, 0, identify.Length);
+                Assert.True(owner.WaitFor(1));
+
+                first.Close();
+                Thread.Sleep(300);
+                second.GetStream().Write(identify, 0, identify.Length);
+
+                Assert.True(owner.WaitFor(2));
+            }
+            finally
+            {
+                first.Close();
+                second?.Close();
+                transport.CloseComms();
+            }
+        }
+
+        [Fact]
+        public void PipeClient_AfterAConnectTimeout_ConnectsOnceTheControlSoftwareListens()
+        {
+            var client = (Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeClient)
+                Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeClient.Instance;
+
+            // Nothing listens yet, so the connect times out after a second.
+            Assert.False(client.OpenPipe());
+
+            using (var server = new System.IO.Pipes.NamedPipeServerStream("Thorlabs.MotionControl.SimulatorToKinesis", System.IO.Pipes.PipeDirection.In, 1))
+            {
+                new Thread(() => { try { server.WaitForConnection(); } catch (Exception) { } }) { IsBackground = true }.Start();
+                try
+                {
+                    Assert.True(client.OpenPipe());
+                    Assert.True(client.IsRunning);
+                }
+                finally
+                {
+                    client.ClosePipe();
+                }
+            }
+        }
     }
 }
