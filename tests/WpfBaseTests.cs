@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Thorlabs.MotionControl.DataLogger.DataLogger;
 using Thorlabs.MotionControl.DataLogger.Graphing.Model;
 using Thorlabs.MotionControl.DataLogger.Graphing.ViewModels;
 using Thorlabs.MotionControl.Joystick.Model;
@@ -201,6 +204,95 @@ namespace MotionControl.Tests
             var contains = new EventLogDisplayFilterItemContains(owner) { FilterValue = "Stage", StartsWith = true };
             Assert.False(contains.Filter(new EventLogItemIndex("My Stage")));
             Assert.Equal(4, owner.Rebuilds);
+        }
+
+        // Issue 53 tests, part 043 (data logger and graphing): readings flushed at stop, streaming switch,
+        // one-reading cap, axis for constant large negative data.
+        private class Reading : IIndexedItem, ICloneable
+        {
+            public ulong Index { get; set; }
+            public object Clone() => MemberwiseClone();
+        }
+
+        private class Logger : DataLogger<Reading>
+        {
+            public readonly List<ulong> Sent = new List<ulong>();
+
+            public Logger()
+            {
+                MaxReadings = 100;
+                LogInterval = 60000;
+                UpdateInterval = 60000;
+                DataLoggingUpdate += (s, e) => Sent.AddRange((e as DataLoggingDataEventArgs)?.NewData?.Select(r => r.Index) ?? new ulong[0]);
+            }
+
+            protected override Reading GetLogItem(TimeSpan logTime) => new Reading { Index = NextIndex };
+            public override Reading FromString(string[] souce, ulong id) => new Reading { Index = id };
+            public override string ToOutputString(Reading item) => "R" + item.Index;
+            public override string BuildHeader() => "Header";
+
+            public void Tick(string callback) =>
+                typeof(DataLogger<Reading>).GetMethod(callback, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this, new object[] { this });
+        }
+
+        [Fact]
+        public void Logger_ReadingsSinceLastUpdateAreStreamedAtStopAndOnlyWhenStreaming()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var streamed = new Logger { StreamDataToFile = true, StreamDataFile = Path.Combine(dir, "log.txt") };
+                streamed.StartLogging(true);
+                streamed.Tick("OnLogTimerCallback");
+                streamed.Tick("OnLogTimerCallback");
+                streamed.StopLogging();
+                Assert.Equal(new ulong[] { 0, 1 }, streamed.Sent);
+                Assert.Equal(new[] { "Header", "R0", "R1" }, File.ReadAllLines(streamed.StreamDataFile));
+
+                var capped = new Logger { MaxReadings = 2, MaxReadingMode = DataLogger.MaxReadingModes.Stop };
+                capped.StartLogging(true);
+                capped.Tick("OnLogTimerCallback");
+                capped.Tick("OnLogTimerCallback");
+                Assert.False(capped.IsRunning);
+                Assert.Equal(new ulong[] { 0, 1 }, capped.Sent);
+
+                var quiet = new Logger { StreamDataFile = Path.Combine(dir, "quiet.txt") };
+                quiet.StartLogging(true);
+                quiet.Tick("OnLogTimerCallback");
+                quiet.Tick("OnUpdateTimerCallback");
+                quiet.StopLogging();
+                Assert.Equal(new ulong[] { 0 }, quiet.Sent);
+                Assert.False(File.Exists(quiet.StreamDataFile));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void Logger_KeepLatestWithOneReadingCapKeepsTheNewest()
+        {
+            var logger = new Logger { MaxReadings = 1, MaxReadingMode = DataLogger.MaxReadingModes.RemoveFirst };
+            logger.StartLogging(true);
+            logger.Tick("OnLogTimerCallback");
+            logger.Tick("OnLogTimerCallback");
+            logger.StopLogging();
+            Assert.Equal(new ulong[] { 1 }, logger.CloneData().Select(r => r.Index));
+        }
+
+        [Fact]
+        public void Graph_ConstantLargeNegativeDataGetsARangeAroundIt()
+        {
+            var specific = new DataAxis();
+            var logical = new DataAxis();
+            Task both = Task.Run(() => { specific.SetSpecificValues(-200, -200); logical.SetLogicalRange(-200, -200); });
+            Assert.True(both.Wait(5000), "axis calculation hangs");
+            Assert.Equal(-220, specific.MinAxis, 6);
+            Assert.Equal(-180, specific.MaxAxis, 6);
+            Assert.Equal(-220, logical.MinAxis, 6);
+            Assert.Equal(-180, logical.MaxAxis, 6);
         }
     }
 }
