@@ -321,7 +321,7 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeUI.ViewModels
         {
             // Does nothing when no factory is set or device info has not been fetched yet, for
             // example while disconnected.
-            if ((ShowDeviceInfoFactory != null) && (_laserDiodeModel.DeviceInfo != null))
+            if ((ShowDeviceInfoFactory != null) && (_laserDiodeModel != null) && (_laserDiodeModel.DeviceInfo != null))
             {
                 BitmapImage bmp = new BitmapImage();
                 bmp.BeginInit();
