@@ -117,9 +117,8 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
 
         public void ShowDeviceInfo()
         {
-            // Does nothing without a factory or device info. Unlike other members, it does not
-            // check _piezoModel for null.
-            if (ShowDeviceInfoFactory != null && _piezoModel.DeviceInfo != null)
+            // Does nothing without a factory, a model or device info.
+            if (ShowDeviceInfoFactory != null && _piezoModel != null && _piezoModel.DeviceInfo != null)
             {
                 // Builds a new image each time rather than using the cached one.
                 BitmapImage deviceImage = new BitmapImage();
