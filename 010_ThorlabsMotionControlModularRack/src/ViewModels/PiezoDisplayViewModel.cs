@@ -188,7 +188,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         {
             // The base disconnect runs first, then the model is disposed and cleared. After this,
             // members that dereference _modularPiezo without a check throw NullReferenceException:
-            // ChannelInfo, RackInfo, ShowDeviceInfo, the settings checks and UpdateSettings.
+            // ChannelInfo, RackInfo, the settings checks and UpdateSettings.
             base.Disconnect();
 
             if (_modularPiezo != null)
@@ -223,7 +223,7 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
         {
             // The info view is shown only when a factory has been supplied and the channel info
             // exists; otherwise nothing happens.
-            if (ShowDeviceInfoFactory != null && _modularPiezo.ChannelInfo != null)
+            if (ShowDeviceInfoFactory != null && _modularPiezo != null && _modularPiezo.ChannelInfo != null)
             {
                 // A new image is built on every call instead of reusing the cached
                 // GetImage(false), even though it points to the same resource.
