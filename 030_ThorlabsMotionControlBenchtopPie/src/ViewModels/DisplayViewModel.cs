@@ -219,7 +219,7 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels
 
         public void ShowDeviceInfo()
         {
-            if (ShowDeviceInfoFactory != null && _benchtopPiezoModel.ChannelInfo != null)
+            if (ShowDeviceInfoFactory != null && _benchtopPiezoModel != null && _benchtopPiezoModel.ChannelInfo != null)
             {
                 // A new image is built on each call instead of using the cached ones.
                 var deviceImage = new BitmapImage();
