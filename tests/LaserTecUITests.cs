@@ -10,6 +10,8 @@ using Thorlabs.MotionControl.KCube.LaserSourceUI.Model;
 using Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels;
 using Thorlabs.MotionControl.TCube.TECCLI;
 using Thorlabs.MotionControl.TCube.TECUI.Model;
+using TLaserDiode = Thorlabs.MotionControl.TCube.LaserDiodeCLI;
+using TLaserDiodeUI = Thorlabs.MotionControl.TCube.LaserDiodeUI;
 using Xunit;
 
 namespace MotionControl.Tests
@@ -112,6 +114,52 @@ namespace MotionControl.Tests
                 status.IsMilliDB = true;
                 Assert.StartsWith("3.01", status.DisplayPower);
                 Assert.EndsWith("dBm", status.DisplayPower);
+            }
+        }
+
+        // Issue 53: the T-Cube laser diode's settings pages (045).
+
+        private static TLaserDiode.TCubeLaserDiode ConnectTCubeLaserDiode()
+        {
+            ListDevices("64000201");
+            TLaserDiode.TCubeLaserDiode.RegisterDevice();
+            var laser = (TLaserDiode.TCubeLaserDiode)DeviceFactory.CreateDevice("64000201");
+            laser.Connect("64000201");
+            return laser;
+        }
+
+        [Fact]
+        public void TCubeLaserDiodeMaxCurrent_AdjustTurnedOff_LaserShownOff()
+        {
+            using (var laser = ConnectTCubeLaserDiode())
+            {
+                var maxCurrent = new TLaserDiodeUI.ViewModels.MaxCurrentViewModel(null, new TLaserDiodeUI.Model.TCubeLaserDiodeModel(laser));
+                maxCurrent.EnableMaxAdjust = true;
+                maxCurrent.EnableLaserDiode = true;
+
+                // Leaving adjust mode switches the laser off.
+                maxCurrent.EnableMaxAdjust = false;
+                Assert.False(maxCurrent.EnableLaserDiode);
+            }
+        }
+
+        [Fact]
+        public void TCubeLaserDiodeInputSource_SettingsLoaded_SourceBoxesRedrawn()
+        {
+            using (var laser = ConnectTCubeLaserDiode())
+            {
+                laser.GetLaserDiodeConfiguration("64000201", DeviceConfiguration.DeviceSettingsUseOptionType.UseDeviceSettings);
+                var settings = laser.LaserDiodeDeviceSettings;
+                settings.InputSource.InputSource = TLaserDiode.InputSourceSettings.LaserDiodeInputSourceFlags.LASERDIODEINPUTSOURCE_POTENTIOMETER;
+                var page = new TLaserDiodeUI.ViewModels.InputSourceSettingsViewModel(null);
+                var redrawn = new System.Collections.Generic.List<string>();
+                page.PropertyChanged += (sender, e) => redrawn.Add(e.PropertyName);
+
+                page.GetSettings(settings, DeviceSettingsSectionBase.SettingsUseOptionType.UseDeviceSettings);
+                Assert.True(page.Potentiometer);
+                Assert.Contains("SoftwareOnly", redrawn);
+                Assert.Contains("Potentiometer", redrawn);
+                Assert.Contains("ExternalSignal", redrawn);
             }
         }
     }

@@ -69,5 +69,20 @@ namespace MotionControl.Tests
                 Assert.Equal(0m, new ModularRackPiezoModel(rack, 2).Status.Voltage);
             }
         }
+
+        // Issue 53: a rack's stepper channel (050).
+
+        [Fact]
+        public void StepperChannel_Disconnected_ReportsNotConnected()
+        {
+            using (ModularRack rack = Connect(ThorlabsModularRackComponentConstants.ModularStepperMotorUnit))
+            {
+                var channel = rack.GetStepperChannel(1);
+                Assert.True(channel.IsConnected);
+
+                channel.DisconnectDevice();
+                Assert.False(channel.IsConnected);
+            }
+        }
     }
 }
