@@ -5,6 +5,7 @@ using Thorlabs.MotionControl.KinesisSimulator.Model;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors;
 using Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther;
+using Thorlabs.MotionControl.KinesisSimulator.Model.GenericPiezo;
 using Xunit;
 
 namespace MotionControl.Tests
@@ -254,6 +255,196 @@ namespace MotionControl.Tests
             Assert.False(manager.RemoveSimulation(87000002));
             Assert.Empty(manager.GetSimulationIDCollection());
             Assert.Equal(new[] { DeviceManager.DeviceChangeType.DeviceAdded, DeviceManager.DeviceChangeType.DeviceRemoved }, changes.ToArray());
+        }
+
+        // Issue 53 (part 042, models): solenoid trigger, precision piezo control mode, LUT restart.
+
+        [Fact]
+        public void Solenoid_TriggerAfterDeactivation_LeavesTheShutterClosed()
+        {
+            var solenoid = new TCubeSolenoid(TCubeSolenoid.DeviceTypeID, 85000001, "85000001");
+            solenoid.Initialize();
+            var simulator = solenoid.GetSimulator();
+            SolenoidStatus last = null;
+            simulator.StatusUpdated += status => last = status;
+            simulator.SetOperatingMode(SolenoidSimulator.SolOperatingMode.Triggered);
+            simulator.SetActiveState(SolenoidSimulator.SolActiveModes.Active);
+            simulator.SetActiveState(SolenoidSimulator.SolActiveModes.Inactive);
+
+            simulator.SetTrigger(true);
+
+            Assert.False(simulator.IsTriggered);
+            Assert.False(last.IsOpen);
+        }
+
+        [Fact]
+        public void PrecisionPiezo001_ClosedLoop_IsTakenWithoutOutputSimulators()
+        {
+            var definition = new ConstructionDefinition(BenchtopPrecisionPiezo001.DeviceTypeID, BenchtopPrecisionPiezo001.DeviceTypeName,
+                ConstructionDefinition.DeviceGroups.Benchtop, ConstructionDefinition.DeviceCatagories.Piezo, null, 1);
+            definition[0] = new ConstructionDefinition.ConstructionDefinitionItem { ActuatorName = "PFM450" };
+            var piezo = new BenchtopPrecisionPiezo001(definition, BenchtopPrecisionPiezo001.DeviceTypeID, 44000001, "44000001");
+            piezo.Initialize();
+            var simulator = piezo.GetSimulator(0x50);
+
+            Assert.True(simulator.SimulateControlMode(true));
+            simulator.ShutDown();
+        }
+
+        [Fact]
+        public void PiezoLut_StartedTwice_StopsOnStop()
+        {
+            var piezo = new TCubePiezo(TCubePiezo.DeviceTypeID, 81000001, "81000001");
+            piezo.Initialize();
+            var simulator = piezo.GetSimulator(0x21);
+            short voltage = -1;
+            simulator.StatusUpdated += status => voltage = status.Voltage;
+            // Both LUT samples are 1000; the run repeats every 100 ms (400 ms stored, divided by 4).
+            for (int i = 0; i < 2; i++)
+            {
+                piezo.UpdateData(DeviceConstants.Getters.PZ_GET_OUTPUTLUT, 0x21, i | (1000 << 16), true);
+                simulator.SimulateOutputLUTsample();
+            }
+            piezo.UpdateData(DeviceConstants.Getters.PZ_GET_OUTPUTLUTPARAMS, 0x21,
+                new LUTparams { mode = 1, cycleLength = 2, LUTValueDelay = 400, preCycleDelay = 400, postCycleDelay = 400 }, true);
+
+            simulator.StartLUT(DeviceConstants.Commands.PZ_START_LUTOUTPUT, new byte[0]);
+            simulator.StartLUT(DeviceConstants.Commands.PZ_START_LUTOUTPUT, new byte[0]);
+            Thread.Sleep(300);
+            simulator.StopLUT(DeviceConstants.Commands.PZ_STOP_LUTOUTPUT, new byte[0]);
+            Thread.Sleep(800);
+
+            simulator.ShutDown();
+            Assert.Equal((short)0, voltage);
+        }
+
+        // Issue 53, part 042 transports: the TCP channel (TcpIpTransport, TcpIpListener) on a free
+        // loopback port, and the pipe client to the control software.
+
+        private class TcpOwner : Thorlabs.MotionControl.KinesisSimulator.Model.Transport.ITransportOwner
+        {
+            public readonly List<string> Messages = new List<string>();
+            public int ID => 1;
+            public void ProcessMessage(object sender, string str) { lock (Messages) Messages.Add(str); }
+            public bool WaitFor(int count) => SpinWait.SpinUntil(() => { lock (Messages) return Messages.Count >= count; }, 5000);
+        }
+
+        private static Thorlabs.MotionControl.KinesisSimulator.Model.Transport.TcpIpTransport StartTcpChannel(TcpOwner owner, out int port)
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var transport = new Thorlabs.MotionControl.KinesisSimulator.Model.Transport.TcpIpTransport(port,
+                new Thorlabs.MotionControl.KinesisSimulator.Model.Transport.ComSpec("127.0.0.1", (uint)port));
+            transport.InitiateComms(owner);
+            return transport;
+        }
+
+        /// <summary>The listener binds on its own thread, so a refused connect is tried again.</summary>
+        private static System.Net.Sockets.TcpClient ConnectTcp(int port)
+        {
+            for (int attempt = 0; ; attempt++)
+            {
+                try { return new System.Net.Sockets.TcpClient("127.0.0.1", port) { NoDelay = true }; }
+                catch (System.Net.Sockets.SocketException) when (attempt < 50) { Thread.Sleep(100); }
+            }
+        }
+
+        [Fact]
+        public void TcpChannel_JoinsAMessageSplitAcrossReads()
+        {
+            var owner = new TcpOwner();
+            var transport = StartTcpChannel(owner, out int port);
+            var client = ConnectTcp(port);
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => transport.IsConnected, 5000));
+                // A long message: its six byte header is flagged 0x80 and announces two data bytes.
+                var message = new byte[] { 0x13, 0x04, 0x02, 0x00, 0xD0, 0x01, 0x01, 0x00 };
+                client.GetStream().Write(message, 0, 4);
+                Thread.Sleep(200);
+                client.GetStream().Write(message, 4, 4);
+
+                Assert.True(owner.WaitFor(1));
+                Assert.Equal(System.Text.Encoding.Unicode.GetString(message), owner.Messages[0]);
+            }
+            finally
+            {
+                client.Close();
+                transport.CloseComms();
+            }
+        }
+
+        [Fact]
+        public void TcpChannel_CloseCommsReturnsWhileTheClientSendsNothing()
+        {
+            var transport = StartTcpChannel(new TcpOwner(), out int port);
+            var client = ConnectTcp(port);
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => transport.IsConnected, 5000));
+
+                Assert.True(System.Threading.Tasks.Task.Run(() => transport.CloseComms()).Wait(10000));
+                Assert.False(transport.IsConnected);
+            }
+            finally
+            {
+                client.Close();
+            }
+        }
+
+        [Fact]
+        public void TcpChannel_ASecondClientKeepsItsLinkWhenTheFirstCloses()
+        {
+            var owner = new TcpOwner();
+            var transport = StartTcpChannel(owner, out int port);
+            var identify = new byte[] { 0x23, 0x02, 0x01, 0x00, 0x50, 0x01 };
+            var first = ConnectTcp(port);
+            System.Net.Sockets.TcpClient second = null;
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => transport.IsConnected, 5000));
+                second = ConnectTcp(port);
+                second.GetStream().Write(identify, 0, identify.Length);
+                Assert.True(owner.WaitFor(1));
+
+                first.Close();
+                Thread.Sleep(300);
+                second.GetStream().Write(identify, 0, identify.Length);
+
+                Assert.True(owner.WaitFor(2));
+            }
+            finally
+            {
+                first.Close();
+                second?.Close();
+                transport.CloseComms();
+            }
+        }
+
+        [Fact]
+        public void PipeClient_AfterAConnectTimeout_ConnectsOnceTheControlSoftwareListens()
+        {
+            var client = (Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeClient)
+                Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeClient.Instance;
+
+            // Nothing listens yet, so the connect times out after a second.
+            Assert.False(client.OpenPipe());
+
+            using (var server = new System.IO.Pipes.NamedPipeServerStream("Thorlabs.MotionControl.SimulatorToKinesis", System.IO.Pipes.PipeDirection.In, 1))
+            {
+                new Thread(() => { try { server.WaitForConnection(); } catch (Exception) { } }) { IsBackground = true }.Start();
+                try
+                {
+                    Assert.True(client.OpenPipe());
+                    Assert.True(client.IsRunning);
+                }
+                finally
+                {
+                    client.ClosePipe();
+                }
+            }
         }
     }
 }
