@@ -266,8 +266,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
         {
             this.InvokeFunction(() =>
             {
-                // Only an actual change of trigger level in Triggered mode does anything; repeated
-                // levels and other modes are ignored.
+                // Only an actual change of trigger level on an active solenoid in Triggered mode does
+                // anything; repeated levels, other modes and an inactive solenoid are ignored.
                 if (this.IsTriggered != triggerState && this.CanTrigger)
                 {
                     this.IsTriggered = triggerState;
