@@ -227,10 +227,10 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopBrushless
         protected override void InitializeCommandHandlers()
         {
             base.InitializeCommandHandlers();
-            this.AddGetterSetterWithChannel((DeviceConstants.Getters)0x548, (DeviceConstants.Setters)0x546, (DeviceConstants.Requests)0x547);
-            this.AddGetterSetter((DeviceConstants.Getters)0x545, (DeviceConstants.Setters)0x543, (DeviceConstants.Requests)0x544);
-            this.AddGetterSetterWithChannel((DeviceConstants.Getters)0x262, (DeviceConstants.Setters)0x260, (DeviceConstants.Requests)0x261);
-            this.AddGetterSetterWithChannel((DeviceConstants.Getters)0x274, (DeviceConstants.Setters)0x272, (DeviceConstants.Requests)0x273);
+            this.AddGetterSetterWithChannel(DeviceConstants.Getters.MOT_GET_LCDMOVEPARAMS, DeviceConstants.Setters.MOT_SET_LCDMOVEPARAMS, DeviceConstants.Requests.MOT_REQ_LCDMOVEPARAMS);
+            this.AddGetterSetter(DeviceConstants.Getters.MOT_GET_LCDDISPLAYPARAMS, DeviceConstants.Setters.MOT_SET_LCDDISPLAYPARAMS, DeviceConstants.Requests.MOT_REQ_LCDDISPLAYPARAMS);
+            this.AddGetterSetterWithChannel(DeviceConstants.Getters.MOT_GET_TRIGGERIOCONFIG, DeviceConstants.Setters.MOT_SET_TRIGGERIOCONFIG, DeviceConstants.Requests.MOT_REQ_TRIGGERIOCONFIG);
+            this.AddGetterSetterWithChannel(DeviceConstants.Getters.MOT_GET_POSTRIGENSTATE, DeviceConstants.Setters.MOT_SET_POSTRIGENSTATE, DeviceConstants.Requests.MOT_REQ_POSTRIGENSTATE);
             // Synchronised move commands are all routed to the motherboard simulator at the
             // destination address, so they fail when that address holds no motherboard.
             this.AddAction(DeviceConstants.Commands.MOT_SET_MOVESYNCHARRAY, (cmd, destination, bytes) =>
@@ -247,10 +247,10 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopBrushless
                     return this.GetSimulation<MotherboardSimulator>(destination).StartMultiChannelMoveArray(cmd, destination, bytes);
                 } );
 
-            this.AddGetterSetter((DeviceConstants.Getters)0x265, (DeviceConstants.Setters)0x263, (DeviceConstants.Requests)0x264);
-            this.AddGetterSetter((DeviceConstants.Getters)0x268, (DeviceConstants.Setters)0x266, (DeviceConstants.Requests)0x267);
-            this.AddGetterSetter((DeviceConstants.Getters)0x271, (DeviceConstants.Setters)0x269, (DeviceConstants.Requests)0x270);
-            this.AddGetterSetter((DeviceConstants.Getters)0x0A12, (DeviceConstants.Setters)0x0A10, (DeviceConstants.Requests)0x0A11);
+            this.AddGetterSetter(DeviceConstants.Getters.MOD_GET_IOCONFIG, DeviceConstants.Setters.MOD_SET_IOCONFIG, DeviceConstants.Requests.MOD_REQ_IOCONFIG);
+            this.AddGetterSetter(DeviceConstants.Getters.MOD_GET_AUXIOCONFIG, DeviceConstants.Setters.MOD_SET_AUXIOCONFIG, DeviceConstants.Requests.MOD_REQ_AUXIOCONFIG);
+            this.AddGetterSetter(DeviceConstants.Getters.MOD_GET_ANALOGMONITORCONFIG, DeviceConstants.Setters.MOD_SET_ANALOGMONITORCONFIG, DeviceConstants.Requests.MOD_REQ_ANALOGMONITORCONFIG);
+            this.AddGetterSetter(DeviceConstants.Getters.MOT_GET_RASTERMOVEPARAMS, DeviceConstants.Setters.MOT_SET_RASTERMOVEPARAMS, DeviceConstants.Requests.MOT_REQ_RASTERMOVEPARAMS);
             this.AddAction(DeviceConstants.Commands.MOT_RASTER_SCAN_MOVE, (cmd, destination, bytes) =>
                 {
                     // Raster scan moves are only acknowledged and not simulated.

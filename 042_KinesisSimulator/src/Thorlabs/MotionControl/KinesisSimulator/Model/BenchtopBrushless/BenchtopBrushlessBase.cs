@@ -63,7 +63,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopBrushless
             base.InitializeCommandHandlers();
             // Adds the getter, setter and request trio that every benchtop brushless model answers
             // per channel.
-            this.AddGetterSetterWithChannel((DeviceConstants.Getters)0x502, (DeviceConstants.Setters)0x500, (DeviceConstants.Requests)0x501);
+            this.AddGetterSetterWithChannel(DeviceConstants.Getters.MOT_GET_TRIGGER, DeviceConstants.Setters.MOT_SET_TRIGGER, DeviceConstants.Requests.MOT_REQ_TRIGGER);
         }
 
         #endregion
