@@ -62,8 +62,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
         private bool DoOnSet(byte destination, Getters getters)
         {
             var sim = GetSimulator();
-            var result = (sim != null) && (getters == Getters.MOT_GET_SOL_STATE) && sim.StateChanged();
-            return result;
+            return (sim != null) && (getters == Getters.MOT_GET_SOL_STATE) && sim.StateChanged();
         }
 
         /// <summary>

@@ -342,8 +342,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.ViewModels
 				// simulationID. So every simulated device receives its LookupID in that position.
 				// Several factories ignore definition or hardwareRevision, and those arguments
 				// then have no effect for those types.
-				var viewModel = _deviceFactories[deviceType].Invoke(definition, deviceType, deviceID, serialNo, hardwareRevision);
-				return viewModel;
+				return _deviceFactories[deviceType].Invoke(definition, deviceType, deviceID, serialNo, hardwareRevision);
 			}
 			else
 			{
