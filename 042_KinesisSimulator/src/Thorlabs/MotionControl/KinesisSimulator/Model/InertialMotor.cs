@@ -130,7 +130,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
         public void ZeroPosition(byte bay, int channel)
         {
             byte[] posMessage = Utilities.SerializeMessage((short)channel);
-            posMessage = Utilities.JoinWith(posMessage, Utilities.SerializeMessage((int)0));
+            posMessage = Utilities.JoinWith(posMessage, Utilities.SerializeMessage(0));
             GetSimulator(bay).SetPositionCounter(posMessage);
         }
 
@@ -151,7 +151,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
                 // The payload is the channel ID as 2 bytes followed by the target as a 4-byte int,
                 // 6 bytes in all.
                 byte[] posMessage = Utilities.SerializeMessage((short)InertialMotorSimulator.IndextoID((byte)channel));
-                posMessage = Utilities.JoinWith(posMessage, Utilities.SerializeMessage((int)position));
+                posMessage = Utilities.JoinWith(posMessage, Utilities.SerializeMessage(position));
                 sim.MoveAbsolute(MGMSG.Commands.PZMOT_MOVE_ABSOLUTE, posMessage);
             }
         }

@@ -15,7 +15,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
 
 		public static string DeviceTypeName
 		{
-			get { return (string)"CT1P Integrated Precision Piezo"; }
+			get { return "CT1P Integrated Precision Piezo"; }
 		}
 
 		public readonly string _deviceBadgeName = "CT1P";

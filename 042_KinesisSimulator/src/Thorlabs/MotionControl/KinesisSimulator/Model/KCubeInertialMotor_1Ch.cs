@@ -80,7 +80,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
 
         public static string DeviceTypeName
         {
-            get { return (string)"KIM001 1 Ch Inertial Motor"; }
+            get { return "KIM001 1 Ch Inertial Motor"; }
         }
 
         public override int DeviceType

@@ -6,7 +6,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
 	{
         public static string DeviceTypeName
         {
-            get { return (string)"MPC220 Polarizer"; }
+            get { return "MPC220 Polarizer"; }
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model
 	{
         public static string DeviceTypeName
         {
-            get { return (string)"MPC320 Polarizer"; }
+            get { return "MPC320 Polarizer"; }
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.BenchtopBrushless
         /// <summary>
         /// Gets device type.
         /// </summary>
-        public override int DeviceType { get { return (int) DeviceTypeID; } }
+        public override int DeviceType { get { return DeviceTypeID; } }
         /// <summary>
         /// Gets the name of the device type.
         /// </summary>

@@ -165,7 +165,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericMotors
         /// per unit, matching Stepper_SamplingRate2.
         /// </summary>
         public StepperDeviceUnitConverterV2(decimal gearboxRatio, decimal stepsPerRevolution, decimal pitch, bool rotationalStage)
-            : base(gearboxRatio / pitch, (decimal)((Stepper_SamplingRate2_perStep * stepsPerRevolution)), VELOCITY_FACTOR, ACCEL_FACTOR, rotationalStage)
+            : base(gearboxRatio / pitch, Stepper_SamplingRate2_perStep * stepsPerRevolution, VELOCITY_FACTOR, ACCEL_FACTOR, rotationalStage)
         {
         }
     }

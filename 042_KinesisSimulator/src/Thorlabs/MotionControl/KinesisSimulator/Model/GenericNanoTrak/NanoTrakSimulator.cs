@@ -390,7 +390,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericNanoTrak
                     // The diameter is clamped to min/max only in absolute-power mode; in other
                     // modes it is stored as sent.
                     if (temp.mode == NT_CircleDiameterMode.NT_AbsPowerCircleMode) {
-                        temp.diameter = (ushort)Math.Max(temp.minDiameter, Math.Min(temp.maxDiameter, tempWord));
+                        temp.diameter = Math.Max(temp.minDiameter, Math.Min(temp.maxDiameter, tempWord));
                     } else {
                         temp.diameter = tempWord;
                     }

@@ -197,7 +197,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
             if (this.StatusUpdated != null)
                 this.StatusUpdated(new FilterFlipperStatus(this._status));
 
-            Device.UpdateData(DeviceConstants.Getters.MOT_GET_STATUSBITS, DeviceAddress, (uint)this._status.Status, initialUpdate);
+            Device.UpdateData(DeviceConstants.Getters.MOT_GET_STATUSBITS, DeviceAddress, this._status.Status, initialUpdate);
             
             return DeviceConstants.Getters.MOT_GET_STATUSBITS;
         }
@@ -272,7 +272,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
             // The transit time comes from the device data rather than Options, so parameters
             // written through the protocol take effect.
             var operParams =
-                (OperationParams?) this.Device.RetrieveData<OperationParams>(DeviceConstants.Getters.MOT_GET_MFF_OPERPARAMS, this.DeviceAddress);
+                this.Device.RetrieveData<OperationParams>(DeviceConstants.Getters.MOT_GET_MFF_OPERPARAMS, this.DeviceAddress);
             if (operParams == null)
                 throw new SimulatorException("Jog parameters unavailable");
 

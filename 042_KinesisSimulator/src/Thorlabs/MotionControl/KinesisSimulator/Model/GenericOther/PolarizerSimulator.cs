@@ -162,7 +162,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
             for (short i = 1; i <= 3; i++)
             {
                 var moveSimulator = new GenericMotors.MoveSimulator(
-                    (short)i,
+                    i,
                     0,
                     1781,
                     false

@@ -338,7 +338,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericOther
             this._cycleCount = 0;
 
             // Keeps the previous cycle parameters if the device holds none.
-            var cycleParams = (CycleParams?)this.Device.RetrieveData<CycleParams>(DeviceConstants.Getters.MOT_GET_SOL_CYCLEPARAMS, this.DeviceAddress);
+            var cycleParams = this.Device.RetrieveData<CycleParams>(DeviceConstants.Getters.MOT_GET_SOL_CYCLEPARAMS, this.DeviceAddress);
             if (cycleParams != null)
                 this._cycleParams = (CycleParams)cycleParams;
 

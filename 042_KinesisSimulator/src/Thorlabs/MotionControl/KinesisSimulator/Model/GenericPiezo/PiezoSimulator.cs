@@ -290,7 +290,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericPiezo
         public bool SimulateControlMode(bool closedLoop)
         {
             Byte mode = (Byte)(closedLoop ? PiezoControlMode.ClosedLoop : PiezoControlMode.OpenLoop);
-            GenericPiezo.UpdateData(DeviceConstants.Getters.PZ_GET_POSCONTROLMODE, DeviceAddress, (Byte)mode, true);
+            GenericPiezo.UpdateData(DeviceConstants.Getters.PZ_GET_POSCONTROLMODE, DeviceAddress, mode, true);
             return SimulateControlMode();
         }
 
@@ -338,7 +338,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericPiezo
 
         public virtual bool SetLUTvalueType(DeviceConstants.Commands cmd, byte[] data )
         {
-            _LUTvalueType = (byte)data[0];
+            _LUTvalueType = data[0];
             EventLogManager.DefaultLogger.RecordDiagnostic(DeviceIDStr, "Set LUT Value Type to ", _LUTvalueType == (byte)LUTmode.Position ? "Position(2)" : "Voltage("+_LUTvalueType.ToString()+")" );
             return true;
         }
