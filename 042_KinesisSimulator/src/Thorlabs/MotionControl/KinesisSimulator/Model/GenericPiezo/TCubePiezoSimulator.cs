@@ -25,13 +25,13 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericPiezo
 
         public override decimal ToVoltage(Int32 voltage)
         {
-            var a = GenericPiezo.RetrieveData<PiezoTPZIO>(DeviceConstants.Getters.PZ_GET_TPZ_IOSETTINGS, DeviceAddress);
+            var ioSettings = GenericPiezo.RetrieveData<PiezoTPZIO>(DeviceConstants.Getters.PZ_GET_TPZ_IOSETTINGS, DeviceAddress);
             // Missing IO settings or an unknown limit converts to 0 V.
-            if (a == null)
+            if (ioSettings == null)
             {
                 return 0;
             }
-            switch(a.Value.VoltageLimit)
+            switch(ioSettings.Value.VoltageLimit)
             {
                 case VoltageLimits.VoltageLimit_75:
                 // Clamped to 0..limit, so negative counts give 0 V. For example, 16384 counts at
@@ -51,12 +51,12 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericPiezo
 
         public override int FromVoltage(decimal voltage)
         {
-            var a = GenericPiezo.RetrieveData<PiezoTPZIO>(DeviceConstants.Getters.PZ_GET_TPZ_IOSETTINGS, DeviceAddress);
-            if (a == null)
+            var ioSettings = GenericPiezo.RetrieveData<PiezoTPZIO>(DeviceConstants.Getters.PZ_GET_TPZ_IOSETTINGS, DeviceAddress);
+            if (ioSettings == null)
             {
                 return 0;
             }
-            switch (a.Value.VoltageLimit)
+            switch (ioSettings.Value.VoltageLimit)
                 {
                 case VoltageLimits.VoltageLimit_75:
                 // Inverse of ToVoltage, clamped to 0..32767 and truncated. For example, 37.5 V at
