@@ -81,7 +81,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
                 BrushlessPositionLoop().ReadSettings(xmlElement);
                 BrushlessTrackSettle().ReadSettings(xmlElement);
 
-                // Issue 182 - joystick default no longer in control section. Verify it has valid
+                // Joystick default no longer in control section. Verify it has valid
                 // settings and if only the control section was loaded from the legacy motor config fix it
                 Joystick().VerifyDefaults(Physical());
 

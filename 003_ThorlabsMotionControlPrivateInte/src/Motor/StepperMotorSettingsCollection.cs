@@ -125,11 +125,11 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
 #pragma warning disable 0618
             // Every stepper section merges as MergeLoadedSettings; mergeOption still applies but
             // the caller's mergeMode reaches only the base sections.
-            MergeSettings(deviceSettings, mergeOption, DeviceSettingsSectionIDs.PhysicalSettings, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings);   // issue 182
+            MergeSettings(deviceSettings, mergeOption, DeviceSettingsSectionIDs.PhysicalSettings, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings);
 #pragma warning restore 0618
-            MergeSettings(deviceSettings, mergeOption, DeviceSettingsSectionIDs.ButtonSettings, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings);     // issue 182
-            MergeSettings(deviceSettings, mergeOption, DeviceSettingsSectionIDs.StepperVelocityProfileSetting, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings);     // issue 182
-            MergeSettings(deviceSettings, mergeOption, DeviceSettingsSectionIDs.CalibrationData, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings);    // issue 182
+            MergeSettings(deviceSettings, mergeOption, DeviceSettingsSectionIDs.ButtonSettings, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings);
+            MergeSettings(deviceSettings, mergeOption, DeviceSettingsSectionIDs.StepperVelocityProfileSetting, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings);
+            MergeSettings(deviceSettings, mergeOption, DeviceSettingsSectionIDs.CalibrationData, DeviceSettingsSectionBase.MergeMode.MergeLoadedSettings);
         }
 
         /// <summary>
