@@ -108,8 +108,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
             XmlElement laserControlSettings = xmlElement.GetChildElement(Name);
             if (laserControlSettings != null)
             {
-                // The result of ReadValue is cast to decimal.
-                data = (decimal)ReadValue(laserControlSettings, "JogStepSize", defaults);
+                data = ReadValue(laserControlSettings, "JogStepSize", defaults);
                 return true;
             }
 

@@ -110,7 +110,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
             {
                 // The value is cast to the enum without a check, so 0 or 4 would be kept even
                 // though they are not members.
-                data = (LS_DisplayUnits)ReadValue(clawControlSettings, "DisplayMode", defaults);
+                data = ReadValue(clawControlSettings, "DisplayMode", defaults);
                 return true;
             }
 

@@ -108,8 +108,8 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
             XmlElement laserControlSettings = xmlElement.GetChildElement(Name);
             if (laserControlSettings != null)
             {
-                // The read value is cast to uint without a range check.
-                data = (uint)ReadValue(laserControlSettings, "DisplayIntensity", defaults);
+                // The read value is kept without a range check.
+                data = ReadValue(laserControlSettings, "DisplayIntensity", defaults);
                 return true;
             }
 

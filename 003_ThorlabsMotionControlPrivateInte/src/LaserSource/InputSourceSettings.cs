@@ -109,7 +109,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
             {
                 // The value is cast without checking it, so a number outside the members below is
                 // kept as it is.
-                data = (LS_InputSourceFlags)ReadValue(clawControlSettings, "InputSource", defaults);
+                data = ReadValue(clawControlSettings, "InputSource", defaults);
                 return true;
             }
 

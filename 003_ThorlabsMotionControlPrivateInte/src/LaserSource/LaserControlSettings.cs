@@ -112,7 +112,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
             {
                 // The value read is cast straight to the enum, so a number that has no matching
                 // member stays in data as an undefined mode.
-                data = (KLS_LaserControlModes)ReadValue(controlSettings, "OperatingMode", defaults);
+                data = ReadValue(controlSettings, "OperatingMode", defaults);
                 return true;
             }
 

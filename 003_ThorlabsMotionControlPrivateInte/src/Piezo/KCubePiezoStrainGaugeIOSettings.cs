@@ -131,7 +131,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
         {
 			// Missing child is not created when reading, so absence returns false and leaves data
 			// as it was.
-			var element = XmlUtilities.GetChildElement(xmlElement, Name, false) as XmlElement;
+			var element = XmlUtilities.GetChildElement(xmlElement, Name, false);
  
             if (element != null)
             {
@@ -154,7 +154,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
 		protected internal override void WriteSettings(XmlElement xmlElement, KCubePiezoStrainGaugeIOSettingsData data, KCubePiezoStrainGaugeIOSettingsData defaults, bool overrideSettings)
         {
 			// The child element is created when absent, so a write always has a target.
-			var element = XmlUtilities.GetChildElement(xmlElement, Name, true) as XmlElement;
+			var element = XmlUtilities.GetChildElement(xmlElement, Name, true);
             if (element != null)
             {
                 // Each value is written with its default so unchanged entries can be handled

@@ -272,7 +272,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
                 {
                     throw new OverflowException(string.Format("value of identifier to great for PIDCriteria must be less than {0}", Byte.MaxValue));
                 }
-                crit.CriteriaId = (byte)ids[i];
+                crit.CriteriaId = ids[i];
                 _data.Add(crit);
                 _defaults.Add(crit);
             }

@@ -375,11 +375,11 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
                 // NotchFilterBoth, whatever value the data held before.
                 data.FilterNo = PPC_NotchFilterChannel.NotchFilterBoth;
                 data.NotchFilter1On = ReadValue<PPC_NotchFilterState>(element, "NotchFilter1Enable", defaults.NotchFilter1On);
-                data.Filter1Fc = (float)ReadValue<float>(element, "NotchFilter1Fc", defaults.Filter1Fc);
-                data.Filter1Q = (float)ReadValue<float>(element, "NotchFilter1Q", defaults.Filter1Q);
+                data.Filter1Fc = ReadValue<float>(element, "NotchFilter1Fc", defaults.Filter1Fc);
+                data.Filter1Q = ReadValue<float>(element, "NotchFilter1Q", defaults.Filter1Q);
                 data.NotchFilter2On = ReadValue<PPC_NotchFilterState>(element, "NotchFilter2Enable", defaults.NotchFilter2On);
-                data.Filter2Fc = (float)ReadValue<float>(element, "NotchFilter2Fc", defaults.Filter2Fc);
-                data.Filter2Q = (float)ReadValue<float>(element, "NotchFilter2Q", defaults.Filter2Q);
+                data.Filter2Fc = ReadValue<float>(element, "NotchFilter2Fc", defaults.Filter2Fc);
+                data.Filter2Q = ReadValue<float>(element, "NotchFilter2Q", defaults.Filter2Q);
                 return true;
             }
             return false;
@@ -606,10 +606,10 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
             _stage = ReadValue<PIDConstSettings.PPC_Stages>(parent, "Stage", PIDConstSettings.PPC_Stages.PPC_Other);
             // The fourth argument is a second element name passed along with the primary one, so
             // files whose entries use the underscore-prefixed names can still supply these values.
-            data.PIDConstsP = (float)ReadValue<float>(parent, "PIDConstsP", defaults.PIDConstsP, "_PIDConstsP");
-            data.PIDConstsI = (float)ReadValue<float>(parent, "PIDConstsI", defaults.PIDConstsI, "_PIDConstsI");
-            data.PIDConstsD = (float)ReadValue<float>(parent, "PIDConstsD", defaults.PIDConstsD, "_PIDConstsD");
-            data.PIDConstsDFc = (float)ReadValue<float>(parent, "PIDConstsDFc", defaults.PIDConstsDFc, "_PIDConstsDFc");
+            data.PIDConstsP = ReadValue<float>(parent, "PIDConstsP", defaults.PIDConstsP, "_PIDConstsP");
+            data.PIDConstsI = ReadValue<float>(parent, "PIDConstsI", defaults.PIDConstsI, "_PIDConstsI");
+            data.PIDConstsD = ReadValue<float>(parent, "PIDConstsD", defaults.PIDConstsD, "_PIDConstsD");
+            data.PIDConstsDFc = ReadValue<float>(parent, "PIDConstsDFc", defaults.PIDConstsDFc, "_PIDConstsDFc");
             data.PIDDerivFilterOn = ReadValue<PIDConstSettings.PPC_DerivFilterState>(parent, "PIDDerivFilterOn", defaults.PIDDerivFilterOn, "_PIDDerivFilterOn");
             // The index is read as a byte, but WriteSettingsToParentElement writes it as an int;
             // values stay inside 0..255 only because the source field is itself a byte.
