@@ -57,7 +57,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         /// </summary>
         static public bool ReloadSettings(DeviceSettings settings, string deviceName)
         {
-           return DeviceSettingsManager.Instance.ReloadDeviceSettings((DeviceSettings)settings, deviceName);
+           return DeviceSettingsManager.Instance.ReloadDeviceSettings(settings, deviceName);
         }
 
         public string DeviceSettingsBaseOn

@@ -101,7 +101,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         {
             // The key must match the one written in CreateCollection so that a saved duration
             // round-trips.
-            TimerDurationMS = ReadParameter<int>(parameters, "TimerDurationMS", (int)1000);
+            TimerDurationMS = ReadParameter<int>(parameters, "TimerDurationMS", 1000);
             return true;
         }
 
@@ -110,7 +110,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             // Starts from the base collection so base entries are kept. Add throws if a base class
             // has already added the same key.
             Dictionary<string, object> parameters = base.CreateCollection();
-            parameters.Add("TimerDurationMS", (int)this.TimerDurationMS);
+            parameters.Add("TimerDurationMS", this.TimerDurationMS);
             return parameters;
         }
 
