@@ -73,7 +73,7 @@ namespace Thorlabs.MotionControl.Benchtop.StepperMotorCLI
             int serNo = Int32.Parse(serialNo);
 
             // We can tell whether we have a 40 or 70 so we determine which prefix we need
-            return new BenchtopStepperMotor(serialNo, (int)(serNo / 1000000));
+            return new BenchtopStepperMotor(serialNo, serNo / 1000000);
         }
 
         public virtual IGenericDeviceCLI this[short index]
