@@ -35,7 +35,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LiquidCrystal
             /// </summary>
             public SwitchingModeSettingsData()
             {
-                Frequency = 150;
+                Frequency = Frequency_DEFAULT;
             }
 
             public SwitchingModeSettingsData(SwitchingModeSettingsData source)
