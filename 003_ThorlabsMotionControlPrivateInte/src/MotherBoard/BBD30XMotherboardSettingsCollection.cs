@@ -182,8 +182,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.MotherBoard
 
         public AnalogMonitorConfigSettingsArray AnalogMonitorConfigArray()
         {
-            var res = GetSettings(DeviceSettingsSectionIDs.AnalogMonitorConfigSettingsArray);
-            return res as AnalogMonitorConfigSettingsArray;
+            return GetSettings(DeviceSettingsSectionIDs.AnalogMonitorConfigSettingsArray) as AnalogMonitorConfigSettingsArray;
         }
 
         #endregion

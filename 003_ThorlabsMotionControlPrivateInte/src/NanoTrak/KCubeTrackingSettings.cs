@@ -533,10 +533,8 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
         private bool CompareLuts(Dictionary<KNA_TIARange, decimal> data, Dictionary<KNA_TIARange, decimal> defaults)
         {
 
-            var count1 = data.Count;
-            var count2 = defaults.Count;
             // A difference in count is enough to rule out a match, and it saves the per-key scan.
-            if (count1 != count2)
+            if (data.Count != defaults.Count)
             {
                 return false;
             }

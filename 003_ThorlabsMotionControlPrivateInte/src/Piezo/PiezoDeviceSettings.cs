@@ -362,8 +362,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
             // return, so callers must check for null.
             try
             {
-                var result = _data.First(crit => crit.CriteriaId == key);
-                return result;
+                return _data.First(crit => crit.CriteriaId == key);
             }
             catch (Exception)
             {

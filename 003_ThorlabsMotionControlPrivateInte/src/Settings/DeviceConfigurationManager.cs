@@ -307,8 +307,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
             // Reads _configurationMap without taking _lockObject.
             try
             {
-                var devices = _configurationMap.Select(item => item.Key).ToList();
-                return devices;
+                return _configurationMap.Select(item => item.Key).ToList();
             }
             catch (Exception e)
             {
