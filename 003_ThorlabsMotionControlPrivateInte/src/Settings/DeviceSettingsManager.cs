@@ -1232,8 +1232,8 @@ namespace Thorlabs.MotionControl.PrivateInternal.Settings
                     // if the settings Settings property is not set then this the customised settings for a settings that are not associated with an
                     // actuator or stage - i.e. they have no settingsName
                     deviceSettingsDetails.SettingsName = settingsName;
-                    var srChildString1 = deviceSettingsElement.ReadAttribute("BasedOn");
-                    deviceSettingsDetails.BasedOn = (string.IsNullOrEmpty(srChildString1)) ? "" : srChildString1;
+                    var basedOn = deviceSettingsElement.ReadAttribute("BasedOn");
+                    deviceSettingsDetails.BasedOn = (string.IsNullOrEmpty(basedOn)) ? "" : basedOn;
                     // This stays empty unless a known base supplies the part number below.
                     deviceSettingsDetails.PartNumber = ""; // Not valid as these are custom settings - no hardware item
                     deviceSettingsDetails.HardwareRevisions = "Any";
