@@ -72,10 +72,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public virtual void LogException()
         {
             Dictionary<String, Object> entries = new Dictionary<String, Object>();
-            String name = FunctionName;
-            entries["Function Name"] = name;
-            EventLogger logger = EventLogManager.DefaultLogger;
-            logger.RecordError(DeviceID, "Command Error", Message, entries, null);
+            entries["Function Name"] = FunctionName;
+            EventLogManager.DefaultLogger.RecordError(DeviceID, "Command Error", Message, entries, null);
         }
 
         #region Properties
@@ -106,13 +104,9 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public virtual Dictionary<String, Object> Details()
         {
             Dictionary<String, Object> entries = new Dictionary<string, object>();
-            string str;
-            int serialNumber = SerialNo;
-            entries.Add("Serial No", serialNumber);
-            str = DeviceID;
-            entries.Add("Device ID", str);
-            str = FunctionName;
-            entries.Add("Function", str);
+            entries.Add("Serial No", SerialNo);
+            entries.Add("Device ID", DeviceID);
+            entries.Add("Function", FunctionName);
             return entries;
         }
 
@@ -187,10 +181,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public override void LogException()
         {
             Dictionary<String, Object> entries = new Dictionary<String, Object>();
-            String name = FunctionName;
-            entries["Function Name"] = name;
-            EventLogger logger = EventLogManager.DefaultLogger;
-            logger.RecordError(DeviceID, "Move Error", Message, entries, null);
+            entries["Function Name"] = FunctionName;
+            EventLogManager.DefaultLogger.RecordError(DeviceID, "Move Error", Message, entries, null);
         }
     }
 
@@ -216,10 +208,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public override void LogException()
         {
             Dictionary<String, Object> entries = new Dictionary<String, Object>();
-            String name = FunctionName;
-            entries["Function Name"] = name;
-            EventLogger logger = EventLogManager.DefaultLogger;
-            logger.RecordError(DeviceID, "Move Error", Message, entries, null);
+            entries["Function Name"] = FunctionName;
+            EventLogManager.DefaultLogger.RecordError(DeviceID, "Move Error", Message, entries, null);
         }
     }
 
@@ -242,10 +232,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public override void LogException()
         {
             Dictionary<String, Object> entries = new Dictionary<String, Object>();
-            String name = FunctionName;
-            entries["Function Name"] = name;
-            EventLogger logger = EventLogManager.DefaultLogger;
-            logger.RecordError(DeviceID, "Move Error", Message, entries, null);
+            entries["Function Name"] = FunctionName;
+            EventLogManager.DefaultLogger.RecordError(DeviceID, "Move Error", Message, entries, null);
         }
     }
 
@@ -269,10 +257,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public override void LogException()
         {
             Dictionary<String, Object> entries = new Dictionary<String, Object>();
-            String name = FunctionName;
-            entries["Function Name"] = name;
-            EventLogger logger = EventLogManager.DefaultLogger;
-            logger.RecordError(DeviceID, "Move Error", Message, entries, null);
+            entries["Function Name"] = FunctionName;
+            EventLogManager.DefaultLogger.RecordError(DeviceID, "Move Error", Message, entries, null);
         }
     }
 
@@ -296,10 +282,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public override void LogException()
         {
             Dictionary<String, Object> entries = new Dictionary<String, Object>();
-            String name = FunctionName;
-            entries["Function Name"] = name;
-            EventLogger logger = EventLogManager.DefaultLogger;
-            logger.RecordError(DeviceID, "Move Error", Message, entries, null);
+            entries["Function Name"] = FunctionName;
+            EventLogManager.DefaultLogger.RecordError(DeviceID, "Move Error", Message, entries, null);
         }
     }
 
@@ -323,10 +307,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public override void LogException()
         {
             Dictionary<String, Object> entries = new Dictionary<String, Object>();
-            String name = FunctionName;
-            entries["Function Name"] = name;
-            EventLogger logger = EventLogManager.DefaultLogger;
-            logger.RecordError(DeviceID, "Move Error", Message, entries, null);
+            entries["Function Name"] = FunctionName;
+            EventLogManager.DefaultLogger.RecordError(DeviceID, "Move Error", Message, entries, null);
         }
     }
 
@@ -350,10 +332,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public override void LogException()
         {
             Dictionary<String, Object> entries = new Dictionary<String, Object>();
-            String name = FunctionName;
-            entries["Function Name"] = name;
-            EventLogger logger = EventLogManager.DefaultLogger;
-            logger.RecordError(DeviceID, "Move Error", Message, entries, null);
+            entries["Function Name"] = FunctionName;
+            EventLogManager.DefaultLogger.RecordError(DeviceID, "Move Error", Message, entries, null);
         }
     }
 
@@ -377,11 +357,9 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public override void LogException()
         {
             Dictionary<String, Object> entries = new Dictionary<String, Object>();
-            String name = FunctionName;
-            entries["Function Name"] = name;
-            EventLogger logger = EventLogManager.DefaultLogger;
+            entries["Function Name"] = FunctionName;
             // Timeouts on commands get their own category, separate from "Move Error".
-            logger.RecordError(DeviceID, "Command Timeout Error", Message, entries, null);
+            EventLogManager.DefaultLogger.RecordError(DeviceID, "Command Timeout Error", Message, entries, null);
         }
     }
 
@@ -405,10 +383,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public override void LogException()
         {
             Dictionary<String, Object> entries = new Dictionary<String, Object>();
-            String name = FunctionName;
-            entries["Function Name"] = name;
-            EventLogger logger = EventLogManager.DefaultLogger;
-            logger.RecordError(DeviceID, "Command Not Available", Message, entries, null);
+            entries["Function Name"] = FunctionName;
+            EventLogManager.DefaultLogger.RecordError(DeviceID, "Command Not Available", Message, entries, null);
         }
     }
 
@@ -447,31 +423,25 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public override void LogException()
         {
             Dictionary<String, Object> entries = new Dictionary<String, Object>();
-            String name = FunctionName;
-            entries["Function Name"] = name;
+            entries["Function Name"] = FunctionName;
             // The FT code is added alongside the function name so the log shows which native error
             // occurred.
-            var ftError = FTError;
-            entries["FT Error"] = ftError;
-            EventLogger logger;
+            entries["FT Error"] = FTError;
             // Severity follows the category. ErrorCheckFT is recorded as an error and WarningFT as
             // a warning. Every other value is recorded only as a diagnostic, so unknown categories
             // are never logged as errors.
             switch (Catagory)
             {
                 case (int)DeviceReturnCodeCatagory.ErrorCheckFT:
-                    logger = EventLogManager.DefaultLogger;
-                    logger.RecordError(DeviceID, "Device FT Error", Message, entries, null);
+                    EventLogManager.DefaultLogger.RecordError(DeviceID, "Device FT Error", Message, entries, null);
                     break;
 
                 case (int)DeviceReturnCodeCatagory.WarningFT:
-                    logger = EventLogManager.DefaultLogger;
-                    logger.RecordWarning(DeviceID, "Device FT Error", Message, entries);
+                    EventLogManager.DefaultLogger.RecordWarning(DeviceID, "Device FT Error", Message, entries);
                     break;
 
                 default:
-                    logger = EventLogManager.DefaultLogger;
-                    logger.RecordDiagnostic(DeviceID, "Device FT Error", Message, entries);
+                    EventLogManager.DefaultLogger.RecordDiagnostic(DeviceID, "Device FT Error", Message, entries);
                     break;
             }
 
@@ -579,14 +549,10 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         {
             // The parameter name and value are added so the log shows which value was rejected.
             Dictionary<String, Object> entries = new Dictionary<String, Object>();
-            String name = FunctionName;
-            entries["Function Name"] = name;
-            string parameterName = ParameterName;
-            entries["Parameter Name"] = parameterName;
-            string parameterValue = ParameterValue;
-            entries["Parameter Value"] = parameterValue;
-            EventLogger logger = EventLogManager.DefaultLogger;
-            logger.RecordError(DeviceID, "Device Parameter Error", Message, entries, null);
+            entries["Function Name"] = FunctionName;
+            entries["Parameter Name"] = ParameterName;
+            entries["Parameter Value"] = ParameterValue;
+            EventLogManager.DefaultLogger.RecordError(DeviceID, "Device Parameter Error", Message, entries, null);
         }
 
 
@@ -625,13 +591,10 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         {
             // Starts from the base entries: Serial No, Device ID and Function.
             Dictionary<String, Object> entries = base.Details();
-            string str;
-            string strDouble = ParameterValue;
-            str = ParameterName;
             // The entry is keyed by the parameter name itself. A null name throws
             // ArgumentNullException. A name equal to one of the three base keys throws
             // ArgumentException.
-            entries.Add(str, strDouble);
+            entries.Add(ParameterName, ParameterValue);
             return entries;
         }
         #endregion

@@ -287,10 +287,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         /// <returns>True if the settings were reloaded.</returns>
         public bool ReloadDeviceSettings(DeviceSettings pSettings, string deviceSettingsName)
         {
-            var settings = _internal;
             // pSettings is dereferenced here, so it must not be null.
-            var inner = pSettings.Internal;
-            return settings.ReloadDeviceSettings(inner, deviceSettingsName);
+            return _internal.ReloadDeviceSettings(pSettings.Internal, deviceSettingsName);
         }
 
         /// <summary>

@@ -81,8 +81,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         public override Dictionary<string, object> Details()
         {
             Dictionary<string, object> mapping = base.Details();
-            decimal position = Position;
-            mapping.Add("Position", position);
+            mapping.Add("Position", Position);
             return mapping;
         }
 

@@ -85,11 +85,9 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             // number.
             if (_minValue < _maxValue)
             {
-                ValueType outputPort = OutputPort;
-                dictionary.Add("OutputPort", outputPort);
+                dictionary.Add("OutputPort", OutputPort);
             }
-            ValueType outputPortState = OutputPortState;
-            dictionary.Add("OutputPortState", outputPortState);
+            dictionary.Add("OutputPortState", OutputPortState);
             return dictionary;
         }
 
@@ -98,9 +96,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         /// <returns>String representation of these parameters.</returns>
         public override string GetDetails(Dictionary<string, string> units)
         {
-            ValueType outputPortState = OutputPortState;
-            ValueType outputPort = OutputPort;
-            return string.Format("{0} {1}", outputPort, outputPortState);
+            return string.Format("{0} {1}", OutputPort, OutputPortState);
         }
 
         /// <summary>Make and return a copy of this instance.</summary>

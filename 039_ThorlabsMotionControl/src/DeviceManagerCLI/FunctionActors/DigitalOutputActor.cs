@@ -108,11 +108,9 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             // collection, matching the editor, which hides the port field in that case.
             if (_minValue < _maxValue)
             {
-                ValueType outputPort = OutputPort;
-                dictionary.Add("OutputPort", outputPort);
+                dictionary.Add("OutputPort", OutputPort);
             }
-            ValueType outputPortState = OutputPortState;
-            dictionary.Add("OutputPortState", outputPortState);
+            dictionary.Add("OutputPortState", OutputPortState);
             return dictionary;
         }
 
@@ -121,10 +119,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         /// <returns>String representation of these parameters.</returns>
         public override string GetDetails(Dictionary<string, string> units)
         {
-            ValueType outputPortState = OutputPortState;
-            ValueType outputPort = OutputPort;
             // For example, port 2 set High gives "2 High".
-            return string.Format("{0} {1}", outputPort, outputPortState);
+            return string.Format("{0} {1}", OutputPort, OutputPortState);
         }
 
         /// <summary>Make and return a copy of this instance.</summary>

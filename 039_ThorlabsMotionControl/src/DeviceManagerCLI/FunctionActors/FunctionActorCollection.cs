@@ -124,8 +124,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         {
             if (_descriptions.ContainsKey(group))
                 return _descriptions[group];
-            string stringValue = Tools.Common.EnumAttribute.GetStringValue(group);
-            return string.Format("Group of {0} functions", stringValue);
+            return string.Format("Group of {0} functions", Tools.Common.EnumAttribute.GetStringValue(group));
         }
 
         /// <summary>

@@ -96,10 +96,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         {
             System.Collections.Generic.Dictionary<string, object> dict = new System.Collections.Generic.Dictionary<string, object>();
 
-            object strDescription = Message;
-            dict.Add("LogMessage", strDescription);
-            object header = Header;
-            dict.Add("Header", header);
+            dict.Add("LogMessage", Message);
+            dict.Add("Header", Header);
 
             return dict;
         }

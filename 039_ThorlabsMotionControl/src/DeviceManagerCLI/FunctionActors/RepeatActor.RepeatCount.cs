@@ -88,11 +88,9 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         {
             Dictionary<string, object> dict = new Dictionary<string, object>();
 
-            int repeatCount = RepeatCount;
-            dict.Add("RepeatCount", repeatCount);
+            dict.Add("RepeatCount", RepeatCount);
 
-            string nameTag = NameTag;
-            dict.Add("NameTag", nameTag);
+            dict.Add("NameTag", NameTag);
 
             return dict;
         }
@@ -106,9 +104,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         public override string GetDetails(Dictionary<string, string> units)
         {
             // For example, tag "Loop" with count 5 gives "Loop:5".
-            int repeatCount = RepeatCount;
-            string nameTag = NameTag;
-            return string.Format("{0}:{1}", nameTag, repeatCount);
+            return string.Format("{0}:{1}", NameTag, RepeatCount);
         }
 
 

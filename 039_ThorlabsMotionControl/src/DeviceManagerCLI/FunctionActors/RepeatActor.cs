@@ -56,9 +56,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         public override System.Collections.Generic.Dictionary<string, object> CreateCollection()
         {
             var dictionary = new System.Collections.Generic.Dictionary<string, object>();
-            var nameTag = NameTag;
             // If NameTag was never set, null is saved under the key.
-            dictionary.Add("NameTag", nameTag);
+            dictionary.Add("NameTag", NameTag);
             return dictionary;
         }
 

@@ -57,18 +57,15 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             // Loose mode accepts any value without checking it.
             if (mode != FunctionParameterDefinition.ValidationMethod.Loose)
             {
-                TimeSpan minValue;
                 if (timeSpan >= MinValue && timeSpan <= MaxValue)
                     return true;
                 if (mode == FunctionParameterDefinition.ValidationMethod.Correct)
                 {
                     long ticks1 = MaxValue.Ticks;
-                    minValue = MinValue;
-                    long ticks2 = minValue.Ticks;
+                    long ticks2 = MinValue.Ticks;
                     // Clamps by ticks. For example, with a range of 1 to 10 s, a value of 12 s
                     // becomes 10 s and 0 s becomes 1 s.
-                    long num1 = Math.Max(timeSpan.Ticks, ticks2);
-                    var newTimeSpan = new TimeSpan(Math.Min(num1, ticks1));
+                    var newTimeSpan = new TimeSpan(Math.Min(Math.Max(timeSpan.Ticks, ticks2), ticks1));
                     timeSpan = newTimeSpan;
                     SetValue(functionParameters, newTimeSpan);
                     return true;
@@ -93,23 +90,14 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             if (autoCorrect)
             {
                 TimeSpan timeSpan2 = timeSpan1;
-                TimeSpan maxValue = MaxValue;
-                TimeSpan minValue = MinValue;
-                long ticks1 = maxValue.Ticks;
-                long ticks2 = minValue.Ticks;
-                long num1 = Math.Max(timeSpan1.Ticks, ticks2);
-                TimeSpan timeSpan3 = new TimeSpan(Math.Min(num1, ticks1));
-                timeSpan1 = timeSpan3;
-                ValueType valueType1 = timeSpan3;
-                ValueType valueType2 = timeSpan2;
-                string name = Name;
-                feedback = string.Format("{0} - {1} was Out Of Range and has been replaced by {2}", name, valueType2, valueType1);
+                long ticks1 = MaxValue.Ticks;
+                long ticks2 = MinValue.Ticks;
+                timeSpan1 = new TimeSpan(Math.Min(Math.Max(timeSpan1.Ticks, ticks2), ticks1));
+                feedback = string.Format("{0} - {1} was Out Of Range and has been replaced by {2}", Name, timeSpan2, timeSpan1);
                 SetValue(functionParameters, timeSpan1);
                 return FunctionParameterDefinition.ValidationResult.ModifiedValid;
             }
-            ValueType valueType = timeSpan1;
-            string name1 = Name;
-            feedback = string.Format("{0} - {1} is Out Of Range", name1, valueType);
+            feedback = string.Format("{0} - {1} is Out Of Range", Name, timeSpan1);
             return FunctionParameterDefinition.ValidationResult.Invalid;
         }
     }
@@ -172,8 +160,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         public override Dictionary<string, object> CreateCollection()
         {
             var dictionary = new Dictionary<string, object>();
-            ValueType valueType = TimeMS;
-            dictionary.Add("Time", valueType);
+            dictionary.Add("Time", TimeMS);
             return dictionary;
         }
 
