@@ -118,14 +118,14 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         /// <summary>
         /// Raises the <see cref="E:ConnectionStateChanged" /> event when the connection state has changed.
         /// </summary>
-        /// <param name="value0">The value0.</param>
-        /// <param name="value1">The value1.</param>
-        protected virtual void OnConnectionStateChanged(object value0, ConnectionStateChangedEventArgs value1)
+        /// <param name="sender">The sender.</param>
+        /// <param name="e">The event arguments.</param>
+        protected virtual void OnConnectionStateChanged(object sender, ConnectionStateChangedEventArgs e)
         {
             // The handler is copied to a local before the null check, so an unsubscribe on another
             // thread between check and call cannot cause a null reference.
             ConnectionStateChangedDelegate temp = ConnectionStateChanged;
-            temp?.Invoke(value0, value1);
+            temp?.Invoke(sender, e);
         }
 
         /// <summary>

@@ -82,10 +82,10 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         }
 
         [SpecialName]
-        protected virtual void raise_DeviceErrorUpdate(object value0, ErrorUpdateBaseEventArgs value1)
+        protected virtual void raise_DeviceErrorUpdate(object sender, ErrorUpdateBaseEventArgs e)
         {
             // If there are no subscribers, nothing happens.
-            this._DeviceErrorUpdateDelegate?.Invoke(value0, value1);
+            this._DeviceErrorUpdateDelegate?.Invoke(sender, e);
         }
 
         public virtual event SettingsUpdateDelegate SettingsUpdate
@@ -103,14 +103,14 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         }
 
         [SpecialName]
-        protected virtual void raise_SettingsUpdate(object value0, SettingsUpdateEventArgs value1)
+        protected virtual void raise_SettingsUpdate(object sender, SettingsUpdateEventArgs e)
         {
             // Copying the field first means a handler removed on another thread after the check
             // cannot cause a null invocation.
             SettingsUpdateDelegate settingsUpdate = this._SettingsUpdateDelegate;
             if (settingsUpdate != null)
             {
-                settingsUpdate(value0, value1);
+                settingsUpdate(sender, e);
             }
         }
 
@@ -129,12 +129,12 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         }
 
         [SpecialName]
-        protected virtual void raise_CommsListener(object value0, CommsListenerEventArgs value1)
+        protected virtual void raise_CommsListener(object sender, CommsListenerEventArgs e)
         {
             CommsListenerDelegate commsListener = this._CommsListenerDelegate;
             if (commsListener != null)
             {
-                commsListener(value0, value1);
+                commsListener(sender, e);
             }
         }
 
@@ -316,10 +316,10 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         /// </summary>
         protected unsafe void RaiseDeviceException(Thorlabs.MotionControl.DeviceSupport.CDeviceException* exception)
         {
-            DeviceException exception2 = DeviceExceptionFactory.GetDeviceException(exception);
-            if (exception2 != null)
+            DeviceException deviceException = DeviceExceptionFactory.GetDeviceException(exception);
+            if (deviceException != null)
             {
-                throw exception2;
+                throw deviceException;
             }
             throw DeviceException.GetDeviceException(exception);
         }

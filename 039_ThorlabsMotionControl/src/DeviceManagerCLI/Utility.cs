@@ -24,19 +24,19 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
             {
                 d = -num;
             }
-            int num3 = 0;
+            int exponent = 0;
             if (d < (decimal) 1)
             {
                 do
                 {
-                    num3++;
+                    exponent++;
                     d = d * 10M;
                 }
                 while (d < (decimal) 1);
             }
             while (d >= (decimal) 10)
             {
-                num3--;
+                exponent--;
                 d = d / 10M;
             }
             if (allowMidSteps)
@@ -58,26 +58,26 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
             {
                 d = (decimal) 1;
             }
-            if (num3 < 0)
+            if (exponent < 0)
             {
-                // Setting num3 to zero here means the divide-down branch below is skipped.
-                uint num2 = (uint) -num3;
-                num3 += (int) num2;
+                // Setting exponent to zero here means the divide-down branch below is skipped.
+                uint shifts = (uint) -exponent;
+                exponent += (int) shifts;
                 do
                 {
                     d = d * 10M;
-                    num2--;
+                    shifts--;
                 }
-                while (num2 > 0);
+                while (shifts > 0);
             }
-            if (num3 > 0)
+            if (exponent > 0)
             {
                 do
                 {
-                    num3--;
+                    exponent--;
                     d = d / 10M;
                 }
-                while (num3 > 0);
+                while (exponent > 0);
             }
             return d;
         }

@@ -38,13 +38,13 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         /// <returns>If the supplied functionParameters are compatible with this actor “True” is returned.</returns>
         public static bool Verify(FunctionParameters functionParameters, IGenericDeviceCLI device)
         {
-            var functionParameters1 = functionParameters as DigitalOutput2ActorParameters;
-            if (functionParameters1 == null)
+            var outputParameters = functionParameters as DigitalOutput2ActorParameters;
+            if (outputParameters == null)
                 return false;
             // Unlike the plain digital output parameters, this also requires the port to lie
             // within the inclusive range. For example, with min 1 and max 4, port 5 fails. The
             // device argument is not used.
-            return functionParameters1.OutputPort >= functionParameters1._minValue && functionParameters1.OutputPort <= functionParameters1._maxValue;
+            return outputParameters.OutputPort >= outputParameters._minValue && outputParameters.OutputPort <= outputParameters._maxValue;
         }
 
         /// <summary>Gets or sets the state of the desired output port signal (i.e. the port state after invoking the actor).</summary>

@@ -252,8 +252,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         {
             // Only timed parameters carry a duration; any other type fails with 0 and no timer is
             // started.
-            var @params1 = @params as TimedFunctionParameters;
-            if (@params1 == null)
+            var timedParams = @params as TimedFunctionParameters;
+            if (timedParams == null)
                 return 0;
             // The callback and command ID are stored on the instance, so invoking the same actor
             // again before the timer fires replaces them and the first completion is reported
@@ -261,7 +261,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             _callback = callback;
             _commandID = (ulong)NewUniqueID();
             // A period of -1 makes the timer fire once, after TimerDurationMS milliseconds.
-            _timer = new System.Threading.Timer(OnTick, _commandID, @params1.TimerDurationMS, -1);
+            _timer = new System.Threading.Timer(OnTick, _commandID, timedParams.TimerDurationMS, -1);
             return _commandID;
         }
 

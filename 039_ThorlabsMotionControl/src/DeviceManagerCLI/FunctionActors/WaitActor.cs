@@ -61,11 +61,11 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
                     return true;
                 if (mode == FunctionParameterDefinition.ValidationMethod.Correct)
                 {
-                    long ticks1 = MaxValue.Ticks;
-                    long ticks2 = MinValue.Ticks;
+                    long maxTicks = MaxValue.Ticks;
+                    long minTicks = MinValue.Ticks;
                     // Clamps by ticks. For example, with a range of 1 to 10 s, a value of 12 s
                     // becomes 10 s and 0 s becomes 1 s.
-                    var newTimeSpan = new TimeSpan(Math.Min(Math.Max(timeSpan.Ticks, ticks2), ticks1));
+                    var newTimeSpan = new TimeSpan(Math.Min(Math.Max(timeSpan.Ticks, minTicks), maxTicks));
                     timeSpan = newTimeSpan;
                     SetValue(functionParameters, newTimeSpan);
                     return true;
@@ -81,23 +81,23 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         /// </summary>
         private FunctionParameterDefinition.ValidationResult ValidateIntParameter(U functionParameters, bool autoCorrect, ref string feedback)
         {
-            TimeSpan timeSpan1 = GetValue(functionParameters);
-            if (timeSpan1 >= MinValue && timeSpan1 <= MaxValue)
+            TimeSpan timeSpan = GetValue(functionParameters);
+            if (timeSpan >= MinValue && timeSpan <= MaxValue)
             {
                 feedback = null;
                 return FunctionParameterDefinition.ValidationResult.Valid;
             }
             if (autoCorrect)
             {
-                TimeSpan timeSpan2 = timeSpan1;
-                long ticks1 = MaxValue.Ticks;
-                long ticks2 = MinValue.Ticks;
-                timeSpan1 = new TimeSpan(Math.Min(Math.Max(timeSpan1.Ticks, ticks2), ticks1));
-                feedback = string.Format("{0} - {1} was Out Of Range and has been replaced by {2}", Name, timeSpan2, timeSpan1);
-                SetValue(functionParameters, timeSpan1);
+                TimeSpan oldTimeSpan = timeSpan;
+                long maxTicks = MaxValue.Ticks;
+                long minTicks = MinValue.Ticks;
+                timeSpan = new TimeSpan(Math.Min(Math.Max(timeSpan.Ticks, minTicks), maxTicks));
+                feedback = string.Format("{0} - {1} was Out Of Range and has been replaced by {2}", Name, oldTimeSpan, timeSpan);
+                SetValue(functionParameters, timeSpan);
                 return FunctionParameterDefinition.ValidationResult.ModifiedValid;
             }
-            feedback = string.Format("{0} - {1} is Out Of Range", Name, timeSpan1);
+            feedback = string.Format("{0} - {1} is Out Of Range", Name, timeSpan);
             return FunctionParameterDefinition.ValidationResult.Invalid;
         }
     }
@@ -131,12 +131,12 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         /// <returns>If the supplied functionParameters are compatible with this actor “True” is returned.</returns>
         public static bool Verify(FunctionParameters functionParameters)
         {
-            var functionParameters1 = functionParameters as WaitFunctionParameters;
-            if (functionParameters1 == null)
+            var waitParameters = functionParameters as WaitFunctionParameters;
+            if (waitParameters == null)
                 return false;
             // Valid waits run from 1 ms up to 360000 ms, which is 6 minutes; zero and negative
             // values are rejected.
-            return functionParameters1.TimeMS > 0 && functionParameters1.TimeMS <= 360000;
+            return waitParameters.TimeMS > 0 && waitParameters.TimeMS <= 360000;
         }
 
         /// <summary>Gets or sets the time of the wait period in ms.</summary>
