@@ -272,7 +272,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
                 {
                     throw new OverflowException(string.Format("value of identifier to great for PIDCriteria must be less than {0}", Byte.MaxValue));
                 }
-                crit.CriteriaId = (byte)ids[i];
+                crit.CriteriaId = ids[i];
                 _data.Add(crit);
                 _defaults.Add(crit);
             }
@@ -362,8 +362,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
             // return, so callers must check for null.
             try
             {
-                var result = _data.First(crit => crit.CriteriaId == key);
-                return result;
+                return _data.First(crit => crit.CriteriaId == key);
             }
             catch (Exception)
             {

@@ -38,13 +38,13 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         /// <returns>If the supplied functionParameters are compatible with this actor “True” is returned.</returns>
         public static bool Verify(FunctionParameters functionParameters, IGenericDeviceCLI device)
         {
-            var functionParameters1 = functionParameters as DigitalOutput2ActorParameters;
-            if (functionParameters1 == null)
+            var outputParameters = functionParameters as DigitalOutput2ActorParameters;
+            if (outputParameters == null)
                 return false;
             // Unlike the plain digital output parameters, this also requires the port to lie
             // within the inclusive range. For example, with min 1 and max 4, port 5 fails. The
             // device argument is not used.
-            return functionParameters1.OutputPort >= functionParameters1._minValue && functionParameters1.OutputPort <= functionParameters1._maxValue;
+            return outputParameters.OutputPort >= outputParameters._minValue && outputParameters.OutputPort <= outputParameters._maxValue;
         }
 
         /// <summary>Gets or sets the state of the desired output port signal (i.e. the port state after invoking the actor).</summary>
@@ -85,11 +85,9 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             // number.
             if (_minValue < _maxValue)
             {
-                ValueType outputPort = OutputPort;
-                dictionary.Add("OutputPort", outputPort);
+                dictionary.Add("OutputPort", OutputPort);
             }
-            ValueType outputPortState = OutputPortState;
-            dictionary.Add("OutputPortState", outputPortState);
+            dictionary.Add("OutputPortState", OutputPortState);
             return dictionary;
         }
 
@@ -98,9 +96,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         /// <returns>String representation of these parameters.</returns>
         public override string GetDetails(Dictionary<string, string> units)
         {
-            ValueType outputPortState = OutputPortState;
-            ValueType outputPort = OutputPort;
-            return string.Format("{0} {1}", outputPort, outputPortState);
+            return string.Format("{0} {1}", OutputPort, OutputPortState);
         }
 
         /// <summary>Make and return a copy of this instance.</summary>
