@@ -225,7 +225,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
 
             var deviceViewList = _deviceViewList.AsEnumerable().Where(i => i.Content.UsesAnyDevice(devicesToUnload)).ToList();
             toBeClosed = deviceViewList.Where(item => item.Content is SingleDeviceContentViewModel).ToList();
-            var groupView = deviceViewList.Where(i => i.Content.UsesAnyDevice(devicesToUnload) && i.Content is MultiChannelContentViewModel).ToDictionary(item => (IDeviceDisplayElement)item, item => item.Content.Devices.Where(item1 => devicesToUnload.Contains(item1.Device)).Select(item2 => item2.Device).ToList());
+            var groupView = deviceViewList.Where(i => i.Content.UsesAnyDevice(devicesToUnload) && i.Content is MultiChannelContentViewModel).ToDictionary(item => item, item => item.Content.Devices.Where(item1 => devicesToUnload.Contains(item1.Device)).Select(item2 => item2.Device).ToList());
             // For example, a group of 3 channels with 3 listed closes whole, while 3 channels with
             // 1 listed is ungrouped.
             var closeView = groupView.Where(item => item.Key.Content.Devices.Count == item.Value.Count).Select(item => item.Key).ToList();
@@ -372,7 +372,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
 
             // Only the requested channels that exist and are available are kept. Startup-mode
             // rules do not filter this path; every listed channel is displayed without deferral.
-            Dictionary<GenericDeviceHolder.GenericDevice, XMLDevice> _selectedDevices = deviceChannels.Channels.Select(item => deviceHolder[item]).Where(item => item != null && item.IsDeviceAvailable).ToDictionary(item => item, item => _appConfig.DeviceSettings(item.ID) as XMLDevice);
+            Dictionary<GenericDeviceHolder.GenericDevice, XMLDevice> _selectedDevices = deviceChannels.Channels.Select(item => deviceHolder[item]).Where(item => item != null && item.IsDeviceAvailable).ToDictionary(item => item, item => _appConfig.DeviceSettings(item.ID));
             return DisplayNewDeviceViews(_selectedDevices, deviceChannels.SerialNo, multiChannel, GetSettingsStartupMode(), false);
         }
 
@@ -383,7 +383,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
 
             Dictionary<GenericDeviceHolder.GenericDevice, XMLDevice> _selectedDevices = deviceHolder.Channels.Select(item => deviceHolder[item]).
                 Where(item => item != null && item.IsDeviceAvailable).
-                Select(item => new { Key = item, Value = _appConfig.DeviceSettings(item.ID) as XMLDevice }).
+                Select(item => new { Key = item, Value = _appConfig.DeviceSettings(item.ID) }).
                 Where(item => item.Value.Load || loadAll).
                 ToDictionary(item => item.Key, item => item.Value);
             return DisplayNewDeviceViews(_selectedDevices, serialNumber, multiChannel, startupSettingsMode, true);

@@ -149,7 +149,7 @@ namespace Thorlabs.MotionControl.Kinesis.Views
         {
             if (e.HeightChanged && this.Visibility == Visibility.Visible)
             {
-                ((Tools.WPF.UI.ViewModels.EventLogDisplayViewModel)_viewModel.EventLogDisplayViewModel).SetCurrentHeight(e.NewSize.Height);
+                _viewModel.EventLogDisplayViewModel.SetCurrentHeight(e.NewSize.Height);
             }
         }
         #endregion // Event Handlers

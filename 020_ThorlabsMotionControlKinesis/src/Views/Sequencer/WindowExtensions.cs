@@ -19,7 +19,7 @@ namespace Thorlabs.MotionControl.Kinesis.Views.Sequencer
             var handle = new WindowInteropHelper(window).Handle;
             var windowLong = NativeMethods.GetWindowLong(handle, NativeMethods.GWL_STYLE);
             NativeMethods.SetWindowLong(handle, NativeMethods.GWL_STYLE,
-                (int)(windowLong & ~NativeMethods.WS_MAXIMIZEBOX));
+                windowLong & ~NativeMethods.WS_MAXIMIZEBOX);
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace Thorlabs.MotionControl.Kinesis.Views.Sequencer
             var handle = new WindowInteropHelper(window).Handle;
             var windowLong = NativeMethods.GetWindowLong(handle, NativeMethods.GWL_STYLE);
             NativeMethods.SetWindowLong(handle, NativeMethods.GWL_STYLE,
-                (int)(windowLong & ~NativeMethods.WS_MINIMIZEBOX));
+                windowLong & ~NativeMethods.WS_MINIMIZEBOX);
         }
 
         private static class NativeMethods
