@@ -105,7 +105,7 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.Views
             // not overwrite the saved height.
             if (_loaded && e.HeightChanged && Visibility == Visibility.Visible)
             {
-                ((EventLogDisplayViewModel)_viewModel.EventLogDisplayViewModel).SetCurrentHeight(e.NewSize.Height);
+                _viewModel.EventLogDisplayViewModel.SetCurrentHeight(e.NewSize.Height);
             }
         }
 
