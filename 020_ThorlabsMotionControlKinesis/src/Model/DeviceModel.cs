@@ -181,8 +181,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model {
         public Boolean DeviceExists(String serialNo) {
             if (String.IsNullOrEmpty(serialNo)) return false;
             lock (_devices) {
-                Boolean contains = _devices.ContainsKey(serialNo);
-                return contains;
+                return _devices.ContainsKey(serialNo);
             }
         }
 

@@ -85,10 +85,9 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
             // With no actuator, only the device prefix has to be compatible.
             if (string.IsNullOrEmpty(target.Actuator))
             {
-                var noActuatorResult = source
+                return source
                     .Where(item => DeviceManager.AreDevicesCompatible(target.DevicePrefix, item.DevicePrefix))
                     .ToList();
-                return noActuatorResult;
             }
 
             // Names of actuators whose settings match the target; a candidate needs a compatible

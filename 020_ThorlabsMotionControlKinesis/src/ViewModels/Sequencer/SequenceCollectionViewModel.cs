@@ -393,8 +393,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer
         {
             lock (_lockObject)
             {
-                Dictionary<DeviceReference, GenericDeviceHolder.GenericDevice> items = _availableDevices.AsEnumerable().Where(item => item.Value && (null != DeviceModel.Instance[item.Key])).ToDictionary(item => item.Key, item => (DeviceModel.Instance[item.Key]));
-                return items;
+                return _availableDevices.AsEnumerable().Where(item => item.Value && (null != DeviceModel.Instance[item.Key])).ToDictionary(item => item.Key, item => (DeviceModel.Instance[item.Key]));
             }
         }
 
