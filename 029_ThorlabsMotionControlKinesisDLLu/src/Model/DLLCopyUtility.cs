@@ -133,8 +133,7 @@ namespace Thorlabs.MotionControl.Kinesis.DLLutility.Model
                 }
             }
 
-            string message = "Copy completed" + Environment.NewLine + $"{copied} files copied and {skipped} files skipped";
-            return message;
+            return "Copy completed" + Environment.NewLine + $"{copied} files copied and {skipped} files skipped";
         }
     }
 }
