@@ -89,8 +89,7 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.Model.FreeFormMessages
 
         public override string ToString()
         {
-            string s = "Base Message";
-            return s;
+            return "Base Message";
         }
 
         /// <summary>
