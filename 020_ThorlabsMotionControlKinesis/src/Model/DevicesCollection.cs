@@ -80,7 +80,7 @@ namespace Thorlabs.MotionControl.Kinesis.Model
                 EventLogManager.DefaultLogger.RecordDiagnostic(Logging.EventGroupId(EventIdGroup.DevicesCollection), "Reconnecting Devices Timer Started");
                 // A period of -1 makes the timer fire once; the delay is one second plus the
                 // largest wake-up time, e.g. a 2000 wake-up gives a 3000 ms delay.
-                _reconnectTimers[reconnectInfo._uniqueID] = new Timer(ReconnectTimerCallback, reconnectInfo, 1000 + reconnectInfo._maxDelay, -1);
+                _reconnectTimers[reconnectInfo._uniqueID] = new Timer(ReconnectTimerCallback, reconnectInfo, 1000 + reconnectInfo._maxDelay, Timeout.Infinite);
             }
         }
 
