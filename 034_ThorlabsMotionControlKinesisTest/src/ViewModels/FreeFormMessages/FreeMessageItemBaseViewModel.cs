@@ -12,8 +12,8 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.FreeFormMessages
     public abstract class FreeMessageItemBaseViewModel : Tools.WPF.ObservableObject
     {
         protected readonly MessageBase _baseMessage;
+        private IntegerParameterViewModel _destinationViewModel;
         private IntegerParameterViewModel _messageIdViewModel;
-        private IntegerParameterViewModel _destinationIdViewModel;
         #region Delegates
 
 
@@ -90,13 +90,9 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.FreeFormMessages
         /// <summary>
         /// Public accessor to the MessageBase MessageID ViewModel
         /// </summary>
-        public IntegerParameterViewModel MessageIDViewModel { get { return _destinationIdViewModel; } set { _destinationIdViewModel = value; RaisePropertyChanged(() =>MessageIDViewModel); } }
+        public IntegerParameterViewModel MessageIDViewModel { get { return _messageIdViewModel; } set { _messageIdViewModel = value; RaisePropertyChanged(() =>MessageIDViewModel); } }
 
-        /// <summary>
-        /// The backing fields are crossed with the names of MessageIDViewModel, but each property
-        /// still returns the value it was given.
-        /// </summary>
-        public IntegerParameterViewModel DestinationViewModel { get { return _messageIdViewModel; } set { _messageIdViewModel = value; RaisePropertyChanged(() => DestinationViewModel); } }
+        public IntegerParameterViewModel DestinationViewModel { get { return _destinationViewModel; } set { _destinationViewModel = value; RaisePropertyChanged(() => DestinationViewModel); } }
 
         /// <summary>
         /// Returns a ViewModel of the desired MessageType,
