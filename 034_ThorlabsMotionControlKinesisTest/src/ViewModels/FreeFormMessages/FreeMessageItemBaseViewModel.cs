@@ -66,7 +66,7 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.FreeFormMessages
         /// Builds a view model around an existing message; each cast yields null if the message
         /// class does not match its declared type.
         /// </summary>
-        private static readonly Dictionary<MessageBase.MessageTypes, Func<MessageBase, FreeMessageItemBaseViewModel>> _factories2
+        private static readonly Dictionary<MessageBase.MessageTypes, Func<MessageBase, FreeMessageItemBaseViewModel>> _factoriesFromMessage
             = new Dictionary<MessageBase.MessageTypes, Func<MessageBase, FreeMessageItemBaseViewModel>>
             {
                 { MessageBase.MessageTypes.SimpleHeader, message => new FreeMessagHeaderViewModel(message as HeaderMessageSimple) },
@@ -109,13 +109,13 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.FreeFormMessages
         {
             // Look up message-specific ViewModel based on MessageType
             // Return null if there's not match
-            if (_factories2.ContainsKey(message.MessageType))
+            if (_factoriesFromMessage.ContainsKey(message.MessageType))
             {
                 // A failing constructor is logged and turned into a null result instead of
                 // propagating.
                 try
                 {
-                    return _factories2[message.MessageType](message);
+                    return _factoriesFromMessage[message.MessageType](message);
                 }
                 catch (Exception e)
                 {
