@@ -11,7 +11,7 @@ namespace Thorlabs.MotionControl.Kinesis.DLLutility.Model
         private const string MotorCLIDLL = "Thorlabs.MotionControl.GenericMotorCLI.dll";
         private const string MotorUIDLL = "Thorlabs.MotionControl.GenericMotorUI.dll";
 
-        public MotorType(string name, string deviceDll, string cppName, string deviceUidll) : base(name, deviceDll, cppName, deviceUidll)
+        public MotorType(string name, string deviceDll, string deviceClidll, string deviceUidll) : base(name, deviceDll, deviceClidll, deviceUidll)
         {
         }
 
@@ -51,7 +51,7 @@ namespace Thorlabs.MotionControl.Kinesis.DLLutility.Model
         private const string PiezoCLIDLL = "Thorlabs.MotionControl.GenericPiezoCLI.dll";
         private const string PiezoUIDLL = "Thorlabs.MotionControl.GenericPiezoUI.dll";
 
-        public PiezoType(string name, string deviceDll, string cppName, string deviceUidll) : base(name, deviceDll, cppName, deviceUidll)
+        public PiezoType(string name, string deviceDll, string deviceClidll, string deviceUidll) : base(name, deviceDll, deviceClidll, deviceUidll)
         {
         }
 
@@ -84,7 +84,7 @@ namespace Thorlabs.MotionControl.Kinesis.DLLutility.Model
     {
         private const string NanoTrakCLIDLL = "Thorlabs.MotionControl.GenericNanoTrakCLI.dll";
         private const string NanoTrakUIDLL = "Thorlabs.MotionControl.GenericNanoTrakUI.dll";
-        public NanoTrakType(string name, string deviceDll, string cppName, string deviceUidll) : base(name, deviceDll, cppName, deviceUidll)
+        public NanoTrakType(string name, string deviceDll, string deviceClidll, string deviceUidll) : base(name, deviceDll, deviceClidll, deviceUidll)
         {
         }
 
@@ -123,7 +123,7 @@ namespace Thorlabs.MotionControl.Kinesis.DLLutility.Model
         /// </summary>
         private List<DeviceType> _dependencyTypes;
 
-        public ModularType(string name, string deviceDll, string cppName, string deviceUidll, List<DeviceType> dependencyTypes) : base(name, deviceDll, cppName, deviceUidll)
+        public ModularType(string name, string deviceDll, string deviceClidll, string deviceUidll, List<DeviceType> dependencyTypes) : base(name, deviceDll, deviceClidll, deviceUidll)
         {
             this._dependencyTypes = dependencyTypes;
         }
