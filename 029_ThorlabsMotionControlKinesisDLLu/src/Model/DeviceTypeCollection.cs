@@ -75,18 +75,18 @@ namespace Thorlabs.MotionControl.Kinesis.DLLutility.Model
         /// </summary>
         public DeviceTypeCollection()
         {
-            List<DeviceType> modularSteppers = new List<DeviceType>();
+            List<DeviceType> modularDependencies = new List<DeviceType>();
             // FirstOrDefault returns null when no entry has this name, and that null would then be
             // stored in the dependency list.
-            modularSteppers.Add(this.Devices.FirstOrDefault(item => item.DisplayName == BENCHTOPSTEPPERMOTOR));
-            modularSteppers.Add(this.Devices.FirstOrDefault(item => item.DisplayName == BENCHTOPPIEZO));
-            modularSteppers.Add(this.Devices.FirstOrDefault(item => item.DisplayName == BENCHTOPNANOTRAK));
+            modularDependencies.Add(this.Devices.FirstOrDefault(item => item.DisplayName == BENCHTOPSTEPPERMOTOR));
+            modularDependencies.Add(this.Devices.FirstOrDefault(item => item.DisplayName == BENCHTOPPIEZO));
+            modularDependencies.Add(this.Devices.FirstOrDefault(item => item.DisplayName == BENCHTOPNANOTRAK));
 
             // All three modular entries share one dependency list instance and the same
             // ModularRack library names. They differ only by display name.
-            this.Devices.Add(new ModularType(MODULARNANOTRAK, @"Thorlabs.MotionControl.ModularRack", @"Thorlabs.MotionControl.ModularRackCLI", @"Thorlabs.MotionControl.ModularRackUI", modularSteppers));
-            this.Devices.Add(new ModularType(MODULARPIEZO, @"Thorlabs.MotionControl.ModularRack", @"Thorlabs.MotionControl.ModularRackCLI", @"Thorlabs.MotionControl.ModularRackUI", modularSteppers));
-            this.Devices.Add(new ModularType(MODULARSTEPPERMOTOR, @"Thorlabs.MotionControl.ModularRack", @"Thorlabs.MotionControl.ModularRackCLI", @"Thorlabs.MotionControl.ModularRackUI", modularSteppers));
+            this.Devices.Add(new ModularType(MODULARNANOTRAK, @"Thorlabs.MotionControl.ModularRack", @"Thorlabs.MotionControl.ModularRackCLI", @"Thorlabs.MotionControl.ModularRackUI", modularDependencies));
+            this.Devices.Add(new ModularType(MODULARPIEZO, @"Thorlabs.MotionControl.ModularRack", @"Thorlabs.MotionControl.ModularRackCLI", @"Thorlabs.MotionControl.ModularRackUI", modularDependencies));
+            this.Devices.Add(new ModularType(MODULARSTEPPERMOTOR, @"Thorlabs.MotionControl.ModularRack", @"Thorlabs.MotionControl.ModularRackCLI", @"Thorlabs.MotionControl.ModularRackUI", modularDependencies));
         }
     }
 }
