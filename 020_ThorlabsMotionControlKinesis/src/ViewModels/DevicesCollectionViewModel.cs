@@ -1056,21 +1056,21 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                             var newChannels = Enumerable.Range(1, deviceStatic.MaxChannels()).Select(x => (short)x)
                                 .Where(item => !existingChannels.Contains(item)).ToList();
 
-                            var itemToRemove = new DeviceReference((ushort)deviceStatic.GetTypeID(), device, 1);
-                            if (itemToRemove != null)
+                            var itemToAdd = new DeviceReference((ushort)deviceStatic.GetTypeID(), device, 1);
+                            if (itemToAdd != null)
                             {
                                 var itemList = new List<DeviceReference>();
                                 if (itemList != null)
                                 {
                                     foreach (var channel in newChannels)
                                     {
-                                        var di = new DeviceReference(itemToRemove, channel);
+                                        var di = new DeviceReference(itemToAdd, channel);
                                         if (di != null)
                                         {
                                             itemList.Add(di);
                                         }
                                     }
-                                    _deviceConnectViewModel.AddGroupItem(itemToRemove, deviceStatic.GetStdDeviceName(), itemList);
+                                    _deviceConnectViewModel.AddGroupItem(itemToAdd, deviceStatic.GetStdDeviceName(), itemList);
                                 }
                             }
                         }
@@ -1080,8 +1080,8 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                 {
                     if (deviceStatic.IsRack())
                     {
-                        var itemToRemove = new DeviceReference((ushort)deviceStatic.GetTypeID(), device, 1);
-                        if (itemToRemove != null)
+                        var itemToAdd = new DeviceReference((ushort)deviceStatic.GetTypeID(), device, 1);
+                        if (itemToAdd != null)
                         {
                             var avaialbeChannels = _devicesCollection.GetAvailableChannels(deviceStatic, device);
                             if (avaialbeChannels != null)
@@ -1089,7 +1089,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                                 var deviceRefList = new List<DeviceReference>();
                                 if (deviceRefList != null)
                                 {
-                                    foreach (var deviceRef in avaialbeChannels.Select(channel => new DeviceReference(itemToRemove, channel)))
+                                    foreach (var deviceRef in avaialbeChannels.Select(channel => new DeviceReference(itemToAdd, channel)))
                                     {
                                         if (deviceRef != null)
                                         {
@@ -1097,7 +1097,7 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                                         }
                                     }
 
-                                    _deviceConnectViewModel.AddGroupDelayedItem(itemToRemove, deviceStatic.GetStdDeviceName(), deviceRefList, (int)deviceStatic.GetWakeupTime());
+                                    _deviceConnectViewModel.AddGroupDelayedItem(itemToAdd, deviceStatic.GetStdDeviceName(), deviceRefList, (int)deviceStatic.GetWakeupTime());
                                     loadedDevices.AddRange(deviceRefList);
                                 }
                             }
@@ -1105,10 +1105,10 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels
                     }
                     else
                     {
-                        var itemToRemove = new DeviceReference((ushort)deviceStatic.GetTypeID(), device);
-                        if (itemToRemove != null)
+                        var itemToAdd = new DeviceReference((ushort)deviceStatic.GetTypeID(), device);
+                        if (itemToAdd != null)
                         {
-                            loadedDevices.Add(_deviceConnectViewModel.AddDelayedItem(itemToRemove, deviceStatic.GetStdDeviceName(), (int)deviceStatic.GetWakeupTime()));
+                            loadedDevices.Add(_deviceConnectViewModel.AddDelayedItem(itemToAdd, deviceStatic.GetStdDeviceName(), (int)deviceStatic.GetWakeupTime()));
                         }
                     }
                 }
