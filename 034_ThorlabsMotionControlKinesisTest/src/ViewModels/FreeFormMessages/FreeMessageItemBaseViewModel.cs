@@ -12,8 +12,8 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.FreeFormMessages
     public abstract class FreeMessageItemBaseViewModel : Tools.WPF.ObservableObject
     {
         protected readonly MessageBase _baseMessage;
+        private IntegerParameterViewModel _destinationViewModel;
         private IntegerParameterViewModel _messageIdViewModel;
-        private IntegerParameterViewModel _destinationIdViewModel;
         #region Delegates
 
 
@@ -66,7 +66,7 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.FreeFormMessages
         /// Builds a view model around an existing message; each cast yields null if the message
         /// class does not match its declared type.
         /// </summary>
-        private static readonly Dictionary<MessageBase.MessageTypes, Func<MessageBase, FreeMessageItemBaseViewModel>> _factories2
+        private static readonly Dictionary<MessageBase.MessageTypes, Func<MessageBase, FreeMessageItemBaseViewModel>> _factoriesFromMessage
             = new Dictionary<MessageBase.MessageTypes, Func<MessageBase, FreeMessageItemBaseViewModel>>
             {
                 { MessageBase.MessageTypes.SimpleHeader, message => new FreeMessagHeaderViewModel(message as HeaderMessageSimple) },
@@ -90,13 +90,9 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.FreeFormMessages
         /// <summary>
         /// Public accessor to the MessageBase MessageID ViewModel
         /// </summary>
-        public IntegerParameterViewModel MessageIDViewModel { get { return _destinationIdViewModel; } set { _destinationIdViewModel = value; RaisePropertyChanged(() =>MessageIDViewModel); } }
+        public IntegerParameterViewModel MessageIDViewModel { get { return _messageIdViewModel; } set { _messageIdViewModel = value; RaisePropertyChanged(() =>MessageIDViewModel); } }
 
-        /// <summary>
-        /// The backing fields are crossed with the names of MessageIDViewModel, but each property
-        /// still returns the value it was given.
-        /// </summary>
-        public IntegerParameterViewModel DestinationViewModel { get { return _messageIdViewModel; } set { _messageIdViewModel = value; RaisePropertyChanged(() => DestinationViewModel); } }
+        public IntegerParameterViewModel DestinationViewModel { get { return _destinationViewModel; } set { _destinationViewModel = value; RaisePropertyChanged(() => DestinationViewModel); } }
 
         /// <summary>
         /// Returns a ViewModel of the desired MessageType,
@@ -113,13 +109,13 @@ namespace Thorlabs.MotionControl.Kinesis.TestClient.ViewModels.FreeFormMessages
         {
             // Look up message-specific ViewModel based on MessageType
             // Return null if there's not match
-            if (_factories2.ContainsKey(message.MessageType))
+            if (_factoriesFromMessage.ContainsKey(message.MessageType))
             {
                 // A failing constructor is logged and turned into a null result instead of
                 // propagating.
                 try
                 {
-                    return _factories2[message.MessageType](message);
+                    return _factoriesFromMessage[message.MessageType](message);
                 }
                 catch (Exception e)
                 {
