@@ -43,11 +43,11 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool disposing)
         {
             // Only the explicit path clears the pointer; the finalizer path frees the native
             // object and leaves the field unchanged.
-            if (A_0)
+            if (disposing)
             {
                 Delete_Native();
                 m_NativePtr = null;

@@ -44,11 +44,11 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool disposing)
         {
             // The finalizer path still frees the native object but leaves the pointer field as it
             // is.
-            if (A_0)
+            if (disposing)
             {
                 Delete_Native();
                 m_NativePtr = null;

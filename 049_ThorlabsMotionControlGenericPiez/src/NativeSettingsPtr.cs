@@ -47,16 +47,16 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI
         /// <summary>
         ///     Releases unmanaged and - optionally - managed resources
         /// </summary>
-        /// <param name="A_0">
+        /// <param name="disposing">
         ///     <c>true</c> to release both managed and unmanaged resources; <c>false</c> to release only unmanaged
         ///     resources.
         /// </param>
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Only the explicit path clears m_NativePtr; the finalizer path calls wk() but leaves
             // the field set.
-            if (A_0)
+            if (disposing)
             {
                 ReleaseNative();
             }
