@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading;
 
-namespace b
+namespace CrtImplementationDetails
 {   
     /// <summary>
     /// A stack of shutdown handlers; it runs them when the domain unloads or the process exits.
