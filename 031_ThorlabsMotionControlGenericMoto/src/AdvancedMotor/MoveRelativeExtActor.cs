@@ -24,8 +24,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         {
             // Registers the settings sections this actor listens to, so UpdateSettings only
             // refreshes the parameter limits when one of these sections changes.
-            base.AddDeviceSettingsID(0);
-            base.AddDeviceSettingsID((Thorlabs.MotionControl.DeviceManagerCLI.DeviceSettingsSectionIDs)180);
+            base.AddDeviceSettingsID(Thorlabs.MotionControl.DeviceManagerCLI.DeviceSettingsSectionIDs.PhysicalSettings);
+            base.AddDeviceSettingsID(Thorlabs.MotionControl.DeviceManagerCLI.DeviceSettingsSectionIDs.RotationSettings);
             // Only the step size definition takes the device, because its limits depend on the
             // device; velocity and acceleration take their limits from the motor settings in
             // UpdateSettings.

@@ -25,8 +25,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
 
         public MoveToActor(IGenericDeviceCLI device) : base(device, "Move the Motor to the specified position.")
         {
-            base.AddDeviceSettingsID(0);
-            base.AddDeviceSettingsID((DeviceSettingsSectionIDs)180);
+            base.AddDeviceSettingsID(DeviceSettingsSectionIDs.PhysicalSettings);
+            base.AddDeviceSettingsID(DeviceSettingsSectionIDs.RotationSettings);
             this._setPositionFunction = new SetPositionFunction(device, "Position", "Target Position");
             base.FunctionDefinitions = new System.Collections.Generic.List<FunctionParameterDefinition>();
             base.FunctionDefinitions.Add(this._setPositionFunction);
