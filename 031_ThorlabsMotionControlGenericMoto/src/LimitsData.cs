@@ -42,9 +42,9 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
 
             _tolerance = GetTolerance(source);
 
-            _mode = (RotationSettings.RotationModes)(int)GetMode(source);
+            _mode = (RotationSettings.RotationModes)GetMode(source);
 
-            _direction = (RotationSettings.RotationDirections)(int)GetDirectionts(source);
+            _direction = (RotationSettings.RotationDirections)GetDirectionts(source);
 
             _limitsSoftwareApproachPolicy = (LimitSettings.LimitsSoftwareApproachPolicies)GetLimitsSoftwareApproachPolicy(source);
         }

@@ -150,7 +150,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                     _activeChannels = 0;
                     for (Int16 i = 1; i <= 3; i ++)
                     {
-                         if ((i == (int)1 && parameters.UseChannel1) || (i == (int)2 && parameters.UseChannel2) || (i == (int)3 && parameters.UseChannel3))
+                         if ((i == 1 && parameters.UseChannel1) || (i == 2 && parameters.UseChannel2) || (i == 3 && parameters.UseChannel3))
                         {
                             GenericAdvancedMotorCLI motor = rack[i] as GenericAdvancedMotorCLI;
                             if (motor != null)

@@ -26,7 +26,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
             var offset = short.MaxValue;
             var range = 100; //range of %
             // 32767 / 100 gives 327.67 counts per percent.
-            _pcFactor = (decimal)((Int16)offset)/range;
+            _pcFactor = (decimal)offset/range;
 
             this._internal = settings;
         }

@@ -18,8 +18,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         internal ButtonSettings(PrivateInternal.Motor.ButtonSettings settings)
             : base(settings.UseType)
         {
-            // The cast cannot fail, since the parameter already has this type.
-            _internal = settings as PrivateInternal.Motor.ButtonSettings;
+            _internal = settings;
         }
         
         /// <summary>

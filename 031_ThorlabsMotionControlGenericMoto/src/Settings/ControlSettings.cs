@@ -18,9 +18,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         internal ControlSettings(PrivateInternal.Motor.ControlSettings settings)
             : base(settings.UseType)
         {
-            // The "as" cast cannot fail here because the parameter already has this type; a null
-            // argument throws earlier, in the base call on settings.UseType.
-            _internal = settings as PrivateInternal.Motor.ControlSettings;
+            // A null argument throws earlier, in the base call on settings.UseType.
+            _internal = settings;
         }
         
         /// <summary>

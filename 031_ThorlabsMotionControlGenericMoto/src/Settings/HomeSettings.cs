@@ -19,8 +19,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         internal HomeSettings(PrivateInternal.Motor.HomeSettings settings)
             : base(settings.UseType)
         {
-            // The cast cannot fail, since the parameter already has this type.
-            _internal = settings as PrivateInternal.Motor.HomeSettings;
+            _internal = settings;
         }
         
         /// <summary>

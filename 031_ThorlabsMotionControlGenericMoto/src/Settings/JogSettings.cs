@@ -20,8 +20,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         internal JogSettings(PrivateInternal.Motor.JogSettings settings )
             : base(settings.UseType)
         {
-            // The cast cannot fail, since the parameter already has this type.
-            _internal = settings as PrivateInternal.Motor.JogSettings;
+            _internal = settings;
         }
 
          /// <summary>

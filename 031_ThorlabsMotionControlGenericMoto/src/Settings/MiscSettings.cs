@@ -14,8 +14,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         internal MiscSettings(PrivateInternal.Motor.MiscSettings settings)
             : base(settings.UseType)
         {
-            // The cast cannot fail, since the parameter already has this type.
-            _internal = settings as PrivateInternal.Motor.MiscSettings;
+            _internal = settings;
         }
 
         /// <summary>

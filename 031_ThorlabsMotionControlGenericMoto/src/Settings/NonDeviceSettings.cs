@@ -13,8 +13,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         internal NonDeviceSettings(PrivateInternal.Motor.NonDeviceSettings settings)
             : base(settings.UseType)
         {
-            // The cast cannot fail, since the parameter already has this type.
-            _internal = settings as PrivateInternal.Motor.NonDeviceSettings;
+            _internal = settings;
         }
 
         /// <summary>

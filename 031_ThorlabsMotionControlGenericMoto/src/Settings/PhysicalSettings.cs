@@ -16,8 +16,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
         internal PhysicalSettings(PrivateInternal.Motor.PhysicalSettings settings)
             : base(settings.UseType)
         {
-            // The cast cannot fail, since the parameter already has this type.
-            _internal = settings as PrivateInternal.Motor.PhysicalSettings;
+            _internal = settings;
         }
         
         /// <summary>

@@ -110,8 +110,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Settings
             {
                 // The index is passed through unchecked, so any range checking is left to GetWnd
                 // and SetWnd.
-                get { return (int)_settings._internal.GetWnd(index); }
-                set { _settings._internal.SetWnd(index, (int)value); }
+                get { return _settings._internal.GetWnd(index); }
+                set { _settings._internal.SetWnd(index, value); }
             }
         }
 
