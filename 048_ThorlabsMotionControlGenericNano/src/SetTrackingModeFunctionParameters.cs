@@ -65,7 +65,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
         {
             // A missing or unreadable "Mode" entry yields Tracking rather than leaving the
             // previous mode in place.
-            this.Mode = (NanoTrakStatus.OperatingModes)ReadAndCheckEnum<NanoTrakStatus.OperatingModes>(parameters, "Mode", NanoTrakStatus.OperatingModes.Tracking);
+            this.Mode = ReadAndCheckEnum<NanoTrakStatus.OperatingModes>(parameters, "Mode", NanoTrakStatus.OperatingModes.Tracking);
             return true;
         }
 
