@@ -29,8 +29,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
 
         public virtual unsafe IntPtr GetIntPtr()
         {
-            IntPtr result = new IntPtr(this.m_NativePtr);
-            return result;
+            return new IntPtr(this.m_NativePtr);
         }
 
         /// <summary>

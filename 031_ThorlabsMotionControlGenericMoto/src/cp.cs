@@ -43,8 +43,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI
         public virtual unsafe IntPtr GetIntPtr()
         {
             // This returns a zero IntPtr after disposal, because the pointer is cleared then.
-            IntPtr Retval = new IntPtr(m_NativePtr);
-            return Retval;
+            return new IntPtr(m_NativePtr);
         }
 
         /// <summary>

@@ -40,9 +40,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 
             // Both bounds are inclusive; an integer cast into OperatingModes outside this span
             // fails here.
-            Boolean validMode = (functionParam.Mode >= NanoTrakStatus.OperatingModes.Tracking && functionParam.Mode <= NanoTrakStatus.OperatingModes.CircleMove);
-
-            return validMode;
+            return (functionParam.Mode >= NanoTrakStatus.OperatingModes.Tracking && functionParam.Mode <= NanoTrakStatus.OperatingModes.CircleMove);
         }
 
         #region ISetTrackingModeFunction Members

@@ -34,8 +34,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI
 
         public virtual System.IntPtr GetIntPtr()
         {
-			IntPtr ptr = (IntPtr)m_NativePtr;
-			return ptr;
+			return (IntPtr)m_NativePtr;
         }
 
         

@@ -38,8 +38,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         public override FunctionParameters Clone()
         {
             // Nothing needs copying because the class has no state of its own.
-            HomeFunctionParameters parameters = new HomeFunctionParameters();
-            return parameters;
+            return new HomeFunctionParameters();
         }
 
         #endregion

@@ -106,8 +106,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         /// <returns></returns>
         public override FunctionParameters Clone()
         {
-            MoveContinuousExtFunctionParameters instance = new MoveContinuousExtFunctionParameters(this);
-            return instance;
+            return new MoveContinuousExtFunctionParameters(this);
         }
     }
 

@@ -596,8 +596,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Sequencer.ScanMove
             var type = _device;
             var status = _deviceSettings as MotorDeviceSettings;
 
-            var verify = SetScanParamsFunctionParameters.Verify(@params, type, status);
-            return verify;
+            return SetScanParamsFunctionParameters.Verify(@params, type, status);
         }
 
         /// <summary>
