@@ -36,14 +36,10 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             // direction, acceleration, velocity, then restore.
             base.FunctionDefinitions = new System.Collections.Generic.List<Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors.FunctionParameterDefinition>();
             base.FunctionDefinitions.Add(this._setStepSizeFunction);
-            System.Collections.Generic.List<Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors.FunctionParameterDefinition> functionDefinitions = base.FunctionDefinitions;
-            SetResetFunction setResetFunction;
-            functionDefinitions.Add(new SetDirectionFunction("Move Direction", "The direction of travel of the move"));
+            base.FunctionDefinitions.Add(new SetDirectionFunction("Move Direction", "The direction of travel of the move"));
             base.FunctionDefinitions.Add(this._setAccelerationFunction);
             base.FunctionDefinitions.Add(this._setMaxVelocityFunction);
-            System.Collections.Generic.List<Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors.FunctionParameterDefinition> functionParameterDefinitions = base.FunctionDefinitions;
-            setResetFunction = new SetResetFunction("Restore Parameters", "Restore original parameters on completion");
-            functionParameterDefinitions.Add(setResetFunction);
+            base.FunctionDefinitions.Add(new SetResetFunction("Restore Parameters", "Restore original parameters on completion"));
         }
         /// <summary>
         /// Stops the motor and records the stop command ID; returns 0 without touching the device
@@ -69,10 +65,6 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         public override ulong Invoke(Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors.FunctionParameters @params, Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors.ISequenceLogger sequenceLogger, System.Action<ulong> callback)
         {
             ulong num;
-            ulong num1;
-            string deviceID;
-            string str;
-            ulong num2;
             GenericAdvancedMotorCLI genericAdvancedMotorCLI = this._device as GenericAdvancedMotorCLI;
             MoveRelativeExtFunctionParameters functionParameter = @params as MoveRelativeExtFunctionParameters;
             if (genericAdvancedMotorCLI == null || functionParameter == null)
@@ -101,17 +93,13 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                 // command is sent.
                 System.Threading.Thread.Sleep(100);
             }
-            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException1)
+            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException)
             {
-                Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException = deviceException1;
-                str = "Sequence Error";
-                deviceID = genericAdvancedMotorCLI.DeviceID;
-                sequenceLogger.LogError(deviceID, str, deviceException);
+                sequenceLogger.LogError(genericAdvancedMotorCLI.DeviceID, "Sequence Error", deviceException);
                 genericAdvancedMotorCLI.ForwardException(this, new Thorlabs.MotionControl.DeviceManagerCLI.ExceptionUpdateEventArgs(deviceException.DeviceID, deviceException));
                 // Returns 0 so the sequence treats the step as not started; the move is never sent
                 // after a failed velocity change.
-                num1 = (ulong)0;
-                return num1;
+                return (ulong)0;
             }
             // Step size is converted as a length; the result is cast to uint below, so the
             // direction carries the sign and the distance is expected to be non-negative.
@@ -124,17 +112,13 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                 num = genericAdvancedMotorCLI.MoveRelative_DeviceUnit(functionParameter.Direction, (uint)num3, callback);
                 this._commandID = num;
             }
-            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException3)
+            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException)
             {
-                Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException2 = deviceException3;
-                str = "Sequence Error";
-                deviceID = genericAdvancedMotorCLI.DeviceID;
-                sequenceLogger.LogError(deviceID, str, deviceException2);
-                genericAdvancedMotorCLI.ForwardException(this, new Thorlabs.MotionControl.DeviceManagerCLI.ExceptionUpdateEventArgs(deviceException2.DeviceID, deviceException2));
+                sequenceLogger.LogError(genericAdvancedMotorCLI.DeviceID, "Sequence Error", deviceException);
+                genericAdvancedMotorCLI.ForwardException(this, new Thorlabs.MotionControl.DeviceManagerCLI.ExceptionUpdateEventArgs(deviceException.DeviceID, deviceException));
                 // The velocity change already made is left in place here; only PostStepInvoke
                 // restores the stored parameters.
-                num2 = (ulong)0;
-                return num2;
+                return (ulong)0;
             }
             return num;
         }
@@ -161,12 +145,9 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                     genericAdvancedMotorCLI.SetVelocityParams_DeviceUnit(functionParameter.ParameterStore);
                 }
             }
-            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException1)
+            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException)
             {
-                Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException = deviceException1;
-                string str = "Sequence Error";
-                string deviceID = genericAdvancedMotorCLI.DeviceID;
-                sequenceLogger.LogError(deviceID, str, deviceException);
+                sequenceLogger.LogError(genericAdvancedMotorCLI.DeviceID, "Sequence Error", deviceException);
                 genericAdvancedMotorCLI.ForwardException(this, new Thorlabs.MotionControl.DeviceManagerCLI.ExceptionUpdateEventArgs(deviceException.DeviceID, deviceException));
                 return false;
             }

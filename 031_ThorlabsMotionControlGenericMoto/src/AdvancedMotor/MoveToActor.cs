@@ -57,9 +57,6 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         public override ulong Invoke(FunctionParameters @params, ISequenceLogger sequenceLogger, System.Action<ulong> callback)
         {
             ulong num;
-            ulong num1;
-            string deviceID;
-            string str;
             GenericAdvancedMotorCLI genericAdvancedMotorCLI = this._device as GenericAdvancedMotorCLI;
             MoveToFunctionParameters functionParameter = @params as MoveToFunctionParameters;
             if (genericAdvancedMotorCLI == null || functionParameter == null)
@@ -76,17 +73,13 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                 // Kept so the base actor can match the completion callback to this move.
                 this._commandID = num;
             }
-            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException1)
+            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException)
             {
-                DeviceException deviceException = deviceException1;
-                str = "Sequence Error";
-                deviceID = genericAdvancedMotorCLI.DeviceID;
-                sequenceLogger.LogError(deviceID, str, deviceException);
+                sequenceLogger.LogError(genericAdvancedMotorCLI.DeviceID, "Sequence Error", deviceException);
                 genericAdvancedMotorCLI.ForwardException(this, new Thorlabs.MotionControl.DeviceManagerCLI.ExceptionUpdateEventArgs(deviceException.DeviceID, deviceException));
                 // Returning 0 tells the sequence the move was not started; the error has been
                 // logged and forwarded to the device's listeners.
-                num1 = (ulong)0;
-                return num1;
+                return (ulong)0;
             }
             return num;
         }

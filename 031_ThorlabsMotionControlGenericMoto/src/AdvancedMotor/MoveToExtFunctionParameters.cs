@@ -17,9 +17,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         private VelocityParameters_DeviceUnit _originalParameters;
         public MoveToExtFunctionParameters(ControlSettings controlSettings) : base(controlSettings)
         {
-            int num = 0;
-            decimal num1 = (decimal)num;
-            this.Position = num1;
+            this.Position = 0;
         }
 
         /// <summary>
@@ -28,16 +26,13 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         /// </summary>
         public MoveToExtFunctionParameters(MoveToExtFunctionParameters functionActor) : base(functionActor)
         {
-            decimal position = functionActor.Position;
-            this.Position = position;
+            this.Position = functionActor.Position;
             this.Reset = functionActor.Reset;
         }
 
         public MoveToExtFunctionParameters()
         {
-            int num = 0;
-            decimal num1 = (decimal)num;
-            this.Position = num1;
+            this.Position = 0;
         }
 
         /// <summary>
@@ -86,11 +81,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         /// </summary>
         public override bool PopulateFromCollection(System.Collections.Generic.Dictionary<string, object> parameters)
         {
-            int num = 0;
             base.PopulateFromCollection(parameters);
-            decimal num1 = (decimal)num;
-            decimal num2 = base.ReadParameter<decimal>(parameters, "MoveTo", num1);
-            this.Position = num2;
+            this.Position = base.ReadParameter<decimal>(parameters, "MoveTo", 0);
             // Reads the same "RestoreParams" key that CreateCollection writes.
             this.Reset = base.ReadParameter<bool>(parameters, "RestoreParams", false);
             return true;
@@ -99,10 +91,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         public override System.Collections.Generic.Dictionary<string, object> CreateCollection()
         {
             System.Collections.Generic.Dictionary<string, object> strs = base.CreateCollection();
-            decimal position = this.Position;
-            strs.Add("MoveTo", position);
-            bool reset = this.Reset;
-            strs.Add("RestoreParams", reset);
+            strs.Add("MoveTo", this.Position);
+            strs.Add("RestoreParams", this.Reset);
             return strs;
         }
 
@@ -113,8 +103,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             {
                 str = units["Position"];
             }
-            decimal position = this.Position;
-            return string.Format("{0} {1}", position, str);
+            return string.Format("{0} {1}", this.Position, str);
         }
 
 

@@ -16,15 +16,12 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         /// </summary>
         public MoveToFunctionParameters(MoveToFunctionParameters functionActor)
         {
-            decimal position = functionActor.Position;
-            this.Position = position;
+            this.Position = functionActor.Position;
         }
 
         public MoveToFunctionParameters()
         {
-            int num = 0;
-            decimal num1 = (decimal)num;
-            this.Position = num1;
+            this.Position = 0;
         }
 
         /// <summary>
@@ -60,10 +57,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         /// </summary>
         public override bool PopulateFromCollection(System.Collections.Generic.Dictionary<string, object> parameters)
         {
-            int num = 0;
-            decimal num1 = (decimal)num;
-            decimal num2 = base.ReadParameter<decimal>(parameters, "MoveTo", num1);
-            this.Position = num2;
+            this.Position = base.ReadParameter<decimal>(parameters, "MoveTo", 0);
             return true;
         }
 
@@ -73,8 +67,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         public override System.Collections.Generic.Dictionary<string, object> CreateCollection()
         {
             System.Collections.Generic.Dictionary<string, object> strs = new System.Collections.Generic.Dictionary<string, object>();
-            decimal position = this.Position;
-            strs.Add("MoveTo", position);
+            strs.Add("MoveTo", this.Position);
             return strs;
         }
 
@@ -88,8 +81,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             {
                 str = units["Position"];
             }
-            decimal position = this.Position;
-            return string.Format("{0} {1}", position, str);
+            return string.Format("{0} {1}", this.Position, str);
         }
 
         public override FunctionParameters Clone()

@@ -64,10 +64,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                             break;
                         }
                         DeviceUnitConverter unitConverter = genericAdvancedMotorCLI.UnitConverter;
-                        decimal num2 = unitConverter.DeviceUnitToReal(num, DeviceUnitConverter.UnitType.Length, false);
-                        base.MinValue = base.FromMM(num2);
-                        decimal num3 = unitConverter.DeviceUnitToReal(num1, DeviceUnitConverter.UnitType.Length, false);
-                        base.MaxValue = base.FromMM(num3);
+                        base.MinValue = base.FromMM(unitConverter.DeviceUnitToReal(num, DeviceUnitConverter.UnitType.Length, false));
+                        base.MaxValue = base.FromMM(unitConverter.DeviceUnitToReal(num1, DeviceUnitConverter.UnitType.Length, false));
                         break;
                     }
                 case Thorlabs.MotionControl.GenericMotorCLI.Settings.RotationSettings.RotationModes.RotationalUnlimited:
