@@ -34,8 +34,7 @@ namespace Thorlabs.MotionControl.GenericPiezoCLI.StrainGauge
             this._status = num;
             this._readingMode = DisplayModeSettings.TSGDisplayModes.Position;
             // Implicit uint-to-decimal conversion, so the default reading is exactly 0.
-            decimal num2 = num;
-            this._reading = num2;
+            this._reading = num;
         }
 
         [SpecialName]
