@@ -103,13 +103,13 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             }
             // Step size is converted as a length; the result is cast to uint below, so the
             // direction carries the sign and the distance is expected to be non-negative.
-            int num3 = genericAdvancedMotorCLI.UnitConverter.RealToDeviceUnit(functionParameter.StepSize, DeviceUnitConverter.UnitType.Length, false);
+            int stepSize = genericAdvancedMotorCLI.UnitConverter.RealToDeviceUnit(functionParameter.StepSize, DeviceUnitConverter.UnitType.Length, false);
             try
             {
                 Thorlabs.MotionControl.Tools.Logging.EventLogManager.DefaultLogger.RecordDiagnostic(genericAdvancedMotorCLI.DeviceID, "Move relative", functionParameter.CreateCollection());
                 // The command ID is kept so the base actor can match the completion callback to
                 // this move.
-                num = genericAdvancedMotorCLI.MoveRelative_DeviceUnit(functionParameter.Direction, (uint)num3, callback);
+                num = genericAdvancedMotorCLI.MoveRelative_DeviceUnit(functionParameter.Direction, (uint)stepSize, callback);
                 this._commandID = num;
             }
             catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException)

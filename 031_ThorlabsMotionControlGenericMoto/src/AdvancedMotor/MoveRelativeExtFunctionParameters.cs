@@ -60,7 +60,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                 return false;
             }
 
-            Int32 temp0;
+            Int32 valid;
             // Same rule as a plain relative move: 0 < StepSize <= MaxPosUnit and direction Forward
             // or Backward.
             if (functionParams.StepSize > _minPositiveReal &&
@@ -69,13 +69,13 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                 (functionParams.Direction == MotorDirection.Forward ||
                  functionParams.Direction == MotorDirection.Backward))  
             {
-                temp0 = 1;
+                valid = 1;
             }
             else
             {
-                temp0 = 0; 
+                valid = 0; 
             } 
-            return temp0 != 0 ;
+            return valid != 0 ;
         }
 
         #region Properties

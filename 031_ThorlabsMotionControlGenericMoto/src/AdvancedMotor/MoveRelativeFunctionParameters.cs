@@ -51,7 +51,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                 return false;
             }
 
-            Int32 temp0;
+            Int32 valid;
             // Valid only if 0 < StepSize <= MaxPosUnit and the direction is Forward or Backward;
             // the direction carries the sign, so StepSize is never negative.
             if (functionParams.StepSize > _minPositiveReal &&
@@ -60,13 +60,13 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                 (functionParams.Direction == MotorDirection.Forward ||
                  functionParams.Direction == MotorDirection.Backward))  
             {
-                temp0 = 1;
+                valid = 1;
             }
             else
             {
-                temp0 = 0; 
+                valid = 0; 
             } 
-            return temp0 != 0 ;
+            return valid != 0 ;
         }
 
         #region Properties

@@ -66,10 +66,10 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             }
             sequenceLogger.LogDeviceEntry(genericAdvancedMotorCLI.DeviceID, "Move Absolute", functionParameter.CreateCollection());
             // The target is converted from real units to device units before the move command.
-            int num3 = genericAdvancedMotorCLI.UnitConverter.RealToDeviceUnit(functionParameter.Position, DeviceUnitConverter.UnitType.Length, false);
+            int position = genericAdvancedMotorCLI.UnitConverter.RealToDeviceUnit(functionParameter.Position, DeviceUnitConverter.UnitType.Length, false);
             try
             {
-                num = genericAdvancedMotorCLI.MoveTo_DeviceUnit(num3, callback);
+                num = genericAdvancedMotorCLI.MoveTo_DeviceUnit(position, callback);
                 // Kept so the base actor can match the completion callback to this move.
                 this._commandID = num;
             }

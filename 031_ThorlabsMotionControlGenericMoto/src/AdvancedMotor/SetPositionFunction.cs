@@ -36,8 +36,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         public override void UpdateSettings(MotorDeviceSettings motorSettings)
         {
             // These are the full device-unit range, used as the limits when the stage wraps.
-            int num = int.MinValue;
-            int num1 = int.MaxValue;
+            int minDeviceUnit = int.MinValue;
+            int maxDeviceUnit = int.MaxValue;
             base.UpdateSettings(motorSettings);
             // A linear stage always uses the physical min and max, whatever rotation mode is set.
             RotationSettings.RotationModes rotationMode = Thorlabs.MotionControl.GenericMotorCLI.Settings.RotationSettings.RotationModes.LinearRange;
@@ -64,8 +64,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                             break;
                         }
                         DeviceUnitConverter unitConverter = genericAdvancedMotorCLI.UnitConverter;
-                        base.MinValue = base.FromMM(unitConverter.DeviceUnitToReal(num, DeviceUnitConverter.UnitType.Length, false));
-                        base.MaxValue = base.FromMM(unitConverter.DeviceUnitToReal(num1, DeviceUnitConverter.UnitType.Length, false));
+                        base.MinValue = base.FromMM(unitConverter.DeviceUnitToReal(minDeviceUnit, DeviceUnitConverter.UnitType.Length, false));
+                        base.MaxValue = base.FromMM(unitConverter.DeviceUnitToReal(maxDeviceUnit, DeviceUnitConverter.UnitType.Length, false));
                         break;
                     }
                 case Thorlabs.MotionControl.GenericMotorCLI.Settings.RotationSettings.RotationModes.RotationalUnlimited:
