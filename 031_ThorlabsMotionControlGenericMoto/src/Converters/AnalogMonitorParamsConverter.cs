@@ -19,14 +19,12 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Converters
         {
             AnalogMonitorConfigParameters val = new AnalogMonitorConfigParameters();
 
-            DeviceUnitConverter duc1 = this._duc;
             // The uint device value is cast to int before conversion; values above int's maximum
             // become negative.
             int dev_offset = (int)parms.Offset;
-            val.Offset = duc1.DeviceUnitToRoundedReal(dev_offset, DeviceUnitConverter.UnitType.Length, true);
-            DeviceUnitConverter duc2 = this._duc;
+            val.Offset = this._duc.DeviceUnitToRoundedReal(dev_offset, DeviceUnitConverter.UnitType.Length, true);
             int dev_scale = (int)parms.Scale;
-            val.Scale = duc2.DeviceUnitToRoundedReal(dev_scale, DeviceUnitConverter.UnitType.Length, true);
+            val.Scale = this._duc.DeviceUnitToRoundedReal(dev_scale, DeviceUnitConverter.UnitType.Length, true);
 
             val.MonitorNo = parms.MonitorNo;
             val.MonitorVariable = parms.MonitorVariable;
@@ -40,13 +38,11 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.Converters
             AnalogMonitorConfigParameters_DeviceUnit val = new AnalogMonitorConfigParameters_DeviceUnit();
 
             decimal real_offset = parms.Offset;
-            DeviceUnitConverter duc1 = this._duc;
             // The converted result is cast to uint, so a negative real offset or scale does not
             // give a matching device value.
-            val.Offset = (uint)duc1.RealToDeviceUnit(real_offset, DeviceUnitConverter.UnitType.Length, true);
+            val.Offset = (uint)this._duc.RealToDeviceUnit(real_offset, DeviceUnitConverter.UnitType.Length, true);
             decimal real_scale = parms.Scale;
-            DeviceUnitConverter duc2 = this._duc;
-            val.Scale = (uint)duc2.RealToDeviceUnit(real_scale, DeviceUnitConverter.UnitType.Length, true);
+            val.Scale = (uint)this._duc.RealToDeviceUnit(real_scale, DeviceUnitConverter.UnitType.Length, true);
 
             val.MonitorNo = parms.MonitorNo;
             val.MonitorVariable = parms.MonitorVariable;
