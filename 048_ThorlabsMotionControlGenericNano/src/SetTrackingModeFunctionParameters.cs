@@ -40,9 +40,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
 
             // Both bounds are inclusive; an integer cast into OperatingModes outside this span
             // fails here.
-            Boolean validMode = (functionParam.Mode >= NanoTrakStatus.OperatingModes.Tracking && functionParam.Mode <= NanoTrakStatus.OperatingModes.CircleMove);
-
-            return validMode;
+            return (functionParam.Mode >= NanoTrakStatus.OperatingModes.Tracking && functionParam.Mode <= NanoTrakStatus.OperatingModes.CircleMove);
         }
 
         #region ISetTrackingModeFunction Members
@@ -65,7 +63,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakCLI
         {
             // A missing or unreadable "Mode" entry yields Tracking rather than leaving the
             // previous mode in place.
-            this.Mode = (NanoTrakStatus.OperatingModes)ReadAndCheckEnum<NanoTrakStatus.OperatingModes>(parameters, "Mode", NanoTrakStatus.OperatingModes.Tracking);
+            this.Mode = ReadAndCheckEnum<NanoTrakStatus.OperatingModes>(parameters, "Mode", NanoTrakStatus.OperatingModes.Tracking);
             return true;
         }
 

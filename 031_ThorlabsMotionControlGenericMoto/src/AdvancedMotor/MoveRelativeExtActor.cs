@@ -24,8 +24,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         {
             // Registers the settings sections this actor listens to, so UpdateSettings only
             // refreshes the parameter limits when one of these sections changes.
-            base.AddDeviceSettingsID(0);
-            base.AddDeviceSettingsID((Thorlabs.MotionControl.DeviceManagerCLI.DeviceSettingsSectionIDs)180);
+            base.AddDeviceSettingsID(Thorlabs.MotionControl.DeviceManagerCLI.DeviceSettingsSectionIDs.PhysicalSettings);
+            base.AddDeviceSettingsID(Thorlabs.MotionControl.DeviceManagerCLI.DeviceSettingsSectionIDs.RotationSettings);
             // Only the step size definition takes the device, because its limits depend on the
             // device; velocity and acceleration take their limits from the motor settings in
             // UpdateSettings.
@@ -36,14 +36,10 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             // direction, acceleration, velocity, then restore.
             base.FunctionDefinitions = new System.Collections.Generic.List<Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors.FunctionParameterDefinition>();
             base.FunctionDefinitions.Add(this._setStepSizeFunction);
-            System.Collections.Generic.List<Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors.FunctionParameterDefinition> functionDefinitions = base.FunctionDefinitions;
-            SetResetFunction setResetFunction;
-            functionDefinitions.Add(new SetDirectionFunction("Move Direction", "The direction of travel of the move"));
+            base.FunctionDefinitions.Add(new SetDirectionFunction("Move Direction", "The direction of travel of the move"));
             base.FunctionDefinitions.Add(this._setAccelerationFunction);
             base.FunctionDefinitions.Add(this._setMaxVelocityFunction);
-            System.Collections.Generic.List<Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors.FunctionParameterDefinition> functionParameterDefinitions = base.FunctionDefinitions;
-            setResetFunction = new SetResetFunction("Restore Parameters", "Restore original parameters on completion");
-            functionParameterDefinitions.Add(setResetFunction);
+            base.FunctionDefinitions.Add(new SetResetFunction("Restore Parameters", "Restore original parameters on completion"));
         }
         /// <summary>
         /// Stops the motor and records the stop command ID; returns 0 without touching the device
@@ -69,10 +65,6 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         public override ulong Invoke(Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors.FunctionParameters @params, Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors.ISequenceLogger sequenceLogger, System.Action<ulong> callback)
         {
             ulong num;
-            ulong num1;
-            string deviceID;
-            string str;
-            ulong num2;
             GenericAdvancedMotorCLI genericAdvancedMotorCLI = this._device as GenericAdvancedMotorCLI;
             MoveRelativeExtFunctionParameters functionParameter = @params as MoveRelativeExtFunctionParameters;
             if (genericAdvancedMotorCLI == null || functionParameter == null)
@@ -101,40 +93,32 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                 // command is sent.
                 System.Threading.Thread.Sleep(100);
             }
-            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException1)
+            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException)
             {
-                Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException = deviceException1;
-                str = "Sequence Error";
-                deviceID = genericAdvancedMotorCLI.DeviceID;
-                sequenceLogger.LogError(deviceID, str, deviceException);
+                sequenceLogger.LogError(genericAdvancedMotorCLI.DeviceID, "Sequence Error", deviceException);
                 genericAdvancedMotorCLI.ForwardException(this, new Thorlabs.MotionControl.DeviceManagerCLI.ExceptionUpdateEventArgs(deviceException.DeviceID, deviceException));
                 // Returns 0 so the sequence treats the step as not started; the move is never sent
                 // after a failed velocity change.
-                num1 = (ulong)0;
-                return num1;
+                return (ulong)0;
             }
             // Step size is converted as a length; the result is cast to uint below, so the
             // direction carries the sign and the distance is expected to be non-negative.
-            int num3 = genericAdvancedMotorCLI.UnitConverter.RealToDeviceUnit(functionParameter.StepSize, DeviceUnitConverter.UnitType.Length, false);
+            int stepSize = genericAdvancedMotorCLI.UnitConverter.RealToDeviceUnit(functionParameter.StepSize, DeviceUnitConverter.UnitType.Length, false);
             try
             {
                 Thorlabs.MotionControl.Tools.Logging.EventLogManager.DefaultLogger.RecordDiagnostic(genericAdvancedMotorCLI.DeviceID, "Move relative", functionParameter.CreateCollection());
                 // The command ID is kept so the base actor can match the completion callback to
                 // this move.
-                num = genericAdvancedMotorCLI.MoveRelative_DeviceUnit(functionParameter.Direction, (uint)num3, callback);
+                num = genericAdvancedMotorCLI.MoveRelative_DeviceUnit(functionParameter.Direction, (uint)stepSize, callback);
                 this._commandID = num;
             }
-            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException3)
+            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException)
             {
-                Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException2 = deviceException3;
-                str = "Sequence Error";
-                deviceID = genericAdvancedMotorCLI.DeviceID;
-                sequenceLogger.LogError(deviceID, str, deviceException2);
-                genericAdvancedMotorCLI.ForwardException(this, new Thorlabs.MotionControl.DeviceManagerCLI.ExceptionUpdateEventArgs(deviceException2.DeviceID, deviceException2));
+                sequenceLogger.LogError(genericAdvancedMotorCLI.DeviceID, "Sequence Error", deviceException);
+                genericAdvancedMotorCLI.ForwardException(this, new Thorlabs.MotionControl.DeviceManagerCLI.ExceptionUpdateEventArgs(deviceException.DeviceID, deviceException));
                 // The velocity change already made is left in place here; only PostStepInvoke
                 // restores the stored parameters.
-                num2 = (ulong)0;
-                return num2;
+                return (ulong)0;
             }
             return num;
         }
@@ -161,12 +145,9 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                     genericAdvancedMotorCLI.SetVelocityParams_DeviceUnit(functionParameter.ParameterStore);
                 }
             }
-            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException1)
+            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException)
             {
-                Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException = deviceException1;
-                string str = "Sequence Error";
-                string deviceID = genericAdvancedMotorCLI.DeviceID;
-                sequenceLogger.LogError(deviceID, str, deviceException);
+                sequenceLogger.LogError(genericAdvancedMotorCLI.DeviceID, "Sequence Error", deviceException);
                 genericAdvancedMotorCLI.ForwardException(this, new Thorlabs.MotionControl.DeviceManagerCLI.ExceptionUpdateEventArgs(deviceException.DeviceID, deviceException));
                 return false;
             }

@@ -25,8 +25,8 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
 
         public MoveToActor(IGenericDeviceCLI device) : base(device, "Move the Motor to the specified position.")
         {
-            base.AddDeviceSettingsID(0);
-            base.AddDeviceSettingsID((DeviceSettingsSectionIDs)180);
+            base.AddDeviceSettingsID(DeviceSettingsSectionIDs.PhysicalSettings);
+            base.AddDeviceSettingsID(DeviceSettingsSectionIDs.RotationSettings);
             this._setPositionFunction = new SetPositionFunction(device, "Position", "Target Position");
             base.FunctionDefinitions = new System.Collections.Generic.List<FunctionParameterDefinition>();
             base.FunctionDefinitions.Add(this._setPositionFunction);
@@ -57,9 +57,6 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
         public override ulong Invoke(FunctionParameters @params, ISequenceLogger sequenceLogger, System.Action<ulong> callback)
         {
             ulong num;
-            ulong num1;
-            string deviceID;
-            string str;
             GenericAdvancedMotorCLI genericAdvancedMotorCLI = this._device as GenericAdvancedMotorCLI;
             MoveToFunctionParameters functionParameter = @params as MoveToFunctionParameters;
             if (genericAdvancedMotorCLI == null || functionParameter == null)
@@ -69,24 +66,20 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
             }
             sequenceLogger.LogDeviceEntry(genericAdvancedMotorCLI.DeviceID, "Move Absolute", functionParameter.CreateCollection());
             // The target is converted from real units to device units before the move command.
-            int num3 = genericAdvancedMotorCLI.UnitConverter.RealToDeviceUnit(functionParameter.Position, DeviceUnitConverter.UnitType.Length, false);
+            int position = genericAdvancedMotorCLI.UnitConverter.RealToDeviceUnit(functionParameter.Position, DeviceUnitConverter.UnitType.Length, false);
             try
             {
-                num = genericAdvancedMotorCLI.MoveTo_DeviceUnit(num3, callback);
+                num = genericAdvancedMotorCLI.MoveTo_DeviceUnit(position, callback);
                 // Kept so the base actor can match the completion callback to this move.
                 this._commandID = num;
             }
-            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException1)
+            catch (Thorlabs.MotionControl.DeviceManagerCLI.DeviceException deviceException)
             {
-                DeviceException deviceException = deviceException1;
-                str = "Sequence Error";
-                deviceID = genericAdvancedMotorCLI.DeviceID;
-                sequenceLogger.LogError(deviceID, str, deviceException);
+                sequenceLogger.LogError(genericAdvancedMotorCLI.DeviceID, "Sequence Error", deviceException);
                 genericAdvancedMotorCLI.ForwardException(this, new Thorlabs.MotionControl.DeviceManagerCLI.ExceptionUpdateEventArgs(deviceException.DeviceID, deviceException));
                 // Returning 0 tells the sequence the move was not started; the error has been
                 // logged and forwarded to the device's listeners.
-                num1 = (ulong)0;
-                return num1;
+                return (ulong)0;
             }
             return num;
         }
