@@ -45,7 +45,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
             deviceViewModel = retVal.DeviceViewModel;
             // Channel is the device itself rather than a sub-channel, and it stays null until the
             // first panel has been built.
-            Channel = Device as BenchtopNanoTrak;
+            Channel = Device;
             return retVal;
         }
     }
