@@ -47,7 +47,7 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Behaviours
             var uiElement = (UIElement)sender;
 
             // Reacts only to focus arriving; losing focus does not deselect.
-            if ((bool)uiElement.IsKeyboardFocusWithin)
+            if (uiElement.IsKeyboardFocusWithin)
                 Selector.SetIsSelected(uiElement, true);
         }
     }
