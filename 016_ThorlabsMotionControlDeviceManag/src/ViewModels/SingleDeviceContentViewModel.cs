@@ -131,7 +131,7 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
                         {
                             _owner.SelectDevice(_content.DeviceUserControl.DeviceViewModel);
                             return true;
-                        }), (string)null);
+                        }), null);
             }
         }
     }

@@ -20,10 +20,10 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.Views
         /// The extended description and the description are both hidden unless set to true.
         /// </summary>
         public static readonly DependencyProperty ShowExtendedDescriptionProperty =
-            DependencyProperty.Register("ShowExtendedDescription", typeof(bool), typeof(DeviceReferenceView), new FrameworkPropertyMetadata((bool)false));
+            DependencyProperty.Register("ShowExtendedDescription", typeof(bool), typeof(DeviceReferenceView), new FrameworkPropertyMetadata(false));
 
         public static readonly DependencyProperty ShowDescriptionProperty =
-            DependencyProperty.Register("ShowDescription", typeof(bool), typeof(DeviceReferenceView),  new FrameworkPropertyMetadata((bool)false));
+            DependencyProperty.Register("ShowDescription", typeof(bool), typeof(DeviceReferenceView),  new FrameworkPropertyMetadata(false));
 
         /// <summary>
         /// Default sizes: image 100, Font1 12 and Font2 10.
