@@ -72,7 +72,7 @@ namespace Thorlabs.MotionControl.DataLogger.Graphing.Model
             Bitmap bitmapTxt = new Bitmap(1000, 1000, PixelFormat.Format32bppArgb);
             // Text is drawn at full size on a fixed 1000 by 1000 surface, so text larger than that
             // is cut off.
-            Graphics grfx = Graphics.FromImage((Image)bitmapTxt);
+            Graphics grfx = Graphics.FromImage(bitmapTxt);
             SizeF measure = grfx.MeasureString(Text, Font);
 
             grfx.DrawString(Text, Font, Foreground, new RectangleF(0, 0, 1000, 1000));
@@ -84,7 +84,7 @@ namespace Thorlabs.MotionControl.DataLogger.Graphing.Model
             float height = (measure.Height * size.Width / measure.Width);
             // The source rectangle starts at measure.Height and has a negative height, so the text
             // is flipped vertically as it is copied.
-            graphics.DrawImage((Image)bitmapTxt, new RectangleF(position.X + offset.Width, position.Y + offset.Height, width, height), new RectangleF(0, measure.Height, measure.Width, -measure.Height), GraphicsUnit.Pixel);
+            graphics.DrawImage(bitmapTxt, new RectangleF(position.X + offset.Width, position.Y + offset.Height, width, height), new RectangleF(0, measure.Height, measure.Width, -measure.Height), GraphicsUnit.Pixel);
             grfx.Dispose();
             bitmapTxt.Dispose();
 

@@ -369,7 +369,7 @@ namespace Thorlabs.MotionControl.DataLogger.Graphing.Views.GDI
                     case XYGraphSourceViewModel.DataSourceEventArgs.EventType.AddData:
                         if (e.Data != null)
                         {
-                            XYGraphItemViewModel itemViewModel = e.Data as XYGraphItemViewModel;
+                            XYGraphItemViewModel itemViewModel = e.Data;
                             if (itemViewModel != null)
                             {
                                 IRenderable definition = PlotItemFactory.CreatePlotItemDefinition(GraphSurface, itemViewModel);
@@ -383,7 +383,7 @@ namespace Thorlabs.MotionControl.DataLogger.Graphing.Views.GDI
                         // add and remove.
                         if (e.Data != null)
                         {
-                            XYGraphItemViewModel itemViewModel = e.Data as XYGraphItemViewModel;
+                            XYGraphItemViewModel itemViewModel = e.Data;
                             if (itemViewModel != null)
                                 GraphSurface.RemoveRenderer(itemViewModel.Name);
                         }
