@@ -165,8 +165,7 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.Models
             try
             {
                 VerifyController(GetCurrentMethod());
-                var result = Controller.GetConnectionState();
-                return result;
+                return Controller.GetConnectionState();
             }
             catch (DeviceException ex)
             {
