@@ -136,9 +136,7 @@ namespace Thorlabs.MotionControl.Joystick.Model.Configuration
                 {
                     XmlSerializer ser = new XmlSerializer(typeof(HidConnectionMapCollectionXml));
 
-                    var config = (HidConnectionMapCollectionXml)ser.Deserialize(stream);
-
-                    return config;
+                    return (HidConnectionMapCollectionXml)ser.Deserialize(stream);
                 }
                 catch (Exception ex)
                 {
