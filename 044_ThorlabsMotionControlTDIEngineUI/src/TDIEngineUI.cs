@@ -19,8 +19,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI
             var model = new TDIEngineModel(brushlessMotor, channel);
             var viewModel = new DisplayViewModel(model, DisplayTypeEnum.Full, channel);
             viewModel.Initialize(startupSettingsMode);
-            var control = new TDIEngineView(viewModel);
-            return control;
+            return new TDIEngineView(viewModel);
         }
 
         /// <summary>
@@ -32,8 +31,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI
             var model = new TDIEngineModel(brushlessMotor, channel);
             var viewModel = new DisplayViewModel(model, DisplayTypeEnum.Small, channel);
             viewModel.Initialize(startupSettingsMode);
-            var control = new TDIEngineSmallView(viewModel);
-            return control;
+            return new TDIEngineSmallView(viewModel);
         }
 
         /// <summary>

@@ -50,9 +50,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI.Model
                 // null.
                 VerifyDevice(GetCurrentMethod());
 
-                var joystickParams =  Channel.GetJoystickParams_DeviceUnit();
-
-                return joystickParams;
+                return Channel.GetJoystickParams_DeviceUnit();
             }
             catch (DeviceException ex)
             {
@@ -67,9 +65,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI.Model
             {
                 VerifyDevice(GetCurrentMethod());
 
-                var stageDefinition = Channel.GetStageDefinition();
-
-                return stageDefinition;
+                return Channel.GetStageDefinition();
             }
             catch (DeviceException ex)
             {
