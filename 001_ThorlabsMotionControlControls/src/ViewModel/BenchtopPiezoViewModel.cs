@@ -3,11 +3,11 @@ using Thorlabs.MotionControl.DeviceManagerUI;
 namespace Thorlabs.MotionControl.Controls.ViewModel
 {
     /// <summary>
-    /// Accepts two benchtop piezo prefixes, 41 and DevicePrefix71, and offers three channels.
+    /// Accepts two benchtop piezo prefixes, DevicePrefix41 and DevicePrefix71, and offers three channels.
     /// </summary>
     public class BenchtopPiezoViewModel : DeviceBaseViewModel
     {
-        public BenchtopPiezoViewModel() : base(new Model.DeviceModel(new System.Collections.Generic.List<int> { 41,
+        public BenchtopPiezoViewModel() : base(new Model.DeviceModel(new System.Collections.Generic.List<int> { Thorlabs.MotionControl.Benchtop.PiezoCLI.BenchtopPiezo.DevicePrefix41,
             Thorlabs.MotionControl.Benchtop.PiezoCLI.BenchtopPiezoCLI.DevicePrefix71 }, Thorlabs.MotionControl.Benchtop.PiezoCLI.BenchtopPiezo.CreateBenchtopPiezo), 3, "Benchtop.Piezo - Unloaded")
         {
             

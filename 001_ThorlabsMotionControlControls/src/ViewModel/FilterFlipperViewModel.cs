@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts only the single type ID in the list and uses its factory to open the device. The
         /// default title is shown until a device is created.
         /// </summary>
-        public FilterFlipperViewModel() : base(new DeviceModel(new List<int> { 37 }, FilterFlipper.CreateFilterFlipper), 1, "FilterFlipper - Unloaded") 
+        public FilterFlipperViewModel() : base(new DeviceModel(new List<int> { FilterFlipper.DevicePrefix }, FilterFlipper.CreateFilterFlipper), 1, "FilterFlipper - Unloaded") 
         {}
         #endregion
         #region Methods

@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts only the single type ID in the list and uses its factory to open the device. The
         /// default title is shown until a device is created.
         /// </summary>
-        public TCubeInertialMotorViewModel() : base(new DeviceModel(new List<int> { 65 }, TCubeInertialMotor.CreateTCubeInertialMotor), 1, "TCube.InertialMotor - Unloaded") 
+        public TCubeInertialMotorViewModel() : base(new DeviceModel(new List<int> { TCubeInertialMotor.DevicePrefix }, TCubeInertialMotor.CreateTCubeInertialMotor), 1, "TCube.InertialMotor - Unloaded") 
         {}
         #endregion
         #region Methods

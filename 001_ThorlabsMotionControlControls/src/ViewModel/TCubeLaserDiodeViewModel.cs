@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts only the single type ID in the list and uses its factory to open the device. The
         /// default title is shown until a device is created.
         /// </summary>
-        public TCubeLaserDiodeViewModel() : base(new DeviceModel(new List<int> { 64 }, TCubeLaserDiode.CreateTCubeLaserDiode), 1, "TCube.LaserDiode - Unloaded") 
+        public TCubeLaserDiodeViewModel() : base(new DeviceModel(new List<int> { TCubeLaserDiode.DevicePrefix }, TCubeLaserDiode.CreateTCubeLaserDiode), 1, "TCube.LaserDiode - Unloaded") 
         {}
         #endregion
         #region Methods

@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts only the single type ID in the list and uses its factory to open the device. The
         /// default title is shown until a device is created.
         /// </summary>
-        public TCubeLaserSourceViewModel() : base(new DeviceModel(new List<int> { 86 }, TCubeLaserSource.CreateTCubeLaserSource), 1, "TCube.LaserSource - Unloaded") 
+        public TCubeLaserSourceViewModel() : base(new DeviceModel(new List<int> { TCubeLaserSource.DevicePrefix }, TCubeLaserSource.CreateTCubeLaserSource), 1, "TCube.LaserSource - Unloaded") 
         {}
         #endregion
         #region Methods

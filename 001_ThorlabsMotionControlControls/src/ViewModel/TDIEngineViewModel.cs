@@ -19,7 +19,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts the single device type ID in the list. The factory opens the device, 2 sets
         /// ChannelCount, and the title is shown until a device is created.
         /// </summary>
-        public TDIEngineViewModel() : base(new DeviceModel(new List<int> { 77 }, TDIEngine.CreateTDIEngine), 2, "TDI Engine - Unloaded") 
+        public TDIEngineViewModel() : base(new DeviceModel(new List<int> { TDIEngine.DevicePrefix }, TDIEngine.CreateTDIEngine), 2, "TDI Engine - Unloaded") 
         {}
         #endregion
         #region Methods
