@@ -5,6 +5,6 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.ViewModels.FactoryInterfaces
         /// <summary>
         /// title is optional and defaults to null.
         /// </summary>
-        void DisplayErrorLogger(CommonEventLogDisplayViewModel view, string title = null);
+        void DisplayErrorLogger(CommonEventLogDisplayViewModel viewModel, string title = null);
     }
 }

@@ -17,11 +17,11 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Views.Factories
         /// Blocks until the dialog closes. The title becomes the bold message line, not the window
         /// caption, which comes from Title.
         /// </summary>
-        public void DisplayErrorLogger(CommonEventLogDisplayViewModel view, string title = null)
+        public void DisplayErrorLogger(CommonEventLogDisplayViewModel viewModel, string title = null)
         {
-            view.Message = title;
-            var view2 = new CommonEventLogDisplayView(view) {Owner = _window};
-            view2.ShowDialog();
+            viewModel.Message = title;
+            var view = new CommonEventLogDisplayView(viewModel) {Owner = _window};
+            view.ShowDialog();
         }
     }
 }
