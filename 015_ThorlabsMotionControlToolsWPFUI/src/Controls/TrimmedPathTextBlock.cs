@@ -70,7 +70,7 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls
             {
                 string originalStr = System.IO.Path.GetFileName(Path);
                 string directoryPath = System.IO.Path.GetDirectoryName(Path);
-                bool flag = false;
+                bool fits = false;
                 bool hasTrimmed = false;
 
                 // Get a Typeface from the FontFamily.
@@ -89,8 +89,8 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls
                                       this.Foreground);
                     // The test is strictly less than, so text exactly as wide as the container
                     // still gets trimmed.
-                    flag = testWidth.Width < width;
-                    if (!flag) //if the width is larger than the receiving element.
+                    fits = testWidth.Width < width;
+                    if (!fits) //if the width is larger than the receiving element.
                     {
                         hasTrimmed = true;
                         directoryPath = directoryPath.Substring(0, directoryPath.Length - 1);
@@ -100,7 +100,7 @@ namespace Thorlabs.MotionControl.Tools.WPF.UI.Controls
                         }
                     }
                 }
-                while (flag == false) ;
+                while (fits == false) ;
                 if (!hasTrimmed)
                     return Path;
                 return directoryPath + "...\\" + originalStr;
