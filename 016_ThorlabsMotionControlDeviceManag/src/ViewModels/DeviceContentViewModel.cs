@@ -77,15 +77,15 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
         /// </returns>
         public int CompareTo(object obj)
         {
-            var item2 = obj as DeviceContentViewModel;
+            var other = obj as DeviceContentViewModel;
 
             // Any other or null object sorts after this instance, so mixed lists keep device items
             // first.
-            if (item2 == null)
+            if (other == null)
                 return -1;
 
             // Delegates to the device reference's own ordering.
-            return _deviceReferenceViewModel.Device.CompareTo(item2._deviceReferenceViewModel.Device);
+            return _deviceReferenceViewModel.Device.CompareTo(other._deviceReferenceViewModel.Device);
         }
 
         #endregion

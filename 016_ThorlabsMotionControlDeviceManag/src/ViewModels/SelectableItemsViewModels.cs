@@ -432,12 +432,12 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
             {
                 return;
             }
-            foreach (DeviceReference childvariable in subItems)
+            foreach (DeviceReference member in subItems)
             {
-                foreach (var childvariable1 in viewModel.SelectableItems.Where(it => it.Device == childvariable).ToList())
+                foreach (var childItem in viewModel.SelectableItems.Where(it => it.Device == member).ToList())
                 {
-                    childvariable1.Dispose();
-                    viewModel.SelectableItems.Remove(childvariable1);
+                    childItem.Dispose();
+                    viewModel.SelectableItems.Remove(childItem);
                 }
             }
             bool rm = false;
