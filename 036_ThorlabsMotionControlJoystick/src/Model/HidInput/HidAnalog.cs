@@ -282,8 +282,8 @@ namespace Thorlabs.MotionControl.Joystick.Model.HidInput
                     return;
                 }
             
-                var action2 = _actionMapItem as ActionManager.ValueAction<short>;
-                if (action2 != null) action2.SetValue((short)value);
+                var shortAction = _actionMapItem as ActionManager.ValueAction<short>;
+                if (shortAction != null) shortAction.SetValue((short)value);
             }
         }
 
