@@ -24,7 +24,7 @@ namespace Thorlabs.MotionControl.DataLogger.DataLogger
 
         public bool RemoveActor(string title)
         {
-            var item = _dataAccessors.FirstOrDefault(item0 => item0.Title == title);
+            var item = _dataAccessors.FirstOrDefault(accessor => accessor.Title == title);
             if (item != null)
             {
                 _dataAccessors.Remove(item);
@@ -45,7 +45,7 @@ namespace Thorlabs.MotionControl.DataLogger.DataLogger
 
         public Object Value(T obj, string title)
         {
-            var item = _dataAccessors.FirstOrDefault(item0 => item0.Title == title);
+            var item = _dataAccessors.FirstOrDefault(accessor => accessor.Title == title);
             if (item == null)
                 return null;
             return item.Actor(obj);
