@@ -145,7 +145,7 @@ namespace Thorlabs.MotionControl.FilterFlipperUI.ViewModels
 
             // Waits up to 5000 ms; the result is not checked here, so a timeout shows up only as
             // null settings in the check below.
-            _filterFlipperModel.WaitForSettingsInitialized(5000);
+            _filterFlipperModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             _deviceConfiguration = _filterFlipperModel.GetDeviceConfiguration(SerialNumber, startupSettingsMode);
 
@@ -181,7 +181,7 @@ namespace Thorlabs.MotionControl.FilterFlipperUI.ViewModels
                 _filterFlipperModel.FetchDeviceInfo();
                 // Polls every 250 ms, only while connected; status events then keep the position
                 // and ready flags current.
-                _filterFlipperModel.StartPolling(250);
+                _filterFlipperModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
             }
         }
 
@@ -249,7 +249,7 @@ namespace Thorlabs.MotionControl.FilterFlipperUI.ViewModels
         {
             // Only pushes settings when connected and initialization completes within 5000 ms;
             // otherwise the refresh is skipped silently.
-            if (_filterFlipperModel.IsConnected && _filterFlipperModel.WaitForSettingsInitialized(5000))
+            if (_filterFlipperModel.IsConnected && _filterFlipperModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
             {
                 _filterFlipperModel.SetSettings(AttachToSettings(SerialNumber), false);
             }
