@@ -135,7 +135,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels {
         public void Initialize(DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode) {
             // Waits up to 5000 ms for the device settings before reading them. A timeout is not
             // treated as an error here, and the null check below covers missing settings.
-            _positionAlignerModel.WaitForSettingsInitialized(5000);
+            _positionAlignerModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
             _positionAlignerModel.PositionAligner.PollingRateEvent += Cube_PollingRateEvent;
             var config = _positionAlignerModel.GetPositionAlignerConfiguration(SerialNumber, startupSettingsMode);
             _positionAlignerModel.FetchDeviceInfo();
@@ -531,7 +531,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels {
         protected override void RefreshConfiguration() {
             // If the device is connected but its settings do not initialize within 5000 ms, the
             // stored settings for this serial number are sent without persisting them.
-            if (_positionAlignerModel.IsConnected && !_positionAlignerModel.WaitForSettingsInitialized(5000)) {
+            if (_positionAlignerModel.IsConnected && !_positionAlignerModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout)) {
                 _positionAlignerModel.SetSettings(AttachToSettings(SerialNumber), false);
             }
         }
