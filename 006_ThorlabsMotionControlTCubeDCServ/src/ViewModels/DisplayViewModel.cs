@@ -89,7 +89,7 @@ namespace Thorlabs.MotionControl.TCube.DCServoUI.ViewModels
         /// </summary>
         public void Initialize(DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
         {
-            _model.WaitForSettingsInitialized(5000);      
+            _model.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);      
             MotorConfiguration motorConfiguration = _model.LoadMotorConfiguration(SerialNumber, startupSettingsMode);
             var settings = _model.MotorDeviceSettings;
             if (!(settings is DCMotorSettings) || motorConfiguration == null)
