@@ -104,7 +104,7 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels
         {
             // Waits at most 5000 ms. The part number check that follows catches the case where
             // settings did not arrive in time.
-            _cubeBrushlessMotor.WaitForSettingsInitialized(5000);
+            _cubeBrushlessMotor.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
             // An empty or null part number means no stage was identified. The failure is logged
             // and the method throws InvalidStageException.
             if (string.IsNullOrEmpty(_cubeBrushlessMotor.GetStageAxisDefinition().PartNumber))
