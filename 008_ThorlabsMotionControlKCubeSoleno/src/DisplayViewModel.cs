@@ -179,7 +179,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
         public void Initialize(DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
         {
             // Wait for settings to initialise
-            _solenoidModel.WaitForSettingsInitialized(5000);
+            _solenoidModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
             _deviceConfiguration = _solenoidModel.GetSolenoidConfiguration(base.SerialNumber, startupSettingsMode);
             if (_solenoidModel.SolenoidDeviceSettings == null || _deviceConfiguration == null)
             {
@@ -205,7 +205,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
             if (_solenoidModel.Device.IsConnected)
             {
                 _solenoidModel.FetchDeviceInfo();
-                _solenoidModel.StartPolling(250);
+                _solenoidModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
             }
 
             _deviceLocking.Refresh();
@@ -290,7 +290,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
             {
                 // Falls back to reading settings from the device only when the model's settings
                 // did not initialise within 5 s.
-                if (!_solenoidModel.WaitForSettingsInitialized(5000))
+                if (!_solenoidModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
                 {
                     _solenoidModel.SetSettings(AttachToSettings(SerialNumber), false);
                 }
