@@ -164,7 +164,7 @@ namespace Thorlabs.MotionControl.KCube.DCServoUI.ViewModels
         {
             // Waits up to 5000 ms; the settings type and the loaded configuration are checked
             // right afterwards, so a timeout still ends in the exception below.
-            _model.WaitForSettingsInitialized(5000);
+            _model.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             MotorConfiguration deviceSettings = _model.LoadMotorConfiguration(SerialNumber, startupSettingsMode);
             // Both a wrong settings type and a missing configuration count as unavailable; a
