@@ -161,7 +161,7 @@ namespace Thorlabs.MotionControl.TCube.StepperMotorUI.ViewModels
         {
             // The wait is capped at 5000 ms, and the code goes on whether or not settings arrived
             // in time; the null check below catches the case where they did not.
-            _cubeStepperModel.WaitForSettingsInitialized(5000);
+            _cubeStepperModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             //We want to get stage type from persisted settings
 
