@@ -229,7 +229,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
             {
                 _integratedPrecisionPiezo.FetchDeviceInfo();
                 // Polling at 250 ms starts only when the device is connected; Disconnect stops it.
-                _integratedPrecisionPiezo.StartPolling(250);
+                _integratedPrecisionPiezo.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
                 // Settings options and the model name are taken from the device only when
                 // connected; otherwise the model comes from the default PiezoSettingsOptions
                 // created in the constructor.
@@ -399,7 +399,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
         {
             // Settings are re-applied only if they initialize within 5 s; otherwise the current
             // configuration is left untouched.
-            if (_integratedPrecisionPiezo.Device.IsConnected && _integratedPrecisionPiezo.WaitForSettingsInitialized(5000))
+            if (_integratedPrecisionPiezo.Device.IsConnected && _integratedPrecisionPiezo.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
             {
                 // The configuration is re-read from stored settings by serial number and applied
                 // without persisting.
@@ -805,7 +805,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
             EventLogManager.DefaultLogger.RecordDiagnostic(SerialNumber, "DisplayViewModel", "calls WaitForSettingsInitialized");
             // The wait result is ignored; a timeout surfaces as missing settings or configuration
             // in the check below.
-            _integratedPrecisionPiezo.WaitForSettingsInitialized(5000);
+            _integratedPrecisionPiezo.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             // Get the configuration.
             var configuration = _integratedPrecisionPiezo.GetPiezoConfiguration(Identity, startupSettingsMode);
