@@ -106,7 +106,7 @@ namespace Thorlabs.MotionControl.KCube.StrainGaugeUI.ViewModels
         {
             // Waits up to 5000 ms for the device settings; the nulls below are checked in case
             // they are still missing.
-            _cube.WaitForSettingsInitialized(5000);
+            _cube.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             var configuration = _cube.GetStrainGaugeConfiguration(SerialNumber, startupSettingsMode);
             var deviceSettings = _cube.StrainGaugeDeviceSettings;
