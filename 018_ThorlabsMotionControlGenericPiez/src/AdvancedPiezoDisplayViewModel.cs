@@ -136,7 +136,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
             if (_piezoModel.Device.IsConnected)
             {
                 _piezoModel.FetchDeviceInfo();
-                _piezoModel.StartPolling(250);
+                _piezoModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
                 SettingsOptions = _piezoModel.GetSettingsOptions();
                 Model = SettingsOptions.Model();
             }
@@ -269,7 +269,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
         /// </summary>
         protected override void RefreshConfiguration()
         {
-            if (_piezoModel.Device.IsConnected && _piezoModel.WaitForSettingsInitialized(5000))
+            if (_piezoModel.Device.IsConnected && _piezoModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
             {
                 _piezoModel.SetSettings(AttachToSettings(SerialNumber), false);
             }
