@@ -92,7 +92,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
             if (_strainGaugeModel.Device.IsConnected)
             {
                 _strainGaugeModel.FetchDeviceInfo();
-                _strainGaugeModel.StartPolling(250);
+                _strainGaugeModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
             }
         }
 
@@ -172,7 +172,7 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
         {
             // Waits up to 5000 ms for the device settings. If they are not ready in time, the
             // configuration is left unchanged.
-            if (_strainGaugeModel.Device.IsConnected && _strainGaugeModel.WaitForSettingsInitialized(5000))
+            if (_strainGaugeModel.Device.IsConnected && _strainGaugeModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
             {
                 _strainGaugeModel.SetSettings(AttachToSettings(SerialNumber), false);
             }
