@@ -125,7 +125,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
         /// </summary>
         public void Initialize(DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
         {
-            _integratedStepperModel.WaitForSettingsInitialized(5000);
+            _integratedStepperModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             MotorConfiguration currentDeviceSettings = _integratedStepperModel.LoadMotorConfiguration(SerialNumber, startupSettingsMode);
 
