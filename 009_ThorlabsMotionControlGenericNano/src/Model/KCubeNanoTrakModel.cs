@@ -28,7 +28,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
             _minRange = minRange;
             // The upper bound is fixed here while the lower bound comes from the derived class, so
             // stepping is limited to minRange..14 on this device.
-            _maxRange = (KTIARange)14;
+            _maxRange = KTIARange.Range12;
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
                 ReportDeviceExceptions(ex);
                 // On a device error the exception is reported and a fixed fallback range is
                 // returned instead, so callers always get a value and never see the exception.
-                return (KTIARange)3;
+                return KTIARange.Range1;
             }
         }
 

@@ -28,7 +28,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
             _minRange = minRange;
             // This device stops at 16, unlike the K-Cube model, which stops at 14; the lower bound
             // still comes from the derived class.
-            _maxRange = (TIARange)16;
+            _maxRange = TIARange.Range10mA;
         }
 
         /// <summary>
