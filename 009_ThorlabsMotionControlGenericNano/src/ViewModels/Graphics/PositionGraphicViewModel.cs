@@ -102,8 +102,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels.Graphics
                 // added and an origin of 0 (the canvas centre on a 200-wide view), deltaX is 25,
                 // half the growth on each side; an origin of 100 gives 50, an origin of -100 gives
                 // 0.
-                double deltaX = _canvasZoomSize / 2 * (1 + zoomOrigin.X / (200 / 2));
-                double deltaY = _canvasZoomSize / 2 * (1 + zoomOrigin.Y / (200 / 2));
+                double deltaX = _canvasZoomSize / 2 * (1 + zoomOrigin.X / (_maxCanvas / 2));
+                double deltaY = _canvasZoomSize / 2 * (1 + zoomOrigin.Y / (_maxCanvas / 2));
                 // The shifted offset is clamped, so near an edge the zoom may not stay centred on
                 // the origin.
                 UpdateCanvasXY(CanvasX - deltaX, CanvasY - deltaY);
@@ -121,8 +121,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels.Graphics
             {
                 CanvasWidth -= _canvasZoomSize;
                 CanvasHeight -= _canvasZoomSize;
-                double deltaX = _canvasZoomSize / 2 * (1 + zoomOrigin.X / (200 / 2));
-                double deltaY = _canvasZoomSize / 2 * (1 + zoomOrigin.Y / (200 / 2));
+                double deltaX = _canvasZoomSize / 2 * (1 + zoomOrigin.X / (_maxCanvas / 2));
+                double deltaY = _canvasZoomSize / 2 * (1 + zoomOrigin.Y / (_maxCanvas / 2));
                 // Mirrors ZoomIn, moving the offset back by the same delta so a zoom in followed
                 // by a zoom out about the same origin returns to the start, unless clamping
                 // intervened.
