@@ -374,8 +374,8 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
                 var currentPosition = Device.GetDemandedPosition();
                 // Clamping keeps repeated ticks from pushing the demand past the -10..10 range,
                 // e.g. 9.8 + 0.5 gives 10.
-                currentPosition.X = Math.Min(Math.Max(currentPosition.X + x, -10), 10);
-                currentPosition.Y = Math.Min(Math.Max(currentPosition.Y + y, -10), 10);
+                currentPosition.X = Math.Min(Math.Max(currentPosition.X + x, PositionAlignerConverter.MinPosition), PositionAlignerConverter.MaxPosition);
+                currentPosition.Y = Math.Min(Math.Max(currentPosition.Y + y, PositionAlignerConverter.MinPosition), PositionAlignerConverter.MaxPosition);
                 SetPosition(currentPosition);
             }
             catch (DeviceException deviceException)
