@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using Thorlabs.MotionControl.DeviceManagerUI.ViewModels;
+using Thorlabs.MotionControl.KCube.PositionAlignerCLI;
 using Thorlabs.MotionControl.Tools.WPF;
 
 namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels.Graphics
@@ -83,12 +84,12 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels.Graphics
         /// </summary>
         protected EditablePopupContent()
         {
-            SetXPositionViewModel = new DoubleUpDownViewModel(null, 0, -10.0, +10.0, 0.01, 2, "V", "") { ClipValueToMinMax = false };
+            SetXPositionViewModel = new DoubleUpDownViewModel(null, 0, PositionAlignerConverter.MinPosition, PositionAlignerConverter.MaxPosition, 0.01, 2, "V", "") { ClipValueToMinMax = false };
             SetXPositionViewModel.IsValueValidChanged += IsValueValidChanged;
             // Pressing the field's action (for example Enter) works like the Set button.
             SetXPositionViewModel.ActionCommand += (sender, onj) => FireActionEvent(this, null);
 
-            SetYPositionViewModel = new DoubleUpDownViewModel(null, 0, -10.0, +10.0, 0.01, 2, "V", "") { ClipValueToMinMax = false };
+            SetYPositionViewModel = new DoubleUpDownViewModel(null, 0, PositionAlignerConverter.MinPosition, PositionAlignerConverter.MaxPosition, 0.01, 2, "V", "") { ClipValueToMinMax = false };
             SetYPositionViewModel.IsValueValidChanged += IsValueValidChanged;
             SetYPositionViewModel.ActionCommand += (sender, onj) => FireActionEvent(this, null);
         }
@@ -131,8 +132,8 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels.Graphics
             Point pt = viewModel.OutputPoint.Position;
             // Clamping again keeps the result within ±10 V even though the fields allow
             // out-of-range values. For example, 12.5 becomes 10.0.
-            pt.X = Math.Max(Math.Min(SetXPositionViewModel.Value, 10.0), -10.0);
-            pt.Y = Math.Max(Math.Min(SetYPositionViewModel.Value, 10.0), -10.0);
+            pt.X = Math.Max(Math.Min(SetXPositionViewModel.Value, PositionAlignerConverter.MaxPosition), PositionAlignerConverter.MinPosition);
+            pt.Y = Math.Max(Math.Min(SetYPositionViewModel.Value, PositionAlignerConverter.MaxPosition), PositionAlignerConverter.MinPosition);
             // When the value is unchanged, no OutputChanged event is raised.
             if (viewModel.OutputPoint.Position != pt)
             {
@@ -156,8 +157,8 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels.Graphics
         public override void ApplyChanges(PositionGraphicViewModel viewModel)
         {
             Point pt = viewModel.DiffPoint.Position;
-            pt.X = Math.Max(Math.Min(SetXPositionViewModel.Value, 10.0), -10.0);
-            pt.Y = Math.Max(Math.Min(SetYPositionViewModel.Value, 10.0), -10.0);
+            pt.X = Math.Max(Math.Min(SetXPositionViewModel.Value, PositionAlignerConverter.MaxPosition), PositionAlignerConverter.MinPosition);
+            pt.Y = Math.Max(Math.Min(SetYPositionViewModel.Value, PositionAlignerConverter.MaxPosition), PositionAlignerConverter.MinPosition);
             // Compares against DiffPoint.Position, but the fields were filled from PositionExt.
             if (viewModel.DiffPoint.Position != pt)
             {
