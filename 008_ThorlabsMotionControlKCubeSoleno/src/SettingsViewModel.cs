@@ -105,7 +105,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
 
                 var  tppmDeviceSettings = ThorlabsKCubeSolenoidSettings.GetSettings(ActuatorName, Settings.SerialNo, Settings.DeviceTypeID);
                 if (tppmDeviceSettings != null)
-                    return (ThorlabsKCubeSolenoidSettings)tppmDeviceSettings;
+                    return tppmDeviceSettings;
 
                 // When no named settings are found, the view switches to current settings and
                 // falls back to them below.
