@@ -105,7 +105,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
             // ranging; the device's odd or even setting is passed through.
             SetTIARangeMode(TIARangeModes.Manual, (TIAOddOrEven)parameters.ChangeToOddOrEven);
             // A step of two keeps the same parity, e.g. 10 becomes 12 and 12 becomes 14, up to 16.
-            var nextRange = (TIARange)Status.Reading.SelectedRange + 2;
+            var nextRange = Status.Reading.SelectedRange + 2;
             SetTIARange(nextRange);
             return true;
         }
@@ -124,7 +124,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
             
             SetTIARangeMode(TIARangeModes.Manual, (TIAOddOrEven)parameters.ChangeToOddOrEven);
             
-            var nextRange = (TIARange)Status.Reading.SelectedRange - 2;
+            var nextRange = Status.Reading.SelectedRange - 2;
             SetTIARange(nextRange);
             return true;
         }
