@@ -72,11 +72,10 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
             base.GetSettings(deviceSettings, settingsLoadOption);
 
             // do nothing if the settings are invalid
-            var nanoTrakSettings = deviceSettings as INanoTrakDeviceSettings; 
-            if (nanoTrakSettings != null)
+            if (deviceSettings != null)
             {
-                var ts = nanoTrakSettings.Tracking;
-                var gs = nanoTrakSettings.GUI;
+                var ts = deviceSettings.Tracking;
+                var gs = deviceSettings.GUI;
 
                 // Both sections are required because the user diameter editor takes its display
                 // units and calibration from the GUI section.
@@ -96,8 +95,8 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
                     HorizontalPhaseCompensation = new DoubleUpDownViewModel(_owner,
                         ts.HorizontalPhaseCompensation, -180, 180,1, "°", "");
                     LoopGain = new IntegerUpDownViewModel(_owner, ts.LoopGain, 100, 10000, 100, "", "");
-                    TrackThreshold = new DoubleUpDownViewModel(_owner, ts.TrackThreshold, (double)1E-9,
-                        (double)1E-3, (double)1E-9, 9, "A", "");
+                    TrackThreshold = new DoubleUpDownViewModel(_owner, ts.TrackThreshold, 1E-9,
+                        1E-3, 1E-9, 9, "A", "");
                     // User diameter is bounded to 0..5 in steps of 0.1 and converted through the
                     // GUI calibration factor for display.
                     UserDiameter = new NanoTrak3StateParameterViewModel(_owner, gs.RelativeCircleDisplayUnits,
@@ -146,11 +145,9 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
         /// <param name="deviceSettings"></param>
         public override void PutSettings(INanoTrakDeviceSettings deviceSettings)
         {
-            var nanoTrakSettings = deviceSettings as INanoTrakDeviceSettings;
-
-            if (nanoTrakSettings != null)
+            if (deviceSettings != null)
             {
-                var trackingSettings = nanoTrakSettings.Tracking;
+                var trackingSettings = deviceSettings.Tracking;
                 if (trackingSettings != null)
                 {
                     // Every editor is dereferenced here, so PutSettings assumes GetSettings has
