@@ -133,7 +133,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
 
             // Cached here because actuator selection passes the hardware version to
             // SettingsFactory.
-            _hardwareVersion = (int)_integratedStepperModel.IntegratedStepperMotor.HardwareVersion;
+            _hardwareVersion = _integratedStepperModel.IntegratedStepperMotor.HardwareVersion;
 
             // Both the model's settings and the loaded configuration must exist. Otherwise a
             // warning is logged and an exception is thrown, so InitializeBase never runs on
