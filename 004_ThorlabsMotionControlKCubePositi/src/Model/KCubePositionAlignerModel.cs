@@ -79,8 +79,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
             try
             {
                 VerifyDeviceConnected(GetCurrentMethod());
-                var result = Device.GetNotchFilterparams();
-                return result;
+                return Device.GetNotchFilterparams();
             }
             catch (DeviceException deviceException)
             {
@@ -109,8 +108,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
             try
             {
                 VerifyDeviceConnected(GetCurrentMethod());
-                var result = Device.GetLoopPIDparams();
-                return result;
+                return Device.GetLoopPIDparams();
             }
             catch (DeviceException deviceException)
             {
@@ -124,8 +122,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
             try
             {
                 VerifyDeviceConnected(GetCurrentMethod());
-                var result = Device.GetPosDemandParams();
-                return result;
+                return Device.GetPosDemandParams();
             }
             catch (DeviceException deviceException)
             {
@@ -139,8 +136,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
             try
             {
                 VerifyDeviceConnected(GetCurrentMethod());
-                var result = Device.GetDemandedPosition();
-                return result;
+                return Device.GetDemandedPosition();
             }
             catch (DeviceException deviceException)
             {
