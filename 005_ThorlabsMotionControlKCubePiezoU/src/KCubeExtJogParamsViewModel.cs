@@ -46,8 +46,7 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
             decimal percentageRounded = Math.Round(percentage, 2, MidpointRounding.AwayFromZero);
 
             // Ensure percentage only occurs between 0.01 M and 100.0M otherwise error occurs.
-            var correctedPercentage = Math.Min(Math.Max(percentageRounded, 0.01M), 100.0M);
-            return correctedPercentage;
+            return Math.Min(Math.Max(percentageRounded, 0.01M), 100.0M);
         }
 
         /// <summary>
@@ -60,8 +59,7 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
             decimal percentageRounded = Math.Round(position, 2, MidpointRounding.AwayFromZero);
 
             // Ensure position only occurs between 0.01M and the maximum position otherwise error occurs.
-            var correctedPosition = Math.Min(Math.Max(percentageRounded, 0.01M), MaxPosition);
-            return correctedPosition;
+            return Math.Min(Math.Max(percentageRounded, 0.01M), MaxPosition);
         }
 
         public void SetMaxPosition(decimal maxPosition)
