@@ -70,8 +70,7 @@ namespace Thorlabs.MotionControl.TCube.DCServoUI.Model
             UInt16 lsb = DeviceInfo.DeviceDependantData[10];
             // Byte 11 is the high byte and byte 10 the low byte. For example, 0x01 and 0x02 give
             // 0x0102 = 258.
-            int stageId = (((int)msb) << 8) + lsb;
-            return stageId;
+            return (((int)msb) << 8) + lsb;
         }
 
         /// <summary>
