@@ -24,8 +24,7 @@ namespace Thorlabs.MotionControl.TCube.DCServoUI
             var viewModel = new DisplayViewModel(new TCubeDCServoModel(tCubeDCServo), DisplayTypeEnum.Small);
             // Create Small view Model
             viewModel.Initialize(startupSettingsMode);
-            var view = new TCubeDCServoSmallView(viewModel);
-            return view;
+            return new TCubeDCServoSmallView(viewModel);
         }
 
         static public TCubeDCServoView CreateLargeView(TCubeDCServo tCubeDCServo, DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode = DeviceConfiguration.DeviceSettingsUseOptionType.UseFileSettings)
@@ -34,8 +33,7 @@ namespace Thorlabs.MotionControl.TCube.DCServoUI
             var viewModel = new DisplayViewModel(new TCubeDCServoModel(tCubeDCServo), DisplayTypeEnum.Full);
             // Create Large view Model
             viewModel.Initialize(startupSettingsMode);
-            var view = new TCubeDCServoView(viewModel);
-            return view;
+            return new TCubeDCServoView(viewModel);
         }
 
         /// <summary>
