@@ -30,14 +30,13 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
         public override void GetSettings(IKCubeSolenoidDeviceSettings deviceSettings, DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
         {
             IsValid = false;
-            var coreDeviceSettings = deviceSettings;
-            if (coreDeviceSettings == null)
+            if (deviceSettings == null)
             {
                 MessageBox.Show("Settings not available", "Error");
                 return;
             }
 
-            var mmiSettings = coreDeviceSettings.MMI;
+            var mmiSettings = deviceSettings.MMI;
 
             _updateOwner = false;
 
@@ -91,10 +90,9 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
 
         public override void PutSettings(IKCubeSolenoidDeviceSettings deviceSettings)
         {
-            var coreDeviceSettings = deviceSettings;
-            if (coreDeviceSettings != null)
+            if (deviceSettings != null)
             {
-                var mmiSettings = coreDeviceSettings.MMI;
+                var mmiSettings = deviceSettings.MMI;
 
                 mmiSettings.DisplayIntensity = DisplayIntensity.Value;
                 // With the display off, dim values are not editable, so fixed defaults of 10

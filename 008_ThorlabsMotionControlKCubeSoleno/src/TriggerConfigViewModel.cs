@@ -115,13 +115,12 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
             //
             // Check settings are available
             //
-            var kCubeSolenoidDeviceSettings = deviceSettings;
-            if (kCubeSolenoidDeviceSettings == null)
+            if (deviceSettings == null)
             {
                 MessageBox.Show(@"Settings not available", @"Error");
                 return;
             }
-            var settings = kCubeSolenoidDeviceSettings.TriggerConfig;
+            var settings = deviceSettings.TriggerConfig;
             // Loading writes through the property setters, which would mark the owner modified;
             // this flag stops that during loading.
             _updateOwner = false;                      // Block marking as dirty.
@@ -146,10 +145,9 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
         /// </summary>
         public override void PutSettings(IKCubeSolenoidDeviceSettings deviceSettings)
         {
-            var kCubeSolenoidDeviceSettings = deviceSettings;
-            if (kCubeSolenoidDeviceSettings != null)
+            if (deviceSettings != null)
             {
-                var settings = kCubeSolenoidDeviceSettings.TriggerConfig;
+                var settings = deviceSettings.TriggerConfig;
                 settings.Trigger1Polarity = Trigger1Polarity;
                 settings.Trigger1Mode = Trigger1PortMode;
                 settings.Trigger2Polarity = Trigger2Polarity;
