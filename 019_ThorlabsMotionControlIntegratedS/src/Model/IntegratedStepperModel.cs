@@ -55,8 +55,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.Model
             try
             {
                 VerifyDevice(GetCurrentMethod());
-                var settings = IntegratedStepperMotor.GetPotentiometerParams_DeviceUnit();
-                return settings;
+                return IntegratedStepperMotor.GetPotentiometerParams_DeviceUnit();
             }
             catch (DeviceException de)
             {
