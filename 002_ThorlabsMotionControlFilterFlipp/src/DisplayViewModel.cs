@@ -346,7 +346,7 @@ namespace Thorlabs.MotionControl.FilterFlipperUI.ViewModels
         {
             // Read before the motion check, so this dereferences the model even when the move is
             // refused.
-            var position1 = _filterFlipperModel.Position;
+            var devicePosition = _filterFlipperModel.Position;
 
             if (DeviceStatus.IsInMotion)
             {
@@ -358,7 +358,7 @@ namespace Thorlabs.MotionControl.FilterFlipperUI.ViewModels
                 case 0:
                     // The flip uses the model's live Position, not the displayed CurrentPosition,
                     // which is 0 whenever the unit is not ready.
-                    _filterFlipperModel.SetPosition(position1 == 1 ? 2 : 1);
+                    _filterFlipperModel.SetPosition(devicePosition == 1 ? 2 : 1);
                     break;
                 case 1:
                 case 2:
