@@ -365,10 +365,10 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels {
                 bi.BeginInit();
                 bi.UriSource = new Uri("pack://application:,,,/Thorlabs.MotionControl.KCube.PositionAlignerUI;component/Images/PositionAlignerLarge.png");
                 bi.EndInit();
-                var tac = new DeviceInfoViewModel.DeviceInfoData {
+                var deviceInfoData = new DeviceInfoViewModel.DeviceInfoData {
                     Image = bi
                 };
-                ShowDeviceInfoFactory.ShowDeviceInfo(_positionAlignerModel.DeviceInfo, tac);
+                ShowDeviceInfoFactory.ShowDeviceInfo(_positionAlignerModel.DeviceInfo, deviceInfoData);
             }
         }
 
