@@ -92,16 +92,16 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels.Graphics
     {
         public GraphicComponentExt(IPlotSurface plotSurface) : base(plotSurface) { }
 
-        private Point _position2;
+        private Point _positionExt;
         /// <summary>
         /// A second position that is stored only, with no unit conversion.
         /// </summary>
         public Point PositionExt
         {
-            get { return _position2; }
+            get { return _positionExt; }
             set
             {
-                _position2 = value; RaisePropertyChanged(()=>PositionExt);
+                _positionExt = value; RaisePropertyChanged(()=>PositionExt);
             }
         }
     }
