@@ -87,11 +87,11 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels.Graphics
             SetXPositionViewModel = new DoubleUpDownViewModel(null, 0, PositionAlignerConverter.MinPosition, PositionAlignerConverter.MaxPosition, 0.01, 2, "V", "") { ClipValueToMinMax = false };
             SetXPositionViewModel.IsValueValidChanged += IsValueValidChanged;
             // Pressing the field's action (for example Enter) works like the Set button.
-            SetXPositionViewModel.ActionCommand += (sender, onj) => FireActionEvent(this, null);
+            SetXPositionViewModel.ActionCommand += (sender, e) => FireActionEvent(this, null);
 
             SetYPositionViewModel = new DoubleUpDownViewModel(null, 0, PositionAlignerConverter.MinPosition, PositionAlignerConverter.MaxPosition, 0.01, 2, "V", "") { ClipValueToMinMax = false };
             SetYPositionViewModel.IsValueValidChanged += IsValueValidChanged;
-            SetYPositionViewModel.ActionCommand += (sender, onj) => FireActionEvent(this, null);
+            SetYPositionViewModel.ActionCommand += (sender, e) => FireActionEvent(this, null);
         }
 
         private DoubleUpDownViewModel _setXPositionViewModel;
