@@ -391,18 +391,18 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
         /// </summary>
         private bool UpdateJoggingTimer()
         {
-            bool temp;
+            bool isZero;
             lock (_lockObject)
             {
-                temp = (Math.Abs(_storedJogStep.V1) < 0.0001) && (Math.Abs(_storedJogStep.V2) < 0.0001);
+                isZero = (Math.Abs(_storedJogStep.V1) < 0.0001) && (Math.Abs(_storedJogStep.V2) < 0.0001);
             }
 
-            if (temp && IsJogging())
+            if (isZero && IsJogging())
             {
                 return StopJogging();
             }
 
-            if (!temp && !IsJogging())
+            if (!isZero && !IsJogging())
             {
                 return StartJogging(StoredRepeatJoggingCallback);
             }
