@@ -57,10 +57,10 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
                 _average = (_average * count + d)/(count+1); // new avg = ((old_avg * count_orig) + data_new) / (count so far)
             else            // Filled buffer, so use moving average filter
             {
-                double frst = _data.First();   // Grab first element
+                double first = _data.First();   // Grab first element
                 // Swaps the oldest value for the new one. Example: window [1,2,3] with average 2,
                 // adding 6, gives (6 - 1 + 6) / 3 ≈ 3.67. Rounding drift builds up over long runs.
-                _average = (_average*count - frst + d)/(count);// new avg = (old_avg * count_orig - first_orig + last_new) / (count=orig)
+                _average = (_average*count - first + d)/(count);// new avg = (old_avg * count_orig - first_orig + last_new) / (count=orig)
                 _data.RemoveAt(0);  // Remove first element
             }
         }
