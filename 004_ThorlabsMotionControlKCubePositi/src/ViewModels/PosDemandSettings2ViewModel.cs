@@ -78,13 +78,13 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.ViewModels
         /// </summary>
         public override void PutSettings(IPositionAlignerDeviceSettings deviceSettings)
         {
-            PositionDemandingSettings feedbackloopSettings = deviceSettings.PositionDemanding;
-            if (feedbackloopSettings != null)
+            PositionDemandingSettings positionDemandingSettings = deviceSettings.PositionDemanding;
+            if (positionDemandingSettings != null)
             {
                 // Reads the backing fields directly. PutSettings assumes GetSettings has already
                 // created the gain view models.
-                feedbackloopSettings.XFeedbackSignedGain = _xDirectionSense == DirectionSense.Positive ? _xFeedbackGain.Value : -_xFeedbackGain.Value;
-                feedbackloopSettings.YFeedbackSignedGain = _yDirectionSense == DirectionSense.Positive ? _yFeedbackGain.Value : -_yFeedbackGain.Value;
+                positionDemandingSettings.XFeedbackSignedGain = _xDirectionSense == DirectionSense.Positive ? _xFeedbackGain.Value : -_xFeedbackGain.Value;
+                positionDemandingSettings.YFeedbackSignedGain = _yDirectionSense == DirectionSense.Positive ? _yFeedbackGain.Value : -_yFeedbackGain.Value;
             }
         }
 
