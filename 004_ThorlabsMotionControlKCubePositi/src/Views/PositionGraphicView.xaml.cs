@@ -62,13 +62,13 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Views
             minorPath.Clear();
             majorPath.Clear();
 
-            foreach (var y in list)
+            foreach (var x in list)
             {
                 PathFigure pf = new PathFigure
                 {
-                    StartPoint = new Point(y, 0.0)
+                    StartPoint = new Point(x, 0.0)
                 };
-                pf.Segments.Add(new LineSegment(new Point(y, 1.0), true));
+                pf.Segments.Add(new LineSegment(new Point(x, 1.0), true));
                 majorPath.Add(pf);
             }
 
