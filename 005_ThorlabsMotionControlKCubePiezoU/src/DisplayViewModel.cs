@@ -126,15 +126,15 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
                 deviceImage.UriSource = new Uri("pack://application:,,,/Thorlabs.MotionControl.KCube.PiezoUI;component/Images/CubeLarge.png");
                 deviceImage.EndInit();
 
-                var model = new DeviceInfoViewModel.DeviceInfoData { Image = deviceImage };
-                ShowDeviceInfoFactory.ShowDeviceInfo(_piezoModel.DeviceInfo, model);
+                var deviceInfoData = new DeviceInfoViewModel.DeviceInfoData { Image = deviceImage };
+                ShowDeviceInfoFactory.ShowDeviceInfo(_piezoModel.DeviceInfo, deviceInfoData);
             }
         }
 
         private void ImplementSettings(bool persist)
         {
-            var tcs = KCubePiezoSettings.GetSettings(DeviceConfiguration);
-            ApplySettings(tcs, persist);
+            var settings = KCubePiezoSettings.GetSettings(DeviceConfiguration);
+            ApplySettings(settings, persist);
         }
 
         /// <summary>
@@ -143,10 +143,10 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
         /// </summary>
         private string InitDeviceConfig()
         {
-            var settings1 = KCubePiezoSettings.GetSettings(DeviceConfiguration);
+            var settings = KCubePiezoSettings.GetSettings(DeviceConfiguration);
             if (!DeviceSettingsManager.Instance.IsDeviceSettingsKnown("KCube.Piezo", DeviceConfiguration.DeviceTypeID))
             {
-                DeviceSettingsManager.Instance.CloneSettings(settings1, "KCube.Piezo", SerialNumber, DeviceConfiguration.DeviceTypeID, "Default");
+                DeviceSettingsManager.Instance.CloneSettings(settings, "KCube.Piezo", SerialNumber, DeviceConfiguration.DeviceTypeID, "Default");
             }
 
             return "KCube.Piezo";
@@ -159,7 +159,7 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
         /// </summary>
         public Action<Window> CheckAndDeferDeviceSettings(bool reset)
         {
-            Action<Window> viewModel = null;
+            Action<Window> action = null;
             if (_piezoModel != null && !_piezoModel.IsSettingsKnown && SettingsFactory != null)
             {
                 string name = InitDeviceConfig();
@@ -178,7 +178,7 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
                 }
                 else
                 {
-                    viewModel = parent =>
+                    action = parent =>
                     {
                         if (SettingsFactory.UserSelectActuator(selectSettingsViewModel, parent))
                         {
@@ -189,7 +189,7 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
                 }
             }
 
-            return viewModel;
+            return action;
         }
 
         /// <summary>
