@@ -111,10 +111,10 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
         {
             var position = percentage * _maxTravel / 100;
             // Round to specified decimal places.
-            decimal percentageRounded = Math.Round(position, 2, MidpointRounding.AwayFromZero);
+            decimal positionRounded = Math.Round(position, 2, MidpointRounding.AwayFromZero);
 
             // Ensure position only occurs between 0.01M and the maximum travel otherwise error occurs.
-            return Math.Min(Math.Max(percentageRounded, 0.01M), _maxTravel);
+            return Math.Min(Math.Max(positionRounded, 0.01M), _maxTravel);
         }
 
         #endregion

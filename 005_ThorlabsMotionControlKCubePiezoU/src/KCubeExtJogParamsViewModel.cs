@@ -56,10 +56,10 @@ namespace Thorlabs.MotionControl.KCube.PiezoUI.ViewModels
         {
             var position = percentage * MaxPosition / 100;
             // Round to specified decimal places.
-            decimal percentageRounded = Math.Round(position, 2, MidpointRounding.AwayFromZero);
+            decimal positionRounded = Math.Round(position, 2, MidpointRounding.AwayFromZero);
 
             // Ensure position only occurs between 0.01M and the maximum position otherwise error occurs.
-            return Math.Min(Math.Max(percentageRounded, 0.01M), MaxPosition);
+            return Math.Min(Math.Max(positionRounded, 0.01M), MaxPosition);
         }
 
         public void SetMaxPosition(decimal maxPosition)
