@@ -204,14 +204,14 @@ namespace Thorlabs.MotionControl.TCube.DCServoUI.ViewModels
         {
             if (ShowDeviceInfoFactory != null && _model != null && _model.DeviceInfo != null)
             {
-                var deviceoInfo = new BitmapImage();
-                deviceoInfo.BeginInit();
-                deviceoInfo.UriSource =  new Uri("pack://application:,,,/Thorlabs.MotionControl.TCube.DCServoUI;component/Images/CubeLarge.png");
-                deviceoInfo.EndInit();
+                var deviceImage = new BitmapImage();
+                deviceImage.BeginInit();
+                deviceImage.UriSource =  new Uri("pack://application:,,,/Thorlabs.MotionControl.TCube.DCServoUI;component/Images/CubeLarge.png");
+                deviceImage.EndInit();
 
                 var data = new DeviceInfoViewModel.DeviceInfoData
                 {
-                    Image = deviceoInfo,
+                    Image = deviceImage,
                     ActuatorName = ActuatorProductID
                 };
 
@@ -239,11 +239,11 @@ namespace Thorlabs.MotionControl.TCube.DCServoUI.ViewModels
             Action<Window> returnValue = null;
             int stageID = _model.GetStageID();
             string defaultStage = _model.FindActuatorFromDeviceInfo(stageID);
-            List<string> rackSettingList = DeviceSettingsManagerExt.DeviceSettingsDetailsCollection(MotorMoveSettings.DeviceConfiguration.DeviceTypeID, null, stageID).Select((item) =>item.ActuatorName).ToList();
+            List<string> actuatorNames = DeviceSettingsManagerExt.DeviceSettingsDetailsCollection(MotorMoveSettings.DeviceConfiguration.DeviceTypeID, null, stageID).Select((item) =>item.ActuatorName).ToList();
             
             // A new selection is needed on reset, when no actuator is defined, or when the current
             // actuator is not valid for this stage ID.
-            if (reset || !_model.IsActuatorDefined || !rackSettingList.Contains(MotorMoveSettings.ActuatorName))
+            if (reset || !_model.IsActuatorDefined || !actuatorNames.Contains(MotorMoveSettings.ActuatorName))
             {
                 if (SettingsFactory != null && _model != null)
                 {
@@ -281,9 +281,9 @@ namespace Thorlabs.MotionControl.TCube.DCServoUI.ViewModels
         {
             int stageID = _model.GetStageID();
             string defaultStage = _model.FindActuatorFromDeviceInfo(stageID);
-            List<string> rackSettingList = DeviceSettingsManagerExt.DeviceSettingsDetailsCollection(MotorMoveSettings.DeviceConfiguration.DeviceTypeID, null, stageID).Select((item) => item.ActuatorName).ToList();
+            List<string> actuatorNames = DeviceSettingsManagerExt.DeviceSettingsDetailsCollection(MotorMoveSettings.DeviceConfiguration.DeviceTypeID, null, stageID).Select((item) => item.ActuatorName).ToList();
 
-            if (reset || !_model.IsActuatorDefined || !rackSettingList.Contains(MotorMoveSettings.ActuatorName))
+            if (reset || !_model.IsActuatorDefined || !actuatorNames.Contains(MotorMoveSettings.ActuatorName))
             {
                 if (SettingsFactory != null && _model != null && SettingsFactory.SelectActuator(MotorMoveSettings.DeviceConfiguration, stageID, defaultStage, DeviceTitle,
                     this.DeviceReference.Device.Fullname, true))
