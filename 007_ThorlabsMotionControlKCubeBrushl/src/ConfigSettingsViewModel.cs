@@ -36,7 +36,7 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels
             // same rotation mode.
             var rotationModeLink = new RotationSettingsViewModel.RotationModeLink();
 
-            var homePages = new List<MotorSettingsPages>();
+            var pages = new List<MotorSettingsPages>();
 
             var page = new MotorSettingsPages("Moves / Jogs", new List<SettingsBaseViewModel<IMotorDeviceSettings>>
                 {
@@ -45,13 +45,13 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels
                     new VelocitySettingsViewModel(UnitsManager, owner, 1, false),
                     new BacklashSettingsViewModel(UnitsManager, owner, 2)
                 });
-            homePages.Add(page);
+            pages.Add(page);
 
             page = new MotorSettingsPages("Rotation", new List<SettingsBaseViewModel<IMotorDeviceSettings>>
                 {
                     new RotationSettingsViewModel(UnitsManager, owner, rotationModeLink, 1)
                 });
-            homePages.Add(page);
+            pages.Add(page);
 
             page = new MotorSettingsPages("Stage / Axis", new List<SettingsBaseViewModel<IMotorDeviceSettings>>
             {
@@ -61,7 +61,7 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels
                 new LimitSwitchesSettingsViewModel(UnitsManager, owner, 2),
                 new SoftwareLimitsModesSettingsViewModel(owner, 1)
             });
-            homePages.Add(page);
+            pages.Add(page);
 
             // Kept in a field so that SetParent can attach the tuner factory later. It stays null
             // until BuildPageStructure has run.
@@ -74,7 +74,7 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels
                 new BrushlessElectricOutputSettingsViewModel(UnitsManager, owner, 2, true),
                 new BrushlessTrackSettleSettingsViewModel(UnitsManager, owner, 2)
             });
-            homePages.Add(page);
+            pages.Add(page);
 
             page = new MotorSettingsPages("Advanced - Misc", new List<SettingsBaseViewModel<IMotorDeviceSettings>>
             {
@@ -82,7 +82,7 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels
                 new VelocityProfileSettingsViewModel(UnitsManager, owner, 1),
                 new DriveArraySettingsViewModel(UnitsManager, owner, 1)
             });
-            homePages.Add(page);
+            pages.Add(page);
 
             // The triggering threshold depends on the firmware line. Major version 1 needs at
             // least 1.0.6, any other major version needs at least 2.0.3. For example, 1.0.5 gives
@@ -93,15 +93,15 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorUI.ViewModels
             {
                 new KCubeTriggerConfigViewModel(UnitsManager, owner, 0.001m, 1000, triggeringIsAvailable, 1)
             });
-            homePages.Add(page);
+            pages.Add(page);
 
             page = new MotorSettingsPages("Defaults", new List<SettingsBaseViewModel<IMotorDeviceSettings>>
             {
                 new ResetStageToDefaultsViewModel(owner, _resetStageToDefaults, 1)
             });
-            homePages.Add(page);
+            pages.Add(page);
 
-            return homePages;
+            return pages;
         }
 
 
