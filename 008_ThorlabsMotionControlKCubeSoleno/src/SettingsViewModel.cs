@@ -66,8 +66,8 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
         {
             // A settings object of another type becomes null here, and the config view model
             // receives null.
-            var switchDeviceSettings = deviceSettings as IKCubeSolenoidDeviceSettings;
-            _configSettingsViewModel.GetSettings(switchDeviceSettings, currentSettings, settingsLoadOption);
+            var solenoidSettings = deviceSettings as IKCubeSolenoidDeviceSettings;
+            _configSettingsViewModel.GetSettings(solenoidSettings, currentSettings, settingsLoadOption);
         }
 
         protected override IDeviceSettingsBase GetActiveSettings()
@@ -89,23 +89,23 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
                 // solenoid settings; the loop ends when the name changes or the user cancels.
                 if ( (DeviceSettingsFactory != null) && (ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())) // if this is for current settings, make sure the Solenoid settings has been edited
                 {
-                    bool ok = false;
-                    while (!ok && (ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName()))
+                    bool cancelled = false;
+                    while (!cancelled && (ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName()))
                     {
                         ShowDeviceSettings();  // show common device settings
 
                         if (ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
                         {
                             if (MessageBox.Show("Please select Solenoid Settings before continuing", "Settings", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
-                                ok = true;
+                                cancelled = true;
                         }
                     }
                 }
 
 
-                var  tppmDeviceSettings = ThorlabsKCubeSolenoidSettings.GetSettings(ActuatorName, Settings.SerialNo, Settings.DeviceTypeID);
-                if (tppmDeviceSettings != null)
-                    return tppmDeviceSettings;
+                var  solenoidSettings = ThorlabsKCubeSolenoidSettings.GetSettings(ActuatorName, Settings.SerialNo, Settings.DeviceTypeID);
+                if (solenoidSettings != null)
+                    return solenoidSettings;
 
                 // When no named settings are found, the view switches to current settings and
                 // falls back to them below.
