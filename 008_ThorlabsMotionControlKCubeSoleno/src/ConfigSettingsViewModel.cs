@@ -92,7 +92,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
                     // A new collection is assigned rather than edited in place so bindings pick up
                     // the filtered list.
                     page.PageContent = new ObservableCollection<SettingsBaseViewModel<IKCubeSolenoidDeviceSettings>>
-                            (page.AllPageContent.Where(page1 => page1.DisplaySetting));
+                            (page.AllPageContent.Where(item => item.DisplaySetting));
                 }
 
                 // Keeps the user's current page when still valid; otherwise falls back to the
@@ -113,8 +113,8 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
                 deviceSettings.InternalVersion++; //Update the version number
 
                 // update all sub-settings
-                foreach (var pages in _pageSettings)
-                foreach (var item in pages.AllPageContent)
+                foreach (var page in _pageSettings)
+                foreach (var item in page.AllPageContent)
                 {
                     // Editors that failed to load are skipped so their defaults never overwrite
                     // device values.
