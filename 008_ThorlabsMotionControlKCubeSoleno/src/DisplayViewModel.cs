@@ -525,7 +525,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
         private string InitDeviceConfig()
         {
             // Determine the device settings file name
-            ThorlabsKCubeSolenoidSettings stageSettings = ThorlabsKCubeSolenoidSettings.GetSettings(DeviceConfiguration);
+            ThorlabsKCubeSolenoidSettings solenoidSettings = ThorlabsKCubeSolenoidSettings.GetSettings(DeviceConfiguration);
             // Every solenoid uses the one default settings name, so all units share the same
             // stored entry.
             string name = SolenoidConfiguration.DefaultName;
@@ -538,7 +538,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
             {
                 // The first time the name is unknown, the current settings are cloned under it
                 // with the "Default" label so later lookups find them.
-                DeviceSettingsManager.Instance.CloneSettings(stageSettings, name, SerialNumber, DeviceConfiguration.DeviceTypeID, "Default");
+                DeviceSettingsManager.Instance.CloneSettings(solenoidSettings, name, SerialNumber, DeviceConfiguration.DeviceTypeID, "Default");
             }
 
             return name;
