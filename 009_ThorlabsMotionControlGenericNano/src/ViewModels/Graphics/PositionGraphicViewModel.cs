@@ -713,7 +713,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels.Graphics
                 // Both editors raise the validity handler, which reads both of them; it must only
                 // run after both exist. In this method the X handler fires only after Y is built.
                 SetXPositionViewModel.IsValueValidChanged += IsValueValidChanged;
-                SetXPositionViewModel.ActionCommand += ((sender, onj) =>
+                SetXPositionViewModel.ActionCommand += ((sender, e) =>
                 {
                     SetPosition();
                 });
@@ -729,7 +729,7 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels.Graphics
             {
                 SetYPositionViewModel = new DoubleUpDownViewModel(null, OutputPoint.Position.Y * _unitsFactor, 0, 10, 0.01, 2, _units, "") { ClipValueToMinMax = false };
                 SetYPositionViewModel.IsValueValidChanged += IsValueValidChanged;
-                SetYPositionViewModel.ActionCommand += ((sender, onj) =>
+                SetYPositionViewModel.ActionCommand += ((sender, e) =>
                 {
                     SetPosition();
                 });
