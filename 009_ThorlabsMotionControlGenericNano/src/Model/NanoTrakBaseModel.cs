@@ -256,11 +256,11 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
 
         private bool CircleDiameter(decimal value)
         {
-            CircleParameters intensity = GetCircleParams();
+            CircleParameters circleParameters = GetCircleParams();
             // Maps the joystick value as a percentage of a 5 diameter: 50 gives 2.5. The result is
             // clamped to 0.1 to 5.0, so 0 gives 0.1.
-            intensity.Diameter = Math.Min(Math.Max(5 * (double)value / 100.0, 0.1), 5.0);
-            SetCircleParams(intensity);
+            circleParameters.Diameter = Math.Min(Math.Max(5 * (double)value / 100.0, 0.1), 5.0);
+            SetCircleParams(circleParameters);
             return true;
         }
 
@@ -423,11 +423,11 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
 
         private bool AdjustCircleSize(double value)
         {
-            CircleParameters intensity = GetCircleParams();
+            CircleParameters circleParameters = GetCircleParams();
             // Joystick buttons step the diameter by the given amount, kept within the same 0.1 to
             // 5.0 range as CircleDiameter.
-            intensity.Diameter = Math.Max(Math.Min(intensity.Diameter + value, 5.0), 0.1);
-            SetCircleParams(intensity);
+            circleParameters.Diameter = Math.Max(Math.Min(circleParameters.Diameter + value, 5.0), 0.1);
+            SetCircleParams(circleParameters);
             return true;
         }
 
