@@ -55,9 +55,9 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
         /// <param name="d">The d.</param>
         public void AddValue(double d)
         {
-            int avgC = _data.Count;
+            int count = _data.Count;
             _data.Add(d);
-            if (avgC == 0) // no data yet
+            if (count == 0) // no data yet
             {
                 _average = d;
                 return;
@@ -65,23 +65,23 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.Model
 
             // While the window is still filling, the mean is updated incrementally, e.g. mean 4
             // over 2 values plus 7 gives (8+7)/3 = 5.
-            if (avgC < _size)
+            if (count < _size)
             {
-                _average = (_average * avgC + d) / (avgC + 1);
+                _average = (_average * count + d) / (count + 1);
                 return;
             }
 
             // The list can hold more than _size values after the window was shrunk through the
             // field alone, so the extras at the front are trimmed first.
-            if (avgC > _size) // remove overflow data
+            if (count > _size) // remove overflow data
             {
-                _data.RemoveRange(0, avgC - _size);
+                _data.RemoveRange(0, count - _size);
             }
 
             var first = _data.First();
             // Once full, the oldest value is swapped out for the new one, e.g. size 3, mean 5,
             // oldest 3, new 9 gives (15-3+9)/3 = 7.
-            _average = (_average * avgC - first + d) / avgC;
+            _average = (_average * count - first + d) / count;
 
             _data.RemoveAt(0);
         }
