@@ -375,12 +375,12 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
 
                 CreateStageSettings();
 
-                bool userClosedTab;
-                if (SettingsFactory.ShowSettings(MotorMoveSettings, _modularRackModel, _modularRackModel, out userClosedTab))
+                bool persist;
+                if (SettingsFactory.ShowSettings(MotorMoveSettings, _modularRackModel, _modularRackModel, out persist))
                 {
-                    // Settings are applied only when the dialog reports success; the closed-tab
+                    // Settings are applied only when the dialog reports success; the persist
                     // flag is passed through.
-                    ImplementSettings(userClosedTab);
+                    ImplementSettings(persist);
                 }
             }
         }
