@@ -268,14 +268,14 @@ namespace Thorlabs.MotionControl.ModularRackUI.ViewModels
             // The current configuration's settings are used as the template for the "Rack.Piezo"
             // node. They are cloned only when the node is not yet known for this device type, so
             // an existing node is never overwritten.
-            Thorlabs.MotionControl.Benchtop.PiezoCLI.ThorlabsBenchtopPiezoSettings threaderDeviceSettings =
+            Thorlabs.MotionControl.Benchtop.PiezoCLI.ThorlabsBenchtopPiezoSettings piezoSettings =
                 ThorlabsBenchtopPiezoSettings.GetSettings(this.DeviceConfiguration);
             if (
                 !Thorlabs.MotionControl.DeviceManagerCLI.DeviceSettingsManager.Instance.IsDeviceSettingsKnown(
                     "Rack.Piezo", DeviceConfiguration.DeviceTypeID))
             {
                 Thorlabs.MotionControl.DeviceManagerCLI.DeviceSettingsManager.Instance.CloneSettings(
-                    threaderDeviceSettings,
+                    piezoSettings,
                     "Rack.Piezo", SerialNumber, DeviceConfiguration.DeviceTypeID,
                     "Default");
             }
