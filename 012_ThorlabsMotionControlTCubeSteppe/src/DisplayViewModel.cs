@@ -230,12 +230,12 @@ namespace Thorlabs.MotionControl.TCube.StepperMotorUI.ViewModels
                 bitmapImage.UriSource = new Uri("pack://application:,,,/Thorlabs.MotionControl.TCube.StepperMotorUI;component/Images/CubeLarge.png");
                 bitmapImage.EndInit();
 
-                DeviceInfoViewModel.DeviceInfoData deviceModel = new DeviceInfoViewModel.DeviceInfoData()
+                DeviceInfoViewModel.DeviceInfoData deviceInfoData = new DeviceInfoViewModel.DeviceInfoData()
                 {
                     Image = bitmapImage,
                     ActuatorName = ActuatorProductID
                 };
-                ShowDeviceInfoFactory.ShowDeviceInfo(_cubeStepperModel.DeviceInfo, deviceModel);
+                ShowDeviceInfoFactory.ShowDeviceInfo(_cubeStepperModel.DeviceInfo, deviceInfoData);
             }
         }
 
@@ -250,8 +250,8 @@ namespace Thorlabs.MotionControl.TCube.StepperMotorUI.ViewModels
         {
             // The settings are re-read for the current device configuration so that an actuator
             // choice made just before is included.
-            ThorlabsTCubeStepperMotorSettings currentDevice = ThorlabsTCubeStepperMotorSettings.GetSettings(MotorMoveSettings.DeviceConfiguration);
-            base.ApplySettings(currentDevice, persist);
+            ThorlabsTCubeStepperMotorSettings settings = ThorlabsTCubeStepperMotorSettings.GetSettings(MotorMoveSettings.DeviceConfiguration);
+            base.ApplySettings(settings, persist);
         }
         #endregion
 
