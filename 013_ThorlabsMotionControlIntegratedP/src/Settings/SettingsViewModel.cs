@@ -78,18 +78,18 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels.Settings
                 // check to see if we have generic device manager settings (if we don't - this may just be custom settings)
                 if ((DeviceSettingsFactory != null) && (ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName()))
                 {
-                    bool success = false;
+                    bool cancelled = false;
                     // The settings dialog keeps reopening while the actuator name still matches
                     // the current settings name; Cancel on the prompt is the only other way out of
                     // the loop.
-                    while (!success && ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
+                    while (!cancelled && ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
                     {
                         ShowDeviceSettings();
                         if (ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
                         {
                             if (MessageBox.Show("Please select Piezo Settings before continuing",
                                                 "Settings", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
-                                success = true;
+                                cancelled = true;
                         }
                     }
                 }
