@@ -17,12 +17,12 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
      {
         #region Construction
 
-        public ResetParametersToDefaultViewModel(IEditableSource owner, IResetParametersToDefaults resetStageToDefaultsHandler, int column = 1)
+        public ResetParametersToDefaultViewModel(IEditableSource owner, IResetParametersToDefaults resetParametersToDefaultsHandler, int column = 1)
             : base(owner, false)
         {
-            _resetStageToDefaultsHandler = resetStageToDefaultsHandler;
+            _resetParametersToDefaultsHandler = resetParametersToDefaultsHandler;
             // With no handler the reset stays inactive, and the command below does nothing.
-            ResetParametersToDefaultsActive = (_resetStageToDefaultsHandler != null) && _resetStageToDefaultsHandler.ResetParametersToDefaultsActive;
+            ResetParametersToDefaultsActive = (_resetParametersToDefaultsHandler != null) && _resetParametersToDefaultsHandler.ResetParametersToDefaultsActive;
         }
 
         #endregion
@@ -62,21 +62,21 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
             get
             {
                 if (_resetParametersToDefaultsCommand == null)
-                    _resetParametersToDefaultsCommand = new RelayCommand(ResetStageToDefaultsCommand);
+                    _resetParametersToDefaultsCommand = new RelayCommand(ResetParametersToDefaults);
                 return _resetParametersToDefaultsCommand;
             }
         }
 
-        private void ResetStageToDefaultsCommand()
+        private void ResetParametersToDefaults()
         {
             // The handler is only called after the user confirms with Yes; closing the box counts
             // as No.
-            if ((_resetStageToDefaultsHandler != null) && MessageBox.Show("This command will reset the device's Parameters to their factory defaults" + Environment.NewLine + "Do you wish to continue." , "Factory Reset", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+            if ((_resetParametersToDefaultsHandler != null) && MessageBox.Show("This command will reset the device's Parameters to their factory defaults" + Environment.NewLine + "Do you wish to continue." , "Factory Reset", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
             {
-                _resetStageToDefaultsHandler.ResetParameters();
+                _resetParametersToDefaultsHandler.ResetParameters();
                 // Reads the flag back from the handler, which may turn the button off once a reset
                 // has been run.
-                ResetParametersToDefaultsActive = _resetStageToDefaultsHandler.ResetParametersToDefaultsActive;
+                ResetParametersToDefaultsActive = _resetParametersToDefaultsHandler.ResetParametersToDefaultsActive;
             }
         }
 
@@ -90,7 +90,7 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
             }
         }
 
-        private readonly IResetParametersToDefaults _resetStageToDefaultsHandler;
+        private readonly IResetParametersToDefaults _resetParametersToDefaultsHandler;
         private ICommand _resetParametersToDefaultsCommand;
         private bool _resetParametersToDefaultsActive;
 
