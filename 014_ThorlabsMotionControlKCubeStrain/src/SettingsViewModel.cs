@@ -50,8 +50,8 @@ namespace Thorlabs.MotionControl.KCube.StrainGaugeUI.ViewModels
 
         protected override void GetSettings(IDeviceSettingsBase deviceSettings, bool currentSettings, DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
         {
-            var ctmDeviceSettings = deviceSettings as IStrainGaugeDeviceSettings;
-            _configSettingsViewModel.GetSettings(ctmDeviceSettings, currentSettings, settingsLoadOption);
+            var strainGaugeSettings = deviceSettings as IStrainGaugeDeviceSettings;
+            _configSettingsViewModel.GetSettings(strainGaugeSettings, currentSettings, settingsLoadOption);
         }
 
         protected override IDeviceSettingsBase GetActiveSettings()
