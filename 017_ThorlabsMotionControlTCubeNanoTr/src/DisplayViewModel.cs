@@ -131,9 +131,9 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
         {
             _nanoTrakModel = nanoTrakModel;
 
-            // The output range view model starts at the 3 nA range.
-            RangeViewModel output = new RangeViewModel(GenericNanoTrakCLI.TIARangeParameters.TIARange.Range3nA);
-            _status = new NanoTrakStatusViewModel(ConnectionState, _nanoTrakModel, output);
+            // The range view model starts at the 3 nA range.
+            RangeViewModel range = new RangeViewModel(GenericNanoTrakCLI.TIARangeParameters.TIARange.Range3nA);
+            _status = new NanoTrakStatusViewModel(ConnectionState, _nanoTrakModel, range);
 
             DisplayType = displayType;
         }
@@ -465,7 +465,7 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
             // already known, null is returned and nothing is deferred.
             if (!_nanoTrakModel.IsSettingsKnown)
             {
-                SelectDeviceSettingsViewModel model;
+                SelectDeviceSettingsViewModel selectSettingsViewModel;
 
                 if (SettingsFactory != null && _nanoTrakModel != null)
                 {
@@ -475,9 +475,9 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
                     // A null result means nothing needs choosing, and the current configuration is
                     // applied right away. Otherwise the choice is wrapped in an action for the
                     // caller to run later against a parent window.
-                    model = SettingsFactory.AutoSelectActuator(DeviceConfiguration, defaultName, DeviceTitle, DeviceReference.Device.Fullname);
+                    selectSettingsViewModel = SettingsFactory.AutoSelectActuator(DeviceConfiguration, defaultName, DeviceTitle, DeviceReference.Device.Fullname);
 
-                    if (model == null)
+                    if (selectSettingsViewModel == null)
                     {
                         // There were no known settings for this unit so selected the device configuration which was the same as currentconfiguration
                         DeviceConfiguration.UpdateCurrentConfiguration();
@@ -492,7 +492,7 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
                             // The configuration is updated and applied only when the user confirms
                             // a selection. If the dialog is cancelled, the current settings are
                             // kept.
-                            if (SettingsFactory.UserSelectActuator(model, parent))
+                            if (SettingsFactory.UserSelectActuator(selectSettingsViewModel, parent))
                             {
                                 DeviceConfiguration.UpdateCurrentConfiguration();
 
