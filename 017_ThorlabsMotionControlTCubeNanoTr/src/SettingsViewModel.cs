@@ -96,17 +96,17 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
                     // choose a stored profile.
                     if (ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
                     {
-                        bool valid = false;
+                        bool cancelled = false;
 
                         // Loops until the operator picks another profile or presses Cancel; Cancel
                         // ends the loop with the current settings name kept.
-                        while (!valid && ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
+                        while (!cancelled && ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
                         { 
                             {
                                 ShowDeviceSettings();
                                 if (ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName() && MessageBox.Show("Please select NanoTrak Settings before continuing", "Settings", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
                                 {
-                                    valid = true;
+                                    cancelled = true;
                                 }
                             }
                         }
