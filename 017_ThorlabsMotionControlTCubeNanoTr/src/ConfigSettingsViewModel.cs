@@ -142,9 +142,9 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
                 deviceSettings.InternalVersion++;
 
                 // Update each of the pages
-                foreach (NanoTrakSettingsPages pageSettings in _pageSettings)
+                foreach (NanoTrakSettingsPages page in _pageSettings)
                 {
-                    foreach (SettingsBaseViewModel<INanoTrakDeviceSettings> settings in pageSettings.AllPageContent)
+                    foreach (SettingsBaseViewModel<INanoTrakDeviceSettings> settings in page.AllPageContent)
                     {
                         if (settings.IsValid)
                         {
