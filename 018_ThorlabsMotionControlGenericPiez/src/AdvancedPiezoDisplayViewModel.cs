@@ -76,14 +76,14 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
         protected AdvancedPiezoDisplayViewModel(DeviceSettingsFactory deviceSettingsFactory,
             GenericPiezoModel piezoModel,
             DisplayTypeEnum displayType,
-            PiezoStatusViewModel statusViewMode,
+            PiezoStatusViewModel statusViewModel,
             TargetControlBaseViewModel targetControlViewModel,
             string deviceID, short? channel = null)
             : base(new ConnectionState(), deviceSettingsFactory, piezoModel, displayType, deviceID, channel)
         {
             _piezoModel = piezoModel;
             TargetControllerBase = targetControlViewModel;
-            DeviceStatus = statusViewMode;
+            DeviceStatus = statusViewModel;
             SettingsOptions = new PiezoSettingsOptions();
             DisplayType = displayType;
         }
