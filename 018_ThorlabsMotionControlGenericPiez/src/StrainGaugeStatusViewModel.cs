@@ -82,26 +82,26 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
             {
                 // The reading always has three decimals, for example 12.5 becomes "12.500". The
                 // decimal separator follows the current culture.
-                string tmp = _status.Reading.ToString("0.000");
+                string displayText = _status.Reading.ToString("0.000");
                 string toolTipHdr = string.Empty;
                 // Any other reading mode adds no unit and leaves the tooltip header empty, so the
                 // tooltip starts with " = ".
                 switch (_status.ReadingMode)
                 {
                     case DisplayModeSettings.TSGDisplayModes.Position:
-                        tmp += SIUnitHelper.GetSIPrefixSymbol(SIUnitHelper.SIUnitPrefix.Micro) + SIUnitHelper.GetSIUnitSymbol(SIUnitHelper.SIUnitQuantity.Meter);
+                        displayText += SIUnitHelper.GetSIPrefixSymbol(SIUnitHelper.SIUnitPrefix.Micro) + SIUnitHelper.GetSIUnitSymbol(SIUnitHelper.SIUnitQuantity.Meter);
                         toolTipHdr = "Position";
                         break;
                     case DisplayModeSettings.TSGDisplayModes.Voltage:
-                        tmp += SIUnitHelper.GetSIUnitSymbol(SIUnitHelper.SIUnitQuantity.Volt);
+                        displayText += SIUnitHelper.GetSIUnitSymbol(SIUnitHelper.SIUnitQuantity.Volt);
                         toolTipHdr = "Voltage";
                         break;
                     case DisplayModeSettings.TSGDisplayModes.Force:
-                        tmp += SIUnitHelper.GetSIUnitSymbol(SIUnitHelper.SIUnitQuantity.Newton);
+                        displayText += SIUnitHelper.GetSIUnitSymbol(SIUnitHelper.SIUnitQuantity.Newton);
                         toolTipHdr = "Force";
                         break;
                 }
-                Display = tmp;
+                Display = displayText;
                 DisplayToolTip = toolTipHdr + " = " + Display;
             }
         }
