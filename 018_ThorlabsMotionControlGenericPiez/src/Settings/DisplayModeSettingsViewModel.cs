@@ -45,18 +45,18 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
             // nothing is loaded, no message is shown and the panel stays invalid.
             base.GetSettings(deviceSettings, settingsLoadOption);
 
-            var vc = deviceSettings.DisplayMode;
+            var displayModeSettings = deviceSettings.DisplayMode;
 
-            if (vc != null)
+            if (displayModeSettings != null)
             {
                 _updateOwner = false;
 
                 // Position is the fallback passed for the stored mode.
-                DisplayMode = EnumAttribute.ValidateValue(vc.DisplayMode, DisplayModeSettings.TSGDisplayModes.Position);
+                DisplayMode = EnumAttribute.ValidateValue(displayModeSettings.DisplayMode, DisplayModeSettings.TSGDisplayModes.Position);
 
                 _updateOwner = true;
 
-                ActiveSettings = vc.IsActiveSettings(settingsLoadOption);
+                ActiveSettings = displayModeSettings.IsActiveSettings(settingsLoadOption);
                 IsValid = true;
             }
         }
@@ -65,11 +65,11 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
         public override void PutSettings(ICommonStrainGaugeDeviceSettings deviceSettings)
         {
             // If the section is absent nothing is written.
-            var vc = deviceSettings.DisplayMode;
+            var displayModeSettings = deviceSettings.DisplayMode;
 
-            if (vc != null)
+            if (displayModeSettings != null)
             {
-                vc.DisplayMode = DisplayMode;
+                displayModeSettings.DisplayMode = DisplayMode;
             }
         }
 
