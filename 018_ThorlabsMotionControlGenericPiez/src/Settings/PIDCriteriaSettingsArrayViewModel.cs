@@ -99,8 +99,8 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
                 }
 
                 var niceName = _niceCriteriaNames[id];
-                var dui = new PIDCriteriaViewModel(pIDCriteriaSets[i].CriteriaId, pIDCriteriaSets[i].PIDConstIndex, pIDCriteriaSets[i].Priority, pIDCriteriaSets[i].TargetErrorWindow);
-                _pIDCriteriaSets.Add(dui, niceName);
+                var criteriaViewModel = new PIDCriteriaViewModel(pIDCriteriaSets[i].CriteriaId, pIDCriteriaSets[i].PIDConstIndex, pIDCriteriaSets[i].Priority, pIDCriteriaSets[i].TargetErrorWindow);
+                _pIDCriteriaSets.Add(criteriaViewModel, niceName);
             }
 
             if (IsValid)
