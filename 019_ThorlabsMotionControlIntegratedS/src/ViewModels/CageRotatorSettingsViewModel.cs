@@ -87,8 +87,8 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
 
         protected override void GetSettings(IDeviceSettingsBase deviceSettings, bool currentSettings, DeviceSettingsSectionBase.SettingsUseOptionType settingsLoadOption)
         {
-            var igs = deviceSettings as IMotorDeviceSettings;
-            this._configSettingsViewModel.GetSettings(igs, currentSettings, settingsLoadOption);
+            var motorSettings = deviceSettings as IMotorDeviceSettings;
+            this._configSettingsViewModel.GetSettings(motorSettings, currentSettings, settingsLoadOption);
         }
 
         protected override IDeviceSettingsBase GetActiveSettings()
@@ -106,11 +106,11 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
             {
                 if (this.DeviceSettingsFactory != null && this.ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
                 {
-                    bool usingDefaultSetting = false;
+                    bool cancelled = false;
                     // Keeps showing the settings picker while the actuator still carries the
                     // current-settings name. The loop ends only when the user picks other settings
                     // or presses Cancel on the prompt.
-                    while (!usingDefaultSetting && this.ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
+                    while (!cancelled && this.ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
                     {
                         this.ShowDeviceSettings();
                         if (this.ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
@@ -121,7 +121,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
                                 "Settings",
                                 System.Windows.MessageBoxButton.OKCancel) == System.Windows.MessageBoxResult.Cancel)
                             {
-                                usingDefaultSetting = true;
+                                cancelled = true;
                             }
                         }
                     }
