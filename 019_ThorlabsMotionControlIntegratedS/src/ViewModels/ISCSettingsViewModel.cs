@@ -133,15 +133,15 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
             {
                 if (DeviceSettingsFactory != null && ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
                 {
-                    bool confirmed = false;
+                    bool cancelled = false;
                     // Cancel ends the loop without a new choice, and the named lookup then runs
                     // with the current-settings name.
-                    while (confirmed == false && ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
+                    while (cancelled == false && ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
                     {
                         ShowDeviceSettings();
 
                         if (ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName() && MessageBox.Show("Please select Settings before continuing", "Settings", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
-                            confirmed = true;
+                            cancelled = true;
                     }
                 }
 

@@ -137,16 +137,16 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
             {
                 if (DeviceSettingsFactory != null && ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
                 {
-                    bool confirmed = false;
+                    bool cancelled = false;
                     // Cancelling the message box ends the loop even though ActuatorName may still
                     // be the current-settings name; the named lookup below then runs with that
                     // name.
-                    while (confirmed == false && ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
+                    while (cancelled == false && ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName())
                     {
                         ShowDeviceSettings();
 
                         if ( ActuatorName == DeviceSettingsManager.Instance.CurrentSettingsName() && MessageBox.Show("Please select Settings before continuing", "Settings", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
-                            confirmed = true;
+                            cancelled = true;
                     }
                 }
 
