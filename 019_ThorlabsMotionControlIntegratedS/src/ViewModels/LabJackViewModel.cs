@@ -135,8 +135,8 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
                     if (!DeviceSettingsManager.Instance.IsDeviceSettingsKnown(actuatorToSelect, this.MotorMoveSettings.DeviceConfiguration.DeviceTypeID))
                     {
                         // no settings have been saved for this actuator
-                        var dsf = ThorlabsIntegratedStepperMotorSettings.GetSettings(this.MotorMoveSettings.DeviceConfiguration);
-                        DeviceSettingsManager.Instance.CloneSettings(dsf, actuatorToSelect, this.SerialNumber, this.MotorMoveSettings.DeviceConfiguration.DeviceTypeID, "Default");
+                        var deviceSettings = ThorlabsIntegratedStepperMotorSettings.GetSettings(this.MotorMoveSettings.DeviceConfiguration);
+                        DeviceSettingsManager.Instance.CloneSettings(deviceSettings, actuatorToSelect, this.SerialNumber, this.MotorMoveSettings.DeviceConfiguration.DeviceTypeID, "Default");
                     }
                     // Selection is deferred and run later against a window, unlike
                     // CheckDeviceSettings, which selects at once.
@@ -174,8 +174,8 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
                     if (!DeviceSettingsManager.Instance.IsDeviceSettingsKnown(actuatorToSelect, this.MotorMoveSettings.DeviceConfiguration.DeviceTypeID))
                     {
                         // no settings have been saved for this actuator
-                        var dsf = ThorlabsIntegratedStepperMotorSettings.GetSettings(this.MotorMoveSettings.DeviceConfiguration);
-                        DeviceSettingsManager.Instance.CloneSettings(dsf, actuatorToSelect, this.SerialNumber, this.MotorMoveSettings.DeviceConfiguration.DeviceTypeID, "Default");
+                        var deviceSettings = ThorlabsIntegratedStepperMotorSettings.GetSettings(this.MotorMoveSettings.DeviceConfiguration);
+                        DeviceSettingsManager.Instance.CloneSettings(deviceSettings, actuatorToSelect, this.SerialNumber, this.MotorMoveSettings.DeviceConfiguration.DeviceTypeID, "Default");
                     }
                     this.SelectActuator(actuatorToSelect);
                 }
@@ -215,13 +215,13 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
                 int stageID = model.GetStageID();
                 string actuatorName = model.FindActuatorFromDeviceInfo();
 
-                bool applySettings;
-                // The dialog reports separately whether the settings should be applied.
+                bool persist;
+                // The dialog reports separately whether the settings should be persisted.
                 // Implementation runs only if the dialog returns true, and it passes that flag
                 // along.
-                if (this.SettingsFactory.ShowMLJSettings(this.MotorMoveSettings, stageID, actuatorName, out applySettings))
+                if (this.SettingsFactory.ShowMLJSettings(this.MotorMoveSettings, stageID, actuatorName, out persist))
                 {
-                    this.ImplementSettings(applySettings);
+                    this.ImplementSettings(persist);
                 }
             }
         }
