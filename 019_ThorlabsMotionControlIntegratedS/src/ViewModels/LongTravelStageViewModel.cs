@@ -136,12 +136,12 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
 
         public override void ShowSettings()
         {
-            bool ignoreResponse;
-            // ImplementSettings runs only when the dialog reports acceptance; ignoreResponse comes
+            bool persist;
+            // ImplementSettings runs only when the dialog reports acceptance; persist comes
             // from the dialog and is passed straight through.
-            if (SettingsFactory != null && IntegratedStepperModel != null && SettingsFactory.ShowISCSettings(MotorMoveSettings, HardwareVersion, true, true, out ignoreResponse))
+            if (SettingsFactory != null && IntegratedStepperModel != null && SettingsFactory.ShowISCSettings(MotorMoveSettings, HardwareVersion, true, true, out persist))
             {
-                ImplementSettings(ignoreResponse);
+                ImplementSettings(persist);
             }
         }
     }
