@@ -241,9 +241,9 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
         protected void SelectActuator(string actuator)
         {
             DeviceConfiguration deviceConfiguration = MotorMoveSettings.DeviceConfiguration;
-            bool selectStep = SettingsFactory.SelectActuator(deviceConfiguration, actuator, DeviceTitle, DeviceReference.Device.Fullname, _hardwareVersion, true);
+            bool selected = SettingsFactory.SelectActuator(deviceConfiguration, actuator, DeviceTitle, DeviceReference.Device.Fullname, _hardwareVersion, true);
 
-            if (selectStep)
+            if (selected)
             {
                 deviceConfiguration.UpdateCurrentConfiguration();
                 ImplementSettings(false); // not persist for now
@@ -260,12 +260,12 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
             {
                 DeviceConfiguration settings = MotorMoveSettings.DeviceConfiguration;
 
-                bool selectActuatorStep = SettingsFactory.SelectActuator(settings,
+                bool selected = SettingsFactory.SelectActuator(settings,
                     MotorMoveSettings.ActuatorFilter, // Which actuator type do we need to display
                     DeviceTitle, DeviceReference.Device.Fullname,
                     _hardwareVersion, false);
 
-                if (selectActuatorStep)
+                if (selected)
                 {
                     settings.UpdateCurrentConfiguration();
                     ImplementSettings(false);
