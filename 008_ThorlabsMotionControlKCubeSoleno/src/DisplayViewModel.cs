@@ -179,7 +179,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
         public void Initialize(DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
         {
             // Wait for settings to initialise
-            _solenoidModel.WaitForSettingsInitialized(5000);
+            _solenoidModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
             _deviceConfiguration = _solenoidModel.GetSolenoidConfiguration(base.SerialNumber, startupSettingsMode);
             if (_solenoidModel.SolenoidDeviceSettings == null || _deviceConfiguration == null)
             {
@@ -205,7 +205,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
             if (_solenoidModel.Device.IsConnected)
             {
                 _solenoidModel.FetchDeviceInfo();
-                _solenoidModel.StartPolling(250);
+                _solenoidModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
             }
 
             _deviceLocking.Refresh();
@@ -290,7 +290,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
             {
                 // Falls back to reading settings from the device only when the model's settings
                 // did not initialise within 5 s.
-                if (!_solenoidModel.WaitForSettingsInitialized(5000))
+                if (!_solenoidModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
                 {
                     _solenoidModel.SetSettings(AttachToSettings(SerialNumber), false);
                 }
@@ -525,7 +525,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
         private string InitDeviceConfig()
         {
             // Determine the device settings file name
-            ThorlabsKCubeSolenoidSettings stageSettings = ThorlabsKCubeSolenoidSettings.GetSettings(DeviceConfiguration);
+            ThorlabsKCubeSolenoidSettings solenoidSettings = ThorlabsKCubeSolenoidSettings.GetSettings(DeviceConfiguration);
             // Every solenoid uses the one default settings name, so all units share the same
             // stored entry.
             string name = SolenoidConfiguration.DefaultName;
@@ -538,7 +538,7 @@ namespace Thorlabs.MotionControl.KCube.SolenoidUI.ViewModels
             {
                 // The first time the name is unknown, the current settings are cloned under it
                 // with the "Default" label so later lookups find them.
-                DeviceSettingsManager.Instance.CloneSettings(stageSettings, name, SerialNumber, DeviceConfiguration.DeviceTypeID, "Default");
+                DeviceSettingsManager.Instance.CloneSettings(solenoidSettings, name, SerialNumber, DeviceConfiguration.DeviceTypeID, "Default");
             }
 
             return name;

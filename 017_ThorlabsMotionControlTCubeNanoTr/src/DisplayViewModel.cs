@@ -131,9 +131,9 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
         {
             _nanoTrakModel = nanoTrakModel;
 
-            // The output range view model starts at the 3 nA range.
-            RangeViewModel output = new RangeViewModel(GenericNanoTrakCLI.TIARangeParameters.TIARange.Range3nA);
-            _status = new NanoTrakStatusViewModel(ConnectionState, _nanoTrakModel, output);
+            // The range view model starts at the 3 nA range.
+            RangeViewModel range = new RangeViewModel(GenericNanoTrakCLI.TIARangeParameters.TIARange.Range3nA);
+            _status = new NanoTrakStatusViewModel(ConnectionState, _nanoTrakModel, range);
 
             DisplayType = displayType;
         }
@@ -164,7 +164,7 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
             // Waits up to 5000 ms for the device settings. The result is ignored here, so a
             // timeout does not stop start-up; the null check below is what catches settings that
             // are still missing.
-            _nanoTrakModel.WaitForSettingsInitialized(5000);
+            _nanoTrakModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             NanoTrakConfiguration config = _nanoTrakModel.GetNanoTrakConfiguration(SerialNumber, startupSettingsMode);
 
@@ -465,7 +465,7 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
             // already known, null is returned and nothing is deferred.
             if (!_nanoTrakModel.IsSettingsKnown)
             {
-                SelectDeviceSettingsViewModel model;
+                SelectDeviceSettingsViewModel selectSettingsViewModel;
 
                 if (SettingsFactory != null && _nanoTrakModel != null)
                 {
@@ -475,9 +475,9 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
                     // A null result means nothing needs choosing, and the current configuration is
                     // applied right away. Otherwise the choice is wrapped in an action for the
                     // caller to run later against a parent window.
-                    model = SettingsFactory.AutoSelectActuator(DeviceConfiguration, defaultName, DeviceTitle, DeviceReference.Device.Fullname);
+                    selectSettingsViewModel = SettingsFactory.AutoSelectActuator(DeviceConfiguration, defaultName, DeviceTitle, DeviceReference.Device.Fullname);
 
-                    if (model == null)
+                    if (selectSettingsViewModel == null)
                     {
                         // There were no known settings for this unit so selected the device configuration which was the same as currentconfiguration
                         DeviceConfiguration.UpdateCurrentConfiguration();
@@ -492,7 +492,7 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
                             // The configuration is updated and applied only when the user confirms
                             // a selection. If the dialog is cancelled, the current settings are
                             // kept.
-                            if (SettingsFactory.UserSelectActuator(model, parent))
+                            if (SettingsFactory.UserSelectActuator(selectSettingsViewModel, parent))
                             {
                                 DeviceConfiguration.UpdateCurrentConfiguration();
 
@@ -667,7 +667,7 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakUI.ViewModels
             {
                 // If the settings do not initialize within 5000 ms, the refresh is skipped and the
                 // current settings stay in place.
-                if (!_nanoTrakModel.WaitForSettingsInitialized(5000))
+                if (!_nanoTrakModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
                     return;
 
                 _nanoTrakModel.SetSettings(AttachToSettings(), false);

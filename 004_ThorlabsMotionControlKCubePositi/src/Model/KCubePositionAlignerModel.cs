@@ -79,8 +79,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
             try
             {
                 VerifyDeviceConnected(GetCurrentMethod());
-                var result = Device.GetNotchFilterparams();
-                return result;
+                return Device.GetNotchFilterparams();
             }
             catch (DeviceException deviceException)
             {
@@ -109,8 +108,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
             try
             {
                 VerifyDeviceConnected(GetCurrentMethod());
-                var result = Device.GetLoopPIDparams();
-                return result;
+                return Device.GetLoopPIDparams();
             }
             catch (DeviceException deviceException)
             {
@@ -124,8 +122,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
             try
             {
                 VerifyDeviceConnected(GetCurrentMethod());
-                var result = Device.GetPosDemandParams();
-                return result;
+                return Device.GetPosDemandParams();
             }
             catch (DeviceException deviceException)
             {
@@ -139,8 +136,7 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
             try
             {
                 VerifyDeviceConnected(GetCurrentMethod());
-                var result = Device.GetDemandedPosition();
-                return result;
+                return Device.GetDemandedPosition();
             }
             catch (DeviceException deviceException)
             {
@@ -374,8 +370,8 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
                 var currentPosition = Device.GetDemandedPosition();
                 // Clamping keeps repeated ticks from pushing the demand past the -10..10 range,
                 // e.g. 9.8 + 0.5 gives 10.
-                currentPosition.X = Math.Min(Math.Max(currentPosition.X + x, -10), 10);
-                currentPosition.Y = Math.Min(Math.Max(currentPosition.Y + y, -10), 10);
+                currentPosition.X = Math.Min(Math.Max(currentPosition.X + x, PositionAlignerConverter.MinPosition), PositionAlignerConverter.MaxPosition);
+                currentPosition.Y = Math.Min(Math.Max(currentPosition.Y + y, PositionAlignerConverter.MinPosition), PositionAlignerConverter.MaxPosition);
                 SetPosition(currentPosition);
             }
             catch (DeviceException deviceException)
@@ -395,18 +391,18 @@ namespace Thorlabs.MotionControl.KCube.PositionAlignerUI.Model
         /// </summary>
         private bool UpdateJoggingTimer()
         {
-            bool temp;
+            bool isZero;
             lock (_lockObject)
             {
-                temp = (Math.Abs(_storedJogStep.V1) < 0.0001) && (Math.Abs(_storedJogStep.V2) < 0.0001);
+                isZero = (Math.Abs(_storedJogStep.V1) < 0.0001) && (Math.Abs(_storedJogStep.V2) < 0.0001);
             }
 
-            if (temp && IsJogging())
+            if (isZero && IsJogging())
             {
                 return StopJogging();
             }
 
-            if (!temp && !IsJogging())
+            if (!isZero && !IsJogging())
             {
                 return StartJogging(StoredRepeatJoggingCallback);
             }

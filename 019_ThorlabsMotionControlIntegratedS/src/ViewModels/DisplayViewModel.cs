@@ -125,7 +125,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
         /// </summary>
         public void Initialize(DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
         {
-            _integratedStepperModel.WaitForSettingsInitialized(5000);
+            _integratedStepperModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             MotorConfiguration currentDeviceSettings = _integratedStepperModel.LoadMotorConfiguration(SerialNumber, startupSettingsMode);
 
@@ -133,7 +133,7 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
 
             // Cached here because actuator selection passes the hardware version to
             // SettingsFactory.
-            _hardwareVersion = (int)_integratedStepperModel.IntegratedStepperMotor.HardwareVersion;
+            _hardwareVersion = _integratedStepperModel.IntegratedStepperMotor.HardwareVersion;
 
             // Both the model's settings and the loaded configuration must exist. Otherwise a
             // warning is logged and an exception is thrown, so InitializeBase never runs on
@@ -241,9 +241,9 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
         protected void SelectActuator(string actuator)
         {
             DeviceConfiguration deviceConfiguration = MotorMoveSettings.DeviceConfiguration;
-            bool selectStep = SettingsFactory.SelectActuator(deviceConfiguration, actuator, DeviceTitle, DeviceReference.Device.Fullname, _hardwareVersion, true);
+            bool selected = SettingsFactory.SelectActuator(deviceConfiguration, actuator, DeviceTitle, DeviceReference.Device.Fullname, _hardwareVersion, true);
 
-            if (selectStep)
+            if (selected)
             {
                 deviceConfiguration.UpdateCurrentConfiguration();
                 ImplementSettings(false); // not persist for now
@@ -260,12 +260,12 @@ namespace Thorlabs.MotionControl.IntegratedStepperMotorsUI.ViewModels
             {
                 DeviceConfiguration settings = MotorMoveSettings.DeviceConfiguration;
 
-                bool selectActuatorStep = SettingsFactory.SelectActuator(settings,
+                bool selected = SettingsFactory.SelectActuator(settings,
                     MotorMoveSettings.ActuatorFilter, // Which actuator type do we need to display
                     DeviceTitle, DeviceReference.Device.Fullname,
                     _hardwareVersion, false);
 
-                if (selectActuatorStep)
+                if (selected)
                 {
                     settings.UpdateCurrentConfiguration();
                     ImplementSettings(false);
