@@ -84,7 +84,7 @@ namespace Thorlabs.MotionControl.TCube.SolenoidUI.ViewModels
                 }
                 else
                 {
-                    cycleSettings.NumberOfCycles = (int)_cycleCountViewModel.Value;
+                    cycleSettings.NumberOfCycles = _cycleCountViewModel.Value;
                 }
             }
         }

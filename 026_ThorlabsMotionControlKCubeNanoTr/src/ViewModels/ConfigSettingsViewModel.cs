@@ -312,8 +312,8 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
             // init feedbackmode dictionary
             _feedbackModes = new Dictionary<Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.FeedbackModeTypes, string>
             {
-                {Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.FeedbackModeTypes.Slow, ((Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.FeedbackModeTypes)Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.FeedbackModeTypes.Slow).GetStringValue()},
-                {Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.FeedbackModeTypes.Fast, ((Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.FeedbackModeTypes)Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.FeedbackModeTypes.Fast).GetStringValue()},
+                {Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.FeedbackModeTypes.Slow, Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.FeedbackModeTypes.Slow.GetStringValue()},
+                {Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.FeedbackModeTypes.Fast, Thorlabs.MotionControl.GenericNanoTrakCLI.ControlParameters.FeedbackModeTypes.Fast.GetStringValue()},
             };
 
             // Default mode used until loaded settings replace it.

@@ -73,7 +73,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
                 return;
             }
             // Factor and text updates are separate flags and may arrive together in one event.
-            if (((SettingsUnitsManager.UnitsUpdatedArgs.UpdateTypes)e.UpdateType).HasFlag(SettingsUnitsManager.UnitsUpdatedArgs.UpdateTypes.Factor))
+            if (e.UpdateType.HasFlag(SettingsUnitsManager.UnitsUpdatedArgs.UpdateTypes.Factor))
             {
                 JogStepSizeViewModel.SetFactor(e.Factor);
                 JogMaxVelocityViewModel.SetFactor(e.Factor);
@@ -82,7 +82,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
                 PresetPosition2ViewModel.SetFactor(e.Factor);
                 PresetPosition3ViewModel.SetFactor(e.Factor);
             }
-            if (((SettingsUnitsManager.UnitsUpdatedArgs.UpdateTypes)e.UpdateType).HasFlag(SettingsUnitsManager.UnitsUpdatedArgs.UpdateTypes.Texts))
+            if (e.UpdateType.HasFlag(SettingsUnitsManager.UnitsUpdatedArgs.UpdateTypes.Texts))
             {
                 // Velocity and acceleration always use linear unit labels, even for a rotary
                 // stage.

@@ -103,7 +103,7 @@ namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
                 case DisplayModeSettings.ControlDisplayModes.ActualCurrent:
                     // The unit symbols form the format string itself; for example 250 becomes
                     // "250" plus the symbols.
-                    DisplayString = ((int)ActualCurrent).ToString("0" + UnicodeHelper.GetUnicodeChar(UnicodeHelper.UnicodeChar.Degree).ToString() + SIUnitHelper.GetSIPrefixSymbol(SIUnitHelper.SIUnitPrefix.PrefixMilli) + SIUnitHelper.GetSIUnitSymbol(SIUnitHelper.SIUnitQuantity.QuantityAmpereCurrent));
+                    DisplayString = ActualCurrent.ToString("0" + UnicodeHelper.GetUnicodeChar(UnicodeHelper.UnicodeChar.Degree).ToString() + SIUnitHelper.GetSIPrefixSymbol(SIUnitHelper.SIUnitPrefix.PrefixMilli) + SIUnitHelper.GetSIUnitSymbol(SIUnitHelper.SIUnitQuantity.QuantityAmpereCurrent));
                     break;
                 case DisplayModeSettings.ControlDisplayModes.TempDifference:
                     DisplayString = (TempDiff.ToString("0.00") + (showDegreesSymbol ? UnicodeHelper.GetUnicodeChar(UnicodeHelper.UnicodeChar.Degree).ToString() : "")) + DisplayUnits;

@@ -44,7 +44,7 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels
 
                 // Jog step in mW, limited to 0.01 to 1 in steps of 0.01; for example 0.25 can step
                 // to 0.26 or 0.24.
-                JogStepViewModel = new DecimalUpDownViewModel(_owner, (decimal)controlSettings.JogStepSize, 0.01M, 1M, 0.01M, "mW", "");
+                JogStepViewModel = new DecimalUpDownViewModel(_owner, controlSettings.JogStepSize, 0.01M, 1M, 0.01M, "mW", "");
 
                 _updateOwner = true;
 
@@ -63,7 +63,7 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels
             {
                 // Assumes GetSettings has built the up-down; otherwise _jogStepViewModel is null
                 // here.
-                controlSettings.JogStepSize = (decimal)_jogStepViewModel.Value;
+                controlSettings.JogStepSize = _jogStepViewModel.Value;
             }
         }
         #endregion

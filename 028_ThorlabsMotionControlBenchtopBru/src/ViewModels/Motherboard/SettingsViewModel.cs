@@ -34,9 +34,8 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels.Motherboar
             // A configuration with InternalVersion above zero is treated as already changed from
             // its stored state.
             CurrentSettingsModified = config.InternalVersion > 0;
-            // Reads the load option from the settings object passed in, so the constructor assumes
-            // it is a BBD30XMotherboardConfiguration.
-            _configSettingsViewModel.Initialize(this, config, ShowCurrentSettings, ((BBD30XMotherboardConfiguration)settings).WorkingSettingsLoadOption);
+            // Reads the load option from the settings object passed in.
+            _configSettingsViewModel.Initialize(this, config, ShowCurrentSettings, settings.WorkingSettingsLoadOption);
         }
 
         #endregion Constructors
