@@ -33,16 +33,14 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI
       {
          var model = new BenchtopPiezoModel(device.CoreDevice as BenchtopPiezo, device.Channel);
          var viewModel = new DisplayViewModel(model, DisplayTypeEnum.Large,  device.Channel);
-         var view = new BenchtopPiezoView(viewModel);
-         return view;
+         return new BenchtopPiezoView(viewModel);
       }
 
       public DeviceUserControl CreateSmallView(GenericDevice device)
       {
          var model = new BenchtopPiezoModel(device.CoreDevice as BenchtopPiezo, device.Channel);
          var viewModel = new DisplayViewModel(model, DisplayTypeEnum.Small, device.Channel);
-         var view = new BenchtopPiezoSmallView(viewModel);
-         return view;
+         return new BenchtopPiezoSmallView(viewModel);
       }
 
       public DeviceUserControl CreateView(DisplayTypeEnum viewType, IDeviceViewModel deviceViewModel)
@@ -61,8 +59,7 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI
          // The display type is switched on the existing view model, so one view model can move
          // between the compact and full panels.
          viewModel.DisplayType = DisplayTypeEnum.Large;
-         var view = new BenchtopPiezoView(viewModel);
-         return view;
+         return new BenchtopPiezoView(viewModel);
       }
 
       public DeviceUserControl CreateSmallView(IDeviceViewModel deviceViewModel)
@@ -72,8 +69,7 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI
             return null;
          }
          viewModel.DisplayType = DisplayTypeEnum.Small;
-         var view = new BenchtopPiezoSmallView(viewModel);
-         return view;
+         return new BenchtopPiezoSmallView(viewModel);
       }
    }
 }

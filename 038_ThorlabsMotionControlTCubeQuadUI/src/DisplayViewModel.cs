@@ -367,9 +367,7 @@ namespace Thorlabs.MotionControl.TCube.QuadUI.ViewModels
         {
             var config = new QuadConfiguration(SerialNumber);
 
-            DeviceSettings result = ThorlabsQuadSettings.GetSettings(config);
-
-            return result;
+            return ThorlabsQuadSettings.GetSettings(config);
         }
 
         public void ShowDeviceInfo()

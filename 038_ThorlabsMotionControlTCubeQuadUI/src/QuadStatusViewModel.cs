@@ -221,8 +221,7 @@ namespace Thorlabs.MotionControl.TCube.QuadUI.ViewModels
         {
             get
             {
-                double xDemandPositionVoltage = _xDemandPosition.Average;
-                return xDemandPositionVoltage;
+                return _xDemandPosition.Average;
             }
         }
 
@@ -230,8 +229,7 @@ namespace Thorlabs.MotionControl.TCube.QuadUI.ViewModels
         {
             get
             {
-                double yDemandPositionVoltage = _yDemandPosition.Average;
-                return yDemandPositionVoltage;
+                return _yDemandPosition.Average;
             }
         }
 

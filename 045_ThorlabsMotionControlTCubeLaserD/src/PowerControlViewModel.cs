@@ -216,8 +216,7 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeUI.ViewModels
             {
                 // Units follow the last UpdateDisplay, so the tooltip reads the mode that was last
                 // drawn.
-                string toolTip = string.Format("{0:0.00}", Target) + UnicodeHelper.GetUnicodeChar(UnicodeHelper.UnicodeChar.Whitespace).ToString() + _units;
-                return toolTip;
+                return string.Format("{0:0.00}", Target) + UnicodeHelper.GetUnicodeChar(UnicodeHelper.UnicodeChar.Whitespace).ToString() + _units;
             }
         }
         /// <summary>

@@ -505,8 +505,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
         {
             // The SerialNo parameter is not used; the configuration is built from
             // this.SerialNumber.
-            DeviceSettings deviceSettings = ThorlabsLaserDiodeSettings.GetSettings(new LaserDiodeConfiguration(this.SerialNumber));
-            return deviceSettings;
+            return ThorlabsLaserDiodeSettings.GetSettings(new LaserDiodeConfiguration(this.SerialNumber));
         }
 
         #region SettingsFactory calls

@@ -201,9 +201,8 @@ namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
       /// </summary>
       protected DeviceSettings AttachToSettings(string SerialNo)
       {
-         var deviceSettings = ThorlabsTECSettings.GetSettings(
+         return ThorlabsTECSettings.GetSettings(
              new TECConfiguration(SerialNumber));
-         return deviceSettings;
       }
 
       public void ShowDeviceInfo()

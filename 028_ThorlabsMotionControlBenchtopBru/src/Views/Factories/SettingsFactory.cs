@@ -116,8 +116,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.Views.Factories
 
             var settingsView = new SelectActuatorSettingsView(parent, selectActuatorViewModel);
             // As elsewhere, a null dialog result counts as accepted.
-            var startDialogResult = settingsView.ShowDialog() ?? true;
-            return startDialogResult;
+            return settingsView.ShowDialog() ?? true;
         }
 
         internal MultiChannelSettingsModel GetMultiChannelModel(int serialNumber)
