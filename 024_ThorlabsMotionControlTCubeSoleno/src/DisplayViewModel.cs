@@ -24,7 +24,7 @@ namespace Thorlabs.MotionControl.TCube.SolenoidUI.ViewModels
         /// Section ID that UpdateUI treats as the cycle-parameter settings; any other section ID
         /// reaching UpdateUI leaves the display unchanged.
         /// </summary>
-        private const DeviceSettingsSectionIDs DeviceConfigSectionID = (DeviceSettingsSectionIDs)151;
+        private const DeviceSettingsSectionIDs DeviceConfigSectionID = DeviceSettingsSectionIDs.SolenoidCycleSettings;
 
         //private backing fields
         private TCubeSolenoidModel _solenoidModel;

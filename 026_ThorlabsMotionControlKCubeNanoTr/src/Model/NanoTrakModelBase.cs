@@ -16,7 +16,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.Model
         private readonly NanoTrakCLI.KCubeNanoTrak _nanoTrak;
 
         public KCubeNanoTrakModel(NanoTrakCLI.KCubeNanoTrak nanoTrak)
-        : base ((GenericNanoTrakCLI.ControlParameters.KTIARangeParameters.KTIARange)3)
+        : base (GenericNanoTrakCLI.ControlParameters.KTIARangeParameters.KTIARange.Range1)
         {
             // Stored as given; Device, Controller and NanoTrak all return this same instance, so a
             // null here surfaces on first use.
@@ -42,7 +42,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.Model
         {
             // If the returned info is not a SingleDeviceInfo, the "as" cast leaves DeviceInfo null
             // before the serial number check runs.
-            DeviceInfo = GetDeviceInfo((GenericDeviceModel.DeviceInfoType)1) as SingleDeviceInfo;
+            DeviceInfo = GetDeviceInfo(GenericDeviceModel.DeviceInfoType.ControllerInfo) as SingleDeviceInfo;
             VerifyDeviceInfoSerialNo(DeviceInfo);
         }
         

@@ -68,7 +68,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
             _nanoTrakModel = nanoTrakModel;
             // The range view model always starts with this fixed range, whatever the device
             // actually has.
-            KCubeRangeViewModel rangeViewModel = new KCubeRangeViewModel((KTIARange)0x4);
+            KCubeRangeViewModel rangeViewModel = new KCubeRangeViewModel(KTIARange.Range2);
 
             _status = new KCubeNanoTrakStatusViewModel(ConnectionState, _nanoTrakModel, rangeViewModel);
             DisplayType = displayType;

@@ -266,7 +266,7 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels
         {
             ThorlabsBenchtopPiezoSettings settings = ThorlabsBenchtopPiezoSettings.GetSettings(DeviceConfiguration);
             // Type 71 uses the ".3" name, every other type ".1".
-            var settingsName = "Benchtop.Piezo" + (DeviceConfiguration.DeviceTypeID == 71 ? ".3" : ".1");
+            var settingsName = "Benchtop.Piezo" + (DeviceConfiguration.DeviceTypeID == BenchtopPiezo.DevicePrefix71 ? ".3" : ".1");
             if (!DeviceSettingsManager.Instance.IsDeviceSettingsKnown(settingsName, DeviceConfiguration.DeviceTypeID))
             {
                 DeviceSettingsManager.Instance.CloneSettings(settings, settingsName, SerialNumber, DeviceConfiguration.DeviceTypeID, "Default");
