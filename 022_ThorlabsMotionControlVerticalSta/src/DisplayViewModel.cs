@@ -116,7 +116,7 @@ namespace Thorlabs.MotionControl.VerticalStageUI.ViewModels
         {
             // Waits up to 5000 ms for the model's settings to be ready before the PID gains are
             // read from the device.
-            _model.WaitForSettingsInitialized(5 * 1000);
+            _model.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             // The gains are stored now because ImplementSettings may copy them into the settings
             // later, and only when no actuator is defined.

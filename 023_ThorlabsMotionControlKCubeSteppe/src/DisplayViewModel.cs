@@ -144,7 +144,7 @@ namespace Thorlabs.MotionControl.KCube.StepperMotorUI.ViewModels
         public void Initialize(DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
         {
             //Wait for settings to be initialized as these are required to populate the UI
-            _cubeStepperModel.WaitForSettingsInitialized(5000);
+            _cubeStepperModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             //Load the settings
             MotorConfiguration motorConfig = _cubeStepperModel.LoadMotorConfiguration(SerialNumber, startupSettingsMode);

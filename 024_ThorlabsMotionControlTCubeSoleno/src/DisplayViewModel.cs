@@ -230,7 +230,7 @@ namespace Thorlabs.MotionControl.TCube.SolenoidUI.ViewModels
         {
             // Gives the model up to 5000 ms to load settings; the result is ignored here because
             // the null checks below decide whether to proceed.
-            _solenoidModel.WaitForSettingsInitialized(5000);
+            _solenoidModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             _deviceConfiguration = _solenoidModel.GetSolenoidConfiguration(SerialNumber, startupSettingsMode);
             // Both the device settings and the configuration are required by InitializeBase and
@@ -261,7 +261,7 @@ namespace Thorlabs.MotionControl.TCube.SolenoidUI.ViewModels
             if (_solenoidModel.IsConnected)
             {
                 _solenoidModel.FetchDeviceInfo();
-                _solenoidModel.StartPolling(250);
+                _solenoidModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
             }
         }
 
@@ -351,7 +351,7 @@ namespace Thorlabs.MotionControl.TCube.SolenoidUI.ViewModels
         {
             // Apply the device settings if connected and the settings were not initialized in time
             if (_solenoidModel.IsConnected &&
-                !_solenoidModel.WaitForSettingsInitialized(5000))
+                !_solenoidModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
             {
                 _solenoidModel.SetSettings(AttachToSettings(SerialNumber), false);
             }

@@ -108,7 +108,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
         {
             // The wait result is not checked; a timeout simply leads to the null settings check
             // below.
-            _laserSourceModel.WaitForSettingsInitialized(5000);
+            _laserSourceModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             var deviceConfiguration = _laserSourceModel.GetLaserSourceConfiguration(SerialNumber, startupSettingsMode);
 
@@ -395,7 +395,7 @@ namespace Thorlabs.MotionControl.KCube.LaserSourceUI.ViewModels
         protected override void RefreshConfiguration()
         {
             // Settings are reloaded only when connected and initialized within five seconds.
-            if (_laserSourceModel.IsConnected && _laserSourceModel.WaitForSettingsInitialized(5000))
+            if (_laserSourceModel.IsConnected && _laserSourceModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
             {
                 _laserSourceModel.SetSettings(AttachToSettings(SerialNumber), false);
             }

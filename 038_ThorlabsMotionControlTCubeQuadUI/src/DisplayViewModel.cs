@@ -138,7 +138,7 @@ namespace Thorlabs.MotionControl.TCube.QuadUI.ViewModels
         public void Initialize(DeviceSettingsUseOptionType startupSettingsMode)
         {
             // The result is ignored, so a timeout falls through to the null settings check below.
-            _quadModel.WaitForSettingsInitialized(5000);
+            _quadModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             _quadModel.Quad.PollingRateEvent += Cube_PollingRateEvent;
 
@@ -575,7 +575,7 @@ namespace Thorlabs.MotionControl.TCube.QuadUI.ViewModels
         {
             // Settings are only pushed from the stored configuration when a connected device has
             // not reported its settings within five seconds.
-            if(_quadModel.IsConnected && !_quadModel.WaitForSettingsInitialized(5000))
+            if(_quadModel.IsConnected && !_quadModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
             {
                 _quadModel.SetSettings(AttachToSettings(SerialNumber), false);
             }

@@ -164,7 +164,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
             // Waits up to 5000 ms for the device settings. The result is ignored here, so a
             // timeout does not stop start-up; the null check below is what catches settings that
             // are still missing.
-            _nanoTrakModel.WaitForSettingsInitialized(5000);
+            _nanoTrakModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             NanoTrakConfiguration config = _nanoTrakModel.GetNanoTrakConfiguration(SerialNumber, startupSettingsMode);
 
@@ -674,7 +674,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
             {
                 // If the settings do not initialize within 5000 ms, the refresh is skipped and the
                 // current settings stay in place.
-                if (!_nanoTrakModel.WaitForSettingsInitialized(5000))
+                if (!_nanoTrakModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
                     return;
 
                 _nanoTrakModel.SetSettings(AttachToSettings(SerialNumber), false);

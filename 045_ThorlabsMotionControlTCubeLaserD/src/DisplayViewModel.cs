@@ -489,7 +489,7 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeUI.ViewModels
         {
             // Settings are re-read only when connected and initialized within 5000 ms; otherwise
             // the current settings stay.
-            if (_laserDiodeModel.IsConnected && _laserDiodeModel.WaitForSettingsInitialized(5000))
+            if (_laserDiodeModel.IsConnected && _laserDiodeModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
             {
                 _laserDiodeModel.SetSettings(AttachToSettings(SerialNumber), false);
             }

@@ -72,7 +72,7 @@ namespace Thorlabs.MotionControl.TCube.PiezoUI.ViewModels
         {
             // Waits up to 5000 ms for the device to load its settings. If they are still missing
             // afterwards, initialization throws.
-            _piezoModel.WaitForSettingsInitialized(5000);
+            _piezoModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
             var settings = _piezoModel.GetPiezoConfiguration(SerialNumber, startupSettingsMode);
             var piezoDeviceSettings = _piezoModel.PiezoDeviceSettings;
             if ((piezoDeviceSettings == null) || (settings == null))

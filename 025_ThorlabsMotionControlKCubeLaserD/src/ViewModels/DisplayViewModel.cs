@@ -349,7 +349,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
         public void Initialize(DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
         {
             // State which setting format to use
-            _laserDiodeModel.WaitForSettingsInitialized(5000);
+            _laserDiodeModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             // get the device configuration
             LaserDiodeConfiguration config = _laserDiodeModel.GetLaserDiodeConfiguration(SerialNumber, startupSettingsMode);
@@ -393,7 +393,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
             {
                 _laserDiodeModel.FetchDeviceInfo();
                 // Polling starts only when the device is connected; the value passed is 250.
-                _laserDiodeModel.StartPolling(250);
+                _laserDiodeModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
                 _powerControlViewModel.Initialize(_laserDiodeModel);
             }
 
@@ -738,7 +738,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
         {
             // Settings are reattached only if the device is connected and its settings come up
             // within 5000 ms; otherwise nothing is changed.
-            if (_laserDiodeModel.IsConnected && _laserDiodeModel.WaitForSettingsInitialized(5000))
+            if (_laserDiodeModel.IsConnected && _laserDiodeModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
             {
                 _laserDiodeModel.SetSettings(AttachToSettings(SerialNumber), false);
             }

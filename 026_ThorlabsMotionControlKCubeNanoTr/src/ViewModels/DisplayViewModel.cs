@@ -99,7 +99,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
         {
             // This waits up to 5000 ms for the settings to load. The result is ignored, and the
             // null check below catches settings that never arrived.
-            _nanoTrakModel.WaitForSettingsInitialized(5000);
+            _nanoTrakModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
             _deviceConfiguration = _nanoTrakModel.GetNanoTrakConfiguration(SerialNumber, startupSettingsMode);
             _nanoTrakModel.FetchDeviceInfo();
             _version = _nanoTrakModel.DeviceInfo.FirmwareVersion;            
@@ -148,7 +148,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
             if (_nanoTrakModel.IsConnected)
             {
                 _nanoTrakModel.FetchDeviceInfo();
-                _nanoTrakModel.StartPolling(250);
+                _nanoTrakModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
                 var position = _nanoTrakModel.GetCirclePosition();
                 // The graphic is seeded with the device's current circle position so it does not
                 // sit at its default until the first status poll arrives.
@@ -517,7 +517,7 @@ namespace Thorlabs.MotionControl.KCube.NanoTrakUI.ViewModels
         {
             // The configuration is reattached only when the device is connected and its settings
             // finish loading within 5000 ms. Otherwise nothing changes.
-            if (_nanoTrakModel.IsConnected && _nanoTrakModel.WaitForSettingsInitialized(5000))
+            if (_nanoTrakModel.IsConnected && _nanoTrakModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
             {
                 _nanoTrakModel.SetSettings(AttachToSettings(SerialNumber), false);
             }

@@ -178,7 +178,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
         public void Initialize(DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
         {
             // The result of this wait is not checked; a timeout is caught by the null check below.
-            _inertialMotorModel.WaitForSettingsInitialized(5000);
+            _inertialMotorModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
             InertialMotorConfiguration inertialMotorConfig = _inertialMotorModel.GetInertialMotorConfiguration(SerialNumber, startupSettingsMode);
             var currentSettings = _inertialMotorModel.InertialMotorDeviceSettings;
 
@@ -212,7 +212,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
             {
                 _inertialMotorModel.FetchDeviceInfo();
                 // Polling and device info are requested only when a connection exists at startup.
-                _inertialMotorModel.StartPolling(250);
+                _inertialMotorModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
             }
 
             // The jog parameters are not refreshed at startup; ApplySettings refreshes them when
@@ -468,7 +468,7 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
         {
             if (_inertialMotorModel.IsConnected)
             {
-                if (!_inertialMotorModel.WaitForSettingsInitialized(5000))
+                if (!_inertialMotorModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
                 {
                     DeviceSettings newSettings = AttachToSettings(SerialNumber);
                     _inertialMotorModel.SetSettings(newSettings, false);

@@ -148,7 +148,7 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.ViewModels
         public virtual void Initialize(DeviceSettingsUseOptionType startupSettingsMode)
         {
             // Settings must be loaded before the stage part number is read below.
-            _benchtopBrushlessMotor.WaitForSettingsInitialized(5000);
+            _benchtopBrushlessMotor.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             // An empty or null stage part number stops initialization with InvalidStageException,
             // before any configuration is loaded.

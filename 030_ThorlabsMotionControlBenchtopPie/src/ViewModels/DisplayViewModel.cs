@@ -130,7 +130,7 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels
             }
 
             // Waits up to 5000 ms; a timeout is caught by the null check below.
-            _benchtopPiezoModel.WaitForSettingsInitialized(5000);///Waits for the device settings to be initialized from the settings file
+            _benchtopPiezoModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);///Waits for the device settings to be initialized from the settings file
             PiezoConfiguration piezoConfig = _benchtopPiezoModel.GetPiezoConfiguration(Identity, startupSettingsMode);
             PiezoDeviceSettings piezoSettings = _benchtopPiezoModel.PiezoDeviceSettings;
 

@@ -122,7 +122,7 @@ namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
       {
          // Waits up to 5000 ms for settings; the result is ignored here, and the null checks below
          // decide whether to go on.
-         _tecModel.WaitForSettingsInitialized(5000);
+         _tecModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
          var deviceConfiguration = _tecModel.GetTECConfiguration(SerialNumber, startupSettingsMode);
          if (_tecModel.TECDeviceSettings == null || deviceConfiguration == null)
          {
@@ -145,7 +145,7 @@ namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
          if (_tecModel.IsConnected)
          {
             _tecModel.FetchDeviceInfo();
-            _tecModel.StartPolling(250);
+            _tecModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
             _valueControlViewModel.SetValueRange(_tecModel.TEC.GetSensorType());
          }
       }
@@ -423,7 +423,7 @@ namespace Thorlabs.MotionControl.TCube.TECUI.ViewModels
          {
             // Falls back to settings built from the saved configuration when the device does not
             // report its settings within 5000 ms.
-            if (!_tecModel.WaitForSettingsInitialized(5000))
+            if (!_tecModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
             {
                _tecModel.SetSettings(
                  AttachToSettings(SerialNumber), false);

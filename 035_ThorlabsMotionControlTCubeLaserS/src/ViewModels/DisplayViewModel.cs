@@ -180,7 +180,7 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels
         {
             // The boolean result is ignored here; a timeout shows up as null settings in the check
             // below rather than as a separate failure.
-            _laserSourceModel.WaitForSettingsInitialized(5000);
+            _laserSourceModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
             LaserSourceConfiguration deviceConfig = _laserSourceModel.GetLaserSourceConfiguration(SerialNumber, startupSettingsMode);
 
             // Both the model's settings and the configuration must exist, or the screen cannot be
@@ -212,7 +212,7 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels
                 _laserSourceModel.FetchDeviceInfo();
                 // Polls every 250 ms; every status update then reaches StatusUpdate on the
                 // messaging thread.
-                _laserSourceModel.StartPolling(250);
+                _laserSourceModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
                 UpdateControlViewModel();
             }
         }
@@ -518,7 +518,7 @@ namespace Thorlabs.MotionControl.TCube.LaserSourceUI.ViewModels
         {
             if (_laserSourceModel.IsConnected)
             {
-                if (_laserSourceModel.WaitForSettingsInitialized(5000))
+                if (_laserSourceModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout))
                 {
                     _laserSourceModel.SetSettings(AttachToSettings(SerialNumber), false);
                 }

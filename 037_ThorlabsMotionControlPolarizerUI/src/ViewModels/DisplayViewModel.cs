@@ -160,7 +160,7 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
 
             // Waits up to 5000 ms for the device settings; the result is ignored, and missing
             // settings are caught by the null check further down.
-            _polarizerModel.WaitForSettingsInitialized(5000);
+            _polarizerModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             // Presets are initialized with defaults first, then Load replaces them with any saved
             // list.
@@ -232,7 +232,7 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
                 this._polarizerModel.FetchDeviceInfo();
 
                 // start polling
-                this._polarizerModel.StartPolling(250);
+                this._polarizerModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
 
             }
         }
@@ -400,7 +400,7 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
         {
             if (_polarizerModel.IsConnected)
             {
-                if (_polarizerModel.WaitForSettingsInitialized(5000)) // Returns true or false, 
+                if (_polarizerModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout)) // Returns true or false, 
                 {
                     // Get the current settings.
                     _polarizerModel.SetSettings(AttachToSettings(this.SerialNumber), false);

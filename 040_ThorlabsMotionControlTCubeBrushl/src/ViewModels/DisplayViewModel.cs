@@ -71,7 +71,7 @@ namespace Thorlabs.MotionControl.TCube.BrushlessMotorUI.ViewModels
         /// </summary>
         public void Initialize(DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
         {
-            _brushlessMotor.WaitForSettingsInitialized(5000);
+            _brushlessMotor.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
             MotorConfiguration motorConfig = _brushlessMotor.LoadMotorConfiguration(SerialNumber, startupSettingsMode);
             if (!(_brushlessMotor.MotorDeviceSettings is BrushlessMotorSettings) || motorConfig == null)
             {
