@@ -12,7 +12,7 @@ namespace Thorlabs.MotionControl.VerticalStageUI.ViewModels
     public class StageSettingsViewModel : MotorSettingsBaseViewModel
     {
         #region Fields
-        private DecimalUpDownViewModel _stepsPerRevViewModelViewModel;
+        private DecimalUpDownViewModel _stepsPerRevViewModel;
         #endregion
         #region Constructors
 
@@ -40,8 +40,8 @@ namespace Thorlabs.MotionControl.VerticalStageUI.ViewModels
 
         public DecimalUpDownViewModel StepsPerRevViewModel
         {
-            get => _stepsPerRevViewModelViewModel;
-            set { _stepsPerRevViewModelViewModel = value; RaisePropertyChanged(() => StepsPerRevViewModel); }
+            get => _stepsPerRevViewModel;
+            set { _stepsPerRevViewModel = value; RaisePropertyChanged(() => StepsPerRevViewModel); }
         }
         #endregion
 

@@ -142,10 +142,10 @@ namespace Thorlabs.MotionControl.TCube.PiezoUI.ViewModels
         /// </summary>
         private string InitDeviceConfig()
         {
-            var settings1 = ThorlabsTCubePiezoSettings.GetSettings(DeviceConfiguration);
+            var settings = ThorlabsTCubePiezoSettings.GetSettings(DeviceConfiguration);
             if (!DeviceSettingsManager.Instance.IsDeviceSettingsKnown("TCube.Piezo", DeviceConfiguration.DeviceTypeID))
             {
-                DeviceSettingsManager.Instance.CloneSettings(settings1, "TCube.Piezo", SerialNumber, DeviceConfiguration.DeviceTypeID, "Default");
+                DeviceSettingsManager.Instance.CloneSettings(settings, "TCube.Piezo", SerialNumber, DeviceConfiguration.DeviceTypeID, "Default");
             }
 
             return "TCube.Piezo";

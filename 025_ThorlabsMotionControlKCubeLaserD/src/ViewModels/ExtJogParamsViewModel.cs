@@ -53,7 +53,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
         /// <summary>
         /// The laser diode
         /// </summary>
-        private KCubeLaserDiodeModel _laserlaserDiode;
+        private KCubeLaserDiodeModel _laserDiode;
 
         private string _jogStepStr;
 
@@ -102,15 +102,15 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
         {
             // The popup starts in current mode (mA) until RefreshParameters says otherwise.
             _constP = false;
-            _laserlaserDiode = laserDiode;
+            _laserDiode = laserDiode;
             _deviceConfiguration = deviceConfiguration;
             _createSettingsFactory = createSettingsFactory;
 
             // Without a connected controller the step size stays at its previous value, 0 on first
             // use.
-            if (_laserlaserDiode != null && _laserlaserDiode.Controller.IsConnected)
+            if (_laserDiode != null && _laserDiode.Controller.IsConnected)
             {
-                SetJogStepSize(_laserlaserDiode.Device.GetJogStepSize());
+                SetJogStepSize(_laserDiode.Device.GetJogStepSize());
             }
         }
 
@@ -119,7 +119,7 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
             _constP = constP;
             // The mode is stored even when disconnected, so Units and the limits follow it at the
             // next refresh.
-            if (_laserlaserDiode.Controller.IsConnected)
+            if (_laserDiode.Controller.IsConnected)
             {
                 SetJogStepSize(stepSize);
             }
@@ -133,15 +133,15 @@ namespace Thorlabs.MotionControl.KCube.LaserDiodeUI.ViewModels
         {
             
                 
-            if (_laserlaserDiode.Controller.IsConnected)
+            if (_laserDiode.Controller.IsConnected)
             {
                 
-                _laserlaserDiode.Device.SetJogStepSize(StepSize);
+                _laserDiode.Device.SetJogStepSize(StepSize);
             }
             var deviceSettings = _createSettingsFactory.GetSettings(_deviceConfiguration) as ThorlabsLaserDiodeSettings;
             if (deviceSettings != null)
             {
-                if (_laserlaserDiode.Controller.IsConnected)
+                if (_laserDiode.Controller.IsConnected)
                 {
                     // The step is stored in the field for the active mode: the mW step when
                     // _constP is true, otherwise the mA step.

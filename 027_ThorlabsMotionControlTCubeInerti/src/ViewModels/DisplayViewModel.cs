@@ -493,8 +493,8 @@ namespace Thorlabs.MotionControl.TCube.InertialMotorUI.ViewModels
 
         void ImplementSettings(bool persist)
         {
-            var m_newSettings = ThorlabsInertialMotorSettings.GetSettings(DeviceConfiguration);
-            ApplySettings(m_newSettings, persist);
+            var newSettings = ThorlabsInertialMotorSettings.GetSettings(DeviceConfiguration);
+            ApplySettings(newSettings, persist);
         }
 
         #endregion
