@@ -72,7 +72,7 @@ namespace Thorlabs.MotionControl.TCube.PiezoUI.ViewModels
         {
             // Waits up to 5000 ms for the device to load its settings. If they are still missing
             // afterwards, initialization throws.
-            _piezoModel.WaitForSettingsInitialized(5000);
+            _piezoModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
             var settings = _piezoModel.GetPiezoConfiguration(SerialNumber, startupSettingsMode);
             var piezoDeviceSettings = _piezoModel.PiezoDeviceSettings;
             if ((piezoDeviceSettings == null) || (settings == null))
@@ -142,10 +142,10 @@ namespace Thorlabs.MotionControl.TCube.PiezoUI.ViewModels
         /// </summary>
         private string InitDeviceConfig()
         {
-            var settings1 = ThorlabsTCubePiezoSettings.GetSettings(DeviceConfiguration);
+            var settings = ThorlabsTCubePiezoSettings.GetSettings(DeviceConfiguration);
             if (!DeviceSettingsManager.Instance.IsDeviceSettingsKnown("TCube.Piezo", DeviceConfiguration.DeviceTypeID))
             {
-                DeviceSettingsManager.Instance.CloneSettings(settings1, "TCube.Piezo", SerialNumber, DeviceConfiguration.DeviceTypeID, "Default");
+                DeviceSettingsManager.Instance.CloneSettings(settings, "TCube.Piezo", SerialNumber, DeviceConfiguration.DeviceTypeID, "Default");
             }
 
             return "TCube.Piezo";

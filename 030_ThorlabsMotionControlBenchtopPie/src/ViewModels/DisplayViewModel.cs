@@ -130,7 +130,7 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels
             }
 
             // Waits up to 5000 ms; a timeout is caught by the null check below.
-            _benchtopPiezoModel.WaitForSettingsInitialized(5000);///Waits for the device settings to be initialized from the settings file
+            _benchtopPiezoModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);///Waits for the device settings to be initialized from the settings file
             PiezoConfiguration piezoConfig = _benchtopPiezoModel.GetPiezoConfiguration(Identity, startupSettingsMode);
             PiezoDeviceSettings piezoSettings = _benchtopPiezoModel.PiezoDeviceSettings;
 
@@ -266,7 +266,7 @@ namespace Thorlabs.MotionControl.Benchtop.PiezoUI.ViewModels
         {
             ThorlabsBenchtopPiezoSettings settings = ThorlabsBenchtopPiezoSettings.GetSettings(DeviceConfiguration);
             // Type 71 uses the ".3" name, every other type ".1".
-            var settingsName = "Benchtop.Piezo" + (DeviceConfiguration.DeviceTypeID == 71 ? ".3" : ".1");
+            var settingsName = "Benchtop.Piezo" + (DeviceConfiguration.DeviceTypeID == BenchtopPiezo.DevicePrefix71 ? ".3" : ".1");
             if (!DeviceSettingsManager.Instance.IsDeviceSettingsKnown(settingsName, DeviceConfiguration.DeviceTypeID))
             {
                 DeviceSettingsManager.Instance.CloneSettings(settings, settingsName, SerialNumber, DeviceConfiguration.DeviceTypeID, "Default");
