@@ -117,7 +117,7 @@ namespace MotionControl.Tests
             }
         }
 
-        // Issue 53: the T-Cube laser diode's settings pages (045).
+        // The T-Cube laser diode's settings pages (045).
 
         private static TLaserDiode.TCubeLaserDiode ConnectTCubeLaserDiode()
         {

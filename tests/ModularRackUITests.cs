@@ -70,7 +70,7 @@ namespace MotionControl.Tests
             }
         }
 
-        // Issue 53: a rack's stepper channel (050).
+        // A rack's stepper channel (050).
 
         [Fact]
         public void StepperChannel_Disconnected_ReportsNotConnected()

@@ -257,7 +257,7 @@ namespace MotionControl.Tests
             Assert.Equal(new[] { DeviceManager.DeviceChangeType.DeviceAdded, DeviceManager.DeviceChangeType.DeviceRemoved }, changes.ToArray());
         }
 
-        // Issue 53 (part 042, models): solenoid trigger, precision piezo control mode, LUT restart.
+        // Part 042, models: solenoid trigger, precision piezo control mode, LUT restart.
 
         [Fact]
         public void Solenoid_TriggerAfterDeactivation_LeavesTheShutterClosed()
@@ -318,7 +318,7 @@ namespace MotionControl.Tests
             Assert.Equal((short)0, voltage);
         }
 
-        // Issue 53, part 042 transports: the TCP channel (TcpIpTransport, TcpIpListener) on a free
+        // Part 042 transports: the TCP channel (TcpIpTransport, TcpIpListener) on a free
         // loopback port, and the pipe client to the control software.
 
         private class TcpOwner : Thorlabs.MotionControl.KinesisSimulator.Model.Transport.ITransportOwner

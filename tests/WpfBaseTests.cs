@@ -206,7 +206,7 @@ namespace MotionControl.Tests
             Assert.Equal(4, owner.Rebuilds);
         }
 
-        // Issue 53 tests, part 043 (data logger and graphing): readings flushed at stop, streaming switch,
+        // Part 043 (data logger and graphing): readings flushed at stop, streaming switch,
         // one-reading cap, axis for constant large negative data.
         private class Reading : IIndexedItem, ICloneable
         {
