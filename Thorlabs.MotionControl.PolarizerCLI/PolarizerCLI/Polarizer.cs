@@ -184,7 +184,7 @@ namespace Thorlabs.MotionControl.PolarizerCLI
 
         public ulong Home(PolarizerPaddles paddle)
         {
-            return Home(paddle, (Action<ulong>)null);
+            return Home(paddle, null);
         }
 
         private ulong Home(PolarizerPaddles paddle, Action<ulong> callback)
@@ -214,7 +214,7 @@ namespace Thorlabs.MotionControl.PolarizerCLI
 
         public ulong MoveTo(decimal position, PolarizerPaddles paddle)
         {
-            return MoveTo(position, paddle, (Action<ulong>)null);
+            return MoveTo(position, paddle, null);
         }
 
         public void MoveTo(decimal position, PolarizerPaddles paddle, int waitTimeout)
