@@ -322,7 +322,7 @@ namespace MotionControl.Tests
 
                 Assert.Equal(polarizer.GetMaxTravel(), polarizer.Position(PolarizerPaddles.Paddle3));
                 Assert.Equal(0m, polarizer.Position(PolarizerPaddles.Paddle1));
-                Assert.Equal(PolarizerPaddles.Paddle3, ((PolarizerStatus)polarizer.Status(PolarizerPaddles.Paddle3)).paddle);
+                Assert.Equal(PolarizerPaddles.Paddle3, polarizer.Status(PolarizerPaddles.Paddle3).paddle);
                 Assert.Throws<MoveToInvalidPositionException>(() => polarizer.MoveTo(-1m, PolarizerPaddles.Paddle2));
             }
         }
