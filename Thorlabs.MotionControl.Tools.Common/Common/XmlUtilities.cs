@@ -46,9 +46,6 @@ namespace Thorlabs.MotionControl.Tools.Common
         }
 
         /// <summary>
-        /// Removes every child element the path selects.
-        /// </summary>
-        /// <summary>
         /// Removes the node from its parent.
         /// </summary>
         public static void DeleteChild(this XmlNode xmlNode)
@@ -56,6 +53,9 @@ namespace Thorlabs.MotionControl.Tools.Common
             xmlNode.ParentNode.RemoveChild(xmlNode);
         }
 
+        /// <summary>
+        /// Removes every child element the path selects.
+        /// </summary>
         public static void DeleteChild(this XmlNode xmlNode, string name)
         {
             XmlNodeList nodes = xmlNode?.SelectNodes(name);
