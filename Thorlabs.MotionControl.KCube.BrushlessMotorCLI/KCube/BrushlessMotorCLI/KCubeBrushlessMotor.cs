@@ -15,7 +15,7 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorCLI
     /// </summary>
     public class KCubeBrushlessMotor : GenericKCubeMotorCLI
     {
-        private const int DevicePrefix = 28;
+        internal const int DevicePrefix = 28;
 
         private PositionLoopParameters _posLoopParameters = new PositionLoopParameters();
 
@@ -155,7 +155,7 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorCLI
         public KCubeBrushlessMotorConfiguration(string serialNo)
             : base(serialNo)
         {
-            KCubeBrushlessMotorSettingsCollection.RegisterDeviceSettingsFactory(28);
+            KCubeBrushlessMotorSettingsCollection.RegisterDeviceSettingsFactory(KCubeBrushlessMotor.DevicePrefix);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Thorlabs.MotionControl.KCube.DCServoCLI
     /// </summary>
     public class KCubeDCServo : GenericKCubeMotorCLI, IDCPIDParameters
     {
-        private const int DevicePrefix = 27;
+        internal const int DevicePrefix = 27;
 
         private DCPIDParameters _pidParameters = new DCPIDParameters();
 
@@ -151,7 +151,7 @@ namespace Thorlabs.MotionControl.KCube.DCServoCLI
         public KCubeDCServoConfiguration(string serialNo)
             : base(serialNo)
         {
-            KCubeDCMotorSettingsCollection.RegisterDeviceSettingsFactory(27);
+            KCubeDCMotorSettingsCollection.RegisterDeviceSettingsFactory(KCubeDCServo.DevicePrefix);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Thorlabs.MotionControl.KCube.StepperMotorCLI
     /// </summary>
     public class KCubeStepper : GenericKCubeMotorCLI
     {
-        private const int DevicePrefix = 26;
+        internal const int DevicePrefix = 26;
 
         protected KCubeStepper(string serialNo)
         {
@@ -123,7 +123,7 @@ namespace Thorlabs.MotionControl.KCube.StepperMotorCLI
         public KCubeStepperMotorConfiguration(string serialNo)
             : base(serialNo)
         {
-            KCubeStepperMotorSettingsCollection.RegisterDeviceSettingsFactory(26);
+            KCubeStepperMotorSettingsCollection.RegisterDeviceSettingsFactory(KCubeStepper.DevicePrefix);
         }
     }
 }

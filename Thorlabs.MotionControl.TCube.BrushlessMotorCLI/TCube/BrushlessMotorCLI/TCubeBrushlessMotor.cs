@@ -15,7 +15,7 @@ namespace Thorlabs.MotionControl.TCube.BrushlessMotorCLI
     /// </summary>
     public class TCubeBrushlessMotor : GenericAdvancedMotorCLI
     {
-        private const int DevicePrefix = 67;
+        internal const int DevicePrefix = 67;
 
         private PositionLoopParameters _posLoopParameters = new PositionLoopParameters();
 
@@ -161,7 +161,7 @@ namespace Thorlabs.MotionControl.TCube.BrushlessMotorCLI
         public TCubeBrushlessMotorConfiguration(string serialNo)
             : base(serialNo)
         {
-            BrushlessMotorSettingsCollection.RegisterDeviceSettingsFactory(67);
+            BrushlessMotorSettingsCollection.RegisterDeviceSettingsFactory(TCubeBrushlessMotor.DevicePrefix);
         }
     }
 }

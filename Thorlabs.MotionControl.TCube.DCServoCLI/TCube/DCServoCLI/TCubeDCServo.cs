@@ -14,7 +14,7 @@ namespace Thorlabs.MotionControl.TCube.DCServoCLI
     /// </summary>
     public class TCubeDCServo : GenericAdvancedMotorCLI
     {
-        private const int DevicePrefix = 83;
+        internal const int DevicePrefix = 83;
 
 
         protected TCubeDCServo(string serialNo)
@@ -130,7 +130,7 @@ namespace Thorlabs.MotionControl.TCube.DCServoCLI
         public TCubeDCMotorConfiguration(string serialNo)
             : base(serialNo)
         {
-            TCubeDCServoMotorSettingsCollection.RegisterDeviceSettingsFactory(83);
+            TCubeDCServoMotorSettingsCollection.RegisterDeviceSettingsFactory(TCubeDCServo.DevicePrefix);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Thorlabs.MotionControl.TCube.StepperMotorCLI
     /// </summary>
     public class TCubeStepper : GenericAdvancedMotorCLI
     {
-        private const int DevicePrefix = 80;
+        internal const int DevicePrefix = 80;
 
         protected TCubeStepper(string serialNo)
         {
@@ -105,7 +105,7 @@ namespace Thorlabs.MotionControl.TCube.StepperMotorCLI
         public TCubeStepperMotorConfiguration(string serialNo)
             : base(serialNo)
         {
-            TCubeStepperMotorSettingsCollection.RegisterDeviceSettingsFactory(80);
+            TCubeStepperMotorSettingsCollection.RegisterDeviceSettingsFactory(TCubeStepper.DevicePrefix);
         }
     }
 }
