@@ -95,9 +95,6 @@ namespace Thorlabs.MotionControl.TCube.LaserDiodeCLI
     }
 
     /// <summary>
-    /// The display brightness in percent.
-    /// </summary>
-    /// <summary>
     /// The photo diode's calibration factor in mA/W.
     /// </summary>
     public class PowerCalibFactorSettings : DeviceSettingsSectionBase
