@@ -60,7 +60,7 @@ namespace Thorlabs.MotionControl.Benchtop.StepperMotorUI.ViewModels
         /// </summary>
         public void Initialize(DeviceConfiguration.DeviceSettingsUseOptionType startupSettingsMode)
         {
-            _stepperModel.WaitForSettingsInitialized(5000);
+            _stepperModel.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
             // A channel's settings are kept under its full name, the controller serial and the channel.
             MotorConfiguration motorConfig = _stepperModel.LoadMotorConfiguration(DeviceReference.Device.Fullname, startupSettingsMode);
             _stepperModel.FetchDeviceInfo();

@@ -191,7 +191,7 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
             {
                 _deviceModel.FetchDeviceInfo();
                 // Polling interval of 250, the same value used after a reconnect.
-                _deviceModel.StartPolling(250);
+                _deviceModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
             }
         }
 
@@ -232,7 +232,7 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
                     // Configuration is refreshed before polling starts and before the display
                     // refresh that follows.
                     RefreshConfiguration();
-                    _deviceModel.StartPolling(250);
+                    _deviceModel.StartPolling(DeviceSettingsDefaults.DefaultPollingTime);
                 }
                 
                 RefreshDisplay();

@@ -205,7 +205,7 @@ namespace Thorlabs.MotionControl.TDIEngineUI.ViewModels
             }
 
             //Ensure the device settings are physically downloaded from the controller
-            _tdiEngine.WaitForSettingsInitialized(5000);
+            _tdiEngine.WaitForSettingsInitialized(DeviceSettingsDefaults.LoadSettingsTimeout);
 
             //now load the configuration
             var config = _tdiEngine.LoadMotorConfiguration(Identity, startupSettingsMode);
