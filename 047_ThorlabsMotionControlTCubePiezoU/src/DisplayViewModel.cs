@@ -132,8 +132,8 @@ namespace Thorlabs.MotionControl.TCube.PiezoUI.ViewModels
 
         private void ImplementSettings(bool persist)
         {
-            var tcs = ThorlabsTCubePiezoSettings.GetSettings(DeviceConfiguration);
-            ApplySettings(tcs, persist);
+            var settings = ThorlabsTCubePiezoSettings.GetSettings(DeviceConfiguration);
+            ApplySettings(settings, persist);
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace Thorlabs.MotionControl.TCube.PiezoUI.ViewModels
         /// </summary>
         public Action<Window> CheckAndDeferDeviceSettings(bool reset)
         {
-            Action<Window> viewModel = null;
+            Action<Window> action = null;
             if (_piezoModel != null && !_piezoModel.IsSettingsKnown && SettingsFactory != null)
             {
                 string name = InitDeviceConfig();
@@ -177,7 +177,7 @@ namespace Thorlabs.MotionControl.TCube.PiezoUI.ViewModels
                 }
                 else
                 {
-                    viewModel = parent =>
+                    action = parent =>
                     {
                         if (SettingsFactory.UserSelectActuator(selectSettingsViewModel, parent))
                         {
@@ -188,7 +188,7 @@ namespace Thorlabs.MotionControl.TCube.PiezoUI.ViewModels
                 }
             }
 
-            return viewModel;
+            return action;
         }
 
         /// <summary>
