@@ -132,8 +132,8 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
             _nanoTrakModel = nanoTrakModel;
 
             // The output range view model starts at the 3 nA range.
-            RangeViewModel output = new RangeViewModel(GenericNanoTrakCLI.TIARangeParameters.TIARange.Range3nA);
-            _status = new NanoTrakStatusViewModel(ConnectionState, _nanoTrakModel, output);
+            RangeViewModel range = new RangeViewModel(GenericNanoTrakCLI.TIARangeParameters.TIARange.Range3nA);
+            _status = new NanoTrakStatusViewModel(ConnectionState, _nanoTrakModel, range);
 
             DisplayType = displayType;
         }
