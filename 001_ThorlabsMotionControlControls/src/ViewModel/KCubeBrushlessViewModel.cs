@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts only the single type ID in the list and uses its factory to open the device. The
         /// default title is shown until a device is created.
         /// </summary>
-        public KCubeBrushlessViewModel() : base(new DeviceModel(new List<int> { 28 }, KCubeBrushlessMotor.CreateKCubeBrushlessMotor), 1, "KCube.Brushless - Unloaded") 
+        public KCubeBrushlessViewModel() : base(new DeviceModel(new List<int> { KCubeBrushlessMotor.DevicePrefix }, KCubeBrushlessMotor.CreateKCubeBrushlessMotor), 1, "KCube.Brushless - Unloaded") 
         {}
         #endregion
         #region Methods

@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts only the single type ID in the list and uses its factory to open the device. The
         /// default title is shown until a device is created.
         /// </summary>
-        public KCubeDCServoViewModel() : base(new DeviceModel(new List<int> { 27 }, KCubeDCServo.CreateKCubeDCServo), 1, "KCube.DCServo - Unloaded") 
+        public KCubeDCServoViewModel() : base(new DeviceModel(new List<int> { KCubeDCServo.DevicePrefix }, KCubeDCServo.CreateKCubeDCServo), 1, "KCube.DCServo - Unloaded") 
         {}
         #endregion
         #region Methods

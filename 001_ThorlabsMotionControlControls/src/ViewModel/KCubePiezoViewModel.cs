@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts only the single type ID in the list and uses its factory to open the device. The
         /// default title is shown until a device is created.
         /// </summary>
-        public KCubePiezoViewModel() : base(new DeviceModel(new List<int> { 29 }, KCubePiezo.CreateKCubePiezo), 1, "KCube.Piezo - Unloaded") 
+        public KCubePiezoViewModel() : base(new DeviceModel(new List<int> { KCubePiezo.DevicePrefix }, KCubePiezo.CreateKCubePiezo), 1, "KCube.Piezo - Unloaded") 
         {}
         #endregion
         #region Methods

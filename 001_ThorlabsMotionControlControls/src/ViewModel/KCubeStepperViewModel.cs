@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts only the single type ID in the list and uses its factory to open the device. The
         /// default title is shown until a device is created.
         /// </summary>
-        public KCubeStepperViewModel() : base(new DeviceModel(new List<int> { 26 }, KCubeStepper.CreateKCubeStepper), 1, "KCube.StepperMotor - Unloaded") 
+        public KCubeStepperViewModel() : base(new DeviceModel(new List<int> { KCubeStepper.DevicePrefix }, KCubeStepper.CreateKCubeStepper), 1, "KCube.StepperMotor - Unloaded") 
         {}
         #endregion
         #region Methods

@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts the single type ID in the list and uses its factory to open the device. The
         /// default title is shown while nothing is loaded.
         /// </summary>
-        public KCubeStrainGaugeViewModel() : base(new DeviceModel(new List<int> { 59 }, KCubeStrainGauge.CreateKCubeStrainGauge), 1, "KCube.StrainGauge - Unloaded") 
+        public KCubeStrainGaugeViewModel() : base(new DeviceModel(new List<int> { KCubeStrainGauge.DevicePrefix }, KCubeStrainGauge.CreateKCubeStrainGauge), 1, "KCube.StrainGauge - Unloaded") 
         {}
         #endregion
         #region Methods

@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts only the single type ID in the list and uses its factory to open the device. The
         /// default title is shown until a device is created.
         /// </summary>
-        public TCubeBrushlessViewModel() : base(new DeviceModel(new List<int> { 67 }, TCubeBrushlessMotor.CreateTCubeBrushlessMotor), 1, "TCube.Brushless - Unloaded") 
+        public TCubeBrushlessViewModel() : base(new DeviceModel(new List<int> { TCubeBrushlessMotor.DevicePrefix }, TCubeBrushlessMotor.CreateTCubeBrushlessMotor), 1, "TCube.Brushless - Unloaded") 
         {}
         #endregion
         #region Methods

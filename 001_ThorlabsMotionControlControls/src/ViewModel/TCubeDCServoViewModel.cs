@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts only the single type ID in the list and uses its factory to open the device. The
         /// default title is shown until a device is created.
         /// </summary>
-        public TCubeDCServoViewModel() : base(new DeviceModel(new List<int> { 83 }, TCubeDCServo.CreateTCubeDCServo), 1, "TCube.DCServo - Unloaded") 
+        public TCubeDCServoViewModel() : base(new DeviceModel(new List<int> { TCubeDCServo.DevicePrefix }, TCubeDCServo.CreateTCubeDCServo), 1, "TCube.DCServo - Unloaded") 
         {}
         #endregion
         #region Methods

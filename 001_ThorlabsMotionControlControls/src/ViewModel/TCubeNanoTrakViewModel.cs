@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts only the single type ID in the list and uses its factory to open the device. The
         /// default title is shown until a device is created.
         /// </summary>
-        public TCubeNanoTrakViewModel() : base(new DeviceModel(new List<int> { 82 }, TCubeNanoTrak.CreateTCubeNanoTrak), 1, "TCube.NanoTrak - Unloaded") 
+        public TCubeNanoTrakViewModel() : base(new DeviceModel(new List<int> { TCubeNanoTrak.DevicePrefix }, TCubeNanoTrak.CreateTCubeNanoTrak), 1, "TCube.NanoTrak - Unloaded") 
         {}
         #endregion
         #region Methods

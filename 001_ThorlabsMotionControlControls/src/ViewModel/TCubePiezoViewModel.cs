@@ -18,7 +18,7 @@ namespace Thorlabs.MotionControl.Controls.ViewModel
         /// Accepts only the single type ID in the list and uses its factory to open the device. The
         /// default title is shown until a device is created.
         /// </summary>
-        public TCubePiezoViewModel() : base(new DeviceModel(new List<int> { 81 }, TCubePiezo.CreateTCubePiezo), 1, "TCube.Piezo - Unloaded") 
+        public TCubePiezoViewModel() : base(new DeviceModel(new List<int> { TCubePiezo.DevicePrefix }, TCubePiezo.CreateTCubePiezo), 1, "TCube.Piezo - Unloaded") 
         {}
         #endregion
         #region Methods

@@ -15,7 +15,7 @@ namespace Thorlabs.MotionControl.KCube.BrushlessMotorCLI
     /// </summary>
     public class KCubeBrushlessMotor : GenericKCubeMotorCLI
     {
-        internal const int DevicePrefix = 28;
+        public const int DevicePrefix = 28;
 
         private PositionLoopParameters _posLoopParameters = new PositionLoopParameters();
 

@@ -15,7 +15,7 @@ namespace Thorlabs.MotionControl.KCube.DCServoCLI
     /// </summary>
     public class KCubeDCServo : GenericKCubeMotorCLI, IDCPIDParameters
     {
-        internal const int DevicePrefix = 27;
+        public const int DevicePrefix = 27;
 
         private DCPIDParameters _pidParameters = new DCPIDParameters();
 

@@ -9,7 +9,7 @@ namespace Thorlabs.MotionControl.KCube.PiezoCLI
     /// </summary>
     public class KCubePiezo : ThorlabsGenericPiezoCLI
     {
-        private const int DevicePrefix = 29;
+        public const int DevicePrefix = 29;
 
         protected KCubePiezo(string serialNo)
         {

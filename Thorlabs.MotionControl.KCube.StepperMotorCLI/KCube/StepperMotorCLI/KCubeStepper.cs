@@ -14,7 +14,7 @@ namespace Thorlabs.MotionControl.KCube.StepperMotorCLI
     /// </summary>
     public class KCubeStepper : GenericKCubeMotorCLI
     {
-        internal const int DevicePrefix = 26;
+        public const int DevicePrefix = 26;
 
         protected KCubeStepper(string serialNo)
         {

@@ -10,7 +10,7 @@ namespace Thorlabs.MotionControl.KCube.StrainGaugeCLI
     /// </summary>
     public class KCubeStrainGauge : ThorlabsGenericStrainGaugeCLI, ILockableDeviceCLI
     {
-        private const int DevicePrefix = 59;
+        public const int DevicePrefix = 59;
         private bool _frontPanelLocked;
 
         protected KCubeStrainGauge(string serialNo)

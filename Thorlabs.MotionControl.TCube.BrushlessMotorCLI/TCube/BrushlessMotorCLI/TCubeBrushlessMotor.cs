@@ -15,7 +15,7 @@ namespace Thorlabs.MotionControl.TCube.BrushlessMotorCLI
     /// </summary>
     public class TCubeBrushlessMotor : GenericAdvancedMotorCLI
     {
-        internal const int DevicePrefix = 67;
+        public const int DevicePrefix = 67;
 
         private PositionLoopParameters _posLoopParameters = new PositionLoopParameters();
 

@@ -14,7 +14,7 @@ namespace Thorlabs.MotionControl.TCube.DCServoCLI
     /// </summary>
     public class TCubeDCServo : GenericAdvancedMotorCLI
     {
-        internal const int DevicePrefix = 83;
+        public const int DevicePrefix = 83;
 
 
         protected TCubeDCServo(string serialNo)

@@ -10,7 +10,7 @@ namespace Thorlabs.MotionControl.TCube.NanoTrakCLI
     /// </summary>
     public unsafe class TCubeNanoTrak : ThorlabsGenericNanoTrakCLI
     {
-        private const int DevicePrefix = 82;
+        public const int DevicePrefix = 82;
 
         protected TCubeNanoTrak(string serialNo)
         {

@@ -9,7 +9,7 @@ namespace Thorlabs.MotionControl.TCube.PiezoCLI
     /// </summary>
     public class TCubePiezo : ThorlabsGenericPiezoCLI
     {
-        private const int DevicePrefix = 81;
+        public const int DevicePrefix = 81;
 
         protected TCubePiezo(string serialNo)
         {
