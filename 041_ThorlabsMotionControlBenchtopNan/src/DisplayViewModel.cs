@@ -131,7 +131,7 @@ namespace Thorlabs.MotionControl.Benchtop.NanoTrakUI.ViewModels
         {
             _nanoTrakModel = nanoTrakModel;
 
-            // The output range view model starts at the 3 nA range.
+            // The range view model starts at the 3 nA range.
             RangeViewModel range = new RangeViewModel(GenericNanoTrakCLI.TIARangeParameters.TIARange.Range3nA);
             _status = new NanoTrakStatusViewModel(ConnectionState, _nanoTrakModel, range);
 
