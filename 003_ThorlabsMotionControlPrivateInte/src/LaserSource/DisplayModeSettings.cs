@@ -108,7 +108,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
             XmlElement clawControlSettings = xmlElement.GetChildElement(Name);
             if (clawControlSettings != null)
             {
-                // The value is cast to the enum without a check, so 0 or 4 would be kept even
+                // The value is not checked, so 0 or 4 would be kept even
                 // though they are not members.
                 data = ReadValue(clawControlSettings, "DisplayMode", defaults);
                 return true;

@@ -107,7 +107,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
             XmlElement clawControlSettings = xmlElement.GetChildElement(Name);
             if (clawControlSettings != null)
             {
-                // The value is cast without checking it, so a number outside the members below is
+                // The value is not checked, so a number outside the members below is
                 // kept as it is.
                 data = ReadValue(clawControlSettings, "InputSource", defaults);
                 return true;

@@ -110,7 +110,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.LaserSource
             XmlElement controlSettings = xmlElement.GetChildElement(Name);
             if (controlSettings != null)
             {
-                // The value read is cast straight to the enum, so a number that has no matching
+                // The value read is not checked, so a number that has no matching
                 // member stays in data as an undefined mode.
                 data = ReadValue(controlSettings, "OperatingMode", defaults);
                 return true;
