@@ -260,8 +260,8 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
             // under the new ID.
             _callback = callback;
             _commandID = (ulong)NewUniqueID();
-            // A period of -1 makes the timer fire once, after TimerDurationMS milliseconds.
-            _timer = new System.Threading.Timer(OnTick, _commandID, timedParams.TimerDurationMS, -1);
+            // A period of Timeout.Infinite makes the timer fire once, after TimerDurationMS milliseconds.
+            _timer = new System.Threading.Timer(OnTick, _commandID, timedParams.TimerDurationMS, System.Threading.Timeout.Infinite);
             return _commandID;
         }
 
