@@ -111,6 +111,18 @@ namespace MotionControl.Tests
         }
 
         [Fact]
+        public void TrackingOverride_OmittingLoopGain_KeepsTheLoadedLoopGain()
+        {
+            var root = NewRoot();
+            new TrackingSettings(TrackingSettings.NT_TIARange.NT_TIARange1_3nA) { TrackThreshold = 2m }.WriteSettings(root);
+
+            var tracking = new TrackingSettings(TrackingSettings.NT_TIARange.NT_TIARange1_3nA) { LoopGain = 700 };
+            tracking.ReadOverrideSettings(root);
+            Assert.Equal(2m, tracking.TrackThreshold);
+            Assert.Equal(700, tracking.LoopGain);
+        }
+
+        [Fact]
         public void AnalogMonitorArray_SetThroughItsWrapper_IsWrittenAndReadBack()
         {
             var root = NewRoot();

@@ -318,7 +318,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
             try
             {
                 ReadSettings(xmlElement, ref _data, _data);
-                base.ReadSettings(xmlElement, ref _baseData, _baseDefaults);
+                base.ReadSettings(xmlElement, ref _baseData, _baseData);
                 // The same dictionary is passed as both target and defaults. ReadLuts iterates a
                 // key snapshot for this reason.
                 ReadLuts(xmlElement, LutDiameters, LutDiameters);
