@@ -123,6 +123,21 @@ namespace MotionControl.Tests
         }
 
         [Fact]
+        public void MotorSettings_FullWrite_KeepsLedAndDriveArraySettings()
+        {
+            var root = NewRoot();
+            var motor = new DCMotorSettingsCollection(new DeviceSettingsDetails("test"));
+            motor.NonDeviceSettings().FlashLEDIdent = false;
+            motor.DriveArraySettings().Velocities = new[] { 0.1m, 0.2m, 0.3m, 0.4m };
+            motor.WriteSettings(root);
+
+            var read = new DCMotorSettingsCollection(new DeviceSettingsDetails("test"));
+            read.ReadSettings(root);
+            Assert.False(read.NonDeviceSettings().FlashLEDIdent);
+            Assert.Equal(new[] { 0.1m, 0.2m, 0.3m, 0.4m }, read.DriveArraySettings().Velocities);
+        }
+
+        [Fact]
         public void AnalogMonitorArray_SetThroughItsWrapper_IsWrittenAndReadBack()
         {
             var root = NewRoot();

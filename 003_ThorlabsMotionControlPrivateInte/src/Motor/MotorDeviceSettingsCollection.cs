@@ -160,10 +160,6 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
         }
 
 
-        /// <summary>
-        /// The full write has no LED (NonDeviceSettings) step and no drive array step, so those
-        /// sections are not in a full write.
-        /// </summary>
         internal override void WriteSettings(XmlElement xmlElement)
         {
             try
@@ -177,6 +173,8 @@ namespace Thorlabs.MotionControl.PrivateInternal.Motor
                 Jog().WriteSettings(xmlElement);
                 Limit().WriteSettings(xmlElement);
                 Misc().WriteSettings(xmlElement);
+                NonDeviceSettings().WriteSettings(xmlElement);
+                DriveArraySettings().WriteSettings(xmlElement);
                 Rotation().WriteSettings(xmlElement);
 
                 // The encoder is written only if the section was created, either by CreateEncoder
