@@ -39,7 +39,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
         }
 
         internal KCubeTriggerConfigSettings()
-            : base(DeviceSettingsSectionIDs.KCubeMMI, DeviceSettingsUseType.UseEitherSettings, "KCubeTriggerConfig")
+            : base(DeviceSettingsSectionIDs.KCubeTriggerConfig, DeviceSettingsUseType.UseEitherSettings, "KCubeTriggerConfig")
         {
             // Both ports default to disabled with high polarity. These lines are repeated in the
             // copy constructor below.
@@ -51,7 +51,7 @@ namespace Thorlabs.MotionControl.PrivateInternal.Piezo
         }
 
         internal KCubeTriggerConfigSettings(KCubeTriggerConfigSettings source)
-            : base(DeviceSettingsSectionIDs.KCubeMMI, DeviceSettingsUseType.UseEitherSettings, "KCubeTriggerConfig")
+            : base(DeviceSettingsSectionIDs.KCubeTriggerConfig, DeviceSettingsUseType.UseEitherSettings, "KCubeTriggerConfig")
         {
             _defaults.Trigger1Mode = KPZ_TriggerPortMode.KPZ_TrigDisabled;
             _defaults.Trigger1Polarity = KPZ_TriggerPortPolarity.KPZ_TrigPolarityHigh;
