@@ -111,6 +111,33 @@ namespace MotionControl.Tests
         }
 
         [Fact]
+        public void TrackingOverride_OmittingLoopGain_KeepsTheLoadedLoopGain()
+        {
+            var root = NewRoot();
+            new TrackingSettings(TrackingSettings.NT_TIARange.NT_TIARange1_3nA) { TrackThreshold = 2m }.WriteSettings(root);
+
+            var tracking = new TrackingSettings(TrackingSettings.NT_TIARange.NT_TIARange1_3nA) { LoopGain = 700 };
+            tracking.ReadOverrideSettings(root);
+            Assert.Equal(2m, tracking.TrackThreshold);
+            Assert.Equal(700, tracking.LoopGain);
+        }
+
+        [Fact]
+        public void MotorSettings_FullWrite_KeepsLedAndDriveArraySettings()
+        {
+            var root = NewRoot();
+            var motor = new DCMotorSettingsCollection(new DeviceSettingsDetails("test"));
+            motor.NonDeviceSettings().FlashLEDIdent = false;
+            motor.DriveArraySettings().Velocities = new[] { 0.1m, 0.2m, 0.3m, 0.4m };
+            motor.WriteSettings(root);
+
+            var read = new DCMotorSettingsCollection(new DeviceSettingsDetails("test"));
+            read.ReadSettings(root);
+            Assert.False(read.NonDeviceSettings().FlashLEDIdent);
+            Assert.Equal(new[] { 0.1m, 0.2m, 0.3m, 0.4m }, read.DriveArraySettings().Velocities);
+        }
+
+        [Fact]
         public void AnalogMonitorArray_SetThroughItsWrapper_IsWrittenAndReadBack()
         {
             var root = NewRoot();
