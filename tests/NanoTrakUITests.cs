@@ -115,6 +115,27 @@ namespace MotionControl.Tests
         }
     
         [Fact]
+        public void GUISettingsViewModel_FixedFactorOfZeroAndStoredMicrons_ShowsNanoTrakUnits()
+        {
+            ListDevices();
+            using (var nanoTrak = KCubeNanoTrak.CreateKCubeNanoTrak("57000001"))
+            {
+                nanoTrak.Connect("57000001");
+                INanoTrakDeviceSettings settings = ((IGenericKCubeNanoTrak)nanoTrak).NanoTrakDeviceSettings;
+                settings.GUI.RelativeCircleDisplayUnits = Thorlabs.MotionControl.GenericNanoTrakCLI.GUISettings.DisplayUnits.Microns;
+                settings.GUI.RelativeCircleCalibration = 2.0;
+
+                // A fixed factor of zero drops microns from the choice list.
+                var gui = new GUISettingsViewModel(new Owner(), null, 0.0);
+                gui.GetSettings(settings, DeviceSettingsSectionBase.SettingsUseOptionType.UseFileSettings);
+
+                Assert.False(gui.DisplayUnitsTable.ContainsKey(Thorlabs.MotionControl.GenericNanoTrakCLI.GUISettings.DisplayUnits.Microns));
+                Assert.Equal(Thorlabs.MotionControl.GenericNanoTrakCLI.GUISettings.DisplayUnits.NTUnits, gui.RelativeCircleDisplayUnits);
+                Assert.False(gui.ShowMicrons);
+            }
+        }
+
+        [Fact]
         public void KCubeIOSettingsPage_ReadsDeviceRoutings_WritesEditsBack()
         {
             ListDevices();

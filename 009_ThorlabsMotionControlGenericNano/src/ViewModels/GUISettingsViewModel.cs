@@ -110,9 +110,9 @@ namespace Thorlabs.MotionControl.GenericNanoTrakUI.ViewModels
                 _factor = Math.Max(Math.Min(1000M, _factor), 0.001M); //clamp factor to the calibration range
 
                 RelativeCircleCalibration.Value = _factor;
-                // With a fixed factor the units are forced to NanoTrak units whatever was stored;
+                // With any fixed factor the units are forced to NanoTrak units whatever was stored;
                 // otherwise an invalid stored value falls back to NanoTrak units.
-                RelativeCircleDisplayUnits = HasFixedFactor ? GUISettings.DisplayUnits.NTUnits : EnumAttribute.ValidateValue<DisplayUnits>(settings.RelativeCircleDisplayUnits, GUISettings.DisplayUnits.NTUnits);
+                RelativeCircleDisplayUnits = _fixedFactor.HasValue ? GUISettings.DisplayUnits.NTUnits : EnumAttribute.ValidateValue<DisplayUnits>(settings.RelativeCircleDisplayUnits, GUISettings.DisplayUnits.NTUnits);
                 ShowMicrons = RelativeCircleDisplayUnits == GUISettings.DisplayUnits.Microns;
 
                 RelativeCircleHorizontalIncrements = new NanoTrak3StateParameterViewModel(_owner, RelativeCircleDisplayUnits, RelativeCircleCalibration.Value, _horizontalIncrements, MIN_NT_INCREMENT, MAX_NT_INCREMENT, 0.01M);
