@@ -84,9 +84,10 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels.Settings
 
         private bool ConvertPositionValue(DecimalUpDownViewModel viewModel, PiezoControlModeTypes newMode, bool fullTravel, string title)
         {
-            // Leaves the value alone when the mode is unchanged, so it is never rescaled twice in
-            // a row.
-            if (_currentControlMode == newMode)
+            // Leaves the value alone when the mode keeps the same unit (volts for either open loop
+            // mode, percent for the others), so it is never rescaled twice in a row.
+            if ((_currentControlMode == PiezoControlModeTypes.OpenLoopSmooth || _currentControlMode == PiezoControlModeTypes.OpenLoop) ==
+                (newMode == PiezoControlModeTypes.OpenLoopSmooth || newMode == PiezoControlModeTypes.OpenLoop))
             {
                 return false;
             }
