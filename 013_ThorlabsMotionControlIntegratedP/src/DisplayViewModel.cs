@@ -483,9 +483,12 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
                     {
                         // Pressing first runs a single jog step (after the modified-jog-settings
                         // prompt), then starts continuous jogging in the current target mode.
-                        // StartJogging runs even if the user cancels the prompt.
-                        this.JogBack();
-                        _integratedPrecisionPiezo.StartJogging(PiezoJogDirection.Backward, TargetControllerBase.Mode);
+                        // Cancelling the prompt does neither.
+                        if (CheckJogParamUpdates())
+                        {
+                            _integratedPrecisionPiezo.JogBack();
+                            _integratedPrecisionPiezo.StartJogging(PiezoJogDirection.Backward, TargetControllerBase.Mode);
+                        }
                     }
                     else
                     {
@@ -510,10 +513,13 @@ namespace Thorlabs.MotionControl.IntegratedPrecisionPiezoUI.ViewModels
                     if (value)
                     {
                         // Pressing first runs a single jog step (after the modified-jog-settings
-                        // prompt), then starts continuous jogging forwards. StartJogging runs even
-                        // if the prompt is cancelled.
-                        this.JogForward();
-                        _integratedPrecisionPiezo.StartJogging(PiezoJogDirection.Forward, TargetControllerBase.Mode);
+                        // prompt), then starts continuous jogging forwards. Cancelling the prompt
+                        // does neither.
+                        if (CheckJogParamUpdates())
+                        {
+                            _integratedPrecisionPiezo.JogForward();
+                            _integratedPrecisionPiezo.StartJogging(PiezoJogDirection.Forward, TargetControllerBase.Mode);
+                        }
                     }
                     else
                     {

@@ -346,13 +346,16 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
 
                 if (past != value)
                 {
-                    // A press calls JogBack, which may prompt about unsent jog settings, and then
-                    // starts continuous jogging in the current target mode. A release stops
-                    // jogging.
+                    // A press may prompt about unsent jog settings; unless cancelled, it takes one
+                    // jog step and then starts continuous jogging in the current target mode. A
+                    // release stops jogging.
                     if (value == true)
                     {
-                        JogBack();
-                        _piezoModel.StartJogging(ControlSettings.PiezoJogDirection.Backward, TargetControllerBase.Mode);
+                        if (CheckJogParamUpdates())
+                        {
+                            _piezoModel.JogBack();
+                            _piezoModel.StartJogging(ControlSettings.PiezoJogDirection.Backward, TargetControllerBase.Mode);
+                        }
                     }
                     else
                     {
@@ -376,13 +379,16 @@ namespace Thorlabs.MotionControl.GenericPiezoUI.ViewModels
 
                 if (past != value)
                 {
-                    // A press calls JogForward, which may prompt about unsent jog settings, and
-                    // then starts continuous jogging in the current target mode. A release stops
-                    // jogging.
+                    // A press may prompt about unsent jog settings; unless cancelled, it takes one
+                    // jog step and then starts continuous jogging in the current target mode. A
+                    // release stops jogging.
                     if (value == true)
                     {
-                        JogForward();
-                        _piezoModel.StartJogging(ControlSettings.PiezoJogDirection.Forward, TargetControllerBase.Mode);
+                        if (CheckJogParamUpdates())
+                        {
+                            _piezoModel.JogForward();
+                            _piezoModel.StartJogging(ControlSettings.PiezoJogDirection.Forward, TargetControllerBase.Mode);
+                        }
                     }
                     else
                     {
