@@ -209,5 +209,18 @@ namespace MotionControl.Tests
             Assert.True(vm.SelectedSettingsEdited);
             Assert.True(vm.CanSave);
         }
+
+        private class NoDeviceModel : GenericDeviceModel
+        {
+            public override void FetchDeviceInfo() { }
+            public override IGenericDeviceCLI BaseDevice => null;
+            public override IGenericCoreDeviceCLI Controller => null;
+        }
+
+        [Fact]
+        public void DeviceModel_NoDevice_WaitForSettingsReturnsFalse()
+        {
+            Assert.False(new NoDeviceModel().WaitForSettingsInitialized(100));
+        }
     }
 }

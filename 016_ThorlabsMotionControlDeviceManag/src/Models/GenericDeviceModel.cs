@@ -236,13 +236,13 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.Models
             {
                 VerifyDevice(GetCurrentMethod());
                 BaseDevice.WaitForSettingsInitialized(timeout);
-                Controller.SetUSBConnectionState(ThorlabsConnectionManager.ConnectionStates.Connected, 0);
+                Controller?.SetUSBConnectionState(ThorlabsConnectionManager.ConnectionStates.Connected, 0);
                 return true;
             }
             catch (DeviceException ex)
             {
                 ReportDeviceExceptions(ex);
-                Controller.SetUSBConnectionState(ThorlabsConnectionManager.ConnectionStates.Connected, 0);
+                Controller?.SetUSBConnectionState(ThorlabsConnectionManager.ConnectionStates.Connected, 0);
                 return false;
             }
         }
