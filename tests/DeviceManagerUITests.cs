@@ -86,6 +86,7 @@ namespace MotionControl.Tests
         private class StartupSettingsViewModel : SettingsCollectionViewModel
         {
             public readonly List<string> Pushed = new List<string>();
+            public UseOption Loaded;
             private readonly Settings _settings = new Settings();
 
             public StartupSettingsViewModel(DeviceConfiguration configuration) : base(configuration, true)
@@ -97,7 +98,7 @@ namespace MotionControl.Tests
             protected override void EnableRestrictedSettings(bool enable) { }
             protected override DeviceSettingsFactory GetDeviceSettingsFactory() => null;
             protected override void PutSettings(IDeviceSettingsBase deviceSettings) => Pushed.Add(ActuatorName);
-            protected override void GetSettings(IDeviceSettingsBase deviceSettings, bool currentSettings, UseOption settingsLoadOption) { }
+            protected override void GetSettings(IDeviceSettingsBase deviceSettings, bool currentSettings, UseOption settingsLoadOption) => Loaded = settingsLoadOption;
             protected override IDeviceSettingsBase GetActiveSettings() => _settings;
         }
 
@@ -190,6 +191,13 @@ namespace MotionControl.Tests
             vm.ClickSaveCommand.Execute("Other");
             Assert.Empty(configuration.Saved);
             Assert.True(vm.CanSave);
+        }
+
+        [Fact]
+        public void StartupSettings_PagesLoadWithTheConfiguredOption()
+        {
+            var vm = new StartupSettingsViewModel(new TestConfiguration { Name = "Z806", LoadSettingsOption = UseOption.UseFileSettings });
+            Assert.Equal(UseOption.UseFileSettings, vm.Loaded);
         }
 
         [Fact]

@@ -104,9 +104,9 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
         }
 
         /// <summary>
-        /// Resets every edited flag, then loads the name and load option from the configuration.
-        /// Setting ActuatorName also runs UpdateSettings, so the active settings are read before
-        /// _originalActuatorName is captured.
+        /// Resets every edited flag, then loads the load option and name from the configuration.
+        /// Setting ActuatorName also runs UpdateSettings, so the active settings are read with
+        /// that option before _originalActuatorName is captured.
         /// </summary>
         protected void Initialize()
         {
@@ -116,8 +116,8 @@ namespace Thorlabs.MotionControl.DeviceManagerUI.ViewModels
             SelectedSettingsEdited = false;
             DeviceSettingsEdited = false;
 
-            ActuatorName = _settings.DeviceSettingsName;
             SettingsLoadOption = _settings.WorkingSettingsLoadOption;
+            ActuatorName = _settings.DeviceSettingsName;
             // When the name equals the manager's current-settings name, the UI shows "Undefined"
             // instead of the internal name.
             SettingsNameDisplay = _deviceSettingsName != DeviceSettingsManager.Instance.CurrentSettingsName()? _deviceSettingsName : "Undefined";
