@@ -376,5 +376,18 @@ namespace MotionControl.Tests
             data.UpdateCycleCount("seq/a.xml", 0, false);
             Assert.Equal(0, item.CycleCounter);
         }
+
+        /// <summary>
+        /// Sequencer's constructor builds a SequenceLogger, which reads App.UserPath: it is built
+        /// without it, holding no sequence as before the first is opened.
+        /// </summary>
+        [Fact]
+        public void SaveSequence_NothingLoaded_ReturnsFalse()
+        {
+            var sequencer = (Sequencer)FormatterServices.GetUninitializedObject(typeof(Sequencer));
+            typeof(Sequencer).GetField("_lockObject", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sequencer, new object());
+
+            Assert.False(sequencer.SaveSequence(Path.Combine(Folder, "Empty.xml")));
+        }
     }
 }

@@ -506,14 +506,13 @@ namespace Thorlabs.MotionControl.Kinesis.Model.Sequencer
         /// <param name="path">Location of the file.</param>
         public bool SaveSequence(string path)
         {
-            string seqId = Path.GetFileNameWithoutExtension(path);
-            // Throws if no sequence is loaded, since this runs outside the try block and the lock.
-            _currentSequence.LogParameters.SetSequenceID(seqId);
-
             lock (_lockObject)
             {
                 try
                 {
+                    string seqId = Path.GetFileNameWithoutExtension(path);
+                    _currentSequence.LogParameters.SetSequenceID(seqId);
+
                     SequenceXML xmlSeqData = new SequenceXML(_currentSequence);
 
                     // FileMode.Create overwrites any existing file at the path.
