@@ -86,11 +86,9 @@ namespace Thorlabs.MotionControl.ModularRackUI.Model
         /// <returns></returns>
         public PositionLoopParameters GetPosLoopParams(byte index)
         {
-            // Unlike GetStageAxisDefinition, this check is outside the try, so its exception
-            // reaches the caller instead of being reported.
-            VerifyDevice(GetCurrentMethod());
             try
             {
+                VerifyDevice(GetCurrentMethod());
                 return Channel.GetPosLoopParams(index);
             }
             catch (DeviceException ex)
@@ -106,9 +104,9 @@ namespace Thorlabs.MotionControl.ModularRackUI.Model
         /// <param name="positionLoopParameters"></param>
         public void SetPosLoopParams(PositionLoopParameters positionLoopParameters)
         {
-            VerifyDevice(GetCurrentMethod());
             try
             {
+                VerifyDevice(GetCurrentMethod());
                 Channel.SetPosLoopParams(positionLoopParameters);
             }
             catch (DeviceException ex)

@@ -142,10 +142,10 @@ namespace Thorlabs.MotionControl.Benchtop.BrushlessMotorUI.Model
 
         public void SetPosLoopParams(PositionLoopParameters positionLoopParameters)
         {
-            // ensure valid reference to connected device
-            VerifyDevice(GetCurrentMethod());
             try
             {
+                // ensure valid reference to connected device
+                VerifyDevice(GetCurrentMethod());
                 Channel.SetPosLoopParams(positionLoopParameters);
             }
             catch (DeviceException ex)

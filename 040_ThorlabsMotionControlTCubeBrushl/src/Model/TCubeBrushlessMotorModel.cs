@@ -107,14 +107,13 @@ namespace Thorlabs.MotionControl.TCube.BrushlessMotorUI.Model
         }
 
         /// <summary>
-        /// VerifyDevice sits outside the try, so its exceptions reach the caller; only errors from
-        /// the set call are reported here.
+        /// Reports a device error instead of throwing it.
         /// </summary>
         public void SetPosLoopParams(PositionLoopParameters positionLoopParameters)
         {
-            VerifyDevice(GetCurrentMethod());
             try
             {
+                VerifyDevice(GetCurrentMethod());
                 BrushlessMotor.SetPosLoopParams(positionLoopParameters);
             }
             catch (DeviceException deviceException)

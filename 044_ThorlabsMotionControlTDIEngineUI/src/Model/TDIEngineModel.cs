@@ -93,12 +93,9 @@ namespace Thorlabs.MotionControl.TDIEngineUI.Model
 
         public void SetPosLoopParams(PositionLoopParameters positionLoopParameters)
         {
-            // Unlike the getters, the device check is outside the try, so its exceptions reach the
-            // caller unreported.
-            VerifyDevice(GetCurrentMethod());
-
             try
             {
+                VerifyDevice(GetCurrentMethod());
                 Channel.SetPosLoopParams(positionLoopParameters);
             }
             catch (DeviceException ex)
