@@ -153,6 +153,25 @@ namespace MotionControl.Tests
         }
 
         [Fact]
+        public void MoveToStep_RotationModeLimits()
+        {
+            using (TCubeDCServo servo = ConnectServo())
+            {
+                var settings = new ServoSettings(0m, 360m);
+                settings.Physical.TravelMode = Thorlabs.MotionControl.GenericMotorCLI.Settings.PhysicalSettings.TravelModes.Rotational;
+                var position = new SetPositionFunction(servo, "Position", "Target Position");
+
+                settings.Rotation.RotationMode = RotationSettings.RotationModes.RotationalRange;
+                position.UpdateSettings(settings);
+                Assert.Equal(360m, position.MaxValue);
+
+                settings.Rotation.RotationMode = RotationSettings.RotationModes.RotationalUnlimited;
+                position.UpdateSettings(settings);
+                Assert.True(position.MaxValue > 360m);
+            }
+        }
+
+        [Fact]
         public void SequencerActors_HomeAndMoveTo_RunOnConnectedServo()
         {
             using (TCubeDCServo servo = ConnectServo())

@@ -35,7 +35,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
 
         public override void UpdateSettings(MotorDeviceSettings motorSettings)
         {
-            // These are the full device-unit range, used as the limits when the stage wraps.
+            // These are the full device-unit range, used as the limits in unlimited rotation.
             int minDeviceUnit = int.MinValue;
             int maxDeviceUnit = int.MaxValue;
             base.UpdateSettings(motorSettings);
@@ -54,9 +54,9 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                         base.MaxValue = base.FromMM(physical.MaxPosUnit);
                         break;
                     }
-                // In wrapping mode the limits span the whole int range of device units; without a
+                // In unlimited mode the limits span the whole int range of device units; without a
                 // GenericAdvancedMotorCLI the previous limits are kept.
-                case Thorlabs.MotionControl.GenericMotorCLI.Settings.RotationSettings.RotationModes.RotationalRange:
+                case Thorlabs.MotionControl.GenericMotorCLI.Settings.RotationSettings.RotationModes.RotationalUnlimited:
                     {
                         GenericAdvancedMotorCLI genericAdvancedMotorCLI = this._device as GenericAdvancedMotorCLI;
                         if (genericAdvancedMotorCLI == null)
@@ -68,7 +68,7 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor
                         base.MaxValue = base.FromMM(unitConverter.DeviceUnitToReal(maxDeviceUnit, DeviceUnitConverter.UnitType.Length, false));
                         break;
                     }
-                case Thorlabs.MotionControl.GenericMotorCLI.Settings.RotationSettings.RotationModes.RotationalUnlimited:
+                case Thorlabs.MotionControl.GenericMotorCLI.Settings.RotationSettings.RotationModes.RotationalRange:
                     {
                         PhysicalSettings physicalSettings = motorSettings.Physical;
                         base.MinValue = base.FromMM(physicalSettings.MinPosUnit);
