@@ -38,9 +38,10 @@ namespace MotionControl.Tests
 
                 // The display view model base builds a device reference whose image Mono can't
                 // load, so the paddle is built without its constructor and given the model, the
-                // paddle and the hold delay (at the shortest keyboard delay) that it sets.
+                // paddle, the hold delay (at the shortest keyboard delay) and the jog lock that it sets.
                 var paddle = (PaddleViewModel)FormatterServices.GetUninitializedObject(typeof(PaddleViewModel));
                 Set(paddle, "_polarizerModel", model);
+                Set(paddle, "_jogLock", new object());
                 Set(paddle, "_paddle", PolarizerPaddles.Paddle1);
                 Set(paddle, "_mouseDelay", 250);
 

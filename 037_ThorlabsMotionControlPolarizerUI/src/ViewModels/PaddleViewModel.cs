@@ -79,6 +79,7 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
 
         private JoggingState _joggingState;
         private Timer _jogTimer;
+        private readonly object _jogLock = new object();
 
         public PaddleViewModel(ConnectionState connectionState, PolarizerModel polarizerModel, PolarizerPaddles paddle, DisplayTypeEnum displayType)
             : base(connectionState, new ThorlabsPolarizerSettingsFactory(), polarizerModel, displayType, polarizerModel.Polarizer.DeviceID)
@@ -221,21 +222,33 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
             switch (_joggingState)
             {
                 case JoggingState.Inactive:
-                    // start the jogging timer
-                    _joggingState = JoggingState.TimerPhase;
-
-                    // A period of -1 makes the timer one-shot. The direction is passed as the
-                    // state object and cast back in the callback.
-                    _jogTimer = new Timer((dir) =>
+                    lock (_jogLock)
                     {
-                        // This runs on a thread-pool thread. It re-enters with the state already
-                        // set to TimerPhase, so it starts continuous motion.
-                        this.ActionJogStartEvent((JoggingDirection)dir);
-                        // Release the one-shot timer after it fires, so a stop event in
-                        // JoggingPhase finds no timer to dispose.
-                        _jogTimer.Dispose();
-                        _jogTimer = null;
-                    }, direction, _mouseDelay, -1); // the call back function is called after the delay.                                
+                        // start the jogging timer
+                        _joggingState = JoggingState.TimerPhase;
+
+                        // A period of -1 makes the timer one-shot. The direction is passed as
+                        // the state object and cast back in the callback.
+                        _jogTimer = new Timer((dir) =>
+                        {
+                            // This runs on a thread-pool thread, under the lock a release also
+                            // takes. A release that came first has left TimerPhase and disposed
+                            // the timer; otherwise it re-enters with the state still TimerPhase,
+                            // so it starts continuous motion.
+                            lock (_jogLock)
+                            {
+                                if (_joggingState != JoggingState.TimerPhase)
+                                {
+                                    return;
+                                }
+                                this.ActionJogStartEvent((JoggingDirection)dir);
+                                // Release the one-shot timer after it fires, so a stop event in
+                                // JoggingPhase finds no timer to dispose.
+                                _jogTimer.Dispose();
+                                _jogTimer = null;
+                            }
+                        }, direction, _mouseDelay, -1); // the call back function is called after the delay.                                
+                    }
                     return;
 
                 case JoggingState.TimerPhase:
@@ -265,34 +278,37 @@ namespace Thorlabs.MotionControl.PolarizerUI.ViewModels
         /// </summary>
         private void ActionJogStopEvenet(JoggingDirection direction)
         {
-            switch (_joggingState)
+            lock (_jogLock)
             {
-                case JoggingState.TimerPhase:
+                switch (_joggingState)
                 {
-                    // stop the jogging timer ( < jogging delay of mousedown )
-                    if (_jogTimer != null)
+                    case JoggingState.TimerPhase:
                     {
-                        _jogTimer.Dispose();
-                        _jogTimer = null;
-                    }
+                        // stop the jogging timer ( < jogging delay of mousedown )
+                        if (_jogTimer != null)
+                        {
+                            _jogTimer.Dispose();
+                            _jogTimer = null;
+                        }
 
-                    // trigger a step jog ( this is jog mode request for a single step )
-                    _joggingState = JoggingState.Inactive;
-                    if (direction == JoggingDirection.Forward)
-                    {
-                        _polarizerModel.JogForward(_paddle);
+                        // trigger a step jog ( this is jog mode request for a single step )
+                        _joggingState = JoggingState.Inactive;
+                        if (direction == JoggingDirection.Forward)
+                        {
+                            _polarizerModel.JogForward(_paddle);
+                        }
+                        else
+                        {
+                            _polarizerModel.JogBack(_paddle);
+                        }
+                        break;
                     }
-                    else
+                    case JoggingState.JoggingPhase:
                     {
-                        _polarizerModel.JogBack(_paddle);
+                        _joggingState = JoggingState.Inactive;
+                        _polarizerModel.MoveContinuousStop(_paddle);
+                        break;
                     }
-                    break;
-                }
-                case JoggingState.JoggingPhase:
-                {
-                    _joggingState = JoggingState.Inactive;
-                    _polarizerModel.MoveContinuousStop(_paddle);
-                    break;
                 }
             }
         }
