@@ -227,6 +227,20 @@ namespace MotionControl.Tests
         }
 
         [Fact]
+        public void DigitalOutputPulse_EditorHasPortStateAndDuration()
+        {
+            var pulse = new DigitalOutput2Actor((IGenericDeviceCLI)null, 1, 4);
+            var parameters = (DigitalOutput2ActorParameters)pulse.CreateParameter();
+            parameters.TimerDurationMS = 20000;
+            string feedback = null;
+
+            Assert.Equal(new[] { "I/O Port", "I/O Port state", "Duration (ms)" }, pulse.FunctionDefinitions.Select(definition => definition.Name));
+            Assert.Equal(FunctionParameterDefinition.ValidationResult.ModifiedValid, pulse.FunctionDefinitions[2].ValidateParameter(parameters, true, ref feedback));
+            Assert.Equal(TimedFunctionParameters.MaxTimedDurationMS, parameters.TimerDurationMS);
+            Assert.Equal(new[] { "I/O Port state", "Duration (ms)" }, new DigitalOutput2Actor((IGenericDeviceCLI)null, 1, 1).FunctionDefinitions.Select(definition => definition.Name));
+        }
+
+        [Fact]
         public void RepeatCount_OutOfRange_FailsVerifyAndIsClampedByItsDefinition()
         {
             var repeat = new RepeatActor(new TestDevice("32000002"));

@@ -199,6 +199,12 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors
         {
             _minValue = minValue;
             _maxValue = maxValue;
+            // As with the plain digital output, the port selector is shown only when the device
+            // has more than one port; the pulse state and duration can always be edited.
+            if (minValue < maxValue)
+                _functionDefinitions.Add(new OutputPortParamFunction(minValue, maxValue));
+            _functionDefinitions.Add(new OutputPortStateParamFunction());
+            _functionDefinitions.Add(new DurationParamFunction(TimedFunctionParameters.MinTimedDurationMS, TimedFunctionParameters.MaxTimedDurationMS));
         }
 
         /// <summary>Create an instance of the required function parameters with required defaults</summary>
