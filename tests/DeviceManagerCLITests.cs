@@ -128,6 +128,17 @@ namespace MotionControl.Tests
         }
 
         [Fact]
+        public void SoftwareVersion_ConnectedDevice_IsTheDevicesSoftwareVersion()
+        {
+            ListDevices("28000002");
+            var device = new TestDevice("28000002");
+            device.Connect("28000002");
+
+            Assert.Equal(((SingleDeviceInfo)device.GetDeviceInfo()).SoftwareVersion.ToString(), device.SoftwareVersion.ToString());
+            device.Disconnect(true);
+        }
+
+        [Fact]
         public void Connect_DeviceNotListed_RaisesDeviceException()
         {
             ListDevices("28000001");

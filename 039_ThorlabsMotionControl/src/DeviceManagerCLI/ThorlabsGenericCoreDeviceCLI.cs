@@ -242,7 +242,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         {
             get
             {
-                return new Version((uint) (this._pCoreDevice.IsValid() ? Module1.dpf(*((long*) this._pCoreDevice.Ptr())) : 0));
+                return new Version(this._pCoreDevice.IsValid() ? NativeModule.GetHardwareInfo(*((long*) this._pCoreDevice.Ptr())).SoftwareVersion : 0);
             }
         }
 
