@@ -12,14 +12,15 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
         private FunctionRelayHost _managedUpdateEventRelay;
 
         /// <summary>
-        /// Order matters: the native pointer must still be live while the callback is cleared, so
-        /// it is released last.
+        /// Order matters: the native callback is cleared before the relay it calls is released,
+        /// and the native pointer must still be live while the callback is cleared, so it is
+        /// released last.
         /// </summary>
         private void CleanUp()
         {
-            _managedUpdateEventRelay?.Dispose();
             // A null data pointer clears the native message callback.
             MarshalPipeServer_RegisterMessageCallback(*(void**)_nativePtr.Ptr(), null);
+            _managedUpdateEventRelay?.Dispose();
             _nativePtr?.Dispose();
         }
 
