@@ -9,6 +9,7 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
 
         private void DeleteThis()
         {
+            _nativePtr?.Dispose();
         }
 
         /// <summary>
@@ -20,6 +21,11 @@ namespace Thorlabs.MotionControl.DeviceManagerCLI
 
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
+            // A call with false releases nothing.
+            if (disposing)
+            {
+                DeleteThis();
+            }
         }
 
         public void Dispose()
