@@ -128,6 +128,17 @@ namespace MotionControl.Tests
         }
 
         [Fact]
+        public void SoftwareVersion_ConnectedDevice_IsTheDevicesSoftwareVersion()
+        {
+            ListDevices("28000002");
+            var device = new TestDevice("28000002");
+            device.Connect("28000002");
+
+            Assert.Equal(((SingleDeviceInfo)device.GetDeviceInfo()).SoftwareVersion.ToString(), device.SoftwareVersion.ToString());
+            device.Disconnect(true);
+        }
+
+        [Fact]
         public void Connect_DeviceNotListed_RaisesDeviceException()
         {
             ListDevices("28000001");
@@ -224,6 +235,20 @@ namespace MotionControl.Tests
 
             Assert.Equal(new[] { "32000001 header Start", "32000001 entry Waiting", "32000001 comment Step" }, logger.Entries);
             Assert.Equal(new[] { "", "Start", "00:00.250", "Step", "Loop:3" }, details);
+        }
+
+        [Fact]
+        public void DigitalOutputPulse_EditorHasPortStateAndDuration()
+        {
+            var pulse = new DigitalOutput2Actor((IGenericDeviceCLI)null, 1, 4);
+            var parameters = (DigitalOutput2ActorParameters)pulse.CreateParameter();
+            parameters.TimerDurationMS = 20000;
+            string feedback = null;
+
+            Assert.Equal(new[] { "I/O Port", "I/O Port state", "Duration (ms)" }, pulse.FunctionDefinitions.Select(definition => definition.Name));
+            Assert.Equal(FunctionParameterDefinition.ValidationResult.ModifiedValid, pulse.FunctionDefinitions[2].ValidateParameter(parameters, true, ref feedback));
+            Assert.Equal(TimedFunctionParameters.MaxTimedDurationMS, parameters.TimerDurationMS);
+            Assert.Equal(new[] { "I/O Port state", "Duration (ms)" }, new DigitalOutput2Actor((IGenericDeviceCLI)null, 1, 1).FunctionDefinitions.Select(definition => definition.Name));
         }
 
         [Fact]
