@@ -318,6 +318,27 @@ namespace MotionControl.Tests
             Assert.Equal((short)0, voltage);
         }
 
+        [Fact]
+        public void LaserSource_SetParams_RunsThePowerAndDisplaySimulations()
+        {
+            var laser = new TCubeLaserSource(TCubeLaserSource.DeviceTypeID, 86000001, "86000001");
+            laser.Initialize();
+            var simulator = laser.GetSimulator(0x50);
+            Thorlabs.MotionControl.KinesisSimulator.Model.GenericLaser.LaserSourceStatus last = null;
+            simulator.StatusUpdated += status => last = status;
+            var process = typeof(GenericDeviceBase).GetMethod("ProcessCommand",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Func<byte[], object> setParams = data => process.Invoke(laser, new object[] { (ushort)DeviceConstants.Setters.LA_SET_PARAMS, (byte)0x50, data });
+
+            // Sub-parameter 1, the power set point, to 1234; then B, the display, to mW.
+            Assert.True((bool)setParams(new byte[] { 0x01, 0, 0xD2, 0x04 }));
+            Assert.Equal((short)1234, last.LaserPower);
+            Assert.True((bool)setParams(new byte[] { 0x0B, 0, 100, 0, 2, 0, 0, 0 }));
+            Assert.True(last.IsPower);
+            Assert.False(last.IsCurrent);
+            simulator.Stop();
+        }
+
         // Part 042 transports: the TCP channel (TcpIpTransport, TcpIpListener) on a free
         // loopback port, and the pipe client to the control software.
 

@@ -14,7 +14,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericLaser
     public abstract class GenericLaserDevice<T> : GenericDeviceType2 where T : LaserStatus
     {
         /// <summary>
-        /// Setter hook for the max-current-adjust sub-message; each device type supplies its own
+        /// Setter hook for the laser parameter sub-messages; each device type supplies its own
         /// handling.
         /// </summary>
         protected abstract bool DoOnSet(byte b, DeviceConstants.Getters getters, DeviceConstants.SubParameters paramID);
@@ -49,9 +49,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericLaser
             AddAction(DeviceConstants.Commands.LA_DISABLEOUTPUT, (cmd, destination, bytes) => GetSimulation<LaserSimulator<T>>(destination).EnableLaser(false));
             // EEPROMParams only logs the request and returns false.
             AddAction(DeviceConstants.Commands.LA_SET_EEPROMPARAMS, (cmd, destination, bytes) => GetSimulation<LaserSimulator<T>>(destination).EEPROMParams(cmd));
-            AddSubGetterSetter(DeviceConstants.Getters.LAD_REQ_MAX_CURRENT_ADJUST,
-                DeviceConstants.Setters.LAD_SET_MAX_CURRENT_ADJUST,
-                DeviceConstants.Requests.LAD_GET_MAX_CURRENT_ADJUST,
+            AddSubGetterSetter(DeviceConstants.Getters.LA_GET_PARAMS,
+                DeviceConstants.Setters.LA_SET_PARAMS,
+                DeviceConstants.Requests.LA_REQ_PARAMS,
                 DoOnSet);
 
         }
