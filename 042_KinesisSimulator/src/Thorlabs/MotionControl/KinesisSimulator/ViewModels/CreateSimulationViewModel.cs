@@ -642,17 +642,20 @@ namespace Thorlabs.MotionControl.KinesisSimulator.ViewModels
         private void UpdateModeTypes()
         {
             Dictionary<CommsModeType, string> modeTypeDictionary = new Dictionary<CommsModeType, string>();
-            // Assumes the selected type is in the definitions and has at least one comms mode,
-            // since First below throws on an empty list.
-            foreach (CommsModeType modeType in _constructionDefinitions[NewTypeID].AvailableCommsModes)
+            // A type missing from the definitions, as when the filter matches nothing, leaves the
+            // list empty and the mode at its default.
+            if (_constructionDefinitions.ContainsKey(NewTypeID))
             {
-                modeTypeDictionary.Add(modeType, ModeTypeConverter(modeType));
+                foreach (CommsModeType modeType in _constructionDefinitions[NewTypeID].AvailableCommsModes)
+                {
+                    modeTypeDictionary.Add(modeType, ModeTypeConverter(modeType));
+                }
             }
             ModeTypes = modeTypeDictionary;
             modeTypeDictionary = null;
             
             //select valid communication mode
-            NewModeTypeID = ModeTypes.Keys.First();
+            NewModeTypeID = ModeTypes.Keys.FirstOrDefault();
         }
 
         private void UpdateHostStatus()
