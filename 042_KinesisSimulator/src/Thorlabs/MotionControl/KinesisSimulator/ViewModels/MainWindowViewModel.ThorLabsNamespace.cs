@@ -30,15 +30,18 @@ namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels
         public IAboutBoxFactory AboutBoxFactory { get; set; }
 
         /// <summary>
-        /// Logging shuts down only once, guarded by disposed, whether the call comes from Dispose
-        /// or the finalizer.
+        /// Logging shuts down only once, guarded by disposed, and only when the call comes from
+        /// Dispose.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
             if (!disposed)
             {
-                _eventLogDisplayViewModel.Uninitialize();
-                EventLogManager.ShutDown();
+                if (disposing)
+                {
+                    _eventLogDisplayViewModel.Uninitialize();
+                    EventLogManager.ShutDown();
+                }
                 disposed = true;
                 if (disposing)
                 {
@@ -56,7 +59,8 @@ namespace ThorLabs.MotionControl.KinesisSimulator.ViewModels
         }
 
         /// <summary>
-        /// As a fallback the finalizer still shuts the event log down if Dispose was never called.
+        /// The finalizer leaves the log display and the event log alone: it runs on its own thread,
+        /// possibly after a constructor that threw before the display existed.
         /// </summary>
         ~MainWindowViewModel()
         {

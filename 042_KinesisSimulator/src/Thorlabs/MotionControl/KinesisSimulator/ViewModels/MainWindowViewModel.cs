@@ -47,17 +47,20 @@ namespace Thorlabs.MotionControl.KinesisSimulator.ViewModels
 
         #region construction
         /// <summary>
-        /// The logger is shut down on both the Dispose and the finalizer path; the disposed flag
-        /// keeps it from running twice.
+        /// The logger is shut down on the Dispose path only, never from the finalizer thread; the
+        /// disposed flag keeps it from running twice.
         /// </summary>
         protected virtual void Dispose(Boolean disposing)
         {
             if (!disposed)
             {
-                // Dispose of managed resources
-                _eventLogDisplayViewModel.Uninitialize();
+                if (disposing)
+                {
+                    // Dispose of managed resources
+                    _eventLogDisplayViewModel.Uninitialize();
 
-                EventLogManager.ShutDown();
+                    EventLogManager.ShutDown();
+                }
 
                 disposed = true;
 
