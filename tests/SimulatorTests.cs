@@ -445,6 +445,29 @@ namespace MotionControl.Tests
         }
 
         [Fact]
+        public void PipeClient_AWriteToAClosedPipe_IsReportedAsFailed()
+        {
+            var client = (Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeClient)
+                Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeClient.Instance;
+            var server = new System.IO.Pipes.NamedPipeServerStream("Thorlabs.MotionControl.SimulatorToKinesis", System.IO.Pipes.PipeDirection.In, 1);
+            new Thread(() => { try { server.WaitForConnection(); } catch (Exception) { } }) { IsBackground = true }.Start();
+            try
+            {
+                Assert.True(client.OpenPipe());
+                Assert.True(client.SendToPipe(1, "A"));
+                // The control software goes away, so the next write throws.
+                server.Dispose();
+
+                Assert.False(client.SendToPipe(1, "B"));
+            }
+            finally
+            {
+                client.ClosePipe();
+                server.Dispose();
+            }
+        }
+
+        [Fact]
         public void PipeClient_AfterAConnectTimeout_ConnectsOnceTheControlSoftwareListens()
         {
             var client = (Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeClient)

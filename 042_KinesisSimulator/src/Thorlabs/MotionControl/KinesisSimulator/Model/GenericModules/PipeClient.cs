@@ -188,9 +188,8 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                 {
                     LogError(Tools.Logging.EventCatagory.Errors, "Error Writing Message", e);
                     BroadcastStatusUpdate(PipeStatus.ConnectedForWrite, PipeMessage.Error);
+                    return false;
                 }
-                // A write that throws is logged but still returns true; only a missing or
-                // disconnected pipe returns false.
                 return true;
             }
         }

@@ -231,7 +231,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
 
         /// <summary>
         /// Frames the text with the device id, for example id 3 and "MOVE" become "[3]MOVE",
-        /// encoded as UTF-16. A write error is logged, but the method still returns true.
+        /// encoded as UTF-16. A write error is logged and returns false.
         /// </summary>
         public bool SendToPipe(int id, string text)
         {
@@ -257,6 +257,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                 {
                     LogError(EventCatagory.Error, "Error Writing Message", ex);
                     BroadcastStatusUpdate(PipeStatus.ConnectedForWrite, PipeMessage.Error);
+                    return false;
                 }
                 return true;
             }

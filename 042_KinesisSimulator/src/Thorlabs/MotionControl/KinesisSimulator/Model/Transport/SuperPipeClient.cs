@@ -327,10 +327,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
                     _logger.LogError(EventCatagory.Exceptions, "Error Writing Message", e);
 
                     StatusEvent.BroadcastStatusUpdate(StatusType.ConnectedForWrite, MessageType.Error);
+                    return false;
                 }
 
-                // True is also returned after a write exception, so callers cannot detect a failed
-                // write.
                 return true;
             }
         }
