@@ -310,7 +310,8 @@ namespace MotionControl.Tests
 
             simulator.StartLUT(DeviceConstants.Commands.PZ_START_LUTOUTPUT, new byte[0]);
             simulator.StartLUT(DeviceConstants.Commands.PZ_START_LUTOUTPUT, new byte[0]);
-            Thread.Sleep(300);
+            // Stop halfway between two samples, not on one.
+            Thread.Sleep(250);
             simulator.StopLUT(DeviceConstants.Commands.PZ_STOP_LUTOUTPUT, new byte[0]);
             Thread.Sleep(800);
 
@@ -450,12 +451,14 @@ namespace MotionControl.Tests
             var client = (Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeClient)
                 Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeClient.Instance;
             var server = new System.IO.Pipes.NamedPipeServerStream("Thorlabs.MotionControl.SimulatorToKinesis", System.IO.Pipes.PipeDirection.In, 1);
-            new Thread(() => { try { server.WaitForConnection(); } catch (Exception) { } }) { IsBackground = true }.Start();
+            var accept = new Thread(() => { try { server.WaitForConnection(); } catch (Exception) { } }) { IsBackground = true };
+            accept.Start();
             try
             {
                 Assert.True(client.OpenPipe());
                 Assert.True(client.SendToPipe(1, "A"));
-                // The control software goes away, so the next write throws.
+                // The control software, once connected, goes away, so the next write throws.
+                Assert.True(accept.Join(5000));
                 server.Dispose();
 
                 Assert.False(client.SendToPipe(1, "B"));
