@@ -123,6 +123,17 @@ namespace MotionControl.Tests
         }
 
         [Fact]
+        public void TrackingLut_UnitStartingAbove3nA_BuildsFromItsDefaultTable()
+        {
+            var tracking = new TrackingSettings(TrackingSettings.NT_TIARange.NT_TIARange3_30nA);
+            var lut = new TrackingSettings.NT_CircleDiameterLUT { LUTdiameter = new ushort[16] };
+
+            tracking.ToCircleDiameterLUT(ref lut);
+            Assert.Equal(18, lut.LUTdiameter[(int)TrackingSettings.NT_TIARange.NT_TIARange3_30nA - 1]);
+            Assert.Equal(0, lut.LUTdiameter[(int)TrackingSettings.NT_TIARange.NT_TIARange1_3nA - 1]);
+        }
+
+        [Fact]
         public void MotorSettings_FullWrite_KeepsLedAndDriveArraySettings()
         {
             var root = NewRoot();

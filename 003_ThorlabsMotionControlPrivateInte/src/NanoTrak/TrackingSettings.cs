@@ -524,15 +524,20 @@ namespace Thorlabs.MotionControl.PrivateInternal.NanoTrak
         }
 
         /// <summary>
-        /// lut.LUTdiameter must already hold 16 elements. Every range from Min to Max must be
-        /// present in LutDiameters, or the indexer throws.
+        /// lut.LUTdiameter must already hold 16 elements. Only the ranges held in LutDiameters are
+        /// written; the slots of the others keep their values.
         /// </summary>
         public void ToCircleDiameterLUT(ref NT_CircleDiameterLUT lut)
         {
             for (NT_TIARange range = Min(); range <= Max(); range++)
             {
+                decimal diameter;
+                if (!LutDiameters.TryGetValue(range, out diameter))
+                {
+                    continue;
+                }
                 // For example, 1.8 mm becomes 18, stored in slot 2 for NT_TIARange1_3nA.
-                lut.LUTdiameter[(int)range - 1] = (ushort)LutDiameters[range].ToIntScale((decimal)10.0, 0, 65535);
+                lut.LUTdiameter[(int)range - 1] = (ushort)diameter.ToIntScale((decimal)10.0, 0, 65535);
             }
 
             // Slots 0 and 1 are never touched by the range loop and are filled from ArrayElement1
