@@ -8,7 +8,7 @@ using Thorlabs.MotionControl.Tools.Logging;
 namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.SequenceManager
 {
     /// <summary>
-    /// Remove operation: strips the selected device from the events of the selected sequence.
+    /// Remove operation: strips the selected devices from the events of the selected sequence.
     /// </summary>
     public class SequenceManagerRemoveViewModel : SequenceManagerFunctionViewModel
     {
@@ -96,9 +96,8 @@ namespace Thorlabs.MotionControl.Kinesis.ViewModels.Sequencer.SequenceManager
         {
             if (MessageBox.Show(RemoveText, "Sequence Manager", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
             {
-                // Only the single selected sequence device is removed, even though the prompt
-                // lists SelectedDevices.
-                var devices = new List<DeviceManagerCLI.DeviceReference>{_functionData.SelectedSequenceDevice.Device.Device};
+                // The devices listed in the prompt, SelectedDevices, are the ones removed.
+                var devices = _functionData.SelectedDevices.Select(item => item.Device.Device).ToList();
                 // The user's choices decide whether events left empty are dropped and how merge
                 // times are handled. The refresh steps run only when the removal succeeds.
                 if (_functionData.SelectedSequence.SequenceViewModel.RemoveDevicesFromEvents(devices, _functionData.RemoveEmptyEvents, _functionData.RemoveMergeTimes))
