@@ -8,6 +8,7 @@ using Thorlabs.MotionControl.DeviceManagerCLI;
 using Thorlabs.MotionControl.DeviceManagerCLI.FunctionActors;
 using Thorlabs.MotionControl.GenericMotorCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.AdvancedMotor;
+using Thorlabs.MotionControl.GenericMotorCLI.ControlParameters;
 using Thorlabs.MotionControl.FilterFlipperCLI;
 using Thorlabs.MotionControl.GenericMotorCLI.KCubeMotor;
 using Thorlabs.MotionControl.GenericMotorCLI.Settings;
@@ -405,6 +406,19 @@ namespace MotionControl.Tests
 
                 Assert.True(functions.VerifyParameters("SetJogParams", parameters));
             }
+        }
+
+        [Fact]
+        public void LCDMoveDeviceUnitCopy_PresetWrite_LeavesSourceUnchanged()
+        {
+            var source = new LCDMoveParameters_DeviceUnit();
+            source.PresetPositions[1] = 100;
+            var copy = new LCDMoveParameters_DeviceUnit(source);
+
+            copy.PresetPositions[1] = 200;
+
+            Assert.Equal(100, source.PresetPositions[1]);
+            Assert.Equal(200, copy.PresetPositions[1]);
         }
     }
 }

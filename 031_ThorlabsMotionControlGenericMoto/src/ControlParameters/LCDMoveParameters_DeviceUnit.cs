@@ -36,12 +36,12 @@ namespace Thorlabs.MotionControl.GenericMotorCLI.ControlParameters
 
         public LCDMoveParameters_DeviceUnit(LCDMoveParameters_DeviceUnit LCDMoveParameters)
         {
-            // The jog parameters are deep copied, but the preset array below is the same array
-            // object as in the source.
+            // The jog parameters and the preset array are both copied, so the copy shares nothing
+            // with the source.
             _jogParameters = new JogParameters_DeviceUnit(LCDMoveParameters._jogParameters);
-            // Both objects hold one array, so writing a preset through either one changes the
+            // Each object holds its own array, so writing a preset through one does not change the
             // other.
-            _presetPositions = LCDMoveParameters._presetPositions;
+            _presetPositions = (int[])LCDMoveParameters._presetPositions.Clone();
         }
 
         /// <summary>
