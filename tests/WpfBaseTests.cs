@@ -11,6 +11,7 @@ using Thorlabs.MotionControl.Joystick.Model;
 using Thorlabs.MotionControl.Joystick.Model.ActionManager;
 using Thorlabs.MotionControl.Joystick.Model.Configuration;
 using Thorlabs.MotionControl.Joystick.Model.HidInput;
+using Thorlabs.MotionControl.Joystick.ViewModels;
 using Thorlabs.MotionControl.Tools.WPF.UI.ViewModels;
 using Xunit;
 using Point = System.Windows.Point;
@@ -144,6 +145,35 @@ namespace MotionControl.Tests
             Assert.Equal(new[] { true, false }, states);
             Assert.Null(HidActionMapItem.FromUniqueKey("NoSeparator"));
             Assert.Equal("Disabled", HidActionManager.Instance().GetTargets(null)[0]);
+        }
+
+        [Fact]
+        public void Joystick_UnresolvedStoredBindingKeepsItsActionAndIsSavedBackUnchanged()
+        {
+            string product = "Pad " + Guid.NewGuid().ToString("N");
+            var device = new FakeHid(product);
+            string buttonName = device.Buttons[1].Name;
+            HidConnectionManager.Instance().UpdateMap(product, "Map 1", new Dictionary<string, string> { { buttonName, "SomeTarget+SomeAction" } });
+            HidDeviceManager manager = HidDeviceManager.Instance();
+            // The device list is read from the HID driver, which is not here.
+            FieldInfo deviceList = typeof(HidDeviceManager).GetField("_deviceList", BindingFlags.NonPublic | BindingFlags.Instance);
+            deviceList.SetValue(manager, new Dictionary<string, IHidDevice> { { product, device } });
+            try
+            {
+                var viewModel = new HidDeviceManagerViewModel();
+                viewModel.SelectedDevice = viewModel.DeviceCollection[product];
+                Assert.Equal("SomeTarget", viewModel.Buttons[0].Target);
+                Assert.Equal("SomeAction", viewModel.Buttons[0].Action);
+
+                viewModel.ClickSaveMapCommand.Execute(null);
+                Assert.Equal("SomeTarget+SomeAction", HidConnectionManager.Instance().GetSelectedMap(product, "Map 1")[buttonName]);
+            }
+            finally
+            {
+                manager.StopPolling();
+                manager.SelectDevice(HidDeviceManager.BlankName);
+                deviceList.SetValue(manager, null);
+            }
         }
 
         [Fact]

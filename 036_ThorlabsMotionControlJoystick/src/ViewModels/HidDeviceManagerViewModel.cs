@@ -402,11 +402,11 @@ namespace Thorlabs.MotionControl.Joystick.ViewModels
                         {
                             var pair = HidActionMapItem.FromUniqueKey(map[control.Name]);
                             // A key that does not resolve to a known action, and is not marked
-                            // "Disabled", is loaded as an unresolved binding with V1 used as both
-                            // target and action. Otherwise the control is reset.
+                            // "Disabled", is loaded as an unresolved binding with its stored target
+                            // (V1) and action (V2). Otherwise the control is reset.
                             if (pair != null && pair.V1 != "Disabled")
                             {
-                                control.Initialize(pair.V1, pair.V1, false, false);
+                                control.Initialize(pair.V1, pair.V2, false, false);
                             }
                             else
                             {
