@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO.Pipes;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Thorlabs.MotionControl.Tools.Logging;
 
@@ -22,6 +23,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
         private bool _isRunning;
 
         private NamedPipeServerStream _pipeServer;
+        private readonly Decoder _decoder = Encoding.Unicode.GetDecoder();
         private readonly AutoResetEvent _cancelAction = new AutoResetEvent(false);
         private readonly AutoResetEvent _completeAction = new AutoResetEvent(false);
 
@@ -212,6 +214,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
                     // lands just before this point is caught by the check below.
                     _cancelAction.Reset();
                     if (!_isRunning) break;
+                    _decoder.Reset();
 
                     _pipeServer = new NamedPipeServerStream(
                         _pipeName,
@@ -354,34 +357,46 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
                         {
                             //truncate to 0 if all data removed
                             buffer[byteCount] = 0;
-                            // Each read is treated as one whole message. Messages that arrive
-                            // together or split are not separated, and an odd byte count leaves
-                            // half a character.
-                            String message = Encoding.Unicode.GetString(buffer, 0, byteCount);
+                            // The decoder keeps an odd byte left at the end of a read for the
+                            // next one. Messages that arrive together are split before each
+                            // "[id]" prefix; one longer than a read still arrives in parts, the
+                            // later ones without a prefix.
+                            char[] chars = new char[_decoder.GetCharCount(buffer, 0, byteCount)];
+                            int charCount = _decoder.GetChars(buffer, 0, byteCount, chars, 0);
 
-                            //look for id prefix
-                            int id = 0;
-                            // Without a valid prefix the ID stays 0, so the message goes to the
-                            // owner registered as 0, if there is one. A non-numeric ID throws and
-                            // is logged.
-                            if (message.StartsWith("["))
+                            foreach (String part in Regex.Split(new String(chars, 0, charCount), @"(?=\[\d+\])"))
                             {
-                                int rBracket = message.IndexOf(']');
-                                // The check rBracket > 1 requires at least one character between
-                                // the brackets, so "[]x" is passed on unchanged.
-                                if (rBracket > 1)
+                                if (part.Length == 0)
                                 {
-                                    id = int.Parse(message.Substring(1, rBracket - 1));
-                                    message = message.Substring(rBracket + 1);
+                                    continue;
                                 }
+
+                                String message = part;
+
+                                //look for id prefix
+                                int id = 0;
+                                // Without a valid prefix the ID stays 0, so the message goes to the
+                                // owner registered as 0, if there is one. A non-numeric ID throws and
+                                // is logged, and the rest of the read is dropped.
+                                if (message.StartsWith("["))
+                                {
+                                    int rBracket = message.IndexOf(']');
+                                    // The check rBracket > 1 requires at least one character between
+                                    // the brackets, so "[]x" is passed on unchanged.
+                                    if (rBracket > 1)
+                                    {
+                                        id = int.Parse(message.Substring(1, rBracket - 1));
+                                        message = message.Substring(rBracket + 1);
+                                    }
+                                }
+
+                                _logger.LogCommsUpdate(ExtendedLoggingCatagory.RawSocketCommunication, id, message);
+
+                                MessageEvent.BroadcastMessageUpdate(message);
+
+                                var messageListener = GetListener(id);
+                                messageListener?.ProcessMessage(this, message);
                             }
-
-                            _logger.LogCommsUpdate(ExtendedLoggingCatagory.RawSocketCommunication, id, message);
-
-                            MessageEvent.BroadcastMessageUpdate(message);
-
-                            var messageListener = GetListener(id);
-                            messageListener?.ProcessMessage(this, message);
 
                             _completeAction.Set();
                         }
