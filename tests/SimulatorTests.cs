@@ -343,7 +343,7 @@ namespace MotionControl.Tests
         // Part 042 transports: the TCP channel (TcpIpTransport, TcpIpListener) on a free
         // loopback port, and the pipe client to the control software.
 
-        private class TcpOwner : Thorlabs.MotionControl.KinesisSimulator.Model.Transport.ITransportOwner
+        private class TcpOwner : Thorlabs.MotionControl.KinesisSimulator.Model.Transport.ITransportOwner, IPipeServerOwner
         {
             public readonly List<string> Messages = new List<string>();
             public int ID => 1;
@@ -505,6 +505,31 @@ namespace MotionControl.Tests
                 server.Terminate();
                 server.RegisterCallback(1, null);
                 server.RegisterCallback(2, null);
+            }
+        }
+
+        [Fact]
+        public void GenericSuperPipeServer_SendsTwoMessagesReadTogetherEachToItsOwner()
+        {
+            var server = Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.SuperPipeServer.ConstructInstance(1000);
+            TcpOwner first = new TcpOwner(), second = new TcpOwner();
+            server.RegisterCallback(1, first);
+            server.RegisterCallback(2, second);
+            server.Initialize();
+            System.IO.Pipes.NamedPipeClientStream client = null;
+            try
+            {
+                client = WriteToSuperPipe("[1]DATA(23,02,00,00,50,01)[2]START: 83000001");
+
+                Assert.True(first.WaitFor(1));
+                Assert.True(second.WaitFor(1));
+                Assert.Equal(new[] { "DATA(23,02,00,00,50,01)" }, first.Messages);
+                Assert.Equal(new[] { "START: 83000001" }, second.Messages);
+            }
+            finally
+            {
+                client?.Dispose();
+                Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.SuperPipeServer.TerminateInstance();
             }
         }
 

@@ -2,14 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.IO.Pipes;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Thorlabs.MotionControl.Tools.Logging;
 
 namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
 {
     /// <summary>
-    /// Read-only side of the link: a dedicated thread accepts one client at a time, splits the
-    /// "[id]" prefix off each read and routes the rest to the listener registered for that id.
+    /// Read-only side of the link: a dedicated thread accepts one client at a time, splits each
+    /// read before every "[id]" prefix, takes the prefix off each part and routes the rest to the
+    /// listener registered for that id.
     /// </summary>
     public class SuperPipeServer : PipeBase, IPipeServerMethods
     {
@@ -22,6 +24,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
         private readonly AutoResetEvent _completeAction = new AutoResetEvent(false);
 
         private NamedPipeServerStream _pipeServer;
+        private readonly Decoder _decoder = Encoding.Unicode.GetDecoder();
         private readonly Dictionary<int, IPipeServerOwner> _listeners = new Dictionary<int, IPipeServerOwner>();
         private static SuperPipeServer _instance = null;
         private static readonly object _lockObject = new object();
@@ -173,6 +176,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                     // previous pipe was disposed, so it cannot abort the new wait.
                     _cancelAction.Reset();
                     if (!_isRunning) break;
+                    _decoder.Reset();
                                          
                     _pipeServer = new NamedPipeServerStream(
                         _pipeName,                                  // The unique pipe name.
@@ -294,26 +298,36 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                             // Only bytes 0 to read-1 are decoded, so this terminator is never part
                             // of the string.
                             buffer[read] = 0;
-                            var str = Encoding.Unicode.GetString(buffer, 0, read);
-                            int id = 0;
-                            // Text with no "[n]" prefix, or with an empty "[]" (idx is 1), keeps
-                            // id 0 and is passed on unchanged. A non-numeric id throws and is
-                            // logged below.
-                            if (str.StartsWith("["))
+                            // The decoder keeps an odd byte left at the end of a read for the
+                            // next one. Messages that arrive together are split before each
+                            // "[n]" prefix; one longer than a read still arrives in parts, the
+                            // later ones without a prefix.
+                            char[] chars = new char[_decoder.GetCharCount(buffer, 0, read)];
+                            int charCount = _decoder.GetChars(buffer, 0, read, chars, 0);
+                            foreach (var part in Regex.Split(new string(chars, 0, charCount), @"(?=\[\d+\])"))
                             {
-                                var idx = str.IndexOf(']');
-                                if (idx > 1)
+                                if (part.Length == 0) continue;
+                                var str = part;
+                                int id = 0;
+                                // Text with no "[n]" prefix, or with an empty "[]" (idx is 1), keeps
+                                // id 0 and is passed on unchanged. A non-numeric id throws and is
+                                // logged below, and the rest of the read is dropped.
+                                if (str.StartsWith("["))
                                 {
-                                    id = int.Parse(str.Substring(1, idx - 1));
-                                    str = str.Substring(idx + 1);
+                                    var idx = str.IndexOf(']');
+                                    if (idx > 1)
+                                    {
+                                        id = int.Parse(str.Substring(1, idx - 1));
+                                        str = str.Substring(idx + 1);
+                                    }
                                 }
-                            }
 
-                            LogCommsUpdate(ExtendedLoggingCatagory.PipeRead, id, str);
-                            BroadcastMessageUpdate(str);
-                            // The callback runs on an I/O thread. Messages for an unregistered id
-                            // are logged and broadcast but otherwise dropped.
-                            GetListener(id)?.ProcessMessage(this, str);
+                                LogCommsUpdate(ExtendedLoggingCatagory.PipeRead, id, str);
+                                BroadcastMessageUpdate(str);
+                                // The callback runs on an I/O thread. Messages for an unregistered id
+                                // are logged and broadcast but otherwise dropped.
+                                GetListener(id)?.ProcessMessage(this, str);
+                            }
                             
                             _completeAction.Set();
                         }
