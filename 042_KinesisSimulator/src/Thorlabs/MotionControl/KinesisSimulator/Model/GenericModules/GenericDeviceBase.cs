@@ -490,7 +490,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
 
       /// <summary>
       /// Pipe messages arrive as encoded text; Ethernet strings are turned back into bytes as
-      /// UTF-16, two bytes per character.
+      /// Latin-1, one byte per character.
       /// </summary>
       protected override void ProcessReceivedMessage(String str)
       {
@@ -501,7 +501,7 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
          switch (this._commsMode)
          {
             case CommsModeType.PipeServer: data = PipeBase.StringToBytes(str); break;
-            case CommsModeType.Ethernet: data = Encoding.Unicode.GetBytes(str); break;
+            case CommsModeType.Ethernet: data = Encoding.GetEncoding(28591).GetBytes(str); break;
          }
 
          // See if there's a command to process

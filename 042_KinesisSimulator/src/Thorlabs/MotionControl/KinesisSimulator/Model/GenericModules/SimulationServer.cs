@@ -208,9 +208,10 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules
                                 strToDisplay = str;
                                 break;
                             case CommsModeType.Ethernet:
-                                // Over Ethernet the text holds raw bytes packed as UTF-16, so it
-                                // is turned back into bytes to be shown in hex.
-                                strToDisplay = APTMessage.BytesToString(System.Text.Encoding.Unicode.GetBytes(str));
+                                // Over Ethernet the text holds raw bytes packed as Latin-1, one
+                                // byte per character, so it is turned back into bytes to be shown
+                                // in hex.
+                                strToDisplay = APTMessage.BytesToString(System.Text.Encoding.GetEncoding(28591).GetBytes(str));
                                 break;
                         }
 

@@ -207,8 +207,9 @@ namespace Thorlabs.MotionControl.KinesisSimulator.Model.Transport
                         {
                             noMessages++;
 
-                            // Only messages held whole in the buffer are decoded here.
-                            string messageStr = Encoding.Unicode.GetString(state.Buffer, messageOffset, messageLength);
+                            // Only messages held whole in the buffer are passed on, one character
+                            // per byte (Latin-1), so any bytes and odd lengths come back unchanged.
+                            string messageStr = Encoding.GetEncoding(28591).GetString(state.Buffer, messageOffset, messageLength);
 
                             _listener.ProcessMessage(this, messageStr);
 
