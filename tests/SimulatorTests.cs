@@ -343,7 +343,7 @@ namespace MotionControl.Tests
         // Part 042 transports: the TCP channel (TcpIpTransport, TcpIpListener) on a free
         // loopback port, and the pipe client to the control software.
 
-        private class TcpOwner : Thorlabs.MotionControl.KinesisSimulator.Model.Transport.ITransportOwner
+        private class TcpOwner : Thorlabs.MotionControl.KinesisSimulator.Model.Transport.ITransportOwner, IPipeServerOwner
         {
             public readonly List<string> Messages = new List<string>();
             public int ID => 1;
@@ -389,7 +389,30 @@ namespace MotionControl.Tests
                 client.GetStream().Write(message, 4, 4);
 
                 Assert.True(owner.WaitFor(1));
-                Assert.Equal(System.Text.Encoding.Unicode.GetString(message), owner.Messages[0]);
+                Assert.Equal(System.Text.Encoding.GetEncoding(28591).GetString(message), owner.Messages[0]);
+            }
+            finally
+            {
+                client.Close();
+                transport.CloseComms();
+            }
+        }
+
+        [Fact]
+        public void TcpChannel_PassesBytesThatAreNoUnicodeTextUnchanged()
+        {
+            var owner = new TcpOwner();
+            var transport = StartTcpChannel(owner, out int port);
+            var client = ConnectTcp(port);
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => transport.IsConnected, 5000));
+                // Bytes 2 and 3 read as UTF-16 are a high surrogate with no low one after it.
+                var message = new byte[] { 0x23, 0x02, 0x00, 0xD8, 0x50, 0x01 };
+                client.GetStream().Write(message, 0, message.Length);
+
+                Assert.True(owner.WaitFor(1));
+                Assert.Equal(message, System.Text.Encoding.GetEncoding(28591).GetBytes(owner.Messages[0]));
             }
             finally
             {
@@ -467,6 +490,69 @@ namespace MotionControl.Tests
             {
                 client.ClosePipe();
                 server.Dispose();
+            }
+        }
+
+        /// <summary>Writes the text as the control software does, in UTF-16 and in one write.</summary>
+        private static System.IO.Pipes.NamedPipeClientStream WriteToSuperPipe(string text)
+        {
+            var client = new System.IO.Pipes.NamedPipeClientStream(".", "Thorlabs.MotionControl.KinesisToSimulator", System.IO.Pipes.PipeDirection.Out);
+            client.Connect(5000);
+            var bytes = System.Text.Encoding.Unicode.GetBytes(text);
+            client.Write(bytes, 0, bytes.Length);
+            return client;
+        }
+
+        [Fact]
+        public void SuperPipeServer_SendsTwoMessagesReadTogetherEachToItsOwner()
+        {
+            var server = (Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeServer)
+                Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeServer.Instance;
+            TcpOwner first = new TcpOwner(), second = new TcpOwner();
+            server.RegisterCallback(1, first);
+            server.RegisterCallback(2, second);
+            server.Initialize();
+            System.IO.Pipes.NamedPipeClientStream client = null;
+            try
+            {
+                client = WriteToSuperPipe("[1]DATA(23,02,00,00,50,01)[2]START: 83000001");
+
+                Assert.True(first.WaitFor(1));
+                Assert.True(second.WaitFor(1));
+                Assert.Equal(new[] { "DATA(23,02,00,00,50,01)" }, first.Messages);
+                Assert.Equal(new[] { "START: 83000001" }, second.Messages);
+            }
+            finally
+            {
+                client?.Dispose();
+                server.Terminate();
+                server.RegisterCallback(1, null);
+                server.RegisterCallback(2, null);
+            }
+        }
+
+        [Fact]
+        public void GenericSuperPipeServer_SendsTwoMessagesReadTogetherEachToItsOwner()
+        {
+            var server = Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.SuperPipeServer.ConstructInstance(1000);
+            TcpOwner first = new TcpOwner(), second = new TcpOwner();
+            server.RegisterCallback(1, first);
+            server.RegisterCallback(2, second);
+            server.Initialize();
+            System.IO.Pipes.NamedPipeClientStream client = null;
+            try
+            {
+                client = WriteToSuperPipe("[1]DATA(23,02,00,00,50,01)[2]START: 83000001");
+
+                Assert.True(first.WaitFor(1));
+                Assert.True(second.WaitFor(1));
+                Assert.Equal(new[] { "DATA(23,02,00,00,50,01)" }, first.Messages);
+                Assert.Equal(new[] { "START: 83000001" }, second.Messages);
+            }
+            finally
+            {
+                client?.Dispose();
+                Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.SuperPipeServer.TerminateInstance();
             }
         }
 
