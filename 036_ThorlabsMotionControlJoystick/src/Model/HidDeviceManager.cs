@@ -181,20 +181,23 @@ namespace Thorlabs.MotionControl.Joystick.Model
 
         internal void StopPolling()
         {
-            if (null != _pollingThread)
+            // Each thread clears its own field as it ends, so each field is read once here.
+            Thread pollingThread = _pollingThread;
+            Thread updateThread = _updateThread;
+            if (null != pollingThread)
             {
                 // Clearing the flag is what ends the loops in PollDevices and UpdateDevices; each
                 // thread then sets its own field to null.
                 _polling = false;
 
-                if (_pollingThread.IsAlive)
+                if (pollingThread.IsAlive)
                 {
                     try
                     {
-                        _pollingThread?.Join(1000);
+                        pollingThread.Join(1000);
                         // If the read thread is still alive after one second, the devices are
                         // force-closed, presumably to release a read that is blocking.
-                        if ((null != _pollingThread) && _pollingThread.IsAlive)
+                        if (pollingThread.IsAlive)
                         {
                             CleanUpDevices(true);
                         }
@@ -205,14 +208,14 @@ namespace Thorlabs.MotionControl.Joystick.Model
                 }
                 _pollingThread = null;
             }
-            if (null != _updateThread)
+            if (null != updateThread)
             {
                 _polling = false;
-                if (_updateThread.IsAlive)
+                if (updateThread.IsAlive)
                 {
                     // The update thread sleeps 100 ms per cycle, so one second is normally enough
                     // for it to see the cleared flag.
-                    _updateThread.Join(1000);
+                    updateThread.Join(1000);
                 }
                 _updateThread = null;
             }
