@@ -382,34 +382,12 @@ namespace MotionControl.Tests
             try
             {
                 Assert.True(SpinWait.SpinUntil(() => transport.IsConnected, 5000));
-                // A long message: its six byte header is flagged 0x80 and announces two data bytes.
-                var message = new byte[] { 0x13, 0x04, 0x02, 0x00, 0xD0, 0x01, 0x01, 0x00 };
+                // A long message: its six byte header is flagged 0x80 and announces two data bytes,
+                // which read as UTF-16 would be a high surrogate with no low one after it.
+                var message = new byte[] { 0x13, 0x04, 0x02, 0x00, 0xD0, 0x01, 0x00, 0xD8 };
                 client.GetStream().Write(message, 0, 4);
                 Thread.Sleep(200);
                 client.GetStream().Write(message, 4, 4);
-
-                Assert.True(owner.WaitFor(1));
-                Assert.Equal(System.Text.Encoding.GetEncoding(28591).GetString(message), owner.Messages[0]);
-            }
-            finally
-            {
-                client.Close();
-                transport.CloseComms();
-            }
-        }
-
-        [Fact]
-        public void TcpChannel_PassesBytesThatAreNoUnicodeTextUnchanged()
-        {
-            var owner = new TcpOwner();
-            var transport = StartTcpChannel(owner, out int port);
-            var client = ConnectTcp(port);
-            try
-            {
-                Assert.True(SpinWait.SpinUntil(() => transport.IsConnected, 5000));
-                // Bytes 2 and 3 read as UTF-16 are a high surrogate with no low one after it.
-                var message = new byte[] { 0x23, 0x02, 0x00, 0xD8, 0x50, 0x01 };
-                client.GetStream().Write(message, 0, message.Length);
 
                 Assert.True(owner.WaitFor(1));
                 Assert.Equal(message, System.Text.Encoding.GetEncoding(28591).GetBytes(owner.Messages[0]));
