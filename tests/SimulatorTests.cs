@@ -471,14 +471,27 @@ namespace MotionControl.Tests
             }
         }
 
-        /// <summary>Writes the text as the control software does, in UTF-16 and in one write.</summary>
-        private static System.IO.Pipes.NamedPipeClientStream WriteToSuperPipe(string text)
+        /// <summary>
+        /// Writes two prefixed messages as the control software does, in UTF-16 and in one write, so
+        /// one read returns both; each owner must get only its own text.
+        /// </summary>
+        private static void AssertTwoMessagesInOneWriteReachTheirOwners(Action<int, TcpOwner> register, Action start)
         {
-            var client = new System.IO.Pipes.NamedPipeClientStream(".", "Thorlabs.MotionControl.KinesisToSimulator", System.IO.Pipes.PipeDirection.Out);
-            client.Connect(5000);
-            var bytes = System.Text.Encoding.Unicode.GetBytes(text);
-            client.Write(bytes, 0, bytes.Length);
-            return client;
+            TcpOwner first = new TcpOwner(), second = new TcpOwner();
+            register(1, first);
+            register(2, second);
+            start();
+            using (var client = new System.IO.Pipes.NamedPipeClientStream(".", "Thorlabs.MotionControl.KinesisToSimulator", System.IO.Pipes.PipeDirection.Out))
+            {
+                client.Connect(5000);
+                var bytes = System.Text.Encoding.Unicode.GetBytes("[1]DATA(23,02,00,00,50,01)[2]START: 83000001");
+                client.Write(bytes, 0, bytes.Length);
+
+                Assert.True(first.WaitFor(1));
+                Assert.True(second.WaitFor(1));
+            }
+            Assert.Equal(new[] { "DATA(23,02,00,00,50,01)" }, first.Messages);
+            Assert.Equal(new[] { "START: 83000001" }, second.Messages);
         }
 
         [Fact]
@@ -486,23 +499,12 @@ namespace MotionControl.Tests
         {
             var server = (Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeServer)
                 Thorlabs.MotionControl.KinesisSimulator.Model.Transport.SuperPipeServer.Instance;
-            TcpOwner first = new TcpOwner(), second = new TcpOwner();
-            server.RegisterCallback(1, first);
-            server.RegisterCallback(2, second);
-            server.Initialize();
-            System.IO.Pipes.NamedPipeClientStream client = null;
             try
             {
-                client = WriteToSuperPipe("[1]DATA(23,02,00,00,50,01)[2]START: 83000001");
-
-                Assert.True(first.WaitFor(1));
-                Assert.True(second.WaitFor(1));
-                Assert.Equal(new[] { "DATA(23,02,00,00,50,01)" }, first.Messages);
-                Assert.Equal(new[] { "START: 83000001" }, second.Messages);
+                AssertTwoMessagesInOneWriteReachTheirOwners((id, owner) => server.RegisterCallback(id, owner), server.Initialize);
             }
             finally
             {
-                client?.Dispose();
                 server.Terminate();
                 server.RegisterCallback(1, null);
                 server.RegisterCallback(2, null);
@@ -513,23 +515,12 @@ namespace MotionControl.Tests
         public void GenericSuperPipeServer_SendsTwoMessagesReadTogetherEachToItsOwner()
         {
             var server = Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.SuperPipeServer.ConstructInstance(1000);
-            TcpOwner first = new TcpOwner(), second = new TcpOwner();
-            server.RegisterCallback(1, first);
-            server.RegisterCallback(2, second);
-            server.Initialize();
-            System.IO.Pipes.NamedPipeClientStream client = null;
             try
             {
-                client = WriteToSuperPipe("[1]DATA(23,02,00,00,50,01)[2]START: 83000001");
-
-                Assert.True(first.WaitFor(1));
-                Assert.True(second.WaitFor(1));
-                Assert.Equal(new[] { "DATA(23,02,00,00,50,01)" }, first.Messages);
-                Assert.Equal(new[] { "START: 83000001" }, second.Messages);
+                AssertTwoMessagesInOneWriteReachTheirOwners((id, owner) => server.RegisterCallback(id, owner), server.Initialize);
             }
             finally
             {
-                client?.Dispose();
                 Thorlabs.MotionControl.KinesisSimulator.Model.GenericModules.SuperPipeServer.TerminateInstance();
             }
         }
